@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class HttpObjectResponse : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class LiveRankingListView : GameRankingListViewBase
+{
+	// 賞金
+	[SerializeField]
+	private UILabel m_totalRewardLabel;
+	private long m_showTotalPayChips;
+
+	public override void Reset()
+	{
+		base.Reset();
+
+		m_totalRewardLabel.text = Util.GetString("LIVE_RANKING_BLANK");
+	}
+
+	public override void UpdateView(Dictionary<string, object> response, List<RankingPlayerModelBase> models, bool isSlideIn = true)
+	{
+		base.UpdateView(response, models, isSlideIn);
+
+		// Zero, negative or missing totals show the blank text instead of a number.
+		long payChips = Util.ParseInt(response, "totalPayChips", 0);
+		if (payChips <= 0)
+		{
+			m_totalRewardLabel.text = Util.GetString("LIVE_RANKING_BLANK");
+		}
+		else
+		{
+			// The count starts from the last value shown and is skipped when the total has not
+			// changed; the stored value changes only when the count finishes.
+			if (m_showTotalPayChips != payChips)
+			{
+				Util.CountUpNumber(m_totalRewardLabel.gameObject,
+					m_showTotalPayChips,
+					payChips,
+					moveSeconds: 1.0f,
+					cb_SuccessCountEnd: (long value) =>
+					{
+						m_showTotalPayChips = value;
+						m_totalRewardLabel.text = Util.FormatNumber(value);
+					});
+			}
+		}
+	}
+}

@@ -1,0 +1,98 @@
+using UnityEngine;
+
+/// <summary>
+/// パーティクルは大きさのパラメータを持っているが、
+/// ScaleをTransform上で弄っても大きさが変わらないので、
+/// ヒエラルキーの中でパーティクルの大きさパラメータを拾って
+/// Scaleの変化に合わせて大きさパラメータを弄るスクリプト。
+/// </summary>
+[ExecuteInEditMode]
+public class ParticleScaleHelper : MonoBehaviour
+{
+    // 親のtransform
+	private Transform m_cachedTrans;
+
+    // 複数の小さなエフェクトが組み合わさって
+    //１つのエフェクトができている。
+    // その１つ１つのエフェクトのパラメータを
+    // リスト化したもの。
+    private ParticleSystem[] m_particleSystems;
+
+    // 現在のスケール値
+	private float m_currentScaleRate = 1f;
+
+	void Start()
+	{
+        Reflesh();
+	}
+
+    /// <summary>
+    /// skilleffectsの大きさが後々変わることも想定して
+    /// 大きさのパラメータを負う起動オブジェクトをキャッシュする関数。
+    /// ゲーム起動時に呼ぶ。
+    /// </summary>
+    public void Reflesh()
+    {
+        m_cachedTrans = this.transform;
+        // Inactive children are included. Systems added later are scaled only after Reflesh is
+        // called again.
+        m_particleSystems = GetComponentsInChildren<ParticleSystem>(true);
+		// Authored particle sizes are taken to be at scale 1. A lossy scale of 2 at start doubles
+		// them.
+		SetScale(m_cachedTrans.lossyScale);
+    }
+	
+    // 親オブジェクトのスケールを管理してパーティクルの大きさのパラメータをいじる。
+	void Update () 
+	{
+		if( m_cachedTrans != null ){
+            // With ExecuteInEditMode this also runs in the editor, so changing scale there
+            // rewrites the particle values.
+            float scale = CalcScaleRate(m_cachedTrans.lossyScale);
+			if( m_currentScaleRate != scale ){
+				SetScale( scale );
+			}
+		}
+	}
+	
+    /// <summary>
+    /// スケールの大きさから、X、Y、Zのスケールで最大のものを返す。
+    /// </summary>
+    /// <param name="scale"></param>
+    /// <returns></returns>
+	float CalcScaleRate(Vector3 scale)
+	{
+		// Non-uniform scale uses the largest axis. (1,3,1) gives 3.
+		return Mathf.Max( new float[]{ scale.x, scale.y, scale.z } );
+	}
+	   
+    /// <summary>
+    /// パーティクルの大きさ
+    /// </summary>
+    void SetScale(Vector3 newScale)
+    {
+        float newScaleRate = CalcScaleRate(newScale);
+        SetScale(newScaleRate);
+    }
+
+    /// <summary>
+    /// 大きさパラメータをいじる関数
+    /// </summary>
+    void SetScale( float newScaleRate )
+    {
+        if (m_particleSystems == null) return;
+        if (newScaleRate != m_currentScaleRate)
+        {
+            // The change is applied as a ratio to the current values. Going from 1 to 2 turns
+            // startSize 0.5 into 1.0, and going back to 1 applies 0.5.
+            float sizeDelta = Mathf.Clamp(newScaleRate / m_currentScaleRate, 0f, float.MaxValue);
+            foreach (var part in m_particleSystems)
+            {
+                part.startSize = Mathf.Clamp(part.startSize * sizeDelta, 0f, float.MaxValue);
+                part.startSpeed = Mathf.Clamp(part.startSpeed * sizeDelta, 0f, float.MaxValue);
+            }
+            m_currentScaleRate = newScaleRate;
+        }
+    }
+
+}
