@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ex2D;
 
 [AttributeUsage(AttributeTargets.Method)]
 public class CalledFromSendMessageAttribute : Attribute
@@ -26,7 +25,7 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
         public float timeout = 0;
         public float time = 0;
         public float startTime = 0;
-        public PosType posType = PosType.NORMAL;
+        public PosType posType = PosType.DEFAULT;
         AssetBundleSuccessCallback m_successCallback = null;
         AssetBundleFailedCallback m_failedCallback = null;
         AssetBundleProgressCallback m_progressCallback = null;
@@ -425,7 +424,7 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
         }
 
         NetworkErrorCode errorCode = NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_FAILED;
-        requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.DOWNLOADING : AssetBundleProgressKind.ASSET_LOADING, 0f);
+        requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.Download : AssetBundleProgressKind.LoadFromStorage, 0f);
 
         int retryCount = 0;
 
@@ -445,19 +444,19 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
                     if (www.progress != progress)
                     {
                         progress = www.progress;
-                        requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.DOWNLOADING : AssetBundleProgressKind.ASSET_LOADING, progress);
+                        requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.Download : AssetBundleProgressKind.LoadFromStorage, progress);
                     }
 
                     yield return null;
                 }
 
-                requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.DOWNLOADING : AssetBundleProgressKind.ASSET_LOADING, www.progress);
+                requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.Download : AssetBundleProgressKind.LoadFromStorage, www.progress);
 
                 bool timeout = WWWHelper.IsTimeout(www);
                 // Only the last attempt's error code reaches the failure callback.
                 if (!string.IsNullOrEmpty(www.error))
                 {
-                    errorCode = timeout ? NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_TIMEOUT : NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_NOMAL;
+                    errorCode = timeout ? NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_TIMEOUT : NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_FAILED;
                 }
                 else if (timeout)
                 {
@@ -477,7 +476,7 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
                         }
 
                         ExecFaildRequestCallback(keyName, "AssetBundle is null(" + requestUrl + ")",
-                            isDownload ? NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_ASSETBUNDLE_NULL : NetworkErrorCode.ERR_ASSETBUNDLE_LOCAL_ASSETBUNDLE_NULL);
+                            isDownload ? NetworkErrorCode.ERR_ASSETBUNDLE_DOWNLOAD_BUNDLE_INVALID : NetworkErrorCode.ERR_ASSETBUNDLE_STORAGE_BUNDLE_INVALID);
 
                         DecDownloadCount();
 

@@ -3,8 +3,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using ex2D.utils;
-using ex2D;
 
 /// <summary>
 /// Singleton; LateUpdate starts at most m_loadMax loads at once and caches each finished request by

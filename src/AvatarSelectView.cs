@@ -392,7 +392,7 @@ public class AvatarSelectView : MonoBehaviour
             {
                 instantiatedView.SetColor(Color.white);
             }
-        }, 3036, isRenderLight: true);
+        }, 3036);
         m_selectUICharaView = uiCharaView;
     }
 
@@ -637,7 +637,7 @@ public class AvatarSelectView : MonoBehaviour
             if (m_listAvatarDataMap.ContainsKey(centerObject))
             {
                 m_centerObject = centerObject;
-                SoundManager.I.PlaySound(SoundSEData.DefaultCategory.AvatarSelectChange);
+                SoundManager.I.PlaySound(SoundId.AvatarSelectChange);
                 Avatar selectedAvatar = m_listAvatarDataMap[m_centerObject];
 
                 bool mask = true;

@@ -29,6 +29,8 @@ public class Building : ModelInterface<Building>
 		Leisure,
 		Skill,
 		None,
+		BEACH,
+		FAIRY_WHEEN = Leisure,
 	};
 
 	/**

@@ -1848,7 +1848,7 @@ public class BuildingListView : MonoBehaviour
 				{
 					case "Building"	: 
 					case "UserBuildingStorage"	: 
-						Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_74 );
+						Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_74 );
 						return btn.btnName;
 
 					case "BuildingCategory" :
@@ -1942,19 +1942,19 @@ public class BuildingListView : MonoBehaviour
 						return null;
 						
 					case "BuildingInfo":
-						Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+						Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 						return btn.btnName;
 					case "BuildingStorageInfo":
-						Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+						Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 						return btn.btnName;
 					case "DecorationInfo":
-						Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+						Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 						return btn.btnName;
 					case "PlaneFerryInfo" :
-						Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+						Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 						return btn.btnName;
 					case "BusListInfo" :
-						Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+						Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 						return btn.btnName;
 					case "MoveToTokenExchange" :
 						Dictionary<string, object> next = new Dictionary<string, object>();
@@ -1990,7 +1990,7 @@ public class BuildingListView : MonoBehaviour
 				if(bScrollDragged == false && objTabSlider.isTouch == false &&
 				   Singleton<ServerDataManager>.I.ExistUserTutorial((int)Singleton<TutorialManager>.I.GetEndTutorialId()))
 				{
-					Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+					Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 					Close();
 					return "Close";
 				}
@@ -2000,7 +2000,7 @@ public class BuildingListView : MonoBehaviour
 		{
 			if(Singleton<ServerDataManager>.I.ExistUserTutorial((int)Singleton<TutorialManager>.I.GetEndTutorialId()))
 			{
-				Singleton<SoundManager>.I.PlaySound( (int)SoundManager.EffectList.ST_71 );
+				Singleton<SoundManager>.I.PlaySound( (int)SoundId.ST_71 );
 				Close();
 				return "Close";
 			}			

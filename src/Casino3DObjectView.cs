@@ -48,7 +48,7 @@ public class Casino3DObjectView : MonoBehaviour
 
     private IconActiveKind m_cachedIconActiveKind;
 
-    public void Init(Camera camera2d, Camera camera3dRay, Kind kind, Transform parent, Transform target = null)
+    public void Init(Camera camera2d, Camera camera3dRay, Kind kind, Transform parent = null, Transform target = null)
     {
         m_camera2d = camera2d;
         m_camera3dRay = camera3dRay;

@@ -17,17 +17,16 @@ public class CasinoAIManager : CasinoAIManagerAbstract
 			foreach (var securityPolicePos in securityPolicePoses)
 			{
 				var spObj = CreateCharacter(
-					type: OnlineGame.Type.None,
-					charaId: GetSecurityPoliceCharacterModelId(),
-					parentObj: securityPolicePos.gameObject,
-					initialPos: Vector3.zero,
-					drawLayerOrder: -4,
-					jsonKeySuffix: string.Empty,
-					instantiatedCallback: instantiatedObj =>
+					playingOnlineGameType: OnlineGame.Type.None,
+					characterResourceId: GetSecurityPoliceCharacterModelId(),
+					parent: securityPolicePos.gameObject,
+					initLocalPos: Vector3.zero,
+					uid: -4,
+					playerName: string.Empty,
+					instantiatedAction: instantiatedObj =>
 					{
 						instantiatedObj.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
-					},
-					activateNeedAnimationController: false);
+					});
 				m_spList.Add(spObj);
 
 				if (m_casinoBgView != null && spObj != null)
@@ -70,16 +69,15 @@ public class CasinoAIManager : CasinoAIManagerAbstract
 			{
 				var onlineType = onlineTypes[ridx];
 				var charaObj = CreateCharacter(
-					type: onlineType,
-					charaId: Singleton<ServerDataManager>.I.GetAvatarModelId(rankInfo.m_aId),
-					parentObj: topRankCharaPoses[ridx].gameObject,
-					initialPos: Vector3.zero,
-					drawLayerOrder: -6,
-					jsonKeySuffix: string.Empty,
-					instantiatedCallback: instantiatedObj =>
+					playingOnlineGameType: onlineType,
+					characterResourceId: Singleton<ServerDataManager>.I.GetAvatarModelId(rankInfo.m_aId),
+					parent: topRankCharaPoses[ridx].gameObject,
+					initLocalPos: Vector3.zero,
+					uid: -6,
+					playerName: string.Empty,
+					instantiatedAction: instantiatedObj =>
 					{
-					},
-					activateNeedAnimationController: false);
+					});
 
 				// Shows the pedestal group only once a statue has been placed on it.
 				topRankCharaPoses[ridx].parent.gameObject.SetActive( true );

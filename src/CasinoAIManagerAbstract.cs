@@ -147,6 +147,11 @@ public class CasinoAIManagerAbstract : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// The guard speaks from the right of the talk screen.
+	/// </summary>
+	public const int CHARA_BALANCE_ID_POLICE = TalkChara.PROTRAIT_RIGHT;
+
 	public static int GetSecurityPoliceCharacterModelId() {
         return 1160101;
 	}

@@ -17,7 +17,7 @@ public class CasinoApp : Singleton<CasinoApp>
     public SwitchedActionDelegate switchedAction;
     public float fadeSpeed;
 
-    public SwitchControllerParam(ControllerName controllerName, object param, SwitchedActionDelegate switchedAction, float fadeSpeed)
+    public SwitchControllerParam(ControllerName controllerName, object param = null, SwitchedActionDelegate switchedAction = null, float fadeSpeed = 0.6f)
     {
       this.controllerName = controllerName;
       this.param = param;
@@ -994,11 +994,11 @@ public class CasinoApp : Singleton<CasinoApp>
       m_currentController.OnFinal();
       if (!forceLoadingKindNone)
       {
-        // Controllers listed in m_hideNowloadingControllerMap (only Setup) use Hide instead of
-        // FadeOut.
+        // Controllers listed in m_hideNowloadingControllerMap (only Setup) show no loading view
+        // after the fade.
         PostEffectManager.LoadingKind loadingKind = m_hideNowloadingControllerMap.ContainsKey(name)
-            ? PostEffectManager.LoadingKind.Hide
-            : PostEffectManager.LoadingKind.FadeOut;
+            ? PostEffectManager.LoadingKind.None
+            : PostEffectManager.LoadingKind.Nowloading;
 
         Singleton<PostEffectManager>.I.FadeOut(loadingKind, delegate()
         {

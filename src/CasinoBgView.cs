@@ -19,13 +19,13 @@ public class CasinoBgView : CasinoBgViewAbstract
 	/// Floor and carpet materials get these render queues through setRenderQueue, which places them
 	/// after the hansha reflection layers (1001/1002).
 	/// </summary>
-	private Dictionary<string, MaterialInfo> m_materialInfoMap = new Dictionary<string, MaterialInfo>()
+	private Dictionary<string, ResortBgView.MaterialInfo> m_materialInfoMap = new Dictionary<string, ResortBgView.MaterialInfo>()
 	{
-		{"yukaA", new MaterialInfo(1003)},
-		{"yukaB", new MaterialInfo(1003)},
-		{"red_carpet", new MaterialInfo(1004)},
-		{"carpet", new MaterialInfo(1004)},
-		{"carpet2", new MaterialInfo(1004)},
+		{"yukaA", new ResortBgView.MaterialInfo(1003)},
+		{"yukaB", new ResortBgView.MaterialInfo(1003)},
+		{"red_carpet", new ResortBgView.MaterialInfo(1004)},
+		{"carpet", new ResortBgView.MaterialInfo(1004)},
+		{"carpet2", new ResortBgView.MaterialInfo(1004)},
 	};
 
 	private List<SlotAnim> m_slotAnims = new List<SlotAnim>();

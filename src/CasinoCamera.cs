@@ -1,8 +1,4 @@
 using UnityEngine;
-using ex2D.master;
-using ex2D;
-using ex2D.ui;
-using Valkyrie;
 
 /// <summary>
 /// カジノ内のカメラ管理コンポーネント.

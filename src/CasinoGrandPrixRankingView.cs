@@ -76,7 +76,7 @@ public class CasinoGrandPrixRankingView : CasinoScrollViewBase<WinRankingViewIte
 		WinRankingSelectGameItem component = target.GetComponent<WinRankingSelectGameItem>();
 		if (component != null && this.m_gameId != component.model.gameId)
 		{
-			Singleton<SoundManager>.I.PlaySound(SoundMap.SoundType.PAGE, false, false, 1f);
+			Singleton<SoundManager>.I.PlaySound(SoundId.PAGE, false, false, 1f);
 			this.m_uiScrollView.ResetPosition();
 			this.ShowListView(component);
 		}

@@ -24,7 +24,7 @@ public class CasinoMonitorView : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
-        gameObject.layer = (int)CasinoApp.Layer.CasinoGroundUI;
+        gameObject.layer = GameObjectLayer.UI3D;
     }
 
     // Update is called once per frame
@@ -149,7 +149,7 @@ public class CasinoMonitorView : MonoBehaviour {
         // Button names come from the game type minus 1, so the type values must start at 1 and
         // stay in line with m_btnTable.
         b.SetBtnName(m_btnTable[(int)type - 1] + "_" + no.ToString());
-        m_monitor.gameObject.layer = (int)CasinoApp.Layer.CasinoGroundUI;
+        m_monitor.gameObject.layer = GameObjectLayer.UI3D;
     }
 
     IEnumerator textureChange() {

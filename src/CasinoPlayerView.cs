@@ -1,5 +1,4 @@
 using UnityEngine;
-using SpriteDefine;
 using System.Collections.Generic;
 
 public class CasinoPlayerView : PlayerView {
@@ -79,10 +78,10 @@ public class CasinoPlayerView : PlayerView {
 	}
 
 	private void createCharaItem(int charaResourceId, CharaModelView view) {
-		CharaItemManager.I.CreateCharaItem(view, charaResourceId, false, null, isCasino:true);
+		CharaItemManager.I.CreateCharaItem(view, charaResourceId, false, null);
 	}
 
-	public void RefreshModelAsync(int charaResourceId, InstantiatedCallback instantiatedAction) {
+	public void RefreshModelAsync(int charaResourceId, InstantiatedCallback instantiatedAction = null) {
 		if (m_model == null) {
 			return;
 		}

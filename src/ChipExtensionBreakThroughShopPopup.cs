@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using CasinoTypes;
 
 public class ChipExtensionBreakThroughShopPopup : PopupAbstract
 {

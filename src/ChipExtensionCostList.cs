@@ -1,5 +1,4 @@
 using UnityEngine;
-using CasinoTypes;
 
 public class ChipExtensionCostList : MonoBehaviour
 {

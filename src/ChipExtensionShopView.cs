@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CasinoTypes;
-using ExServer.Casino;
 
 public class ChipExtensionShopView : PopupAbstract
 {

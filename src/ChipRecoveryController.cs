@@ -117,7 +117,7 @@ public class ChipRecoveryController : ControllerAbstruct
             new TalkActionSecretaryFukidashi (1, anims [1], texts [1], false),
             new TalkActionSecretaryFukidashi (1, anims [2], texts [2], false),
             new TalkActionWait (0.2f),
-            new HideFukidashi (),
+            new TalkActionHide (),
             new TalkActionRecoveryChip (m_cam2dNGUI.transform.parent, m_recoveryResult, PreChipRecoveryEffect),
             new TalkActionSecretaryFukidashi (1, anims [3], texts [3], false),
         } : new TalkAction[]{
@@ -125,7 +125,7 @@ public class ChipRecoveryController : ControllerAbstruct
             new TalkActionSecretaryFukidashi (1, anims [1], texts [1], false),
             new TalkActionSecretaryFukidashi (1, anims [2], texts [2], false),
             new TalkActionWait (0.2f),
-            new HideFukidashi (),
+            new TalkActionHide (),
             new TalkActionRecoveryChip (m_cam2dNGUI.transform.parent, m_recoveryResult, PreChipRecoveryEffect),
             new TalkActionSecretaryFukidashi (1, anims [4], texts [4], false),
             new TalkActionSecretaryFukidashi (1, anims [5], texts [5], false),

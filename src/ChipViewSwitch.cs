@@ -44,7 +44,7 @@ public class ChipViewSwitch : MonoBehaviour {
 
     public void Init(OnlineGameControllerAbstruct.UiType type, bool isAllChipView = true)
     {
-        string assetBundleLabel = (type == OnlineGameControllerAbstruct.UiType.NORMAL) 
+        string assetBundleLabel = (type == OnlineGameControllerAbstruct.UiType.Normal) 
             ? AssetBundleLabel.Sprites__OnlineGame__Normal.ToString() : AssetBundleLabel.Sprites__OnlineGame__Vip.ToString();
 
         if (m_switchBgSprite != null)

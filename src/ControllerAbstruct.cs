@@ -91,7 +91,7 @@ public abstract class ControllerAbstruct : MonoBehaviour
                         request.requestOptions,
                         request.showConnectionTime
                     ),
-                    explicitForce: true
+                    force: true
                 );
             }
         }
@@ -580,7 +580,7 @@ public abstract class ControllerAbstruct : MonoBehaviour
         return set.ToList();
     }
 
-    protected BgmId GetBgmId(int index)
+    protected BgmId GetBgmId(int index = 0)
     {
         // Out-of-range indexes give None rather than throwing.
         if (m_alterBundleBgmIds.Count <= index)

@@ -36,4 +36,5 @@ public enum ControllerName
   OnlineSlot302,
   OnlineDaifugo,
   OnlineSicBo,
+  Error,
 }

@@ -260,12 +260,12 @@ public class EventScheduleListViewItem : CasinoScrollViewItemBase<EventScheduleD
     }
     
     /// <summary>
-    /// RoomLevel.Unk hides the badge; any other level loads the sprite named by its integer value,
+    /// RoomLevel.None hides the badge; any other level loads the sprite named by its integer value,
     /// such as "3" for level 3.
     /// </summary>
     private void SetRoomLevel(EventScheduleDataModel model)
     {
-        if (model.roomLevel != OnlineGame.RoomLevel.Unk)
+        if (model.roomLevel != OnlineGame.RoomLevel.None)
         {
             Singleton<ResourceManager>.I.LoadAsync<Sprite>(
                 AssetBundleLabel.Sprites__EventScheduleV2__RoomLevel.ToString(),

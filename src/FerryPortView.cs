@@ -69,7 +69,7 @@ public class FerryPortView : InteractableView
 				}
 
                 
-            }, delegate (ex2D.NetworkErrorCode errorCode){
+            }, delegate (NetworkErrorCode errorCode){
             }, tempParent:m_root.transform, localPosition:Vector3.zero, syncLoading: true);
     }
 }

@@ -358,7 +358,7 @@ public class FerryView : PathAgentView
 				m_fieldCamera = null;
 				float waitTime;
 				TutorialId id = Singleton<TutorialManager> . I . IsTriggerOpenFerryCameraEnd (out waitTime);
-				if (id != TutorialId.NONE) {
+				if (id != TutorialId.None) {
 					StartCoroutine (startTutorial (id, waitTime));
 				}
 			}

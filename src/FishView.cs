@@ -4,6 +4,14 @@ using UnityEngine;
 /// Fish that swims back and forth along local X and turns round at each end of its range.
 /// </summary>
 public class FishView : MonoBehaviour {
+	/// <summary>
+	/// 魚の種類. プレハブ Fish_{id}Prefab のid
+	/// </summary>
+	public enum FISH_TYPE {
+		AJI = 1,
+		TAI,
+	}
+
 	[SerializeField]
 	float m_speed;
 	[SerializeField]

@@ -6,7 +6,7 @@ public class FlexibleScaleHelper : MonoBehaviour {
 	}
 
 	void RefreshScaleSize() {
-		if (Aspect.screenAspect != Aspect.RATIO.IpadStandard) { return; }
+		if (Aspect.screenAspect != Aspect.Kind.IPAD) { return; }
 
 		// Multiplies the existing scale, so a scale of 2 becomes 2.3125 on the iPad aspect.
 		float rate = 1.15625f;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using ElviVio;
 
 /// <summary>
 /// Panel with four tabs (follow, follower, search, message). Each list keeps a uid-keyed data

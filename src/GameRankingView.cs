@@ -282,7 +282,7 @@ public class GameRankingView : MonoBehaviour
                         var panelPlayer = button.transform.parent.GetComponent<RankingPlayerBase>();
                         if (panelPlayer != null && this.OnTouchPanelPlayer != null)
                         {
-                            Singleton<SoundManager>.I.PlaySound((Int32)Sound.Label.SE_1002_IRO_OK_ON, false, false, 1.0f);
+                            Singleton<SoundManager>.I.PlaySound((Int32)SoundId.SE_1002_IRO_OK_ON, false, false, 1.0f);
                             this.OnTouchPanelPlayer(panelPlayer);
                         }
                         break;
@@ -292,7 +292,7 @@ public class GameRankingView : MonoBehaviour
                         var listViewPlayer = button.transform.parent.GetComponent<RankingPlayerBase>();
                         if (listViewPlayer != null && this.OnTouchListViewPlayer != null)
                         {
-                            Singleton<SoundManager>.I.PlaySound((Int32)Sound.Label.SE_1002_IRO_OK_ON, false, false, 1.0f);
+                            Singleton<SoundManager>.I.PlaySound((Int32)SoundId.SE_1002_IRO_OK_ON, false, false, 1.0f);
                             this.OnTouchListViewPlayer(listViewPlayer);
                         }
                         break;

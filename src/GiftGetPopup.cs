@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using AssetBundles;
 
 /// <summary>
 /// Popup showing the name and image of a received reward; it opens with an animation after a
@@ -117,7 +116,7 @@ public class GiftGetPopup : MonoBehaviour
 		// Moves the OK button to layer 10 so it is on the layer the raycast hits.
 		m_button.gameObject.layer = 10;
 
-		Singleton<SoundManager>.I.PlaySound((Int32)Sound.Label.SE_1081_CAS_DECORATION,false,false,1.0f);
+		Singleton<SoundManager>.I.PlaySound((Int32)SoundId.SE_1081_CAS_DECORATION,false,false,1.0f);
 
 		StartCoroutine (startAnim ());
 	}

@@ -5,11 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 
 
-// 通信完了時のコールバック
-public delegate void HTTPConnectingCallback(bool connecting);
-public delegate void HTTPProgressCallback(float progress);
-public delegate void HTTPSuccessCallback(WWW www);
-public delegate void HTTPFailedCallback(HTTP.ErrorType type, string reason);
 
 // HTTP通信処理
 // とりあえずGETとPOSTのみっすシングルトン        

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Network;
 
 /// <summary>
 /// Shows the head office model for a level band and decorates it with a casino item and a resort
@@ -125,7 +124,7 @@ public class HeadOfficeView : MonoBehaviour
 
 						// チュートリアル判定
 						TutorialId tutorialId = Singleton<TutorialManager>.I.IsTriggerHeadOfficeUpdate (m_level, out waitTime);
-						if (tutorialId != TutorialId.NONE) {
+						if (tutorialId != TutorialId.None) {
 							Util.SetTimeOut (waitTime, () => {
 								Singleton<TutorialManager>.I.Open (tutorialId);
 							

@@ -17,7 +17,7 @@ public class IPadTransformHelper : MonoBehaviour {
     /// are replaced, so a zero m_scale collapses the object.
     /// </summary>
     void RefreshTransform() {
-        if (Aspect.screenAspect != Aspect.RATIO.IpadStandard) { return; }
+        if (Aspect.screenAspect != Aspect.Kind.IPAD) { return; }
 
         transform.localPosition = m_position;
         transform.localEulerAngles = m_rotation;

@@ -115,7 +115,7 @@ public class LeagueRankingRewardPopup : MonoBehaviour
 		gameObject.SetActive(true);
 		StartCoroutine(_Open(rank, type, id));
 
-		SoundManager.I.PlaySound(SoundManager.Casino.RankingBonus);
+		SoundManager.I.PlaySound(SoundId.RankingBonus);
 
 		// Clearing the close flag re-arms Close and touch handling; a popup that was closed
 		// earlier can be opened again.

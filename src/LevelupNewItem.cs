@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameTypesData;
-using GameTypes;
-using ExtensionMethods;
 
 /// <summary>
 /// レベルアップのポップアップで建物・車などのインスタンス生成し画像を設定する

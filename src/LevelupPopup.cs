@@ -3,9 +3,6 @@ using System;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using GameTypesData;
-using GameTypes;
-using ExtensionMethods;
 
 /// <summary>
 /// Shows the level-up popup: the level, the newly unlocked buildings, buses and planes/ferries, and

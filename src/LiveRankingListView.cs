@@ -34,8 +34,8 @@ public class LiveRankingListView : GameRankingListViewBase
 				Util.CountUpNumber(m_totalRewardLabel.gameObject,
 					m_showTotalPayChips,
 					payChips,
-					moveSeconds: 1.0f,
-					cb_SuccessCountEnd: (long value) =>
+					duration: 1.0f,
+					onUpdate: (long value) =>
 					{
 						m_showTotalPayChips = value;
 						m_totalRewardLabel.text = Util.FormatNumber(value);

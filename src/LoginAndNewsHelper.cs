@@ -209,7 +209,7 @@ public class LoginAndNewsHelper
 		return false;
 	}
 
-	public bool LoginBonusGetPopupHandleTouchEvent(ResortControllerAbstruct resort) 
+	public bool LoginBonusGetPopupHandleTouchEvent(ResortControllerAbstruct resort = null) 
 	{
 		// Checked on the field so that a touch never creates the bonus popup; once it closes it is
 		// destroyed after half a second.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CommonAnimation;
 
 /// <summary>
 /// Status screen for the player's own resort: level, experience, money, guests, building counts and

@@ -151,11 +151,11 @@ public class NGUIBetGamePlayer : NGUIGamePlayerBase
 			CreateChip(betPoint);
 
 			if (isMyPlayer) {
-				Singleton<SoundManager>.I.PlaySound(SoundLabel.SE__Game__Casino_Chip_Move__Bet, false, false, 1f);
+				Singleton<SoundManager>.I.PlaySound(SoundId.SE__Game__Casino_Chip_Move__Bet, false, false, 1f);
 			} else {
 				// Other players' bets are quieter and silent while chips are hidden.
 				if (m_isShowChips) {
-					Singleton<SoundManager>.I.PlaySound(SoundLabel.SE__Game__Casino_Chip_Move__Bet, false, false, 0.5f);
+					Singleton<SoundManager>.I.PlaySound(SoundId.SE__Game__Casino_Chip_Move__Bet, false, false, 0.5f);
 				}
 			}
 
@@ -595,7 +595,7 @@ public class NGUIBetGamePlayer : NGUIGamePlayerBase
 
 		// サウンドを鳴らす
 		Singleton<SoundManager>.I.PlaySound(
-				SoundLabel.SE__Game__Casino_Win__Bet,
+				SoundId.SE__Game__Casino_Win__Bet,
 				false, false, 1f
 		);
 

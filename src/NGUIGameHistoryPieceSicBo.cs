@@ -1,4 +1,3 @@
-using com.ixvorio.definitions;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

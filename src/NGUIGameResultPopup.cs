@@ -145,7 +145,7 @@ public class NGUIGameResultPopup : MonoBehaviour
 					
 					foreach (Transform t in charaView.transform.GetComponentsInChildren<Transform>(true))
 					{
-						t.gameObject.layer = (int)Layers.UI;
+						t.gameObject.layer = GameObjectLayer.UI;
 					}
 					SyncNGUIDepthHelper helper = charaView.gameObject.GetOrAddComponent<SyncNGUIDepthHelper>();
 					helper.SetTarget(cachedPanel);
@@ -168,7 +168,7 @@ public class NGUIGameResultPopup : MonoBehaviour
 			if (m_charaView.Model.m_charaItems != null && m_charaView.Model.m_charaItems.Count > 0) {
 				foreach (Transform t in m_charaView.transform.GetComponentsInChildren<Transform>(true))
 				{
-					t.gameObject.layer = (int)Layers.UI;
+					t.gameObject.layer = GameObjectLayer.UI;
 				}
 			}
 		}, m_win, true);
@@ -471,7 +471,7 @@ public class NGUIGameResultPopup : MonoBehaviour
 
 			foreach (Transform t in m_secretaryCharaView.transform.GetComponentsInChildren<Transform>(true))
 			{
-				t.gameObject.layer = (int)Layers.UI;
+				t.gameObject.layer = GameObjectLayer.UI;
 			}
 
 			SyncNGUIDepthHelper helper = m_secretaryCharaView.gameObject.GetOrAddComponent<SyncNGUIDepthHelper>();

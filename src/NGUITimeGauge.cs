@@ -64,7 +64,7 @@ public class NGUITimeGauge : Timer {
 	#region implement methods
 	public void Init(OnlineGameControllerAbstruct.UiType type)
 	{
-		string BGName = (type == OnlineGameControllerAbstruct.UiType.NORMAL) ? AssetBundleLabel.Sprites__OnlineGame__Normal.ToString() : AssetBundleLabel.Sprites__OnlineGame__Vip.ToString();
+		string BGName = (type == OnlineGameControllerAbstruct.UiType.Normal) ? AssetBundleLabel.Sprites__OnlineGame__Normal.ToString() : AssetBundleLabel.Sprites__OnlineGame__Vip.ToString();
 		//差し替え
 		Singleton<ResourceManager>.I.LoadAsync<Sprite>(BGName, "time_bar_bg", (sprite) => {
 			if (this != null) {
@@ -126,7 +126,7 @@ public class NGUITimeGauge : Timer {
 			// Fires the time-up sound and pop once per countdown cycle, then clears the flag.
 			if( time <= 0 && m_isCountDown0Sound )
 			{
-				Singleton<SoundManager>.I.PlaySound((int)SoundPrefabAssetManager.SoundLabel.SE_ONL_TIME_UP, false);
+				Singleton<SoundManager>.I.PlaySound((int)SoundId.SE_ONL_TIME_UP, false);
 				ResetTimerEffect();
 				Action<float> onUpdate = (value) => {
 					m_TimeText.alpha = 1 - value;
@@ -172,7 +172,7 @@ public class NGUITimeGauge : Timer {
 		// is not played later.
 		if(m_cachedTextTrans == null || m_StartCountDownTime < remainTime || remainTime != m_NextCountDownTime) return;
 
-		Singleton<SoundManager>.I.PlaySound((int)SoundPrefabAssetManager.SoundLabel.SE_ONL_TIMER, false);
+		Singleton<SoundManager>.I.PlaySound((int)SoundId.SE_ONL_TIMER, false);
 		ResetTimerEffect();
 		Action<float> onUpdate = (value) => {
 			m_TimeText.alpha = 1 - value;

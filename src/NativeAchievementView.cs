@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SWS;
 
 /// <summary>
 /// Achievement screen with resort, casino and achieved tabs, a secretary character line and a badge

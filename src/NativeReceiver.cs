@@ -57,7 +57,7 @@ public class NativeReceiver : Singleton<NativeReceiver> {
                 // gold went up, so a refresh with no change is silent.
                 if (gold > Singleton<CasinoApp>.I.gold)
                 {
-                    Singleton<SoundManager>.I.PlaySound((int)SoundManager.SE.GET);
+                    Singleton<SoundManager>.I.PlaySound((int)SoundId.GET);
                 }
                 Singleton<CasinoApp>.I.SetGold(gold);
 

@@ -24,7 +24,7 @@ public class NavMeshAgentView : MonoBehaviour
         Stop,
         Stop2,
         Stop3,
-        
+        None,
     }
     [SerializeField]
     protected State m_state = State.Ready;

@@ -21,6 +21,11 @@ public class NetworkManager : Singleton<NetworkManager>
 		NO_ERROR_POPUP					= 1 << 0,		// 通信エラーポップアップを表示しない
 		RESPONSE_CALLBACK_FORCE			= 1 << 1,		// 成功時、失敗時を、かならずコールバック
 		BACKGROUND						= 1 << 2,		// バックグラウンドでの通信通知非対応
+		NO_RETRY						= 1 << 3,
+		NO_SAFETY						= 1 << 4,
+		REQUEST_PASS					= 1 << 5,
+		NO_BREAK_NETWORK				= 1 << 6,
+		KeepResult						= 1 << 7,
 
 		DEFAULT = NONE
 	}

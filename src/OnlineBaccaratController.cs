@@ -114,7 +114,7 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 	{
 		return new OnlineChatView.Param(
 			this.m_cam2dNGUI,
-			this.GetDepthPriorityPanel (OnlineGameControllerAbstruct.DepthPriority.High),
+			this.GetDepthPriorityPanel (DepthPriority.High),
 			this.m_effectButtonParent,
 			this.m_effectChatParent,
 			this.m_effectCrapParent,
@@ -1026,16 +1026,16 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 
 	protected override IEnumerator ShowGameStartEffect()
 	{
-		yield return StartCoroutine(this.PlayGameStartEffect(this.m_gameStartEffect, this.parent2dNGUI, this.GetDepthPriorityPanel (OnlineGameControllerAbstruct.DepthPriority.Normal)));
+		yield return StartCoroutine(this.PlayGameStartEffect(this.m_gameStartEffect, this.parent2dNGUI, this.GetDepthPriorityPanel (DepthPriority.Normal)));
 	}
 
 	protected override void OnStartLiveRanking()
 	{
 		base.OnStartLiveRanking();
-		this.ShowLiveRankingEffect (this.parent2dNGUI, this.GetDepthPriorityPanel (OnlineGameControllerAbstruct.DepthPriority.Normal));
+		this.ShowLiveRankingEffect (this.parent2dNGUI, this.GetDepthPriorityPanel (DepthPriority.Normal));
 	}
 
-	protected override void BackToCasino (bool isShowResult = true, RoomOutType roomOutType = RoomOutType.RoomIn, string customMessage = null)
+	protected override void BackToCasino (bool isShowResult = true, RoomOutType roomOutType = RoomOutType.NONE, string customMessage = null)
 	{
 		base.BackToCasino (isShowResult, roomOutType, customMessage);
 		this.m_effectMapping.HideAll ();
@@ -1692,6 +1692,43 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 		}
 	}
 
+	/// <summary>
+	/// The local player's all-in cut-in comes first; otherwise the first other player all in gets
+	/// theirs, on the side of the screen where they sit.
+	/// </summary>
+	private IEnumerator PlayAllinCutin()
+	{
+		AlterBundlePrefab alterBundlePrefab = null;
+		if (this.m_alterBundlePrefabMap.TryGetValue((int)EffectType.CutinAllInMy, out alterBundlePrefab) && this.m_myGamePlayer.IsAllin())
+		{
+			this.OnPlayCutin();
+			this.m_effectMapping.Show(EffectType.CutinAllInMy, this.m_effectMapping.GetDefaultParent(EffectType.CutinAllInMy));
+			alterBundlePrefab.PlaySound();
+			yield return StartCoroutine(alterBundlePrefab.Wait());
+			this.m_effectMapping.Destroy(EffectType.CutinAllInMy);
+			this.OnPlayCutinComplete();
+			yield break;
+		}
+		foreach (var gamePlayer in this.m_gamePlayersMap.Values)
+		{
+			if (gamePlayer.IsEmpty() || gamePlayer.OnlinePlayer.number == this.myNumber || !gamePlayer.IsAllin())
+			{
+				continue;
+			}
+			var viewPortPoint = m_cam2dNGUI.WorldToViewportPoint(gamePlayer.transform.position);
+			var effectType = 0.5f < viewPortPoint.x ? EffectType.CutinAllInOtherRight : EffectType.CutinAllInOtherLeft;
+			if (this.m_alterBundlePrefabMap.TryGetValue((int)effectType, out alterBundlePrefab))
+			{
+				var go = this.m_effectMapping.Get(effectType, this.m_effectMapping.GetDefaultParent(effectType));
+				Util.RandomActivateObject(go);
+				alterBundlePrefab.PlaySound();
+				yield return StartCoroutine(alterBundlePrefab.Wait());
+				this.m_effectMapping.Destroy(effectType);
+				break;
+			}
+		}
+	}
+
 	private IEnumerator ShowWinPointOdds(MessageData messageData, Dictionary<string, object> winningPlayers, Dictionary<string, object> backChips, Dictionary<int, int> resultCasinoSkills)
 	{
 		var winPoint = Util.ParseString(messageData.json, "win");
@@ -1740,7 +1777,7 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 		// when someone won.
 		if (targetPoint == winPoint && winningPlayers != null && 0 < winningPlayers.Count)
 		{
-			var depthPriorityPanel = this.GetDepthPriorityPanel (OnlineGameControllerAbstruct.DepthPriority.High).cachedTransform;
+			var depthPriorityPanel = this.GetDepthPriorityPanel (DepthPriority.High).cachedTransform;
 			var winBetPoint = this.m_BetTableController.GetBetPoint(winPoint);
 			CasinoSkill highRaritySkill = null;
 			foreach (var strNumber in winningPlayers.Keys)
@@ -1840,7 +1877,7 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 				var tmp = number;
 				this.SetTimeOut(1, () =>
 				{
-					var toolTip = this.CreateToolTip(GetDepthPriorityPanel (OnlineGameControllerAbstruct.DepthPriority.High).cachedTransform);
+					var toolTip = this.CreateToolTip(GetDepthPriorityPanel (DepthPriority.High).cachedTransform);
 					var screenPos = this.m_cam2dNGUI.WorldToScreenPoint(gamePlayer.transform.position);
 					toolTip.ShowChips(this.m_cam2dNGUI, screenPos, chipMapping[tmp]);
 					

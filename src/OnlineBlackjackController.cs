@@ -583,7 +583,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 			HideWaiting();
 			if (ready)
 			{
-				Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE600, false, false, 1f);
+				Singleton<SoundManager>.I.PlaySound(SoundId.SE600, false, false, 1f);
 			}
 			DrawStateView();
 			break;
@@ -599,7 +599,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					Vibrate.Play();
 					if (ready)
 					{
-						Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE600, false, false, 1f);
+						Singleton<SoundManager>.I.PlaySound(SoundId.SE600, false, false, 1f);
 					}
 					PlayScene(new SceneWholeEffect(EffectType.MyTurn, 2f));
 					m_endMyBetTurn = true;
@@ -832,7 +832,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					{
 						break;
 					}
-					Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE001);
+					Singleton<SoundManager>.I.PlaySound(SoundId.SE001);
 					onlineCasinoSkill.ShowMenu(m_myGamePlayer);
 					break;
 				case "BtnOtherPlayer":
@@ -843,7 +843,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					NGUIGamePlayerBase gamePlayer = hitButton.GetComponentInParent<NGUIGamePlayerBase>();
 					if (gamePlayer != null && !gamePlayer.IsEmpty())
 					{
-						Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE001);
+						Singleton<SoundManager>.I.PlaySound(SoundId.SE001);
 						ShowOnlineCommuView(gamePlayer.OnlinePlayer, gamePlayer.avatar);
 					}
 					break;
@@ -882,11 +882,11 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 
 		if (myNumber == number)
 		{
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE019);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE019);
 		}
 		else
 		{
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE019, false, false, 0.5f);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE019, false, false, 0.5f);
 		}
 	}
 
@@ -1012,7 +1012,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 			return;
 		}
 
-		Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE019);
+		Singleton<SoundManager>.I.PlaySound(SoundId.SE019);
 		m_myChip -= plusBet;
 		m_myGamePlayer.ReduceChip(plusBet, 0f);
 		CreateChipView(myNumber);
@@ -1909,7 +1909,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 			{
 				DrawToolTipWinChip(number, winChip);
 				gamePlayer.AddChip(winChip, 0.7f);
-				Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE061);
+				Singleton<SoundManager>.I.PlaySound(SoundId.SE061);
 			}
 		}
 	}
@@ -2190,7 +2190,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 	/// Leaving with a live bet during Deal or DealEnd (state values 2 and 3) goes through the
 	/// confirm-lose exit. Any other arguments are dropped on that path.
 	/// </summary>
-	protected override void BackToCasino(bool isShowResult = true, RoomOutType roomOutType = RoomOutType.NORMAL, string customMessage = null)
+	protected override void BackToCasino(bool isShowResult = true, RoomOutType roomOutType = RoomOutType.NONE, string customMessage = null)
 	{
 		if (m_blackjackPlayerMap.ContainsKey(myNumber)
 		    && m_blackjackPlayerMap[myNumber].bet > 0
@@ -2601,10 +2601,10 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					continue;
 				}
 
-				OnlinePlayer player = ctrl.GetPlayerByNumber(number);
+				OnlinePlayer player = ctrl.GetPlayer(number);
 				if (player != null)
 				{
-					long change = player.chip - bet;
+					long change = player.Chip - bet;
 					if (change < 0)
 					{
 						ctrl.m_myChip += change;
@@ -2624,7 +2624,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 			Transform pobjEffect = ctrl.m_effectMapping.Instantiate(EffectType.Start, ctrl.GetDepthPriorityTrans(DepthPriority.Normal)).transform;
 			ctrl.m_effectObjects.Add(pobjEffect);
 
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE351);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE351);
 
 			#endregion
 
@@ -2734,7 +2734,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 		{
 			int number = Util.ParseInt (m_dic, "num", 0);
 
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE517);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE517);
 			
 			HideTurnUI(ctrl, number);
 			
@@ -2820,14 +2820,14 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 						{
 							effectScale *= 0.6f;
 						}
-						soundId = SoundManager.SoundIdSn.SE083;
+						soundId = SoundId.SE083;
 						localPos = ctrl.GetEffectPos(number);
 						break;
 					}
 					else if (score > 21)
 					{
 						effectType = (number == ctrl.myNumber) ? EffectType.BurstMy : EffectType.BurstOther ;
-						soundId = SoundManager.SoundIdSn.SE084;
+						soundId = SoundId.SE084;
 						localPos = ctrl.GetTransformPlayer2d(number).localPosition;
 						break;
 					}
@@ -2884,7 +2884,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 				dobleEffect.localScale = (number == ctrl.myNumber) ? Vector3.one : Vector3.one * 0.6f;
 				ctrl.AddPlayerEffectObject(number, dobleEffect);
 
-				Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE098);
+				Singleton<SoundManager>.I.PlaySound(SoundId.SE098);
 				
 				yield return new WaitForSeconds(2f);
 				
@@ -2913,7 +2913,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					syoubuEffect.transform.localPosition = ctrl.GetEffectPos(number);
 					ctrl.AddPlayerEffectObject(number, syoubuEffect);
 
-					Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE087);
+					Singleton<SoundManager>.I.PlaySound(SoundId.SE087);
 				}
 			}
 			
@@ -2961,7 +2961,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 			effect.transform.localPosition = ctrl.GetEffectPos(number);
 			ctrl.AddPlayerEffectObject(number, effect);
 
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE087);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE087);
 			
 			yield return new WaitForSeconds(1.0f);
 
@@ -3011,7 +3011,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 			effect.transform.localPosition = ctrl.GetEffectPos(number);
 			ctrl.AddPlayerEffectObject(number, effect);
 
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE004);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE004);
 
 			yield return new WaitForSeconds(1f);
 			
@@ -3142,11 +3142,11 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 				}
 			}
 
-			Singleton<SoundManager>.I.NormalizePlaySound(SoundManager.SoundIdSn.SE069, 0.2f, 1.8f);
+			Singleton<SoundManager>.I.NormalizePlaySound(SoundId.SE069, 0.2f, 1.8f);
 			ctrl.m_objEndTime.gameObject.SetActive(true);
 			yield return new WaitForSeconds(1f);
 
-			Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE091);
+			Singleton<SoundManager>.I.PlaySound(SoundId.SE091);
 			yield return new WaitForSeconds(2.75f);
 					
 			ctrl.m_objEndTime.gameObject.SetActive(false);
@@ -3208,7 +3208,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 							effect.localPosition = new Vector3(0, 200, 0);
 							ctrl.m_effectObjects.Add(effect);
 
-							Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE082);
+							Singleton<SoundManager>.I.PlaySound(SoundId.SE082);
 						}
 						else if (dealerScores.Count > 0
 						         && dealerScores[0] == 21)
@@ -3219,7 +3219,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 							effect.localPosition = new Vector3(0, 200, 0);
 							ctrl.m_effectObjects.Add(effect);
 
-							Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE083);
+							Singleton<SoundManager>.I.PlaySound(SoundId.SE083);
 						}
 						else if (dealerScores.Count > 0
 						         && dealerScores[0] > 21)
@@ -3230,7 +3230,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 							effect.localPosition = new Vector3(0, 200, 0);
 							ctrl.m_effectObjects.Add(effect);
 
-							Singleton<SoundManager>.I.PlaySound(SoundManager.SoundIdSn.SE084);
+							Singleton<SoundManager>.I.PlaySound(SoundId.SE084);
 						}
 						
 						#endregion
@@ -3367,7 +3367,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					else if (ctrl.m_otherPlayerViewMap.ContainsKey(number))
 					{
 						diffPos += Vector3.down * 40f + Vector3.back * 10;
-						guitarSeSoundId = SoundManager.SoundIdSn.SE1018;
+						guitarSeSoundId = SoundId.SE1018;
 
 						avatar = Singleton<ServerDataManager>.I.GetAvatarByModelId(ctrl.m_otherPlayerViewMap[number].otherPlayer.OnlinePlayer.AvatarId);
 					}
@@ -3407,16 +3407,16 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 
 					if (number == ctrl.myNumber)
 					{
-						guitarSe = SoundManager.SoundIdSn.SE073;
+						guitarSe = SoundId.SE073;
 						isPlaySe = false;
 						ctrl.m_loseStreak = 0;
 					}
 					else
 					{
 						diffPos += Vector3.up * 30f;
-						if (guitarSeSoundId != SoundManager.SoundIdSn.SE1018)
+						if (guitarSeSoundId != SoundId.SE1018)
 						{
-							guitarSeSoundId = SoundManager.SoundIdSn.SE073;
+							guitarSeSoundId = SoundId.SE073;
 						}
 					}
 					break;
@@ -3428,7 +3428,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 
 					if (number == ctrl.myNumber)
 					{
-						guitarSe = SoundManager.SoundIdSn.SE521;
+						guitarSe = SoundId.SE521;
 						isPlaySe = false;
 						ctrl.m_loseStreak++;
 					}
@@ -3436,7 +3436,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 					{
 						if (guitarSeSoundId == 0)
 						{
-							guitarSeSoundId = SoundManager.SoundIdSn.SE521;
+							guitarSeSoundId = SoundId.SE521;
 						}
 					}
 					break;

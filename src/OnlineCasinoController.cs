@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BestHTTP.WebSocket;
 using System.Linq;
 using System;
-using ServerDataDefine;
 
 //--------------------------------------------------------------------------------
 /// <summary>
@@ -375,10 +374,10 @@ public class OnlineCasinoController
 		{
 			// The rank-up tutorial is marked cleared on the server when this popup first opens,
 			// and the flag recalls that it must still be reactivated after the popup closes.
-			if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.LeagueRankup))
+			if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.LeagueRankup))
 			{
 				m_isTutorialDeactive = true;
-				Singleton<TutorialManager>.I.SendClearTutorial((int)TutorialManager.End_Tutorial.LeagueRankup);
+				Singleton<TutorialManager>.I.SendClearTutorial((int)TutorialId.LeagueRankup);
 			}
 			m_isTutorial = false;
 		}
@@ -611,7 +610,7 @@ public class OnlineCasinoController
 	protected override BgmId GetMainBgmId()
 	{
 		BgmId bgmId = GetBgmId(0);
-		if (bgmId == BgmId.NONE)
+		if (bgmId == BgmId.None)
 		{
 			bgmId = BgmId.M05;	// カジノのデフォルトをM05
 		}
@@ -622,7 +621,7 @@ public class OnlineCasinoController
 	{
 		// Players between the Chip1000 and LeagueRankup tutorials have tutorials forced off here;
 		// the rank-up tutorial is queued further down instead.
-		if (Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.Chip1000) && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.LeagueRankup))
+		if (Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.Chip1000) && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.LeagueRankup))
 		{
 			Singleton<TutorialManager>.I.ForceDeactive(true, TutorialId.None);
 		}
@@ -708,13 +707,13 @@ public class OnlineCasinoController
 		GetUnlockedReward();
 
 		// ランキング結果ポップアップ
-		if (Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.Play))
+		if (Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.GamePlay))
 			EnqueueRankingPopup();
 
 		// ニュース・ログインボーナスはWARNING対応のため、3. OnLoadFadeInFinish()へ移行
 
 		// チュートリアル対応
-		if (Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.Chip1000) && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.LeagueRankup))
+		if (Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.Chip1000) && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.LeagueRankup))
 		{
 			// Rank-up tutorial players skip the deep-link and interrupted-game popups for this
 			// load.
@@ -1300,7 +1299,7 @@ public class OnlineCasinoController
 					var reactionCounts = dic["reactionCounts"] as Dictionary<string, object>;
 					// The reaction count is keyed by the Rev type's number but reported as the
 					// baccarat reaction achievement.
-					var key = ((int)OnlineGame.Type.Rev).ToString();
+					var key = ((int)OnlineGame.Type.Reversi).ToString();
 					if( reactionCounts.ContainsKey(key) )
 					{
 						int reactionCount = Util.ParseInt( reactionCounts, key, 0 );
@@ -1394,7 +1393,7 @@ public class OnlineCasinoController
 	{
 		// Before the rank-up tutorial ends, "ZZZ" is shown as a placeholder rank and no request is
 		// sent.
-		if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.LeagueRankup))
+		if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.LeagueRankup))
 		{
 			m_userDivisionStatusView.SetDummyDivisionRanking("ZZZ");
 			if (m_casinoPlayerView != null)
@@ -1787,7 +1786,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Blackjack_TotalPlay, Util.ParseInt(casinoPlaySummary, "blackjack" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.BlackjackGame)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Blackjack)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "blackjack");
 						}
@@ -1806,7 +1805,7 @@ public class OnlineCasinoController
 				{
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.SlotMW)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Slot)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "slot");
 						}
@@ -1818,7 +1817,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Roulette_TotalPlay, Util.ParseInt(casinoPlaySummary, "roulette" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.RouletteGame)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Roulette)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "roulette" );
 						}
@@ -1830,7 +1829,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Poker_TotalPlay, Util.ParseInt(casinoPlaySummary, "poker" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Poker)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.DrawPoker)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "poker" );
 						}
@@ -1842,7 +1841,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Baccarat_TotalPlay, Util.ParseInt(casinoPlaySummary, "baccarat" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.BaccaratGame)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Baccarat)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "baccarat" );
 						}
@@ -1854,7 +1853,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Putter_TotalPlay, Util.ParseInt(casinoPlaySummary, "putter"), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Putter)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.PutterGolf)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "putter");
 						}
@@ -1866,7 +1865,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Reversi_TotalPlay, Util.ParseInt(casinoPlaySummary, "reversi" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Rev)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Reversi)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "reversi" );
 						}
@@ -1878,7 +1877,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Texas_TotalPlay, Util.ParseInt(casinoPlaySummary, "texas" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Texas)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.TexasHoldEm)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "texas" );
 						}
@@ -1914,7 +1913,7 @@ public class OnlineCasinoController
 					this.m_achievementNotification.SendNotifyAchievement(AchievementMaster.Achievement_Media.Sicbo_TotalPlay, Util.ParseInt(casinoPlaySummary, "sicbo" ), this.m_popupQueue, GameInformationViewCallback );
 					foreach (var casinoRewardUpdate in casinoRewardListUpdate)
 					{
-						if (casinoRewardUpdate.game == (int)OnlineGame.Type.Sicbo)
+						if (casinoRewardUpdate.game == (int)OnlineGame.Type.SicBo)
 						{
 							casinoRewardUpdate.playCount = Util.ParseInt(casinoPlaySummary, "sicbo" );
 						}
@@ -2179,7 +2178,7 @@ public class OnlineCasinoController
 					m_rewardUnlockPopup = RewardUnlockPopupObj.GetComponent<RewardUnlockPopup>();
 					m_rewardUnlockPopup.OnOpen = () =>
 					{
-						Singleton<SoundManager>.I.PlaySound(Sound.SoundId.ENTER_AUDIENCE, false);
+						Singleton<SoundManager>.I.PlaySound(SoundId.ENTER_AUDIENCE, false);
 
 						m_mask.FadeIn();
 					};
@@ -2261,7 +2260,7 @@ public class OnlineCasinoController
 
 			// Chooses the guard's two lines: after the VIP rank-up tutorial, then once for the
 			// first visit, then by rank group. An unknown rank keeps the default pair.
-			if( Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.End_Tutorial.LeagueRankupVip) )
+			if( Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.LeagueRankupVip) )
 			{
 				talkId_A = (int)TalkCharaCsv.TalkId.PublicRoomViewVipAfterLeagueRankup_1;
 				talkId_B = (int)TalkCharaCsv.TalkId.PublicRoomViewVipAfterLeagueRankup_2;

@@ -1304,7 +1304,7 @@ public class OnlineCasinoControllerAbstract :
 					Singleton<LocalDataManager>.I.AddNewPlaneFerryList(userPlaneFerry.planeFerryId, userPlaneFerry.planeFerryId.ToString());
 				}
 				
-				var items = Singleton<CasinoApp>.I.ParseUserItems(dic);
+				Singleton<CasinoApp>.I.ParseUserItems(dic);
 				var avatar = Singleton<ServerDataManager>.I.ParseUserAvatar(dic);
 
 				// ギフト獲得ポップアップ表示
@@ -2615,7 +2615,7 @@ public class OnlineCasinoControllerAbstract :
 								}
 							}
 						}
-					});
+					}, null, null);
 				} else {
 					completeFixedLimitedObject(obj, buttonType);
 				}

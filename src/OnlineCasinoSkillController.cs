@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataEditor;
 using UnityEngine;
 
 /// <summary>
@@ -378,7 +377,7 @@ public class OnlineCasinoSkillController : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            GameObject tapped = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera2d);
+            Button tapped = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera2d);
             if (tapped != null)
             {
             }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BestHTTP.JSON;
 
 public class OnlineChatListViewItem : MonoBehaviour
 {

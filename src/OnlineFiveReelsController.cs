@@ -792,7 +792,7 @@ public partial class OnlineFiveReelsController : OnlineSlotControllerAbstruct
         base.OnDestroy();
     }
 
-    protected override void BackToCasino(bool isShowResult = true, OnlineGameControllerAbstruct.RoomOutType roomOutType = OnlineGameControllerAbstruct.RoomOutType.Casino, string customMessage = null)
+    protected override void BackToCasino(bool isShowResult = true, OnlineGameControllerAbstruct.RoomOutType roomOutType = OnlineGameControllerAbstruct.RoomOutType.NONE, string customMessage = null)
     {
         // Blocks a second end request while one is in flight; the flag is cleared only when the
         // response arrives.
@@ -1121,6 +1121,27 @@ public partial class OnlineFiveReelsController : OnlineSlotControllerAbstruct
 
         // Each win line is destroyed and dropped from the list after 1 s.
         StartCoroutine(DelWinLine(lineRend));
+    }
+
+    /// <summary>
+    /// Shows a spin's result, then takes on the bonus state it brings: free spins won, the bonus
+    /// and its spins left, with their stage and music.
+    /// </summary>
+    IEnumerator StartShowResult(SlotResult result, Action onComplete)
+    {
+        yield return new WaitForSeconds(ShowResult(result));
+
+        m_freeSpinCount += result.replay;
+        m_bonusSpinCount = result.bonusCount;
+        if (currentBonus != result.Bonus)
+        {
+            currentBonus = result.Bonus;
+            ChangeStage(currentBonus);
+            ChangeBgm(currentBonus);
+        }
+        ShowSpinCount();
+
+        onComplete();
     }
 
     IEnumerator DelWinLine(LineRendererExt delLineRender)

@@ -506,7 +506,7 @@ public abstract class OnlineGameControllerAbstruct : ControllerAbstruct, WebSock
 	protected override void OnLoaded(System.Object param) {
 		base.OnLoaded(param);
 
-		if (!this.m_isSlotTutorial && m_onlineGameType != OnlineGame.Type.NONE) {
+		if (!this.m_isSlotTutorial && m_onlineGameType != OnlineGame.Type.None) {
 			Singleton<LocalDataManager>.I.InsertCasinoPlayHistory(m_onlineGameType);
 			if(isFriendRoom) {
 				Singleton<LocalDataManager>.I.InsertCasinoPlayHistory(OnlineGame.Type.FriendRoom);

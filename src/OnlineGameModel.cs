@@ -231,6 +231,9 @@ public class OnlineGame
         StatueSilver = 97,
         StatueBronze = 98,
         Vip = 99,
+        Top = 100,
+        Tutorial = 101,
+        TutorialBakara = 102,
     }
 
     /// <summary>

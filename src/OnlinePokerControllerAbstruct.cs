@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ExitGames.Client.Photon;
-using SocketIO;
 
 /// <summary>
 /// オンラインポーカーのController親クラス
@@ -976,7 +974,7 @@ public abstract class OnlinePokerControllerAbstruct : OnlineGameControllerAbstru
 	}
 
     [Serializable]
-	protected class EffectPrefab : EffectObjectPrefab<OnlinePokerEffectType>{}
+	protected class EffectPrefab : GameObjectPrefab<OnlinePokerEffectType>{}
 	protected interface Scene { void Play(OnlinePokerControllerAbstruct ctrl); }
 	// BET
 	protected void SetBet(long bet, bool withAnimation = false)

@@ -384,7 +384,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 					// The exchange popup is offered the current chips plus the bet, because the
 					// bet was already taken from the displayed chips at game start.
 					long currentChip = GetPlayerFromNum(myNumber).gamePlayer.Chip;
-					simpleExchangePopup.Open(currentChip + m_betAmount, doBuyMenuSelect: true);
+					simpleExchangePopup.Open(currentChip + m_betAmount, true);
 					break;
 				// チャットボタン
 				case "Shout":
@@ -478,7 +478,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 		Vector3 worldPoint = player.gamePlayer.avatar.transform.position;
 		Vector3 screenPoint = m_camera2dNGUI.WorldToScreenPoint(worldPoint);
 
-		return new OnlineChatPosition(screenPoint, number == myNumber ? OnlineChatView.Pivot.LEFT : OnlineChatView.Pivot.RIGHT);
+		return new OnlineChatPosition(screenPoint, number == myNumber ? OnlineChatView.Pivot.Left : OnlineChatView.Pivot.Right);
 	}
 
 
@@ -493,7 +493,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 		Vector3 worldPoint = player.gamePlayer.avatar.transform.position;
 		Vector3 screenPoint = m_camera2dNGUI.WorldToScreenPoint(worldPoint);
 
-		return new OnlineChatPosition(screenPoint, number == myNumber ? OnlineChatView.Pivot.TOP_LEFT : OnlineChatView.Pivot.TOP_LEFT);
+		return new OnlineChatPosition(screenPoint, number == myNumber ? OnlineChatView.Pivot.TopLeft : OnlineChatView.Pivot.TopLeft);
 	}
 
 	public override Vector3 GetOnlineCommuChipOffset()
@@ -585,7 +585,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 			SettingPlayer(reversiPlayer, GetCellType(reversiPlayer.gamePlayer.OnlinePlayer.number));
 
 			// ゲーム開始時に設定されているTimeを反映させる
-			reversiPlayer.timeGauge.InitWithAnimation(remainTime, animationStartTime: 3.0f);
+			reversiPlayer.timeGauge.InitWithAnimation(remainTime, 3.0f);
 
 			// 掛け金を持ち出し
 			reversiPlayer.gamePlayer.ReduceChip(m_betAmount, 3.0f);
@@ -1033,7 +1033,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 		if (currentChip < m_betAmount)
 		{
 			Singleton<CommonUIManager>.I.ShowPopup(Util.GetString("SHORT_CHIP"),
-				() => { simpleExchangePopup.Open(currentChip, doBuyMenuSelect: true); });
+				() => { simpleExchangePopup.Open(currentChip, true); });
 		}
 		else
 		{
@@ -1050,7 +1050,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 				{
 					param.Remove("roomId");
 				}
-				Singleton<CasinoApp>.I.SwitchController(ControllerName.OnlineReversi, param, null, 0.6f, dataOptimism: false);
+				Singleton<CasinoApp>.I.SwitchController(ControllerName.OnlineReversi, param, null, 0.6f);
 			}
 			else
 			{
@@ -1060,7 +1060,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 				// 少し待ってからゲーム開始
 				SetTimeOut(1.0f, () =>
 				{
-					Singleton<CasinoApp>.I.SwitchController(ControllerName.OnlineReversi, param, null, 0.6f, dataOptimism: false);
+					Singleton<CasinoApp>.I.SwitchController(ControllerName.OnlineReversi, param, null, 0.6f);
 				});
 			}
 		}
@@ -1278,7 +1278,7 @@ public class OnlineReversiController : OnlineGameControllerAbstruct
 			player.gamePlayer.AddChip(winChip, 3f);
 
 			NGUIToolTip toolTip = null;
-			Util.GetResourceObject(ref toolTip, "prefabs/casino/ToolTip", parentTransform: GetDepthPriorityPanel(DepthPriority.Normal).cachedTransform);
+			Util.GetResourceObject(ref toolTip, "prefabs/casino/ToolTip", GetDepthPriorityPanel(DepthPriority.Normal).cachedTransform);
 			toolTip.transform.Initialize();
 
 			Vector3 position = m_camera2dNGUI.WorldToScreenPoint(player.gamePlayer.transform.position);

@@ -1023,6 +1023,42 @@ public partial class OnlineRouletteController : OnlineGameControllerAbstruct {
     });
   }
 
+  /// <summary>
+  /// winPoints holds, for each winning point, the chips each seat won on it. The win chips are laid
+  /// on the point and its odds shown, with the rarest treasure skill that fired among its winners.
+  /// </summary>
+  private IEnumerator ShowWinPointOdds(Dictionary<string, object> winPoints, Dictionary<int, int> resultCasinoSkills) {
+    if (winPoints == null) {
+      yield break;
+    }
+    foreach (var winPoint in winPoints) {
+      var betPoint = this.m_BetTableController.GetBetPoint(winPoint.Key);
+      var winningPlayers = winPoint.Value as Dictionary<string, object>;
+      if (betPoint == null || winningPlayers == null) {
+        continue;
+      }
+      CasinoSkill highRaritySkill = null;
+      foreach (string strNum in winningPlayers.Keys) {
+        int number = Util.ConvertInt(strNum);
+        if (!this.ExistsGamePlayer(number)) {
+          continue;
+        }
+        var gamePlayer = this.m_gamePlayersMap[number];
+        gamePlayer.CreateWinChips(betPoint, Util.ParseLong(winningPlayers, strNum));
+        if (resultCasinoSkills.ContainsKey(number) && resultCasinoSkills[number] == 1) {
+          var avatar = ServerDataManager.I.GetAvatarByModelId(gamePlayer.OnlinePlayer.AvatarId);
+          var casinoSkill = ServerDataManager.I.GetCasinoSkill(avatar.casinoSkillId);
+          if (casinoSkill != null && (highRaritySkill == null || highRaritySkill.rarity < casinoSkill.rarity)) {
+            highRaritySkill = casinoSkill;
+          }
+        }
+      }
+      Singleton<SoundManager>.I.PlaySound(338);
+      this.ShowWinOdds(betPoint, highRaritySkill);
+    }
+    yield return new WaitForSeconds(1.0f);
+  }
+
   private IEnumerator ShowChipCollect(Dictionary<string, object> winningPlayers) {
     foreach (string strNum in winningPlayers.Keys) {
       int number = Convert.ToInt32(strNum);

@@ -327,7 +327,7 @@ public partial class OnlineSicBoController : OnlineGameControllerAbstruct
 		// ベット系のUI
 		Util.GetResourceObject(ref m_betUi, "prefabs/casino/BetUI", m_betUiParent);
 		m_betUi.transform.Initialize();
-		m_betUi.Init(m_selectBets.ToArray(), m_uiType, enableAllIn:true);
+		m_betUi.Init(m_selectBets.ToArray(), m_uiType, true);
 
 		Util.GetResourceObject(ref m_betLeftUi, "prefabs/casino/BetLeftUI", m_myGamePlayerParent);
 		m_betLeftUi.transform.Initialize();
@@ -352,7 +352,7 @@ public partial class OnlineSicBoController : OnlineGameControllerAbstruct
 		// All⇔MyChipViewSwitch
 		Util.GetResourceObject(ref m_chipViewSwitch, "Prefabs/Casino/ChipViewSwitch", m_chipViewSwitchParent);
 		m_chipViewSwitch.transform.Initialize();
-		m_chipViewSwitch.Init(m_uiType, enableChipView:true);
+		m_chipViewSwitch.Init(m_uiType, true);
 
 		// リソースロード
 		AddLoadingAssetBundleLabels(s_loadingAssetBundleLabels);
@@ -1255,6 +1255,51 @@ public partial class OnlineSicBoController : OnlineGameControllerAbstruct
 		NGUIToolTip.MoveToolTip(toolTip.gameObject, () => {
 				Destroy(toolTip.gameObject);
 			});
+	}
+
+	/// <summary>
+	/// winPoints holds, for each winning point, the chips each seat won on it. The win chips are
+	/// laid on the point and its odds shown, with the rarest treasure skill that fired among its
+	/// winners.
+	/// </summary>
+	private IEnumerator ShowWinPointOdds(Dictionary<string, object> winPoints, Dictionary<int, int> resultCasinoSkills)
+	{
+		if(winPoints == null)
+		{
+			yield break;
+		}
+		foreach(KeyValuePair<string, object> winPoint in winPoints)
+		{
+			SicBoBetTableController.SicBoBetPoint betPoint = m_BetTableController.GetBetPoint(winPoint.Key);
+			Dictionary<string, object> winningPlayers = winPoint.Value as Dictionary<string, object>;
+			if(betPoint == null || winningPlayers == null)
+			{
+				continue;
+			}
+			CasinoSkill highRaritySkill = null;
+			foreach(string strNum in winningPlayers.Keys)
+			{
+				int number = Util.ConvertInt(strNum);
+				if(!ExistsGamePlayer(number))
+				{
+					continue;
+				}
+				NGUIBetGamePlayer gamePlayer = m_gamePlayersMap[number];
+				gamePlayer.CreateWinChips(betPoint, Util.ParseLong(winningPlayers, strNum));
+				if(resultCasinoSkills.ContainsKey(number) && resultCasinoSkills[number] == 1)
+				{
+					var avatar = ServerDataManager.I.GetAvatarByModelId(gamePlayer.OnlinePlayer.AvatarId);
+					CasinoSkill casinoSkill = ServerDataManager.I.GetCasinoSkill(avatar.casinoSkillId);
+					if(casinoSkill != null && (highRaritySkill == null || highRaritySkill.rarity < casinoSkill.rarity))
+					{
+						highRaritySkill = casinoSkill;
+					}
+				}
+			}
+			Singleton<SoundManager>.I.PlaySound(338);
+			ShowWinOdds(betPoint, highRaritySkill);
+		}
+		yield return new WaitForSeconds(1.0f);
 	}
 
 	private IEnumerator ShowChipCollect(Dictionary<string, object> winningPlayers)

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ExEvent;
 
 /// <summary>
 /// オンラインスロット302のコントローラ
@@ -260,7 +259,7 @@ public class OnlineSlot302Controller : OnlineSlot2Controller
 		if( IsRegularView() )
 		{
 			// 全画面分カバーするカメラ
-			ButtonBase button = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera2dNGUI_Overwrap);
+			Button button = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera2dNGUI_Overwrap);
 			if( button != null )
 			{
 				// ボタン処理だったためリターン

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ExEvent;
 using BestHTTP.WebSocket;
 
 /// <summary>

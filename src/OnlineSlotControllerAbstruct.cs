@@ -309,7 +309,7 @@ public abstract class OnlineSlotControllerAbstruct : OnlineGameControllerAbstruc
 						new string[] {
 							"gameId",		gameId.ToString(),
 							"isTutorial",	m_isSlotTutorial.ToString() },
-						onSuccess : delegate( Dictionary<string, object> dic ) {
+						null, delegate( Dictionary<string, object> dic ) {
 							m_InfoResponse = dic;
 						} )
 		);
@@ -426,7 +426,7 @@ public abstract class OnlineSlotControllerAbstruct : OnlineGameControllerAbstruc
 			UpdateBetLineText( chip );
 			gameRankingView.ChangeRatePanel( m_RatePanelSprite[ CurrentBetChipsIndex ] );
 		}
-		m_GamePlayer.SetPlayer( GetOnlinePlayerFromCasinoApp(), setReadOnly:false );
+		m_GamePlayer.SetPlayer( GetOnlinePlayerFromCasinoApp() );
 	}
 
 	protected override long CurrentChip
@@ -691,7 +691,7 @@ public abstract class OnlineSlotControllerAbstruct : OnlineGameControllerAbstruc
 
 			// A replay skips OneGameEnd, so the spin counts as part of the same game.
 			if ( m_Result == null || 0 >= m_Result.replay ) {	// ゲーム終了
-				if( OneGameEnd() ) {
+				if( OneGameEnd( m_Result != null && 0 < m_Result.bets ) ) {
 					ChangeState( SpinState.TutorialWait );
 					return;
 				}
@@ -768,7 +768,7 @@ public abstract class OnlineSlotControllerAbstruct : OnlineGameControllerAbstruc
 					"bet",		m_BetChips.ToString(),
 					"id",		m_gameRankingView.liveRankingEventId.ToString(),
 					"ts",		Util.UnixTimestamp.ToString() },
-				onSuccess : delegate( Dictionary<string, object> response ) {
+				null, delegate( Dictionary<string, object> response ) {
 					if ( ! ParseSpin( response ) ) {
 						return;
 					}

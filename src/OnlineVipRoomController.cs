@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using ExOnline;
 using BestHTTP.WebSocket;
 
 public class OnlineVipRoomController : OnlineCasinoControllerAbstract
@@ -925,7 +924,7 @@ private void EnqueueGotoExchangePopup()
                 //ファイブリールギフトオープン
                 foreach (CasinoReward item in nextOpenList)
                 {
-                    if (item.game == (int)OnlineGame.Type.FiveReel)
+                    if (item.game == (int)OnlineGame.Type.FiveReels)
                     {
                         item.playCount = Util.ParseInt(playSummary, "fivereel", 0);
                     }

@@ -163,7 +163,7 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 	{
 		BgmId bgmId = GetBgmId();
 		// The other user's BGM is used when set; _NONE falls back to M02.
-		if (bgmId == BgmId._NONE) { bgmId = BgmId.M02; }
+		if (bgmId == BgmId.None) { bgmId = BgmId.M02; }
 		return bgmId;
 	}
 	
@@ -892,7 +892,7 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 						case "BtnMenuLeft2":
 							{
 								// BtnMenuLeft1 opens slots; BtnMenuLeft2 opens poker.
-								ControllerName controllerName = split[0].Contains("BtnMenuLeft1") ? ControllerName.Slot : ControllerName.Poker;
+								ControllerName controllerName = split[0].Contains("BtnMenuLeft1") ? ControllerName.OnlineSlot : ControllerName.OnlinePoker;
 
 								// Visiting the rival for the first time plays a talk before
 								// switching; the flag is set only after the talk ends, so skipping

@@ -104,9 +104,9 @@ public class PutterGolfPlayer : MonoBehaviour
 
   public void SetResult(OnlinePutterGolfController.ResultType type, int score)
   {
-    PutterGolfResult prefabInstance = Util.GetInstantiateObject<PutterGolfResult>((Object) this.m_putterGolfResultPrefab, (Transform) null, new Vector3?());
+    PutterGolfResult prefabInstance = Util.GetInstantiateObject<PutterGolfResult>(this.m_putterGolfResultPrefab, (Transform) null, new Vector3?());
     prefabInstance.transform.Initialize(this.m_resultsGrid.transform);
-    if (type == OnlinePutterGolfController.ResultType.CUP_IN)
+    if (type == OnlinePutterGolfController.ResultType.Cupin)
       prefabInstance.SetSmallCupin();
     else
       prefabInstance.SetSmallScore(score);

@@ -34,7 +34,7 @@ public class PutterGolfResult : MonoBehaviour
   /// </summary>
   public void SetLargeScore(int score)
   {
-    Singleton<SoundManager>.I.PlaySound(SoundManager.JingleType.GOLF_WIN, false, false, 1f);
+    Singleton<SoundManager>.I.PlaySound(SoundId.GOLF_WIN, false, false, 1f);
     // Sets the label text even though it is hidden right after.
     this.m_scoreLabel.text = string.Format("{0}#", (object) score);
     this.m_cupinImageGo.SetActive(false);
@@ -69,7 +69,7 @@ public class PutterGolfResult : MonoBehaviour
 
   public void SetLargeCupin()
   {
-    Singleton<SoundManager>.I.PlaySound(SoundManager.JingleType.GOLF_WIN, false, false, 1f);
+    Singleton<SoundManager>.I.PlaySound(SoundId.GOLF_WIN, false, false, 1f);
     GameObject gameObject = Util.GetInstantiateGameObject(this.m_largeCupinPrefab, (Transform) null, new Vector3?());
     gameObject.transform.Initialize(this.transform);
     this.m_largeCupinAnimator = gameObject.GetComponent<Animator>();

@@ -137,9 +137,9 @@ public class PutterGolfScoreBoard : MonoBehaviour
     if (0 > key)
       return;
     PutterGolfScoreBoard.ScoreRowData rowData = this.m_rowDataList[key];
-    var prefabInstance = Util.GetInstantiateObject<PutterGolfResult>((Object) this.m_putterGolfResultPrefab, (Transform) null, new Vector3?());
+    var prefabInstance = Util.GetInstantiateObject<PutterGolfResult>(this.m_putterGolfResultPrefab, (Transform) null, new Vector3?());
     prefabInstance.transform.Initialize(rowData.resultsGrid.transform);
-    if (type == OnlinePutterGolfController.ResultType.CUP_IN)
+    if (type == OnlinePutterGolfController.ResultType.Cupin)
     {
       prefabInstance.SetLargeCupin();
       // A cup-in adds 1000 to the row total instead of a score.
@@ -163,7 +163,7 @@ public class PutterGolfScoreBoard : MonoBehaviour
     if (rowData.score <= m_rowData.score + 1000 && rowData.score >= m_rowData.score)
       return;
 
-    prefabInstance = Util.GetInstantiateObject<PutterGolfResult>((Object) this.m_putterGolfResultPrefab, (Transform) null, new Vector3?());
+    prefabInstance = Util.GetInstantiateObject<PutterGolfResult>(this.m_putterGolfResultPrefab, (Transform) null, new Vector3?());
     prefabInstance.transform.Initialize(m_rowData.resultsGrid.transform);
     prefabInstance.SetLargeScore(999);
     m_rowData.resultsGrid.Reposition();

@@ -211,7 +211,7 @@ public class RankingResultListViewItem : MonoBehaviour
 	private void SetRoomLevel(RankingResultListViewItem.RankingResultDataModel model)
 	{
 		// LEVEL_0 hides the level icon instead of loading a sprite for it.
-		if (model.roomLevel != OnlineGame.RoomLevel.LEVEL_0)
+		if (model.roomLevel != OnlineGame.RoomLevel.None)
 		{
 			this.m_roomLevel.sprite2D = Util.LoadRoomLevel(model.roomLevel);
 			this.m_roomLevel.gameObject.SetActive(true);

@@ -410,7 +410,7 @@ public class ResortAIManager : MonoBehaviour
 				endPos: m_otherCharaAppearancePoints[1].position,
 				rotation: m_otherCharaAppearancePoints[0].localEulerAngles,
 				talkType: (m_resortOwnerAvatarId == 1100101 ? CharaTalk.Type.None : CharaTalk.Type.Other),
-				moveType: (m_resortOwnerAvatarId == 1100101 ? ResortCharaView.MOVE_TYPE.NO_MOVE_FLUFFY : ResortCharaView.MOVE_TYPE.NO_MOVE)
+				moveType: (m_resortOwnerAvatarId == 1100101 ? ResortCharaView.MOVE_TYPE.NO_MOVE_ANIM : ResortCharaView.MOVE_TYPE.NO_MOVE)
 			);
 		}
 
@@ -1009,7 +1009,7 @@ public class ResortAIManager : MonoBehaviour
 			lcd.SetBagNo(itemId);
 
 			// チュートリアル用に初期値が入っていない場合は仮データを初期設定する
-			if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialManager.eTutorials.RESORT_START_STORY))
+			if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortOpening))
 			{
 				// Before the resort start story is done, the first airport guest is marked 1 and
 				// all others 2.
@@ -1484,7 +1484,7 @@ public class ResortAIManager : MonoBehaviour
 			// キャラ初期化完了コールバック
 			Singleton<SoundManager>.I.PlaySoundWithHelper(
 				createdCharaView.soundHelper,
-				(int)SoundManager.eResortSounds.GET_ON_STRE,
+				(int)SoundId.GET_ON_STRE,
 				false,
 				true,
 				1.0f // volume

@@ -11,6 +11,23 @@ public class ResortBgView : MonoBehaviour
 
 	private const int SELECT_PARTICLE_ID_NONE = -1;
 
+	/// <summary>
+	/// 空港のモデルがある飛行機のID. Curtisが最初、Cessnaが最後
+	/// </summary>
+	public enum AirPortViewId
+	{
+		Curtis = 1,
+		Cessna = 3,
+	}
+
+	/// <summary>
+	/// フェリー乗り場のモデルがある最後のフェリーのID
+	/// </summary>
+	public enum FerryPortViewId
+	{
+		Paradis = 3,
+	}
+
 	public const int BEACH_POS_OFFEST = 10000;
 	public const int SEA_POS_OFFEST = 20000;
 
@@ -838,7 +855,7 @@ public class ResortBgView : MonoBehaviour
 				child.gameObject.AddComponent<BoxCollider>();
 				var button = child.gameObject.AddComponent<Button>();
 				button.SetBtnName("BtnBuildingPos_" + buildingPosId);
-				child.gameObject.layer = Constants.Layer.BUILDING_POS;
+				child.gameObject.layer = GameObjectLayer.Collider3D;
 			}
 			else 
 			{
@@ -1193,7 +1210,7 @@ public class ResortBgView : MonoBehaviour
 		for (int i = 0, childCount = seaObject.childCount; i < childCount; i++)
 		{
 			Transform child	= seaObject.GetChild(i);
-			child.gameObject.layer	= Constants.Layer.SEA_RAY;
+			child.gameObject.layer	= GameObjectLayer.Ray;
 
 			var button = child.gameObject.AddComponent<Button>();
 			button.SetBtnName("BtnSea");
@@ -1734,7 +1751,7 @@ public class ResortBgView : MonoBehaviour
 		collider.size = new Vector3(48f, 6f, 28f);
 		collider.center = new Vector3(0f, 1.5f, -9f);
 		var button = subObj.AddComponent<Button>();
-		subObj.layer = Constants.Layer.SEA_RAY;
+		subObj.layer = GameObjectLayer.Ray;
 		button.SetBtnName("BtnInTheSea");
 
 		return subObj;
@@ -1894,7 +1911,7 @@ public class ResortBgView : MonoBehaviour
 
 			RefreshMaterials(sea);
 
-			sea.layer													= Constants.Layer.SEA_RAY;
+			sea.layer													= GameObjectLayer.Ray;
 			var button = sea.AddComponent<Button>();
 			button.SetBtnName("BtnSea");
 
@@ -2017,7 +2034,7 @@ public class ResortBgView : MonoBehaviour
 				var modelParser	= new UserDecorationView.ModelParser(decoration.id);
 
 				// Prefab,Textureは非同期でロードを開始してしまっているのでInstantiateも非同期とする
-				Singleton<AssetBundleManager>.I.InstantiateGameObjectAsync(PartialAssetBundleLabel.DecorationModels__ + modelParser.prefabId, modelParser.prefabId.ToString(), (instantiatedObject) =>
+				Singleton<AssetBundleManager>.I.InstantiateGameObjectAsync(PartialAssetBundleLabel.DecorationModels__ + modelParser.prefabId.ToString(), modelParser.prefabId.ToString(), (instantiatedObject) =>
 				{
 				    m_lightObj						= instantiatedObject;
 				    instantiatedObject.SetActive(false);
@@ -2057,7 +2074,7 @@ public class ResortBgView : MonoBehaviour
 						}
 					}
 
-					Singleton<ResourceManager>.I.LoadAsync<Texture>(PartialAssetBundleLabel.DecorationModels__ + modelParser.prefabId, modelParser.textureId.ToString(), (loadedtexture) =>
+					Singleton<ResourceManager>.I.LoadAsync<Texture>(PartialAssetBundleLabel.DecorationModels__ + modelParser.prefabId.ToString(), modelParser.textureId.ToString(), (loadedtexture) =>
 					{
 					    if (loadedtexture == null)
 					    {
@@ -2140,7 +2157,7 @@ public class ResortBgView : MonoBehaviour
 			{
 				var modelParser = new UserDecorationView.ModelParser(decoration.id);
 
-				Singleton<ResourceManager>.I.LoadAsync<Texture>(PartialAssetBundleLabel.DecorationModels__ + modelParser.prefabId, modelParser.textureId.ToString(), (loadedtexture) =>
+				Singleton<ResourceManager>.I.LoadAsync<Texture>(PartialAssetBundleLabel.DecorationModels__ + modelParser.prefabId.ToString(), modelParser.textureId.ToString(), (loadedtexture) =>
 				{
 				    if (loadedtexture == null)
 				    {

@@ -462,7 +462,7 @@ public class ResortCarManager : MonoBehaviour {
 					{
 						if (m_firstGetoffPlaySe)
 						{
-							Singleton<SoundManager>.I.PlaySound(SoundFile.SE_1070_BUS_GETOFF, false, false);
+							Singleton<SoundManager>.I.PlaySound(SoundId.SE_1070_BUS_GETOFF, false, false);
 							m_firstGetoffPlaySe = false;
 						}
 						carView.NowPassengers--;
@@ -513,7 +513,7 @@ public class ResortCarManager : MonoBehaviour {
 		// 音
 		if (carView != null)
 		{
-			Singleton<SoundManager>.I.PlaySoundWithHelper(carView.soundHelper, SoundFile.SE_1068_BUS_DOOR_OPEN, false, false);
+			Singleton<SoundManager>.I.PlaySoundWithHelper(carView.soundHelper, SoundId.SE_1068_BUS_DOOR_OPEN, false, false);
 		}
 
 		// Set when a tutorial opens at route end; the extra two seconds delays the bus leaving,
@@ -655,7 +655,7 @@ public class ResortCarManager : MonoBehaviour {
 				carView.SetVisible(true);
 				carView.m_startBusstopCoroutine = StoppingBusstop(carView, carView.m_disableBusstopId, carView.m_disableBusstopModelPosId, 
 				                                                  (sutoppingCarView)=>{
-					                                                 	Singleton<SoundManager>.I.PlaySoundWithHelper(sutoppingCarView.soundHelper, SoundFile.SE_1067_BUS_STOP, false, false, 1.0f); 
+					                                                 	Singleton<SoundManager>.I.PlaySoundWithHelper(sutoppingCarView.soundHelper, SoundId.SE_1067_BUS_STOP, false, false, 1.0f); 
 																	  	sutoppingCarView.Play();
 																		sutoppingCarView.state = PathAgentView.State.Walking;
 																		carView.m_startBusstopCoroutine = null;
@@ -740,7 +740,7 @@ public class ResortCarManager : MonoBehaviour {
 				{
 					carView.m_startBusstopCoroutine = StoppingBusstop(carView, carView.m_disableBusstopId, carView.m_disableBusstopModelPosId, 
 					                                                  (sutoppingCarView)=>{
-						                                                 	Singleton<SoundManager>.I.PlaySoundWithHelper(sutoppingCarView.soundHelper, SoundFile.SE_1067_BUS_STOP, false, false, 1.0f); 
+						                                                 	Singleton<SoundManager>.I.PlaySoundWithHelper(sutoppingCarView.soundHelper, SoundId.SE_1067_BUS_STOP, false, false, 1.0f); 
 																		  	sutoppingCarView.Play();
 																			sutoppingCarView.state = PathAgentView.State.Walking;
 																			carView.m_startBusstopCoroutine = null;
@@ -761,7 +761,7 @@ public class ResortCarManager : MonoBehaviour {
 				{
 					float tmpWaitTime=0f;
 					TutorialId tutorialId = Singleton<TutorialManager>.I.IsTriggerBusMoveEnd(busstopId,out tmpWaitTime);
-					if (tutorialId != TutorialId.NONE){
+					if (tutorialId != TutorialId.None){
 						carView.m_fieldCamera.SetDisable(false);
 						carView.m_fieldCamera = null;
 						Singleton<TutorialManager>.I.Open(tutorialId, null);
@@ -787,15 +787,15 @@ public class ResortCarManager : MonoBehaviour {
 				}
 				else
 				{
-					List<int> busstopModelPosIds = Singleton<ResortRelayPointManager>.I.GetBusstopModelPosIds(busstopId);
+					List<int> stopModelPosIds = Singleton<ResortRelayPointManager>.I.GetBusstopModelPosIds(busstopId);
 					bool getoffAndRideDisable = false;
 					int busstopModelPosId = 0;
-					if (busstopModelPosIds != null) 
+					if (stopModelPosIds != null) 
 					{
-						getoffAndRideDisable = busstopModelPosIds.Count < 2 && carView.Direction.x < 0f;
+						getoffAndRideDisable = stopModelPosIds.Count < 2 && carView.Direction.x < 0f;
 						// Same side rule as at the start: the first position for right-facing
 						// cars, the second for left-facing.
-						busstopModelPosId = (busstopModelPosIds.Count >= 2) ? (carView.Direction.x >= 0f ? busstopModelPosIds[0] : busstopModelPosIds[1]) : busstopModelPosIds[0];
+						busstopModelPosId = (stopModelPosIds.Count >= 2) ? (carView.Direction.x >= 0f ? stopModelPosIds[0] : stopModelPosIds[1]) : stopModelPosIds[0];
 					}
 					carView.m_endBusstopCoroutine = StoppingBusstop(carView, busstopId, busstopModelPosId, 
 					                                                (sutoppingCarView)=>{

@@ -88,7 +88,7 @@ public partial class ResortController : ResortControllerAbstruct,
 												  resort.resortBgView.m_decoLightRoot.gameObject :
 												  resort.resortBgView.m_decoRoadRoot.gameObject,
 												  GetUserbuildingButtons(),
-												  0f);
+												  0);
 			resort.resortManager.HiddenUserBuildingIcons();
 			return this;
 		}
@@ -112,7 +112,7 @@ public partial class ResortController : ResortControllerAbstruct,
 			} else {
 				resort.resortBgView.SetRoad(decorationId);
 			}
-			Singleton<SoundManager>.I.PlaySound((int)SoundManager.SEType.HOME_UPDATE, false);
+			Singleton<SoundManager>.I.PlaySound((int)SoundId.HOME_UPDATE, false);
 			return this;
 		}
 
@@ -927,7 +927,7 @@ public partial class ResortController : ResortControllerAbstruct,
 				resort.userBuildingButtonsView.Active(
 					 m_obj,
 					 new UserBuildingButton[] { UserBuildingButton.Info, UserBuildingButton.Put, },
-					 0f);
+					 0);
 			}
 		}
 
@@ -1048,11 +1048,6 @@ public partial class ResortController : ResortControllerAbstruct,
 	 */
 	private partial class SelectFerryTouchEventState : SimpleSingleton<SelectFerryTouchEventState>, TouchEventState
 	{
-		enum State
-		{
-			Idle,
-		};
-
 		const int INVALID_FERRY_ID = -1;
 
 		int m_userPlaneFerryId = 0;
@@ -1223,7 +1218,7 @@ public partial class ResortController : ResortControllerAbstruct,
 					resort.userBuildingButtonsView.Active(
 						m_obj,
 						buttons,
-						0f);
+						0);
 				}
 			}
 		}

@@ -268,7 +268,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
         // 3D UIのレイヤを変更する
         private void ChangeLayer3DUI(ResortController resort)
         {
-            ChangeLayerObject(m_obj.transform, (int)GameDefine.Layer.Button3DUI);
+            ChangeLayerObject(m_obj.transform, GameObjectLayer.UI3D);
             // Raising the 3D UI camera depth draws the selected object above the mask.
             // ChangeLayerBuilding restores it to -1.
             resort.resortManager.cam3dUI.depth = 5;
@@ -286,17 +286,17 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
         // 建物のレイヤを変更する
         private void ChangeLayerBuilding(ResortController resort)
         {
-            ChangeLayerObject(m_obj.transform, (int)GameDefine.Layer.Building);
+            ChangeLayerObject(m_obj.transform, GameObjectLayer.Building);
             resort.resortManager.cam3dUI.depth = -1;
 
             // The kraken tree goes back to the 3D UI layer, but its buttons are then set to the
             // interact layer. This order matters, because the recursive call would otherwise
             // overwrite the button layers.
-            ChangeLayerObject(resort.resortManager.resortBgView.m_krakenRoot, (int)GameDefine.Layer.Button3DUI);
+            ChangeLayerObject(resort.resortManager.resortBgView.m_krakenRoot, GameObjectLayer.UI3D);
             var list = resort.resortManager.resortBgView.m_krakenRoot.GetComponentsInChildren<Button>(true);
             foreach (var val in list)
             {
-                val.gameObject.layer = (int)GameDefine.Layer.Button3DInteract;
+                val.gameObject.layer = GameObjectLayer.Collider3D;
             }
 
             var list2 = resort.resortManager.resortBgView.m_krakenRoot.GetComponentsInChildren<KrakenView>(true);
@@ -1018,7 +1018,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                     // A selection is cleared only once a building in the completed, upgrading or
                     // rebuilding state actually reports itself as finished. Buildings in any other
                     // state keep their selection.
-                    if (m_selectBuildingViewAbstract.userBuildingView.userBuilding.state == UserBuilding.State.Completed ||
+                    if (m_selectBuildingViewAbstract.userBuildingView.userBuilding.state == UserBuilding.State.Building ||
                         m_selectBuildingViewAbstract.userBuildingView.userBuilding.state == UserBuilding.State.Upgrading||
                         m_selectBuildingViewAbstract.userBuildingView.userBuilding.state == UserBuilding.State.ReBuilding)
                     {

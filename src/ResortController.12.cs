@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ServerDataDefine;
-using DialogDefine;
-using DragAndDrop;
 
 public partial class ResortController : ResortControllerAbstruct,
 	MenuViewListener
@@ -196,7 +193,7 @@ public partial class ResortController : ResortControllerAbstruct,
                  Singleton<ButtonManager>.I.Raycast(Input.mousePosition, resort.cam2dUI) ||
 				 Singleton<ButtonManager>.I.Raycast(Input.mousePosition, resort.cam2d)) {
 				m_cameraMoveStopFlag = true;
-			} else if (Singleton<ButtonManager>.I.RaycastAll(Input.mousePosition, resort.cam3dRay) != null) {
+			} else if (Singleton<ButtonManager>.I.RaycastAll(Input.mousePosition, resort.cam3dRay, 38400) != null) {
 				// GUI以外のレイヤを対象にレイキャスト
 				Button button =	Singleton<ButtonManager>.I.hitButton;
 
@@ -616,7 +613,7 @@ public partial class ResortController : ResortControllerAbstruct,
 		// パーテーションをタッチした場合の処理
 		protected virtual TouchEventState OnMouseButtonUpPartition(ResortController resort, string[] values) {
 			// 汎用OKの音を流す
-			Singleton<SoundManager>.I.PlaySound( (int)SoundDefine.SoundDefine.SoundOrder.OK);
+			Singleton<SoundManager>.I.PlaySound( (int)SoundId.OK);
 
 			// アバター登録チュートリアルを終了しているかどうか
 			if ( !Singleton<ServerDataManager>.I.ExistUserTutorial((int)Singleton<TutorialManager>.I.GetActuallyEndTutorialId())) {
@@ -716,7 +713,7 @@ public partial class ResortController : ResortControllerAbstruct,
 		// 時計パーテーションをタッチした場合の処理
 		protected virtual TouchEventState OnMouseButtonUpClockPartition(ResortController resort, string[] values) {
 			// 汎用OKの音を流す
-			Singleton<SoundManager>.I.PlaySound( (int)SoundDefine.SoundDefine.SoundOrder.OK);
+			Singleton<SoundManager>.I.PlaySound( (int)SoundId.OK);
 
 			// 送信中でないか
 			int pos = int.Parse(values[ 1]);

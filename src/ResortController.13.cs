@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ExAssetBundle;
-using ExTransition;
-using ExNotification;
 using UnityEngine;
 
 /**
@@ -252,7 +249,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                             UnsetSelect(resort);
                             // The camera moves in 0.5 steps on both parameters, while the head
                             // office selection takes effect right away through the returned state.
-                            resort.fieldCamera.FocusResortPosition(resort.resortBgView.headOfficeRoot.transform.position, 0.5f, 0.5f, finished: null);
+                            resort.fieldCamera.FocusResortPosition(resort.resortBgView.headOfficeRoot.transform.position, 0.5f, 0.5f, completeDelegate: null);
                             return SetSelectHeadOfficeView(resort, resort.resortBgView.headOfficeRoot);
                         }
                     // カテゴリー別支社
@@ -317,7 +314,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                                 {
                                     // Each building is collected with its own request, stamped
                                     // with the current Unix time.
-                                    resort.SendCollectUserBuilding(userBuilding, Util.UnixTimestamp, coinNotify: true);
+                                    resort.SendCollectUserBuilding(userBuilding, Util.UnixTimestamp, useSoundHelperForCoin: true);
                                     if (isScrolled == false)
                                     {
                                         isScrolled = true;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CityResortapi;
-using ex2D;
-using ParadoxNotion;
 using UnityEngine;
 
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ExitGames.Client.Photon;
-using ex2D;
 
 /// <summary>
 /// ホテルリゾートシーンのメインコントローラ
@@ -450,7 +448,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
         if (m_movingBuildingView) {
             m_movingBuildingView.SetSelectingLightColor(selectingLightColor);
             switch (m_movingBuildingView.kind) {
-            case BuildingViewAbstract.Kind.UserBuilding:
+            case BuildingViewAbstract.Kind.UserBuildingView:
                 if (selectingLightColor == BuildingViewAbstract.SelectingLightColor.Red)
                     m_movingBuildingView.SetErrorText(Util.GetString("RESORT_WARNING_NOT_BUILDING"));
                 else

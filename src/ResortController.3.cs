@@ -322,7 +322,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 		// リゾート所属最強結果ボタン非表示
 		m_winRankingResultButton.SetActive(false);
 
-		m_loginAndNewsHelper = new ResortController.LoginAndNewsHelper(trans2d, trans2dNGUI);
+		m_loginAndNewsHelper = new LoginAndNewsHelper(trans2d, trans2dNGUI);
 	}
 	
 	public override void  OnFinal ()
@@ -390,7 +390,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 		gameInformationView.gameObject.SetActive(false);
 
 		// The field camera start position is set up only once the After tutorial step exists.
-		if(Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.After))
+		if(Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.TutorialAfterNone))
 		{
 			resortManager.fieldCamera.InitStartFieldCamera();
 		}
@@ -533,7 +533,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 		sendVisitorList();
 
 		// サメ
-		if (!Singleton<ServerDataManager> .I.ExistUserTutorial ((int)TutorialId.After)) 
+		if (!Singleton<ServerDataManager> .I.ExistUserTutorial ((int)TutorialId.TutorialAfterNone)) 
 		{
 			// During the tutorial one fixed shark is placed locally, because the visitor list is
 			// not requested until the tutorial ends.

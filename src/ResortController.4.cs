@@ -751,7 +751,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
             // The tutorial check uses the building count after parsing, so it includes the new
             // building.
             var nextTutorialTriggerId = Singleton<TutorialManager>.I.IsTriggerOpenUserBuildingNum(ServerDataManager.I.userBuildings.Count, out tutorialDelay);
-            if (nextTutorialTriggerId != TutorialId.NONE)
+            if (nextTutorialTriggerId != TutorialId.None)
             {
                 Util.SetTimeOut(tutorialDelay, () =>
                                 {
@@ -775,7 +775,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                 Destroy(m_decoEffect);
                 m_decoEffect = null;
             }
-            SoundManager.I.PlaySound(SoundInfo.SoundId.ARROW);
+            SoundManager.I.PlaySound(SoundId.ARROW);
             Util.GetResourceGameObject(ref m_decoEffect, "Prefabs/Effect/Resort/DecoEffect", m_createDecoView.transform);
             return m_decoEffect;
         }
@@ -861,7 +861,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
                 if (!lightRoad)
                 {
-                    UserDecorationView newView = this.resortManager.AddUserDecorationViewWithInstantiatedView(userDecoration, view);
+                    UserDecorationView newView = this.resortManager.AddUserDecorationViewWithInstantiatedView(userDecoration, view, true);
                     // 名前表示
                     newView.SetDecorationName(pos);
                 }
@@ -869,7 +869,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                 //チュートリアルトリガーチェック
                 float tutorialDelay = 0f;
                 var nextTutorialTriggerId = Singleton<TutorialManager>.I.IsTriggerDecoOpen(out tutorialDelay);
-                if (nextTutorialTriggerId != TutorialId.NONE)
+                if (nextTutorialTriggerId != TutorialId.None)
                 {
                     Util.SetTimeOut(tutorialDelay, () => 
                     {
@@ -902,7 +902,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
             }
             else
             {
-                SoundManager.I.PlaySound(SoundInfo.SoundId.ARROW);
+                SoundManager.I.PlaySound(SoundId.ARROW);
             }
             Refresh();
         }, null, NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE); //処理が完了するまでポップアップを操作していけない

@@ -774,15 +774,15 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 			Singleton<SoundManager>.I.PlaySound(67);
 
 			// チュートリアルのクリア
-			if (!Singleton<ServerDataManager>.I.ExistUserTutorial(TutorialId.COLLECT_SPEEDUP)) {
-				Singleton<TutorialManager>.I.SendClearTutorial(TutorialId.COLLECT_SPEEDUP);
+			if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortCollectSpeedup)) {
+				Singleton<TutorialManager>.I.SendClearTutorial(TutorialId.ResortCollectSpeedup);
 				m_collectSpeedup.SetActive(false);
 				Singleton<TutorialManager>.I.SetArrow(false);
 			}
 			{
 				float waitTime;
 				TutorialId tutorialId = Singleton<TutorialManager>.I.IsTriggerCollectSpeed(out waitTime);
-				if (tutorialId != TutorialId.NONE)
+				if (tutorialId != TutorialId.None)
 				{
 				    Util.SetTimeOut(waitTime, ()=>{
 					    Singleton<TutorialManager>.I.Open(tutorialId);
@@ -831,15 +831,15 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 			Singleton<SoundManager>.I.PlaySound(67);
 			
 			// チュートリアルのクリア
-			if (!Singleton<ServerDataManager>.I.ExistUserTutorial(TutorialId.COLLECT_SPEEDUP)) {
-				Singleton<TutorialManager>.I.SendClearTutorial(TutorialId.COLLECT_SPEEDUP);
+			if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortCollectSpeedup)) {
+				Singleton<TutorialManager>.I.SendClearTutorial(TutorialId.ResortCollectSpeedup);
 				m_collectSpeedup.SetActive(false);
 				Singleton<TutorialManager>.I.SetArrow(false);
 			}
 			{
 				float waitTime;
 				TutorialId tutorialId = Singleton<TutorialManager>.I.IsTriggerCollectSpeed(out waitTime);
-				if (tutorialId != TutorialId.NONE)
+				if (tutorialId != TutorialId.None)
 				{
 				    Util.SetTimeOut(waitTime, ()=>{
 					    Singleton<TutorialManager>.I.Open(tutorialId);

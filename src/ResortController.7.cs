@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using ChipColor = CasinoChipColorTable.ChipColor;
 using UnityEngine;
-using stk.chinternal;
-using Deprecated;
 
 public partial class ResortController : ResortControllerAbstruct, MenuViewListener
 {
@@ -71,7 +69,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
     public void SendPutBus(int userBusId, Action successAction)
     {
-        Singleton<SoundManager>.I.PlaySound(CreateSoundMap.Map.Panel_Close, false, false, 1.0f);
+        Singleton<SoundManager>.I.PlaySound(SoundId.PanelClose, false, false, 1.0f);
         // An array holding one empty string is passed as the route, wrapped in braces to make the
         // busRoutes JSON object.
         string busRoutes = "{" + UserBus.ToJsonBusRoute(userBusId, new string[] { string.Empty }) + "}";
@@ -88,7 +86,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
     public void SendPutPlaneFerry(int userPlaneFerryId, Action successAction)
     {
-        Singleton<SoundManager>.I.PlaySound(CreateSoundMap.Map.Panel_Close, false, false, 1.0f);
+        Singleton<SoundManager>.I.PlaySound(SoundId.PanelClose, false, false, 1.0f);
         Singleton<NetworkManager>.I.Post("/ajax/planeferry/putaway", new string[] { "upfId", userPlaneFerryId.ToString() }, null, (Dictionary<string, object> dic) =>
         {
             // Stats, the removal of the plane or ferry, and the storage list are all applied
@@ -571,7 +569,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
                 if (resort.IsShowingBuildingShadow())
                 {
-                    Singleton<SoundManager>.I.PlaySound(CreateSoundMap.Map.Panel_Close, false, false, 1.0f);
+                    Singleton<SoundManager>.I.PlaySound(SoundId.PanelClose, false, false, 1.0f);
                     resort.DestroyBuildingShadow();
                 }
 
@@ -757,7 +755,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                                             {
                                                 if (pos != m_afterPos)
                                                 {
-                                                    Singleton<SoundManager>.I.PlaySound(CreateSoundMap.Map.Cursor_Move, false, false, 1.0f);
+                                                    Singleton<SoundManager>.I.PlaySound(SoundId.CursorMove, false, false, 1.0f);
 
                                                     SetAfterPos(resort, pos);
 
@@ -836,7 +834,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
                                 if (m_afterPos != pos)
                                 {
-                                    Singleton<SoundManager>.I.PlaySound(CreateSoundMap.Map.Cursor_Move, false, false, 1.0f);
+                                    Singleton<SoundManager>.I.PlaySound(SoundId.CursorMove, false, false, 1.0f);
 
                                     SetAfterPos(resort, pos);
 
@@ -922,7 +920,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                                 }
                             }
 
-                            Singleton<SoundManager>.I.PlaySound(CreateSoundMap.Map.Cursor_Move, false, false, 1.0f);
+                            Singleton<SoundManager>.I.PlaySound(SoundId.CursorMove, false, false, 1.0f);
 
                             SetAfterPos(resort, pos);
 

@@ -1,11 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ExSpine;
-using Net.DeNA.DQA.Sakasho;
-using ShopArticle = ServerDataIF.ContentInfo<BIJClient.ShopArticleListTable.RecordData>;
-using Certificate = ServerDataIF.ContentInfo<BIJClient.CertificateTable.RecordData>;
-using GachaResultParse = ServerDataIF.ContentInfo<BIJClient.GachaResultListTable.RecordData>;
-using BonusButtonInfo = System.Collections.Generic.KeyValuePair<BonusCalcRule.BonusGroup, SpriteBonusGroup[]>;
 
 public partial class ResortController : ResortControllerAbstruct, MenuViewListener {
 
@@ -416,7 +410,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 					// callback runs even if the state has changed by then.
 					var tutorialId = Singleton<TutorialManager>.I.IsTriggerOpenRouteEndTutorialAfter(out remainingsec );
 
-					if(tutorialId != TutorialId.NONE) {
+					if(tutorialId != TutorialId.None) {
 						Util.SetTimeOut( remainingsec, () => {
 							Singleton<TutorialManager>.I.Open( tutorialId );
 						} );

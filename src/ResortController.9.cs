@@ -1,11 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using ex2D;
 
 public partial class ResortController : ResortControllerAbstruct, MenuViewListener {
 	
-	private partial class BuildingListTouchEventState : ex2D.SimpleSingleton<BuildingListTouchEventState>, TouchEventState {
+	private partial class BuildingListTouchEventState : SimpleSingleton<BuildingListTouchEventState>, TouchEventState {
 		// タッチイベント処理
 		public TouchEventState HandleTouchEvent(ResortController resort) {
 			// Input is ignored while two or more touches are down, so a pinch zoom cannot also

@@ -623,7 +623,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 	#endregion
 
 	#region ==== ゲームインフォメーション表示 ====
-	public void SetGameInformationCallback(string message, GameInformationView.IconType iconType = GameInformationView.IconType.NONE, int soundId = 0)
+	public void SetGameInformationCallback(string message, GameInformationView.IconType iconType = GameInformationView.IconType.None, int soundId = 0)
 	{
 		// Messages are dropped until the tutorial's end id exists on the server, so nothing shows
 		// during the tutorial.

@@ -294,7 +294,7 @@ public class ResortEditMapView : MonoBehaviour
 			node.enabled = false;
 			// Bus stops count only if some open partition owns them. Every other relay point is
 			// always usable. Nodes with no links are left out of the graph entirely.
-			if(RelayPointNode.GetCategory(node.id) == RelayPointObjectInfo.Category.BUS_STOP)
+			if(RelayPointNode.GetCategory(node.id) == RelayPointNode.Category.Busstop)
 			{
 				// パーテーションが開放されていたら有効
 				foreach(Partition partition in Singleton<CasinoApp>.I.partitions)
@@ -614,7 +614,7 @@ public class ResortEditMapView : MonoBehaviour
 			
 			foreach(int route in routes)
 			{
-				if(RelayPointNode.GetCategory(route) != RelayPointObjectInfo.Category.BUS_STOP)
+				if(RelayPointNode.GetCategory(route) != RelayPointNode.Category.Busstop)
 				{
 					continue;
 				}

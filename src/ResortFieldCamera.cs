@@ -744,7 +744,7 @@ public class ResortFieldCamera : MonoBehaviour
 		gameObject.transform.localPosition = local_position;
 	}
 
-	public void SetDeirectWorldPosXZ( float x, float z, float time )
+	public void SetDeirectWorldPosXZ( float x, float z, float time = 0f )
 	{
 		Vector3 world_position = transform.position;
 

@@ -417,7 +417,7 @@ public class ReversiBoardController : MonoBehaviour
 
         if (useSound)
         {
-            Singleton<SoundManager>.I.PlaySound(CommonSE.SE_01_Put);
+            Singleton<SoundManager>.I.PlaySound(SoundId.SE_01_Put);
         }
     }
 

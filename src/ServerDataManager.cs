@@ -361,7 +361,7 @@ public class ServerDataManager : Singleton<ServerDataManager>
             // Clamped so the int cast cannot overflow.
             if(time > int.MaxValue){ time = int.MaxValue; }
             m_messageCountRefreshAt = (int)time;
-        }, null, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.POLLING);
+        }, null, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND);
 
     }
 
@@ -523,7 +523,7 @@ public class ServerDataManager : Singleton<ServerDataManager>
         // completed.
         foreach (var building in this.userBuildings)
         {
-            if (building.state == UserBuilding.State.BUILD || building.state == UserBuilding.State.Upgrading || building.state == UserBuilding.State.ReBuilding)
+            if (building.state == UserBuilding.State.Building || building.state == UserBuilding.State.Upgrading || building.state == UserBuilding.State.ReBuilding)
             {
                 if (!building.IsCompleted())
                 {

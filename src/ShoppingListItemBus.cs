@@ -61,9 +61,9 @@ public class ShoppingListItemBus : BuildingListItemAbstract {
     private void showArrow( Bus bus, Camera cam )
     {
         // No hint arrow once the bus ride tutorial is done.
-        if ( Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.BUS_RIDE) ) { return; }
+        if ( Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortBus) ) { return; }
         // Model 10101 marks the boat, pointed at during the boat tutorial.
-        if ( Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.DECO_BOAT) && bus.modelId == 10101 )//モデルIDでボートを判定・・・
+        if ( Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortDeco) && bus.modelId == 10101 )//モデルIDでボートを判定・・・
         {
             Singleton<TutorialManager>.I.SetArrow(true, this.gameObject, cam, arrowYFix:25.0f);
         }

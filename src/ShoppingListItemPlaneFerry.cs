@@ -211,7 +211,7 @@ public class ShoppingListItemPlaneFerry : BuildingListItemAbstract
                 // ロック
                 foreach (UserBuilding userBuilding in ServerDataManager.I.userBuildings)
                 {
-                    if( userBuilding.state == UserBuilding.State.Create)
+                    if( userBuilding.state == UserBuilding.State.Building)
                     {
                         return true;
                     }

@@ -212,7 +212,7 @@ public class SimpleExchangePoupView : MonoBehaviour
 			this.m_spriteBreakThroughIcon.sprite2D = assetObject;
 		}, delegate(NetworkErrorCode errorCode)
 		{
-		}, null, true, ResourceManager.PosType.TAIL, true);
+		}, null, true, PosType.TAIL, true);
 		base.StartCoroutine(this.CroutineOpen());
 	}
 
@@ -406,7 +406,7 @@ public class SimpleExchangePoupView : MonoBehaviour
 		// Press on the slider handle starts a drag and consumes this frame's input.
 		if (Input.GetMouseButtonDown(0))
 		{
-			Collider collider = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, this.m_cam);
+			Button collider = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, this.m_cam);
 			if (collider != null)
 			{
 				Button hitButton = Singleton<ButtonManager>.I.hitButton;

@@ -225,7 +225,7 @@ public class SlotRouletteView : SlotRegularAbstractView
 
             SetResult(m_SlotResult.winChip);
 
-            Singleton<SoundManager>.I.PlaySound((int)SE.SE03_10_SL_Show);
+            Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_10_SL_Show);
 
             gameObject.SetActive(true);
             StartCoroutine(_Show(onShowComplete));
@@ -272,7 +272,7 @@ public class SlotRouletteView : SlotRegularAbstractView
         // The smallest axis is used so a non-uniform starting scale still zooms uniformly. The
         // 16:9 screen gets a larger zoom factor.
         var fromScale = Mathf.Min(new float[] { wrapTrans.localScale.x, wrapTrans.localScale.y, wrapTrans.localScale.z });
-        var toScale = fromScale * (Aspect.screenAspect == AspectRatio.w16_9 ? 1.6f : 1.4f);
+        var toScale = fromScale * (Aspect.screenAspect == Aspect.Kind.IPHONE ? 1.6f : 1.4f);
 
         var fromY = wrapTrans.localPosition.y;
         var toY = -110.0f;
@@ -333,7 +333,7 @@ public class SlotRouletteView : SlotRegularAbstractView
         yield return new WaitForSeconds(1.0f);
 
         CreateSpinRoulette(roundIndex);
-        Singleton<SoundManager>.I.PlaySound((int)SE.SE03_12_SL_RouletteArange);
+        Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_12_SL_RouletteArange);
 
         yield return new WaitForSeconds(1.0f);
 
@@ -399,7 +399,7 @@ public class SlotRouletteView : SlotRegularAbstractView
         var roundGo = ShowRoundEffect(roundIndex);
 
         yield return new WaitForSeconds(0.5f);
-        Singleton<SoundManager>.I.PlaySound((int)SE.SE03_11_SL_RouletteStart);
+        Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_11_SL_RouletteStart);
 
         yield return new WaitForSeconds(2.0f);
 
@@ -440,7 +440,7 @@ public class SlotRouletteView : SlotRegularAbstractView
                 // result and the chips currently shown.
                 m_UiPlayer.AddChip(m_SlotResult.chips - m_UiPlayer.Chip, 0.7F);
 
-                Singleton<SoundManager>.I.PlaySound((int)SE.SE03_22_SL_Total);
+                Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_22_SL_Total);
 
                 Util.PlayAnimation(m_TotalChipResult.Root.animation);
 
@@ -566,7 +566,7 @@ public class SlotRouletteView : SlotRegularAbstractView
 
         if (beforeIndex != afterIndex)
         {
-            Singleton<SoundManager>.I.PlaySound((int)SE.SE03_02);
+            Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_02);
         }
     }
 
@@ -604,7 +604,7 @@ public class SlotRouletteView : SlotRegularAbstractView
             effectType = EffectType.Atari_Middle;
         }
 
-        Singleton<SoundManager>.I.PlaySound((int)SE.SE03_15_SL_Atari);
+        Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_15_SL_Atari);
 
         ShowEffectToCenterRoulette(effectType, OverwrapParent, m_OwCamera2d);
 
@@ -618,7 +618,7 @@ public class SlotRouletteView : SlotRegularAbstractView
 
     private void ShakeObject(GameObject go, float amount, float time = 0.5f)
     {
-        Singleton<SoundManager>.I.PlaySound((int)SE.SE01_Shake);
+        Singleton<SoundManager>.I.PlaySound((int)SoundId.SE01_Shake);
 
         iTween.ShakeRotation(go, iTween.Hash(
             "z", amount,
@@ -641,7 +641,7 @@ public class SlotRouletteView : SlotRegularAbstractView
             switch (button.btnName)
             {
                 case "Spin":
-                Singleton<SoundManager>.I.PlaySound((int)SE.SE03_13_SL_SpinPush);
+                Singleton<SoundManager>.I.PlaySound((int)SoundId.SE03_13_SL_SpinPush);
                 Spin();
                 EnableSpinButton(false);
 

@@ -34,7 +34,7 @@ public class TakarabakoView : MonoBehaviour
         // m_open guards against a second tap playing the sound and effects again.
         if (!m_open)
         {
-            Singleton<SoundManager>.I.PlaySound(SEIdolmas.Value.SFX_IDX_073);
+            Singleton<SoundManager>.I.PlaySound(SoundId.SFX_IDX_073);
             m_open = true;
             m_animator.SetBool("Idle", false);
             m_animator.SetBool("Open", true);

@@ -6,6 +6,11 @@ using UnityEngine;
 /// </summary>
 public class TalkChara
 {
+    /// <summary>
+    /// The talk id of the character portrayed on the right; the secretary on the left is 1.
+    /// </summary>
+    public const int PROTRAIT_RIGHT = 2;
+
     public int id;
     public int modelId;
 

@@ -491,7 +491,7 @@ public class TokenExchangePopup : MonoBehaviour
 		{
 			if (hasSound)
 			{
-				Singleton<SoundManager>.I.PlaySound(Sound.Key.system_button, false, false, 1f);
+				Singleton<SoundManager>.I.PlaySound(SoundId.system_button, false, false, 1f);
 			}
 			this._SetKnobPos();
 			this._SetNeedChip();

@@ -48,7 +48,7 @@ public class TokenExchangeView : TokenExchangeViewAbstract
 						ctrl.talkPlayer.Play(this.m_skitList, base.transform, ctrl.userStatus, 0.5f);
 					}
 				}
-			}, null, NetworkManager.RequestOptions.NO_LOADING | NetworkManager.RequestOptions.IGNORE_ERROR, 1f);
+			}, null, NetworkManager.RequestOptions.BACKGROUND | NetworkManager.RequestOptions.NO_ERROR_POPUP, 1f);
 		}
 	}
 

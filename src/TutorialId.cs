@@ -63,4 +63,20 @@ public enum TutorialId
   VipRoom09 = 47, //! ブラックジャックの説明（3D）
   VipRoom10 = 48, //! ブラックジャックの説明（3D）その２
   VipRoom11 = 49, //! リーグ４・５のデモゲーム説明（画像）
+
+  // Steps the server records as cleared tutorials.
+  Page2 = 50,
+  Page4 = 51,
+  Page5 = 52,
+  Page6 = 53,
+  Page8 = 54,
+  SendMailToOwl = 55,
+  StartBuildClockTower = 56,
+  BuyingHouseInStore = 57,
+  HaveSpendingGold = 58,
+  BUILD_NO_LEVELUP = 59,
+  route_look = 60,
+  route_get = 61,
+  LeagueRankupVip = 62,
+  Chip1000 = 63,
 }

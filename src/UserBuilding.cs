@@ -47,7 +47,8 @@ public class UserBuilding : UserBuildingInterface<UserBuilding>
 		Building = 0,
 		Open = 1,
 		Upgrading = 2,
-		ReBuilding = 3
+		ReBuilding = 3,
+		Cancel = 4
 	}
 
 	[SerializeField]

@@ -1076,7 +1076,7 @@ public class UserBuildingView : BuildingViewAbstract
 		}
         Util.GetResourceObject<IshidatamiView>( ref m_ishidatami, "Prefabs/Resort/IshidatamiView", m_ishidatamiRoot.transform, Vector3.zero);
 		m_ishidatami.SetMaterial (materialName);
-        m_ishidatami.SetSize( buildingWidthKind == BuildingImageView.BuildingWidthKind.Learge ? IshidatamiView.Size.Large : IshidatamiView.Size.Small );
+        m_ishidatami.SetSize( buildingWidthKind == BuildingImageView.BuildingWidthKind.Learge ? IshidatamiView.Size.Learge : IshidatamiView.Size.Small );
 	}
 
 	public override void SetCamera(Camera camera, Camera camera2d) {
@@ -1500,7 +1500,7 @@ public class UserBuildingView : BuildingViewAbstract
 		effect.SetIcon (type, num, m_camera, false);
 		effect.transform.parent = m_imageRoot;
 		switch (type) {
-		case UserBuildingCollectEffect.EffectType.COIN:
+		case UserBuildingCollectEffect.EffectType.Coin:
 			effect.transform.localPosition = new Vector3 (0, 4.0f, -1);
 			break;
 		default:
@@ -1632,6 +1632,71 @@ public class UserBuildingView : BuildingViewAbstract
 	{
 		// タッチをできなくする
 		m_collider.enabled = false;
+	}
+
+	/// <summary>
+	/// 取り壊しのエフェクト. 大きい建物は2つ目も出す
+	/// </summary>
+	public void PlayImplosionAnimation()
+	{
+		m_implosionEffect.SetActive(true);
+		m_implosionEffect2.SetActive(m_large);
+	}
+
+	/// <summary>
+	/// 建物の画像のアニメーター
+	/// </summary>
+	public Animator imageAnimator
+	{
+		get { return m_image != null ? m_image.GetComponent<Animator>() : null; }
+	}
+
+	/// <summary>
+	/// 建物の名前のアニメーション
+	/// </summary>
+	public void PlayBuildingTextAnimation()
+	{
+		if (imageAnimator != null)
+		{
+			imageAnimator.Play("BuildingText", -1, 0f);
+		}
+	}
+
+	/// <summary>
+	/// タッチできるようにする
+	/// </summary>
+	public void SetCollider()
+	{
+		m_collider.enabled = true;
+	}
+
+	float m_alphaMax = 1f;
+
+	/// <summary>
+	/// SetAlphaで付けられる透明度の上限
+	/// </summary>
+	public void SetAlphaMax(float alphaMax)
+	{
+		m_alphaMax = alphaMax;
+	}
+
+	public void SetAlpha(float alpha)
+	{
+		if (m_imageSprite == null)
+		{
+			return;
+		}
+		Color color = m_imageSprite.color;
+		color.a = Mathf.Min(alpha, m_alphaMax);
+		m_imageSprite.color = color;
+	}
+
+	/// <summary>
+	/// 配置前の建物の画像. 大きさは建物のマスタから
+	/// </summary>
+	public GameObject SetImage(int buildingId, int level)
+	{
+		return SetImage(buildingId, level, false, false, BuildingImageView.GetBuildingWidthKind(buildingId) == BuildingImageView.BuildingWidthKind.Learge);
 	}
 
 	public void StopImplosionEffect()

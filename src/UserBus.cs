@@ -199,12 +199,12 @@ public class UserBus : ModelInterface<UserBus>, ModelInterface<UserBus, int>
 				return m_busStopIds;
 			}
 
-			// Keeps only Station nodes, in route order and with duplicates kept; the list is
+			// Keeps only Busstop nodes, in route order and with duplicates kept; the list is
 			// cached and is not rebuilt by SetRoutesInt.
 			m_busStopIds = new List<int>();
 			foreach (int id in routesInt)
 			{
-				if (RelayPointNode.GetCategory(id) == RelayPointNode.Category.Station)
+				if (RelayPointNode.GetCategory(id) == RelayPointNode.Category.Busstop)
 				{
 					m_busStopIds.Add(id);
 				}

@@ -54,33 +54,33 @@ public class Util : MonoBehaviour
 
     // 文字列 一覧
     [SerializeField]
-    private GameStringList m_gameStringList;
+    private GameStringList m_gameStringList = new GameStringList("GameStringList.tsv");
     private static GameStringList m_staticGameStringList = null;
 
     // チュートリアル操作 一覧
     [SerializeField]
-    private TutorialList m_tutorialList;
+    private TutorialList m_tutorialList = new TutorialList("TutorialList.tsv");
     private static TutorialList m_staticTutorialList = null;
 
     // チュートリアル文字列 一覧
     [SerializeField]
-    private TutorialStringList m_tutorialStringList;
-    private static TutorialStringList m_staticTutorialStringList = null;
+    private SecretaryStringList m_tutorialStringList = new SecretaryStringList("TutorialStringList.tsv");
+    private static SecretaryStringList m_staticTutorialStringList = null;
 
     // 秘書文字列 一覧
     [SerializeField]
-    private SecretaryStringList m_secretaryStringList;
+    private SecretaryStringList m_secretaryStringList = new SecretaryStringList("SecretaryStringList.tsv");
     private static SecretaryStringList m_staticSecretaryStringList = null;
 
     // 会話 一覧
     [SerializeField]
-    private CharaTalkList m_charaTalkList;
+    private CharaTalkList m_charaTalkList = new CharaTalkList("CharaTalkList.tsv");
     private static CharaTalkList m_staticCharaTalkList = null;
 
     // 会話文字列 一覧
     [SerializeField]
-    private CharaTalkStringList m_charaTalkStringList;
-    private static CharaTalkStringList m_staticCharaTalkStringList = null;
+    private GameStringList m_charaTalkStringList = new GameStringList("CharaTalkStringList.tsv");
+    private static GameStringList m_staticCharaTalkStringList = null;
     
     // チャット データ
     [SerializeField]
@@ -416,7 +416,7 @@ public class Util : MonoBehaviour
     }
 
     // チュートリアル文字列データのセットアップ
-    public static void SetupTutorialStringData(TutorialStringList list)
+    public static void SetupTutorialStringData(SecretaryStringList list)
     {
         m_staticTutorialStringList = list;
     }

@@ -99,7 +99,7 @@ public class WebViewManager : Singleton<WebViewManager>
 		m_SlideItem = webViewFrame.transform.GetComponent<SlideListItemBaseNonCollider>();
 		if ( m_SlideItem )
 		{
-			m_SlideItem.Init(null, m_SlideItem.transform.localPosition, 1, false, true);
+			m_SlideItem.Init(null, m_SlideItem.transform.localPosition, 1, false, true, 1f);
 			// The page is loaded only after the frame's slide-in finishes, so the native view does
 			// not appear ahead of its frame.
 			m_SlideItem.Show(true, () =>

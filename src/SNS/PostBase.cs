@@ -1,5 +1,4 @@
 using UnityEngine;
-using Util = Casino.Common.Util;
 
 namespace SNS
 {

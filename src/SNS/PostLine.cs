@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Util = Casino.Common.Util;
 
 namespace SNS
 {

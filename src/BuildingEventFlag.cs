@@ -1,0 +1,4 @@
+public enum BuildingEventFlag
+{
+	None = 0,
+}

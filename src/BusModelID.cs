@@ -1,0 +1,4 @@
+public enum BusModelID
+{
+	TEST = 0,
+}

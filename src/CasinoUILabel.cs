@@ -1,0 +1,6 @@
+/// <summary>
+/// The game's NGUI label.
+/// </summary>
+public class CasinoUILabel : UILabel
+{
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Model ids of the story characters.
+/// </summary>
+public class Define
+{
+	public enum Charact
+	{
+		LEADER_BBOTTI_N = 1,
+		UNCLE_HAG_N = 2,
+	}
+}

@@ -1,0 +1,9 @@
+public enum GameTabType
+{
+	Ranking,
+	Slot,
+	BlackJack,
+	Baccarat,
+	Poker,
+	Bingo,
+}

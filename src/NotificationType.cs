@@ -1,0 +1,4 @@
+public enum NotificationType
+{
+	NotificationAllCount = 0,
+}

@@ -1,0 +1,4 @@
+public enum ReactionCountKindType
+{
+	Medal = 1,
+}

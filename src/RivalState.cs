@@ -1,0 +1,4 @@
+public enum RivalState
+{
+	BEFORE = -1,
+}

@@ -1,0 +1,10 @@
+public class SlotDefine
+{
+	/// <summary>
+	/// Slot machines by their online game id.
+	/// </summary>
+	public enum GameType
+	{
+		S21 = 21,
+	}
+}

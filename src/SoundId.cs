@@ -1,0 +1,81 @@
+/// <summary>
+/// Sound effect ids handed to SoundManager.PlaySound. Ids with a number in their name use that number.
+/// </summary>
+public static class SoundId
+{
+    public const int SE001 = 1;
+    public const int SE004 = 4;
+    public const int SE019 = 19;
+    public const int SE061 = 61;
+    public const int SE069 = 69;
+    public const int SE073 = 73;
+    public const int SE082 = 82;
+    public const int SE083 = 83;
+    public const int SE084 = 84;
+    public const int SE087 = 87;
+    public const int SE091 = 91;
+    public const int SE098 = 98;
+    public const int SE351 = 351;
+    public const int SE517 = 517;
+    public const int SE521 = 521;
+    public const int SE600 = 600;
+    public const int SE1018 = 1018;
+    public const int SE_01_Put = 1;
+    public const int SE01_Shake = 301;
+    public const int SE03_02 = 302;
+    public const int SE03_10_SL_Show = 310;
+    public const int SE03_11_SL_RouletteStart = 311;
+    public const int SE03_12_SL_RouletteArange = 312;
+    public const int SE03_13_SL_SpinPush = 313;
+    public const int SE03_15_SL_Atari = 315;
+    public const int SE03_22_SL_Total = 322;
+    public const int SFX_IDX_073 = 73;
+    public const int ST_71 = 71;
+    public const int ST_74 = 74;
+    public const int SE_1002_IRO_OK_ON = 1002;
+    public const int SE_1067_BUS_STOP = 1067;
+    public const int SE_1068_BUS_DOOR_OPEN = 1068;
+    public const int SE_1070_BUS_GETOFF = 1070;
+    public const int SE_1081_CAS_DECORATION = 1081;
+
+    public const int ClickGame = 2001;
+    public const int CursorMove = 2002;
+    public const int DaifugoSound5 = 2003;
+    public const int SoundAuthority5_2 = 2004;
+    public const int SoundAuthority5_3 = 2005;
+    public const int SoundAuthority5_4 = 2006;
+    public const int SoundAuthority5_5 = 2007;
+    public const int SoundAuthority5_6 = 2008;
+    public const int SoundButton2 = 2009;
+    public const int SoundCharge = 2010;
+    public const int SoundChip2 = 2011;
+    public const int SoundDaifugoGB = 2012;
+    public const int SoundDaifugoHatu = 2013;
+    public const int SoundDaifugoKOGA = 2014;
+    public const int SoundDaifugoMIG = 2015;
+    public const int SoundDaifugoStamp = 2016;
+    public const int SoundDaifugoStamp2 = 2017;
+    public const int SoundDaifugoTIRIN2 = 2018;
+    public const int SoundDajyare = 2019;
+    public const int SoundMove = 2020;
+    public const int SoundPopup = 2021;
+    public const int SoundTekan = 2022;
+    public const int SoundkiriKakumei = 2023;
+    public const int VipRoomStartChange = 2024;
+    public const int ARROW = 2025;
+    public const int SE__Game__Casino_Chip_Move__Bet = 2026;
+    public const int SE__Game__Casino_Win__Bet = 2027;
+    public const int RankingBonus = 2028;
+    public const int GOLF_WIN = 2029;
+    public const int GET = 2030;
+    public const int HOME_UPDATE = 2031;
+    public const int GET_ON_STRE = 2032;
+    public const int PAGE = 2033;
+    public const int SE_ONL_TIMER = 2034;
+    public const int SE_ONL_TIME_UP = 2035;
+    public const int AvatarSelectChange = 2036;
+    public const int OK = 2037;
+    public const int system_button = 2038;
+    public const int ENTER_AUDIENCE = 2039;
+    public const int PanelClose = 2040;
+}

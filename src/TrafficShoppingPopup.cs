@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 乗り物のショッピングポップアップ
+/// </summary>
+public class TrafficShoppingPopup : PopupAbstract
+{
+}

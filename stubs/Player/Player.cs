@@ -1,0 +1,224 @@
+// Stand-in for the Unity engine's player: starts the game-server stand-in, registers the prefabs, loads the boot scene and runs its frames.
+//
+// dotnet run --project stubs/Player [frames] [controller]
+//   frames      frames to run at 30 a second; 0 or none: until the first screen after Setup is shown
+//               (with a controller: until the screens it leads to have settled)
+//   controller  a ControllerName to switch to once the game is up, as a tap on its button would
+//               (Register: a new account, then on into the resort)
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using CasinoServer;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Player
+{
+	public const float FRAME_TIME = 1f / 30f;
+
+	// The friend kept in the server stand-in's state, whose resort Other and OtherResort open
+	public const int FRIEND_USER_ID = 1;
+
+	// Without a frame count a run stops here, two minutes in, if the screen it waits for never shows
+	private const int MAX_FRAMES = 3600;
+
+	// A screen counts as shown once it has been up this long without a switch (3 seconds)
+	public const int SETTLED_FRAMES = 90;
+
+	// ControllerNames whose prefab carries a controller class of another name
+	private static readonly Dictionary<ControllerName, string> CONTROLLERS = new Dictionary<ControllerName, string>
+	{
+		{ ControllerName.Home, "ResortController" },
+		{ ControllerName.Other, "OtherResortController" },
+		{ ControllerName.OnlineDrawPoker, "OnlinePokerController" },
+	};
+
+	private static readonly Assembly s_game = typeof(CasinoApp).Assembly;
+
+	private static readonly Stopwatch s_clock = Stopwatch.StartNew();
+
+	private static long s_nextFrameTicks;
+
+	/// <summary>
+	/// Starts the server stand-in on a free local port and points the engine at it.
+	/// </summary>
+	public static GameServer StartServer()
+	{
+		GameServer server = new GameServer(GameServer.FreePort());
+		Environment.SetEnvironmentVariable("CASINO_SERVER", server.url);
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DATA_PATH")))
+		{
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "casino-player-" + Guid.NewGuid().ToString("N")));
+		}
+		return server;
+	}
+
+	/// <summary>
+	/// Registers every controller prefab and the other prefabs the code loads; returns the
+	/// ControllerNames no class serves.
+	/// </summary>
+	public static List<ControllerName> RegisterPrefabs()
+	{
+		List<ControllerName> missing = new List<ControllerName>();
+		foreach (ControllerName name in Enum.GetValues(typeof(ControllerName)))
+		{
+			string className;
+			if (!CONTROLLERS.TryGetValue(name, out className))
+			{
+				className = name + "Controller";
+			}
+			Type type = s_game.GetType(className);
+			if (type != null && typeof(ControllerAbstruct).IsAssignableFrom(type))
+			{
+				Resources.RegisterPrefab("prefabs/Controllers/" + name, type);
+			}
+			else
+			{
+				missing.Add(name);
+			}
+		}
+		foreach (KeyValuePair<string, string> prefab in PREFABS)
+		{
+			Type type = prefab.Value == "" ? typeof(Transform) : s_game.GetType(prefab.Value) ?? typeof(Object).Assembly.GetType("UnityEngine." + prefab.Value);
+			if (type != null)
+			{
+				Resources.RegisterPrefab(prefab.Key, type);
+			}
+		}
+		return missing;
+	}
+
+	/// <summary>
+	/// The boot scene: one object for each manager the code reaches through Singleton&lt;T&gt;.I
+	/// and no prefab brings. All are in place before any wakes, as when a scene loads.
+	/// </summary>
+	public static GameObject LoadBootScene()
+	{
+		HashSet<string> prefabTypes = new HashSet<string>(PREFABS.Values);
+		GameObject scene = new GameObject("BootScene");
+		scene.SetActive(false);
+		foreach (Type type in s_game.GetTypes())
+		{
+			if (type.IsAbstract || type.IsGenericType || prefabTypes.Contains(type.Name) || !IsSingleton(type))
+			{
+				continue;
+			}
+			Resources.RegisterPrefab("BootScene/" + type.Name, type);
+			GameObject manager = (GameObject)Object.Instantiate(Resources.Load("BootScene/" + type.Name), scene.transform);
+			manager.name = type.Name;
+			if (type == typeof(CasinoApp))
+			{
+				// The scene's settings: the production server, and the tutorial skipped (its
+				// screens' panels and buttons are scene art that the prefabs built here lack)
+				CasinoApp app = manager.GetComponent<CasinoApp>();
+				typeof(CasinoApp).GetField("m_env", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(app, CasinoApp.Env.Production);
+				app.skipTutorial = true;
+			}
+		}
+		scene.SetActive(true);
+		return scene;
+	}
+
+	private static bool IsSingleton(Type type)
+	{
+		for (Type t = type.BaseType; t != null; t = t.BaseType)
+		{
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// One frame, held to 30 a second so the game's timers and the network keep their pace.
+	/// </summary>
+	public static void Step()
+	{
+		long wait = s_nextFrameTicks - s_clock.ElapsedTicks;
+		if (wait > 0)
+		{
+			Thread.Sleep(TimeSpan.FromTicks(wait * TimeSpan.TicksPerSecond / Stopwatch.Frequency));
+		}
+		s_nextFrameTicks = s_clock.ElapsedTicks + (long)(FRAME_TIME * Stopwatch.Frequency);
+		Engine.Step(FRAME_TIME);
+	}
+
+	/// <summary>
+	/// The first screen after Setup is shown and ready for taps.
+	/// </summary>
+	public static bool IsUp()
+	{
+		CasinoApp app = CasinoApp.I;
+		return app.currentControllerName != ControllerName.Setup && app.currentController != null && app.currentController.ready;
+	}
+
+	/// <summary>
+	/// What a tap on the controller's button hands over: a user id for a friend's resort.
+	/// </summary>
+	public static object ParamFor(ControllerName name)
+	{
+		if (name == ControllerName.Other || name == ControllerName.OtherResort)
+		{
+			return FRIEND_USER_ID;
+		}
+		return null;
+	}
+
+	public static int Main(string[] args)
+	{
+		int frames = args.Length > 0 ? int.Parse(args[0]) : 0;
+		ControllerName? target = null;
+		if (args.Length > 1)
+		{
+			target = (ControllerName)Enum.Parse(typeof(ControllerName), args[1], true);
+		}
+
+		using (GameServer server = StartServer())
+		{
+			Console.WriteLine("[player] game server stand-in at " + server.url);
+			foreach (ControllerName name in RegisterPrefabs())
+			{
+				Console.WriteLine("[player] no controller class serves ControllerName." + name);
+			}
+			LoadBootScene();
+
+			ControllerAbstruct shown = null;
+			int shownFrame = 0;
+			bool switched = false;
+			for (int frame = 1; frame <= (frames > 0 ? frames : MAX_FRAMES); frame++)
+			{
+				Step();
+				CasinoApp app = CasinoApp.I;
+				if (app.currentController != shown)
+				{
+					shown = app.currentController;
+					shownFrame = frame;
+					Console.WriteLine("[player] frame " + frame + ": controller " + app.currentControllerName + (shown != null ? " (" + shown.GetType().Name + ")" : ""));
+				}
+				if (!IsUp())
+				{
+					continue;
+				}
+				if (target != null && !switched)
+				{
+					switched = true;
+					Console.WriteLine("[player] frame " + frame + ": switching to " + target.Value);
+					app.SwitchController(target.Value, ParamFor(target.Value));
+					continue;
+				}
+				if (frames <= 0 && (target == null || switched) && frame - shownFrame >= SETTLED_FRAMES)
+				{
+					Console.WriteLine("[player] frame " + frame + ": " + app.currentControllerName + " is shown");
+					break;
+				}
+			}
+			Console.WriteLine("[player] requests the server stand-in answered: " + string.Join(", ", server.requests));
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,137 @@
+// Stand-in for NGUI's input side (UIInput, UIPopupList, UICamera, EventDelegate, NGUITools, TweenAlpha): values, callbacks and the events the Player injects.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class EventDelegate
+{
+	MonoBehaviour m_target;
+	string m_methodName;
+
+	public EventDelegate(MonoBehaviour target, string methodName)
+	{
+		m_target = target;
+		m_methodName = methodName;
+	}
+
+	public static void Execute(List<EventDelegate> list)
+	{
+		foreach (EventDelegate del in list.ToArray())
+		{
+			if (del.m_target != null) del.m_target.SendMessage(del.m_methodName, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}
+
+public class UIInput : MonoBehaviour
+{
+	public static UIInput current;
+
+	public string defaultText = "";
+	public GameObject selectOnTab;
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	string m_value = "";
+
+	public string value
+	{
+		get { return m_value; }
+		set
+		{
+			if (m_value == (value ?? "")) return;
+			m_value = value ?? "";
+			Run(onChange);
+		}
+	}
+
+	public void Submit()
+	{
+		Run(onSubmit);
+	}
+
+	void Run(List<EventDelegate> list)
+	{
+		UIInput previous = current;
+		current = this;
+		EventDelegate.Execute(list);
+		current = previous;
+	}
+}
+
+public class UIPopupList : MonoBehaviour
+{
+	public List<string> items = new List<string>();
+	public string value;
+}
+
+public class UICamera : MonoBehaviour
+{
+	public static List<UICamera> list = new List<UICamera>();
+
+	void OnEnable()
+	{
+		list.Add(this);
+	}
+
+	void OnDisable()
+	{
+		list.Remove(this);
+	}
+
+	public static int CompareFunc(UICamera a, UICamera b)
+	{
+		return a.GetComponent<Camera>().depth.CompareTo(b.GetComponent<Camera>().depth);
+	}
+
+	// NGUI's way of delivering an event (OnClick, OnPress, OnDrag, ...) to the object hit; the Player calls it to inject input.
+	public static void Notify(GameObject go, string funcName, object obj)
+	{
+		if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+	}
+}
+
+public static class NGUITools
+{
+	public static T FindInParents<T>(Transform trans) where T : Component
+	{
+		for (; trans != null; trans = trans.parent)
+		{
+			T comp = trans.GetComponent<T>();
+			if (comp != null) return comp;
+		}
+		return null;
+	}
+}
+
+public class TweenAlpha : MonoBehaviour
+{
+	float m_from;
+	float m_to;
+	float m_duration;
+	float m_time;
+
+	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha tween = go.GetComponent<TweenAlpha>() ?? go.AddComponent<TweenAlpha>();
+		UIRect rect = go.GetComponent<UIRect>();
+		tween.m_from = rect != null ? rect.alpha : 1f;
+		tween.m_to = alpha;
+		tween.m_duration = duration;
+		tween.m_time = 0f;
+		tween.enabled = true;
+		if (duration <= 0f) tween.Apply(1f);
+		return tween;
+	}
+
+	void Update()
+	{
+		m_time += Time.deltaTime;
+		Apply(m_duration > 0f ? Mathf.Clamp01(m_time / m_duration) : 1f);
+	}
+
+	void Apply(float factor)
+	{
+		UIRect rect = GetComponent<UIRect>();
+		if (rect != null) rect.alpha = Mathf.Lerp(m_from, m_to, factor);
+		if (factor >= 1f) enabled = false;
+	}
+}

@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The casino floor is laid out from its background model: tappable machines, cashier and exit,
+/// the seats and walking nodes of the guests; the server's casino data picks the tables and what
+/// each machine's icon offers.
+/// </summary>
+[Collection("TableScene")]
+public class CasinoFloorTests
+{
+	static Transform Node(string name, Transform parent, Vector3 position = default(Vector3))
+	{
+		var node = new GameObject(name).transform;
+		node.parent = parent;
+		node.localPosition = position;
+		return node;
+	}
+
+	static GameObject FloorModel()
+	{
+		Transform bg = new GameObject("CasinoBgPrefab").transform;
+		Transform bg00 = Node("BG_v00", bg);
+		Node("hansha", bg00);
+		Node("ba_GP2", bg00);
+		Node("fugo_GP01", bg00);
+		Node("bakara_01", bg);
+		Node("ru_01", bg);
+		Transform seats = Node("SittingPos", bg);
+		Node("ru1", seats);
+		Node("ru2", seats);
+		Node("ba1", seats);
+		Transform walking = Node("WalkingNode", bg);
+		Node("node1", walking);
+		Node("node2", walking);
+		Node("ru1", Node("DealerPos", bg));
+		Node("PlayerStartPos", bg, new Vector3(3f, 0f, -2f));
+		return bg.gameObject;
+	}
+
+	[Fact]
+	public void FloorIsLaidOutFromTheModelAndTheServerData()
+	{
+		ServerDataManager data = Singleton<ServerDataManager>.I ?? new GameObject("ServerDataManager").AddComponent<ServerDataManager>();
+		if (Singleton<TutorialManager>.I == null) new GameObject("TutorialManager").AddComponent<TutorialManager>();
+		data.ParseOnlineGameMenu(new Dictionary<string, object> { { "onlineGames", new Dictionary<string, object> { { "menu", new List<object> {
+			new Dictionary<string, object> { { "id", 40L }, { "type", (long)OnlineGame.Type.Baccarat } },
+		} } } } });
+		data.ParseCasinoReward(new Dictionary<string, object> { { "casinoRewards", new List<object> {
+			new Dictionary<string, object> { { "id", 90101L }, { "game", (long)OnlineGame.Type.Baccarat }, { "type", (long)Reward.Type.PlaneFerry }, { "itemId", 99999L }, { "reqPlayCount", 10L }, { "playCount", 4L }, { "nextOpen", true } },
+		} } });
+		TableScene.LoadBundle(AssetBundleLabel.CasinoModels__Bg.ToString(), FloorModel(), new GameObject("CasinoLightPrefab"));
+		Resources.RegisterPrefab("Prefabs/View/Casino/CasinoMachineIconView", typeof(CasinoMachineIconViewV2));
+		Camera camera = new GameObject("Camera").AddComponent<Camera>();
+
+		CasinoBgView floor = TableScene.Create<CasinoBgView>("Prefabs/View/Casino/CasinoBgView");
+		floor.Init(camera, camera, camera);
+
+		// Each machine, the cashier and the exit answer a tap with their own button.
+		var buttons = new List<string>();
+		foreach (Button button in floor.GetComponentsInChildren<Button>(true))
+		{
+			buttons.Add(button.btnName);
+		}
+		Assert.Contains("BtnMachineBakara", buttons);
+		Assert.Contains("BtnMachineRoulette", buttons);
+		Assert.Contains("Btn3DObjectCach", buttons);
+		Assert.Contains("Btn3DObjectResort", buttons);
+		// Guests sit at their game's seats and walk between the nodes; the player starts at its mark.
+		Assert.Equal(new List<string> { "ru1", "ru2" }, floor.GetcasinoMachinePlayerNode(OnlineGame.Type.Roulette).ConvertAll(x => x.name));
+		Assert.Equal(2, floor.GetcasinoMachinePlayerNode(OnlineGame.Type.None).Count);
+		Assert.Equal("DealerPos", floor.dealerPoses[0].parent.name);
+		Assert.Equal(new Vector3(3f, 0f, -2f), floor.GetPlayerStartPos());
+
+		// The server's daifugo flag puts its table in place of the baccarat one.
+		floor.DaifugoEnable(true);
+		Assert.True(floor.m_daifugoTableObject.activeSelf);
+		Assert.False(floor.m_baccaratTableObject.activeSelf);
+
+		// Walking up to the baccarat machine shows the listed game's icon with the plays left to
+		// open its reward; the roulette, which the server does not list, shows none.
+		Casino3DObjectView baccarat = floor.casino3dObjectViews.Find(x => x.transform.parent.name == "bakara_01");
+		Casino3DObjectView roulette = floor.casino3dObjectViews.Find(x => x.transform.parent.name == "ru_01");
+		baccarat.SetIconActive(true);
+		roulette.SetIconActive(true);
+		TableScene.Run(0.1f);
+		Assert.True(baccarat.IsIconActive());
+		Assert.Equal("BtnMachineBakara", baccarat.GetBtnName());
+		Assert.Contains(camera.GetComponentsInChildren<CasinoUILabel>(true), x => x.text == "6");
+		Assert.False(roulette.IsIconActive());
+	}
+}

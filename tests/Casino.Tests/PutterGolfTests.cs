@@ -1,0 +1,78 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using ResultType = OnlinePutterGolfController.ResultType;
+
+/// <summary>
+/// The putter golf score board fills each player's row with the results the server sends.
+/// </summary>
+[Collection("TableScene")]
+public class PutterGolfTests
+{
+	static PutterGolfPlayer CreatePlayer(int number)
+	{
+		var player = TableScene.Create<PutterGolfPlayer>();
+		var otherPlayer = TableScene.Field<NGUIOtherPlayer>(player, "m_otherPlayer");
+		TableScene.SetField(otherPlayer, "m_OnlinePlayer", new OnlinePlayer(number, "Player" + number, 0, 1, number, "G"));
+		return player;
+	}
+
+	/// <summary>A board with an upper and an under row, and the players seated in them.</summary>
+	static PutterGolfScoreBoard CreateBoard(out List<object> rows)
+	{
+		var board = TableScene.Create<PutterGolfScoreBoard>();
+		var rowList = TableScene.Field<IList>(board, "m_rowDataList");
+		rows = new List<object>();
+		for (int i = 0; i < 2; i++)
+		{
+			object row = Activator.CreateInstance(rowList.GetType().GetGenericArguments()[0], true);
+			TableScene.SetField(row, "resultsGrid", new GameObject("Results" + i).AddComponent<UIGrid>());
+			rowList.Add(row);
+			rows.Add(row);
+		}
+		var players = TableScene.Field<Dictionary<int, PutterGolfPlayer>>(board, "m_playersMap");
+		players.Add(0, CreatePlayer(1));
+		players.Add(1, CreatePlayer(2));
+		return board;
+	}
+
+	static int Score(object row) { return TableScene.Field<int>(row, "score"); }
+
+	static int ResultCount(object row) { return TableScene.Field<UIGrid>(row, "resultsGrid").transform.childCount; }
+
+	[Fact]
+	public void ResultsFillTheRowOfTheirPlayer()
+	{
+		List<object> rows;
+		var board = CreateBoard(out rows);
+		board.SetGameCount(1);
+
+		board.SetResult(1, ResultType.Point, 30);
+		board.SetResult(2, ResultType.Cupin, 0);
+		// A number seated in no row is left out.
+		board.SetResult(9, ResultType.Point, 10);
+
+		Assert.Equal(30, Score(rows[0]));
+		Assert.Equal(1, ResultCount(rows[0]));
+		// A cup-in counts above any score.
+		Assert.Equal(1000, Score(rows[1]));
+		Assert.Equal(1, ResultCount(rows[1]));
+	}
+
+	[Fact]
+	public void InAThreeGameMatchTheUnderRowIsClosedWhenTheUpperCannotCatchUp()
+	{
+		List<object> rows;
+		var board = CreateBoard(out rows);
+		board.SetGameCount(3);
+
+		board.SetResult(2, ResultType.Cupin, 0);
+		board.SetResult(1, ResultType.Point, 50);
+
+		// The under row gets one more result, the closing mark, besides its cup-in.
+		Assert.Equal(2, ResultCount(rows[1]));
+		Assert.Equal(1000, Score(rows[1]));
+	}
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+using CellType = ReversiBoardController.CellType;
+
+/// <summary>
+/// The reversi screen puts the stone a message names and turns the stones it lists.
+/// </summary>
+[Collection("TableScene")]
+public class ReversiTests
+{
+	const int E = (int)CellType.Blank;
+	const int B = (int)CellType.Black;
+	const int W = (int)CellType.White;
+
+	static ReversiBoardController CreateBoard()
+	{
+		TableScene.LoadBundle(AssetBundleLabel.Sprites__OnlineReversiV41.ToString(), TableScene.Asset<Sprite>("board_sell"));
+		var board = TableScene.Create<ReversiBoardController>();
+		foreach (int effectType in new[] { 1, 2, 10, 11, 20 })
+		{
+			TableScene.AddEffectPrefab(board, "m_effectPrefabs", effectType);
+		}
+		board.Init();
+		board.CreateBoard(new[] {
+			new[] { E, E, E, E },
+			new[] { E, W, B, E },
+			new[] { E, B, W, E },
+			new[] { E, E, E, E },
+		});
+		return board;
+	}
+
+	[Fact]
+	public void StoneIsPutAndTheNamedStonesAreTurned()
+	{
+		var board = CreateBoard();
+
+		board.Put(CellType.Black, 1, 0);
+		board.ReverseStone(CellType.Black, new[] { new[] { 1, 1 } });
+		TableScene.Run(1f);
+
+		Assert.Equal(CellType.Black, board.GetTargetCell(1, 0).CellType);
+		Assert.Equal(CellType.Black, board.GetTargetCell(1, 1).CellType);
+		Assert.NotNull(board.GetTargetCell(1, 1).Stone);
+		Assert.Equal(CellType.White, board.GetTargetCell(2, 2).CellType);
+	}
+
+	[Fact]
+	public void OnlyTheListedBlanksTakeAStone()
+	{
+		var board = CreateBoard();
+		board.SetPutableBlanks(new[] { new[] { 1, 0 }, new[] { 1, 1 } });
+
+		Assert.True(board.Put(board.GetTargetCell(1, 0), CellType.Black));
+		// A blank the server did not list, and a listed cell that holds a stone, are refused.
+		Assert.False(board.Put(board.GetTargetCell(3, 3), CellType.Black));
+		Assert.False(board.Put(board.GetTargetCell(1, 1), CellType.Black));
+
+		board.ClearPutableBlanks();
+		Assert.False(board.Put(board.GetTargetCell(1, 0), CellType.Black));
+	}
+}

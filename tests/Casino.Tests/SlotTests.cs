@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>
+/// The slot screens hand each spin response to SlotResult and play what it reads.
+/// </summary>
+public class SlotTests
+{
+	static Dictionary<string, object> WinLine(long line, long count, long symbol)
+	{
+		return new Dictionary<string, object> { { "line", line }, { "cnt", count }, { "symbol", symbol } };
+	}
+
+	[Fact]
+	public void SpinResponseGivesWinLinesBonusAndStops()
+	{
+		var response = new Dictionary<string, object> {
+			{ "winChip", 300L },
+			{ "winLines", new List<object> { WinLine(2, 3, 5), WinLine(0, 3, 4) } },
+			{ "bonus", 1L },
+			{ "bonusCount", 10L },
+			{ "stop", new List<object> { 4L, 0L, 17L } },
+			{ "bets", 100L },
+			{ "chips", 5200L },
+			{ "preNotice", 2L },
+		};
+
+		var result = new SlotResult(response);
+
+		Assert.True(result.IsWin());
+		Assert.Equal(300L, result.winChip);
+		Assert.Equal(new[] { 2, 0 }, result.slotWinLines.ConvertAll(x => x.lineIndex));
+		Assert.Equal(5, result.slotWinLines[0].symbolId);
+		Assert.Equal(SlotResult.BonusType.BigBonus, result.Bonus);
+		Assert.True(result.IsBonusGame());
+		Assert.Equal(new List<int> { 4, 0, 17 }, result.StopIndexs);
+		Assert.Equal(100L, result.bets);
+		Assert.Equal(5200L, result.chips);
+		Assert.Equal(2, result.PreNoticeInt);
+		Assert.False(result.IsRegular());
+	}
+
+	[Fact]
+	public void EmptyOrMissingFieldsReadAsNoWin()
+	{
+		foreach (var response in new[] { null, new Dictionary<string, object>() })
+		{
+			var result = new SlotResult(response);
+			Assert.False(result.IsWin());
+			Assert.False(result.IsBonusGame());
+			Assert.False(result.IsRegular());
+			Assert.Empty(result.StopIndexs);
+			// The default jackpots stand until a response brings its own.
+			Assert.Equal(3, result.JackpotList.Count);
+		}
+
+		var line = new SlotResult(new Dictionary<string, object> { { "winLines", new List<object> { new Dictionary<string, object>() } } }).slotWinLines[0];
+		Assert.Equal(0, line.lineIndex);
+		Assert.Equal(0, line.winCount);
+	}
+
+	[Fact]
+	public void RouletteOrRushMakesTheResultRegular()
+	{
+		var roulette = new SlotResult(new Dictionary<string, object> {
+			{ "roulette", new List<object> { 50L, 30L } },
+			{ "board", new List<object> { new List<object> { 10L, 50L, 100L } } },
+		});
+		Assert.True(roulette.IsRegular());
+		Assert.Equal(new List<long> { 50, 30 }, roulette.RouletteResults);
+		Assert.Equal(new List<long> { 10, 50, 100 }, roulette.RouletteBoards[0]);
+
+		var rush = new SlotResult(new Dictionary<string, object> { { "bonus", 6L }, { "rush", new Dictionary<string, object> { { "1", 200L } } } });
+		Assert.Equal(SlotResult.BonusType.Rush, rush.Bonus);
+		Assert.True(rush.IsRegular());
+
+		// The empty result a slot puts in place when its regular view closes lets the spin end.
+		Assert.False(new SlotResult(0, 0).IsRegular());
+	}
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The managers the table views reach through Singleton&lt;T&gt;.I, and views built from their
+/// classes the way the Player builds the game's prefabs.
+/// </summary>
+static class TableScene
+{
+	static GameObject s_managers;
+
+	static void Load()
+	{
+		if (s_managers != null)
+		{
+			return;
+		}
+		s_managers = new GameObject("TableManagers");
+		if (!Singleton<AssetBundleManifestManager>.HasInstance()) s_managers.AddComponent<AssetBundleManifestManager>();
+		if (!Singleton<AssetBundleManager>.HasInstance()) s_managers.AddComponent<AssetBundleManager>();
+		if (!Singleton<SoundManager>.HasInstance()) s_managers.AddComponent<SoundManager>();
+	}
+
+	/// <summary>A view instantiated from the prefab registered at path for its class.</summary>
+	public static T Create<T>(string path = null) where T : Component
+	{
+		Load();
+		path = path ?? "tests/" + typeof(T).Name;
+		Resources.RegisterPrefab(path, typeof(T));
+		return Object.Instantiate(Resources.Load<T>(path));
+	}
+
+	/// <summary>
+	/// Puts assets in the asset bundle cache under label, as if the bundle had been downloaded.
+	/// </summary>
+	public static void LoadBundle(string label, params Object[] assets)
+	{
+		Load();
+		var manager = Singleton<AssetBundleManager>.I;
+		Type refType = typeof(AssetBundleManager).GetNestedType("ResourceRef", BindingFlags.NonPublic);
+		object resourceRef = Activator.CreateInstance(refType, label, 0);
+		refType.GetMethod("Add", new[] { typeof(Object[]) }).Invoke(resourceRef, new object[] { assets });
+		((IDictionary)Field<object>(manager, "m_dictResourceRefs"))[label] = resourceRef;
+	}
+
+	/// <summary>A blank asset of its type, named as the game asks for it.</summary>
+	public static T Asset<T>(string name) where T : Object
+	{
+		return Resources.Load<T>("tests/assets/" + name);
+	}
+
+	/// <summary>
+	/// Adds an effect prefab of the given type to a view's list of GameObjectPrefab entries.
+	/// </summary>
+	public static void AddEffectPrefab(object view, string listName, int type)
+	{
+		IList prefabs = Field<IList>(view, listName);
+		Type prefabType = prefabs.GetType().GetGenericArguments()[0];
+		object prefab = Activator.CreateInstance(prefabType, true);
+		FieldInfo typeField = FieldInfo(prefab, "m_type");
+		typeField.SetValue(prefab, Enum.ToObject(typeField.FieldType, type));
+		SetField(prefab, "m_prefab", new GameObject("Effect" + type));
+		prefabs.Add(prefab);
+	}
+
+	/// <summary>Runs the frames of the given number of seconds.</summary>
+	public static void Run(float seconds)
+	{
+		for (float time = 0f; time < seconds; time += 1f / 30f)
+		{
+			Engine.Step(1f / 30f);
+		}
+	}
+
+	/// <summary>A serialized field the view keeps to itself.</summary>
+	public static T Field<T>(object obj, string name)
+	{
+		return (T)FieldInfo(obj, name).GetValue(obj);
+	}
+
+	/// <summary>Sets a serialized field, as a prefab of the game would hold it.</summary>
+	public static void SetField(object obj, string name, object value)
+	{
+		FieldInfo(obj, name).SetValue(obj, value);
+	}
+
+	static FieldInfo FieldInfo(object obj, string name)
+	{
+		for (Type type = obj.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (field != null)
+			{
+				return field;
+			}
+		}
+		throw new MissingFieldException(obj.GetType().Name, name);
+	}
+}
