@@ -44,6 +44,7 @@ public class CasinoFloorTests
 	{
 		ServerDataManager data = Singleton<ServerDataManager>.I ?? new GameObject("ServerDataManager").AddComponent<ServerDataManager>();
 		if (Singleton<TutorialManager>.I == null) new GameObject("TutorialManager").AddComponent<TutorialManager>();
+		if (Singleton<ResourceManager>.I == null) new GameObject("ResourceManager").AddComponent<ResourceManager>();
 		data.ParseOnlineGameMenu(new Dictionary<string, object> { { "onlineGames", new Dictionary<string, object> { { "menu", new List<object> {
 			new Dictionary<string, object> { { "id", 40L }, { "type", (long)OnlineGame.Type.Baccarat } },
 		} } } } });
@@ -52,6 +53,8 @@ public class CasinoFloorTests
 		} } });
 		TableScene.LoadBundle(AssetBundleLabel.CasinoModels__Bg.ToString(), FloorModel(), new GameObject("CasinoLightPrefab"));
 		Resources.RegisterPrefab("Prefabs/View/Casino/CasinoMachineIconView", typeof(CasinoMachineIconViewV2));
+		Resources.RegisterPrefab("Prefabs/Casino/ExchangeChipIcon", typeof(Transform));
+		Resources.RegisterPrefab("Prefabs/Casino/ResortIcon", typeof(Transform));
 		Camera camera = new GameObject("Camera").AddComponent<Camera>();
 
 		CasinoBgView floor = TableScene.Create<CasinoBgView>("Prefabs/View/Casino/CasinoBgView");

@@ -15,7 +15,7 @@ public class PutterGolfTests
 	{
 		var player = TableScene.Create<PutterGolfPlayer>();
 		var otherPlayer = TableScene.Field<NGUIOtherPlayer>(player, "m_otherPlayer");
-		TableScene.SetField(otherPlayer, "m_OnlinePlayer", new OnlinePlayer(number, "Player" + number, 0, 1, number, "G"));
+		TableScene.SetField(otherPlayer, "m_OnlinePlayer", new OnlinePlayer(new Dictionary<string, object> { { "num", (long)number }, { "nm", "Player" + number } }));
 		return player;
 	}
 

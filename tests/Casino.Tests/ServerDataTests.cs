@@ -24,15 +24,24 @@ public class ServerDataTests
 		return new List<object>(items);
 	}
 
-	static ServerDataManager Data()
-	{
-		return ServerDataManager.I ?? new GameObject("ServerDataManager").AddComponent<ServerDataManager>();
-	}
-
 	[Fact]
 	public void ParseAllGivesTheModelTheScreensRead()
 	{
-		ServerDataManager data = Data();
+		// The game's own manager when a scene holds one, else one made for the test and dropped after.
+		bool made = ServerDataManager.I == null;
+		ServerDataManager data = made ? new GameObject("ServerDataManager").AddComponent<ServerDataManager>() : ServerDataManager.I;
+		try
+		{
+			ParseAllAndLookUp(data);
+		}
+		finally
+		{
+			if (made) { ServerDataManager.Destroy(); }
+		}
+	}
+
+	static void ParseAllAndLookUp(ServerDataManager data)
+	{
 		data.ParseAll(Dic(
 			"my", Dic("id", 9001L, "name", "Tester", "level", 12L, "money", 5000L, "chip", 300L, "exChip", 1000L, "rank1", "F3"),
 			"planeFerries", List(

@@ -12,6 +12,7 @@ static class TableScene
 {
 	static GameObject s_managers;
 
+	/// <summary>The managers, each built from its class as the boot scene builds them.</summary>
 	static void Load()
 	{
 		if (s_managers != null)
@@ -19,9 +20,13 @@ static class TableScene
 			return;
 		}
 		s_managers = new GameObject("TableManagers");
-		if (!Singleton<AssetBundleManifestManager>.HasInstance()) s_managers.AddComponent<AssetBundleManifestManager>();
-		if (!Singleton<AssetBundleManager>.HasInstance()) s_managers.AddComponent<AssetBundleManager>();
-		if (!Singleton<SoundManager>.HasInstance()) s_managers.AddComponent<SoundManager>();
+		foreach (Type type in new[] { typeof(AssetBundleManifestManager), typeof(AssetBundleManager), typeof(ResourceManager), typeof(LocalDataManager), typeof(SoundManager) })
+		{
+			Resources.RegisterPrefab("tests/managers/" + type.Name, type);
+			Object.Instantiate(Resources.Load("tests/managers/" + type.Name), s_managers.transform);
+		}
+		// The sound manager plays through the helper under it, which holds its audio sources.
+		Create<SoundHelper>().transform.parent = Singleton<SoundManager>.I.transform;
 	}
 
 	/// <summary>A view instantiated from the prefab registered at path for its class.</summary>
