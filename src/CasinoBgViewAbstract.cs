@@ -35,19 +35,19 @@ public class CasinoBgViewAbstract : MonoBehaviour
 	/// <summary>
 	/// Name prefixes of the seat nodes under "SittingPos", and the game each seat belongs to.
 	/// </summary>
-	private static readonly string[][] s_sittingPrefixes = new string[][] {
-		new string[] { "ru", "Roulette" },
-		new string[] { "po", "DrawPoker" },
-		new string[] { "sl", "Slot" },
-		new string[] { "jk", "Slot" },
-		new string[] { "ba", "Baccarat" },
-		new string[] { "rev", "Reversi" },
-		new string[] { "golf", "PutterGolf" },
-		new string[] { "bj", "Blackjack" },
-		new string[] { "te", "TexasHoldEm" },
-		new string[] { "five", "FiveReels" },
-		new string[] { "fugo", "Daifugo" },
-		new string[] { "sicbo", "SicBo" },
+	private static readonly KeyValuePair<string, OnlineGame.Type>[] s_sittingPrefixes = new KeyValuePair<string, OnlineGame.Type>[] {
+		new KeyValuePair<string, OnlineGame.Type>("ru", OnlineGame.Type.Roulette),
+		new KeyValuePair<string, OnlineGame.Type>("po", OnlineGame.Type.DrawPoker),
+		new KeyValuePair<string, OnlineGame.Type>("sl", OnlineGame.Type.Slot),
+		new KeyValuePair<string, OnlineGame.Type>("jk", OnlineGame.Type.Slot),
+		new KeyValuePair<string, OnlineGame.Type>("ba", OnlineGame.Type.Baccarat),
+		new KeyValuePair<string, OnlineGame.Type>("rev", OnlineGame.Type.Reversi),
+		new KeyValuePair<string, OnlineGame.Type>("golf", OnlineGame.Type.PutterGolf),
+		new KeyValuePair<string, OnlineGame.Type>("bj", OnlineGame.Type.Blackjack),
+		new KeyValuePair<string, OnlineGame.Type>("te", OnlineGame.Type.TexasHoldEm),
+		new KeyValuePair<string, OnlineGame.Type>("five", OnlineGame.Type.FiveReels),
+		new KeyValuePair<string, OnlineGame.Type>("fugo", OnlineGame.Type.Daifugo),
+		new KeyValuePair<string, OnlineGame.Type>("sicbo", OnlineGame.Type.SicBo),
 	};
 
 	[SerializeField]
@@ -280,12 +280,11 @@ public class CasinoBgViewAbstract : MonoBehaviour
 			}
 			foreach (Transform seat in root.GetChildren(true))
 			{
-				foreach (string[] prefix in s_sittingPrefixes)
+				foreach (var prefix in s_sittingPrefixes)
 				{
-					if (seat.name.StartsWith(prefix[0], System.StringComparison.OrdinalIgnoreCase))
+					if (seat.name.StartsWith(prefix.Key, System.StringComparison.OrdinalIgnoreCase))
 					{
-						var type = (OnlineGame.Type)System.Enum.Parse(typeof(OnlineGame.Type), prefix[1]);
-						GetcasinoMachinePlayerNode(type).Add(seat);
+						GetcasinoMachinePlayerNode(prefix.Value).Add(seat);
 						break;
 					}
 				}

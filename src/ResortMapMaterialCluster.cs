@@ -1,6 +1,3 @@
-using UnityEngine;
-using System.Collections.Generic;
-
 /// <summary>
 /// ルートマップのアイコンが共有するマテリアル
 /// </summary>

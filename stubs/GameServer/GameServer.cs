@@ -16,7 +16,7 @@ using System.Web;
 
 namespace CasinoServer
 {
-	public class GameServer : IDisposable
+	public partial class GameServer : IDisposable
 	{
 		// Signing half of the key pair whose public half Cipher holds
 		private const string SIGNATURE_PRIVATE_KEY =
@@ -323,6 +323,12 @@ namespace CasinoServer
 				case "/ajax/applicationlog/log":
 					Console.WriteLine("[server] client log: " + (string)data["log"]);
 					return new JsonObject();
+			}
+			// The resort's requests that change the state (ResortServer.cs)
+			JsonObject resortAnswer = AnswerResort(path, data, userData, my);
+			if (resortAnswer != null)
+			{
+				return resortAnswer;
 			}
 			// Lists and settings the screens read, kept per path in the state
 			JsonNode answer = m_state["answers"][path];

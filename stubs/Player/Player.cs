@@ -6,6 +6,7 @@
 //   controller  a ControllerName to switch to once the game is up, as a tap on its button would
 //               (Register: a new account, then on into the resort)
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -93,7 +94,8 @@ public static partial class Player
 
 	/// <summary>
 	/// The boot scene: one object for each manager the code reaches through Singleton&lt;T&gt;.I
-	/// and no prefab brings. All are in place before any wakes, as when a scene loads.
+	/// and no prefab brings, and Util, whose Awake hands its string lists to the static lookups.
+	/// All are in place before any wakes, as when a scene loads.
 	/// </summary>
 	public static GameObject LoadBootScene()
 	{
@@ -102,24 +104,65 @@ public static partial class Player
 		scene.SetActive(false);
 		foreach (Type type in s_game.GetTypes())
 		{
-			if (type.IsAbstract || type.IsGenericType || prefabTypes.Contains(type.Name) || !IsSingleton(type))
+			if (type.IsAbstract || type.IsGenericType || prefabTypes.Contains(type.Name) || !(IsSingleton(type) || type == typeof(Util)))
 			{
 				continue;
 			}
 			Resources.RegisterPrefab("BootScene/" + type.Name, type);
 			GameObject manager = (GameObject)Object.Instantiate(Resources.Load("BootScene/" + type.Name), scene.transform);
 			manager.name = type.Name;
-			if (type == typeof(CasinoApp))
-			{
-				// The scene's settings: the production server, and the tutorial skipped (its
-				// screens' panels and buttons are scene art that the prefabs built here lack)
-				CasinoApp app = manager.GetComponent<CasinoApp>();
-				typeof(CasinoApp).GetField("m_env", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(app, CasinoApp.Env.Production);
-				app.skipTutorial = true;
-			}
 		}
+		SetUpScene(scene);
 		scene.SetActive(true);
 		return scene;
+	}
+
+	/// <summary>
+	/// What the scene sets on its objects beyond their classes' defaults.
+	/// </summary>
+	private static void SetUpScene(GameObject scene)
+	{
+		// The production server, and the tutorial skipped: its screens' panels and buttons are
+		// scene art that the prefabs built here lack
+		CasinoApp app = scene.GetComponentInChildren<CasinoApp>(true);
+		SetSceneField(app, "m_env", CasinoApp.Env.Production);
+		app.skipTutorial = true;
+
+		// No button is pressed when the game starts
+		SetSceneField(scene.GetComponentInChildren<ButtonManager>(true), "m_hitButton", null);
+
+		// The two music sources the sound manager's helper crossfades between
+		SoundHelper soundHelper = scene.GetComponentInChildren<SoundManager>(true).mainSoundHelper;
+		IList bgmSources = SceneField<IList>(soundHelper, "m_bgmAudioSources");
+		for (int i = 0; i < 2; i++)
+		{
+			object bgmSource = Activator.CreateInstance(bgmSources.GetType().GetGenericArguments()[0], true);
+			SetSceneField(bgmSource, "audioSource", soundHelper.gameObject.AddComponent<AudioSource>());
+			SetSceneField(bgmSource, "defaultVolume", 1f);
+			bgmSources.Add(bgmSource);
+		}
+
+		// The offscreen plane the post effects draw the scene on
+		SceneField<GameObject>(scene.GetComponentInChildren<PostEffectManager>(true), "m_offscreenObject").AddComponent<MeshRenderer>();
+	}
+
+	/// <summary>
+	/// What the native side sends once the app is up (the game's Start leaves it to this in
+	/// release builds).
+	/// </summary>
+	public static void SendAppStart()
+	{
+		Object.FindObjectOfType<NativeReceiver>().gameObject.SendMessage("OnStartApp", "");
+	}
+
+	private static T SceneField<T>(object owner, string name)
+	{
+		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+	}
+
+	private static void SetSceneField(object owner, string name, object value)
+	{
+		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
 	}
 
 	private static bool IsSingleton(Type type)
@@ -193,6 +236,10 @@ public static partial class Player
 			for (int frame = 1; frame <= (frames > 0 ? frames : MAX_FRAMES); frame++)
 			{
 				Step();
+				if (frame == 1)
+				{
+					SendAppStart();
+				}
 				CasinoApp app = CasinoApp.I;
 				if (app.currentController != shown)
 				{

@@ -22,13 +22,10 @@ namespace UnityEngine
 		internal bool m_playing;
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
-		public bool enabled { get { return m_playing; } set { m_playing = value; } }
-		public float weight { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float speed { get { return m_speed; } set { Rebase(time); m_speed = value; } }
 		public float time { get { return m_playing ? m_time0 + (Time.time - m_started) * m_speed : m_time0; } set { Rebase(value); } }
-		public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
 		void Rebase(float t) { m_time0 = t; m_started = Time.time; }
 		internal bool playing
 		{
@@ -67,8 +64,6 @@ namespace UnityEngine
 			return s;
 		}
 		public void AddClip(AnimationClip c, string name) { m_states.RemoveAll(x => x.name == name); m_states.Add(new AnimationState { name = name, clip = c, wrapMode = wrapMode }); }
-		public bool isPlaying { get { return m_states.Any(s => s.playing); } }
-		public bool IsPlaying(string name) { AnimationState s = m_states.FirstOrDefault(x => x.name == name); return s != null && s.playing; }
 		public bool Play() { return Play(clip != null ? clip.name : m_states.Select(s => s.name).FirstOrDefault()); }
 		public bool Play(string name)
 		{
@@ -78,12 +73,7 @@ namespace UnityEngine
 			s.Start();
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
 		public void Stop() { foreach (AnimationState s in m_states) s.Stop(); }
-		public void Stop(string name) { AnimationState s = m_states.FirstOrDefault(x => x.name == name); if (s != null) s.Stop(); }
-		public void Rewind() { foreach (AnimationState s in m_states) s.time = 0f; }
-		public void Rewind(string name) { State(name).time = 0f; }
 		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
 	}
 
@@ -117,14 +107,11 @@ namespace UnityEngine
 		public static int StringToHash(string name) { return name == null ? 0 : name.Aggregate(0, (h, c) => h * 31 + c); }
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			string full = stateName.Contains(".") ? stateName : "Base Layer." + stateName;
 			Play(StringToHash(full), StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime);
 		}
-		public void Play(int stateNameHash) { Play(stateNameHash, stateNameHash, -1, float.NegativeInfinity); }
-		public void Play(int stateNameHash, int layer) { Play(stateNameHash, stateNameHash, layer, float.NegativeInfinity); }
 		public void Play(int stateNameHash, int layer, float normalizedTime) { Play(stateNameHash, stateNameHash, layer, normalizedTime); }
 		void Play(int fullHash, int shortHash, int layer, float normalizedTime)
 		{
@@ -133,7 +120,6 @@ namespace UnityEngine
 			m_layerStart[l] = Time.time - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
 		public void CrossFade(string stateName, float duration) { Play(stateName); }
-		public void CrossFade(string stateName, float duration, int layer) { Play(stateName, layer); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			m_layerState.TryGetValue(layer, out KeyValuePair<int, int> state);
@@ -143,15 +129,9 @@ namespace UnityEngine
 
 		T Get<T>(int id) { return m_params.TryGetValue(id, out object v) && v is T t ? t : default(T); }
 		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
-		public void SetBool(int id, bool value) { m_params[id] = value; }
-		public void SetFloat(string name, float value) { m_params[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { m_params[id] = value; }
-		public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-		public float GetFloat(int id) { return Get<float>(id); }
 		public void SetTrigger(string name) { m_params[StringToHash(name)] = true; }
 		public void SetTrigger(int id) { m_params[id] = true; }
 		public void ResetTrigger(string name) { m_params.Remove(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_params.Remove(id); }
 		public void Rebind() { m_params.Clear(); m_layerState.Clear(); m_layerStart.Clear(); }
 		public void Update(float deltaTime) { }
 	}

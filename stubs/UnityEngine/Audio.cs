@@ -29,6 +29,5 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { m_playing = false; }
-		public void Pause() { m_playing = false; }
 	}
 }

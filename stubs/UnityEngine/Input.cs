@@ -10,12 +10,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -26,13 +22,6 @@ namespace UnityEngine
 		static Touch[] s_touches = new Touch[0];
 
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool anyKey { get { return s_keys.Count > 0 || s_button.Any(b => b); } }
-		public static bool anyKeyDown { get { return s_keysDown.Count > 0 || s_down.Any(b => b); } }
-		public static bool touchSupported { get { return true; } }
-		public static Vector3 acceleration { get; set; }
-		public static string inputString { get { return ""; } }
 
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 		public static void SetMouseButton(int button, bool pressed)
@@ -59,18 +48,9 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return s_down[button]; }
 		public static bool GetMouseButtonUp(int button) { return s_up[button]; }
 		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
 		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
-		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(string name) { return false; }
 		public static bool GetButton(string name) { return name == "Fire1" && s_button[0]; }
-		public static bool GetButtonDown(string name) { return name == "Fire1" && s_down[0]; }
-		public static bool GetButtonUp(string name) { return name == "Fire1" && s_up[0]; }
-		public static float GetAxis(string name) { return 0f; }
-		public static float GetAxisRaw(string name) { return 0f; }
 	}
 }

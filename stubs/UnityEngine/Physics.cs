@@ -22,8 +22,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
@@ -33,8 +31,6 @@ namespace UnityEngine
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) { hit = new RaycastHit(); return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) { hit = new RaycastHit(); return false; }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
@@ -43,7 +39,6 @@ namespace UnityEngine
 
 	public class PhysicMaterial : Object
 	{
-		public float bounciness { get; set; }
 	}
 
 	public class Collider : Component
@@ -52,9 +47,7 @@ namespace UnityEngine
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get { return material; } set { material = value; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = new RaycastHit(); return false; }
 	}
 
 	public class BoxCollider : Collider
@@ -66,21 +59,15 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
 	}
 
 	public class MeshCollider : Collider
 	{
-		public Mesh sharedMesh { get; set; }
 	}
 
 	public class CharacterController : Collider
 	{
 		public Vector3 velocity { get; private set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public Vector3 center { get; set; }
 		public void Move(Vector3 motion)
 		{
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
@@ -90,13 +77,10 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger { get; set; }
-		public Vector2 offset { get; set; }
 	}
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size { get; set; } = Vector2.one;
 	}
 
 	public class Rigidbody : Component
@@ -106,29 +90,18 @@ namespace UnityEngine
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public bool freezeRotation { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void AddForce(Vector3 force) { }
-		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
 	}
 
 	public class Collision
 	{
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}
 
 	public class ControllerColliderHit
 	{
-		public CharacterController controller { get; set; }
 		public Collider collider { get; set; }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public Vector3 moveDirection { get; set; }
-		public float moveLength { get; set; }
 	}
 
 	public class NavMeshPath
@@ -142,17 +115,13 @@ namespace UnityEngine
 	{
 		Vector3 m_destination;
 		bool m_hasPath;
-		public Vector3 destination { get { return m_destination; } set { SetDestination(value); } }
 		public bool SetDestination(Vector3 target) { m_destination = target; m_hasPath = true; return true; }
 		public float speed { get; set; } = 3.5f;
 		public float angularSpeed { get; set; } = 120f;
 		public float acceleration { get; set; } = 8f;
 		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public float baseOffset { get; set; }
 		public int walkableMask { get; set; } = -1;
 		public Vector3 velocity { get; set; }
-		public Vector3 nextPosition { get { return transform.position; } set { transform.position = value; } }
 		public bool hasPath { get { return m_hasPath; } }
 		public bool pathPending { get { return false; } }
 		public NavMeshPathStatus pathStatus { get { return m_hasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid; } }
@@ -162,11 +131,9 @@ namespace UnityEngine
 			get { return new NavMeshPath { corners = m_hasPath ? new[] { transform.position, m_destination } : new Vector3[0], status = pathStatus }; }
 			set { if (value != null && value.corners.Length > 0) SetDestination(value.corners[value.corners.Length - 1]); }
 		}
-		public void Stop() { }
 		public void Stop(bool stopUpdates) { }
 		public bool SetPath(NavMeshPath path) { this.path = path; return m_hasPath; }
 		public void Resume() { }
 		public bool Warp(Vector3 position) { transform.position = position; return true; }
-		public void Move(Vector3 offset) { transform.position += offset; }
 	}
 }

@@ -7,9 +7,7 @@ namespace UnityEngine
 {
 	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
 	public enum TextAlignment { Left, Center, Right }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
@@ -19,9 +17,7 @@ namespace UnityEngine
 		{
 			get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); }
 		}
-		public static Camera current { get { return main; } }
 		public static Camera[] allCameras { get { return Engine.FindObjects(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public float depth { get; set; }
 		public bool orthographic { get; set; }
@@ -32,10 +28,9 @@ namespace UnityEngine
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-		public int cullingMask { get; set; } = -1;
 		public RenderTexture targetTexture { get; set; }
-		public bool useOcclusionCulling { get; set; }
-		public float aspect { get { return pixelHeight > 0 ? pixelWidth / pixelHeight : 1f; } set { } }
+		float? m_aspect;
+		public float aspect { get { return m_aspect ?? (pixelHeight > 0 ? pixelWidth / pixelHeight : 1f); } set { m_aspect = value; } }
 		public Rect pixelRect
 		{
 			get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
@@ -70,16 +65,12 @@ namespace UnityEngine
 		}
 		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
 		public void Render() { }
-		public void ResetAspect() { }
 	}
 
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { if (!s_ids.TryGetValue(name, out int id)) s_ids[name] = id = s_ids.Count + 1; return id; }
-		public int renderQueue { get; set; } = 2000;
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Material : Object
@@ -96,7 +87,6 @@ namespace UnityEngine
 		public Material(string contents) { shader = Shader.Find("Standard"); }
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
-		public string[] shaderKeywords { get; set; } = new string[0];
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return Get("_MainTex_ST_offset", Vector2.zero); } set { m_props["_MainTex_ST_offset"] = value; } }
@@ -106,20 +96,12 @@ namespace UnityEngine
 		public void SetColor(string name, Color c) { m_props[name] = c; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float v) { m_props[name] = v; }
-		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetInt(string name, int v) { m_props[name] = v; }
-		public int GetInt(string name) { return Get(name, 0); }
-		public void SetVector(string name, Vector4 v) { m_props[name] = v; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture t) { m_props[name] = t; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 v) { m_props[name + "_offset"] = v; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 v) { m_props[name + "_scale"] = v; }
-		public Vector2 GetTextureScale(string name) { return Get(name + "_scale", Vector2.one); }
-		public void EnableKeyword(string k) { shaderKeywords = shaderKeywords.Union(new[] { k }).ToArray(); }
-		public void DisableKeyword(string k) { shaderKeywords = shaderKeywords.Where(x => x != k).ToArray(); }
-		public void CopyPropertiesFromMaterial(Material m) { foreach (KeyValuePair<string, object> p in m.m_props) m_props[p.Key] = p.Value; }
 	}
 
 	public class Texture : Object
@@ -127,8 +109,6 @@ namespace UnityEngine
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class Texture2D : Texture
@@ -137,38 +117,13 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; m_pixels = new Color[Math.Max(0, width * height)]; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
 		public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-		public Color GetPixel(int x, int y) { int i = y * width + x; return i >= 0 && i < m_pixels.Length ? m_pixels[i] : Color.clear; }
-		public void SetPixel(int x, int y, Color c) { int i = y * width + x; if (i >= 0 && i < m_pixels.Length) m_pixels[i] = c; }
-		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-		public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
-		public Color32[] GetPixels32() { return m_pixels.Select(c => (Color32)c).ToArray(); }
-		public void SetPixels32(Color32[] colors) { m_pixels = colors.Select(c => (Color)c).ToArray(); }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public bool Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; return true; }
-		public void ReadPixels(Rect source, int destX, int destY) { }
-		public bool LoadImage(byte[] data)
-		{
-			if (data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P')
-				Resize((data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19], (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23]);
-			return data != null && data.Length > 0;
-		}
-		public byte[] EncodeToPNG() { return new byte[0]; }
-		public byte[] EncodeToJPG() { return new byte[0]; }
 	}
 
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
 		public int depth { get; set; }
-		public static RenderTexture active { get; set; }
 		public bool Create() { return true; }
-		public void Release() { }
-		public bool IsCreated() { return true; }
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-		public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
-		public static void ReleaseTemporary(RenderTexture t) { }
 	}
 
 	public class Cubemap : Texture { }
@@ -199,7 +154,6 @@ namespace UnityEngine
 	public class Font : Object
 	{
 		public Material material { get; set; }
-		public int fontSize { get { return 0; } }
 	}
 
 	public class Mesh : Object
@@ -208,17 +162,8 @@ namespace UnityEngine
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Bounds bounds { get; set; }
-		public int vertexCount { get { return vertices.Length; } }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
 		public void RecalculateNormals() { }
 	}
 
@@ -243,11 +188,8 @@ namespace UnityEngine
 		}
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }
-		public bool isVisible { get { return m_enabled && gameObject.activeInHierarchy; } }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
@@ -255,18 +197,12 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-		public bool updateWhenOffscreen { get; set; }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public class LineRenderer : Renderer
@@ -276,8 +212,6 @@ namespace UnityEngine
 		public int positionCount { get { return m_positions.Length; } set { Array.Resize(ref m_positions, value); } }
 		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_positions[index]; }
-		public void SetPositions(Vector3[] positions) { m_positions = (Vector3[])positions.Clone(); }
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;

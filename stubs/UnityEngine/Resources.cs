@@ -3,8 +3,8 @@
 // The Player calls `Resources.RegisterPrefab(path, componentType)` for each path the game loads. The prefab is a
 // GameObject carrying that component; each [SerializeField] or public field whose type is a Component gets a child
 // GameObject carrying one (a type is not repeated along a path, so cycles end), a GameObject field gets a child,
-// arrays and lists start empty, other fields keep their defaults. Unregistered paths load null; sprites, textures,
-// materials, clips and text assets load as blank placeholders.
+// arrays and lists start empty unless the class fills them, other fields keep their defaults. Unregistered paths
+// load null; sprites, textures, materials, clips and text assets load as blank placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,17 +37,12 @@ namespace UnityEngine
 			}
 			return Prefabs.Placeholder(type, path);
 		}
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type) }; }
 		public static T[] LoadAll<T>(string path) where T : Object { T o = Load<T>(path); return o != null ? new[] { o } : new T[0]; }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-		public static void UnloadAsset(Object asset) { }
 	}
 
 	public class ResourceRequest : AsyncOperation
 	{
-		public Object asset { get; internal set; }
 	}
 
 	internal static class Prefabs
@@ -84,14 +79,15 @@ namespace UnityEngine
 		static Component Fill(GameObject g, Type component, HashSet<Type> path)
 		{
 			if (component.IsAbstract || component.ContainsGenericParameters) return null;
+			g.Require(component);
 			Component c = component == typeof(Transform) ? g.transform : (Component)Activator.CreateInstance(component, true);
 			if (c != g.transform) g.Attach(c);
 			path.Add(component);
 			foreach (FieldInfo f in Serialized(component))
 			{
 				Type ft = f.FieldType;
-				if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (typeof(IList).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Activator.CreateInstance(ft));
+				if (ft.IsArray) { if (f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); }
+				else if (typeof(IList).IsAssignableFrom(ft)) { if (f.GetValue(c) == null && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Activator.CreateInstance(ft)); }
 				else if (ft == typeof(GameObject)) f.SetValue(c, Child(g, f.Name).gameObject);
 				else if (typeof(Component).IsAssignableFrom(ft) && !path.Contains(ft) && !ft.IsAbstract)
 				{

@@ -75,27 +75,21 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_task.IsCompleted; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
-		public int bytesDownloaded { get { return isDone ? m_bytes.Length : 0; } }
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 		public Dictionary<string, string> responseHeaders { get { return isDone ? m_responseHeaders : new Dictionary<string, string>(); } }
-		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 		AssetBundle m_assetBundle;
 		public AssetBundle assetBundle { get { return isDone && m_error == null ? m_assetBundle ?? (m_assetBundle = new AssetBundle(m_bytes, url)) : null; } }
 		public void Dispose() { }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 	}
 
 	public class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public Hashtable headers
 		{
 			get { return new Hashtable { { "Content-Type", "application/x-www-form-urlencoded" } }; }
@@ -114,10 +108,6 @@ namespace UnityEngine
 		readonly byte[] m_bytes;
 		readonly Dictionary<string, Object> m_loaded = new Dictionary<string, Object>();
 		public AssetBundle(byte[] bytes, string url) { m_bytes = bytes ?? new byte[0]; name = url == null ? "" : Path.GetFileName(url.Split('?')[0]); }
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle(binary, null); }
-		public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle(binary, null); }
-		public Object mainAsset { get { return null; } }
-		public bool Contains(string name) { return true; }
 		public Object Load(string name) { return Load(name, typeof(Object)); }
 		public Object Load(string name, Type type)
 		{
@@ -171,19 +161,13 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public T LoadAsset<T>(string name) where T : Object { return (T)Load(name, typeof(T)); }
-		public Object LoadAsset(string name) { return Load(name); }
-		public Object LoadAsset(string name, Type type) { return Load(name, type); }
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type) }; }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return LoadAsync(name, type); }
-		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAsync(name, typeof(T)); }
 		public void Unload(bool unloadAllLoadedObjects) { m_destroyed = true; }
 	}
 
 	public class AssetBundleRequest : AsyncOperation
 	{
 		public Object asset { get; internal set; }
-		public Object[] allAssets { get { return asset != null ? new[] { asset } : new Object[0]; } }
 	}
 
 	public class TextAsset : Object

@@ -44,7 +44,13 @@ public class CasinoFloorTests
 	{
 		ServerDataManager data = Singleton<ServerDataManager>.I ?? new GameObject("ServerDataManager").AddComponent<ServerDataManager>();
 		if (Singleton<TutorialManager>.I == null) new GameObject("TutorialManager").AddComponent<TutorialManager>();
-		if (Singleton<ResourceManager>.I == null) new GameObject("ResourceManager").AddComponent<ResourceManager>();
+		if (Singleton<CasinoApp>.I == null)
+		{
+			// The app only answers questions here; it does not start the game.
+			var app = new GameObject("CasinoApp");
+			app.AddComponent<MaterialManager>();
+			app.AddComponent<CasinoApp>().enabled = false;
+		}
 		data.ParseOnlineGameMenu(new Dictionary<string, object> { { "onlineGames", new Dictionary<string, object> { { "menu", new List<object> {
 			new Dictionary<string, object> { { "id", 40L }, { "type", (long)OnlineGame.Type.Baccarat } },
 		} } } } });

@@ -76,7 +76,7 @@ public class HttpAuthTests : IClassFixture<GameStartFixture>
 		using (Aes aes = Aes.Create())
 		{
 			aes.Key = Encoding.UTF8.GetBytes(Singleton<HttpAuth>.I.encryptionKey());
-			aes.IV = Encoding.UTF8.GetBytes(Cipher.DEFAULT_IV_128);
+			aes.IV = Encoding.UTF8.GetBytes((string)typeof(HttpAuth).Assembly.GetType("Cipher").GetField("DEFAULT_IV_128").GetValue(null));
 			byte[] encrypted = Encoding.UTF8.GetBytes(Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)));
 			context.Response.Headers["X-Signature"] = Convert.ToBase64String(new byte[64]);
 			context.Response.OutputStream.Write(encrypted, 0, encrypted.Length);

@@ -19,6 +19,7 @@ public class SetupControllerTests
 	[Fact]
 	public void PhaseShowsItsProgressWithinItsShareOfTheBar()
 	{
+		var util = Util.Instance;
 		if (!Singleton<PostUIView>.HasInstance())
 		{
 			TableScene.Create<PostUIView>();

@@ -12,7 +12,7 @@ static class TableScene
 {
 	static GameObject s_managers;
 
-	/// <summary>The managers, each built from its class as the boot scene builds them.</summary>
+	/// <summary>The managers, and the sound helper holding the audio sources of the sound manager.</summary>
 	static void Load()
 	{
 		if (s_managers != null)
@@ -20,12 +20,10 @@ static class TableScene
 			return;
 		}
 		s_managers = new GameObject("TableManagers");
-		foreach (Type type in new[] { typeof(AssetBundleManifestManager), typeof(AssetBundleManager), typeof(ResourceManager), typeof(LocalDataManager), typeof(SoundManager) })
+		foreach (Type type in new[] { typeof(AssetBundleManifestManager), typeof(AssetBundleManager), typeof(AssetBundleDownloader), typeof(ResourceManager), typeof(LocalDataManager), typeof(SoundManager) })
 		{
-			Resources.RegisterPrefab("tests/managers/" + type.Name, type);
-			Object.Instantiate(Resources.Load("tests/managers/" + type.Name), s_managers.transform);
+			s_managers.AddComponent(type);
 		}
-		// The sound manager plays through the helper under it, which holds its audio sources.
 		Create<SoundHelper>().transform.parent = Singleton<SoundManager>.I.transform;
 	}
 

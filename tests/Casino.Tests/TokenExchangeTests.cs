@@ -6,6 +6,7 @@ using Xunit;
 /// The token exchange screen lists the casino rewards the player can trade chips for, narrowed by
 /// how it was opened (its SearchType).
 /// </summary>
+[Collection("TableScene")]
 public class TokenExchangeTests
 {
 	static Dictionary<string, object> CasinoReward(long id, Reward.Type type, long itemId, bool vip = false, string limitedAssetId = null)

@@ -62,7 +62,8 @@ public class UIScrollView : MonoBehaviour
 	Vector3 m_startPosition;
 	Vector2 m_startOffset;
 
-	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
+	// NGUI requires a panel beside every scroll view.
+	public UIPanel panel { get { return GetComponent<UIPanel>() ?? gameObject.AddComponent<UIPanel>(); } }
 	public bool canMoveHorizontally { get { return movement != Movement.Vertical; } }
 	public bool canMoveVertically { get { return movement != Movement.Horizontal; } }
 
