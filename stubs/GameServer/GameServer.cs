@@ -375,6 +375,7 @@ namespace CasinoServer
 			byte[] bytes;
 			lock (m_lock)
 			{
+				m_requests.Add("GET " + path);
 				bytes = Bundle(Path.GetFileNameWithoutExtension(path));
 			}
 			Console.WriteLine("[server] GET " + path);

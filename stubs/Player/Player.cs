@@ -26,7 +26,7 @@ public static partial class Player
 	// Without a frame count a run stops here, two minutes in, if the screen it waits for never shows
 	private const int MAX_FRAMES = 3600;
 
-	// A screen counts as shown once it has been up this long without a switch (3 seconds)
+	// A screen counts as shown once it has been up this long without a switch or a request (3 seconds)
 	public const int SETTLED_FRAMES = 90;
 
 	// ControllerNames whose prefab carries a controller class of another name
@@ -34,7 +34,6 @@ public static partial class Player
 	{
 		{ ControllerName.Home, "ResortController" },
 		{ ControllerName.Other, "OtherResortController" },
-		{ ControllerName.OnlineDrawPoker, "OnlinePokerController" },
 	};
 
 	private static readonly Assembly s_game = typeof(CasinoApp).Assembly;
@@ -232,6 +231,7 @@ public static partial class Player
 
 			ControllerAbstruct shown = null;
 			int shownFrame = 0;
+			int requestCount = 0;
 			bool switched = false;
 			for (int frame = 1; frame <= (frames > 0 ? frames : MAX_FRAMES); frame++)
 			{
@@ -241,6 +241,11 @@ public static partial class Player
 					SendAppStart();
 				}
 				CasinoApp app = CasinoApp.I;
+				if (server.requests.Count != requestCount)
+				{
+					requestCount = server.requests.Count;
+					shownFrame = frame;
+				}
 				if (app.currentController != shown)
 				{
 					shown = app.currentController;

@@ -20,6 +20,8 @@ public class GameStartFixture : IDisposable
 		PlayerPrefs.DeleteAll();
 		Player.RegisterPrefabs();
 		Player.LoadBootScene();
+		Player.Step();
+		Player.SendAppStart();
 		RunUntil(Player.IsUp, 1800);
 		requestsWhenUp = server.requests;
 	}
