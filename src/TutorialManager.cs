@@ -90,12 +90,20 @@ public class TutorialManager : Singleton<TutorialManager>
 
 	public GameObject arrowTarget { get { return m_arrowTarget; } }
 
+	/// <summary>
+	/// The tutorial data is Util's, read at start, so the manager is ready once it is awake.
+	/// </summary>
+	protected override void Awake()
+	{
+		base.Awake();
+		m_ready = true;
+	}
+
 	public void SetUp()
 	{
 		m_openedId = TutorialId.None;
 		m_actions = null;
 		m_levelupPopupStop = false;
-		m_ready = true;
 	}
 
 	public CameraManager GetCameraMgr()

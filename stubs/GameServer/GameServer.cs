@@ -68,11 +68,6 @@ namespace CasinoServer
 			get { return m_url; }
 		}
 
-		public string statePath
-		{
-			get { return m_statePath; }
-		}
-
 		/// <summary>
 		/// "GET /ajax/user/metadata", ... in the order received.
 		/// </summary>
@@ -82,13 +77,21 @@ namespace CasinoServer
 		}
 
 		/// <summary>
-		/// From now on the path is answered with the server's error form, {"error": message}.
+		/// From now on the path is answered with the server's error form, {"error": message};
+		/// a null message answers it as before.
 		/// </summary>
 		public void AnswerError(string path, string message)
 		{
 			lock (m_lock)
 			{
-				m_errors[path] = message;
+				if (message == null)
+				{
+					m_errors.Remove(path);
+				}
+				else
+				{
+					m_errors[path] = message;
+				}
 			}
 		}
 
@@ -104,6 +107,7 @@ namespace CasinoServer
 		public void Dispose()
 		{
 			m_listener.Close();
+			Directory.Delete(Path.GetDirectoryName(m_statePath), true);
 		}
 
 		private async Task Listen()
@@ -229,6 +233,7 @@ namespace CasinoServer
 		{
 			JsonObject userData = user != null ? user["data"].AsObject() : null;
 			JsonObject my = userData != null ? userData["my"].AsObject() : null;
+			ApplySync(data, userData, my);
 			switch (path)
 			{
 				case "/ajax/user/metadata":
@@ -320,9 +325,6 @@ namespace CasinoServer
 					}
 					return new JsonObject { ["error"] = "unknown user" };
 
-				case "/ajax/applicationlog/log":
-					Console.WriteLine("[server] client log: " + (string)data["log"]);
-					return new JsonObject();
 			}
 			// The resort's requests that change the state (ResortServer.cs)
 			JsonObject resortAnswer = AnswerResort(path, data, userData, my);

@@ -1,4 +1,6 @@
 // Stand-in for the game's server: the resort's requests that change the user's state.
+using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
 namespace CasinoServer
@@ -6,14 +8,252 @@ namespace CasinoServer
 	public partial class GameServer
 	{
 		/// <summary>
-		/// The answer to a resort request, or null where the path is not one of them.
+		/// The answer to a resort request, or null where the path is not one of them. Each answer
+		/// carries the user and the resort stats, and what the request changed in the lists the
+		/// client merges.
 		/// </summary>
 		private JsonObject AnswerResort(string path, JsonObject data, JsonObject userData, JsonObject my)
 		{
+			if (userData == null)
+			{
+				return null;
+			}
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			JsonObject res = new JsonObject();
+			JsonObject item;
 			switch (path)
 			{
+				case "/ajax/building/move":
+					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
+					if (item != null)
+					{
+						item["pos"] = Num(data["pos"]);
+						res["userBuilding"] = Copy(item);
+					}
+					break;
+
+				case "/ajax/building/sell":
+					item = Take(UserList(userData, "userBuildings"), "id", data["userBuildingId"]);
+					break;
+
+				case "/ajax/building/upgrade":
+					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
+					if (item != null)
+					{
+						item["state"] = 2;
+						item["compAt"] = now + Num(item["upTime"]);
+						my["money"] = Num(my["money"]) - Num(item["upCost"]);
+						res["userBuilding"] = Copy(item);
+					}
+					break;
+
+				case "/ajax/building/open":
+				case "/ajax/building/speedup":
+					// Built or upgraded: open, at the level's income, with the guests it takes
+					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
+					if (item != null)
+					{
+						if (Num(item["state"]) == 2)
+						{
+							item["lv"] = Num(item["lv"]) + 1;
+						}
+						item["state"] = 1;
+						item["compAt"] = now;
+						item["colAt"] = now;
+						item["params"] = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"])["lvParams"].DeepClone();
+						if (!(userData["resortStats"]["posGuests"] is JsonObject))
+						{
+							userData["resortStats"]["posGuests"] = new JsonObject();
+						}
+						userData["resortStats"]["posGuests"][item["pos"].ToString()] = item["params"].AsArray().Count > 1 ? Num(item["params"][1]) : 0;
+						res["userBuilding"] = Copy(item);
+						res["gold"] = userData["gold"].DeepClone();
+					}
+					break;
+
+				case "/ajax/partition/create":
+				case "/ajax/partition/open":
+				case "/ajax/partition/quickopen":
+					item = Find(UserList(userData, "partitions"), "id", data["pId"]);
+					if (item != null)
+					{
+						if (path == "/ajax/partition/create")
+						{
+							item["state"] = 2;
+							item["completingAt"] = now + Num(item["openTime"]);
+							my["money"] = Num(my["money"]) - Num(item["cost"]);
+						}
+						else
+						{
+							item["state"] = 3;
+							res["getExp"] = 0;
+							res["gold"] = userData["gold"].DeepClone();
+						}
+						res["partitions"] = new JsonArray(Copy(item));
+					}
+					break;
+
+				case "/ajax/planeferry/create":
+					JsonObject planeFerry = Find(UserList(m_state["master"].AsObject(), "planeFerries"), "id", data["planeFerryId"]);
+					item = planeFerry == null ? null : new JsonObject
+					{
+						["id"] = NextId(),
+						["pfId"] = Num(planeFerry["id"]),
+						["lv"] = 1,
+						["mId"] = Num(planeFerry["mId"]),
+					};
+					if (item != null)
+					{
+						UserList(userData, "userPlaneFerries").Add(item);
+						my["money"] = Num(my["money"]) - Num(planeFerry["c"]);
+						res["userPlaneFerries"] = new JsonArray(Copy(item));
+					}
+					break;
+
+				case "/ajax/planeferry/setup":
+					item = Take(UserList(userData, "userPlaneFerryStorages"), "upfId", data["upfId"]);
+					if (item != null)
+					{
+						JsonObject userPlaneFerry = Copy(item);
+						userPlaneFerry["id"] = Num(userPlaneFerry["upfId"]);
+						userPlaneFerry.Remove("upfId");
+						UserList(userData, "userPlaneFerries").Add(userPlaneFerry);
+						res["userPlaneFerries"] = new JsonArray(Copy(userPlaneFerry));
+						res["delUserPlaneFerryStorageIds"] = new JsonArray(Num(item["upfId"]));
+					}
+					break;
+
+				case "/ajax/planeferry/putaway":
+				case "/ajax/planeFerry/put":
+					item = Take(UserList(userData, "userPlaneFerries"), "id", data["upfId"] ?? data["userPlaneFerryId"]);
+					if (item != null)
+					{
+						JsonObject storage = Copy(item);
+						storage["upfId"] = Num(storage["id"]);
+						storage.Remove("id");
+						UserList(userData, "userPlaneFerryStorages").Add(storage);
+						res["delUserPlaneFerryIds"] = new JsonArray(Num(item["id"]));
+						res["userPlaneFerryStorages"] = new JsonArray(Copy(storage));
+					}
+					break;
+
+				case "/ajax/decoration/create":
+				case "/ajax/decoration/buy":
+					item = new JsonObject { ["id"] = NextId(), ["dId"] = Num(data["dId"]), ["pos"] = Num(data["pos"]), ["dir"] = Num(data["dir"]) };
+					UserList(userData, "userDecorations").Add(item);
+					res["userDecoration"] = Copy(item);
+					break;
+
+				case "/ajax/decoration/move":
+					item = Find(UserList(userData, "userDecorations"), "id", data["udId"]);
+					if (item != null)
+					{
+						item["pos"] = Num(data["pos"]);
+						item["dir"] = Num(data["dir"]);
+						res["userDecoration"] = Copy(item);
+					}
+					break;
+
+				case "/ajax/decoration/sell":
+					item = Take(UserList(userData, "userDecorations"), "id", data["udId"]);
+					break;
+
+				case "/ajax/bus/create":
+					item = new JsonObject { ["id"] = NextId(), ["bId"] = Num(data["busId"]), ["lv"] = 1, ["r"] = "" };
+					UserList(userData, "userBuses").Add(item);
+					res["userBuses"] = new JsonArray(Copy(item));
+					break;
+
+				case "/ajax/bus/busroute":
+					// {"userBusId":"relay point ids", ...}
+					JsonArray changed = new JsonArray();
+					foreach (KeyValuePair<string, JsonNode> route in JsonNode.Parse((string)data["busRoutes"]).AsObject())
+					{
+						JsonObject userBus = Find(UserList(userData, "userBuses"), "id", JsonValue.Create(route.Key));
+						if (userBus != null)
+						{
+							userBus["r"] = (string)route.Value;
+							changed.Add(Copy(userBus));
+						}
+					}
+					item = new JsonObject();
+					res["userBuses"] = changed;
+					break;
+
+				default:
+					return null;
+			}
+			if (item == null)
+			{
+				return new JsonObject { ["error"] = "unknown id" };
+			}
+			res["my"] = Copy(my);
+			res["resortStats"] = Copy(userData["resortStats"]);
+			return res;
+		}
+
+		/// <summary>
+		/// What ServerDataManager's sync hands along with a request: "syncUpdates" as
+		/// "action:ids:val|..." (1: the buildings' income collected at val, 2: their collect time
+		/// put back val seconds), and the money and experience gained meanwhile.
+		/// </summary>
+		private static void ApplySync(JsonObject data, JsonObject userData, JsonObject my)
+		{
+			if (userData == null)
+			{
+				return;
+			}
+			if (data["syncUpdates"] != null)
+			{
+				foreach (string group in ((string)data["syncUpdates"]).Split('|'))
+				{
+					string[] parts = group.Split(':');
+					foreach (string id in parts[1].Split(','))
+					{
+						JsonObject building = Find(UserList(userData, "userBuildings"), "id", JsonValue.Create(id));
+						if (building != null)
+						{
+							building["colAt"] = parts[0] == "1" ? long.Parse(parts[2]) : Num(building["colAt"]) - long.Parse(parts[2]);
+						}
+					}
+				}
+			}
+			my["money"] = Num(my["money"]) + Num(data["syncAddMoney"]) + Num(data["syncAddLittleMoney"]);
+			my["exp"] = Num(my["exp"]) + Num(data["syncAddExp"]) + Num(data["syncAddLittleExp"]);
+		}
+
+		private int NextId()
+		{
+			int id = (int)m_state["nextId"];
+			m_state["nextId"] = id + 1;
+			return id;
+		}
+
+		private static long Num(JsonNode node)
+		{
+			return node == null ? 0 : long.Parse(node.ToString());
+		}
+
+		private static JsonObject Find(JsonArray list, string key, JsonNode value)
+		{
+			foreach (JsonNode item in list)
+			{
+				if (value != null && item[key] != null && item[key].ToString() == value.ToString())
+				{
+					return item.AsObject();
+				}
 			}
 			return null;
+		}
+
+		private static JsonObject Take(JsonArray list, string key, JsonNode value)
+		{
+			JsonObject item = Find(list, key, value);
+			if (item != null)
+			{
+				list.Remove(item);
+			}
+			return item;
 		}
 	}
 }

@@ -36,6 +36,24 @@ public static partial class Player
 		{ ControllerName.Other, "OtherResortController" },
 	};
 
+	// The table games in the server stand-in's game menu, opened as a tap on the casino's game
+	// list opens them
+	private static readonly Dictionary<ControllerName, int> TABLE_GAME_IDS = new Dictionary<ControllerName, int>
+	{
+		{ ControllerName.OnlineRoulette, 101 },
+		{ ControllerName.OnlineDrawPoker, 201 },
+		{ ControllerName.OnlineSlot2, 301 },
+		{ ControllerName.OnlineSlot302, 302 },
+		{ ControllerName.OnlineBaccarat, 401 },
+		{ ControllerName.OnlineReversi, 501 },
+		{ ControllerName.OnlinePutterGolf, 601 },
+		{ ControllerName.OnlineBlackjack, 701 },
+		{ ControllerName.OnlineTexasHoldEm, 801 },
+		{ ControllerName.OnlineFiveReels, 901 },
+		{ ControllerName.OnlineDaifugo, 1001 },
+		{ ControllerName.OnlineSicBo, 1101 },
+	};
+
 	private static readonly Assembly s_game = typeof(CasinoApp).Assembly;
 
 	private static readonly Stopwatch s_clock = Stopwatch.StartNew();
@@ -200,15 +218,24 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// What a tap on the controller's button hands over: a user id for a friend's resort.
+	/// Switches to the controller as a tap on its button would: a table game through the game
+	/// list, a friend's resort with the friend's user id.
 	/// </summary>
-	public static object ParamFor(ControllerName name)
+	public static void SwitchTo(ControllerName name)
 	{
-		if (name == ControllerName.Other || name == ControllerName.OtherResort)
+		int gameId;
+		if (TABLE_GAME_IDS.TryGetValue(name, out gameId))
 		{
-			return FRIEND_USER_ID;
+			OnlineCasinoControllerAbstract.SwitchOnlineGameController(gameId);
 		}
-		return null;
+		else if (name == ControllerName.Other || name == ControllerName.OtherResort)
+		{
+			CasinoApp.I.SwitchController(name, FRIEND_USER_ID);
+		}
+		else
+		{
+			CasinoApp.I.SwitchController(name);
+		}
 	}
 
 	public static int Main(string[] args)
@@ -260,7 +287,7 @@ public static partial class Player
 				{
 					switched = true;
 					Console.WriteLine("[player] frame " + frame + ": switching to " + target.Value);
-					app.SwitchController(target.Value, ParamFor(target.Value));
+					SwitchTo(target.Value);
 					continue;
 				}
 				if (frames <= 0 && (target == null || switched) && frame - shownFrame >= SETTLED_FRAMES)

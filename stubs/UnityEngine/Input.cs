@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Input. Mouse, touch and key state that the Player sets (SetMousePosition, SetMouseButton,
 // SetTouches, SetKey); nothing is pressed by default. Down/up edges last one frame (Engine.Step clears them).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -51,6 +52,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return s_touches[index]; }
 		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-		public static bool GetButton(string name) { return name == "Fire1" && s_button[0]; }
+		// The default input axes: Fire1, Fire2 and Fire3 are the left, right and middle mouse buttons.
+		public static bool GetButton(string name) { int i = Array.IndexOf(new[] { "Fire1", "Fire2", "Fire3" }, name); return i >= 0 && s_button[i]; }
 	}
 }

@@ -177,16 +177,27 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] m_materials = new Material[0];
+		bool m_instanced;
 		bool m_enabled = true;
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { m_materials = value != null ? new[] { value } : new Material[0]; } }
-		public Material[] sharedMaterials { get { return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); } }
+		public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { m_materials = value != null ? new[] { value } : new Material[0]; m_instanced = false; } }
+		public Material[] sharedMaterials { get { return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); m_instanced = false; } }
+		// As in the engine, the first use of material(s) gives this renderer its own copies of the shared materials.
 		public Material material
 		{
-			get { if (m_materials.Length == 0 || m_materials[0] == null) sharedMaterial = new Material(Shader.Find("Standard")); return m_materials[0]; }
-			set { sharedMaterial = value; }
+			get { if (m_materials.Length == 0) m_materials = new[] { new Material(Shader.Find("Standard")) }; return materials[0]; }
+			set { sharedMaterial = value; m_instanced = true; }
 		}
-		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+		public Material[] materials
+		{
+			get
+			{
+				if (!m_instanced) m_materials = m_materials.Select(m => m != null ? new Material(m) : new Material(Shader.Find("Standard"))).ToArray();
+				m_instanced = true;
+				return (Material[])m_materials.Clone();
+			}
+			set { sharedMaterials = value; m_instanced = true; }
+		}
 		public int sortingOrder { get; set; }
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }

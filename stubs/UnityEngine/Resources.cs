@@ -169,7 +169,7 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly) f.SetValue(to, f.GetValue(from));
+					if (!f.IsInitOnly) f.SetValue(to, f.GetValue(from) is Array a ? a.Clone() : f.GetValue(from));
 		}
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
 		{

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: WWW over HttpClient, WWWForm, and AssetBundle as a plain wrapper of the bytes served.
-// The setting CASINO_SERVER (a URL on this machine) replaces scheme, host and port of every request.
+// The setting CASINO_SERVER (a URL on this machine) replaces scheme, host and port of every HTTP request; file:// URLs read the local file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,6 +25,11 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			{
+				m_task = Task.Run(() => ReadFile(new Uri(url).LocalPath));
+				return;
+			}
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Redirect(url));
 			string contentType = null;
 			if (headers != null)
@@ -53,6 +58,12 @@ namespace UnityEngine
 				b.Port = s.Port;
 			}
 			return b.Uri;
+		}
+
+		void ReadFile(string path)
+		{
+			try { m_bytes = File.ReadAllBytes(path); }
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { m_error = "Couldn't open file " + path; }
 		}
 
 		async Task Send(HttpRequestMessage request)

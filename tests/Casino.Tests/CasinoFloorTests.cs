@@ -39,64 +39,85 @@ public class CasinoFloorTests
 		return bg.gameObject;
 	}
 
+	/// <summary>
+	/// Removes the managers made for the test, so that a game started later finds its own.
+	/// </summary>
+	static void Drop(GameObject managers)
+	{
+		if (managers.GetComponent<ServerDataManager>() != null) Singleton<ServerDataManager>.Destroy();
+		if (managers.GetComponent<TutorialManager>() != null) Singleton<TutorialManager>.Destroy();
+		if (managers.GetComponent<CasinoApp>() != null) Singleton<CasinoApp>.Destroy();
+		if (managers.GetComponent<MaterialManager>() != null) Singleton<MaterialManager>.Destroy();
+		Object.Destroy(managers);
+		TableScene.Run(0.1f);
+	}
+
 	[Fact]
 	public void FloorIsLaidOutFromTheModelAndTheServerData()
 	{
-		ServerDataManager data = Singleton<ServerDataManager>.I ?? new GameObject("ServerDataManager").AddComponent<ServerDataManager>();
-		if (Singleton<TutorialManager>.I == null) new GameObject("TutorialManager").AddComponent<TutorialManager>();
-		if (Singleton<CasinoApp>.I == null)
+		// Managers the floor asks that no started game holds are made for the test and go with it.
+		var managers = new GameObject("CasinoFloorManagers");
+		try
 		{
-			// The app only answers questions here; it does not start the game.
-			var app = new GameObject("CasinoApp");
-			app.AddComponent<MaterialManager>();
-			app.AddComponent<CasinoApp>().enabled = false;
+			ServerDataManager data = Singleton<ServerDataManager>.I ?? managers.AddComponent<ServerDataManager>();
+			if (Singleton<TutorialManager>.I == null) managers.AddComponent<TutorialManager>();
+			if (Singleton<CasinoApp>.I == null)
+			{
+				// The app only answers questions here; it does not start the game.
+				managers.AddComponent<MaterialManager>();
+				managers.AddComponent<CasinoApp>().enabled = false;
+			}
+			data.ParseOnlineGameMenu(new Dictionary<string, object> { { "onlineGames", new Dictionary<string, object> { { "menu", new List<object> {
+				new Dictionary<string, object> { { "id", 40L }, { "type", (long)OnlineGame.Type.Baccarat } },
+			} } } } });
+			data.ParseCasinoReward(new Dictionary<string, object> { { "casinoRewards", new List<object> {
+				new Dictionary<string, object> { { "id", 90101L }, { "game", (long)OnlineGame.Type.Baccarat }, { "type", (long)Reward.Type.PlaneFerry }, { "itemId", 99999L }, { "reqPlayCount", 10L }, { "playCount", 4L }, { "nextOpen", true } },
+			} } });
+			TableScene.LoadBundle(AssetBundleLabel.CasinoModels__Bg.ToString(), FloorModel(), new GameObject("CasinoLightPrefab"));
+			Resources.RegisterPrefab("Prefabs/View/Casino/CasinoMachineIconView", typeof(CasinoMachineIconViewV2));
+			Resources.RegisterPrefab("Prefabs/Casino/ExchangeChipIcon", typeof(Transform));
+			Resources.RegisterPrefab("Prefabs/Casino/ResortIcon", typeof(Transform));
+			Camera camera = new GameObject("Camera").AddComponent<Camera>();
+
+			CasinoBgView floor = TableScene.Create<CasinoBgView>("Prefabs/View/Casino/CasinoBgView");
+			floor.Init(camera, camera, camera);
+
+			// Each machine, the cashier and the exit answer a tap with their own button.
+			var buttons = new List<string>();
+			foreach (Button button in floor.GetComponentsInChildren<Button>(true))
+			{
+				buttons.Add(button.btnName);
+			}
+			Assert.Contains("BtnMachineBakara", buttons);
+			Assert.Contains("BtnMachineRoulette", buttons);
+			Assert.Contains("Btn3DObjectCach", buttons);
+			Assert.Contains("Btn3DObjectResort", buttons);
+			// Guests sit at their game's seats and walk between the nodes; the player starts at its mark.
+			Assert.Equal(new List<string> { "ru1", "ru2" }, floor.GetcasinoMachinePlayerNode(OnlineGame.Type.Roulette).ConvertAll(x => x.name));
+			Assert.Equal(2, floor.GetcasinoMachinePlayerNode(OnlineGame.Type.None).Count);
+			Assert.Equal("DealerPos", floor.dealerPoses[0].parent.name);
+			Assert.Equal(new Vector3(3f, 0f, -2f), floor.GetPlayerStartPos());
+
+			// The server's daifugo flag puts its table in place of the baccarat one.
+			floor.DaifugoEnable(true);
+			Assert.True(floor.m_daifugoTableObject.activeSelf);
+			Assert.False(floor.m_baccaratTableObject.activeSelf);
+
+			// Walking up to the baccarat machine shows the listed game's icon with the plays left to
+			// open its reward; the roulette, which the server does not list, shows none.
+			Casino3DObjectView baccarat = floor.casino3dObjectViews.Find(x => x.transform.parent.name == "bakara_01");
+			Casino3DObjectView roulette = floor.casino3dObjectViews.Find(x => x.transform.parent.name == "ru_01");
+			baccarat.SetIconActive(true);
+			roulette.SetIconActive(true);
+			TableScene.Run(0.1f);
+			Assert.True(baccarat.IsIconActive());
+			Assert.Equal("BtnMachineBakara", baccarat.GetBtnName());
+			Assert.Contains(camera.GetComponentsInChildren<CasinoUILabel>(true), x => x.text == "6");
+			Assert.False(roulette.IsIconActive());
 		}
-		data.ParseOnlineGameMenu(new Dictionary<string, object> { { "onlineGames", new Dictionary<string, object> { { "menu", new List<object> {
-			new Dictionary<string, object> { { "id", 40L }, { "type", (long)OnlineGame.Type.Baccarat } },
-		} } } } });
-		data.ParseCasinoReward(new Dictionary<string, object> { { "casinoRewards", new List<object> {
-			new Dictionary<string, object> { { "id", 90101L }, { "game", (long)OnlineGame.Type.Baccarat }, { "type", (long)Reward.Type.PlaneFerry }, { "itemId", 99999L }, { "reqPlayCount", 10L }, { "playCount", 4L }, { "nextOpen", true } },
-		} } });
-		TableScene.LoadBundle(AssetBundleLabel.CasinoModels__Bg.ToString(), FloorModel(), new GameObject("CasinoLightPrefab"));
-		Resources.RegisterPrefab("Prefabs/View/Casino/CasinoMachineIconView", typeof(CasinoMachineIconViewV2));
-		Resources.RegisterPrefab("Prefabs/Casino/ExchangeChipIcon", typeof(Transform));
-		Resources.RegisterPrefab("Prefabs/Casino/ResortIcon", typeof(Transform));
-		Camera camera = new GameObject("Camera").AddComponent<Camera>();
-
-		CasinoBgView floor = TableScene.Create<CasinoBgView>("Prefabs/View/Casino/CasinoBgView");
-		floor.Init(camera, camera, camera);
-
-		// Each machine, the cashier and the exit answer a tap with their own button.
-		var buttons = new List<string>();
-		foreach (Button button in floor.GetComponentsInChildren<Button>(true))
+		finally
 		{
-			buttons.Add(button.btnName);
+			Drop(managers);
 		}
-		Assert.Contains("BtnMachineBakara", buttons);
-		Assert.Contains("BtnMachineRoulette", buttons);
-		Assert.Contains("Btn3DObjectCach", buttons);
-		Assert.Contains("Btn3DObjectResort", buttons);
-		// Guests sit at their game's seats and walk between the nodes; the player starts at its mark.
-		Assert.Equal(new List<string> { "ru1", "ru2" }, floor.GetcasinoMachinePlayerNode(OnlineGame.Type.Roulette).ConvertAll(x => x.name));
-		Assert.Equal(2, floor.GetcasinoMachinePlayerNode(OnlineGame.Type.None).Count);
-		Assert.Equal("DealerPos", floor.dealerPoses[0].parent.name);
-		Assert.Equal(new Vector3(3f, 0f, -2f), floor.GetPlayerStartPos());
-
-		// The server's daifugo flag puts its table in place of the baccarat one.
-		floor.DaifugoEnable(true);
-		Assert.True(floor.m_daifugoTableObject.activeSelf);
-		Assert.False(floor.m_baccaratTableObject.activeSelf);
-
-		// Walking up to the baccarat machine shows the listed game's icon with the plays left to
-		// open its reward; the roulette, which the server does not list, shows none.
-		Casino3DObjectView baccarat = floor.casino3dObjectViews.Find(x => x.transform.parent.name == "bakara_01");
-		Casino3DObjectView roulette = floor.casino3dObjectViews.Find(x => x.transform.parent.name == "ru_01");
-		baccarat.SetIconActive(true);
-		roulette.SetIconActive(true);
-		TableScene.Run(0.1f);
-		Assert.True(baccarat.IsIconActive());
-		Assert.Equal("BtnMachineBakara", baccarat.GetBtnName());
-		Assert.Contains(camera.GetComponentsInChildren<CasinoUILabel>(true), x => x.text == "6");
-		Assert.False(roulette.IsIconActive());
 	}
 }

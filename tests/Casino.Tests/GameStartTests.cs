@@ -6,24 +6,48 @@ using Xunit;
 
 /// <summary>
 /// The game started as the Player starts it: the server stand-in, the prefabs, the boot scene,
-/// then frames until the first screen after Setup is up.
+/// then frames until the first screen after Setup is up. The engine and the game's singletons
+/// are one per process, so the game starts once a test run and every fixture shares it.
 /// </summary>
 public class GameStartFixture : IDisposable
 {
-	public readonly GameServer server;
-	public readonly List<ControllerName> shown = new List<ControllerName>();
-	public readonly List<string> requestsWhenUp;
+	private static GameServer s_server;
+	private static readonly List<ControllerName> s_shown = new List<ControllerName>();
+	private static List<string> s_requestsWhenUp;
 
 	public GameStartFixture()
 	{
-		server = Player.StartServer();
+		if (s_server != null)
+		{
+			return;
+		}
+		s_server = Player.StartServer();
+		AppDomain.CurrentDomain.ProcessExit += (sender, e) => s_server.Dispose();
 		PlayerPrefs.DeleteAll();
 		Player.RegisterPrefabs();
 		Player.LoadBootScene();
 		Player.Step();
 		Player.SendAppStart();
 		RunUntil(Player.IsUp, 1800);
-		requestsWhenUp = server.requests;
+		s_requestsWhenUp = s_server.requests;
+	}
+
+	public GameServer server
+	{
+		get { return s_server; }
+	}
+
+	/// <summary>
+	/// The controllers shown since the start, in order.
+	/// </summary>
+	public List<ControllerName> shown
+	{
+		get { return s_shown; }
+	}
+
+	public List<string> requestsWhenUp
+	{
+		get { return s_requestsWhenUp; }
 	}
 
 	/// <summary>
@@ -35,9 +59,9 @@ public class GameStartFixture : IDisposable
 		{
 			Player.Step();
 			ControllerAbstruct controller = CasinoApp.I.currentController;
-			if (controller != null && (shown.Count == 0 || shown[shown.Count - 1] != CasinoApp.I.currentControllerName))
+			if (controller != null && (s_shown.Count == 0 || s_shown[s_shown.Count - 1] != CasinoApp.I.currentControllerName))
 			{
-				shown.Add(CasinoApp.I.currentControllerName);
+				s_shown.Add(CasinoApp.I.currentControllerName);
 			}
 			if (condition())
 			{
@@ -49,11 +73,11 @@ public class GameStartFixture : IDisposable
 
 	public void Dispose()
 	{
-		server.Dispose();
 	}
 }
 
-public class GameStartTests : IClassFixture<GameStartFixture>
+[Collection("GameStart")]
+public class GameStartTests
 {
 	private readonly GameStartFixture m_game;
 
@@ -68,16 +92,26 @@ public class GameStartTests : IClassFixture<GameStartFixture>
 		Assert.Equal(new List<ControllerName> { ControllerName.Setup, ControllerName.Title }, m_game.shown.GetRange(0, 2));
 		// A new device has no pass token: Setup loads the master data and the bundle manifest, not the user's data
 		Assert.Contains("GET /ajax/user/metadata", m_game.requestsWhenUp);
+		Assert.Contains("GET /assets/464/a/Manifest__464.unity3d", m_game.requestsWhenUp);
 		Assert.DoesNotContain("GET /ajax/user/init", m_game.requestsWhenUp);
 	}
 
 	[Fact]
-	public void ServerErrorBringsUpTheErrorPopup()
+	public void ServerErrorShowsThePopupAndStartsOverFromSetup()
 	{
 		m_game.server.AnswerError("/ajax/user/metadata", "The server is busy.");
 		CasinoApp.I.SwitchController(ControllerName.Setup);
 
 		Assert.True(m_game.RunUntil(() => CommonUIManager.I.IsActive(), 600));
 		Assert.Equal(ControllerName.Setup, CasinoApp.I.currentControllerName);
+
+		// The popups acknowledged (the back key) with the server answering again, the game
+		// starts over from Setup and comes back up
+		m_game.server.AnswerError("/ajax/user/metadata", null);
+		Assert.True(m_game.RunUntil(() =>
+		{
+			Input.SetKey(KeyCode.Escape, CommonUIManager.I.IsActive() && !Input.GetKey(KeyCode.Escape));
+			return Player.IsUp();
+		}, 1800));
 	}
 }

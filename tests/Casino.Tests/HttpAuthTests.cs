@@ -8,7 +8,16 @@ using System.Text;
 using CasinoServer;
 using Xunit;
 
-public class HttpAuthTests : IClassFixture<GameStartFixture>
+/// <summary>
+/// The tests that need the started game share one start.
+/// </summary>
+[CollectionDefinition("GameStart")]
+public class GameStartCollection : ICollectionFixture<GameStartFixture>
+{
+}
+
+[Collection("GameStart")]
+public class HttpAuthTests
 {
 	private readonly GameStartFixture m_game;
 

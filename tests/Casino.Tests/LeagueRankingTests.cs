@@ -10,7 +10,8 @@ using Xunit;
 /// rank order, the promotion and demotion borders, and the player's own place for the division
 /// status.
 /// </summary>
-public class LeagueRankingTests : IClassFixture<GameStartFixture>
+[Collection("GameStart")]
+public class LeagueRankingTests
 {
 	private readonly GameStartFixture m_game;
 
@@ -38,9 +39,22 @@ public class LeagueRankingTests : IClassFixture<GameStartFixture>
 		view.rankingCallback = rank => myRank = rank;
 		view.Show();
 
-		Assert.True(m_game.RunUntil(() => myRank != 0 && view.GetComponentsInChildren<LeagueRankingListViewItem>(true).Length == 3, 600));
+		// The rows of the list, top down: players by name, and the borders between them.
+		UIGrid list = TableScene.Field<UIGrid>(view, "m_itemsParent");
+		List<string> Rows()
+		{
+			var rows = new List<string>();
+			foreach (Transform row in list.transform)
+			{
+				LeagueRankingListViewItem player = row.GetComponent<LeagueRankingListViewItem>();
+				rows.Add(player != null ? player.model.UserName : "border");
+			}
+			return rows;
+		}
+
+		Assert.True(m_game.RunUntil(() => Rows().Count == 5, 600));
+		// Promotion below the first place, demotion above the last; the player is second.
+		Assert.Equal(new List<string> { "Ace", "border", "Tester", "border", "Last" }, Rows());
 		Assert.Equal(2, myRank);
-		Assert.Equal(new[] { "Ace", "Tester", "Last" }, System.Array.ConvertAll(view.GetComponentsInChildren<LeagueRankingListViewItem>(true), x => x.model.UserName));
-		Assert.Equal(2, view.GetComponentsInChildren<LeagueRankingBorderListViewItem>(true).Length);
 	}
 }

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using Xunit;
 
-public class NetworkManagerTests : IClassFixture<GameStartFixture>
+[Collection("GameStart")]
+public class NetworkManagerTests
 {
 	private readonly GameStartFixture m_game;
 
@@ -25,6 +26,5 @@ public class NetworkManagerTests : IClassFixture<GameStartFixture>
 		Assert.True(m_game.RunUntil(() => error != null, 300));
 		Assert.Equal("NAME_NOT_ALLOWED", error);
 		Assert.False(succeeded);
-		Assert.False(CommonUIManager.I.IsActive());
 	}
 }

@@ -23,26 +23,35 @@ public class TokenExchangeTests
 	[Fact]
 	public void ListingFollowsTheSearchTypeAndLeavesOutVipRewards()
 	{
-		ServerDataManager data = Singleton<ServerDataManager>.I ?? new GameObject("ServerDataManager").AddComponent<ServerDataManager>();
-		data.ParseCasinoReward(new Dictionary<string, object> { { "casinoRewards", new List<object> {
-			CasinoReward(90001, Reward.Type.Item, 5),
-			CasinoReward(90002, Reward.Type.Item, 7, vip: true),
-			CasinoReward(90003, Reward.Type.Building, 5),
-			CasinoReward(90004, Reward.Type.Item, 8, limitedAssetId: "2"),
-			CasinoReward(90005, Reward.Type.Item, 9),
-		} } });
-		TokenExchangeView view = new GameObject("TokenExchangeView").AddComponent<TokenExchangeView>();
-
-		List<int> Listed(TokenExchangeViewAbstract.SearchType searchType, string requiredItem)
+		// The game's own manager when a scene holds one, else one made for the test and dropped after.
+		bool made = Singleton<ServerDataManager>.I == null;
+		ServerDataManager data = made ? new GameObject("ServerDataManager").AddComponent<ServerDataManager>() : Singleton<ServerDataManager>.I;
+		try
 		{
-			return view.GetListedRewards(searchType, requiredItem).FindAll(x => x.id > 90000).ConvertAll(x => x.id);
-		}
+			data.ParseCasinoReward(new Dictionary<string, object> { { "casinoRewards", new List<object> {
+				CasinoReward(90001, Reward.Type.Item, 5),
+				CasinoReward(90002, Reward.Type.Item, 7, vip: true),
+				CasinoReward(90003, Reward.Type.Building, 5),
+				CasinoReward(90004, Reward.Type.Item, 8, limitedAssetId: "2"),
+				CasinoReward(90005, Reward.Type.Item, 9),
+			} } });
+			TokenExchangeView view = new GameObject("TokenExchangeView").AddComponent<TokenExchangeView>();
 
-		// The casino floor's exchange never shows VIP rewards; the limited ones come first.
-		Assert.Equal(new List<int> { 90004, 90001, 90003, 90005 }, Listed(TokenExchangeViewAbstract.SearchType.All, string.Empty));
-		// Opened for required items, only those items are listed: not a building with the same id.
-		Assert.Equal(new List<int> { 90001 }, Listed(TokenExchangeViewAbstract.SearchType.Item, "5,7"));
-		Assert.Equal(new List<int> { 90004, 90005 }, Listed(TokenExchangeViewAbstract.SearchType.Item, "9,8"));
-		Assert.Empty(Listed(TokenExchangeViewAbstract.SearchType.Item, string.Empty));
+			List<int> Listed(TokenExchangeViewAbstract.SearchType searchType, string requiredItem)
+			{
+				return view.GetListedRewards(searchType, requiredItem).FindAll(x => x.id > 90000).ConvertAll(x => x.id);
+			}
+
+			// The casino floor's exchange never shows VIP rewards; the limited ones come first.
+			Assert.Equal(new List<int> { 90004, 90001, 90003, 90005 }, Listed(TokenExchangeViewAbstract.SearchType.All, string.Empty));
+			// Opened for required items, only those items are listed: not a building with the same id.
+			Assert.Equal(new List<int> { 90001 }, Listed(TokenExchangeViewAbstract.SearchType.Item, "5,7"));
+			Assert.Equal(new List<int> { 90004, 90005 }, Listed(TokenExchangeViewAbstract.SearchType.Item, "9,8"));
+			Assert.Empty(Listed(TokenExchangeViewAbstract.SearchType.Item, string.Empty));
+		}
+		finally
+		{
+			if (made) { Singleton<ServerDataManager>.Destroy(); }
+		}
 	}
 }

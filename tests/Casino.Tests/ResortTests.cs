@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The resort of a new user, as the title leads into it: the game started, a user created on the
+/// server stand-in as Register creates one, then ControllerName.Home. Afterwards the user is
+/// logged out and the screen before is back.
+/// </summary>
+public class ResortFixture : IDisposable
+{
+	public readonly GameStartFixture game = new GameStartFixture();
+	public readonly ResortController resort;
+	private readonly ControllerName m_before;
+
+	public ResortFixture()
+	{
+		m_before = CasinoApp.I.currentControllerName;
+		Dictionary<string, object> created = null;
+		Singleton<NetworkManager>.I.Post("/ajax/user/create", new[] { "name", "Tester" }, null, res => created = res);
+		game.RunUntil(() => created != null, 300);
+		Singleton<CasinoApp>.I.ParseAllInfo(created);
+		Singleton<ServerDataManager>.I.ParseAll(created);
+		CasinoApp.I.SwitchController(ControllerName.Home);
+		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
+		resort = CasinoApp.I.currentController as ResortController;
+
+		// What the map's model would bring, and the engine's art does not: the building places of
+		// the open ground and the view of the partition to open. The manager's view prefab is
+		// loaded from its path, as the game's prefab leaves it unassigned.
+		ResortBgView map = resort.resortManager.resortBgView;
+		foreach (int pos in CasinoApp.I.GetPartition(1).poses)
+		{
+			map.buildingPositions[pos] = new GameObject("building_pos_" + pos).transform;
+		}
+		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(SpriteRenderer));
+		UserPartitionView partitionView = Object.Instantiate(Resources.Load<UserPartitionView>("Prefabs/View/Resort/UserPartitionView"));
+		TableScene.Field<Dictionary<int, UserPartitionView>>(map, "m_userPartitionViewMap")[2] = partitionView;
+		TableScene.SetField(resort.resortManager, "m_prefabUserBuilding", null);
+		// The engine gives a serialized field of a serializable class an instance of its own
+		TableScene.SetField(Resources.Load<UserBuildingView>("prefabs/View/Resort/UserBuilding"), "m_userBuilding", new UserBuilding());
+	}
+
+	/// <summary>
+	/// The user's data as the server sends it on the next refresh.
+	/// </summary>
+	public Dictionary<string, object> ServerUser()
+	{
+		Dictionary<string, object> user = null;
+		Singleton<NetworkManager>.I.Get("/ajax/user/refresh", null, null, res => user = res);
+		game.RunUntil(() => user != null, 300);
+		return user;
+	}
+
+	/// <summary>
+	/// The server's entry of the list with the id, or null.
+	/// </summary>
+	public Dictionary<string, object> ServerItem(string list, int id)
+	{
+		foreach (Dictionary<string, object> item in Util.ParseListDictionary(ServerUser(), list) ?? new List<Dictionary<string, object>>())
+		{
+			if (Util.ParseInt(item, "id") == id)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public void Dispose()
+	{
+		Singleton<HttpAuth>.I.ClearPt();
+		Singleton<HttpAuth>.I.CheckUserHash();
+		CasinoApp.I.SwitchController(m_before);
+		game.RunUntil(() => CasinoApp.I.currentControllerName == m_before, 300);
+		game.Dispose();
+	}
+}
+
+public class ResortTests : IClassFixture<ResortFixture>
+{
+	// A building of the stand-in's master data that takes no time to build
+	private const int CAFE = 401;
+
+	private readonly ResortFixture m_resort;
+
+	public ResortTests(ResortFixture resort)
+	{
+		m_resort = resort;
+	}
+
+	private bool RunUntil(Func<bool> condition)
+	{
+		return m_resort.game.RunUntil(condition, 300);
+	}
+
+	/// <summary>
+	/// The first free place of the open ground (the tests may run in any order).
+	/// </summary>
+	private static int FreePos()
+	{
+		return CasinoApp.I.GetPartition(1).poses.Find(pos => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(pos));
+	}
+
+	private UserBuilding Create()
+	{
+		int pos = FreePos();
+		m_resort.resort.SendCreateUserBuilding(CAFE, pos);
+		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null));
+		return Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos);
+	}
+
+	[Fact]
+	public void BuildingIsCreatedMovedAndSold()
+	{
+		ResortController resort = m_resort.resort;
+		UserBuilding cafe = Create();
+		UserBuilding other = Create();
+		int from = cafe.pos;
+		int to = other.pos;
+
+		resort.SendSellUserBuilding(other.id);
+		Assert.True(RunUntil(() => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(to)));
+		Assert.Null(m_resort.ServerItem("userBuildings", other.id));
+
+		// As the move mode hands it over: from where the building stood to where it is put
+		resort.beforePos = from;
+		resort.afterPos = to;
+		resort.SendMoveUserBuilding(cafe.id, to);
+		Assert.True(RunUntil(() => cafe.pos == to));
+		Assert.Equal(cafe, Singleton<ServerDataManager>.I.GetUserBuildingByPos(to));
+		Assert.Equal(to, Util.ParseInt(m_resort.ServerItem("userBuildings", cafe.id), "pos"));
+	}
+
+	[Fact]
+	public void IncomeOfAnOpenBuildingIsCollected()
+	{
+		ResortController resort = m_resort.resort;
+		UserBuilding cafe = Create();
+		resort.SendOpenUserBuilding(cafe.id);
+		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
+		long money = Util.ParseLong(Util.ParseDictionary(m_resort.ServerUser(), "my"), "money");
+
+		// An hour later: 120 an hour for each of its 2 guests
+		int hourLater = cafe.collectedAt + 3600;
+		resort.SendCollectUserBuilding(cafe, hourLater);
+		Assert.Equal(money + 240, Singleton<ServerDataManager>.I.user.money);
+
+		// The next sync (at most 20 seconds on) hands it to the server
+		Assert.True(m_resort.game.RunUntil(() => m_resort.game.server.requests.Contains("POST /ajax/building/sync"), 900));
+		Assert.Equal(hourLater, Util.ParseInt(m_resort.ServerItem("userBuildings", cafe.id), "colAt"));
+		Assert.Equal(money + 240, Util.ParseLong(Util.ParseDictionary(m_resort.ServerUser(), "my"), "money"));
+	}
+
+	[Fact]
+	public void PartitionIsOpened()
+	{
+		ResortController resort = m_resort.resort;
+		Partition partition = CasinoApp.I.GetPartition(2);
+		Assert.Equal(Partition.State.Openable, partition.state);
+
+		resort.SendCreatePartition(2);
+		Assert.True(RunUntil(() => partition.state == Partition.State.Upgrading));
+		resort.SendOpenPartition(2);
+		Assert.True(RunUntil(() => partition.state == Partition.State.Open));
+		Assert.Equal((int)Partition.State.Open, Util.ParseInt(m_resort.ServerItem("partitions", 2), "state"));
+	}
+
+	[Fact]
+	public void PlaneIsPutAwayAndSetUpAgain()
+	{
+		ResortController resort = m_resort.resort;
+		resort.buildingListView.SendCreatePlaneFerry(1);
+		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1) != null));
+		int id = Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1).id;
+
+		bool putAway = false;
+		resort.SendPutPlaneFerry(id, () => putAway = true);
+		Assert.True(RunUntil(() => putAway));
+		Assert.False(Singleton<ServerDataManager>.I.ExistUserPlaneFerry(id));
+		Assert.True(Singleton<ServerDataManager>.I.ExistUserPlaneFerryStorage(id));
+
+		resort.buildingListView.SendSetupPlaneFerry(id);
+		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.ExistUserPlaneFerry(id)));
+		Assert.False(Singleton<ServerDataManager>.I.ExistUserPlaneFerryStorage(id));
+		Assert.NotNull(m_resort.ServerItem("userPlaneFerries", id));
+	}
+}
