@@ -84,7 +84,7 @@ public class Util : MonoBehaviour
     
     // チャット データ
     [SerializeField]
-    private OnlineChatParamList m_onlineChatParamList;
+    private OnlineChatParamList m_onlineChatParamList = new OnlineChatParamList("OnlineChatParamList.tsv");
     private static OnlineChatParamList m_staticOnlineChatParamList = null;
 
     static Util()

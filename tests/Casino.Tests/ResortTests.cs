@@ -36,7 +36,11 @@ public class ResortFixture : IDisposable
 			map.buildingPositions[pos] = new GameObject("building_pos_" + pos).transform;
 		}
 		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
-		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(SpriteRenderer));
+		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView));
+		GameObject image = Resources.Load<GameObject>("Prefabs/BuildingImages/BuildingImageCommon");
+		image.AddComponent<SpriteRenderer>();
+		image.AddComponent<BoxCollider>();
+		image.AddComponent<Button>();
 		UserPartitionView partitionView = Object.Instantiate(Resources.Load<UserPartitionView>("Prefabs/View/Resort/UserPartitionView"));
 		TableScene.Field<Dictionary<int, UserPartitionView>>(map, "m_userPartitionViewMap")[2] = partitionView;
 		TableScene.SetField(resort.resortManager, "m_prefabUserBuilding", null);
@@ -51,7 +55,8 @@ public class ResortFixture : IDisposable
 	{
 		Dictionary<string, object> user = null;
 		Singleton<NetworkManager>.I.Get("/ajax/user/refresh", null, null, res => user = res);
-		game.RunUntil(() => user != null, 300);
+		bool got = game.RunUntil(() => user != null, 300);
+		Console.WriteLine("PROBE refresh " + got + " popup " + CommonUIManager.I.IsActive() + " ctrl " + CasinoApp.I.currentControllerName);
 		return user;
 	}
 
