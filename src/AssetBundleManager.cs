@@ -475,9 +475,9 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
             {
                 if (progressCallback != null)
                 {
-                    // Progress is scaled by the share already finished; with 4 items and 1 done,
-                    // an item at 0.8 reports 0.8 × 1/4 = 0.2.
-                    progressCallback(kind, progress * ((float)loadedCount / (float)loadInfos.Count));
+                    // Progress adds the current item to the share already finished; with 4 items
+                    // and 1 done, an item at 0.8 reports (1 + 0.8) / 4 = 0.45.
+                    progressCallback(kind, (loadedCount + progress) / (float)loadInfos.Count);
                 }
             }, unloadAssetBundle, posType);
         }

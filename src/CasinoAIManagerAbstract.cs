@@ -429,10 +429,7 @@ public class CasinoAIManagerAbstract : MonoBehaviour {
 					if (character.playingOnlineGameType == OnlineGame.Type.None) {
 						List<Transform> characterNodeList = m_casinoBgView != null ? m_casinoBgView.GetcasinoMachinePlayerNode (OnlineGame.Type.None) : null;
 						if (characterNodeList != null) {
-							// Random.Range with ints excludes its upper bound, so with Count - 1
-							// the last walking node is never chosen. A list with a single node
-							// gives Range(0, 0), which returns 0.
-							Transform node = characterNodeList [Random.Range (0, characterNodeList.Count - 1)];
+							Transform node = characterNodeList [Random.Range (0, characterNodeList.Count)];
 							character.SetDirectPosition (node.position);
 							character.speed = CasinoCharaViewSpeed;
 						}

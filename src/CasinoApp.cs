@@ -987,8 +987,7 @@ public class CasinoApp : Singleton<CasinoApp>
 
     m_switchingController = true;
 
-    // With no current controller, as on the first start, there is nothing to fade out. The
-    // switchedAction is not passed on in that branch.
+    // With no current controller, as on the first start, there is nothing to fade out.
     if (m_currentController != null)
     {
       m_currentController.OnFinal();
@@ -1020,7 +1019,7 @@ public class CasinoApp : Singleton<CasinoApp>
     }
     else
     {
-      CreateNextController(name, PostEffectManager.LoadingKind.None, param, null, fadeSpeed);
+      CreateNextController(name, PostEffectManager.LoadingKind.None, param, switchedAction, fadeSpeed);
     }
   }
 

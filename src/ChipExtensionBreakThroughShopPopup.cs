@@ -360,9 +360,8 @@ public class ChipExtensionBreakThroughShopPopup : PopupAbstract
     /// </summary>
     public void OnTouchBreakthroughButton()
     {
-        // Guards against duplicate submits, but isBuying is never set true here, so the guard only
-        // holds if another caller sets it.
         if (isBuying) return;
+        isBuying = true;
 
         // 突破リクエスト送信
         Singleton<NetworkManager>.I.Post("/ajax/casinochipextensionbreakthrough/create",

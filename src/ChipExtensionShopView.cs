@@ -271,9 +271,8 @@ public class ChipExtensionShopView : PopupAbstract
 
         // 購入数を増やす
         var q = m_chipExtensionList.Find((CasinoChipExtension p) => { return p.merchandiseType == MerchandiseType.EXTEND_LIMIT && p.casinoChipExtensionId == casinoChipExtensionId; });
-        // q is a copy of the struct, so the list entry's purchaseCount stays the same; only
-        // Refresh and the popup see the new count.
         q.purchaseCount++;
+        m_chipExtensionList[m_chipExtensionList.FindIndex((CasinoChipExtension p) => { return p.merchandiseType == MerchandiseType.EXTEND_LIMIT && p.casinoChipExtensionId == casinoChipExtensionId; })] = q;
 
         string text = string.Format(Util.GetString("CHIP_EXTENSION_COMPLETE"),
             Util.FormatNumber(q.qty));
@@ -418,6 +417,7 @@ public class ChipExtensionShopView : PopupAbstract
     public void OnTouchExtendButton(string value)
     {
         if (isBuying) return;
+        isBuying = true;
 
         // The item is looked up when the request is sent so the callback keeps its id even if the
         // list changes later.

@@ -414,7 +414,7 @@ public abstract class ExchangePopupViewAbstract : MonoBehaviour
                     m_makingItemCount = GetShow3DChipLimit();
                 }
 
-                StartCoroutine(CreateExchangeItem());
+                StartCoroutine("CreateExchangeItem");
             }
         }
         else if (m_checkExchangeCount < m_exchangeCount)

@@ -791,9 +791,8 @@ public class LocalDataManager : Singleton<LocalDataManager> {
         return watchedTitleEnable;
     }
     public void SetWatchedTitleFlag() {
-        // This writes storage only. The public field changes at the next Load or
-        // CreateWatchedTitleFlag.
         PlayerPrefs.SetInt("watchedTitleEnable", 1);
+        CreateWatchedTitleFlag();
     }
 
 	public void CreateVolcanoEruptionTime() {

@@ -61,8 +61,7 @@ public class MyCasinoSkillView : CasinoSkillView
 					m_recoveryLabel.gameObject.SetActive(true);
 					m_recoveryLabel.text = m_userCasinoSkill.recoverTimeText;
 
-					// This checks m_option, but m_myOption is the object that is changed.
-					if (m_option != null)
+					if (m_myOption != null)
 					{
 						m_myOption.SetRecoveried(false);
 					}
@@ -71,7 +70,7 @@ public class MyCasinoSkillView : CasinoSkillView
 				{
 					m_recoveryLabel.gameObject.SetActive(false);
 					
-					if (m_option != null)
+					if (m_myOption != null)
 					{
 						m_myOption.SetRecoveried(true);
 					}
@@ -81,7 +80,7 @@ public class MyCasinoSkillView : CasinoSkillView
 			{
 				m_recoveryLabel.gameObject.SetActive(false);
 
-				if (m_option != null)
+				if (m_myOption != null)
 				{
 					m_myOption.SetRecoveried(true);
 				}

@@ -349,9 +349,10 @@ public class NetworkManager : Singleton<NetworkManager>
 			{
 				ShowRetryPopup(Util.GetErrorCodeString(NetworkErrorCode.ERR_TIMEOUT, Util.GetString("CONNECTION_ERROR_NOT_REACHABLE_RETRY")), request);
 			}
-			// The failure callback runs even while a retry is pending, so a caller can see both a
-			// failure and a later success for one request.
-			request.ExecFailedCallback(string.Empty, null);
+			else
+			{
+				request.ExecFailedCallback(string.Empty, null);
+			}
 			return;
 		}
 

@@ -572,14 +572,12 @@ public class TokenExchangePopup : MonoBehaviour
 				float num3 = this.m_DragScales[i + 1] - vector.x;
 				if (Mathf.Sign(num2) != Mathf.Sign(num3))
 				{
-					// The pointer is between slots i and i+1, and it goes to the nearer one. The
-					// chosen value is a list index but is treated as a count, so it lands one
-					// lower than the slot position.
+					// The pointer is between slots i and i+1, and it goes to the nearer one.
 					num = ((-num2 >= num3) ? (i + 1) : i);
 					break;
 				}
 			}
-			this._AddCount(num - this.m_NowCount, false);
+			this._AddCount(num + 1 - this.m_NowCount, false);
 		}
 	}
 

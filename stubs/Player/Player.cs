@@ -125,6 +125,11 @@ public static partial class Player
 			{
 				continue;
 			}
+			// The scene's managers take the place of any loaded before
+			foreach (Object loaded in Object.FindObjectsOfType(type))
+			{
+				Object.DestroyImmediate(((Component)loaded).gameObject);
+			}
 			Resources.RegisterPrefab("BootScene/" + type.Name, type);
 			GameObject manager = (GameObject)Object.Instantiate(Resources.Load("BootScene/" + type.Name), scene.transform);
 			manager.name = type.Name;

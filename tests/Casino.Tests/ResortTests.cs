@@ -23,29 +23,65 @@ public class ResortFixture : IDisposable
 		game.RunUntil(() => created != null, 300);
 		Singleton<CasinoApp>.I.ParseAllInfo(created);
 		Singleton<ServerDataManager>.I.ParseAll(created);
-		CasinoApp.I.SwitchController(ControllerName.Home);
-		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
-		resort = CasinoApp.I.currentController as ResortController;
 
-		// What the map's model would bring, and the engine's art does not: the building places of
-		// the open ground and the view of the partition to open. The manager's view prefab is
-		// loaded from its path, as the game's prefab leaves it unassigned.
-		ResortBgView map = resort.resortManager.resortBgView;
-		foreach (int pos in CasinoApp.I.GetPartition(1).poses)
+		// The map's model and the views it is dressed with, as the art would bring them
+		GameObject volcano = new GameObject("ResortVolcanoPrefab");
+		Node("Effect", volcano.transform);
+		var models = new List<Object> { MapModel(), volcano };
+		foreach (string name in new[] { "ResortInTheSeaV2Prefab", "ResortSeaPrefab", "ResortBusstopPrefab", "ResortFerryPortBPrefab", "ResortFerryBusstopPrefab",
+			"KanbanLockPrefab", "KanbanUnlockedPrefab", "KanbanLock2Prefab", "KanbanUnlocked2Prefab", "KanbanLock3Prefab", "KanbanUnlocked3Prefab", "KanbanUpgradePrefab" })
 		{
-			map.buildingPositions[pos] = new GameObject("building_pos_" + pos).transform;
+			models.Add(new GameObject(name));
 		}
+		TableScene.LoadBundle(AssetBundleLabel.ResortModels__BgV2.ToString(), models.ToArray());
+		Resources.RegisterPrefab("Prefabs/View/Resort/AirPortView", typeof(AirPortView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/FerryPortView", typeof(FerryPortView));
 		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
 		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView));
 		GameObject image = Resources.Load<GameObject>("Prefabs/BuildingImages/BuildingImageCommon");
 		image.AddComponent<SpriteRenderer>();
 		image.AddComponent<BoxCollider>();
 		image.AddComponent<Button>();
-		UserPartitionView partitionView = Object.Instantiate(Resources.Load<UserPartitionView>("Prefabs/View/Resort/UserPartitionView"));
-		TableScene.Field<Dictionary<int, UserPartitionView>>(map, "m_userPartitionViewMap")[2] = partitionView;
-		TableScene.SetField(resort.resortManager, "m_prefabUserBuilding", null);
-		// The engine gives a serialized field of a serializable class an instance of its own
+		// What the prefabs hold beyond their classes: the ferry port's places, the building view
+		// loaded from its path, and a serialized class field's own instance
+		ResortManager manager = Resources.Load<ResortController>("prefabs/Controllers/Home").resortManager;
+		TableScene.SetField(manager, "m_prefabUserBuilding", null);
+		Transform ferryPort = TableScene.Field<GameObject>(manager.resortBgView, "m_ferryPortRoot").transform;
+		Node("ferryport_pos_A", ferryPort);
+		Node("ferryport_pos_B", ferryPort);
 		TableScene.SetField(Resources.Load<UserBuildingView>("prefabs/View/Resort/UserBuilding"), "m_userBuilding", new UserBuilding());
+
+		CasinoApp.I.SwitchController(ControllerName.Home);
+		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
+		resort = CasinoApp.I.currentController as ResortController;
+		Console.WriteLine("PROBE ready " + resort.ready);
+	}
+
+	static Transform Node(string name, Transform parent)
+	{
+		var node = new GameObject(name).transform;
+		node.parent = parent;
+		return node;
+	}
+
+	/// <summary>
+	/// The open ground with three building places, the closed beach with two, and the airport.
+	/// </summary>
+	static GameObject MapModel()
+	{
+		Transform bg = new GameObject("ResortBgV2Prefab").transform;
+		Transform ground = Node("open", Node("part_1", bg));
+		Transform beach = Node("part_2", bg);
+		Node("rough", Node("closed", beach));
+		Transform beachGround = Node("open", beach);
+		for (int pos = 1; pos <= 5; pos++)
+		{
+			Node("building_pos_" + pos, pos <= 3 ? ground : beachGround);
+		}
+		Transform airport = Node("airport", bg);
+		Node("open", airport);
+		Node("closed", airport);
+		return bg.gameObject;
 	}
 
 	/// <summary>
@@ -56,7 +92,7 @@ public class ResortFixture : IDisposable
 		Dictionary<string, object> user = null;
 		Singleton<NetworkManager>.I.Get("/ajax/user/refresh", null, null, res => user = res);
 		bool got = game.RunUntil(() => user != null, 300);
-		Console.WriteLine("PROBE refresh " + got + " popup " + CommonUIManager.I.IsActive() + " ctrl " + CasinoApp.I.currentControllerName);
+		Console.WriteLine("PROBE refresh " + got + " popup " + CommonUIManager.I.IsActive() + " " + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text + " ctrl " + CasinoApp.I.currentControllerName);
 		return user;
 	}
 
