@@ -262,7 +262,7 @@ namespace CasinoServer
 					return new JsonObject { ["my"] = Copy(my) };
 
 				case "/ajax/debug/addexp":
-					my["exp"] = (int)my["exp"] + int.Parse((string)data["exp"]);
+					my["exp"] = Num(my["exp"]) + Num(data["exp"]);
 					return new JsonObject { ["my"] = Copy(my) };
 
 				case "/ajax/user/my":
@@ -286,19 +286,19 @@ namespace CasinoServer
 					{
 						return new JsonObject { ["error"] = "unknown building" };
 					}
-					int id = (int)m_state["nextId"];
+					long id = Num(m_state["nextId"]);
 					m_state["nextId"] = id + 1;
 					JsonObject userBuilding = new JsonObject
 					{
 						["id"] = id,
-						["bId"] = (int)building["id"],
+						["bId"] = Num(building["id"]),
 						["lv"] = 1,
 						["pos"] = int.Parse((string)data["pos"]),
 						["state"] = 0,
-						["compAt"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (int)building["time"],
+						["compAt"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Num(building["time"]),
 					};
 					UserList(userData, "userBuildings").Add(userBuilding);
-					my["money"] = (long)my["money"] - (int)building["cost"];
+					my["money"] = Num(my["money"]) - Num(building["cost"]);
 					return new JsonObject { ["my"] = Copy(my), ["userBuilding"] = Copy(userBuilding) };
 
 				case "/ajax/building/sync":
@@ -339,7 +339,7 @@ namespace CasinoServer
 
 		private JsonObject CreateUser(string name)
 		{
-			int id = (int)m_state["nextUserId"];
+			long id = Num(m_state["nextUserId"]);
 			m_state["nextUserId"] = id + 1;
 			JsonObject data = Copy(m_state["newUser"]);
 			data["my"]["id"] = id;

@@ -94,7 +94,7 @@ namespace CasinoServer
 					break;
 
 				case "/ajax/planeferry/create":
-					JsonObject planeFerry = Find(UserList(m_state["master"].AsObject(), "planeFerries"), "id", data["planeFerryId"]);
+					JsonObject planeFerry = Find(UserList(userData, "planeFerries"), "id", data["planeFerryId"]);
 					item = planeFerry == null ? null : new JsonObject
 					{
 						["id"] = NextId(),

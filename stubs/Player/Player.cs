@@ -126,7 +126,7 @@ public static partial class Player
 				continue;
 			}
 			// The scene's managers take the place of any loaded before
-			foreach (Object loaded in Object.FindObjectsOfType(type))
+			for (Object loaded = Object.FindObjectOfType(type); loaded != null; loaded = Object.FindObjectOfType(type))
 			{
 				Object.DestroyImmediate(((Component)loaded).gameObject);
 			}

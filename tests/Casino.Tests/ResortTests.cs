@@ -31,12 +31,22 @@ public class ResortFixture : IDisposable
 		foreach (string name in new[] { "ResortInTheSeaV2Prefab", "ResortSeaPrefab", "ResortBusstopPrefab", "ResortFerryPortBPrefab", "ResortFerryBusstopPrefab",
 			"KanbanLockPrefab", "KanbanUnlockedPrefab", "KanbanLock2Prefab", "KanbanUnlocked2Prefab", "KanbanLock3Prefab", "KanbanUnlocked3Prefab", "KanbanUpgradePrefab" })
 		{
-			models.Add(new GameObject(name));
+			GameObject model = new GameObject(name);
+			if (name.StartsWith("Kanban"))
+			{
+				model.AddComponent<BoxCollider>();
+			}
+			models.Add(model);
 		}
 		TableScene.LoadBundle(AssetBundleLabel.ResortModels__BgV2.ToString(), models.ToArray());
-		Resources.RegisterPrefab("Prefabs/View/Resort/AirPortView", typeof(AirPortView));
-		Resources.RegisterPrefab("Prefabs/View/Resort/FerryPortView", typeof(FerryPortView));
+		foreach (FishView.FISH_TYPE fish in Enum.GetValues(typeof(FishView.FISH_TYPE)))
+		{
+			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
+		}
 		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		Resources.RegisterPrefab("Prefabs/View/Character/DiverCharaView", typeof(DiverCharaView));
+		Resources.RegisterPrefab("Prefabs/CharaModels/DiverCharaModel", typeof(CharaModelView));
+		Resources.RegisterPrefab("Prefabs/Resort/Crane/CranePrefab", typeof(Transform));
 		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView));
 		GameObject image = Resources.Load<GameObject>("Prefabs/BuildingImages/BuildingImageCommon");
 		image.AddComponent<SpriteRenderer>();
@@ -49,6 +59,8 @@ public class ResortFixture : IDisposable
 		Transform ferryPort = TableScene.Field<GameObject>(manager.resortBgView, "m_ferryPortRoot").transform;
 		Node("ferryport_pos_A", ferryPort);
 		Node("ferryport_pos_B", ferryPort);
+		TableScene.SetField(manager, "m_occurDiverPosMin", new Vector3(60f, 0f, 0f));
+		TableScene.SetField(manager.resortBgView, "m_uminekoWalkRoot", new[] { Node("walk_1", ferryPort), Node("walk_2", ferryPort) });
 		TableScene.SetField(Resources.Load<UserBuildingView>("prefabs/View/Resort/UserBuilding"), "m_userBuilding", new UserBuilding());
 
 		CasinoApp.I.SwitchController(ControllerName.Home);
