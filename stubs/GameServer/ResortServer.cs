@@ -222,9 +222,9 @@ namespace CasinoServer
 			my["exp"] = Num(my["exp"]) + Num(data["syncAddExp"]) + Num(data["syncAddLittleExp"]);
 		}
 
-		private int NextId()
+		private long NextId()
 		{
-			int id = (int)m_state["nextId"];
+			long id = Num(m_state["nextId"]);
 			m_state["nextId"] = id + 1;
 			return id;
 		}

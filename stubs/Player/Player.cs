@@ -106,6 +106,8 @@ public static partial class Player
 				Resources.RegisterPrefab(prefab.Key, type);
 			}
 		}
+		RegisterResortScenes();
+		RegisterTableScenes();
 		return missing;
 	}
 

@@ -17,11 +17,19 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Type> s_registry = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, Action<GameObject>> s_setUps = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
 
 		public static void RegisterPrefab(string path, Type componentType)
 		{
 			s_registry[path] = componentType;
 			s_prefabs.Remove(path);
+		}
+
+		// The prefab's saved data beyond what its component type gives: setUp runs once on the built prefab.
+		public static void RegisterPrefab(string path, Type componentType, Action<GameObject> setUp)
+		{
+			RegisterPrefab(path, componentType);
+			s_setUps[path] = setUp;
 		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -31,7 +39,15 @@ namespace UnityEngine
 			if (s_registry.TryGetValue(path, out Type component))
 			{
 				if (!s_prefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
+				{
 					s_prefabs[path] = prefab = Prefabs.Build(component, path.Substring(path.LastIndexOf('/') + 1));
+					if (s_setUps.TryGetValue(path, out Action<GameObject> setUp))
+					{
+						bool was = Prefabs.s_building;
+						Prefabs.s_building = true;
+						try { setUp(prefab); } finally { Prefabs.s_building = was; }
+					}
+				}
 				if (type.IsInstanceOfType(prefab)) return prefab;
 				return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
 			}

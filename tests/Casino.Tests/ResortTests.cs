@@ -61,7 +61,26 @@ public class ResortFixture : IDisposable
 		Node("ferryport_pos_B", ferryPort);
 		TableScene.SetField(manager, "m_occurDiverPosMin", new Vector3(60f, 0f, 0f));
 		TableScene.SetField(manager.resortBgView, "m_uminekoWalkRoot", new[] { Node("walk_1", ferryPort), Node("walk_2", ferryPort) });
-		TableScene.SetField(Resources.Load<UserBuildingView>("prefabs/View/Resort/UserBuilding"), "m_userBuilding", new UserBuilding());
+		UserBuildingView buildingView = Resources.Load<UserBuildingView>("prefabs/View/Resort/UserBuilding");
+		TableScene.SetField(buildingView, "m_userBuilding", new UserBuilding());
+		UserBuildingCollectEffect collectEffect = TableScene.Field<UserBuildingCollectEffect>(buildingView, "m_prefabUserBuildingCollectEffect");
+		collectEffect.gameObject.AddComponent<exSpriteFont>();
+		var icons = new List<Transform>();
+		foreach (UserBuildingCollectEffect.EffectType type in Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
+		{
+			icons.Add(Node(type.ToString(), collectEffect.transform));
+		}
+		TableScene.SetField(collectEffect, "m_effectIcons", icons.ToArray());
+		Resources.Load<GameObject>("Prefabs/Resort/ResortStarView").AddComponent<Button>();
+		ResortMap3DView map = TableScene.Field<ResortMap3DView>(Resources.Load<ResortEditMapView>("Prefabs/View/Resort/ResortEditMapView"), "m_mapView");
+		foreach (string ground in new[] { "m_floor", "m_bgWhite", "m_bg", "m_beachObject", "m_seaObject" })
+		{
+			TableScene.Field<GameObject>(map, ground).AddComponent<MeshRenderer>();
+		}
+		// The cafe's picture, with the collider its taps hit
+		GameObject picture = new GameObject("40101Prefab");
+		picture.AddComponent<BoxCollider>();
+		TableScene.LoadBundle("Sprites__BuildingLearge__40101", picture);
 
 		CasinoApp.I.SwitchController(ControllerName.Home);
 		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
