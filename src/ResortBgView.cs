@@ -1336,9 +1336,8 @@ public class ResortBgView : MonoBehaviour
 		sharkInfo.sharkView.SetCamera(m_articleRayCamera, m_camera2d);
 		sharkInfo.reward = reward;
 
-		// Dictionary.Add throws if a dead shark's entry is still in the map at this position,
-		// since entries are never removed except on destroy.
-		m_sharkInfoMap.Add(pos, sharkInfo);
+		// A dead shark's entry at this position is replaced.
+		m_sharkInfoMap[pos] = sharkInfo;
 
 		sharkInfo.sharkView.StartMoving();
 	}

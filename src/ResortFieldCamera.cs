@@ -726,9 +726,8 @@ public class ResortFieldCamera : MonoBehaviour
 		
 		// 加算値制限
 		Vector3 length = fposition - nowLocalPos;
-		// The step per call is limited to length 2, compared by squared length against 2 as
-		// written.
-		if( length.sqrMagnitude > 2 ) {
+		// The step per call is limited to length 2.
+		if( length.sqrMagnitude > 4 ) {
 			fposition = nowLocalPos + length.normalized * 2;
 		}
 		

@@ -10,7 +10,7 @@ using UnityEngine;
 public class ResortManager : MonoBehaviour
 {
 	/// <summary>
-	/// Used as the exclusive upper bound of the per-group fish count.
+	/// Most fish in one group.
 	/// </summary>
 	private const int FISH_MAX = 4;
 
@@ -501,9 +501,8 @@ public class ResortManager : MonoBehaviour
 			// Each group starts in its own 10-wide band: min.x + j * range plus a random offset
 			// inside that band.
 			Vector3 pos = new Vector3(m_occurFishPosMin.x + j * m_moveFishRange + UnityEngine.Random.Range(0.0f, m_moveFishRange), UnityEngine.Random.Range(m_occurFishPosMin.y, m_occurFishPosMax.y), UnityEngine.Random.Range(m_occurFishPosMin.z, m_occurFishPosMax.z));
-			// The integer Range excludes its maximum, so each group gets 1 to 3 fish, never
-			// FISH_MAX.
-			var num = UnityEngine.Random.Range(1, FISH_MAX);
+			// Each group gets 1 to FISH_MAX fish.
+			var num = UnityEngine.Random.Range(1, FISH_MAX + 1);
 			for (int k = 0; k < num; k++) {
 				var scale = UnityEngine.Random.Range(0.8f, 1.1f);
 				// Each further fish in a group is placed lower by about 0.8 to 1 unit per index.
@@ -544,8 +543,7 @@ public class ResortManager : MonoBehaviour
 		foreach (Submarine sub in m_submarines) {
 			int count = 0;
 			foreach (FishView view in sub.fishViews) {
-				// Shows the first fishMax fish of every group. A fishMax of 4 shows all of them,
-				// because a group has at most 3.
+				// Shows the first fishMax fish of every group.
 				view.gameObject.SetActive(count < fishMax);
 				count++;
 			}

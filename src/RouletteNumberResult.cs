@@ -44,8 +44,8 @@ public class RouletteNumberResult : MonoBehaviour
 		}
 
 		m_NumberType.gameObject.SetActive(0 < number);
-		// For 0 and -1 the number label is also hidden. Its text is still set, with -1 as "00".
-		m_NumberText.gameObject.SetActive(0 < number);
+		// The number is always shown, with -1 as "00".
+		m_NumberText.gameObject.SetActive(true);
 		m_NumberText.text = number != -1 ? number.ToString() : "00";
 
 		// The sound plays on every Show, even when the object is already visible.

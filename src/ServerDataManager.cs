@@ -142,6 +142,7 @@ public class ServerDataManager : Singleton<ServerDataManager>
     }
 
     public void ParseAll(Dictionary<string, object> dic){
+        ParseServerNow(dic);
         ParseUser(dic);
         ParseBuildings(dic);
         ParseBuildingPoses(dic);

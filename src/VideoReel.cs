@@ -29,9 +29,7 @@ public abstract class VideoReel : ReelAbstract
     {
         int value = 0;
         for (int i = 0; i < Columns; ++i) {
-            // The int overload of Range excludes the maximum, so SymbolIdMax itself is never
-            // picked here.
-            int symbol = UnityEngine.Random.Range(SymbolIdMin, SymbolIdMax);
+            int symbol = UnityEngine.Random.Range(SymbolIdMin, SymbolIdMax + 1);
             // Packs one symbol per column as a digit in base SymbolIdMax+1, column 0 lowest: with
             // max 9 and symbols 3,5,7 the value is 3+50+700=753. Large Columns or max can overflow
             // int.

@@ -27,6 +27,7 @@ namespace CasinoServer
 					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
 					if (item != null)
 					{
+						MoveGuests(userData, item["pos"], data["pos"]);
 						item["pos"] = Num(data["pos"]);
 						res["userBuilding"] = Copy(item);
 					}
@@ -34,6 +35,10 @@ namespace CasinoServer
 
 				case "/ajax/building/sell":
 					item = Take(UserList(userData, "userBuildings"), "id", data["userBuildingId"]);
+					if (item != null)
+					{
+						MoveGuests(userData, item["pos"], null);
+					}
 					break;
 
 				case "/ajax/building/upgrade":
@@ -220,6 +225,24 @@ namespace CasinoServer
 			}
 			my["money"] = Num(my["money"]) + Num(data["syncAddMoney"]) + Num(data["syncAddLittleMoney"]);
 			my["exp"] = Num(my["exp"]) + Num(data["syncAddExp"]) + Num(data["syncAddLittleExp"]);
+		}
+
+		/// <summary>
+		/// The guests counted at a building's place go with it; with no place to go, they leave.
+		/// </summary>
+		private static void MoveGuests(JsonObject userData, JsonNode from, JsonNode to)
+		{
+			JsonObject guests = userData["resortStats"]["posGuests"] as JsonObject;
+			JsonNode count = guests != null ? guests[from.ToString()] : null;
+			if (count == null)
+			{
+				return;
+			}
+			guests.Remove(from.ToString());
+			if (to != null)
+			{
+				guests[to.ToString()] = count;
+			}
 		}
 
 		private long NextId()

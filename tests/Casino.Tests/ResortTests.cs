@@ -24,7 +24,18 @@ public class ResortFixture : IDisposable
 		Singleton<CasinoApp>.I.ParseAllInfo(created);
 		Singleton<ServerDataManager>.I.ParseAll(created);
 
-		// The map's model and the views it is dressed with, as the art would bring them
+		DressResortScene();
+		CasinoApp.I.SwitchController(ControllerName.Home);
+		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
+		resort = CasinoApp.I.currentController as ResortController;
+	}
+
+	/// <summary>
+	/// What the art and the saved prefabs would bring beyond the prefabs' classes: the map's
+	/// model, the pictures and icons the views load, and the fields the prefabs fill in.
+	/// </summary>
+	static void DressResortScene()
+	{
 		GameObject volcano = new GameObject("ResortVolcanoPrefab");
 		Node("Effect", volcano.transform);
 		var models = new List<Object> { MapModel(), volcano };
@@ -39,28 +50,45 @@ public class ResortFixture : IDisposable
 			models.Add(model);
 		}
 		TableScene.LoadBundle(AssetBundleLabel.ResortModels__BgV2.ToString(), models.ToArray());
+
 		foreach (FishView.FISH_TYPE fish in Enum.GetValues(typeof(FishView.FISH_TYPE)))
 		{
 			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
 		}
-		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		Resources.RegisterPrefab("Prefabs/Resort/Crane/CranePrefab", typeof(Transform));
 		Resources.RegisterPrefab("Prefabs/View/Character/DiverCharaView", typeof(DiverCharaView));
 		Resources.RegisterPrefab("Prefabs/CharaModels/DiverCharaModel", typeof(CharaModelView));
-		Resources.RegisterPrefab("Prefabs/Resort/Crane/CranePrefab", typeof(Transform));
+		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/Map/BusstopIcon", typeof(BusstopIconView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/Map/BuildingIcon3D", typeof(BuildingIcon3DView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/Map/BuildingBgIcon3D", typeof(BuildingBgIcon3DView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/Map/RoutePartitionView", typeof(RoutePartitionView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/Map/IntersectionIcon", typeof(IntersectionIconView));
+		// The pictures of a building under construction, completed, and of the cafe, with the
+		// collider their taps hit
+		foreach (string picture in new[] { "00001Prefab", "00014Prefab", "40101Prefab" })
+		{
+			Resources.RegisterPrefab(picture, typeof(BoxCollider));
+		}
 		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView));
 		GameObject image = Resources.Load<GameObject>("Prefabs/BuildingImages/BuildingImageCommon");
 		image.AddComponent<SpriteRenderer>();
 		image.AddComponent<BoxCollider>();
 		image.AddComponent<Button>();
-		// What the prefabs hold beyond their classes: the ferry port's places, the building view
-		// loaded from its path, and a serialized class field's own instance
+		Resources.Load<GameObject>("Prefabs/Resort/ResortStarView").AddComponent<Button>();
+
+		// The manager loads the building view from its path; the ferry port's places, the gulls'
+		// walk and a map without divers
 		ResortManager manager = Resources.Load<ResortController>("prefabs/Controllers/Home").resortManager;
 		TableScene.SetField(manager, "m_prefabUserBuilding", null);
+		TableScene.SetField(manager, "m_occurDiverPosMin", new Vector3(60f, 0f, 0f));
 		Transform ferryPort = TableScene.Field<GameObject>(manager.resortBgView, "m_ferryPortRoot").transform;
 		Node("ferryport_pos_A", ferryPort);
 		Node("ferryport_pos_B", ferryPort);
-		TableScene.SetField(manager, "m_occurDiverPosMin", new Vector3(60f, 0f, 0f));
 		TableScene.SetField(manager.resortBgView, "m_uminekoWalkRoot", new[] { Node("walk_1", ferryPort), Node("walk_2", ferryPort) });
+
+		// A serialized field of a serializable class holds an instance; the collect effect's
+		// font and one icon for each kind
 		UserBuildingView buildingView = Resources.Load<UserBuildingView>("prefabs/View/Resort/UserBuilding");
 		TableScene.SetField(buildingView, "m_userBuilding", new UserBuilding());
 		UserBuildingCollectEffect collectEffect = TableScene.Field<UserBuildingCollectEffect>(buildingView, "m_prefabUserBuildingCollectEffect");
@@ -68,24 +96,18 @@ public class ResortFixture : IDisposable
 		var icons = new List<Transform>();
 		foreach (UserBuildingCollectEffect.EffectType type in Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
 		{
-			icons.Add(Node(type.ToString(), collectEffect.transform));
+			Transform icon = Node(type.ToString(), collectEffect.transform);
+			icon.gameObject.AddComponent<SpriteRenderer>();
+			icons.Add(icon);
 		}
 		TableScene.SetField(collectEffect, "m_effectIcons", icons.ToArray());
-		Resources.Load<GameObject>("Prefabs/Resort/ResortStarView").AddComponent<Button>();
+
+		// The route map's ground is drawn
 		ResortMap3DView map = TableScene.Field<ResortMap3DView>(Resources.Load<ResortEditMapView>("Prefabs/View/Resort/ResortEditMapView"), "m_mapView");
 		foreach (string ground in new[] { "m_floor", "m_bgWhite", "m_bg", "m_beachObject", "m_seaObject" })
 		{
 			TableScene.Field<GameObject>(map, ground).AddComponent<MeshRenderer>();
 		}
-		// The cafe's picture, with the collider its taps hit
-		GameObject picture = new GameObject("40101Prefab");
-		picture.AddComponent<BoxCollider>();
-		TableScene.LoadBundle("Sprites__BuildingLearge__40101", picture);
-
-		CasinoApp.I.SwitchController(ControllerName.Home);
-		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
-		resort = CasinoApp.I.currentController as ResortController;
-		Console.WriteLine("PROBE ready " + resort.ready);
 	}
 
 	static Transform Node(string name, Transform parent)
@@ -122,8 +144,7 @@ public class ResortFixture : IDisposable
 	{
 		Dictionary<string, object> user = null;
 		Singleton<NetworkManager>.I.Get("/ajax/user/refresh", null, null, res => user = res);
-		bool got = game.RunUntil(() => user != null, 300);
-		Console.WriteLine("PROBE refresh " + got + " popup " + CommonUIManager.I.IsActive() + " " + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text + " ctrl " + CasinoApp.I.currentControllerName);
+		game.RunUntil(() => user != null, 300);
 		return user;
 	}
 
@@ -222,7 +243,8 @@ public class ResortTests : IClassFixture<ResortFixture>
 		Assert.Equal(money + 240, Singleton<ServerDataManager>.I.user.money);
 
 		// The next sync (at most 20 seconds on) hands it to the server
-		Assert.True(m_resort.game.RunUntil(() => m_resort.game.server.requests.Contains("POST /ajax/building/sync"), 900));
+		int syncs = m_resort.game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
+		Assert.True(m_resort.game.RunUntil(() => m_resort.game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count > syncs, 900));
 		Assert.Equal(hourLater, Util.ParseInt(m_resort.ServerItem("userBuildings", cafe.id), "colAt"));
 		Assert.Equal(money + 240, Util.ParseLong(Util.ParseDictionary(m_resort.ServerUser(), "my"), "money"));
 	}

@@ -20,10 +20,10 @@ public class RouletteTests
 		Assert.True(numberText.gameObject.activeSelf);
 		Assert.True(numberType.gameObject.activeSelf);
 
-		// The zeros have no parity: their number and its even/odd mark are hidden.
+		// The zeros have no parity: their even/odd mark is hidden, their number shown.
 		result.Show(CasinoRouletteView.ZERO_ZERO);
 		Assert.Equal("00", numberText.text);
-		Assert.False(numberText.gameObject.activeSelf);
+		Assert.True(numberText.gameObject.activeSelf);
 		Assert.False(numberType.gameObject.activeSelf);
 	}
 
