@@ -103,6 +103,12 @@ public class DiaShopView : PopupAbstract
 		HandleTouchEvent();
 	}
 
+	protected override void _FinishClose()
+	{
+		base._FinishClose();
+		Destroy(gameObject);
+	}
+
 	public override bool HandleTouchEvent()
 	{
 		if (base.HandleTouchEvent()) return true;
