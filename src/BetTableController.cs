@@ -298,20 +298,6 @@ public class BetTableController : MonoBehaviour
 	/// <summary>Stacks each point's chips bottom up, freezing them first.</summary>
 	public void RepositionChips()
 	{
-		List<Transform> areas = chipsRoot.GetChildren(true);
-		for (int i = 0; i < areas.Count; i++)
-		{
-			List<Transform> chips = areas[i].GetChildren(false);
-			for (int j = 0; j < chips.Count; j++)
-			{
-				var t = chips[j];
-				var chip = t.GetComponent<Chip3D>();
-				if (chip != null && !chip.freezed)
-				{
-					chip.Freeze();
-				}
-				t.localPosition = new Vector3(t.localPosition.x, 0.03f * j + 0.015f, t.localPosition.z);
-			}
-		}
+		SicBoBetTableController.RepositionChips(chipsRoot);
 	}
 }

@@ -155,6 +155,18 @@ public class ButtonManager : Singleton<ButtonManager>
 	}
 
 	/// <summary>
+	/// Raycasts when the finger goes down; when it is lifted, the button it went down on, else null.
+	/// </summary>
+	public Button GetReleasedButton(Camera camera)
+	{
+		if (Input.GetMouseButtonDown(0))
+		{
+			Raycast(Input.mousePosition, camera);
+		}
+		return Input.GetMouseButtonUp(0) ? hitButton : null;
+	}
+
+	/// <summary>
 	/// レイキャストでボタンオブジェクトを選択する.
 	/// 適用範囲を変更するケースで使用する.
 	/// </summary>

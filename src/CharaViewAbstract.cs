@@ -40,6 +40,11 @@ public abstract class CharaViewAbstract : MonoBehaviour, CharaViewInterface
 	/// </summary>
 	public void SetSkillIcon(CasinoSkill casinoSkill, CasinoUI2DSprite skillIcon, UILabel nameText, float spriteSize)
 	{
+		ShowSkillIcon(casinoSkill, skillIcon, nameText, spriteSize);
+	}
+
+	public static void ShowSkillIcon(CasinoSkill casinoSkill, CasinoUI2DSprite skillIcon, UILabel nameText, float spriteSize)
+	{
 		if (skillIcon == null)
 		{
 			return;

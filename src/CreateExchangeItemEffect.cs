@@ -5,27 +5,9 @@ using UnityEngine;
 /// One chip of the exchange stack: it drops onto the stack when made, and on submit flies to the
 /// chip counter and is gone.
 /// </summary>
-public class CreateExchangeItemEffect : MonoBehaviour
+public class CreateExchangeItemEffect : DropItemEffect
 {
-	private Camera m_worldCamera;
-	private Camera m_guiCamera;
-	private Transform m_goalPos;
 	private float m_lastPosY;
-
-	public void SetWorldCamera(Camera camera)
-	{
-		m_worldCamera = camera;
-	}
-
-	public void SetGuiCamera(Camera camera)
-	{
-		m_guiCamera = camera;
-	}
-
-	public void SetGoalPos(Transform goalPos)
-	{
-		m_goalPos = goalPos;
-	}
 
 	public void SetLastPosY(float lastPosY)
 	{

@@ -13,9 +13,9 @@ public class DropItemEffect : MonoBehaviour
 
 	public string soundName;
 
-	private Camera m_worldCamera;
-	private Camera m_guiCamera;
-	private Transform m_goalPos;
+	protected Camera m_worldCamera;
+	protected Camera m_guiCamera;
+	protected Transform m_goalPos;
 	private Animation m_animation;
 	private Action<int> m_endCallback;
 	private int m_value;

@@ -84,16 +84,8 @@ public class FriendMessageView : MonoBehaviour
 
 	public void HandleTouchEvent(Camera camera)
 	{
-		if (Input.GetMouseButtonDown(0))
-		{
-			Singleton<ButtonManager>.I.Raycast(Input.mousePosition, camera);
-		}
-		if (!Input.GetMouseButtonUp(0) || m_isSending)
-		{
-			return;
-		}
-		Button button = Singleton<ButtonManager>.I.hitButton;
-		if (button == null)
+		Button button = Singleton<ButtonManager>.I.GetReleasedButton(camera);
+		if (button == null || m_isSending)
 		{
 			return;
 		}

@@ -40,15 +40,7 @@ public class FriendRoomView : MonoBehaviour
 
 	public void HandleTouchEvent()
 	{
-		if (Input.GetMouseButtonDown(0))
-		{
-			Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera);
-		}
-		if (!Input.GetMouseButtonUp(0))
-		{
-			return;
-		}
-		Button button = Singleton<ButtonManager>.I.hitButton;
+		Button button = Singleton<ButtonManager>.I.GetReleasedButton(m_camera);
 		if (button == null)
 		{
 			return;

@@ -47,18 +47,11 @@ public class LiveRankingResultView : MonoBehaviour
 
 	public void HandleTouchEvent()
 	{
-		if (Input.GetMouseButtonDown(0))
+		Button button = Singleton<ButtonManager>.I.GetReleasedButton(m_camera);
+		if (button != null && button.btnName == "BtnClose")
 		{
-			Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera);
-		}
-		if (Input.GetMouseButtonUp(0))
-		{
-			Button button = Singleton<ButtonManager>.I.hitButton;
-			if (button != null && button.btnName == "BtnClose")
-			{
-				m_isOpen = false;
-				gameObject.SetActive(false);
-			}
+			m_isOpen = false;
+			gameObject.SetActive(false);
 		}
 	}
 }

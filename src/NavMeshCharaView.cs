@@ -32,24 +32,8 @@ public class NavMeshCharaView : NavMeshAgentView, CharaViewInterface
 			null, null, true, PosType.TAIL, true);
 	}
 
-	/// <summary>
-	/// The icon sits left of the name, spriteSize further out; without a skill it is hidden.
-	/// </summary>
 	public void SetSkillIcon(CasinoSkill casinoSkill, CasinoUI2DSprite skillIcon, UILabel nameText, float spriteSize)
 	{
-		if (skillIcon == null)
-		{
-			return;
-		}
-		if (casinoSkill == null)
-		{
-			skillIcon.gameObject.SetActive(false);
-			return;
-		}
-		skillIcon.SetAssetName(casinoSkill.GetSkillIconName(), false);
-		Vector3 pos = nameText.transform.localPosition;
-		pos.x -= nameText.localSize.x * 0.5f + spriteSize;
-		skillIcon.transform.localPosition = pos;
-		skillIcon.gameObject.SetActive(true);
+		CharaViewAbstract.ShowSkillIcon(casinoSkill, skillIcon, nameText, spriteSize);
 	}
 }

@@ -62,17 +62,10 @@ public class RankingRewardPopup : MonoBehaviour
 		{
 			return;
 		}
-		if (Input.GetMouseButtonDown(0))
+		Button button = ButtonManager.I.GetReleasedButton(m_camera2dNGUI);
+		if (button != null && button.btnName == "BtnOK")
 		{
-			ButtonManager.I.Raycast(Input.mousePosition, m_camera2dNGUI);
-		}
-		if (Input.GetMouseButtonUp(0))
-		{
-			Button button = ButtonManager.I.hitButton;
-			if (button != null && button.btnName == "BtnOK")
-			{
-				Close();
-			}
+			Close();
 		}
 	}
 }

@@ -89,16 +89,8 @@ public class RestoreView : MonoBehaviour
 
 	public void HandleTouchEvent()
 	{
-		if (Input.GetMouseButtonDown(0))
-		{
-			Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera);
-		}
-		if (!Input.GetMouseButtonUp(0) || m_isSending)
-		{
-			return;
-		}
-		Button button = Singleton<ButtonManager>.I.hitButton;
-		if (button == null)
+		Button button = Singleton<ButtonManager>.I.GetReleasedButton(m_camera);
+		if (button == null || m_isSending)
 		{
 			return;
 		}

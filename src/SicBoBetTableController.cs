@@ -789,6 +789,14 @@ public class SicBoBetTableController : MonoBehaviour
     /// </summary>
     public void RepositionChips()
     {
+        RepositionChips(chipsRoot);
+    }
+
+    /// <summary>
+    /// The roulette table stacks its chips the same way.
+    /// </summary>
+    public static void RepositionChips(Transform chipsRoot)
+    {
         List<Transform> areas = chipsRoot.GetChildren(true);
         for (int i = 0; i < areas.Count; i++)
         {

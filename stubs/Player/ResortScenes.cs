@@ -1,21 +1,22 @@
 // Stand-in for the scene data of the resort screens' prefabs: what a saved prefab holds beyond its component type.
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Player
 {
 	private static void RegisterResortScenes()
 	{
-		// The cloud plane the sky sets its texture on
-		Resources.RegisterPrefab("prefabs/Resort/Sky", typeof(SkyView), prefab =>
-			SceneField<GameObject>(prefab.GetComponent<SkyView>(), "m_cloudObj").AddComponent<MeshRenderer>());
+		Resources.RegisterPrefab("prefabs/Controllers/Resort", typeof(ResortController), SetUpResort);
+		Resources.RegisterPrefab("prefabs/Controllers/Home", typeof(ResortController), SetUpResort);
+		Resources.RegisterPrefab("prefabs/Controllers/Other", typeof(OtherResortController), SetUpResort);
+		Resources.RegisterPrefab("prefabs/Controllers/OtherResort", typeof(OtherResortController), SetUpResort);
 
-		// The car prefab the car manager copies: its sound and its shadow's mesh
-		Resources.RegisterPrefab("Prefabs/Manager/ResortManager", typeof(ResortManager), prefab =>
+		// The fish the resort's sea is stocked with, one prefab a FishView.FISH_TYPE
+		foreach (FishView.FISH_TYPE fish in System.Enum.GetValues(typeof(FishView.FISH_TYPE)))
 		{
-			CarView car = prefab.GetComponentInChildren<CarView>(true);
-			SetSceneField(car.gameObject.AddComponent<SoundHelper>(), "m_soundAudioSource", car.gameObject.AddComponent<AudioSource>());
-			SceneField<GameObject>(car, "m_shadow").AddComponent<MeshRenderer>();
-		});
+			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
+		}
 
 		// The resort's model: the airport's open and closed halves
 		Resources.RegisterPrefab("ResortBgV2Prefab", typeof(Transform), prefab =>
@@ -24,14 +25,45 @@ public static partial class Player
 			SceneChild(airport.gameObject, "closed");
 			SceneChild(airport.gameObject, "open");
 		});
+	}
+
+	/// <summary>
+	/// The resort manager a resort screen's prefab holds.
+	/// </summary>
+	private static void SetUpResort(GameObject prefab)
+	{
+		ResortManager manager = prefab.GetComponentInChildren<ResortManager>(true);
+
+		// The cloud plane the sky sets its texture on
+		SceneField<GameObject>(manager.skyView, "m_cloudObj").AddComponent<MeshRenderer>();
+
+		// The car the car manager copies: its sound and its shadow's mesh
+		CarView car = SceneField<CarView>(manager.carManager, "m_prefabCarView");
+		SetSceneField(car.gameObject.AddComponent<SoundHelper>(), "m_soundAudioSource", car.gameObject.AddComponent<AudioSource>());
+		SceneField<GameObject>(car, "m_shadow").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 
 		// The ferry port's two places
-		Resources.RegisterPrefab("Prefabs/Resort/Bg/ResortBgView", typeof(ResortBgView), prefab =>
+		GameObject ferryPortRoot = SceneField<GameObject>(manager.resortBgView, "m_ferryPortRoot");
+		SceneChild(ferryPortRoot, "ferryport_pos_A");
+		SceneChild(ferryPortRoot, "ferryport_pos_B");
+
+		// The two ends of the seagull's walk and of the beach the trash is cast on
+		ScenePoints(manager.resortBgView, "m_uminekoWalkRoot", 2);
+		ScenePoints(manager.resortBgView, "m_trashAppearancePoints", 2);
+	}
+
+	/// <summary>
+	/// Fills a Transform array or list field with that many points, children of the owner.
+	/// </summary>
+	private static void ScenePoints(Component owner, string name, int count)
+	{
+		Transform[] points = new Transform[count];
+		for (int i = 0; i < count; i++)
 		{
-			GameObject ferryPortRoot = SceneField<GameObject>(prefab.GetComponent<ResortBgView>(), "m_ferryPortRoot");
-			SceneChild(ferryPortRoot, "ferryport_pos_A");
-			SceneChild(ferryPortRoot, "ferryport_pos_B");
-		});
+			points[i] = SceneChild(owner.gameObject, name + i);
+		}
+		System.Type type = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).FieldType;
+		SetSceneField(owner, name, type.IsArray ? (object)points : new List<Transform>(points));
 	}
 
 	private static Transform SceneChild(GameObject parent, string name)

@@ -1,5 +1,8 @@
 // Stand-in for the scene data of the table screens' prefabs: what a saved prefab holds beyond its component type.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Player
@@ -13,5 +16,150 @@ public static partial class Player
 			chip.AddComponent<Button>();
 			chip.AddComponent<BoxCollider>();
 		});
+
+		// Five seats, the player's first
+		Table<OnlineBlackjackController>(table =>
+		{
+			SceneChildren(table, "m_transPlayer2ds", 5);
+			SceneChildren(table, "m_transPlayer3ds", 5);
+		});
+
+		// The player's seat and the four others
+		Action<OnlinePokerControllerAbstruct> pokerSeats = table =>
+		{
+			SceneChildren(table, "m_transTrumps", 5);
+			SceneChildren(table, "m_transEffects", 5);
+		};
+		Table<OnlineDrawPokerController>(pokerSeats);
+		Table<OnlineTexasHoldEmController>(pokerSeats);
+
+		// Five cards with a hold button under each, and the stakes the bet button cycles through
+		Table<OnlinePokerController>(table =>
+		{
+			SceneChildren(table, "m_cardParent", 5);
+			SceneChildren(table, "m_buttonParent", 5);
+			SetSceneField(table, "m_betTable", new List<int> { 1, 2, 3, 4, 5 });
+			SetField(table, "m_ConnectWebSocket", false);
+		});
+
+		// The win label sits in a table on the lamp that shows it; the reels
+		// (the five-reel slot's reel class is not among the game's files)
+		Action<OnlineSlotControllerAbstruct> slot = table =>
+		{
+			Transform lamp = new GameObject("WinLamp").transform;
+			lamp.SetParent(table.transform, false);
+			Transform labels = new GameObject("WinTable").transform;
+			labels.SetParent(lamp, false);
+			labels.gameObject.AddComponent<UITable>();
+			SceneField<UILabel>(table, "m_WinChipsLabel").transform.SetParent(labels, false);
+		};
+		Action<OnlineSlotControllerAbstruct> threeReels = table =>
+		{
+			slot(table);
+			SceneChildren(table, "m_SlotReels", 3, typeof(ThirdSlotReel));
+		};
+		Table<OnlineSlotController>(table =>
+		{
+			threeReels(table);
+			SetField(table, "m_ConnectWebSocket", false);
+		});
+		Table<OnlineSlot2Controller>(threeReels);
+		Table<OnlineSlot302Controller>(threeReels);
+		Table<OnlineFiveReelsController>(slot);
+
+		Table<OnlineRouletteController>(table => { });
+		Table<OnlineBaccaratController>(table => { });
+		Table<OnlineSicBoController>(table => { });
+		Table<OnlineReversiController>(table => { });
+		Table<OnlineDaifugoController>(table => { });
+
+		Table<OnlinePutterGolfController>(table => SceneField<PutterGolfTimer>(table, "m_timer").gameObject.AddComponent<Animator>());
+	}
+
+	// A table's prefab, prefabs/Controllers/<ControllerName>, with a panel for each depth
+	// priority its effects and pop-ups are shown at, and a blank effect of each type its lists of
+	// effects name
+	private static void Table<T>(Action<T> setUp) where T : ControllerAbstruct
+	{
+		string name = typeof(T).Name;
+		Resources.RegisterPrefab("prefabs/Controllers/" + name.Substring(0, name.Length - "Controller".Length), typeof(T), prefab =>
+		{
+			List<DepthPriorityPanel> panels = new List<DepthPriorityPanel>();
+			foreach (DepthPriority priority in new[] { DepthPriority.Low, DepthPriority.Normal, DepthPriority.High, DepthPriority.Higher })
+			{
+				GameObject panel = new GameObject("Panel" + priority);
+				panel.transform.SetParent(prefab.transform, false);
+				panels.Add(new DepthPriorityPanel(priority, panel.AddComponent<UIPanel>()));
+			}
+			SetField(prefab.GetComponent<T>(), "m_depthPriorityPanels", panels);
+			for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					Type effect = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? field.FieldType.GetGenericArguments()[0].BaseType : null;
+					if (effect != null && effect.IsGenericType && effect.GetGenericTypeDefinition() == typeof(GameObjectPrefab<>))
+					{
+						foreach (object value in Enum.GetValues(effect.GetGenericArguments()[0]))
+						{
+							SceneEffect(prefab.GetComponent<T>(), field.Name, value);
+						}
+					}
+				}
+			}
+			setUp(prefab.GetComponent<T>());
+		});
+	}
+
+	// A field of the owner's class or of a base class
+	private static FieldInfo Field(object owner, string name)
+	{
+		FieldInfo field = null;
+		for (Type type = owner.GetType(); field == null; type = type.BaseType)
+		{
+			field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+		}
+		return field;
+	}
+
+	private static void SetField(object owner, string name, object value)
+	{
+		Field(owner, name).SetValue(owner, value);
+	}
+
+	// Adds the effect of the given type to a list of GameObjectPrefab entries: a blank prefab
+	private static void SceneEffect(Component owner, string name, object type)
+	{
+		IList effects = (IList)Field(owner, name).GetValue(owner);
+		object effect = Activator.CreateInstance(effects.GetType().GetGenericArguments()[0], true);
+		SetField(effect, "m_type", type);
+		SetField(effect, "m_prefab", new GameObject(type.ToString()));
+		effects.Add(effect);
+	}
+
+	// Fills an array or list field with count child objects carrying its element type (or the
+	// given one)
+	private static void SceneChildren(Component owner, string name, int count, Type type = null)
+	{
+		FieldInfo field = Field(owner, name);
+		Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
+		IList list = field.FieldType.IsArray ? (IList)Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(field.FieldType);
+		for (int i = 0; i < count; i++)
+		{
+			// A part built from its type as a prefab is, then placed in this one
+			string path = "TableScenes/" + owner.GetType().Name + "/" + name + i;
+			Resources.RegisterPrefab(path, type ?? element);
+			GameObject child = (GameObject)Resources.Load(path, typeof(GameObject));
+			child.transform.SetParent(owner.transform, false);
+			Component component = child.GetComponent(element);
+			if (field.FieldType.IsArray)
+			{
+				list[i] = component;
+			}
+			else
+			{
+				list.Add(component);
+			}
+		}
+		field.SetValue(owner, list);
 	}
 }

@@ -99,7 +99,14 @@ namespace UnityEngine
 			Component c = component == typeof(Transform) ? g.transform : (Component)Activator.CreateInstance(component, true);
 			if (c != g.transform) g.Attach(c);
 			path.Add(component);
-			foreach (FieldInfo f in Serialized(component))
+			FillFields(g, c, component, path);
+			path.Remove(component);
+			return c;
+		}
+		// A serializable class held in a field is never null in a prefab: its fields are filled the same way.
+		static void FillFields(GameObject g, object c, Type type, HashSet<Type> path)
+		{
+			foreach (FieldInfo f in Serialized(type))
 			{
 				Type ft = f.FieldType;
 				if (ft.IsArray) { if (f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); }
@@ -111,9 +118,16 @@ namespace UnityEngine
 					Component fc = Fill(child, ft, path);
 					if (fc != null) f.SetValue(c, fc);
 				}
+				else if (ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && Serializable(ft) && !path.Contains(ft) && f.GetValue(c) == null
+					&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				{
+					object v = Activator.CreateInstance(ft, true);
+					path.Add(ft);
+					FillFields(g, v, ft, path);
+					path.Remove(ft);
+					f.SetValue(c, v);
+				}
 			}
-			path.Remove(component);
-			return c;
 		}
 		static Transform Child(GameObject g, string name)
 		{

@@ -83,8 +83,13 @@ public class ResortFixture : IDisposable
 		TableScene.SetField(manager, "m_prefabUserBuilding", null);
 		TableScene.SetField(manager, "m_occurDiverPosMin", new Vector3(60f, 0f, 0f));
 		Transform ferryPort = TableScene.Field<GameObject>(manager.resortBgView, "m_ferryPortRoot").transform;
-		Node("ferryport_pos_A", ferryPort);
-		Node("ferryport_pos_B", ferryPort);
+		foreach (string place in new[] { "ferryport_pos_A", "ferryport_pos_B" })
+		{
+			if (ferryPort.Find(place) == null)
+			{
+				Node(place, ferryPort);
+			}
+		}
 		TableScene.SetField(manager.resortBgView, "m_uminekoWalkRoot", new[] { Node("walk_1", ferryPort), Node("walk_2", ferryPort) });
 
 		// A serialized field of a serializable class holds an instance; the collect effect's

@@ -63,6 +63,7 @@ public class UIPopupList : MonoBehaviour
 	public string value;
 }
 
+[RequireComponent(typeof(Camera))]
 public class UICamera : MonoBehaviour
 {
 	public static List<UICamera> list = new List<UICamera>();
