@@ -73,7 +73,12 @@ public static partial class Player
 		Table<OnlineReversiController>(table => { });
 		Table<OnlineDaifugoController>(table => { });
 
-		Table<OnlinePutterGolfController>(table => SceneField<PutterGolfTimer>(table, "m_timer").gameObject.AddComponent<Animator>());
+		// The timer's animator, and the sprites of the first to third game
+		Table<OnlinePutterGolfController>(table =>
+		{
+			SceneField<PutterGolfTimer>(table, "m_timer").gameObject.AddComponent<Animator>();
+			SetField(table, "m_GameCountSprites", new List<Sprite> { Resources.Load<Sprite>("game_count1"), Resources.Load<Sprite>("game_count2"), Resources.Load<Sprite>("game_count3") });
+		});
 	}
 
 	// A table's prefab, prefabs/Controllers/<ControllerName>, with a panel for each depth
