@@ -18,6 +18,25 @@ public static partial class Player
 			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
 		}
 
+		// The map's planes whose render queues the edit map sets
+		Resources.RegisterPrefab("Prefabs/View/Resort/ResortEditMapView", typeof(ResortEditMapView), prefab =>
+			SceneRenderers(SceneField<ResortMap3DView>(prefab.GetComponent<ResortEditMapView>(), "m_mapView"), "m_floor", "m_bgWhite", "m_bg", "m_beachObject", "m_seaObject"));
+
+		// The road map's relay points the scene holds, under parents named "Row" and the row's number,
+		// each named by its id: intersections (1, row, column) on rows 1, 2, 3 and 5, which the map
+		// lines up its rows by, and the bus stops (2, row, column) of the tutorial's route
+		Resources.RegisterPrefab("BootScene/ResortRelayPointManager", typeof(ResortRelayPointManager), prefab =>
+		{
+			foreach (int id in new[] { 1105, 1205, 1305, 1505, 1506, 2305, 2505, 2506 })
+			{
+				int row = id / 100 % 10;
+				Transform rowRoot = prefab.transform.Find("Row" + row) ?? SceneChild(prefab, "Row" + row);
+				RelayPointNode node = SceneChild(rowRoot.gameObject, id.ToString()).gameObject.AddComponent<RelayPointNode>();
+				node.category = id < 2000 ? RelayPointNode.Category.Intersection : RelayPointNode.Category.Busstop;
+				node.transform.localPosition = new Vector3(10f * (id % 100), 0f, -10f * row);
+			}
+		});
+
 		// The resort's model: the airport's open and closed halves
 		Resources.RegisterPrefab("ResortBgV2Prefab", typeof(Transform), prefab =>
 		{
@@ -34,6 +53,12 @@ public static partial class Player
 	{
 		ResortManager manager = prefab.GetComponentInChildren<ResortManager>(true);
 
+		// The animators the animator helpers (the field camera's start animation) drive
+		foreach (AnimatorHelper helper in prefab.GetComponentsInChildren<AnimatorHelper>(true))
+		{
+			helper.gameObject.AddComponent<Animator>();
+		}
+
 		// The cloud plane the sky sets its texture on
 		SceneField<GameObject>(manager.skyView, "m_cloudObj").AddComponent<MeshRenderer>();
 
@@ -46,6 +71,10 @@ public static partial class Player
 		GameObject ferryPortRoot = SceneField<GameObject>(manager.resortBgView, "m_ferryPortRoot");
 		SceneChild(ferryPortRoot, "ferryport_pos_A");
 		SceneChild(ferryPortRoot, "ferryport_pos_B");
+
+		// No divers: CreateDivers hands each diver's index as its chara id, which CharaModelFileParser
+		// can't read below 10, so the game runs only with a diver range that makes none
+		SetSceneField(manager, "m_occurDiverPosMin", new Vector3(60f, 0f, 0f));
 
 		// The two ends of the seagull's walk and of the beach the trash is cast on
 		ScenePoints(manager.resortBgView, "m_uminekoWalkRoot", 2);
@@ -64,6 +93,17 @@ public static partial class Player
 		}
 		System.Type type = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).FieldType;
 		SetSceneField(owner, name, type.IsArray ? (object)points : new List<Transform>(points));
+	}
+
+	/// <summary>
+	/// Gives the owner's GameObject fields of those names the mesh renderer a saved model has.
+	/// </summary>
+	private static void SceneRenderers(Component owner, params string[] names)
+	{
+		foreach (string name in names)
+		{
+			SceneField<GameObject>(owner, name).AddComponent<MeshRenderer>();
+		}
 	}
 
 	private static Transform SceneChild(GameObject parent, string name)

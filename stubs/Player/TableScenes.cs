@@ -9,6 +9,40 @@ public static partial class Player
 {
 	private static void RegisterTableScenes()
 	{
+		// A seat's player view and the time gauge are drawn on panels of their own
+		foreach (string path in new[] { "prefabs/casino/BetGamePlayer", "prefabs/casino/GamePlayer" })
+		{
+			Resources.RegisterPrefab(path, typeof(NGUIBetGamePlayer), prefab => prefab.AddComponent<UIPanel>());
+		}
+		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
+
+		// The roulette wheel's model (a bundle asset, found by name): its animator and the groups of
+		// pockets 0-36 that are numbered, selected and lit, each drawn
+		Resources.RegisterPrefab("RoulettePrefab", typeof(Animator), model =>
+		{
+			foreach (string group in new[] { "p_num_", "p_sel_", "p_light_sel_" })
+			{
+				Transform pockets = new GameObject(group + "GP").transform;
+				pockets.SetParent(model.transform, false);
+				for (int number = 0; number <= 36; number++)
+				{
+					GameObject pocket = new GameObject(group + number);
+					pocket.transform.SetParent(pockets, false);
+					pocket.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+				}
+			}
+		});
+		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator));
+
+		// The ranking panels' top-30 buttons take taps
+		Resources.RegisterPrefab("Prefabs/View/Casino/GameRankingView", typeof(GameRankingView), prefab =>
+		{
+			foreach (string panel in new[] { "m_liveRankingPanelView", "m_casinoGpPanelView" })
+			{
+				SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button").AddComponent<BoxCollider>();
+			}
+		});
+
 		// Each chip of the bet picker is a button with a collider
 		Resources.RegisterPrefab("prefabs/casino/BetUI", typeof(NGUIBetUI), prefab =>
 		{
@@ -42,7 +76,7 @@ public static partial class Player
 			SetField(table, "m_ConnectWebSocket", false);
 		});
 
-		// The win label sits in a table on the lamp that shows it; the reels
+		// The win label sits in a table on the lamp that shows it, the buttons take taps; the reels
 		// (the five-reel slot's reel class is not among the game's files)
 		Action<OnlineSlotControllerAbstruct> slot = table =>
 		{
@@ -52,6 +86,10 @@ public static partial class Player
 			labels.SetParent(lamp, false);
 			labels.gameObject.AddComponent<UITable>();
 			SceneField<UILabel>(table, "m_WinChipsLabel").transform.SetParent(labels, false);
+			foreach (string button in new[] { "m_AutoButton", "m_BetButton", "m_LineButton", "m_SpinButton", "m_StopButton" })
+			{
+				((GameObject)Field(table, button).GetValue(table)).AddComponent<BoxCollider>();
+			}
 		};
 		Action<OnlineSlotControllerAbstruct> threeReels = table =>
 		{
@@ -60,8 +98,9 @@ public static partial class Player
 		};
 		Table<OnlineSlotController>(table =>
 		{
-			threeReels(table);
+			slot(table);
 			SetField(table, "m_ConnectWebSocket", false);
+			SetField(table, "m_betChipList", new List<long> { 10, 50, 100 });
 		});
 		Table<OnlineSlot2Controller>(threeReels);
 		Table<OnlineSlot302Controller>(threeReels);
@@ -73,10 +112,11 @@ public static partial class Player
 		Table<OnlineReversiController>(table => { });
 		Table<OnlineDaifugoController>(table => { });
 
-		// The timer's animator, and the sprites of the first to third game
+		// The timer's animator, the power gauge's texture, and the sprites of the first to third game
 		Table<OnlinePutterGolfController>(table =>
 		{
 			SceneField<PutterGolfTimer>(table, "m_timer").gameObject.AddComponent<Animator>();
+			SceneField<SpriteRenderer>(SceneField<PutterGolfMeter>(table, "m_PutterGolfMeter"), "m_PowerGauge").material = new Material(Shader.Find("Sprites/Default")) { mainTexture = new Texture2D(1024, 32) };
 			SetField(table, "m_GameCountSprites", new List<Sprite> { Resources.Load<Sprite>("game_count1"), Resources.Load<Sprite>("game_count2"), Resources.Load<Sprite>("game_count3") });
 		});
 	}
