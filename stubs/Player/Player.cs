@@ -235,6 +235,18 @@ public static partial class Player
 		{
 			OnlineCasinoControllerAbstract.SwitchOnlineGameController(gameId);
 		}
+		else if (name == ControllerName.Movie)
+		{
+			// Roulette's tutorial movie, not yet watched, plays before the game
+			OnlineCasinoControllerAbstract.SwitchOnlineGameController(TABLE_GAME_IDS[ControllerName.OnlineRoulette]);
+		}
+		else if (name == ControllerName.ChipRecovery)
+		{
+			// As a table game's result does once all chips are lost
+			gameId = TABLE_GAME_IDS[ControllerName.OnlineRoulette];
+			Singleton<ServerDataManager>.I.SyncAndPost("/ajax/userrecovery/addchip", new string[0], null, dic =>
+				CasinoApp.I.SwitchController(name, new RecoveryResult(gameId, dic)));
+		}
 		else if (name == ControllerName.Other || name == ControllerName.OtherResort)
 		{
 			CasinoApp.I.SwitchController(name, FRIEND_USER_ID);

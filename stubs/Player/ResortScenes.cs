@@ -18,10 +18,17 @@ public static partial class Player
 			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
 		}
 
-		// The map's planes whose render queues the edit map sets
+		// The map's planes whose render queues the edit map sets, and its list of the partitions'
+		// routes (no data file ships with it: an empty list)
 		Resources.RegisterPrefab("Prefabs/View/Resort/ResortEditMapView", typeof(ResortEditMapView), prefab =>
-			SceneRenderers(SceneField<ResortMap3DView>(prefab.GetComponent<ResortEditMapView>(), "m_mapView"), "m_floor", "m_bgWhite", "m_bg", "m_beachObject", "m_seaObject"));
+		{
+			ResortMap3DView map = SceneField<ResortMap3DView>(prefab.GetComponent<ResortEditMapView>(), "m_mapView");
+			SceneRenderers(map, "m_floor", "m_bgWhite", "m_bg", "m_beachObject", "m_seaObject");
+			SetSceneField(map, "m_partitionList", new PartitionList("PartitionList.tsv"));
+		});
 
+		// (Boot scene objects: the Player registers them again by type when it loads the scene,
+		// which keeps the setUp given here.)
 		// The road map's relay points the scene holds, under parents named "Row" and the row's number,
 		// each named by its id: intersections (1, row, column) on rows 1, 2, 3 and 5, which the map
 		// lines up its rows by, and the bus stops (2, row, column) of the tutorial's route
@@ -37,9 +44,36 @@ public static partial class Player
 			}
 		});
 
-		// The resort's model: the airport's open and closed halves
+		// The web view's frame and the fade behind it, sprites that slide in (the maintenance notice)
+		Resources.RegisterPrefab("BootScene/WebViewManager", typeof(WebViewManager), prefab =>
+		{
+			foreach (GameObject sprite in new[] { SceneField<GameObject>(prefab.GetComponent<WebViewManager>(), "webViewFrame"), SceneChild(prefab, "Fade").gameObject })
+			{
+				sprite.AddComponent<exSpriteBorder>();
+				sprite.AddComponent<Casino.Common.SlideListItemBaseNonCollider>();
+			}
+		});
+
+		// The casino halls' camera, which follows the player
+		Resources.RegisterPrefab("Prefabs/Casino/CasinoCamera", typeof(CasinoCamera), prefab => prefab.AddComponent<CasinoPlayerCamera>());
+
+		// The casino hall's model: the floor whose reflections it sets up
+		Resources.RegisterPrefab("CasinoBgPrefab", typeof(Transform), prefab => SceneChild(SceneChild(prefab, "BG_v00").gameObject, "hansha"));
+
+		// The resort's model: the airport's open and closed halves, and the building places of the
+		// server stand-in's two partitions
 		Resources.RegisterPrefab("ResortBgV2Prefab", typeof(Transform), prefab =>
 		{
+			GameObject open = SceneChild(SceneChild(prefab, "part_1").gameObject, "open").gameObject;
+			for (int pos = 1; pos <= 3; pos++)
+			{
+				SceneChild(open, "building_pos_" + pos);
+			}
+			open = SceneChild(SceneChild(prefab, "part_2").gameObject, "open").gameObject;
+			for (int pos = 4; pos <= 5; pos++)
+			{
+				SceneChild(open, "building_pos_" + pos);
+			}
 			Transform airport = SceneChild(prefab, "airport");
 			SceneChild(airport.gameObject, "closed");
 			SceneChild(airport.gameObject, "open");
@@ -58,6 +92,10 @@ public static partial class Player
 		{
 			helper.gameObject.AddComponent<Animator>();
 		}
+
+		// The building and decoration prefabs the manager copies
+		SetSceneField(manager, "m_prefabUserBuilding", Resources.Load("prefabs/View/Resort/UserBuilding"));
+		SetSceneField(manager, "m_prefabUserDecoration", Resources.Load("prefabs/View/Resort/UserDecoration"));
 
 		// The cloud plane the sky sets its texture on
 		SceneField<GameObject>(manager.skyView, "m_cloudObj").AddComponent<MeshRenderer>();

@@ -72,7 +72,7 @@ public static partial class Player
 		{
 			SceneChildren(table, "m_cardParent", 5);
 			SceneChildren(table, "m_buttonParent", 5);
-			SetSceneField(table, "m_betTable", new List<int> { 1, 2, 3, 4, 5 });
+			SetField(table, "m_betTable", new List<int> { 1, 2, 3, 4, 5 });
 			SetField(table, "m_ConnectWebSocket", false);
 		});
 
@@ -106,11 +106,11 @@ public static partial class Player
 		Table<OnlineSlot302Controller>(threeReels);
 		Table<OnlineFiveReelsController>(slot);
 
-		Table<OnlineRouletteController>(table => { });
-		Table<OnlineBaccaratController>(table => { });
-		Table<OnlineSicBoController>(table => { });
-		Table<OnlineReversiController>(table => { });
-		Table<OnlineDaifugoController>(table => { });
+		Table<OnlineRouletteController>();
+		Table<OnlineBaccaratController>();
+		Table<OnlineSicBoController>();
+		Table<OnlineReversiController>();
+		Table<OnlineDaifugoController>();
 
 		// The timer's animator, the power gauge's texture, and the sprites of the first to third game
 		Table<OnlinePutterGolfController>(table =>
@@ -124,7 +124,7 @@ public static partial class Player
 	// A table's prefab, prefabs/Controllers/<ControllerName>, with a panel for each depth
 	// priority its effects and pop-ups are shown at, and a blank effect of each type its lists of
 	// effects name
-	private static void Table<T>(Action<T> setUp) where T : ControllerAbstruct
+	private static void Table<T>(Action<T> setUp = null) where T : ControllerAbstruct
 	{
 		string name = typeof(T).Name;
 		Resources.RegisterPrefab("prefabs/Controllers/" + name.Substring(0, name.Length - "Controller".Length), typeof(T), prefab =>
@@ -151,7 +151,10 @@ public static partial class Player
 					}
 				}
 			}
-			setUp(prefab.GetComponent<T>());
+			if (setUp != null)
+			{
+				setUp(prefab.GetComponent<T>());
+			}
 		});
 	}
 
