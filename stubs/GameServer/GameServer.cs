@@ -457,6 +457,12 @@ namespace CasinoServer
 				JsonObject answer = Copy(message);
 				answer.Remove("send");
 				answer["msg"] = (string)message["send"];
+				if ((string)message["send"] == "in")
+				{
+					// The room as it stands when one joins: no seat has an order or cards yet (daifugo)
+					answer["orders"] = new JsonObject();
+					answer["trumps"] = new JsonObject();
+				}
 				await socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(answer.ToJsonString())), WebSocketMessageType.Text, true, CancellationToken.None);
 			}
 		}

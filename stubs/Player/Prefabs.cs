@@ -240,7 +240,6 @@ public static partial class Player
 		{ "Prefabs/CharaModels/DiverCharaModel", "CharaModelView" },
 		{ "Prefabs/View/Character/JetSkiCharaView", "JetSkiCharaView" },
 		{ "Prefabs/CharaModels/JetSkiCharaModel", "CharaModelView" },
-		{ "Prefabs/BuildingImages/BuildingImageCommon", "" },
 		{ "Prefabs/Resort/Shovel/ShovelView", "" },
 		{ "Prefabs/Resort/Crane/CranePrefab", "" },
 		{ "Prefabs/Effect/TimeLevel1", "ResortEffect" },

@@ -18,6 +18,14 @@ public static partial class Player
 			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
 		}
 
+		// A building's picture, a sprite tapped as a button
+		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView), prefab =>
+		{
+			prefab.AddComponent<SpriteRenderer>();
+			prefab.AddComponent<BoxCollider>();
+			prefab.AddComponent<Button>();
+		});
+
 		// The map's planes whose render queues the edit map sets, and its list of the partitions'
 		// routes (no data file ships with it: an empty list)
 		Resources.RegisterPrefab("Prefabs/View/Resort/ResortEditMapView", typeof(ResortEditMapView), prefab =>
@@ -55,7 +63,17 @@ public static partial class Player
 		});
 
 		// The casino halls' camera, which follows the player
-		Resources.RegisterPrefab("Prefabs/Casino/CasinoCamera", typeof(CasinoCamera), prefab => prefab.AddComponent<CasinoPlayerCamera>());
+		Resources.RegisterPrefab("Prefabs/Casino/CasinoCamera", typeof(CasinoCamera), prefab =>
+		{
+			CasinoCamera camera = prefab.GetComponent<CasinoCamera>();
+			CasinoPlayerCamera follower = prefab.AddComponent<CasinoPlayerCamera>();
+			SetSceneField(follower, "m_camera", camera.mainCamera);
+			SetSceneField(follower, "m_rayCamera", camera.rayCamera);
+		});
+
+		// The league ranking button's tap area
+		Resources.RegisterPrefab("prefabs/Controllers/OnlineCasino", typeof(OnlineCasinoController), SetUpCasino);
+		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), SetUpCasino);
 
 		// The casino hall's model: the floor whose reflections it sets up
 		Resources.RegisterPrefab("CasinoBgPrefab", typeof(Transform), prefab => SceneChild(SceneChild(prefab, "BG_v00").gameObject, "hansha"));
@@ -117,6 +135,14 @@ public static partial class Player
 		// The two ends of the seagull's walk and of the beach the trash is cast on
 		ScenePoints(manager.resortBgView, "m_uminekoWalkRoot", 2);
 		ScenePoints(manager.resortBgView, "m_trashAppearancePoints", 2);
+	}
+
+	private static void SetUpCasino(GameObject prefab)
+	{
+		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
+		{
+			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>();
+		}
 	}
 
 	/// <summary>

@@ -110,7 +110,17 @@ public static partial class Player
 		Table<OnlineBaccaratController>();
 		Table<OnlineSicBoController>();
 		Table<OnlineReversiController>();
-		Table<OnlineDaifugoController>();
+		// The effects shown over the whole table take their art (none here) from a bundle
+		Table<OnlineDaifugoController>(table =>
+		{
+			foreach (object effect in (IList)Field(table, "m_effectPrefabs").GetValue(table))
+			{
+				if (Field(effect, "m_type").GetValue(effect).ToString().StartsWith("Whole"))
+				{
+					SetField(((GameObject)Field(effect, "m_prefab").GetValue(effect)).AddComponent<GameObjectBundleHelper>(), "m_names", new string[0]);
+				}
+			}
+		});
 
 		// The timer's animator, the power gauge's texture, and the sprites of the first to third game
 		Table<OnlinePutterGolfController>(table =>
