@@ -279,6 +279,7 @@ public static partial class Player
 			int shownFrame = 0;
 			int requestCount = 0;
 			bool switched = false;
+			bool registered = false;
 			for (int frame = 1; frame <= (frames > 0 ? frames : MAX_FRAMES); frame++)
 			{
 				Step();
@@ -299,6 +300,16 @@ public static partial class Player
 					Console.WriteLine("[player] frame " + frame + ": controller " + app.currentControllerName + (shown != null ? " (" + shown.GetType().Name + ")" : ""));
 				}
 				if (!IsUp())
+				{
+					continue;
+				}
+				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort))
+				{
+					registered = true;
+					SwitchTo(ControllerName.Register);
+					continue;
+				}
+				if (registered && app.currentControllerName != ControllerName.Resort)
 				{
 					continue;
 				}
