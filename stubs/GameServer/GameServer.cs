@@ -325,6 +325,11 @@ namespace CasinoServer
 					}
 					return new JsonObject { ["error"] = "unknown user" };
 
+				case "/ajax/userrecovery/addchip":
+					long recovered = Num(m_state["master"]["recoveryChip"]);
+					my["chip"] = Num(my["chip"]) + recovered;
+					my["recoveryCount"] = Num(my["recoveryCount"]) + 1;
+					return new JsonObject { ["recoveried"] = 0, ["result"] = recovered, ["totalCount"] = Num(my["recoveryCount"]), ["my"] = Copy(my) };
 			}
 			// The resort's requests that change the state (ResortServer.cs)
 			JsonObject resortAnswer = AnswerResort(path, data, userData, my);

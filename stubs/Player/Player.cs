@@ -303,7 +303,7 @@ public static partial class Player
 				{
 					continue;
 				}
-				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort))
+				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery))
 				{
 					registered = true;
 					SwitchTo(ControllerName.Register);
