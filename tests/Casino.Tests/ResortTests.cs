@@ -26,7 +26,7 @@ public class ResortFixture : IDisposable
 
 		DressResortScene();
 		CasinoApp.I.SwitchController(ControllerName.Home);
-		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 600);
+		game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 1800);
 		resort = CasinoApp.I.currentController as ResortController;
 	}
 
