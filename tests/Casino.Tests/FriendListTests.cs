@@ -32,8 +32,9 @@ public class FriendListTests
 		Answer("/ajax/friend/follow", @"{ ""result"": { ""follow"": { ""uid"": 9402, ""status"": 1 } } }");
 		Answer("/ajax/friend/unfollow", @"{ ""result"": {} }");
 		FriendListView view = null;
-		Util.GetResourceObject(ref view, "prefabs/View/Resort/FriendList2", new GameObject("Screen").transform);
-		view.SetCamera(new GameObject("Camera").AddComponent<Camera>());
+		GameObject screen = new GameObject("Screen");
+		Util.GetResourceObject(ref view, "prefabs/View/Resort/FriendList2", screen.transform);
+		view.SetCamera(screen.AddComponent<Camera>());
 		var searched = TableScene.Field<Dictionary<int, UserFriend>>(view, "m_searchList");
 		var followed = TableScene.Field<Dictionary<int, UserFriend>>(view, "m_followList");
 		Transform searchRows = TableScene.Field<UIScrollView>(view, "m_uiScrollViewSearchUserList").transform;
@@ -61,5 +62,9 @@ public class FriendListTests
 		view.SendUnfollowRequest(9402);
 		Assert.True(m_game.RunUntil(() => !Singleton<LocalDataManager>.I.IsUnreadMessageUser(9402), 600));
 		Assert.Contains("POST /ajax/friend/unfollow", m_game.server.requests);
+
+		// The screen goes, as the friend list closes, so the tests after this one start without it.
+		Object.Destroy(screen);
+		m_game.RunUntil(() => false, 1);
 	}
 }
