@@ -305,7 +305,7 @@ namespace CasinoServer
 					return new JsonObject { ["my"] = Copy(my), ["userBuildings"] = UserList(userData, "userBuildings").DeepClone() };
 
 				case "/ajax/onlinegameapp/connect":
-					return new JsonObject { ["nodeHost"] = "127.0.0.1", ["nodeUri"] = "ws", ["nodePorts"] = new JsonArray(new Uri(m_url).Port) };
+					return new JsonObject { ["nodeHost"] = "127.0.0.1", ["nodeUri"] = "ws/" + (my != null ? my["id"].ToString() : "0"), ["nodePorts"] = new JsonArray(new Uri(m_url).Port) };
 
 				case "/ajax/friend/othersdata":
 					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
@@ -430,12 +430,18 @@ namespace CasinoServer
 		}
 
 		//==========================================================================
-		// The online tables' WebSocket, plain: each {"send": kind, ...} is answered {"msg": kind, ...}
+		// The online tables' WebSocket: /ws/<user id> (the node /ajax/onlinegameapp/connect gives);
+		// each {"send": kind, ...} is played by the rule of the game the table joined
 		//==========================================================================
 
 		private async Task ServeWebSocket(HttpListenerContext context)
 		{
 			WebSocket socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
+			Table table = new Table(this, socket);
+			lock (m_lock)
+			{
+				table.user = FindUser(context.Request.Url.AbsolutePath.Substring("/ws/".Length));
+			}
 			byte[] buffer = new byte[65536];
 			while (socket.State == WebSocketState.Open)
 			{
@@ -459,16 +465,104 @@ namespace CasinoServer
 					continue;
 				}
 				Console.WriteLine("[server] websocket " + message.ToJsonString());
-				JsonObject answer = Copy(message);
-				answer.Remove("send");
-				answer["msg"] = (string)message["send"];
-				if ((string)message["send"] == "in")
+				lock (m_lock)
 				{
-					// The room as it stands when one joins: no seat has an order or cards yet (daifugo)
-					answer["orders"] = new JsonObject();
-					answer["trumps"] = new JsonObject();
+					m_requests.Add("WS " + (string)message["send"]);
+					if ((string)message["send"] == "in")
+					{
+						table.gameId = (int)Num(message["gameId"]);
+					}
+					if (!PlayCasinoTable(table, message) && !PlayGameRoom(table, message))
+					{
+						JsonObject answer = Copy(message);
+						answer.Remove("send");
+						answer["msg"] = (string)message["send"];
+						if ((string)message["send"] == "in")
+						{
+							// The room as it stands when one joins: no seat has an order or cards yet (daifugo)
+							answer["orders"] = new JsonObject();
+							answer["trumps"] = new JsonObject();
+						}
+						table.Send(answer);
+					}
+					File.WriteAllText(m_statePath, m_state.ToJsonString());
 				}
-				await socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(answer.ToJsonString())), WebSocketMessageType.Text, true, CancellationToken.None);
+			}
+			table.Close();
+		}
+
+		// Roulette, blackjack, baccarat, sic bo and the pokers (TableServer.cs); false where the
+		// message is not theirs
+		private partial bool PlayCasinoTable(Table table, JsonObject message);
+
+		// The slots, daifugo, reversi and putter golf (GameRoomServer.cs); false where the message
+		// is not theirs
+		private partial bool PlayGameRoom(Table table, JsonObject message);
+
+		private JsonObject FindUser(string userId)
+		{
+			foreach (KeyValuePair<string, JsonNode> user in m_state["users"].AsObject())
+			{
+				if (user.Value["data"]["my"]["id"].ToString() == userId)
+				{
+					return user.Value.AsObject();
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// One table's connection: the game it joined, the user at it, and the messages sent to it
+		/// in order, now or after a time (a round's phases).
+		/// </summary>
+		public partial class Table
+		{
+			private readonly GameServer m_server;
+			private readonly WebSocket m_socket;
+			private readonly CancellationTokenSource m_closed = new CancellationTokenSource();
+			private Task m_sending = Task.CompletedTask;
+
+			public Table(GameServer server, WebSocket socket)
+			{
+				m_server = server;
+				m_socket = socket;
+			}
+
+			public int gameId { get; set; }
+
+			public JsonObject user { get; set; }
+
+			public void Send(JsonObject message)
+			{
+				byte[] bytes = Encoding.UTF8.GetBytes(message.ToJsonString());
+				lock (m_closed)
+				{
+					m_sending = m_sending.ContinueWith(_ => m_socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None).Wait()).ContinueWith(_ => { });
+				}
+			}
+
+			/// <summary>
+			/// Runs the action after the seconds, holding the server's state, unless the table has
+			/// closed by then.
+			/// </summary>
+			public void After(float seconds, Action action)
+			{
+				Task.Delay(TimeSpan.FromSeconds(seconds), m_closed.Token).ContinueWith(task =>
+				{
+					if (!task.IsCanceled)
+					{
+						lock (m_server.m_lock)
+						{
+							action();
+							File.WriteAllText(m_server.m_statePath, m_server.m_state.ToJsonString());
+						}
+					}
+				});
+			}
+
+			public void Close()
+			{
+				m_closed.Cancel();
 			}
 		}
 	}

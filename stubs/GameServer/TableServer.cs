@@ -1,0 +1,13 @@
+// Stand-in for the game's server: the rounds of roulette, blackjack, baccarat, sic bo and the pokers on the tables' WebSocket.
+using System.Text.Json.Nodes;
+
+namespace CasinoServer
+{
+	public partial class GameServer
+	{
+		private partial bool PlayCasinoTable(Table table, JsonObject message)
+		{
+			return false;
+		}
+	}
+}
