@@ -5,6 +5,7 @@
 //               (with a controller: until the screens it leads to have settled)
 //   controller  a ControllerName to switch to once the game is up, as a tap on its button would
 //               (Register: a new account, then on into the resort)
+// Then the user's lines from standard input, until it ends: tap, type, wait, look (Device.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -60,12 +61,15 @@ public static partial class Player
 
 	private static long s_nextFrameTicks;
 
+	private static GameServer s_server;
+
 	/// <summary>
 	/// Starts the server stand-in on a free local port and points the engine at it.
 	/// </summary>
 	public static GameServer StartServer()
 	{
 		GameServer server = new GameServer(GameServer.FreePort());
+		s_server = server;
 		Environment.SetEnvironmentVariable("CASINO_SERVER", server.url);
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DATA_PATH")))
 		{
@@ -81,6 +85,7 @@ public static partial class Player
 	public static List<ControllerName> RegisterPrefabs()
 	{
 		List<ControllerName> missing = new List<ControllerName>();
+		List<Action> controllerSetUps = new List<Action>();
 		foreach (ControllerName name in Enum.GetValues(typeof(ControllerName)))
 		{
 			string className;
@@ -92,6 +97,10 @@ public static partial class Player
 			if (type != null && typeof(ControllerAbstruct).IsAssignableFrom(type))
 			{
 				Resources.RegisterPrefab("prefabs/Controllers/" + name, type);
+				// Each controller's prefab names its screen
+				ControllerName controllerName = name;
+				controllerSetUps.Add(() => Resources.SetUpPrefab("prefabs/Controllers/" + controllerName, prefab =>
+					typeof(ControllerAbstruct).GetField("m_controllerName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<ControllerAbstruct>(), controllerName)));
 			}
 			else
 			{
@@ -106,8 +115,10 @@ public static partial class Player
 				Resources.RegisterPrefab(prefab.Key, type);
 			}
 		}
+		RegisterTitleScene();
 		RegisterResortScenes();
 		RegisterTableScenes();
+		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
 	}
 
@@ -177,6 +188,38 @@ public static partial class Player
 	public static void SendAppStart()
 	{
 		Object.FindObjectOfType<NativeReceiver>().gameObject.SendMessage("OnStartApp", "");
+	}
+
+	/// <summary>
+	/// The title's buttons: start and the account link, shown once the opening has played, and
+	/// clear cache.
+	/// </summary>
+	private static void RegisterTitleScene()
+	{
+		Resources.SetUpPrefab("prefabs/Controllers/Title", prefab =>
+		{
+			TitleController title = prefab.GetComponent<TitleController>();
+			SceneButton(SceneField<GameObject>(title, "m_objStartButton"), "TitleStart");
+			// The account link's button is in its content, shown to a user not yet registered
+			Object.DestroyImmediate(SceneField<GameObject>(title, "m_authAccountButton"));
+			SetSceneField(title, "m_authAccountButton", SceneButton(SceneField<GameObject>(title, "m_authAccountContent"), "BtnAuthAccount"));
+			SceneButton(prefab, "BtnClearCache");
+		});
+	}
+
+	/// <summary>
+	/// A button a saved prefab holds: a child named as the handler's case label, with a Button and
+	/// a BoxCollider on the layer the handler's raycast asks (ButtonManager.Raycast's layer 10 by
+	/// default).
+	/// </summary>
+	public static GameObject SceneButton(GameObject parent, string name, int layer = 10)
+	{
+		GameObject button = new GameObject(name);
+		button.transform.SetParent(parent.transform, false);
+		button.layer = layer;
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<Button>();
+		return button;
 	}
 
 	private static T SceneField<T>(object owner, string name)
@@ -325,6 +368,12 @@ public static partial class Player
 					Console.WriteLine("[player] frame " + frame + ": " + app.currentControllerName + " is shown");
 					break;
 				}
+			}
+			// The user's lines, once the screen is shown
+			for (string line = Console.ReadLine(); line != null; line = Console.ReadLine())
+			{
+				Console.WriteLine("[player] > " + line);
+				Do(line);
 			}
 			Console.WriteLine("[player] requests the server stand-in answered: " + string.Join(", ", server.requests));
 		}

@@ -26,6 +26,16 @@ public static partial class Player
 			prefab.AddComponent<Button>();
 		});
 
+		// The places of a building's bubble buttons, for one to four buttons
+		Resources.SetUpPrefab("prefabs/View/Resort/UserBuildingButtons", prefab =>
+		{
+			UserBuildingButtonsView buttons = prefab.GetComponent<UserBuildingButtonsView>();
+			for (int count = 1; count <= 4; count++)
+			{
+				ScenePoints(buttons, "m_btn" + count + "Roots", count);
+			}
+		});
+
 		// The map's planes whose render queues the edit map sets, and its list of the partitions'
 		// routes (no data file ships with it: an empty list)
 		Resources.RegisterPrefab("Prefabs/View/Resort/ResortEditMapView", typeof(ResortEditMapView), prefab =>
@@ -135,6 +145,9 @@ public static partial class Player
 		// The two ends of the seagull's walk and of the beach the trash is cast on
 		ScenePoints(manager.resortBgView, "m_uminekoWalkRoot", 2);
 		ScenePoints(manager.resortBgView, "m_trashAppearancePoints", 2);
+
+		// Where the ferry comes in, shown while the map is touched
+		ScenePoints(manager.resortBgView, "m_ferryPoints", 1);
 	}
 
 	private static void SetUpCasino(GameObject prefab)

@@ -93,9 +93,11 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object { }
 
-	// Keeps the state each layer plays (a one-second clip, in scaled time) and the parameters set on it.
+	// Plays a state on each layer over its clip's length (a second, in scaled time), then goes back to the default state
+	// "Idle"; a trigger plays the state of its name. Keeps the parameters set on it.
 	public class Animator : Behaviour
 	{
+		const string DEFAULT_STATE = "Idle";
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
 		readonly Dictionary<int, KeyValuePair<int, int>> m_layerState = new Dictionary<int, KeyValuePair<int, int>>();
 		readonly Dictionary<int, float> m_layerStart = new Dictionary<int, float>();
@@ -122,15 +124,26 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float duration) { Play(stateName); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
-			m_layerState.TryGetValue(layer, out KeyValuePair<int, int> state);
-			float start = m_layerStart.TryGetValue(layer, out float s) ? s : 0f;
-			return new AnimatorStateInfo { m_full = state.Key, m_short = state.Value, m_length = 1f, m_time = Math.Max(0f, (Time.time - start) * speed) };
+			if (!m_layerState.TryGetValue(layer, out KeyValuePair<int, int> state))
+			{
+				Play(DEFAULT_STATE, layer, 0f);
+				state = m_layerState[layer];
+			}
+			float time = Math.Max(0f, (Time.time - m_layerStart[layer]) * speed);
+			// A state other than the default one ends a frame after its clip does
+			if (state.Value != StringToHash(DEFAULT_STATE) && time > 1f + Time.deltaTime * speed)
+			{
+				Play(DEFAULT_STATE, layer, 0f);
+				m_layerStart[layer] = Time.time - (time - 1f) / Math.Max(speed, 1e-6f);
+				return GetCurrentAnimatorStateInfo(layer);
+			}
+			return new AnimatorStateInfo { m_full = state.Key, m_short = state.Value, m_length = 1f, m_time = time };
 		}
 
 		T Get<T>(int id) { return m_params.TryGetValue(id, out object v) && v is T t ? t : default(T); }
 		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
-		public void SetTrigger(string name) { m_params[StringToHash(name)] = true; }
-		public void SetTrigger(int id) { m_params[id] = true; }
+		public void SetTrigger(string name) { m_params[StringToHash(name)] = true; Play(name); }
+		public void SetTrigger(int id) { m_params[id] = true; Play(id, 0, 0f); }
 		public void ResetTrigger(string name) { m_params.Remove(StringToHash(name)); }
 		public void Rebind() { m_params.Clear(); m_layerState.Clear(); m_layerStart.Clear(); }
 		public void Update(float deltaTime) { }

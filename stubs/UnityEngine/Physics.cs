@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: physics and navigation. Colliders, bodies and agents keep what is set on them; nothing collides and no ray hits.
+// Stand-in for the Unity engine: physics and navigation. Colliders, bodies and agents keep what is set on them; nothing collides.
+// A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask and it and its object are active and enabled.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,13 +29,30 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		public const int DefaultRaycastLayers = ~(1 << 2);
+		static Collider s_touch;
+
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) { hit = new RaycastHit(); return false; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+
+		// The collider under the finger while it is down; null when nothing is touched.
+		public static void SetTouch(Collider collider) { s_touch = collider; }
+		internal static bool Touched(Collider collider) { return collider == s_touch && collider.enabled && collider.gameObject.activeInHierarchy; }
+
+		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray.origin, ray.direction, out hit, maxDistance, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
+		{
+			RaycastHit[] hits = RaycastAll(origin, direction, maxDistance, layerMask);
+			hit = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
+		}
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask); }
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return RaycastAll(origin, direction, maxDistance, DefaultRaycastLayers); }
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+		{
+			RaycastHit hit;
+			return s_touch != null && (layerMask & (1 << s_touch.gameObject.layer)) != 0 && s_touch.Raycast(new Ray(origin, direction), out hit, maxDistance) ? new[] { hit } : new RaycastHit[0];
+		}
 	}
 
 	public class PhysicMaterial : Object
@@ -48,6 +66,12 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			bool touched = Physics.Touched(this);
+			hitInfo = touched ? new RaycastHit { point = bounds.center, collider = this } : new RaycastHit();
+			return touched;
+		}
 	}
 
 	public class BoxCollider : Collider

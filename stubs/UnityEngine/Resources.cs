@@ -32,6 +32,13 @@ namespace UnityEngine
 			s_setUps[path] = setUp;
 		}
 
+		// More saved data for a registered prefab: runs after the setUp it has.
+		public static void SetUpPrefab(string path, Action<GameObject> setUp)
+		{
+			s_setUps[path] = s_setUps.TryGetValue(path, out Action<GameObject> before) ? before + setUp : setUp;
+			s_prefabs.Remove(path);
+		}
+
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CasinoServer;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The game started as the Player starts it: the server stand-in, the prefabs, the boot scene,
@@ -35,6 +36,28 @@ public class GameStartFixture : IDisposable
 	public GameServer server
 	{
 		get { return s_server; }
+	}
+
+	/// <summary>
+	/// The game started anew on a new device: nothing kept, the boot scene's managers loaded
+	/// again, up to the title.
+	/// </summary>
+	public void NewDevice()
+	{
+		Application.RegisterLogCallback(null);
+		PlayerPrefs.DeleteAll();
+		foreach (Transform root in Object.FindObjectsOfType<Transform>())
+		{
+			if (root.parent == null)
+			{
+				Object.DestroyImmediate(root.gameObject);
+			}
+		}
+		Player.LoadBootScene();
+		Player.Step();
+		Player.SendAppStart();
+		RunUntil(Player.IsUp, 1800);
+		Player.Settle();
 	}
 
 	/// <summary>
@@ -113,5 +136,16 @@ public class GameStartTests
 			Input.SetKey(KeyCode.Escape, CommonUIManager.I.IsActive() && !Input.GetKey(KeyCode.Escape));
 			return Player.IsUp();
 		}, 1800));
+	}
+
+	[Fact]
+	public void TapOnTheTitlesStartTakesANewUserToRegister()
+	{
+		m_game.NewDevice();
+
+		string title = Player.Do("look");
+		Assert.Contains("controller Title", title);
+		Assert.True(title.Contains("taps: TitleStart, BtnAuthAccount, BtnClearCache"), title);
+		Assert.StartsWith("controller Register", Player.Do("tap TitleStart"));
 	}
 }

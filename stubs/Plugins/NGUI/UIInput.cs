@@ -27,6 +27,7 @@ public class UIInput : MonoBehaviour
 	public static UIInput current;
 
 	public string defaultText = "";
+	public UILabel label;
 	public GameObject selectOnTab;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -39,6 +40,7 @@ public class UIInput : MonoBehaviour
 		{
 			if (m_value == (value ?? "")) return;
 			m_value = value ?? "";
+			if (label != null) label.text = m_value != "" ? m_value : defaultText;
 			Run(onChange);
 		}
 	}
@@ -46,6 +48,13 @@ public class UIInput : MonoBehaviour
 	public void Submit()
 	{
 		Run(onSubmit);
+	}
+
+	// What a keyboard does: the text typed replaces the value, then Return submits it.
+	public void Type(string text)
+	{
+		value = text;
+		Submit();
 	}
 
 	void Run(List<EventDelegate> list)
@@ -76,6 +85,31 @@ public class UICamera : MonoBehaviour
 	void OnDisable()
 	{
 		list.Remove(this);
+	}
+
+	static int s_frame = -1;
+	static GameObject s_pressed;
+
+	// NGUI's touch handling: the object the finger goes down on gets OnPress(true); when it is lifted,
+	// OnPress(false), and OnClick if it is still over the same object. One camera handles a frame.
+	void Update()
+	{
+		if (s_frame == Time.frameCount || (!Input.GetMouseButtonDown(0) && !Input.GetMouseButtonUp(0))) return;
+		s_frame = Time.frameCount;
+		RaycastHit hit;
+		GameObject over = Physics.Raycast(GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.gameObject : null;
+		if (Input.GetMouseButtonDown(0))
+		{
+			s_pressed = over;
+			Notify(over, "OnPress", true);
+		}
+		else if (s_pressed != null)
+		{
+			GameObject pressed = s_pressed;
+			s_pressed = null;
+			Notify(pressed, "OnPress", false);
+			if (pressed == over) Notify(pressed, "OnClick", null);
+		}
 	}
 
 	public static int CompareFunc(UICamera a, UICamera b)

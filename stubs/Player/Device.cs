@@ -1,0 +1,264 @@
+// Stand-in for the device's touch screen, keyboard and display: the user's lines become touches and typing, and `look`
+// prints what the screen shows.
+//
+//   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk where names repeat), up the next frame
+//   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
+//   wait SECONDS      the game runs on
+//   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Player
+{
+	// A line's frames end once the game has settled, or after this long (30 seconds)
+	private const int MAX_SETTLE_FRAMES = 900;
+
+	private static StringBuilder s_said;
+
+	/// <summary>
+	/// Runs one of the user's lines as the device would, then frames until the game settles;
+	/// returns what it printed.
+	/// </summary>
+	public static string Do(string line)
+	{
+		s_said = new StringBuilder();
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		string command = words.Length > 0 ? words[0] : "";
+		if (command == "look" && words.Length == 1)
+		{
+			Look();
+		}
+		else if (command == "wait" && words.Length == 2)
+		{
+			RunFrames((int)(float.Parse(words[1], CultureInfo.InvariantCulture) / FRAME_TIME));
+		}
+		else if (command == "tap" && words.Length == 2)
+		{
+			Transform target = Find(words[1], true);
+			if (target != null)
+			{
+				Tap(target.GetComponent<Collider>());
+				Settle();
+			}
+		}
+		else if (command == "type" && words.Length >= 2)
+		{
+			Transform target = Find(words[1], false);
+			UIInput input = target != null ? target.GetComponent<UIInput>() : null;
+			if (target != null && input == null)
+			{
+				Say("no input on " + words[1]);
+			}
+			else if (input != null)
+			{
+				input.Type(words.Length > 2 ? words[2] : "");
+				Settle();
+			}
+		}
+		else
+		{
+			Say("lines: tap NAME | type NAME TEXT | wait SECONDS | look");
+		}
+		string said = s_said.ToString();
+		s_said = null;
+		return said;
+	}
+
+	private static void Say(string text)
+	{
+		Console.WriteLine(text);
+		if (s_said != null)
+		{
+			s_said.Append(text).Append('\n');
+		}
+	}
+
+	/// <summary>
+	/// The finger down on the collider for a frame, lifted the next; while it is down and as it
+	/// is lifted, rays hit the collider.
+	/// </summary>
+	private static void Tap(Collider collider)
+	{
+		Vector3 point = ScreenPoint(collider.transform);
+		Input.SetMousePosition(point);
+		Physics.SetTouch(collider);
+		Input.SetMouseButton(0, true);
+		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Began });
+		Step();
+		Input.SetMouseButton(0, false);
+		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Ended });
+		Step();
+		Physics.SetTouch(null);
+	}
+
+	/// <summary>
+	/// Where the object shows on the screen, through the camera nearest to it in the hierarchy.
+	/// </summary>
+	private static Vector3 ScreenPoint(Transform target)
+	{
+		for (Transform t = target; t != null; t = t.parent)
+		{
+			Camera camera = t.GetComponentInChildren<Camera>();
+			if (camera != null && camera.enabled)
+			{
+				return camera.WorldToScreenPoint(target.position);
+			}
+		}
+		return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+	}
+
+	/// <summary>
+	/// The active object the name or path names; for a tap, one a tap can reach. Says why where
+	/// there is none or more than one.
+	/// </summary>
+	private static Transform Find(string name, bool reachable)
+	{
+		List<Transform> found = Active().Where(t => (ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
+		if (found.Count == 1)
+		{
+			return found[0];
+		}
+		Say(found.Count == 0 ? "nothing " + (reachable ? "to tap" : "") + " named " + name : name + " is more than one: " + string.Join(", ", found.Select(ObjectPath)));
+		return null;
+	}
+
+	private static IEnumerable<Transform> Active()
+	{
+		return Object.FindObjectsOfType<Transform>();
+	}
+
+	private static bool Reachable(Transform t)
+	{
+		Collider collider = t.GetComponent<Collider>();
+		return collider != null && collider.enabled;
+	}
+
+	private static string ObjectPath(Transform t)
+	{
+		return t.parent == null ? t.name : ObjectPath(t.parent) + "/" + t.name;
+	}
+
+	private static void RunFrames(int frames)
+	{
+		ControllerAbstruct shown = CasinoApp.I.currentController;
+		for (int i = 0; i < frames; i++)
+		{
+			Step();
+			shown = SayController(shown);
+		}
+	}
+
+	/// <summary>
+	/// Frames until a controller switch or a request to the server is SETTLED_FRAMES behind.
+	/// </summary>
+	public static void Settle()
+	{
+		ControllerAbstruct shown = CasinoApp.I.currentController;
+		int requests = s_server.requests.Count;
+		int quiet = 0;
+		for (int frame = 0; frame < MAX_SETTLE_FRAMES && quiet < SETTLED_FRAMES; frame++)
+		{
+			Step();
+			ControllerAbstruct now = SayController(shown);
+			int count = s_server.requests.Count;
+			quiet = now != shown || count != requests || (now != null && !now.ready) ? 0 : quiet + 1;
+			shown = now;
+			requests = count;
+		}
+	}
+
+	private static ControllerAbstruct SayController(ControllerAbstruct shown)
+	{
+		CasinoApp app = CasinoApp.I;
+		if (app.currentController != shown && app.currentController != null)
+		{
+			Say("controller " + app.currentControllerName + " (" + app.currentController.GetType().Name + ")");
+		}
+		return app.currentController;
+	}
+
+	/// <summary>
+	/// The display: the controller, each open view or popup with the texts of its visible labels,
+	/// and the names a tap can reach (a path where a name repeats).
+	/// </summary>
+	private static void Look()
+	{
+		CasinoApp app = CasinoApp.I;
+		Say("controller " + app.currentControllerName + (app.currentController != null ? " (" + app.currentController.GetType().Name + ")" : ""));
+		foreach (Transform view in Active().Where(IsView))
+		{
+			List<string> texts = Texts(view).Where(text => text.Trim() != "").Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
+			if (texts.Count > 0)
+			{
+				Say("  " + view.name + " (" + View(view).GetType().Name + "): " + string.Join(" ", texts));
+			}
+		}
+		List<string> paths = Active().Where(Reachable).Select(ObjectPath).ToList();
+		Say("  taps: " + string.Join(", ", paths.Select(path => ShortName(path, paths)).Distinct()));
+	}
+
+	private static Component View(Transform t)
+	{
+		return t.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.enabled && (c.GetType().Name.EndsWith("Controller") || c.GetType().Name.EndsWith("View") || c.GetType().Name.EndsWith("Popup")));
+	}
+
+	private static bool IsView(Transform t)
+	{
+		return View(t) != null;
+	}
+
+	/// <summary>
+	/// The texts of the visible labels under the view, not those of a view inside it.
+	/// </summary>
+	private static IEnumerable<string> Texts(Transform view)
+	{
+		foreach (Transform child in view)
+		{
+			if (!child.gameObject.activeInHierarchy || IsView(child))
+			{
+				continue;
+			}
+			UILabel label = child.GetComponent<UILabel>();
+			TextMesh mesh = child.GetComponent<TextMesh>();
+			exSpriteFont font = child.GetComponent<exSpriteFont>();
+			if (label != null && label.enabled && label.alpha > 0f)
+			{
+				yield return label.text;
+			}
+			if (mesh != null)
+			{
+				yield return mesh.text;
+			}
+			if (font != null && font.enabled)
+			{
+				yield return font.text;
+			}
+			foreach (string text in Texts(child))
+			{
+				yield return text;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The shortest end of the path that no other path ends with.
+	/// </summary>
+	private static string ShortName(string path, List<string> paths)
+	{
+		string[] parts = path.Split('/');
+		for (int n = 1; n < parts.Length; n++)
+		{
+			string end = string.Join("/", parts, parts.Length - n, n);
+			if (paths.Count(other => other == end || other.EndsWith("/" + end)) == 1)
+			{
+				return end;
+			}
+		}
+		return path;
+	}
+}
