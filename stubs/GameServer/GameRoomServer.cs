@@ -5,6 +5,11 @@ namespace CasinoServer
 {
 	public partial class GameServer
 	{
+		private JsonObject AnswerGames(string path, JsonObject data, JsonObject userData, JsonObject my)
+		{
+			return null;
+		}
+
 		private partial bool PlayGameRoom(Table table, JsonObject message)
 		{
 			return false;

@@ -331,11 +331,14 @@ namespace CasinoServer
 					my["recoveryCount"] = Num(my["recoveryCount"]) + 1;
 					return new JsonObject { ["recoveried"] = 0, ["result"] = recovered, ["totalCount"] = Num(my["recoveryCount"]), ["my"] = Copy(my) };
 			}
-			// The resort's requests that change the state (ResortServer.cs)
-			JsonObject resortAnswer = AnswerResort(path, data, userData, my);
-			if (resortAnswer != null)
+			// Each part's requests that change the state: the start's (StartServer.cs), the resort's
+			// (ResortServer.cs), the casino floor's (CasinoServer.cs), the tables' (TableServer.cs),
+			// the slots' and the board games' (GameRoomServer.cs)
+			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
+				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my);
+			if (partAnswer != null)
 			{
-				return resortAnswer;
+				return partAnswer;
 			}
 			// Lists and settings the screens read, kept per path in the state
 			JsonNode answer = m_state["answers"][path];

@@ -5,6 +5,11 @@ namespace CasinoServer
 {
 	public partial class GameServer
 	{
+		private JsonObject AnswerTables(string path, JsonObject data, JsonObject userData, JsonObject my)
+		{
+			return null;
+		}
+
 		private partial bool PlayCasinoTable(Table table, JsonObject message)
 		{
 			return false;

@@ -116,8 +116,11 @@ public static partial class Player
 			}
 		}
 		RegisterTitleScene();
+		RegisterStartScenes();
 		RegisterResortScenes();
+		RegisterCasinoScenes();
 		RegisterTableScenes();
+		RegisterGameScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
 	}

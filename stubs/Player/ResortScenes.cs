@@ -72,22 +72,6 @@ public static partial class Player
 			}
 		});
 
-		// The casino halls' camera, which follows the player
-		Resources.RegisterPrefab("Prefabs/Casino/CasinoCamera", typeof(CasinoCamera), prefab =>
-		{
-			CasinoCamera camera = prefab.GetComponent<CasinoCamera>();
-			CasinoPlayerCamera follower = prefab.AddComponent<CasinoPlayerCamera>();
-			SetSceneField(follower, "m_camera", camera.mainCamera);
-			SetSceneField(follower, "m_rayCamera", camera.rayCamera);
-		});
-
-		// The league ranking button's tap area
-		Resources.RegisterPrefab("prefabs/Controllers/OnlineCasino", typeof(OnlineCasinoController), SetUpCasino);
-		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), SetUpCasino);
-
-		// The casino hall's model: the floor whose reflections it sets up
-		Resources.RegisterPrefab("CasinoBgPrefab", typeof(Transform), prefab => SceneChild(SceneChild(prefab, "BG_v00").gameObject, "hansha"));
-
 		// The resort's model: the airport's open and closed halves, and the building places of the
 		// server stand-in's two partitions
 		Resources.RegisterPrefab("ResortBgV2Prefab", typeof(Transform), prefab =>
@@ -148,14 +132,6 @@ public static partial class Player
 
 		// Where the ferry comes in, shown while the map is touched
 		ScenePoints(manager.resortBgView, "m_ferryPoints", 1);
-	}
-
-	private static void SetUpCasino(GameObject prefab)
-	{
-		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
-		{
-			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>();
-		}
 	}
 
 	/// <summary>
