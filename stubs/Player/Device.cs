@@ -140,7 +140,9 @@ public static partial class Player
 
 	private static string ObjectPath(Transform t)
 	{
-		return t.parent == null ? t.name : ObjectPath(t.parent) + "/" + t.name;
+		// A button is known by the name its handler reads (one the code gives it, such as Building_401)
+		string name = t.GetComponent<Button>() != null ? t.GetComponent<Button>().btnName : t.name;
+		return t.parent == null ? name : ObjectPath(t.parent) + "/" + name;
 	}
 
 	private static void RunFrames(int frames)

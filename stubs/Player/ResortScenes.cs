@@ -34,6 +34,87 @@ public static partial class Player
 			{
 				ScenePoints(buttons, "m_btn" + count + "Roots", count);
 			}
+			// Its buttons, named as the touch states' case labels (the upgrade's on its collider)
+			foreach (string name in new[] { "OK:Ok", "Cancel", "Info", "Speedup", "Upgrade", "Coin", "Wide", "Change", "Sell", "Put", "Rotate", "Busstop", "Build:Building", "Airplane",
+				"CommuCrap", "CommuChip", "CommuPresent", "Noisy", "/BtnCaneUp:CaneUp", "/BtnMove:Move" })
+			{
+				Transform button = SceneField<Transform>(buttons, "m_objBtn" + name.Substring(name.IndexOf(':') + 1));
+				GameObject hit = name == "Upgrade" ? SceneField<BoxCollider>(buttons, "m_objBtnUpgradeCollider").gameObject : button.gameObject;
+				hit.transform.SetParent(button, false);
+				hit.name = name.StartsWith("/") ? name.Substring(1, name.IndexOf(':') - 1) : "BtnUserBuilding" + name.Split(':')[0];
+				hit.layer = 10;
+				hit.AddComponent<Button>();
+				if (hit.GetComponent<BoxCollider>() == null)
+				{
+					hit.AddComponent<BoxCollider>();
+				}
+				button.gameObject.AddComponent<SpriteRenderer>();
+			}
+		});
+
+		// The other models of the resort's bundle: the signboards tapped to open a partition, and
+		// the volcano with its effect's place
+		foreach (string kanban in new[] { "KanbanLockPrefab", "KanbanUnlockedPrefab", "KanbanLock2Prefab", "KanbanUnlocked2Prefab", "KanbanLock3Prefab", "KanbanUnlocked3Prefab", "KanbanUpgradePrefab" })
+		{
+			Resources.RegisterPrefab(kanban, typeof(BoxCollider));
+		}
+		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
+
+		// A building's pictures, by image id (UserBuildingView.SetImageId): under construction and
+		// its kinds (00001, 00004-00006), a category's place holder (000<category><4|6>) and each
+		// building of the server stand-in's master at level 1 (<id>01); the collider its taps hit
+		foreach (string imageId in new[] { "00001", "00004", "00005", "00006", "00014", "00016", "00024", "00026", "00034", "00036", "00044", "00046", "00054", "00056", "10101", "20101", "30101", "40101" })
+		{
+			Resources.RegisterPrefab(imageId + "Prefab", typeof(BoxCollider));
+		}
+
+		// The views the resort copies with their own classes
+		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		Resources.RegisterPrefab("Prefabs/View/Resort/Map/IntersectionIcon", typeof(IntersectionIconView));
+		Resources.SetUpPrefab("Prefabs/Resort/ResortStarView", prefab => prefab.AddComponent<Button>());
+
+		// A building view holds its building, and its collect effect a font and an icon for each kind
+		Resources.SetUpPrefab("prefabs/View/Resort/UserBuilding", prefab =>
+		{
+			UserBuildingView building = prefab.GetComponent<UserBuildingView>();
+			SetSceneField(building, "m_userBuilding", new UserBuilding());
+			UserBuildingCollectEffect collectEffect = SceneField<UserBuildingCollectEffect>(building, "m_prefabUserBuildingCollectEffect");
+			collectEffect.gameObject.AddComponent<exSpriteFont>();
+			List<Transform> icons = new List<Transform>();
+			foreach (UserBuildingCollectEffect.EffectType type in System.Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
+			{
+				icons.Add(SceneChild(collectEffect.gameObject, type.ToString()));
+				icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
+			}
+			SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
+		});
+
+		// The building list's items, one view class a kind
+		// (the tiles that only lead on: their base class); the buttons they name, tapped
+		foreach (string item in new[] { "BuildingListItemView:BuildingListItem", "ShoppingListItemBus", "ShoppingListItemPlaneFerry", "ShoppingListItemDecoration",
+			"BuildingListItemAbstract:MoveToTokenExchange", "BuildingListItemAbstract:StorageListItemEmpty" })
+		{
+			Resources.RegisterPrefab("Prefabs/BuildingList/" + item.Substring(item.IndexOf(':') + 1), System.Type.GetType(item.Split(':')[0] + ", Casino"), prefab =>
+			{
+				foreach (Button button in prefab.GetComponentsInChildren<Button>(true))
+				{
+					button.gameObject.layer = 10;
+					button.gameObject.AddComponent<BoxCollider>();
+				}
+			});
+		}
+
+		// The building list slides in by its animation; its tab slider holds the tabs' new-item labels
+		Resources.SetUpPrefab("Prefabs/BuildingList/BuildingList", prefab =>
+		{
+			BuildingListView list = prefab.GetComponent<BuildingListView>();
+			prefab.AddComponent<Animation>();
+			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
+			// The filter, sort and order labels sit on their buttons
+			foreach (string name in new[] { "Filter", "Sort", "Order" })
+			{
+				SceneField<CasinoUILabel>(list, "m_" + name + "Label").transform.SetParent(SceneButton(prefab, "Btn" + name).transform, false);
+			}
 		});
 
 		// The map's planes whose render queues the edit map sets, and its list of the partitions'
@@ -72,19 +153,21 @@ public static partial class Player
 			}
 		});
 
-		// The resort's model: the airport's open and closed halves, and the building places of the
-		// server stand-in's two partitions
+		// The resort's model: the airport's open and closed halves, and the building places (planes
+		// lit while a building is placed) of the server stand-in's two partitions, the second closed
 		Resources.RegisterPrefab("ResortBgV2Prefab", typeof(Transform), prefab =>
 		{
 			GameObject open = SceneChild(SceneChild(prefab, "part_1").gameObject, "open").gameObject;
 			for (int pos = 1; pos <= 3; pos++)
 			{
-				SceneChild(open, "building_pos_" + pos);
+				SceneChild(open, "building_pos_" + pos).gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 			}
-			open = SceneChild(SceneChild(prefab, "part_2").gameObject, "open").gameObject;
+			Transform beach = SceneChild(prefab, "part_2");
+			SceneChild(SceneChild(beach.gameObject, "closed").gameObject, "rough");
+			open = SceneChild(beach.gameObject, "open").gameObject;
 			for (int pos = 4; pos <= 5; pos++)
 			{
-				SceneChild(open, "building_pos_" + pos);
+				SceneChild(open, "building_pos_" + pos).gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 			}
 			Transform airport = SceneChild(prefab, "airport");
 			SceneChild(airport.gameObject, "closed");
@@ -132,6 +215,18 @@ public static partial class Player
 
 		// Where the ferry comes in, shown while the map is touched
 		ScenePoints(manager.resortBgView, "m_ferryPoints", 1);
+
+		// The bottom menu's buttons, each opening the building list on its tab
+		ResortControllerAbstruct resort = prefab.GetComponent<ResortControllerAbstruct>();
+		// The moved building's shadow is made while it is dragged: the saved prefab holds none
+		if (resort is ResortController)
+		{
+			SetSceneField(resort, "m_buildingShadow", null);
+		}
+		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
+		{
+			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
+		}
 	}
 
 	/// <summary>
