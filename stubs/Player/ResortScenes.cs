@@ -18,9 +18,10 @@ public static partial class Player
 			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
 		}
 
-		// A building's picture, a sprite tapped as a button
+		// A building's picture, a sprite tapped as a button on the map's layer
 		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView), prefab =>
 		{
+			prefab.layer = GameObjectLayer.Collider3D;
 			prefab.AddComponent<SpriteRenderer>();
 			prefab.AddComponent<BoxCollider>();
 			prefab.AddComponent<Button>();
@@ -34,7 +35,9 @@ public static partial class Player
 			{
 				ScenePoints(buttons, "m_btn" + count + "Roots", count);
 			}
-			// Its buttons, named as the touch states' case labels (the upgrade's on its collider)
+			// Its buttons, named as the touch states' case labels (the upgrade's, which bounces, on
+			// its collider)
+			SceneField<Transform>(buttons, "m_objBtnUpgrade").gameObject.AddComponent<Animation>();
 			foreach (string name in new[] { "OK:Ok", "Cancel", "Info", "Speedup", "Upgrade", "Coin", "Wide", "Change", "Sell", "Put", "Rotate", "Busstop", "Build:Building", "Airplane",
 				"CommuCrap", "CommuChip", "CommuPresent", "Noisy", "/BtnCaneUp:CaneUp", "/BtnMove:Move" })
 			{
@@ -87,6 +90,16 @@ public static partial class Player
 				icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
 			}
 			SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
+			// The arrows around a building being moved, tapped to move it a place on (layer 28)
+			UserBuildingCursorView cursor = SceneField<UserBuildingCursorView>(building, "m_userBuildingCursorView");
+			foreach (string side in new[] { "Left", "Right", "Top", "Bottom" })
+			{
+				GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
+				arrow.name = "BtnBuildingCursor" + side;
+				arrow.layer = 28;
+				arrow.AddComponent<BoxCollider>();
+				arrow.AddComponent<Button>();
+			}
 		});
 
 		// The building list's items, one view class a kind
@@ -160,14 +173,14 @@ public static partial class Player
 			GameObject open = SceneChild(SceneChild(prefab, "part_1").gameObject, "open").gameObject;
 			for (int pos = 1; pos <= 3; pos++)
 			{
-				SceneChild(open, "building_pos_" + pos).gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+				SceneBuildingPlace(open, pos);
 			}
 			Transform beach = SceneChild(prefab, "part_2");
 			SceneChild(SceneChild(beach.gameObject, "closed").gameObject, "rough");
 			open = SceneChild(beach.gameObject, "open").gameObject;
 			for (int pos = 4; pos <= 5; pos++)
 			{
-				SceneChild(open, "building_pos_" + pos).gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+				SceneBuildingPlace(open, pos);
 			}
 			Transform airport = SceneChild(prefab, "airport");
 			SceneChild(airport.gameObject, "closed");
@@ -252,6 +265,17 @@ public static partial class Player
 		{
 			SceneField<GameObject>(owner, name).AddComponent<MeshRenderer>();
 		}
+	}
+
+	/// <summary>
+	/// A building place of the resort's model, ten apart along the ground: a plane lit while a
+	/// building is placed.
+	/// </summary>
+	private static void SceneBuildingPlace(GameObject partition, int pos)
+	{
+		Transform place = SceneChild(partition, "building_pos_" + pos);
+		place.localPosition = new Vector3(10f * pos, 0f, 0f);
+		place.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 	}
 
 	private static Transform SceneChild(GameObject parent, string name)
