@@ -1139,7 +1139,11 @@ public class CasinoApp : Singleton<CasinoApp>
     if (m_loadedAssetBundleManifest == false) return;
 
     //チュートリアル中はコントローラから直接タッチされないようにOnTouchEventからの入力で制御
-    if (Singleton<TutorialManager>.HasInstance() && Singleton<TutorialManager>.I.IsOpened()) return;
+    if (Singleton<TutorialManager>.HasInstance() && Singleton<TutorialManager>.I.IsOpened())
+    {
+      Singleton<TutorialManager>.I.HandleTouchEvent();
+      return;
+    }
 
     //シーンスクリプトへの通知
     if (m_currentController != null && m_currentController.ready)

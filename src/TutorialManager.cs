@@ -14,6 +14,11 @@ public class TutorialManager : Singleton<TutorialManager>
 	private const float TriggerWaitTime = 0.5f;
 
 	/// <summary>
+	/// The secretary, who says the tutorial's lines.
+	/// </summary>
+	private const int SecretaryModelId = 3010101;
+
+	/// <summary>
 	/// The tutorial that each trigger opens, when the server's master data has it and the user has not ended it.
 	/// </summary>
 	private static readonly Dictionary<TutorialTriggerType, TutorialId> s_triggerTutorials = new Dictionary<TutorialTriggerType, TutorialId>
@@ -81,6 +86,7 @@ public class TutorialManager : Singleton<TutorialManager>
 	private bool m_isArrow3d;
 	private GameObject m_arrow3dTarget;
 	private Vector4 m_arrow3dParam;
+	private TalkPlayer m_talkPlayer;
 
 	public bool ready { get { return m_ready; } }
 
@@ -162,12 +168,12 @@ public class TutorialManager : Singleton<TutorialManager>
 	}
 
 	/// <summary>
-	/// Runs the open tutorial's actions in order, one a frame, waiting where an action says so; at the end the tutorial is
-	/// sent as cleared.
+	/// Runs the open tutorial's actions in order, one a frame, waiting where an action says so and while a line is
+	/// said; at the end the tutorial is sent as cleared, and once the first run's tutorials are all cleared, its end.
 	/// </summary>
 	public void OnUpdate()
 	{
-		if (!IsOpened() || Time.time < m_waitUntil)
+		if (!IsOpened() || Time.time < m_waitUntil || (m_talkPlayer != null && m_talkPlayer.isPlaying))
 		{
 			return;
 		}
@@ -180,6 +186,10 @@ public class TutorialManager : Singleton<TutorialManager>
 		var callback = m_endCallback;
 		Close();
 		SendClearTutorial(id);
+		if (IsFirstRunEnded(id))
+		{
+			SendClearTutorial(GetEndTutorialId());
+		}
 		if (callback != null)
 		{
 			callback();
@@ -199,6 +209,12 @@ public class TutorialManager : Singleton<TutorialManager>
 		case TutorialActionId.SoundPlay:
 			Singleton<SoundManager>.I.PlaySound(Util.ConvertInt(action.parameters[0]));
 			break;
+		case TutorialActionId.Talk:
+			Talk(action.parameters[0]);
+			break;
+		case TutorialActionId.SwitchController:
+			Singleton<CasinoApp>.I.SwitchController((ControllerName)Enum.Parse(typeof(ControllerName), action.parameters[0]));
+			break;
 		case TutorialActionId.Trigger:
 			Debug.Log("TutorialManager trigger " + string.Join(",", action.parameters));
 			break;
@@ -206,6 +222,46 @@ public class TutorialManager : Singleton<TutorialManager>
 			Debug.Log("TutorialManager " + m_openedId + ": " + action.actionId);
 			break;
 		}
+	}
+
+	/// <summary>
+	/// The secretary says the tutorial string's line; a tap goes on.
+	/// </summary>
+	private void Talk(string key)
+	{
+		if (m_talkPlayer == null)
+		{
+			Util.GetResourceObject(ref m_talkPlayer, "prefabs/View/Common/TalkPLayer", transform, Vector3.zero);
+			m_talkPlayer.Init();
+		}
+		m_talkPlayer.Play(new TalkChara[] { new TalkChara(1, SecretaryModelId) },
+			new TalkAction[] { new TalkActionSecretaryFukidashi(1, Util.GetTutorialAnimationKind(key), Util.GetTutorialString(key)) }, false);
+	}
+
+	/// <summary>
+	/// The screen's touches while a tutorial is open: a tap goes on where a line is said.
+	/// </summary>
+	public void HandleTouchEvent()
+	{
+		if (m_talkPlayer != null && m_talkPlayer.isPlaying && Input.GetMouseButtonUp(0))
+		{
+			m_talkPlayer.HandleTouchEvent();
+		}
+	}
+
+	/// <summary>
+	/// Whether, with the tutorial just ended, every first-run tutorial of the master data is cleared.
+	/// </summary>
+	private bool IsFirstRunEnded(TutorialId ended)
+	{
+		for (int id = 1; id < GetEndTutorialId(); id++)
+		{
+			if (id != (int)ended && Singleton<ServerDataManager>.I.ExistTutorial(id) && !IsEnded((TutorialId)id))
+			{
+				return false;
+			}
+		}
+		return !IsEndTutorial();
 	}
 
 	private void Close()
@@ -237,6 +293,9 @@ public class TutorialManager : Singleton<TutorialManager>
 		SendClearTutorial((int)id);
 	}
 
+	/// <summary>
+	/// The answer is kept whichever screen is up by then: a tutorial often ends as its screen switches.
+	/// </summary>
 	public void SendClearTutorial(int tutorialId)
 	{
 		Singleton<NetworkManager>.I.Post("/ajax/tutorial/clear", new string[] { "tutorialId", tutorialId.ToString() }, null, (Dictionary<string, object> res) =>
@@ -246,7 +305,7 @@ public class TutorialManager : Singleton<TutorialManager>
 			{
 				Singleton<ServerDataManager>.I.ParseUserTutorial(userTutorial);
 			}
-		});
+		}, null, NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
 	}
 
 	public void SetLevelupPopupStop(bool stop)
@@ -317,6 +376,11 @@ public class TutorialManager : Singleton<TutorialManager>
 		if (controllerName == ControllerName.Resort)
 		{
 			id = IsEnded(TutorialId.ResortOpening) ? TutorialId.ResortReturn : TutorialId.ResortOpening;
+		}
+		else if (controllerName == ControllerName.OnlineSlot2)
+		{
+			// A new user's first game, the slot's tutorial spin, opens the story
+			id = TutorialId.Opening;
 		}
 		if (id == TutorialId.None || IsOpened() || IsEnded(id) || !Singleton<ServerDataManager>.I.ExistTutorial((int)id))
 		{

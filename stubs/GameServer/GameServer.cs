@@ -269,7 +269,7 @@ namespace CasinoServer
 					return new JsonObject { ["my"] = Copy(my) };
 
 				case "/ajax/tutorial/clear":
-					JsonObject userTutorial = new JsonObject { ["tutorialId"] = int.Parse((string)data["tutorialId"]) };
+					JsonObject userTutorial = new JsonObject { ["tId"] = int.Parse((string)data["tutorialId"]) };
 					UserList(userData, "userTutorials").Add(userTutorial);
 					return new JsonObject { ["userTutorial"] = Copy(userTutorial) };
 

@@ -204,7 +204,7 @@ public static partial class Player
 
 	private static Component View(Transform t)
 	{
-		return t.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.enabled && (c.GetType().Name.EndsWith("Controller") || c.GetType().Name.EndsWith("View") || c.GetType().Name.EndsWith("Popup")));
+		return t.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.enabled && (c is CommonUIManager || c is TalkPlayer || c is WebViewManager || c.GetType().Name.EndsWith("Controller") || c.GetType().Name.EndsWith("View") || c.GetType().Name.EndsWith("Popup")));
 	}
 
 	private static bool IsView(Transform t)

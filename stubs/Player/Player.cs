@@ -116,11 +116,11 @@ public static partial class Player
 			}
 		}
 		RegisterTitleScene();
-		RegisterStartScenes();
 		RegisterResortScenes();
 		RegisterCasinoScenes();
 		RegisterTableScenes();
 		RegisterGameScenes();
+		RegisterStartScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
 	}
@@ -160,11 +160,9 @@ public static partial class Player
 	/// </summary>
 	private static void SetUpScene(GameObject scene)
 	{
-		// The production server, and the tutorial skipped: its screens' panels and buttons are
-		// scene art that the prefabs built here lack
+		// The production server
 		CasinoApp app = scene.GetComponentInChildren<CasinoApp>(true);
 		SetSceneField(app, "m_env", CasinoApp.Env.Production);
-		app.skipTutorial = true;
 
 		// No button is pressed when the game starts
 		SetSceneField(scene.GetComponentInChildren<ButtonManager>(true), "m_hitButton", null);

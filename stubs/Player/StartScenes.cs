@@ -5,5 +5,133 @@ public static partial class Player
 {
 	private static void RegisterStartScenes()
 	{
+		// The common popup: its message and its buttons, named as its handler's cases, shown with it
+		Resources.RegisterPrefab("BootScene/CommonUIManager", typeof(CommonUIManager), prefab =>
+		{
+			CommonUIManager common = prefab.GetComponent<CommonUIManager>();
+			GameObject root = SceneField<GameObject>(common, "m_popupRoot");
+			ScenePlace(common, root, "m_Message", "m_Buttons", "m_BtnClose");
+			foreach (string button in new[] { "OK", "Cancel", "Gold", "Close" })
+			{
+				GameObject field = SceneField<GameObject>(common, "m_Btn" + (button == "OK" ? "Ok" : button));
+				field.name = button;
+				field.layer = 10;
+				field.AddComponent<BoxCollider>();
+				field.AddComponent<Button>();
+				ScenePlace(common, button == "Close" ? root : SceneField<CasinoUIGrid>(common, "m_Buttons").gameObject, "m_Btn" + (button == "OK" ? "Ok" : button));
+			}
+			ScenePlace(common, SceneField<GameObject>(common, "m_BtnOk"), "m_BtnOkText");
+			ScenePlace(common, SceneField<GameObject>(common, "m_BtnCancel"), "m_BtnCancelText");
+			ScenePlace(common, SceneField<GameObject>(common, "m_BtnGold"), "m_BtnGoldText");
+		});
+
+		// Registration's three boards (terms, the terms read, the name) and the name popup, each
+		// with the labels and buttons it shows; the name's input shows its value in the name label,
+		// and its changes and Return reach the screen, the characters checked first
+		Resources.SetUpPrefab("prefabs/Controllers/Register", prefab =>
+		{
+			RegisterController register = prefab.GetComponent<RegisterController>();
+			ScenePoints(register, "m_uiPanels", 3);
+			GameObject policy = SceneField<System.Collections.Generic.List<Transform>>(register, "m_uiPanels")[0].gameObject;
+			GameObject name = SceneField<System.Collections.Generic.List<Transform>>(register, "m_uiPanels")[2].gameObject;
+			GameObject popup = SceneField<Transform>(register, "m_transPanelPopup").gameObject;
+			ScenePlace(register, policy, "m_textInfoPolicy", "m_textPanelInfoPolicy1", "m_textPanelInfoPolicy2", "m_textBtnPolicy", "m_transCheckMark");
+			ScenePlace(register, name, "m_textInfoSignUp", "m_textPanelInfoSignUp1", "m_textPanelInfoSignUp2", "m_textBtnSignUp", "m_transNameTouchText", "m_transBtnMask", "m_uiInput");
+			ScenePlace(register, SceneField<Transform>(register, "m_transNameTouchText").gameObject, "m_textNameTouchSignUp");
+			ScenePlace(register, SceneField<UIInput>(register, "m_uiInput").gameObject, "m_uiTextName", "m_textInputLabelSignUp");
+			ScenePlace(register, popup, "m_textNamePopup", "m_uiNamePopup", "m_popupBg");
+			foreach (string button in new[] { "CheckPolicy", "ReadPolicy", "PolicyOK" })
+			{
+				SceneButton(policy, button);
+			}
+			SceneButton(name, "OpenNamePopup");
+			SceneButton(popup, "CreateUser");
+			SceneButton(popup, "BtnClose");
+			SceneButton(SceneField<Transform>(register, "m_transBtnReturn").gameObject, "BtnReturn");
+			SceneInput(SceneField<UIInput>(register, "m_uiInput"), SceneField<UILabel>(register, "m_uiTextName"), register);
+		});
+		RegisterTutorialScenes();
+
+		// The web view's frame holds its title and its close button (the terms, the maintenance notice)
+		Resources.SetUpPrefab("BootScene/WebViewManager", prefab =>
+		{
+			WebViewManager web = prefab.GetComponent<WebViewManager>();
+			GameObject close = SceneField<GameObject>(web, "webViewCloseBtn");
+			ScenePlace(web, SceneField<GameObject>(web, "webViewFrame"), "m_title", "webViewCloseBtn");
+			close.name = "BtnWebViewClose";
+			close.layer = 10;
+			close.AddComponent<BoxCollider>();
+			close.AddComponent<Button>();
+		});
+
+		// The age dialog: the year and month typed, its buttons; the inputs' colliders it turns off
+		// while a popup is up
+		Resources.SetUpPrefab("prefabs/View/Common/AgeDialog", prefab =>
+		{
+			AgeDialogView age = prefab.GetComponent<AgeDialogView>();
+			GameObject popup = SceneField<GameObject>(age, "m_popupObject");
+			ScenePlace(age, popup, "m_Yyyy", "m_Mm");
+			foreach (string button in new[] { "AgeDialogClose", "SetUserAge", "WebViewOpenAgeLimit" })
+			{
+				SceneButton(popup, button);
+			}
+			foreach (string input in new[] { "m_Yyyy", "m_Mm" })
+			{
+				SceneField<System.Collections.Generic.List<BoxCollider>>(age, "m_NGUIColliders").Add(SceneField<UIInput>(age, input).gameObject.AddComponent<BoxCollider>());
+			}
+		});
+	}
+
+	/// <summary>
+	/// The tutorial's scene data: the talk's bubble with its text and the place a tap goes on, and the shark a new user's
+	/// sea has, with its three looks and the places it swims at.
+	/// </summary>
+	private static void RegisterTutorialScenes()
+	{
+		Resources.SetUpPrefab("prefabs/View/Common/TalkPLayer", prefab =>
+		{
+			TalkPlayer talk = prefab.GetComponent<TalkPlayer>();
+			GameObject bubble = SceneField<Transform>(talk, "m_tranFukidashi").gameObject;
+			ScenePlace(talk, bubble, "m_text", "m_btnNextParent");
+			SceneField<Transform>(talk, "m_btnNextParent").name = "TalkNext";
+			SceneField<Transform>(talk, "m_btnNextParent").gameObject.AddComponent<BoxCollider>();
+		});
+		Resources.RegisterPrefab("Prefabs/View/Resort/SharkView", typeof(SharkView), prefab =>
+			SetSceneField(prefab.GetComponent<SharkView>(), "m_textures", new Texture[] { new Texture(), new Texture(), new Texture() }));
+		foreach (string resort in new[] { "prefabs/Controllers/Resort", "prefabs/Controllers/Home", "prefabs/Controllers/Other", "prefabs/Controllers/OtherResort" })
+		{
+			Resources.SetUpPrefab(resort, prefab =>
+			{
+				Transform sharkRoot = SceneField<Transform>(prefab.GetComponentInChildren<ResortBgView>(true), "m_sharkRoot");
+				for (int pos = 0; pos < 3; pos++)
+				{
+					SceneChild(sharkRoot.gameObject, "SharkPos" + pos);
+				}
+			});
+		}
+	}
+
+	/// <summary>
+	/// Moves the owner's fields of those names (objects or components) under the parent.
+	/// </summary>
+	private static void ScenePlace(Component owner, GameObject parent, params string[] names)
+	{
+		foreach (string name in names)
+		{
+			object field = SceneField<object>(owner, name);
+			(field is GameObject ? ((GameObject)field).transform : ((Component)field).transform).SetParent(parent.transform, false);
+		}
+	}
+
+	/// <summary>
+	/// An input as NGUI saves it: the label that shows its value, UIInputValidation checking the
+	/// characters on Return, and the screen's OnChange and OnSubmit called.
+	/// </summary>
+	private static void SceneInput(UIInput input, UILabel label, MonoBehaviour screen)
+	{
+		input.label = label;
+		input.onSubmit.Add(new EventDelegate(input.gameObject.AddComponent<UIInputValidation>(), "OnSubmit"));
+		input.onSubmit.Add(new EventDelegate(screen, "OnSubmit"));
+		input.onChange.Add(new EventDelegate(screen, "OnChange"));
 	}
 }

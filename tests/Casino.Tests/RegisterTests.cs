@@ -1,0 +1,36 @@
+using Xunit;
+
+[Collection("GameStart")]
+public class RegisterTests
+{
+	private readonly GameStartFixture m_game;
+
+	public RegisterTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void ATypedNameRegistersAndABlankOneIsRefused()
+	{
+		m_game.NewDevice();
+		Player.Do("tap TitleStart");
+		Player.Do("wait 1.5");
+		// Without the terms ticked the name board stays shut
+		Assert.Contains("Register title not policy", Player.Do("tap PolicyOK") + Player.Do("look"));
+		Player.Do("tap OK");
+		Player.Do("tap CheckPolicy");
+		Player.Do("tap PolicyOK");
+
+		Player.Do("type m_uiInput   ");
+		Player.Do("tap OpenNamePopup");
+		Assert.DoesNotContain("CreateUser", Player.Do("look"));
+
+		// The brackets become stars and the name is confirmed as typed
+		Player.Do("type m_uiInput Bob[1]");
+		Player.Do("tap OpenNamePopup");
+		Assert.Contains("\"\"Bob*1*\"\"", Player.Do("look"));
+		Assert.Contains("controller OnlineSlot2", Player.Do("tap CreateUser"));
+		Assert.Equal("Bob*1*", Singleton<ServerDataManager>.I.user.name);
+	}
+}
