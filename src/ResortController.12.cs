@@ -308,6 +308,7 @@ public partial class ResortController : ResortControllerAbstruct,
             List<HeadOfficeButton> buttons = new List<HeadOfficeButton>();
 			buttons.Add( HeadOfficeButton.BuilderExtension);
 			buttons.Add( HeadOfficeButton.Info);
+			buttons.Add( HeadOfficeButton.Casino);
 			resort.ActiveHeadOfficeButton( target, buttons.ToArray());
 
             return this;

@@ -143,6 +143,7 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Method " + name + " not found on " + target.GetType().Name); return null; }
 			try { return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg }); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+			catch (ArgumentException e) { Debug.LogError("Failed to call " + name + " on " + target.GetType().Name + ": " + e.Message); return null; }
 		}
 
 		// Coroutines
