@@ -65,7 +65,13 @@ namespace CasinoServer
 						item["state"] = 1;
 						item["compAt"] = now;
 						item["colAt"] = now;
-						item["params"] = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"])["lvParams"].DeepClone();
+						// The master's next level, where it has one, is offered as the upgrade
+						JsonObject building = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"]);
+						bool next = building["nextLvParams"] != null && Num(item["lv"]) == 1;
+						item["params"] = building[Num(item["lv"]) > 1 && building["nextLvParams"] != null ? "nextLvParams" : "lvParams"].DeepClone();
+						item["nextParams"] = next ? building["nextLvParams"].DeepClone() : null;
+						item["upCost"] = next ? Num(building["upCost"]) : 0;
+						item["upTime"] = next ? Num(building["upTime"]) : 0;
 						if (!(userData["resortStats"]["posGuests"] is JsonObject))
 						{
 							userData["resortStats"]["posGuests"] = new JsonObject();

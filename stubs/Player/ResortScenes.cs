@@ -92,6 +92,7 @@ public static partial class Player
 			SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
 			// The arrows around a building being moved, tapped to move it a place on (layer 28)
 			UserBuildingCursorView cursor = SceneField<UserBuildingCursorView>(building, "m_userBuildingCursorView");
+			cursor.gameObject.SetActive(false);
 			foreach (string side in new[] { "Left", "Right", "Top", "Bottom" })
 			{
 				GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
@@ -128,6 +129,21 @@ public static partial class Player
 			{
 				SceneField<CasinoUILabel>(list, "m_" + name + "Label").transform.SetParent(SceneButton(prefab, "Btn" + name).transform, false);
 			}
+		});
+
+		// The crane over an upgrading building, its mesh given the upgrade's texture
+		Resources.RegisterPrefab("Prefabs/Resort/Crane/CranePrefab", typeof(Transform), prefab =>
+			SceneChild(SceneChild(SceneChild(prefab, "GameObject").gameObject, "crane").gameObject, "m_crane").gameObject.AddComponent<SkinnedMeshRenderer>());
+
+		// The upgrade popup's rows' places for one to three rows, and its two buttons
+		Resources.SetUpPrefab("prefabs/View/Resort/UpgradePopup", prefab =>
+		{
+			for (int count = 1; count <= 3; count++)
+			{
+				ScenePoints(prefab.GetComponent<UpgradePopup>(), "m_paramsPos" + count, count);
+			}
+			SceneButton(prefab, "BtnSubmit");
+			SceneButton(prefab, "BtnClose");
 		});
 
 		// The map's planes whose render queues the edit map sets, and its list of the partitions'
