@@ -86,6 +86,11 @@ namespace CasinoServer
 				case "/ajax/partition/open":
 				case "/ajax/partition/quickopen":
 					item = Find(UserList(userData, "partitions"), "id", data["pId"]);
+					// Only a partition that was created (state 2, being built) opens
+					if (item != null && path != "/ajax/partition/create" && Num(item["state"]) != 2)
+					{
+						item = null;
+					}
 					if (item != null)
 					{
 						if (path == "/ajax/partition/create")
