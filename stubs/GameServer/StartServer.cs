@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the start's requests: registration, the account, settings and the tutorial.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Json.Nodes;
 
@@ -9,6 +10,9 @@ namespace CasinoServer
 	{
 		// The error code of a request under maintenance (NetworkErrorCode.ERR_MAINTENANCE)
 		private const int ERR_MAINTENANCE = 1002;
+
+		// An account made with an address and a password (CreateAccountView's AccountType.Casino)
+		private const int ACCOUNT_CASINO = 3;
 
 		/// <summary>
 		/// Puts the path under maintenance, or takes it out: the state's "maintenance" list.
@@ -45,12 +49,80 @@ namespace CasinoServer
 			JsonObject my = user != null ? user["data"]["my"].AsObject() : null;
 			switch (path)
 			{
+				case "/ajax/user/createaccount":
+					if (FindAccount((string)data["account"]) != null || (string)data["account"] == "")
+					{
+						return new JsonObject { ["error"] = "That account cannot be used." };
+					}
+					if ((string)data["password"] == "" || (string)data["password"] != (string)data["confirmPassword"])
+					{
+						return new JsonObject { ["error"] = "The passwords do not match." };
+					}
+					user["account"] = new JsonObject { ["account"] = (string)data["account"], ["password"] = (string)data["password"] };
+					return new JsonObject();
+
+				case "/ajax/user/checkaccount":
+					return user != null && user["account"] != null
+						? new JsonObject { ["account"] = new JsonObject { ["account"] = (string)user["account"]["account"], ["userType"] = ACCOUNT_CASINO } }
+						: new JsonObject();
+
+				case "/ajax/user/authaccount":
+					JsonObject owner = FindAccount((string)data["account"]);
+					if (owner == null || (string)owner["account"]["password"] != (string)data["password"])
+					{
+						return new JsonObject { ["error"] = "The account or the password is wrong." };
+					}
+					// The device takes the account's user: its pass token is sent, its hash answered
+					user = owner;
+					return new JsonObject { ["userHash"] = (string)owner["userHash"] };
+
+				case "/ajax/setting/usestopper":
+					Setting(user)["useStopper"] = int.Parse((string)data["status"]);
+					return new JsonObject { ["setting"] = Setting(user).DeepClone() };
+
+				case "/ajax/setting/familysafe":
+					// On keeps the password given; off needs the same one
+					JsonObject setting = Setting(user);
+					bool on = (string)data["status"] == "1";
+					bool success = on || (string)data["password"] == (string)user["familySafePassword"];
+					if (success)
+					{
+						setting["familySafe"] = on ? 1 : 0;
+						user["familySafePassword"] = on ? (string)data["password"] : null;
+					}
+					return new JsonObject { ["setting"] = setting.DeepClone(), ["isSuccess"] = success };
+
 				case "/ajax/userage/updatebirthday":
 					my["birthday"] = (string)data["birthday"];
 					return UserAge(my);
 
 				case "/ajax/userage/my":
 					return UserAge(my);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The user's settings, kept in the data the user's init answers: stopper and family safe, off at first.
+		/// </summary>
+		private static JsonObject Setting(JsonObject user)
+		{
+			JsonObject userData = user["data"].AsObject();
+			if (userData["setting"] == null)
+			{
+				userData["setting"] = new JsonObject { ["useStopper"] = 0, ["familySafe"] = 0 };
+			}
+			return userData["setting"].AsObject();
+		}
+
+		private JsonObject FindAccount(string account)
+		{
+			foreach (KeyValuePair<string, JsonNode> user in m_state["users"].AsObject())
+			{
+				if (user.Value["account"] != null && (string)user.Value["account"]["account"] == account)
+				{
+					return user.Value.AsObject();
+				}
 			}
 			return null;
 		}

@@ -1,4 +1,6 @@
 // Stand-in for the scene data of the start's prefabs (registration, account, settings, tutorial): what a saved prefab holds beyond its component type.
+using System;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Player
@@ -51,6 +53,14 @@ public static partial class Player
 			SceneInput(SceneField<UIInput>(register, "m_uiInput"), SceneField<UILabel>(register, "m_uiTextName"), register);
 		});
 		RegisterTutorialScenes();
+		RegisterSettingScene();
+
+		// The account link's screen: its buttons (the account and password are typed into its inputs)
+		Resources.SetUpPrefab("prefabs/Controllers/AuthAccount", prefab =>
+		{
+			SceneButton(prefab, "AuthAccount");
+			SceneButton(prefab, "BtnReturn");
+		});
 
 		// The web view's frame holds its title and its close button (the terms, the maintenance notice)
 		Resources.SetUpPrefab("BootScene/WebViewManager", prefab =>
@@ -62,6 +72,7 @@ public static partial class Player
 			close.layer = 10;
 			close.AddComponent<BoxCollider>();
 			close.AddComponent<Button>();
+			SceneField<GameObject>(web, "webViewFrame").SetActive(false);
 		});
 
 		// The age dialog: the year and month typed, its buttons; the inputs' colliders it turns off
@@ -109,6 +120,67 @@ public static partial class Player
 				}
 			});
 		}
+	}
+
+	/// <summary>
+	/// The settings: the view's opening animation, the popup's marks (two tracks for the music, an
+	/// on and an off mark for each on/off row, casino and resort for the start), its buttons, and
+	/// the family safe's password popup with its inputs (colliders) and buttons.
+	/// </summary>
+	private static void RegisterSettingScene()
+	{
+		Resources.SetUpPrefab("Prefabs/View/Common/SettingView", prefab =>
+		{
+			SettingView view = prefab.GetComponent<SettingView>();
+			prefab.AddComponent<Animation>();
+			SettingPopup popup = SceneField<SettingPopup>(view, "m_SettingPopup");
+			Array checks = Array.CreateInstance(SceneMarks(popup, "CheckBtnList", 0, 2).GetType(), 1);
+			checks.SetValue(SceneMarks(popup, "CheckBtnList", 0, 2), 0);
+			SetSceneField(popup, "m_checkBtnList", checks);
+			Array onOffs = Array.CreateInstance(SceneMarks(popup, "OnOffBtnList", 0, 2).GetType(), Enum.GetValues(typeof(SettingView.OnOffColumns)).Length);
+			for (int column = 0; column < onOffs.Length; column++)
+			{
+				onOffs.SetValue(SceneMarks(popup, "OnOffBtnList", column, 2), column);
+			}
+			SetSceneField(popup, "m_onOffBtnList", onOffs);
+			SetSceneField(popup, "m_casinoResortBtnList", SceneMarks(popup, "OnOffBtnList", onOffs.Length, 2));
+			foreach (string button in new[] { "BtnClose", "BtnBackTitle", "BtnCache", "bgmOn", "bgmOff", "soundOn", "soundOff", "noticeVibOn", "noticeVibOff",
+				"stopperOn", "stopperOff", "safeOn", "safeOff", "startCasino", "startResort", "BtnAccount" })
+			{
+				SceneButton(popup.gameObject, button);
+			}
+			GameObject input = SceneField<GameObject>(view, "m_objInputPopup");
+			GameObject password = SceneField<GameObject>(view, "m_objInputPopupPassward");
+			GameObject confirm = SceneField<GameObject>(view, "m_objInputPopupConfirm");
+			password.transform.SetParent(input.transform, false);
+			confirm.transform.SetParent(input.transform, false);
+			ScenePlace(view, password, "m_uiInputPopup", "m_uiTextNameInputPopup", "m_objTextNameMask", "m_uiInputConfPopup", "m_uiTextNameInputConfPopup", "m_objTextNameConfMask");
+			ScenePlace(view, confirm, "m_uiInputResetPopup", "m_uiTextNameInputResetPopup", "m_objTextNameResetMask");
+			foreach (string field in new[] { "m_uiInputPopup", "m_uiInputConfPopup", "m_uiInputResetPopup" })
+			{
+				SceneField<UIInput>(view, field).gameObject.AddComponent<BoxCollider>();
+			}
+			SceneButton(input, "BtnOK");
+			SceneButton(input, "BtnCancel");
+		});
+	}
+
+	/// <summary>
+	/// One of SettingPopup's mark lists (its nested type of that name): count marks, children of the popup.
+	/// </summary>
+	private static object SceneMarks(SettingPopup popup, string typeName, int column, int count)
+	{
+		Type type = typeof(SettingPopup).GetNestedType(typeName, BindingFlags.NonPublic);
+		FieldInfo field = type.GetFields()[0];
+		object marks = Activator.CreateInstance(type, true);
+		Array array = Array.CreateInstance(field.FieldType.GetElementType(), count);
+		for (int i = 0; i < count; i++)
+		{
+			Transform mark = SceneChild(popup.gameObject, typeName + column + "Mark" + i);
+			array.SetValue(array.GetType().GetElementType() == typeof(Transform) ? mark : (object)mark.gameObject.AddComponent(array.GetType().GetElementType()), i);
+		}
+		field.SetValue(marks, array);
+		return marks;
 	}
 
 	/// <summary>

@@ -1,0 +1,30 @@
+using Xunit;
+
+[Collection("GameStart")]
+public class SettingsTests
+{
+	private readonly GameStartFixture m_game;
+
+	public SettingsTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void TheStopperAndTheSoundAreKept()
+	{
+		ResortController resort = NewUser.IntoResort(m_game);
+		// As the menu's BtnSetting opens it
+		resort.menu.settingView.Show(resort);
+		((MenuViewListener)resort).OnShowPopup();
+
+		Assert.Contains("Setting usestopper on 50,000", Player.Do("tap stopperOn") + Player.Do("look"));
+		Player.Do("tap OK");
+		Player.Do("tap soundOff");
+		Player.Do("tap BtnClose");
+
+		Assert.False(resort.menu.settingView.IsOpen());
+		Assert.Equal((int)SettingView.UseStopperState.On, Singleton<ServerDataManager>.I.userSetting.useStopperFlag);
+		Assert.Equal((int)SettingView.SoundEffectState.Off, Singleton<LocalDataManager>.I.CheckLocalSettingSoundEffect());
+	}
+}
