@@ -4,7 +4,8 @@
 //   frames      frames to run at 30 a second; 0 or none: until the first screen after Setup is shown
 //               (with a controller: until the screens it leads to have settled)
 //   controller  a ControllerName to switch to once the game is up, as a tap on its button would
-//               (Register: a new account, then on into the resort)
+//               (Other, OtherResort, ChipRecovery: a new user registered and taken through the
+//               first run's talks into the resort first)
 // Then the user's lines from standard input, until it ends: tap, type, wait, look (Device.cs).
 using System;
 using System.Collections;
@@ -324,6 +325,7 @@ public static partial class Player
 			int requestCount = 0;
 			bool switched = false;
 			bool registered = false;
+			bool typed = false;
 			for (int frame = 1; frame <= (frames > 0 ? frames : MAX_FRAMES); frame++)
 			{
 				Step();
@@ -353,7 +355,16 @@ public static partial class Player
 					SwitchTo(ControllerName.Register);
 					continue;
 				}
-				if (registered && app.currentControllerName != ControllerName.Resort)
+				if (registered && !typed)
+				{
+					typed = app.currentController is RegisterController;
+					if (typed)
+					{
+						TypeNewUser("Player");
+					}
+					continue;
+				}
+				if (registered && !switched && !FirstRunStep())
 				{
 					continue;
 				}

@@ -2,6 +2,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static partial class Player
 {
@@ -181,6 +182,33 @@ public static partial class Player
 		}
 		field.SetValue(marks, array);
 		return marks;
+	}
+
+	/// <summary>
+	/// On the registration screen, what a new user types and taps: the terms ticked, the name typed
+	/// and confirmed.
+	/// </summary>
+	public static void TypeNewUser(string name)
+	{
+		foreach (string line in new[] { "wait 1.5", "tap CheckPolicy", "tap PolicyOK", "type m_uiInput " + name, "tap OpenNamePopup", "tap CreateUser" })
+		{
+			Do(line);
+		}
+	}
+
+	/// <summary>
+	/// One step of a new user's first run: a tap on the line a talk says; true once the resort is
+	/// up and ready with the first run ended.
+	/// </summary>
+	public static bool FirstRunStep()
+	{
+		TalkPlayer talk = Object.FindObjectOfType<TalkPlayer>();
+		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened())
+		{
+			Do("tap TalkNext");
+		}
+		return CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
+			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial();
 	}
 
 	/// <summary>

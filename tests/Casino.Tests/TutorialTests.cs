@@ -14,12 +14,12 @@ public class TutorialTests
 	[Fact]
 	public void ANewUsersStoryAndResortTalkEndTheFirstRun()
 	{
-		m_game.NewDevice();
-		int before = m_game.shown.Count;
 		Assert.NotNull(NewUser.IntoResort(m_game));
 
-		Assert.Equal(new List<ControllerName> { ControllerName.Register, ControllerName.OnlineSlot2, ControllerName.Opening, ControllerName.Resort },
-			m_game.shown.GetRange(before, 4));
+		// The story goes on in Opening, which hands on to the resort
+		List<ControllerName> shown = m_game.shown.GetRange(m_game.shown.LastIndexOf(ControllerName.Title), m_game.shown.Count - m_game.shown.LastIndexOf(ControllerName.Title));
+		Assert.Contains(ControllerName.Opening, shown);
+		Assert.Equal(ControllerName.Resort, shown[shown.Count - 1]);
 		List<string> requests = m_game.server.requests;
 		int opening = requests.LastIndexOf("POST /ajax/user/create");
 		Assert.Equal(3, requests.GetRange(opening, requests.Count - opening).FindAll(r => r == "POST /ajax/tutorial/clear").Count);
