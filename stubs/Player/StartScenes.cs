@@ -125,7 +125,8 @@ public static partial class Player
 
 	/// <summary>
 	/// The settings: the view's opening animation, the popup's marks (two tracks for the music, an
-	/// on and an off mark for each on/off row, casino and resort for the start), its buttons, and
+	/// on and an off mark for each on/off row, casino and resort for the start), its buttons (the
+	/// start scene's in their row), and
 	/// the family safe's password popup with its inputs (colliders) and buttons.
 	/// </summary>
 	private static void RegisterSettingScene()
@@ -146,9 +147,21 @@ public static partial class Player
 			SetSceneField(popup, "m_onOffBtnList", onOffs);
 			SetSceneField(popup, "m_casinoResortBtnList", SceneMarks(popup, "OnOffBtnList", onOffs.Length, 2));
 			foreach (string button in new[] { "BtnClose", "BtnBackTitle", "BtnCache", "bgmOn", "bgmOff", "soundOn", "soundOff", "noticeVibOn", "noticeVibOff",
-				"stopperOn", "stopperOff", "safeOn", "safeOff", "startCasino", "startResort", "BtnAccount" })
+				"stopperOn", "stopperOff", "safeOn", "safeOff", "BtnAccount" })
 			{
 				SceneButton(popup.gameObject, button);
+			}
+			// The start scene's row, shown when the server's data enables it
+			GameObject startScene = SceneField<GameObject>(view, "m_startScene");
+			startScene.transform.SetParent(popup.transform, false);
+			foreach (string button in new[] { "Casino", "Resort" })
+			{
+				GameObject field = SceneField<GameObject>(view, "m_" + button.ToLower() + "Button");
+				field.name = "start" + button;
+				field.layer = 10;
+				field.AddComponent<BoxCollider>();
+				field.AddComponent<Button>();
+				field.transform.SetParent(startScene.transform, false);
 			}
 			GameObject input = SceneField<GameObject>(view, "m_objInputPopup");
 			GameObject password = SceneField<GameObject>(view, "m_objInputPopupPassward");

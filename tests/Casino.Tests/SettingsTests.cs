@@ -11,7 +11,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void TheStopperAndTheSoundAreKept()
+	public void TheStopperTheFamilySafeAndTheSoundAreKept()
 	{
 		ResortController resort = NewUser.IntoResort(m_game);
 		// As the menu's BtnSetting opens it
@@ -21,10 +21,21 @@ public class SettingsTests
 		Assert.Contains("Setting usestopper on 50,000", Player.Do("tap stopperOn") + Player.Do("look"));
 		Player.Do("tap OK");
 		Player.Do("tap soundOff");
+
+		// Family safe takes a password typed twice the same
+		Player.Do("tap safeOn");
+		Player.Do("type m_uiInputPopup 1234");
+		Player.Do("type m_uiInputConfPopup 1243");
+		Assert.Contains("Setting familysafe password no match", Player.Do("tap BtnOK") + Player.Do("look"));
+		Player.Do("tap OK");
+		Player.Do("type m_uiInputConfPopup 1234");
+		Player.Do("tap BtnOK");
+		Player.Do("tap OK");
 		Player.Do("tap BtnClose");
 
 		Assert.False(resort.menu.settingView.IsOpen());
 		Assert.Equal((int)SettingView.UseStopperState.On, Singleton<ServerDataManager>.I.userSetting.useStopperFlag);
+		Assert.Equal((int)SettingView.FamilySafeState.On, Singleton<ServerDataManager>.I.userSetting.familySafeFlag);
 		Assert.Equal((int)SettingView.SoundEffectState.Off, Singleton<LocalDataManager>.I.CheckLocalSettingSoundEffect());
 	}
 }
