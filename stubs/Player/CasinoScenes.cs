@@ -32,8 +32,55 @@ public static partial class Player
 			}
 		});
 
-		// The casino hall's model: the floor whose reflections it sets up
-		Resources.RegisterPrefab("CasinoBgPrefab", typeof(Transform), prefab => SceneChild(SceneChild(prefab, "BG_v00").gameObject, "hansha"));
+		// The common popup: its message and buttons in it, OK, Cancel and its close button
+		Resources.SetUpPrefab("BootScene/CommonUIManager", prefab =>
+		{
+			CommonUIManager popup = prefab.GetComponent<CommonUIManager>();
+			Transform root = SceneField<GameObject>(popup, "m_popupRoot").transform;
+			foreach (string name in new[] { "m_Message", "m_Buttons", "m_BtnOkText", "m_BtnCancelText", "m_BtnGoldText" })
+			{
+				SceneField<Component>(popup, name).transform.SetParent(root, false);
+			}
+			foreach (string name in new[] { "OK", "Cancel", "Close" })
+			{
+				GameObject button = SceneField<GameObject>(popup, name == "OK" ? "m_BtnOk" : "m_Btn" + name);
+				button.transform.SetParent(root, false);
+				SceneButton(button, name);
+			}
+		});
+
+		// A guest on the floor, a button that names the player it shows
+		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>
+		{
+			prefab.AddComponent<BoxCollider>();
+			prefab.AddComponent<Button>();
+		});
+
+		// The casino hall's model: the floor whose reflections it sets up, the baccarat and daifugo
+		// tables, the machines it makes buttons of (baccarat, roulette, a slot), the guests' seats
+		// and walking nodes, the dealers' places and where the player starts
+		Resources.RegisterPrefab("CasinoBgPrefab", typeof(Transform), prefab =>
+		{
+			GameObject bg = SceneChild(prefab, "BG_v00").gameObject;
+			foreach (string name in new[] { "hansha", "ba_GP2", "fugo_GP01" })
+			{
+				SceneChild(bg, name);
+			}
+			foreach (string name in new[] { "bakara_01", "ru_01", "surotto_03_surotto_kobetu1_lambert47" })
+			{
+				SceneChild(prefab, name).localPosition = new Vector3(-10f * prefab.transform.childCount, 0f, 10f);
+			}
+			GameObject seats = SceneChild(prefab, "SittingPos").gameObject;
+			foreach (string name in new[] { "ru1", "ru2", "ba1" })
+			{
+				SceneChild(seats, name);
+			}
+			GameObject walking = SceneChild(prefab, "WalkingNode").gameObject;
+			SceneChild(walking, "node1");
+			SceneChild(walking, "node2");
+			SceneChild(SceneChild(prefab, "DealerPos").gameObject, "ru1");
+			SceneChild(prefab, "PlayerStartPos").localPosition = new Vector3(3f, 0f, -2f);
+		});
 	}
 
 	private static void SetUpCasino(GameObject prefab)
@@ -42,6 +89,19 @@ public static partial class Player
 		OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 		SceneField<Transform>(casino, "m_objTitle").gameObject.AddComponent<Animation>();
 		SceneField<Transform>(casino, "m_trans2dNGUI").gameObject.AddComponent<UIRoot>();
+		// The bottom menu's game list button
+		SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnMenuLeft1");
+		// The game list and rate wheels: their items, each a button, and their close buttons
+		SceneField<Button>(SceneField<OnlineGameListItemViewV2>(casino, "m_prefabGameListItemView"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+		OnlineGameRateListItemView rate = SceneField<OnlineGameRateListItemView>(casino, "m_prefabRateListItemView");
+		SceneField<Button>(rate, "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+		// (the event and room level marks each in a frame of its own, which the item shows or hides)
+		foreach (string mark in new[] { "m_eventImage", "m_roomLevelImage" })
+		{
+			SceneField<Component>(rate, mark).transform.SetParent(SceneChild(rate.gameObject, mark + "Frame"), false);
+		}
+		SceneButton(SceneField<Transform>(casino, "m_transGameList").gameObject, "BtnCloseGameList");
+		SceneButton(SceneField<Transform>(casino, "m_transRateList").gameObject, "BtnCloseRateList");
 		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
 		{
 			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>();

@@ -118,7 +118,7 @@ public static partial class Player
 	/// </summary>
 	private static Transform Find(string name, bool reachable)
 	{
-		List<Transform> found = Active().Where(t => (ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
+		List<Transform> found = Active().Where(t => (ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name) || (t.GetComponent<Button>() != null && t.GetComponent<Button>().btnName == name)) && (!reachable || Reachable(t))).ToList();
 		if (found.Count == 1)
 		{
 			return found[0];
@@ -204,7 +204,7 @@ public static partial class Player
 
 	private static Component View(Transform t)
 	{
-		return t.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.enabled && (c.GetType().Name.EndsWith("Controller") || c.GetType().Name.EndsWith("View") || c.GetType().Name.EndsWith("Popup")));
+		return t.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.enabled && (c is CommonUIManager || c.GetType().Name.EndsWith("Controller") || c.GetType().Name.EndsWith("View") || c.GetType().Name.EndsWith("Popup")));
 	}
 
 	private static bool IsView(Transform t)
