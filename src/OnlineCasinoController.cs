@@ -2174,8 +2174,9 @@ public class OnlineCasinoController
 				// queueing and running.
 				if( m_newRewardList.Count > 0 )
 				{
-					RewardUnlockPopupObj.SetActive(true);
-					m_rewardUnlockPopup = RewardUnlockPopupObj.GetComponent<RewardUnlockPopup>();
+					GameObject rewardUnlockPopupObj = RewardUnlockPopupObj;
+					rewardUnlockPopupObj.SetActive(true);
+					m_rewardUnlockPopup = rewardUnlockPopupObj.GetComponent<RewardUnlockPopup>();
 					m_rewardUnlockPopup.OnOpen = () =>
 					{
 						Singleton<SoundManager>.I.PlaySound(SoundId.ENTER_AUDIENCE, false);

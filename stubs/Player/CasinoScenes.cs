@@ -49,6 +49,21 @@ public static partial class Player
 			}
 		});
 
+		// The reward unlock popup: its button, the animation it opens and closes with, and the
+		// blank category and plate sprites it picks from, one a category
+		Resources.RegisterPrefab("Prefabs/View/Casino/RewardUnlockPopup", typeof(RewardUnlockPopup), prefab =>
+		{
+			RewardUnlockPopup popup = prefab.GetComponent<RewardUnlockPopup>();
+			Button button = SceneField<Button>(popup, "m_button");
+			button.SetBtnName("RewardUnlock");
+			button.gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<GameObject>(popup, "m_child").AddComponent<Animation>();
+			foreach (string table in new[] { "m_categorySpriteTable", "m_plateTable" })
+			{
+				SetSceneField(popup, table, new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+			}
+		});
+
 		// A guest on the floor, a button that names the player it shows
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>
 		{

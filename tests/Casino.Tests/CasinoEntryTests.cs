@@ -17,6 +17,7 @@ public class CasinoEntryTests
 	[Fact]
 	public void HeadOfficeCasinoButtonLeadsOntoTheFloor()
 	{
+		m_game.NewDevice();
 		NewUser.IntoResort(m_game);
 		Player.Settle();
 		Player.Do("tap HeadOffice01(Clone)");

@@ -18,6 +18,7 @@ public class GameListTests
 	[Fact]
 	public void WheelAndMachinesOpenTheGames()
 	{
+		m_game.NewDevice();
 		NewUser.IntoResort(m_game);
 		Player.Settle();
 		Player.Do("tap HeadOffice01(Clone)");

@@ -1,0 +1,34 @@
+using Xunit;
+
+/// <summary>
+/// A casino reward the server has newly unlocked is shown once on coming onto the floor, in the
+/// reward unlock popup; its button closes it and the floor takes taps again.
+/// </summary>
+[Collection("GameStart")]
+public class CasinoRewardTests
+{
+	private readonly GameStartFixture m_game;
+
+	public CasinoRewardTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void NewRewardIsShownOnceAndClosed()
+	{
+		m_game.NewDevice();
+		NewUser.IntoResort(m_game);
+		Player.Settle();
+		Player.Do("tap HeadOffice01(Clone)");
+		Player.Do("tap BtnHeadOfficeCasino");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 2");
+		Assert.Contains("\"REWARD_UNLOCK_BACCARAT\" \"Avatar no 2\"", Player.Do("look"));
+
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+		Player.Do("tap BtnMenuLeft1");
+		Assert.Contains("Game list tips1", Player.Do("look"));
+	}
+}
