@@ -14,17 +14,26 @@ public class CasinoEntryTests
 		m_game = game;
 	}
 
+	/// <summary>
+	/// A new user on a new device into the resort and, by the head office's casino button, onto
+	/// the floor; returns what the button's tap printed.
+	/// </summary>
+	public static string IntoCasino(GameStartFixture game)
+	{
+		game.NewDevice();
+		NewUser.IntoResort(game);
+		Player.Settle();
+		Player.Do("tap HeadOffice01(Clone)");
+		string tapped = Player.Do("tap BtnHeadOfficeCasino");
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 2");
+		return tapped;
+	}
+
 	[Fact]
 	public void HeadOfficeCasinoButtonLeadsOntoTheFloor()
 	{
-		m_game.NewDevice();
-		NewUser.IntoResort(m_game);
-		Player.Settle();
-		Player.Do("tap HeadOffice01(Clone)");
-		Assert.StartsWith("controller OnlineCasino", Player.Do("tap BtnHeadOfficeCasino"));
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
-		Player.Do("wait 1");
-
+		Assert.StartsWith("controller OnlineCasino", IntoCasino(m_game));
 		Assert.Contains("POST /ajax/casinoreward/getunlocked", m_game.server.requests);
 		Assert.False(CommonUIManager.I.IsActive());
 		Assert.Contains("CasinoPlayerView (CasinoPlayerView)", Player.Do("look"));

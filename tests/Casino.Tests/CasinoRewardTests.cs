@@ -17,13 +17,7 @@ public class CasinoRewardTests
 	[Fact]
 	public void NewRewardIsShownOnceAndClosed()
 	{
-		m_game.NewDevice();
-		NewUser.IntoResort(m_game);
-		Player.Settle();
-		Player.Do("tap HeadOffice01(Clone)");
-		Player.Do("tap BtnHeadOfficeCasino");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
-		Player.Do("wait 2");
+		CasinoEntryTests.IntoCasino(m_game);
 		Assert.Contains("\"REWARD_UNLOCK_BACCARAT\" \"Avatar no 2\"", Player.Do("look"));
 
 		Player.Do("tap RewardUnlock");

@@ -18,13 +18,9 @@ public class GameListTests
 	[Fact]
 	public void WheelAndMachinesOpenTheGames()
 	{
-		m_game.NewDevice();
-		NewUser.IntoResort(m_game);
-		Player.Settle();
-		Player.Do("tap HeadOffice01(Clone)");
-		Player.Do("tap BtnHeadOfficeCasino");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
-		Player.Do("wait 1");
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
 
 		// The slot machine opens the slots' rate wheel; its third room asks 1000 chips of 500.
 		Player.Do("tap surotto_03_surotto_kobetu1_lambert47");
