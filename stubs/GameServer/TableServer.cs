@@ -1,18 +1,399 @@
 // Stand-in for the game's server: the rounds of roulette, blackjack, baccarat, sic bo and the pokers on the tables' WebSocket.
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace CasinoServer
 {
 	public partial class GameServer
 	{
+		// Seconds a round takes to bet, and to show its result before the next one starts
+		private const int BET_SECONDS = 20;
+		private const int RESULT_SECONDS = 25;
+
+		// The red numbers of the roulette layout
+		private static readonly int[] RED = { 1, 3, 5, 7, 9, 12, 14, 16, 18, 19, 21, 23, 25, 27, 30, 32, 34, 36 };
+
+		// What sic bo pays on a total of 4 to 17, as a multiple of the bet, the bet included
+		private static readonly int[] SIC_BO_TOTAL = { 61, 31, 18, 13, 9, 7, 7, 7, 7, 9, 13, 18, 31, 61 };
+
+		// What video poker pays on each hand (OnlinePokerController.Hand), the bet included
+		private static readonly int[] POKER_PAYS = { 0, 500, 250, 50, 25, 9, 6, 4, 3, 2, 1 };
+
+		private readonly Random m_random = new Random();
+
+		/// <summary>
+		/// A table's round: the bets on each spot, the cards dealt.
+		/// </summary>
+		public partial class Table
+		{
+			public bool betting;
+			public Dictionary<string, long> bets = new Dictionary<string, long>();
+			public List<string> deck;
+			public string hand = "";
+			public string dealer = "";
+		}
+
 		private JsonObject AnswerTables(string path, JsonObject data, JsonObject userData, JsonObject my)
 		{
+			switch (path)
+			{
+				// Video poker: five cards for the bet, then the cards asked for changed and the hand paid
+				case "/ajax/poker/deal":
+					long bet = long.Parse((string)data["bet"]);
+					my["chip"] = Num(my["chip"]) - bet;
+					List<string> deck = Deck();
+					userData["poker"] = new JsonObject { ["bet"] = bet, ["trumps"] = string.Concat(deck.Take(5)), ["deck"] = string.Concat(deck.Skip(5)) };
+					return new JsonObject { ["trumps"] = string.Concat(deck.Take(5)) };
+				case "/ajax/poker/change":
+					JsonObject poker = userData["poker"].AsObject();
+					string trumps = (string)poker["trumps"];
+					string rest = (string)poker["deck"];
+					foreach (string index in ((string)data["changeCards"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+					{
+						trumps = trumps.Remove(int.Parse(index) * 2, 2).Insert(int.Parse(index) * 2, rest.Substring(0, 2));
+						rest = rest.Substring(2);
+					}
+					int hand = PokerHand(trumps);
+					long win = Num(poker["bet"]) * POKER_PAYS[hand];
+					my["chip"] = Num(my["chip"]) + win;
+					userData.Remove("poker");
+					return new JsonObject { ["trumps"] = trumps, ["winBet"] = win, ["hand"] = hand, ["my"] = Copy(my) };
+			}
 			return null;
 		}
 
 		private partial bool PlayCasinoTable(Table table, JsonObject message)
 		{
+			int game = table.gameId / 100;
+			if (game != 1 && game != 4 && game != 7 && game != 11)
+			{
+				return false;
+			}
+			JsonObject my = table.user["data"]["my"].AsObject();
+			switch ((string)message["send"])
+			{
+				case "in":
+					JsonArray avatars = table.user["data"]["avatars"].AsArray();
+					long avatarId = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : Num(avatars[0]["id"]);
+					table.Send(new JsonObject
+					{
+						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = 0, ["mode"] = 0, ["history"] = new JsonArray(),
+						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
+					});
+					StartRound(table);
+					break;
+				// A bet is taken while the round takes bets and the chips cover it
+				case "bets":
+				case "bet":
+					// (blackjack's value is the seat's whole bet)
+					long value = message["value"] != null ? Num(message["value"]) - table.bets.GetValueOrDefault("bet") : message["betPoints"].AsObject().Sum(point => Num(point.Value));
+					if (!table.betting || Num(my["chip"]) < table.bets.Values.Sum() + value)
+					{
+						break;
+					}
+					JsonObject betPoints = new JsonObject();
+					foreach (KeyValuePair<string, JsonNode> point in message["betPoints"]?.AsObject() ?? new JsonObject { ["bet"] = value })
+					{
+						table.bets[point.Key] = table.bets.GetValueOrDefault(point.Key) + Num(point.Value);
+						betPoints[point.Key] = new JsonObject { ["1"] = table.bets[point.Key] };
+					}
+					table.Send(game == 7
+						? new JsonObject { ["msg"] = "bet", ["rId"] = table.gameId, ["num"] = 1, ["value"] = table.bets.Values.Sum(), ["isRebet"] = (bool?)message["isRebet"] ?? false }
+						: new JsonObject { ["msg"] = "bets", ["rId"] = table.gameId, ["num"] = 1, ["isRebet"] = (bool?)message["isRebet"] ?? false, ["betPoints"] = betPoints });
+					break;
+				case "cancel":
+					if (table.betting)
+					{
+						table.bets.Clear();
+						table.Send(new JsonObject { ["msg"] = "cancel", ["rId"] = table.gameId, ["num"] = 1 });
+					}
+					break;
+				// Blackjack: the player's moves, then the dealer draws to 17
+				case "hit":
+				case "double":
+					table.hand += Draw(table);
+					if ((string)message["send"] == "double")
+					{
+						table.bets["bet"] *= 2;
+					}
+					List<int> scores = BlackjackScores(table.hand);
+					bool more = scores[0] < 21 && (string)message["send"] == "hit";
+					table.Send(new JsonObject
+					{
+						["msg"] = (string)message["send"], ["rId"] = table.gameId, ["state"] = 2, ["num"] = 1, ["actNum"] = more ? 1 : 0, ["ts"] = BET_SECONDS,
+						["actions"] = new JsonArray(1, 2), ["trumps"] = table.hand, ["scores"] = new JsonArray(scores.Select(score => (JsonNode)score).ToArray()), ["bet"] = table.bets["bet"],
+					});
+					if (!more)
+					{
+						table.After(2, () => BlackjackResult(table));
+					}
+					break;
+				case "stand":
+				case "surrender":
+					table.Send(new JsonObject { ["msg"] = (string)message["send"], ["rId"] = table.gameId, ["state"] = 2, ["num"] = 1, ["actNum"] = 0 });
+					table.hand = (string)message["send"] == "surrender" ? "" : table.hand;
+					table.After(2, () => BlackjackResult(table));
+					break;
+				default:
+					return false;
+			}
+			return true;
+		}
+
+		// A round opens for bets, and closes after its time with the result
+		private void StartRound(Table table)
+		{
+			table.betting = true;
+			table.bets.Clear();
+			int game = table.gameId / 100;
+			table.Send(game == 7
+				? new JsonObject { ["msg"] = "state", ["rId"] = table.gameId, ["state"] = 1, ["ts"] = BET_SECONDS }
+				: new JsonObject { ["msg"] = "start", ["rId"] = table.gameId, ["state"] = 1, ["ts"] = BET_SECONDS, ["bets"] = new JsonObject() });
+			table.After(BET_SECONDS, () =>
+			{
+				table.betting = false;
+				if (game == 7)
+				{
+					BlackjackDeal(table);
+					return;
+				}
+				JsonObject result = game == 1 ? RouletteResult(table) : game == 4 ? BaccaratResult(table) : SicBoResult(table);
+				Pay(table, result);
+				table.After(RESULT_SECONDS, () => StartRound(table));
+			});
+		}
+
+		// The chips a round leaves: the bets taken, each winning spot's payout added
+		private void Pay(Table table, JsonObject result)
+		{
+			JsonObject my = table.user["data"]["my"].AsObject();
+			JsonObject winPoints = result["winPoints"].AsObject();
+			long bet = table.bets.Values.Sum();
+			long payout = winPoints.Sum(point => Num(point.Value["1"])) + (result["backChips"] != null ? Num(result["backChips"]["1"]) : 0);
+			my["chip"] = Num(my["chip"]) - bet + payout;
+			result["msg"] = "result";
+			result["rId"] = table.gameId;
+			result["state"] = 2;
+			result["bets"] = new JsonObject { ["1"] = bet };
+			result["mbp"] = new JsonArray(table.bets.Keys.Select(point => (JsonNode)point).ToArray());
+			result["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) };
+			result["winPlayers"] = payout > 0 ? new JsonObject { ["1"] = payout } : new JsonObject();
+			table.Send(result);
+		}
+
+		// A number of 0, 00 (-1) and 1 to 36; a spot covering n of them pays 36 / n times the bet
+		private JsonObject RouletteResult(Table table)
+		{
+			int winNum = m_random.Next(-1, 37);
+			JsonObject winPoints = new JsonObject();
+			foreach (KeyValuePair<string, long> bet in table.bets)
+			{
+				List<int> numbers = Enumerable.Range(-1, 38).Where(number => RouletteCovers(bet.Key, number)).ToList();
+				if (numbers.Contains(winNum))
+				{
+					winPoints[bet.Key] = new JsonObject { ["1"] = bet.Value * 36 / numbers.Count };
+				}
+			}
+			return new JsonObject { ["winNum"] = winNum, ["winPoints"] = winPoints };
+		}
+
+		private static bool RouletteCovers(string point, int number)
+		{
+			if (number < 1)
+			{
+				return point == (number == 0 ? "n_0" : "n_00");
+			}
+			string[] parts = point.Split('_');
+			switch (parts[0])
+			{
+				case "n": return parts[1] == number.ToString();
+				case "column": return (number - 1) % 3 == int.Parse(parts[1]) - 1;
+				case "dozen": return (number - 1) / 12 == int.Parse(parts[1]) - 1;
+				case "low": return number <= 18;
+				case "high": return 18 < number;
+				case "even": return number % 2 == 0;
+				case "odd": return number % 2 == 1;
+				case "red": return RED.Contains(number);
+				case "black": return !RED.Contains(number);
+			}
 			return false;
+		}
+
+		// Two hands from a shuffled deck, drawn to by the third-card rule; the player pays 2 times
+		// the bet, the banker 1.95, a draw 9, and a draw gives the player's and banker's bets back
+		private JsonObject BaccaratResult(Table table)
+		{
+			table.deck = Deck();
+			string player = Draw(table) + Draw(table);
+			string banker = Draw(table) + Draw(table);
+			if (BaccaratScore(player) < 8 && BaccaratScore(banker) < 8)
+			{
+				int third = -1;
+				if (BaccaratScore(player) <= 5)
+				{
+					player += Draw(table);
+					third = BaccaratScore(player.Substring(4));
+				}
+				int score = BaccaratScore(banker);
+				if (third < 0 ? score <= 5 : score <= 2 || (score == 3 && third != 8) || (score == 4 && 2 <= third && third <= 7) || (score == 5 && 4 <= third && third <= 7) || (score == 6 && 6 <= third && third <= 7))
+				{
+					banker += Draw(table);
+				}
+			}
+			string win = BaccaratScore(player) > BaccaratScore(banker) ? "player" : BaccaratScore(player) < BaccaratScore(banker) ? "banker" : "draw";
+			JsonObject winPoints = new JsonObject();
+			if (table.bets.ContainsKey(win))
+			{
+				winPoints[win] = new JsonObject { ["1"] = table.bets[win] * (win == "player" ? 200 : win == "banker" ? 195 : 900) / 100 };
+			}
+			JsonObject result = new JsonObject { ["playerTrumps"] = player, ["bankerTrumps"] = banker, ["win"] = win, ["winPoints"] = winPoints };
+			if (win == "draw")
+			{
+				result["backChips"] = new JsonObject { ["1"] = table.bets.GetValueOrDefault("player") + table.bets.GetValueOrDefault("banker") };
+			}
+			return result;
+		}
+
+		private static int BaccaratScore(string cards)
+		{
+			int score = 0;
+			for (int i = 0; i < cards.Length; i += 2)
+			{
+				int rank = Convert.ToInt32(cards.Substring(i + 1, 1), 16);
+				score += rank < 10 ? rank : 0;
+			}
+			return score % 10;
+		}
+
+		// Three dice: small and big pay 2 times the bet unless a triple shows, a single 1 more
+		// time for each die showing it, a double 11, a pair 6, a triple 181, any triple 31, a
+		// total by its odds
+		private JsonObject SicBoResult(Table table)
+		{
+			List<int> dice = new List<int> { m_random.Next(1, 7), m_random.Next(1, 7), m_random.Next(1, 7) };
+			int total = dice.Sum();
+			bool triple = dice.Distinct().Count() == 1;
+			Dictionary<string, int> pays = new Dictionary<string, int>();
+			if (!triple)
+			{
+				pays[total <= 10 ? "s" : "b"] = 2;
+			}
+			pays["to_" + total] = 4 <= total && total <= 17 ? SIC_BO_TOTAL[total - 4] : 0;
+			for (int face = 1; face <= 6; face++)
+			{
+				int count = dice.Count(die => die == face);
+				pays["ss_" + face] = count > 0 ? count + 1 : 0;
+				pays["d_" + face] = count >= 2 ? 11 : 0;
+				pays["tr_" + face] = count == 3 ? 181 : 0;
+				for (int other = face + 1; other <= 6; other++)
+				{
+					pays["p_" + face + "_" + other] = count > 0 && dice.Contains(other) ? 6 : 0;
+				}
+			}
+			pays["at"] = triple ? 31 : 0;
+			JsonObject winPoints = new JsonObject();
+			foreach (KeyValuePair<string, long> bet in table.bets.Where(bet => pays.GetValueOrDefault(bet.Key) > 0))
+			{
+				winPoints[bet.Key] = new JsonObject { ["1"] = bet.Value * pays[bet.Key] };
+			}
+			return new JsonObject
+			{
+				["diceNums"] = new JsonArray(dice.Select(die => (JsonNode)die).ToArray()),
+				["winSymbols"] = new JsonArray(pays.Where(pay => pay.Value > 0).Select(pay => (JsonNode)pay.Key).ToArray()),
+				["winPoints"] = winPoints,
+			};
+		}
+
+		// Blackjack: two cards to the player and one shown of the dealer's, once the bets are in;
+		// a round with no bet starts again
+		private void BlackjackDeal(Table table)
+		{
+			if (table.bets.Values.Sum() == 0)
+			{
+				StartRound(table);
+				return;
+			}
+			table.deck = Deck();
+			table.hand = Draw(table) + Draw(table);
+			table.dealer = Draw(table) + Draw(table);
+			bool blackjack = BlackjackScores(table.hand)[0] == 21;
+			table.Send(new JsonObject
+			{
+				["msg"] = "start", ["rId"] = table.gameId, ["state"] = 2, ["actNum"] = blackjack ? 0 : 1, ["ts"] = BET_SECONDS, ["actions"] = new JsonArray(1, 2, 4, 5),
+				["bets"] = new JsonObject { ["1"] = table.bets["bet"] },
+				["hands"] = new JsonObject { ["1"] = table.hand, ["-1"] = table.dealer.Substring(0, 2) },
+				["scores"] = new JsonObject { ["1"] = new JsonArray(BlackjackScores(table.hand).Select(score => (JsonNode)score).ToArray()), ["-1"] = new JsonArray(BlackjackScores(table.dealer.Substring(0, 2)).Select(score => (JsonNode)score).ToArray()) },
+			});
+			if (blackjack)
+			{
+				table.After(4, () => BlackjackResult(table));
+			}
+		}
+
+		// The dealer draws to 17; a win pays 2 times the bet, a blackjack 2.5, a draw gives it
+		// back, a surrender half of it
+		private void BlackjackResult(Table table)
+		{
+			int player = table.hand == "" ? 0 : BlackjackScores(table.hand)[0];
+			while (player <= 21 && player > 0 && BlackjackScores(table.dealer)[0] < 17)
+			{
+				table.dealer += Draw(table);
+			}
+			int dealer = BlackjackScores(table.dealer)[0];
+			long bet = table.bets["bet"];
+			int result = player == 0 ? 6 : player > 21 ? 2 : player == 21 && table.hand.Length == 4 && !(dealer == 21 && table.dealer.Length == 4) ? 5
+				: dealer > 21 || player > dealer ? 3 : player == dealer ? 4 : 1;
+			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
+			JsonObject my = table.user["data"]["my"].AsObject();
+			my["chip"] = Num(my["chip"]) - bet + win;
+			table.Send(new JsonObject
+			{
+				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer,
+				["results"] = new JsonObject { ["1"] = new JsonObject { ["result"] = result, ["winChip"] = win } },
+				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) },
+			});
+			table.After(RESULT_SECONDS, () => StartRound(table));
+		}
+
+		// The scores of a blackjack hand, an ace counted as 11 too where that stays under 22
+		private static List<int> BlackjackScores(string cards)
+		{
+			int score = 0;
+			bool ace = false;
+			for (int i = 0; i < cards.Length; i += 2)
+			{
+				int rank = Convert.ToInt32(cards.Substring(i + 1, 1), 16);
+				score += Math.Min(rank, 10);
+				ace |= rank == 1;
+			}
+			return ace && score + 10 <= 21 ? new List<int> { score, score + 10 } : new List<int> { score };
+		}
+
+		// A shuffled deck: a suit letter and the rank in hex a card
+		private List<string> Deck()
+		{
+			return "shdc".SelectMany(suit => Enumerable.Range(1, 13).Select(rank => suit + rank.ToString("X"))).OrderBy(card => m_random.Next()).ToList();
+		}
+
+		private static string Draw(Table table)
+		{
+			string card = table.deck[0];
+			table.deck.RemoveAt(0);
+			return card;
+		}
+
+		// A five-card hand as OnlinePokerController.Hand: 2 royal straight flush ... 10 one pair, 0 none
+		private static int PokerHand(string trumps)
+		{
+			List<int> ranks = Enumerable.Range(0, 5).Select(i => Convert.ToInt32(trumps.Substring(i * 2 + 1, 1), 16)).OrderBy(rank => rank).ToList();
+			bool flush = Enumerable.Range(0, 5).Select(i => trumps[i * 2]).Distinct().Count() == 1;
+			bool royal = ranks.SequenceEqual(new[] { 1, 10, 11, 12, 13 });
+			bool straight = royal || (ranks.Distinct().Count() == 5 && ranks[4] - ranks[0] == 4);
+			List<int> counts = ranks.GroupBy(rank => rank).Select(group => group.Count()).OrderByDescending(count => count).ToList();
+			return straight && flush ? (royal ? 2 : 3) : counts[0] == 4 ? 4 : counts[0] == 3 && counts[1] == 2 ? 5 : flush ? 6 : straight ? 7
+				: counts[0] == 3 ? 8 : counts[0] == 2 && counts[1] == 2 ? 9 : counts[0] == 2 ? 10 : 0;
 		}
 	}
 }

@@ -10,11 +10,39 @@ public static partial class Player
 	private static void RegisterTableScenes()
 	{
 		// A seat's player view and the time gauge are drawn on panels of their own
+		// A seat's chips on the table (a blank chip that falls, its face a child) and their effects,
+		// one for each seat and each level
 		foreach (string path in new[] { "prefabs/casino/BetGamePlayer", "prefabs/casino/GamePlayer" })
 		{
-			Resources.RegisterPrefab(path, typeof(NGUIBetGamePlayer), prefab => prefab.AddComponent<UIPanel>());
+			Resources.RegisterPrefab(path, typeof(NGUIBetGamePlayer), prefab =>
+			{
+				prefab.AddComponent<UIPanel>();
+				GameObject[] chips = new GameObject[6];
+				GameObject[] effects = new GameObject[6];
+				for (int i = 0; i < chips.Length; i++)
+				{
+					chips[i] = new GameObject("Chip" + i);
+					chips[i].AddComponent<Rigidbody>();
+					GameObject face = new GameObject("Face");
+					face.AddComponent<MeshRenderer>();
+					face.AddComponent<BoxCollider>().enabled = false;
+					face.transform.SetParent(chips[i].transform, false);
+					effects[i] = new GameObject("ChipEffect" + i);
+				}
+				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipPrefabs", chips);
+				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipEffectPrefabs", effects);
+			});
 		}
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
+
+		// The common pop-up's buttons (a table's "See how to play" first of all)
+		Resources.SetUpPrefab("BootScene/CommonUIManager", manager =>
+		{
+			foreach (string button in new[] { "OK", "Cancel", "Gold", "Close" })
+			{
+				SceneButton(SceneField<GameObject>(manager.GetComponent<CommonUIManager>(), "m_Btn" + (button == "Cancel" ? "Cancel" : button == "OK" ? "Ok" : button)), button);
+			}
+		});
 
 		// The roulette wheel's model (a bundle asset, found by name): its animator and the groups of
 		// pockets 0-36 that are numbered, selected and lit, each drawn
@@ -32,7 +60,11 @@ public static partial class Player
 				}
 			}
 		});
-		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator));
+		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator), ball => new GameObject("RouletteBall").transform.SetParent(ball.transform, false));
+
+		// The player's casino skill, shown from the table
+		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
+		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
 
 		// The ranking panels' top-30 buttons take taps
 		Resources.RegisterPrefab("Prefabs/View/Casino/GameRankingView", typeof(GameRankingView), prefab =>
@@ -43,9 +75,13 @@ public static partial class Player
 			}
 		});
 
-		// Each chip of the bet picker is a button with a collider
+		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's
+		// panel clips
 		Resources.RegisterPrefab("prefabs/casino/BetUI", typeof(NGUIBetUI), prefab =>
 		{
+			UIScrollView scrollView = SceneField<UIScrollView>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsScrollView");
+			scrollView.gameObject.AddComponent<UIPanel>();
+			SceneField<UIGrid>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsGrid").transform.SetParent(scrollView.transform, false);
 			GameObject chip = SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject;
 			chip.AddComponent<Button>();
 			chip.AddComponent<BoxCollider>();
@@ -106,7 +142,26 @@ public static partial class Player
 		Table<OnlineSlot302Controller>(threeReels);
 		Table<OnlineFiveReelsController>(slot);
 
-		Table<OnlineRouletteController>();
+		// The grid of 1 to 36 (cells a unit wide) under the table's camera, looking down on it,
+		// and a place to tap on each spot
+		Table<OnlineRouletteController>(table =>
+		{
+			BetTableController betTable = SceneField<BetTableController>(table, "m_BetTableController");
+			Camera camera = SceneField<Camera>(betTable, "m_3dCamera");
+			SetField(table, "m_camera3d", camera);
+			camera.transform.localPosition = new Vector3(0f, 10f, -1f);
+			camera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+			SceneField<Transform>(betTable, "m_topLeft").localPosition = new Vector3(-6f, 0f, 1.5f);
+			SceneField<Transform>(betTable, "m_bottomRight").localPosition = new Vector3(6f, 0f, -1.5f);
+			betTable.CreateBetPointMap();
+			foreach (BetTableController.RouletteBetPoint point in SceneField<Dictionary<string, BetTableController.RouletteBetPoint>>(betTable, "m_BetPointMap").Values)
+			{
+				GameObject spot = new GameObject(point.Name);
+				spot.transform.SetParent(betTable.transform, false);
+				spot.transform.position = point.GetPosition();
+				spot.AddComponent<BoxCollider>();
+			}
+		});
 		Table<OnlineBaccaratController>();
 		Table<OnlineSicBoController>();
 		Table<OnlineReversiController>();
@@ -147,6 +202,13 @@ public static partial class Player
 				panels.Add(new DepthPriorityPanel(priority, panel.AddComponent<UIPanel>()));
 			}
 			SetField(prefab.GetComponent<T>(), "m_depthPriorityPanels", panels);
+			// The casino skills of the players, taking taps through the table's skill camera
+			OnlineCasinoSkillController skill = prefab.AddComponent<OnlineCasinoSkillController>();
+			FieldInfo skillCamera = typeof(T).GetField("m_skillCamera", BindingFlags.Instance | BindingFlags.NonPublic);
+			Camera camera = skillCamera != null ? (Camera)skillCamera.GetValue(prefab.GetComponent<T>()) : new GameObject("SkillCamera").AddComponent<Camera>();
+			camera.transform.SetParent(camera.transform.parent ?? prefab.transform, false);
+			SetField(skill, "m_camera2d", camera);
+			SetField(skill, "m_EffectPrefabs", Activator.CreateInstance(Field(skill, "m_EffectPrefabs").FieldType));
 			for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))

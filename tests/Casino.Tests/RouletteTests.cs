@@ -3,11 +3,49 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// The roulette screen shows the number a result message names and keeps it in the history.
+/// A roulette round played by taps, paid by the server stand-in; the screen shows the number a
+/// result message names and keeps it in the history.
 /// </summary>
-[Collection("TableScene")]
+[Collection("GameStart")]
 public class RouletteTests
 {
+	readonly GameStartFixture m_game;
+
+	public RouletteTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void RoundOfTwoBetsIsPaidByTheNumberDrawn()
+	{
+		NewUser.IntoResort(m_game);
+		Player.SwitchTo(ControllerName.OnlineRoulette);
+		Player.Settle();
+		// No to "See how to play", then a chip of 1 on 17 and one on red
+		Player.Do("tap Cancel");
+		var table = (OnlineRouletteController)CasinoApp.I.currentController;
+		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
+		long chip = me.Chip;
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap n_17");
+		Player.Do("tap red");
+		Assert.Equal(2, m_game.server.requests.Skip(sent).Count(request => request == "WS bets"));
+
+		// Once the bets are closed a tap places none
+		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Result", 900);
+		sent = m_game.server.requests.Count;
+		Player.Do("tap n_17");
+		Assert.DoesNotContain("WS bets", m_game.server.requests.Skip(sent));
+
+		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
+		m_game.RunUntil(() => history.Count > 0, 1800);
+		Player.Do("wait 6");
+		string number = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
+		bool red = number != "0" && number != "00" && CasinoRouletteView.GetNumberColor(int.Parse(number)) == CasinoRouletteView.POCKET_COLOR_RED;
+		Assert.Equal(chip - 2 + (number == "17" ? 36 : 0) + (red ? 2 : 0), me.Chip);
+	}
+
 	[Fact]
 	public void WinningNumberIsShownWithItsParity()
 	{
