@@ -591,13 +591,14 @@ public class SicBoBetTableController : MonoBehaviour
     public void CreateBetPointMap()
     {
         // The map is rebuilt from the anchor transforms, so call this after they have their final
-        // positions; the double, any-triple and pair builders are not called here, so those areas
-        // are never registered.
+        // positions.
         m_BetPointMap.Clear();
 
         CreateBigOrSmallBetPoint();
-
+        CreateDoubleBetPoint();
         CreateTripleBetPoint();
+        CreateAnyTripleBetPoint();
+        CreatePairBetPoint();
         CreateTotalBetPoint();
         CreateSingleBetPoint();
     }

@@ -38,9 +38,12 @@ public static partial class Player
 		// The common pop-up's buttons (a table's "See how to play" first of all)
 		Resources.SetUpPrefab("BootScene/CommonUIManager", manager =>
 		{
+			CommonUIManager popup = manager.GetComponent<CommonUIManager>();
 			foreach (string button in new[] { "OK", "Cancel", "Gold", "Close" })
 			{
-				SceneButton(SceneField<GameObject>(manager.GetComponent<CommonUIManager>(), "m_Btn" + (button == "Cancel" ? "Cancel" : button == "OK" ? "Ok" : button)), button);
+				GameObject parent = SceneField<GameObject>(popup, "m_Btn" + (button == "OK" ? "Ok" : button));
+				parent.transform.SetParent(SceneField<GameObject>(popup, "m_popupRoot").transform, false);
+				SceneButton(parent, button);
 			}
 		});
 
@@ -60,6 +63,8 @@ public static partial class Player
 				}
 			}
 		});
+		// Sic bo's dice and total, shown over the table (a bundle asset)
+		Resources.RegisterPrefab("SicBoNumberResult", typeof(SicBoNumberResult));
 		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator), ball => new GameObject("RouletteBall").transform.SetParent(ball.transform, false));
 
 		// The player's casino skill, shown from the table
@@ -162,8 +167,77 @@ public static partial class Player
 				spot.AddComponent<BoxCollider>();
 			}
 		});
-		Table<OnlineBaccaratController>();
-		Table<OnlineSicBoController>();
+		// The player's, draw and banker's areas (a collider each) under the table's camera, looking
+		// down on them; three card places on each side, each with its score
+		Table<OnlineBaccaratController>(table =>
+		{
+			BaccaratBetTableController betTable = SceneField<BaccaratBetTableController>(table, "m_BetTableController");
+			LookDown(SceneField<Camera>(betTable, "m_3dCamera"), 10f);
+			string[] areas = { OnlineBaccaratController.POINT_NAME_PLAYER, OnlineBaccaratController.POINT_NAME_DRAW, OnlineBaccaratController.POINT_NAME_BANKER };
+			for (int i = 0; i < areas.Length; i++)
+			{
+				Transform area = SceneField<Transform>(betTable, "m_" + areas[i] + "Area");
+				area.name = areas[i];
+				area.localPosition = new Vector3(i * 3f - 3f, 0f, 0f);
+				area.gameObject.AddComponent<BoxCollider>();
+			}
+			foreach (string side in new[] { "m_playerObjects", "m_bankerObjects" })
+			{
+				object objects = Field(table, side).GetValue(table);
+				Transform root = (Transform)Field(objects, "root").GetValue(objects);
+				for (int i = 0; i < 3; i++)
+				{
+					Transform place = new GameObject("Trump" + i).transform;
+					place.SetParent(root, false);
+					((List<Transform>)Field(objects, "trumpParents").GetValue(objects)).Add(place);
+					GameObject score = new GameObject("Score");
+					score.transform.SetParent(place, false);
+					((List<TextMesh>)Field(objects, "trumpScores").GetValue(objects)).Add(score.AddComponent<TextMesh>());
+				}
+			}
+		});
+
+		// The areas of the sic bo layout (anchors at their corners, cells a unit wide) under the
+		// table's camera, and a place to tap on each spot
+		Table<OnlineSicBoController>(table =>
+		{
+			SicBoBetTableController betTable = SceneField<SicBoBetTableController>(table, "m_BetTableController");
+			SetField(table, "m_camera3d", SceneField<Camera>(betTable, "m_3dCamera"));
+			LookDown(SceneField<Camera>(betTable, "m_3dCamera"), 14f);
+			Dictionary<string, Vector2> anchors = new Dictionary<string, Vector2>
+			{
+				{ "m_smallTopLeft", new Vector2(-7f, 4f) }, { "m_smallBottomRight", new Vector2(-5f, 3f) },
+				{ "m_smallDoubleTopLeft", new Vector2(-5f, 4f) }, { "m_smallDoubleBottomRight", new Vector2(-2f, 3f) },
+				{ "m_tripleTopLeft", new Vector2(-2f, 4f) }, { "m_tripleBottomRight", new Vector2(1f, 2f) },
+				{ "m_anyTripleTopLeft", new Vector2(1f, 4f) }, { "m_anyTripleBottomRight", new Vector2(2f, 2f) },
+				{ "m_bigDoubleTopLeft", new Vector2(2f, 4f) }, { "m_bigDoubleBottomRight", new Vector2(5f, 3f) },
+				{ "m_bigTopLeft", new Vector2(6f, 4f) }, { "m_bigBottomLeft", new Vector2(6f, 3f) },
+				{ "m_totalTopLeft", new Vector2(-7f, 2f) }, { "m_totalBottomRight", new Vector2(0f, 0f) },
+				{ "m_pairTopLeft", new Vector2(-7f, 0f) }, { "m_pairBottomRight", new Vector2(8f, -1f) },
+				{ "m_singleTopLeft", new Vector2(-7f, -1f) }, { "m_singleBottomRight", new Vector2(8f, -2f) },
+			};
+			foreach (KeyValuePair<string, Vector2> anchor in anchors)
+			{
+				SceneField<Transform>(betTable, anchor.Key).localPosition = new Vector3(anchor.Value.x, 0f, anchor.Value.y);
+			}
+			// Its marks over a spot, each a sprite sized to it
+			foreach (object type in Enum.GetValues(typeof(SicBoBetTableController.EffectType)))
+			{
+				SceneEffect(betTable, "m_EffectPrefabs", type);
+			}
+			foreach (object effect in (IList)Field(betTable, "m_EffectPrefabs").GetValue(betTable))
+			{
+				((GameObject)Field(effect, "m_prefab").GetValue(effect)).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("SicBoMark");
+			}
+			betTable.CreateBetPointMap();
+			foreach (SicBoBetTableController.SicBoBetPoint point in SceneField<Dictionary<string, SicBoBetTableController.SicBoBetPoint>>(betTable, "m_BetPointMap").Values)
+			{
+				GameObject spot = new GameObject(point.Name);
+				spot.transform.SetParent(betTable.transform, false);
+				spot.transform.position = point.GetPosition();
+				spot.AddComponent<BoxCollider>();
+			}
+		});
 		Table<OnlineReversiController>();
 		// The effects shown over the whole table take their art (none here) from a bundle
 		Table<OnlineDaifugoController>(table =>
@@ -228,6 +302,13 @@ public static partial class Player
 				setUp(prefab.GetComponent<T>());
 			}
 		});
+	}
+
+	// A table's camera, high above its layout and looking down on it
+	private static void LookDown(Camera camera, float height)
+	{
+		camera.transform.localPosition = new Vector3(0.5f, height, 1f);
+		camera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
 	}
 
 	// A field of the owner's class or of a base class

@@ -1,11 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 /// <summary>
-/// The baccarat screen deals the cards a result message names face down, then turns them.
+/// A baccarat round played by taps, paid by the server stand-in; the screen deals the cards a
+/// result message names face down, then turns them.
 /// </summary>
-[Collection("TableScene")]
+[Collection("GameStart")]
 public class BaccaratTests
 {
+	readonly GameStartFixture m_game;
+
+	public BaccaratTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void RoundOfTwoBetsIsPaidByTheHandThatWins()
+	{
+		NewUser.IntoResort(m_game);
+		Player.SwitchTo(ControllerName.OnlineBaccarat);
+		Player.Settle();
+		Player.Do("tap Cancel");
+		var table = (OnlineBaccaratController)CasinoApp.I.currentController;
+		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
+		long chip = me.Chip;
+		int sent = m_game.server.requests.Count;
+		// A chip of 1 on the player and one on a draw; the banker against the player is refused
+		Player.Do("tap player");
+		Player.Do("tap draw");
+		Player.Do("tap banker");
+		Assert.Equal(2, m_game.server.requests.Skip(sent).Count(request => request == "WS bets"));
+
+		var history = TableScene.Field<NGUIGameHistory>(table, "m_gameHistory");
+		m_game.RunUntil(() => TableScene.Field<List<NGUIGameHistoryPiece>>(history, "m_pieces").Count > 0, 1800);
+		int player = TableScene.Field<List<BaccaratTrump>>(table, "m_PlayerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
+		int banker = TableScene.Field<List<BaccaratTrump>>(table, "m_BankerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
+		Assert.Equal(chip - 2 + (player > banker ? 2 : player == banker ? 10 : 0), me.Chip);
+	}
+
 	[Fact]
 	public void DealtCardIsTurnedToItsFace()
 	{

@@ -40,7 +40,7 @@ public class RouletteTests
 
 		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
 		m_game.RunUntil(() => history.Count > 0, 1800);
-		Player.Do("wait 6");
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
 		string number = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
 		bool red = number != "0" && number != "00" && CasinoRouletteView.GetNumberColor(int.Parse(number)) == CasinoRouletteView.POCKET_COLOR_RED;
 		Assert.Equal(chip - 2 + (number == "17" ? 36 : 0) + (red ? 2 : 0), me.Chip);
