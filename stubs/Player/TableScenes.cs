@@ -159,13 +159,7 @@ public static partial class Player
 			SceneField<Transform>(betTable, "m_topLeft").localPosition = new Vector3(-6f, 0f, 1.5f);
 			SceneField<Transform>(betTable, "m_bottomRight").localPosition = new Vector3(6f, 0f, -1.5f);
 			betTable.CreateBetPointMap();
-			foreach (BetTableController.RouletteBetPoint point in SceneField<Dictionary<string, BetTableController.RouletteBetPoint>>(betTable, "m_BetPointMap").Values)
-			{
-				GameObject spot = new GameObject(point.Name);
-				spot.transform.SetParent(betTable.transform, false);
-				spot.transform.position = point.GetPosition();
-				spot.AddComponent<BoxCollider>();
-			}
+			SceneSpots(betTable, SceneField<Dictionary<string, BetTableController.RouletteBetPoint>>(betTable, "m_BetPointMap").Values);
 		});
 		// The player's, draw and banker's areas (a collider each) under the table's camera, looking
 		// down on them; three card places on each side, each with its score
@@ -230,13 +224,7 @@ public static partial class Player
 				((GameObject)Field(effect, "m_prefab").GetValue(effect)).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("SicBoMark");
 			}
 			betTable.CreateBetPointMap();
-			foreach (SicBoBetTableController.SicBoBetPoint point in SceneField<Dictionary<string, SicBoBetTableController.SicBoBetPoint>>(betTable, "m_BetPointMap").Values)
-			{
-				GameObject spot = new GameObject(point.Name);
-				spot.transform.SetParent(betTable.transform, false);
-				spot.transform.position = point.GetPosition();
-				spot.AddComponent<BoxCollider>();
-			}
+			SceneSpots(betTable, SceneField<Dictionary<string, SicBoBetTableController.SicBoBetPoint>>(betTable, "m_BetPointMap").Values);
 		});
 		Table<OnlineReversiController>();
 		// The effects shown over the whole table take their art (none here) from a bundle
@@ -302,6 +290,18 @@ public static partial class Player
 				setUp(prefab.GetComponent<T>());
 			}
 		});
+	}
+
+	// A place to tap on each of the table's spots, named as the spot, where its code maps a touch
+	private static void SceneSpots(Component betTable, IEnumerable<BetPoint> points)
+	{
+		foreach (BetPoint point in points)
+		{
+			GameObject spot = new GameObject(point.Name);
+			spot.transform.SetParent(betTable.transform, false);
+			spot.transform.position = point.GetPosition();
+			spot.AddComponent<BoxCollider>();
+		}
 	}
 
 	// A table's camera, high above its layout and looking down on it

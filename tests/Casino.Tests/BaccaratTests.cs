@@ -19,11 +19,7 @@ public class BaccaratTests
 	[Fact]
 	public void RoundOfTwoBetsIsPaidByTheHandThatWins()
 	{
-		NewUser.IntoResort(m_game);
-		Player.SwitchTo(ControllerName.OnlineBaccarat);
-		Player.Settle();
-		Player.Do("tap Cancel");
-		var table = (OnlineBaccaratController)CasinoApp.I.currentController;
+		var table = TableScene.Join<OnlineBaccaratController>(m_game, ControllerName.OnlineBaccarat);
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;

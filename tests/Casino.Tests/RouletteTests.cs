@@ -19,12 +19,7 @@ public class RouletteTests
 	[Fact]
 	public void RoundOfTwoBetsIsPaidByTheNumberDrawn()
 	{
-		NewUser.IntoResort(m_game);
-		Player.SwitchTo(ControllerName.OnlineRoulette);
-		Player.Settle();
-		// No to "See how to play", then a chip of 1 on 17 and one on red
-		Player.Do("tap Cancel");
-		var table = (OnlineRouletteController)CasinoApp.I.currentController;
+		var table = TableScene.Join<OnlineRouletteController>(m_game, ControllerName.OnlineRoulette);
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;

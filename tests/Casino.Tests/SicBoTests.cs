@@ -1,12 +1,39 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 /// <summary>
-/// The sic bo screen shows the dice a result message names, and their total, big or small.
+/// A sic bo round played by taps on a double and a pair, paid by the server stand-in; the screen
+/// shows the dice a result message names, and their total, big or small.
 /// </summary>
-[Collection("TableScene")]
+[Collection("GameStart")]
 public class SicBoTests
 {
+	readonly GameStartFixture m_game;
+
+	public SicBoTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void DoubleAndPairSpotsAreBetAndPaidByTheDice()
+	{
+		var table = TableScene.Join<OnlineSicBoController>(m_game, ControllerName.OnlineSicBo);
+		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
+		long chip = me.Chip;
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap d_2");
+		Player.Do("tap p_1_2");
+		Assert.Equal(2, m_game.server.requests.Skip(sent).Count(request => request == "WS bets"));
+
+		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistorySicBo>(table, "m_gameHistory"), "m_pieces");
+		m_game.RunUntil(() => history.Count > 0, 1800);
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
+		string dice = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
+		Assert.Equal(chip - 2 + (dice.Count(die => die == '2') >= 2 ? 11 : 0) + (dice.Contains('1') && dice.Contains('2') ? 6 : 0), me.Chip);
+	}
+
 	[Fact]
 	public void DiceAndTotalAreShown()
 	{

@@ -27,6 +27,22 @@ static class TableScene
 		Create<SoundHelper>().transform.parent = Singleton<SoundManager>.I.transform;
 	}
 
+	/// <summary>
+	/// A new user at the table of the game list's entry, as a tap on it opens it, past "See how to
+	/// play" where the game has one; returns the table.
+	/// </summary>
+	public static T Join<T>(GameStartFixture game, ControllerName name) where T : OnlineGameControllerAbstruct
+	{
+		NewUser.IntoResort(game);
+		Player.SwitchTo(name);
+		Player.Settle();
+		if (CasinoApp.I.currentController is MovieController)
+		{
+			Player.Do("tap Cancel");
+		}
+		return (T)CasinoApp.I.currentController;
+	}
+
 	/// <summary>A view instantiated from the prefab registered at path for its class.</summary>
 	public static T Create<T>(string path = null) where T : Component
 	{
