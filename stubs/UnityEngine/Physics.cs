@@ -38,6 +38,16 @@ namespace UnityEngine
 		public static void SetTouch(Collider collider) { s_touch = collider; }
 		internal static bool Touched(Collider collider) { return collider == s_touch && collider.enabled && collider.gameObject.activeInHierarchy; }
 
+		// The last ray cast through a camera's screen point: it meets only what is under the camera's parent (its UI root), as roots stand apart in the world
+		static Camera s_rayCamera;
+		static Ray s_cameraRay;
+		internal static void CastFrom(Camera camera, Ray ray) { s_rayCamera = camera; s_cameraRay = ray; }
+		static bool Shows(Vector3 origin, Vector3 direction)
+		{
+			Transform root = s_rayCamera != null && s_cameraRay.origin == origin && s_cameraRay.direction == direction.normalized ? s_rayCamera.transform.parent : null;
+			return root == null || s_touch.transform.IsChildOf(root);
+		}
+
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray.origin, ray.direction, out hit, maxDistance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
@@ -51,7 +61,7 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
 		{
 			RaycastHit hit;
-			return s_touch != null && (layerMask & (1 << s_touch.gameObject.layer)) != 0 && s_touch.Raycast(new Ray(origin, direction), out hit, maxDistance) ? new[] { hit } : new RaycastHit[0];
+			return s_touch != null && (layerMask & (1 << s_touch.gameObject.layer)) != 0 && Shows(origin, direction) && s_touch.Raycast(new Ray(origin, direction), out hit, maxDistance) ? new[] { hit } : new RaycastHit[0];
 		}
 	}
 

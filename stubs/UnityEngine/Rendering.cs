@@ -63,7 +63,7 @@ namespace UnityEngine
 			if (orthographic) return new Ray(ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
 			return new Ray(transform.position, ViewportToWorldPoint(new Vector3(p.x, p.y, 1f)) - transform.position);
 		}
-		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
+		public Ray ScreenPointToRay(Vector3 p) { Ray ray = ViewportPointToRay(ScreenToViewportPoint(p)); Physics.CastFrom(this, ray); return ray; }
 		public void Render() { }
 	}
 
