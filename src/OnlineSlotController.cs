@@ -32,6 +32,17 @@ public class OnlineSlotController : OnlineSlotControllerAbstruct
 		return "/help/slot";
 	}
 
+	/** レートパネル: one paytable a bet */
+	protected override void InitRatePanel()
+	{
+		base.InitRatePanel();
+
+		for (int i = 0; i < m_betChipList.Count; i++)
+		{
+			m_RatePanelSprite.Add(Singleton<AssetBundleManager>.I.Get<Sprite>(m_uiSpritesAssetBundleLabel, "paytable" + (i + 1)));
+		}
+	}
+
 	/** 初期化 */
 	public override void OnInit(object param)
 	{

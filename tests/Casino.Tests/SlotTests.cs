@@ -1,11 +1,43 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Xunit;
 
 /// <summary>
 /// The slot screens hand each spin response to SlotResult and play what it reads.
 /// </summary>
+[Collection("GameStart")]
 public class SlotTests
 {
+	private readonly GameStartFixture m_game;
+
+	public SlotTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void SpinTakesTheBetAndPaysWhatTheServerDrew()
+	{
+		m_game.NewDevice();
+		NewUser.IntoResort(m_game);
+		Player.SwitchTo(ControllerName.OnlineSlot2);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlot2Controller && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+
+		Player.Do("tap BtnChipBet");
+		Player.Do("tap Spin");
+		Player.Do("wait 3");
+
+		// 50 on each of 3 lines taken from the 500 chips, the win the server drew paid back
+		OnlineSlot2Controller slot = (OnlineSlot2Controller)CasinoApp.I.currentController;
+		SlotResult result = (SlotResult)typeof(OnlineSlotControllerAbstruct).GetField("m_Result", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
+		NGUIGamePlayerBase player = (NGUIGamePlayerBase)typeof(OnlineSlotControllerAbstruct).GetField("m_GamePlayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
+		Assert.Equal(150L, result.bets);
+		Assert.Equal(500L - 150L + result.winChip, result.chips);
+		Assert.Equal(result.chips, player.Chip);
+		Assert.Contains("\"150\"", Player.Do("look"));
+	}
+
 	static Dictionary<string, object> WinLine(long line, long count, long symbol)
 	{
 		return new Dictionary<string, object> { { "line", line }, { "cnt", count }, { "symbol", symbol } };
