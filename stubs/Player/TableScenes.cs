@@ -10,11 +10,42 @@ public static partial class Player
 	private static void RegisterTableScenes()
 	{
 		// A seat's player view and the time gauge are drawn on panels of their own
+		// A seat's chips on the table (a blank chip that falls, its face a child) and their effects,
+		// one for each seat and each level
 		foreach (string path in new[] { "prefabs/casino/BetGamePlayer", "prefabs/casino/GamePlayer" })
 		{
-			Resources.RegisterPrefab(path, typeof(NGUIBetGamePlayer), prefab => prefab.AddComponent<UIPanel>());
+			Resources.RegisterPrefab(path, typeof(NGUIBetGamePlayer), prefab =>
+			{
+				prefab.AddComponent<UIPanel>();
+				GameObject[] chips = new GameObject[6];
+				GameObject[] effects = new GameObject[6];
+				for (int i = 0; i < chips.Length; i++)
+				{
+					chips[i] = new GameObject("Chip" + i);
+					chips[i].AddComponent<Rigidbody>();
+					GameObject face = new GameObject("Face");
+					face.AddComponent<MeshRenderer>();
+					face.AddComponent<BoxCollider>().enabled = false;
+					face.transform.SetParent(chips[i].transform, false);
+					effects[i] = new GameObject("ChipEffect" + i);
+				}
+				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipPrefabs", chips);
+				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipEffectPrefabs", effects);
+			});
 		}
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
+
+		// The common pop-up's buttons (a table's "See how to play" first of all)
+		Resources.SetUpPrefab("BootScene/CommonUIManager", manager =>
+		{
+			CommonUIManager popup = manager.GetComponent<CommonUIManager>();
+			foreach (string button in new[] { "OK", "Cancel", "Gold", "Close" })
+			{
+				GameObject parent = SceneField<GameObject>(popup, "m_Btn" + (button == "OK" ? "Ok" : button));
+				parent.transform.SetParent(SceneField<GameObject>(popup, "m_popupRoot").transform, false);
+				SceneButton(parent, button);
+			}
+		});
 
 		// The roulette wheel's model (a bundle asset, found by name): its animator and the groups of
 		// pockets 0-36 that are numbered, selected and lit, each drawn
@@ -32,7 +63,13 @@ public static partial class Player
 				}
 			}
 		});
-		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator));
+		// Sic bo's dice and total, shown over the table (a bundle asset)
+		Resources.RegisterPrefab("SicBoNumberResult", typeof(SicBoNumberResult));
+		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator), ball => new GameObject("RouletteBall").transform.SetParent(ball.transform, false));
+
+		// The player's casino skill, shown from the table
+		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
+		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
 
 		// The ranking panels' top-30 buttons take taps
 		Resources.RegisterPrefab("Prefabs/View/Casino/GameRankingView", typeof(GameRankingView), prefab =>
@@ -43,9 +80,13 @@ public static partial class Player
 			}
 		});
 
-		// Each chip of the bet picker is a button with a collider
+		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's
+		// panel clips
 		Resources.RegisterPrefab("prefabs/casino/BetUI", typeof(NGUIBetUI), prefab =>
 		{
+			UIScrollView scrollView = SceneField<UIScrollView>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsScrollView");
+			scrollView.gameObject.AddComponent<UIPanel>();
+			SceneField<UIGrid>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsGrid").transform.SetParent(scrollView.transform, false);
 			GameObject chip = SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject;
 			chip.AddComponent<Button>();
 			chip.AddComponent<BoxCollider>();
@@ -106,9 +147,85 @@ public static partial class Player
 		Table<OnlineSlot302Controller>(threeReels);
 		Table<OnlineFiveReelsController>(slot);
 
-		Table<OnlineRouletteController>();
-		Table<OnlineBaccaratController>();
-		Table<OnlineSicBoController>();
+		// The grid of 1 to 36 (cells a unit wide) under the table's camera, looking down on it,
+		// and a place to tap on each spot
+		Table<OnlineRouletteController>(table =>
+		{
+			BetTableController betTable = SceneField<BetTableController>(table, "m_BetTableController");
+			Camera camera = SceneField<Camera>(betTable, "m_3dCamera");
+			SetField(table, "m_camera3d", camera);
+			camera.transform.localPosition = new Vector3(0f, 10f, -1f);
+			camera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+			SceneField<Transform>(betTable, "m_topLeft").localPosition = new Vector3(-6f, 0f, 1.5f);
+			SceneField<Transform>(betTable, "m_bottomRight").localPosition = new Vector3(6f, 0f, -1.5f);
+			betTable.CreateBetPointMap();
+			SceneSpots(betTable, SceneField<Dictionary<string, BetTableController.RouletteBetPoint>>(betTable, "m_BetPointMap").Values);
+		});
+		// The player's, draw and banker's areas (a collider each) under the table's camera, looking
+		// down on them; three card places on each side, each with its score
+		Table<OnlineBaccaratController>(table =>
+		{
+			BaccaratBetTableController betTable = SceneField<BaccaratBetTableController>(table, "m_BetTableController");
+			LookDown(SceneField<Camera>(betTable, "m_3dCamera"), 10f);
+			string[] areas = { OnlineBaccaratController.POINT_NAME_PLAYER, OnlineBaccaratController.POINT_NAME_DRAW, OnlineBaccaratController.POINT_NAME_BANKER };
+			for (int i = 0; i < areas.Length; i++)
+			{
+				Transform area = SceneField<Transform>(betTable, "m_" + areas[i] + "Area");
+				area.name = areas[i];
+				area.localPosition = new Vector3(i * 3f - 3f, 0f, 0f);
+				area.gameObject.AddComponent<BoxCollider>();
+			}
+			foreach (string side in new[] { "m_playerObjects", "m_bankerObjects" })
+			{
+				object objects = Field(table, side).GetValue(table);
+				Transform root = (Transform)Field(objects, "root").GetValue(objects);
+				for (int i = 0; i < 3; i++)
+				{
+					Transform place = new GameObject("Trump" + i).transform;
+					place.SetParent(root, false);
+					((List<Transform>)Field(objects, "trumpParents").GetValue(objects)).Add(place);
+					GameObject score = new GameObject("Score");
+					score.transform.SetParent(place, false);
+					((List<TextMesh>)Field(objects, "trumpScores").GetValue(objects)).Add(score.AddComponent<TextMesh>());
+				}
+			}
+		});
+
+		// The areas of the sic bo layout (anchors at their corners, cells a unit wide) under the
+		// table's camera, and a place to tap on each spot
+		Table<OnlineSicBoController>(table =>
+		{
+			SicBoBetTableController betTable = SceneField<SicBoBetTableController>(table, "m_BetTableController");
+			SetField(table, "m_camera3d", SceneField<Camera>(betTable, "m_3dCamera"));
+			LookDown(SceneField<Camera>(betTable, "m_3dCamera"), 14f);
+			Dictionary<string, Vector2> anchors = new Dictionary<string, Vector2>
+			{
+				{ "m_smallTopLeft", new Vector2(-7f, 4f) }, { "m_smallBottomRight", new Vector2(-5f, 3f) },
+				{ "m_smallDoubleTopLeft", new Vector2(-5f, 4f) }, { "m_smallDoubleBottomRight", new Vector2(-2f, 3f) },
+				{ "m_tripleTopLeft", new Vector2(-2f, 4f) }, { "m_tripleBottomRight", new Vector2(1f, 2f) },
+				{ "m_anyTripleTopLeft", new Vector2(1f, 4f) }, { "m_anyTripleBottomRight", new Vector2(2f, 2f) },
+				{ "m_bigDoubleTopLeft", new Vector2(2f, 4f) }, { "m_bigDoubleBottomRight", new Vector2(5f, 3f) },
+				{ "m_bigTopLeft", new Vector2(6f, 4f) }, { "m_bigBottomLeft", new Vector2(6f, 3f) },
+				{ "m_totalTopLeft", new Vector2(-7f, 2f) }, { "m_totalBottomRight", new Vector2(0f, 0f) },
+				{ "m_pairTopLeft", new Vector2(-7f, 0f) }, { "m_pairBottomRight", new Vector2(8f, -1f) },
+				{ "m_singleTopLeft", new Vector2(-7f, -1f) }, { "m_singleBottomRight", new Vector2(8f, -2f) },
+			};
+			foreach (KeyValuePair<string, Vector2> anchor in anchors)
+			{
+				SceneField<Transform>(betTable, anchor.Key).localPosition = new Vector3(anchor.Value.x, 0f, anchor.Value.y);
+			}
+			// Its marks over a spot, each a sprite sized to it
+			foreach (object type in Enum.GetValues(typeof(SicBoBetTableController.EffectType)))
+			{
+				SceneEffect(betTable, "m_EffectPrefabs", type);
+			}
+			foreach (object effect in (IList)Field(betTable, "m_EffectPrefabs").GetValue(betTable))
+			{
+				((GameObject)Field(effect, "m_prefab").GetValue(effect)).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("SicBoMark");
+			}
+			betTable.CreateBetPointMap();
+			SceneSpots(betTable, SceneField<Dictionary<string, SicBoBetTableController.SicBoBetPoint>>(betTable, "m_BetPointMap").Values);
+		});
 		Table<OnlineReversiController>();
 		// The effects shown over the whole table take their art (none here) from a bundle
 		Table<OnlineDaifugoController>(table =>
@@ -147,6 +264,13 @@ public static partial class Player
 				panels.Add(new DepthPriorityPanel(priority, panel.AddComponent<UIPanel>()));
 			}
 			SetField(prefab.GetComponent<T>(), "m_depthPriorityPanels", panels);
+			// The casino skills of the players, taking taps through the table's skill camera
+			OnlineCasinoSkillController skill = prefab.AddComponent<OnlineCasinoSkillController>();
+			FieldInfo skillCamera = typeof(T).GetField("m_skillCamera", BindingFlags.Instance | BindingFlags.NonPublic);
+			Camera camera = skillCamera != null ? (Camera)skillCamera.GetValue(prefab.GetComponent<T>()) : new GameObject("SkillCamera").AddComponent<Camera>();
+			camera.transform.SetParent(camera.transform.parent ?? prefab.transform, false);
+			SetField(skill, "m_camera2d", camera);
+			SetField(skill, "m_EffectPrefabs", Activator.CreateInstance(Field(skill, "m_EffectPrefabs").FieldType));
 			for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
@@ -166,6 +290,25 @@ public static partial class Player
 				setUp(prefab.GetComponent<T>());
 			}
 		});
+	}
+
+	// A place to tap on each of the table's spots, named as the spot, where its code maps a touch
+	private static void SceneSpots(Component betTable, IEnumerable<BetPoint> points)
+	{
+		foreach (BetPoint point in points)
+		{
+			GameObject spot = new GameObject(point.Name);
+			spot.transform.SetParent(betTable.transform, false);
+			spot.transform.position = point.GetPosition();
+			spot.AddComponent<BoxCollider>();
+		}
+	}
+
+	// A table's camera, high above its layout and looking down on it
+	private static void LookDown(Camera camera, float height)
+	{
+		camera.transform.localPosition = new Vector3(0.5f, height, 1f);
+		camera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
 	}
 
 	// A field of the owner's class or of a base class
