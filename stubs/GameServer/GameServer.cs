@@ -326,6 +326,11 @@ namespace CasinoServer
 					return new JsonObject { ["error"] = "unknown user" };
 
 				case "/ajax/userrecovery/addchip":
+					// Only a user left without chips is given any
+					if (Num(my["chip"]) > 0)
+					{
+						return new JsonObject { ["error"] = "chips left" };
+					}
 					long recovered = Num(m_state["master"]["recoveryChip"]);
 					my["chip"] = Num(my["chip"]) + recovered;
 					my["recoveryCount"] = Num(my["recoveryCount"]) + 1;

@@ -64,6 +64,17 @@ public static partial class Player
 			}
 		});
 
+		// The gold shop: its packs' purchase buttons and the sparkle each pack's icon shows, as the chip-extension shop's
+		Resources.SetUpPrefab("prefabs/View/Common/DiaShop", prefab =>
+			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		Resources.SetUpPrefab("prefabs/View/Common/ChipExtensionShop", prefab =>
+			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		for (int pack = 1; pack <= 6; pack++)
+		{
+			Resources.RegisterPrefab("Sprites/Shop/eff/dia" + pack, typeof(UI2DSprite));
+			Resources.RegisterPrefab("Sprites/Shop/eff/yellowbox_chip" + pack, typeof(UI2DSprite));
+		}
+
 		// A guest on the floor, a button that names the player it shows
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>
 		{
@@ -104,8 +115,11 @@ public static partial class Player
 		OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 		SceneField<Transform>(casino, "m_objTitle").gameObject.AddComponent<Animation>();
 		SceneField<Transform>(casino, "m_trans2dNGUI").gameObject.AddComponent<UIRoot>();
-		// The bottom menu's game list button
-		SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnMenuLeft1");
+		// The bottom menu's buttons: the game list, the gold shop and the chip-extension shop
+		foreach (string name in new[] { "BtnMenuLeft1", "DiaShop", "ChipExtensionShop" })
+		{
+			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), name);
+		}
 		// The game list and rate wheels: their items, each a button, and their close buttons
 		SceneField<Button>(SceneField<OnlineGameListItemViewV2>(casino, "m_prefabGameListItemView"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		OnlineGameRateListItemView rate = SceneField<OnlineGameRateListItemView>(casino, "m_prefabRateListItemView");
