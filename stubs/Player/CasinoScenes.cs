@@ -1,4 +1,5 @@
 // Stand-in for the scene data of the casino floor's prefabs: what a saved prefab holds beyond its component type.
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Player
@@ -74,6 +75,20 @@ public static partial class Player
 			Resources.RegisterPrefab("Sprites/Shop/eff/dia" + pack, typeof(UI2DSprite));
 			Resources.RegisterPrefab("Sprites/Shop/eff/yellowbox_chip" + pack, typeof(UI2DSprite));
 		}
+
+		// The cashier's exchange popup: the animation it opens with, its breakthrough button's tap area, and the plus button's
+		// blinking light and text
+		Resources.SetUpPrefab("prefabs/View/Casino/ExchangePopupView", prefab =>
+		{
+			ExchangePopupViewAbstract exchange = prefab.GetComponent<ExchangePopupViewAbstract>();
+			prefab.AddComponent<Animation>();
+			((GameObject)typeof(ExchangePopupViewAbstract).GetField("m_breakThroughButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange)).AddComponent<BoxCollider>().gameObject.layer = 10;
+			GameObject plus = (GameObject)typeof(ExchangePopupViewAbstract).GetField("m_btnPlus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange);
+			Transform blink = SceneChild(plus, "Blink");
+			blink.gameObject.AddComponent<Animation>();
+			blink.gameObject.AddComponent<SpriteRenderer>();
+			SceneChild(plus, "BtnText").gameObject.AddComponent<SpriteRenderer>();
+		});
 
 		// A guest on the floor, a button that names the player it shows
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>

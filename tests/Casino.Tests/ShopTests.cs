@@ -2,7 +2,8 @@ using Xunit;
 
 /// <summary>
 /// The floor's shops list what the server sells: the gold shop its packs, the chip-extension shop
-/// its extensions, one of which costs more gold than held and is refused with the gold shortage.
+/// its extensions, one of which costs more gold than held and is refused with the gold shortage;
+/// the cashier opens the exchange of the resort's money for chips.
 /// </summary>
 [Collection("GameStart")]
 public class ShopTests
@@ -30,5 +31,18 @@ public class ShopTests
 		Player.Do("tap OK");
 		Player.Do("wait 1");
 		Assert.Contains("(DiaShopView): \"120\" \"10\" \"600\" \"60\"", Player.Do("look"));
+	}
+
+	[Fact]
+	public void CashierOpensTheExchange()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+
+		Player.Do("tap m_cashierCollider");
+		Player.Do("wait 1");
+		Assert.Contains("ExchangePopupView(Clone) (ExchangePopupView): \"/3,000\"", Player.Do("look"));
+		Assert.False(CommonUIManager.I.IsActive());
 	}
 }
