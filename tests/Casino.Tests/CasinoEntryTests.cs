@@ -23,7 +23,7 @@ public class CasinoEntryTests
 		game.NewDevice();
 		NewUser.IntoResort(game);
 		Player.Settle();
-		Player.Do("tap HeadOffice01(Clone)");
+		Player.Do("tap BtnHeadOffice");
 		string tapped = Player.Do("tap BtnHeadOfficeCasino");
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Player.Do("wait 2");
