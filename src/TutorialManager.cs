@@ -87,6 +87,7 @@ public class TutorialManager : Singleton<TutorialManager>
 	private GameObject m_arrow3dTarget;
 	private Vector4 m_arrow3dParam;
 	private TalkPlayer m_talkPlayer;
+	private bool m_returnResort;
 
 	public bool ready { get { return m_ready; } }
 
@@ -184,11 +185,17 @@ public class TutorialManager : Singleton<TutorialManager>
 		}
 		var id = m_openedId;
 		var callback = m_endCallback;
+		var returnResort = m_returnResort;
 		Close();
 		SendClearTutorial(id);
 		if (IsFirstRunEnded(id))
 		{
 			SendClearTutorial(GetEndTutorialId());
+		}
+		if (returnResort)
+		{
+			// The resort is loaded again as the tutorial leaves it
+			Singleton<CasinoApp>.I.SwitchController(ControllerName.Resort);
 		}
 		if (callback != null)
 		{
@@ -214,6 +221,9 @@ public class TutorialManager : Singleton<TutorialManager>
 			break;
 		case TutorialActionId.SwitchController:
 			Singleton<CasinoApp>.I.SwitchController((ControllerName)Enum.Parse(typeof(ControllerName), action.parameters[0]));
+			break;
+		case TutorialActionId.ReturnResort:
+			m_returnResort = true;
 			break;
 		case TutorialActionId.Trigger:
 			Debug.Log("TutorialManager trigger " + string.Join(",", action.parameters));
@@ -269,6 +279,7 @@ public class TutorialManager : Singleton<TutorialManager>
 		m_openedId = TutorialId.None;
 		m_actions = null;
 		m_endCallback = null;
+		m_returnResort = false;
 		SetArrow(false);
 		SetArrow3d(false);
 	}
@@ -375,7 +386,16 @@ public class TutorialManager : Singleton<TutorialManager>
 		TutorialId id = TutorialId.None;
 		if (controllerName == ControllerName.Resort)
 		{
-			id = IsEnded(TutorialId.ResortOpening) ? TutorialId.ResortReturn : TutorialId.ResortOpening;
+			// The first run's resort tutorials that the master data has, in order, then the return
+			id = TutorialId.ResortReturn;
+			for (var next = TutorialId.ResortOpening; next <= TutorialId.ResortCasino; next++)
+			{
+				if (!IsEnded(next) && Singleton<ServerDataManager>.I.ExistTutorial((int)next))
+				{
+					id = next;
+					break;
+				}
+			}
 		}
 		else if (controllerName == ControllerName.OnlineSlot2)
 		{
