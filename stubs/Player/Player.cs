@@ -349,7 +349,7 @@ public static partial class Player
 				{
 					continue;
 				}
-				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value)))
+				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker))
 				{
 					registered = true;
 					SwitchTo(ControllerName.Register);

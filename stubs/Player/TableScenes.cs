@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -92,11 +93,31 @@ public static partial class Player
 			chip.AddComponent<BoxCollider>();
 		});
 
-		// Five seats, the player's first
+		// Five seats, the player's first; the bet button, the deal's Hit, Stand, Double and
+		// Surrender, a blank chip on the table, and the count of wins in a row on a win
+		Resources.RegisterPrefab("TableScenes/WinStreakEffect", typeof(WinStreakEffect));
 		Table<OnlineBlackjackController>(table =>
 		{
 			SceneChildren(table, "m_transPlayer2ds", 5);
 			SceneChildren(table, "m_transPlayer3ds", 5);
+			SceneButton(SceneField<Transform>(table, "m_betCollider").gameObject, "Bet");
+			object dealUi = Field(table, "m_dealUi").GetValue(table);
+			IList buttons = (IList)Field(dealUi, "actionButtons").GetValue(dealUi);
+			foreach (OnlineBlackjackController.ActionType action in Enum.GetValues(typeof(OnlineBlackjackController.ActionType)))
+			{
+				object button = Activator.CreateInstance(buttons.GetType().GetGenericArguments()[0], true);
+				SetField(button, "type", action);
+				SetField(button, "collider", SceneButton(((UIGrid)Field(dealUi, "grid").GetValue(dealUi)).gameObject, "Btn" + action).GetComponent<Collider>());
+				buttons.Add(button);
+			}
+			SetField(table, "m_prefabChipViews", new[] { new GameObject("ChipView").transform });
+			foreach (object effect in (IList)Field(table, "m_effectPrefabs").GetValue(table))
+			{
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "WinMy" || Field(effect, "m_type").GetValue(effect).ToString() == "WinOther")
+				{
+					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
+				}
+			}
 		});
 
 		// The player's seat and the four others
@@ -108,11 +129,25 @@ public static partial class Player
 		Table<OnlineDrawPokerController>(pokerSeats);
 		Table<OnlineTexasHoldEmController>(pokerSeats);
 
-		// Five cards with a hold button under each, and the stakes the bet button cycles through
+		// Five cards with a hold button under each (both taken by taps), the bet, deal and change
+		// buttons, the stakes the bet button cycles through, and the cards' blank suits and ranks
+		foreach (string image in new[] { "suit_s", "suit_h", "suit_d", "suit_c" }.Concat(Enumerable.Range(1, 13).Select(rank => string.Format("number_{0:D2}", rank))))
+		{
+			Resources.RegisterPrefab("Prefabs/CardImage/" + image, typeof(SpriteRenderer));
+		}
 		Table<OnlinePokerController>(table =>
 		{
 			SceneChildren(table, "m_cardParent", 5);
 			SceneChildren(table, "m_buttonParent", 5);
+			foreach (Component card in new Component[] { SceneField<OnlinePokerCardView>(table, "m_prefabCard"), SceneField<OnlinePokerButtonView>(table, "m_prefabButton") })
+			{
+				card.gameObject.layer = 10;
+				card.gameObject.AddComponent<BoxCollider>();
+				card.gameObject.AddComponent<Button>();
+			}
+			SceneButton(SceneField<GameObject>(table, "m_btnBet"), "Bet");
+			SceneButton(SceneField<GameObject>(table, "m_btnDeal"), "Deal");
+			SceneButton(SceneField<GameObject>(table, "m_btnChangeEnter"), "ChangeEnter");
 			SetField(table, "m_betTable", new List<int> { 1, 2, 3, 4, 5 });
 			SetField(table, "m_ConnectWebSocket", false);
 		});

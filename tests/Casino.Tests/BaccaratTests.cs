@@ -24,10 +24,8 @@ public class BaccaratTests
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;
 		// A chip of 1 on the player and one on a draw; the banker against the player is refused
-		Player.Do("tap player");
-		Player.Do("tap draw");
-		Player.Do("tap banker");
-		Assert.Equal(2, m_game.server.requests.Skip(sent).Count(request => request == "WS bets"));
+		string said = Player.Do("tap player") + Player.Do("tap draw") + Player.Do("tap banker") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
+		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
 		var history = TableScene.Field<NGUIGameHistory>(table, "m_gameHistory");
 		m_game.RunUntil(() => TableScene.Field<List<NGUIGameHistoryPiece>>(history, "m_pieces").Count > 0, 1800);

@@ -23,9 +23,8 @@ public class RouletteTests
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;
-		Player.Do("tap n_17");
-		Player.Do("tap red");
-		Assert.Equal(2, m_game.server.requests.Skip(sent).Count(request => request == "WS bets"));
+		string said = Player.Do("tap n_17") + Player.Do("tap red") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
+		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
 		// Once the bets are closed a tap places none
 		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Result", 900);

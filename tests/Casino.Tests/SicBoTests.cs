@@ -23,13 +23,12 @@ public class SicBoTests
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;
-		Player.Do("tap d_2");
-		Player.Do("tap p_1_2");
-		Assert.Equal(2, m_game.server.requests.Skip(sent).Count(request => request == "WS bets"));
+		string said = Player.Do("tap d_2") + Player.Do("tap p_1_2") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
+		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
 		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistorySicBo>(table, "m_gameHistory"), "m_pieces");
-		m_game.RunUntil(() => history.Count > 0, 1800);
-		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
+		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Result", 900);
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 1800);
 		string dice = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
 		Assert.Equal(chip - 2 + (dice.Count(die => die == '2') >= 2 ? 11 : 0) + (dice.Contains('1') && dice.Contains('2') ? 6 : 0), me.Chip);
 	}

@@ -29,18 +29,24 @@ static class TableScene
 
 	/// <summary>
 	/// A new user at the table of the game list's entry, as a tap on it opens it, past "See how to
-	/// play" where the game has one; returns the table.
+	/// play" where the game has one, once a round has time left for bets; returns the table.
 	/// </summary>
 	public static T Join<T>(GameStartFixture game, ControllerName name) where T : OnlineGameControllerAbstruct
 	{
 		NewUser.IntoResort(game);
+		// The table's node is the new user's, not one an earlier socket was given
+		Singleton<WebSocketManager>.I.ResetConnectionInfo();
 		Player.SwitchTo(name);
-		Player.Settle();
-		if (CasinoApp.I.currentController is MovieController)
+		game.RunUntil(() => CommonUIManager.I.IsActive() || (CasinoApp.I.currentController is T && CasinoApp.I.currentController.ready), 1800);
+		if (CommonUIManager.I.IsActive())
 		{
 			Player.Do("tap Cancel");
 		}
-		return (T)CasinoApp.I.currentController;
+		game.RunUntil(() => CasinoApp.I.currentController is T && CasinoApp.I.currentController.ready, 1800);
+		T table = (T)CasinoApp.I.currentController;
+		NGUITimeGauge gauge = Field<NGUITimeGauge>(table, "m_timeGauge");
+		game.RunUntil(() => gauge.CurrentTime >= 12f, 1800);
+		return table;
 	}
 
 	/// <summary>A view instantiated from the prefab registered at path for its class.</summary>
