@@ -111,7 +111,15 @@ public class GameObjectMapping<T, U> : IDisposable
 		return obj;
 	}
 
+	/// <summary>
+	/// The instance of the type, made (with the prefab's own place) when there is none yet.
+	/// </summary>
 	public GameObject Get(T type)
+	{
+		return Find(type) ?? Instantiate(type);
+	}
+
+	private GameObject Find(T type)
 	{
 		GameObject obj;
 		m_objects.TryGetValue(type, out obj);
@@ -123,7 +131,7 @@ public class GameObjectMapping<T, U> : IDisposable
 	/// </summary>
 	public GameObject Get(T type, Transform parent, Vector3? localScale = null, Vector3? localPosition = null, Quaternion? localRotation = null, int? layer = null)
 	{
-		var obj = Get(type);
+		var obj = Find(type);
 		if (obj == null)
 		{
 			obj = Instantiate(type, parent, localScale, localPosition, localRotation, layer);
@@ -145,7 +153,7 @@ public class GameObjectMapping<T, U> : IDisposable
 		{
 			localPosition = prefab.prefab.transform.localPosition + offsetPos.Value;
 		}
-		var obj = Get(type);
+		var obj = Find(type);
 		if (obj == null)
 		{
 			obj = Instantiate(type, parent, localScale, localPosition, localRotation);
@@ -183,7 +191,7 @@ public class GameObjectMapping<T, U> : IDisposable
 
 	public void Hide(T type)
 	{
-		var obj = Get(type);
+		var obj = Find(type);
 		if (obj != null)
 		{
 			obj.SetActive(false);
@@ -203,7 +211,7 @@ public class GameObjectMapping<T, U> : IDisposable
 
 	public void Destroy(T type)
 	{
-		var obj = Get(type);
+		var obj = Find(type);
 		if (obj != null)
 		{
 			UnityEngine.Object.Destroy(obj);

@@ -1,6 +1,7 @@
 // Stand-in for the scene data of the slots' and board-game prefabs: what a saved prefab holds beyond its component type.
 using System;
 using System.Collections;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Player
@@ -35,6 +36,46 @@ public static partial class Player
 		}
 		// A slot's win line draws with the line renderer beside it
 		Resources.SetUpPrefab("Prefabs/View/Casino/LineRendererExt", prefab => prefab.AddComponent<LineRenderer>());
+
+		// Reversi's two seats, the player's first, each with the places its player, time gauge and
+		// thinking mark are shown at and its labels and sprites; the black and the white seat's looks
+		Resources.SetUpPrefab("prefabs/Controllers/OnlineReversi", prefab =>
+		{
+			OnlineReversiController table = prefab.GetComponent<OnlineReversiController>();
+			IList seats = (IList)Field(table, "m_reversiPlayers").GetValue(table);
+			IList looks = (IList)Field(table, "m_playerUISettings").GetValue(table);
+			for (int i = 0; i < 2; i++)
+			{
+				object seat = Activator.CreateInstance(seats.GetType().GetGenericArguments()[0], true);
+				foreach (FieldInfo field in seat.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+				{
+					if (field.IsDefined(typeof(SerializeField), false) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
+					{
+						GameObject part = new GameObject(field.Name + i);
+						part.transform.SetParent(prefab.transform, false);
+						field.SetValue(seat, field.FieldType == typeof(GameObject) ? part : field.FieldType == typeof(Transform) ? part.transform : (object)part.AddComponent(field.FieldType));
+					}
+				}
+				seats.Add(seat);
+				object look = Activator.CreateInstance(looks.GetType().GetGenericArguments()[0], true);
+				SetField(look, "type", i == 0 ? ReversiBoardController.CellType.Black : ReversiBoardController.CellType.White);
+				looks.Add(look);
+			}
+			// The board's discs and their effects, and the first-turn banner with its parts
+			ReversiBoardController board = SceneField<ReversiBoardController>(table, "m_ReversiBoardController");
+			foreach (object type in Enum.GetValues(Field(board, "m_effectPrefabs").FieldType.GetGenericArguments()[0].BaseType.GetGenericArguments()[0]))
+			{
+				SceneEffect(board, "m_effectPrefabs", type);
+			}
+			Resources.RegisterPrefab("GameScenes/Yakuwari", typeof(Yakuwari));
+			foreach (object effect in (IList)Field(table, "m_EffectPrefabs").GetValue(table))
+			{
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "Yakuwari")
+				{
+					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
+				}
+			}
+		});
 
 		// The old slot's three reels and three lines bet, its symbols' pictures under no path of their own (a saved string is never null)
 		Resources.SetUpPrefab("prefabs/Controllers/OnlineSlot", prefab =>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 using CellType = ReversiBoardController.CellType;
 
@@ -58,5 +59,50 @@ public class ReversiTests
 
 		board.ClearPutableBlanks();
 		Assert.False(board.Put(board.GetTargetCell(1, 0), CellType.Black));
+	}
+}
+
+/// <summary>
+/// A reversi room joined from the start, played by taps against the server stand-in.
+/// </summary>
+[Collection("GameStart")]
+public class ReversiRoomTests
+{
+	private readonly GameStartFixture game;
+
+	public ReversiRoomTests(GameStartFixture game)
+	{
+		this.game = game;
+	}
+
+	[Fact]
+	public void TappedCellTakesTheDiscAndTheServerAnswers()
+	{
+		game.NewDevice();
+		NewUser.IntoResort(game);
+		Player.SwitchTo(ControllerName.OnlineReversi);
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineReversiController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		ReversiBoardController board = Object.FindObjectOfType<ReversiBoardController>();
+
+		// A corner turns nothing and is refused; the cell above the white disc turns it
+		Player.Do("tap Row:0_Column:0");
+		Assert.DoesNotContain("WS put", game.server.requests);
+		Player.Do("tap Row:2_Column:3");
+		Player.Do("wait 2");
+
+		Assert.Equal(CellType.Black, board.GetTargetCell(2, 3).CellType);
+		Assert.Equal(CellType.Blank, board.GetTargetCell(0, 0).CellType);
+		// The black disc turned one white; the server's white disc turned one black back
+		int[] discs = new int[3];
+		for (int x = 0; x < 8; x++)
+		{
+			for (int y = 0; y < 8; y++)
+			{
+				discs[(int)board.GetTargetCell(x, y).CellType]++;
+			}
+		}
+		Assert.Equal(3, discs[(int)CellType.Black]);
+		Assert.Equal(3, discs[(int)CellType.White]);
 	}
 }
