@@ -75,7 +75,7 @@ namespace CasinoServer
 
 		private partial bool PlayGameRoom(Table table, JsonObject message)
 		{
-			return table.gameId == REVERSI_GAME_ID && PlayReversi(table, message);
+			return table.gameId == REVERSI_GAME_ID ? PlayReversi(table, message) : table.gameId == DAIFUGO_GAME_ID && PlayDaifugo(table, message);
 		}
 
 		//==========================================================================
@@ -90,6 +90,10 @@ namespace CasinoServer
 		public partial class Table
 		{
 			public int[,] board;
+			public Dictionary<int, List<string>> hands;
+			public List<string> field = new List<string>();
+			public int turn;
+			public int lastPlayed;
 		}
 
 		private bool PlayReversi(Table table, JsonObject message)
@@ -252,6 +256,176 @@ namespace CasinoServer
 				}
 			}
 			return turns;
+		}
+	
+		//==========================================================================
+		// Daifugo: four seats, the user's 1 and the server's 2-4, dealt a shuffled deck of 52.
+		// A play is cards of one number, as many as the field's and stronger (3 the weakest, then
+		// up to K, A, and 2 the strongest); when all others pass, the last to play leads anew.
+		// The first to empty the hand takes the pot, all four bets.
+		//==========================================================================
+
+		private const int DAIFUGO_GAME_ID = 1001;
+		private const long DAIFUGO_BET = 100;
+		private const int DAIFUGO_SEATS = 4;
+		private const int DAIFUGO_TIME = 30;
+
+		private bool PlayDaifugo(Table table, JsonObject message)
+		{
+			JsonObject my = table.user["data"]["my"].AsObject();
+			switch ((string)message["send"])
+			{
+				case "in":
+					JsonArray players = new JsonArray();
+					for (int num = 1; num <= DAIFUGO_SEATS; num++)
+					{
+						players.Add(num == 1
+							? new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = Num(my["avatarId"]) }
+							: new JsonObject { ["num"] = num, ["nm"] = "Dealer " + num, ["c"] = 10000, ["uid"] = -num, ["aId"] = 1 });
+					}
+					table.Send(new JsonObject
+					{
+						["msg"] = "in", ["gameId"] = DAIFUGO_GAME_ID, ["rId"] = 1, ["myNum"] = 1, ["state"] = 1, ["rules"] = new JsonArray(),
+						["orders"] = new JsonObject(), ["trumps"] = new JsonObject(), ["players"] = players,
+					});
+					table.After(1f, () => table.Send(new JsonObject { ["msg"] = "entry", ["rId"] = 1, ["state"] = 1, ["penalty"] = 0, ["nextBets"] = DaifugoSeats(num => DAIFUGO_BET) }));
+					table.After(2f, () => DaifugoDeal(table, my));
+					return true;
+
+				case "play":
+					List<string> cards = Enumerable.Range(0, ((string)message["trumps"]).Length / 2).Select(i => ((string)message["trumps"]).Substring(i * 2, 2)).ToList();
+					if (table.hands == null || table.turn != 1 || !DaifugoBeats(table, cards) || cards.Any(card => !table.hands[1].Contains(card)))
+					{
+						table.Send(new JsonObject { ["msg"] = "playErr", ["rId"] = 1 });
+						return true;
+					}
+					DaifugoPlay(table, my, 1, cards);
+					return true;
+
+				case "pass":
+					if (table.hands != null && table.turn == 1)
+					{
+						table.Send(new JsonObject { ["msg"] = "pass", ["rId"] = 1, ["num"] = 1 });
+						DaifugoNext(table, my);
+					}
+					return true;
+
+				case "skip":
+					return true;
+			}
+			return false;
+		}
+
+		private static JsonObject DaifugoSeats(Func<int, JsonNode> value)
+		{
+			JsonObject seats = new JsonObject();
+			for (int num = 1; num <= DAIFUGO_SEATS; num++)
+			{
+				seats[num.ToString()] = value(num);
+			}
+			return seats;
+		}
+
+		private void DaifugoDeal(Table table, JsonObject my)
+		{
+			List<string> deck = "shdc".SelectMany(suit => Enumerable.Range(1, 13).Select(number => suit + number.ToString("X"))).OrderBy(card => s_random.Next()).ToList();
+			table.hands = Enumerable.Range(1, DAIFUGO_SEATS).ToDictionary(num => num, num => deck.Skip((num - 1) * 13).Take(13).ToList());
+			table.field.Clear();
+			table.turn = table.lastPlayed = 1;
+			my["chip"] = Num(my["chip"]) - DAIFUGO_BET;
+			table.Send(new JsonObject
+			{
+				["msg"] = "start", ["rId"] = 1, ["bets"] = DaifugoSeats(num => DAIFUGO_BET), ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET,
+				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) }, ["myTrumps"] = string.Concat(table.hands[1]),
+				["trumpCounts"] = DaifugoSeats(num => 13), ["ranks"] = new JsonObject(),
+			});
+			table.Send(new JsonObject { ["msg"] = "nextState", ["rId"] = 1, ["state"] = 3, ["ts"] = DAIFUGO_TIME });
+			table.Send(new JsonObject { ["msg"] = "nextActNum", ["rId"] = 1, ["actNum"] = 1, ["ts"] = DAIFUGO_TIME });
+		}
+
+		// 3 the weakest, 2 the strongest
+		private static int DaifugoStrength(string card)
+		{
+			return (Convert.ToInt32(card.Substring(1), 16) + 10) % 13;
+		}
+
+		private static bool DaifugoBeats(Table table, List<string> cards)
+		{
+			return cards.Count > 0 && cards.All(card => card[1] == cards[0][1])
+				&& (table.field.Count == 0 || (cards.Count == table.field.Count && DaifugoStrength(cards[0]) > DaifugoStrength(table.field[0])));
+		}
+
+		private void DaifugoPlay(Table table, JsonObject my, int num, List<string> cards)
+		{
+			cards.ForEach(card => table.hands[num].Remove(card));
+			table.field = cards;
+			table.lastPlayed = num;
+			JsonObject play = new JsonObject
+			{
+				["msg"] = "play", ["rId"] = 1, ["num"] = num, ["trumps"] = string.Concat(cards), ["trumpSet"] = 1,
+				["remainingCnt"] = table.hands[num].Count, ["rules"] = new JsonArray(),
+			};
+			if (table.hands[num].Count > 0)
+			{
+				table.Send(play);
+				DaifugoNext(table, my);
+				return;
+			}
+			// The first out takes the pot
+			play["winNum"] = num;
+			play["winRank"] = 2; // Daifugo
+			play["winOrder"] = 1;
+			table.Send(play);
+			if (num == 1)
+			{
+				my["chip"] = Num(my["chip"]) + DAIFUGO_SEATS * DAIFUGO_BET;
+			}
+			table.hands = null;
+			table.Send(new JsonObject
+			{
+				["msg"] = "result", ["rId"] = 1, ["state"] = 4, ["results"] = new JsonObject { ["winNumber"] = num, ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET },
+				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) }, ["skipId"] = 1,
+			});
+		}
+
+		// The next seat's turn; back at the last to play, the field is cleared for it to lead
+		private void DaifugoNext(Table table, JsonObject my)
+		{
+			table.turn = table.turn % DAIFUGO_SEATS + 1;
+			if (table.turn == table.lastPlayed)
+			{
+				table.field.Clear();
+				table.Send(new JsonObject { ["msg"] = "resetField", ["rId"] = 1, ["actNum"] = table.turn, ["ts"] = DAIFUGO_TIME });
+			}
+			else
+			{
+				table.Send(new JsonObject { ["msg"] = "nextActNum", ["rId"] = 1, ["actNum"] = table.turn, ["ts"] = DAIFUGO_TIME });
+			}
+			if (table.turn != 1)
+			{
+				table.After(1f, () => DaifugoPlayServer(table, my));
+			}
+		}
+
+		// A server seat plays its weakest cards that beat the field (or its weakest number when it
+		// leads), else passes
+		private void DaifugoPlayServer(Table table, JsonObject my)
+		{
+			if (table.hands == null)
+			{
+				return;
+			}
+			int num = table.turn;
+			List<string> cards = table.hands[num].GroupBy(card => card[1]).OrderBy(group => DaifugoStrength(group.First()))
+				.Select(group => group.Take(table.field.Count == 0 ? group.Count() : table.field.Count).ToList())
+				.FirstOrDefault(group => DaifugoBeats(table, group));
+			if (cards != null)
+			{
+				DaifugoPlay(table, my, num, cards);
+				return;
+			}
+			table.Send(new JsonObject { ["msg"] = "pass", ["rId"] = 1, ["num"] = num });
+			DaifugoNext(table, my);
 		}
 	}
 }

@@ -118,7 +118,7 @@ public static partial class Player
 	/// </summary>
 	private static Transform Find(string name, bool reachable)
 	{
-		List<Transform> found = Active().Where(t => (ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
+		List<Transform> found = Active().Where(t => (TapName(t) == name || TapName(t).EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
 		if (found.Count == 1)
 		{
 			return found[0];
@@ -136,6 +136,13 @@ public static partial class Player
 	{
 		Collider collider = t.GetComponent<Collider>();
 		return collider != null && collider.enabled;
+	}
+
+	// A button the game names at run time (Button.SetBtnName, as the cards of a hand) goes by that name
+	private static string TapName(Transform t)
+	{
+		Button button = t.GetComponent<Button>();
+		return button != null && button.btnName != t.name ? button.btnName : ObjectPath(t);
 	}
 
 	private static string ObjectPath(Transform t)
@@ -198,7 +205,7 @@ public static partial class Player
 				Say("  " + view.name + " (" + View(view).GetType().Name + "): " + string.Join(" ", texts));
 			}
 		}
-		List<string> paths = Active().Where(Reachable).Select(ObjectPath).ToList();
+		List<string> paths = Active().Where(Reachable).Select(TapName).ToList();
 		Say("  taps: " + string.Join(", ", paths.Select(path => ShortName(path, paths)).Distinct()));
 	}
 

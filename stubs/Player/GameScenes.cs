@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static partial class Player
 {
@@ -75,6 +76,47 @@ public static partial class Player
 					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
 				}
 			}
+		});
+
+		// Daifugo's play and pass buttons, shown with the play UI they sit in
+		Resources.SetUpPrefab("prefabs/Controllers/OnlineDaifugo", prefab =>
+		{
+			OnlineDaifugoController table = prefab.GetComponent<OnlineDaifugoController>();
+			Transform playUI = SceneField<Transform>(table, "m_transPlayUI");
+			GameObject play = SceneField<Collider>(table, "m_btnPlayCollider").gameObject;
+			GameObject pass = SceneField<Transform>(table, "m_transBtnPass").gameObject;
+			pass.AddComponent<BoxCollider>();
+			foreach (GameObject button in new[] { play, pass, SceneField<Transform>(table, "m_transBtnPlayMask").gameObject })
+			{
+				button.transform.SetParent(playUI, false);
+			}
+			play.name = "Play";
+			pass.name = "Pass";
+			foreach (GameObject button in new[] { play, pass })
+			{
+				button.layer = 10;
+				button.AddComponent<Button>();
+			}
+		});
+
+		// A player's chip icon is a picture the chips won fly to
+		foreach (string path in new[] { "prefabs/casino/BetGamePlayer", "prefabs/casino/GamePlayer" })
+		{
+			Resources.SetUpPrefab(path, prefab =>
+			{
+				NGUIGamePlayerBase player = prefab.GetComponent<NGUIGamePlayerBase>();
+				((Transform)Field(player, "m_chipIconTrans").GetValue(player)).gameObject.AddComponent<UI2DSprite>();
+			});
+		}
+
+		// A card's button takes the taps on its own collider
+		Resources.SetUpPrefab("Prefabs/Common/NGUITrumpView", prefab =>
+		{
+			NGUITrumpView card = prefab.GetComponent<NGUITrumpView>();
+			Object.DestroyImmediate(SceneField<BoxCollider>(card, "m_collider").gameObject);
+			GameObject button = SceneField<Button>(card, "m_button").gameObject;
+			button.layer = 10;
+			SetField(card, "m_collider", button.AddComponent<BoxCollider>());
 		});
 
 		// The old slot's three reels and three lines bet, its symbols' pictures under no path of their own (a saved string is never null)

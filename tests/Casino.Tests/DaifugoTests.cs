@@ -56,3 +56,43 @@ public class DaifugoTests
 		Assert.Equal(10, daifugo.ShiftRemainingTrumpCards(12).Count);
 	}
 }
+
+/// <summary>
+/// A daifugo room joined from the start: dealt from the server stand-in's shuffled deck, a card
+/// played by taps, and the other seats' answers.
+/// </summary>
+[Collection("GameStart")]
+public class DaifugoRoomTests
+{
+	private readonly GameStartFixture m_game;
+
+	public DaifugoRoomTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void DealtCardIsPlayedAndTheOthersAnswer()
+	{
+		m_game.NewDevice();
+		NewUser.IntoResort(m_game);
+		Player.SwitchTo(ControllerName.OnlineDaifugo);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineDaifugoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		Player.Do("wait 3");
+
+		// Thirteen cards each, the four bets of 100 in the pot
+		string dealt = Player.Do("look");
+		Assert.Contains("MyTrump_12", dealt);
+		Assert.Contains("\"400\"", dealt);
+
+		Player.Do("tap MyTrump_0");
+		Player.Do("tap Play");
+		Player.Do("wait 4");
+
+		Assert.Contains("WS play", m_game.server.requests);
+		// Each other seat played or passed on its turn: the three show 12 or 13 cards left, and
+		// the turn is the player's again
+		Assert.Contains("Pass", Player.Do("look"));
+	}
+}
