@@ -118,7 +118,7 @@ public static partial class Player
 	/// </summary>
 	private static Transform Find(string name, bool reachable)
 	{
-		List<Transform> found = Active().Where(t => (ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name) || (t.GetComponent<Button>() != null && t.GetComponent<Button>().btnName == name)) && (!reachable || Reachable(t))).ToList();
+		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == name || path.EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
 		if (found.Count == 1)
 		{
 			return found[0];
@@ -140,9 +140,14 @@ public static partial class Player
 
 	private static string ObjectPath(Transform t)
 	{
-		// A button is known by the name its handler reads (one the code gives it, such as Building_401)
-		string name = t.GetComponent<Button>() != null ? t.GetComponent<Button>().btnName : t.name;
-		return t.parent == null ? name : ObjectPath(t.parent) + "/" + name;
+		return ObjectPath(t, true);
+	}
+
+	private static string ObjectPath(Transform t, bool buttons)
+	{
+		// A button is known by the name its handler reads (one the code gives it, such as Building_401), or by its own
+		string name = buttons && t.GetComponent<Button>() != null ? t.GetComponent<Button>().btnName : t.name;
+		return t.parent == null ? name : ObjectPath(t.parent, buttons) + "/" + name;
 	}
 
 	private static void RunFrames(int frames)
