@@ -6,6 +6,17 @@ public static partial class Player
 {
 	private static void RegisterCasinoScenes()
 	{
+		// A new user's avatar choice: its decide and close buttons
+		Resources.SetUpPrefab("prefabs/View/Casino/AvatarSelectView", prefab =>
+		{
+			AvatarSelectView select = prefab.GetComponent<AvatarSelectView>();
+			GameObject decide = SceneField<Button>(select, "m_decideButton").gameObject;
+			decide.name = "BtnEnter";
+			decide.layer = 10;
+			decide.AddComponent<BoxCollider>();
+			SceneButton(SceneField<GameObject>(select, "m_closeButton"), "PopupClose");
+		});
+
 		// The casino halls' camera, which follows the player
 		Resources.RegisterPrefab("Prefabs/Casino/CasinoCamera", typeof(CasinoCamera), prefab =>
 		{

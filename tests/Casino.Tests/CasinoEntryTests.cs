@@ -27,6 +27,8 @@ public class CasinoEntryTests
 		string tapped = Player.Do("tap BtnHeadOfficeCasino");
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Player.Do("wait 2");
+		// A new user's first visit: the avatar chosen
+		Player.Do("tap BtnEnter");
 		return tapped;
 	}
 

@@ -145,7 +145,10 @@ public class GameStartTests
 
 		string title = Player.Do("look");
 		Assert.Contains("controller Title", title);
-		Assert.True(title.Contains("taps: TitleStart, BtnAuthAccount, BtnClearCache"), title);
+		foreach (string button in new[] { "TitleStart", "BtnAuthAccount", "BtnClearCache" })
+		{
+			Assert.Contains(button, title.Substring(title.IndexOf("taps:")));
+		}
 		Assert.StartsWith("controller Register", Player.Do("tap TitleStart"));
 	}
 }

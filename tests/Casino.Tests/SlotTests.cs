@@ -23,17 +23,18 @@ public class SlotTests
 		Player.SwitchTo(ControllerName.OnlineSlot2);
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlot2Controller && CasinoApp.I.currentController.ready, 1800));
 		Player.Settle();
+		OnlineSlot2Controller slot = (OnlineSlot2Controller)CasinoApp.I.currentController;
+		NGUIGamePlayerBase player = (NGUIGamePlayerBase)typeof(OnlineSlotControllerAbstruct).GetField("m_GamePlayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
+		long before = player.Chip;
 
 		Player.Do("tap BtnChipBet");
 		Player.Do("tap Spin");
 		Player.Do("wait 3");
 
-		// 50 on each of 3 lines taken from the 500 chips, the win the server drew paid back
-		OnlineSlot2Controller slot = (OnlineSlot2Controller)CasinoApp.I.currentController;
+		// 50 on each of 3 lines taken from the chips held, the win the server drew paid back
 		SlotResult result = (SlotResult)typeof(OnlineSlotControllerAbstruct).GetField("m_Result", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
-		NGUIGamePlayerBase player = (NGUIGamePlayerBase)typeof(OnlineSlotControllerAbstruct).GetField("m_GamePlayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
 		Assert.Equal(150L, result.bets);
-		Assert.Equal(500L - 150L + result.winChip, result.chips);
+		Assert.Equal(before - 150L + result.winChip, result.chips);
 		Assert.Equal(result.chips, player.Chip);
 		Assert.Contains("\"150\"", Player.Do("look"));
 	}
