@@ -226,12 +226,23 @@ public static partial class Player
 
 	private static T SceneField<T>(object owner, string name)
 	{
-		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+		return (T)SceneFieldInfo(owner, name).GetValue(owner);
 	}
 
 	private static void SetSceneField(object owner, string name, object value)
 	{
-		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+		SceneFieldInfo(owner, name).SetValue(owner, value);
+	}
+
+	// The field of that name on the owner's class or the nearest base class that declares it (a base's private field too)
+	private static FieldInfo SceneFieldInfo(object owner, string name)
+	{
+		Type type = owner.GetType();
+		while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null && type.BaseType != null)
+		{
+			type = type.BaseType;
+		}
+		return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 	}
 
 	private static bool IsSingleton(Type type)
