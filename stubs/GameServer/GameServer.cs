@@ -340,7 +340,8 @@ namespace CasinoServer
 			// (ResortServer.cs), the casino floor's (CasinoServer.cs), the tables' (TableServer.cs),
 			// the slots' and the board games' (GameRoomServer.cs)
 			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
-				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my);
+				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
+				?? AnswerCasinoUser(path, data, userData, my);
 			if (partAnswer != null)
 			{
 				return partAnswer;

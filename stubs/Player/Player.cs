@@ -121,6 +121,8 @@ public static partial class Player
 		RegisterCasinoScenes();
 		RegisterTableScenes();
 		RegisterGameScenes();
+		RegisterResortTrafficScenes();
+		RegisterCasinoUserScenes();
 		RegisterStartScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
