@@ -72,9 +72,10 @@ public static partial class Player
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
 
-		// The ranking panels' top-30 buttons take taps
+		// The ranking panels' top-30 buttons take taps; its camera shows the UI layer, not the tables' buttons (layer 10)
 		Resources.RegisterPrefab("Prefabs/View/Casino/GameRankingView", typeof(GameRankingView), prefab =>
 		{
+			SceneField<UICamera>(prefab.GetComponent<GameRankingView>(), "m_UiCamera").camera.cullingMask = 1 << LayerMask.NameToLayer("UI");
 			foreach (string panel in new[] { "m_liveRankingPanelView", "m_casinoGpPanelView" })
 			{
 				SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button").AddComponent<BoxCollider>();

@@ -15,8 +15,7 @@ public class GameListTests
 		m_game = game;
 	}
 
-	// Open fault (issue 15): the casino camera's ray meets only what is under its own root, so the hall's machines are never hit
-	[Fact(Skip = "The hall's machines are not hit by the casino camera's ray since rays meet only their camera's root (issue 15)")]
+	[Fact]
 	public void WheelAndMachinesOpenTheGames()
 	{
 		CasinoEntryTests.IntoCasino(m_game);

@@ -33,8 +33,7 @@ public class ShopTests
 		Assert.Contains("(DiaShopView): \"120\" \"10\" \"600\" \"60\"", Player.Do("look"));
 	}
 
-	// Open fault (issue 15): the casino camera's ray meets only what is under its own root, so the hall's cashier is never hit
-	[Fact(Skip = "The hall's cashier is not hit by the casino camera's ray since rays meet only their camera's root (issue 15)")]
+	[Fact]
 	public void CashierOpensTheExchange()
 	{
 		CasinoEntryTests.IntoCasino(m_game);
