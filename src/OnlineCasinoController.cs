@@ -696,6 +696,7 @@ public class OnlineCasinoController
 		m_userDivisionStatusView.Init();
 		GetDivisionRanking(false);
 		GetLeagueTopRanking();
+		Singleton<ServerDataManager>.I.RequestWinRankingGetState(ServerDataManager.WinRankingStateTiming.Lobby);
 
 		// カジノ→キック移行用
 		aiManager.RefreshCasinoQuestChara();

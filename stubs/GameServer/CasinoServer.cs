@@ -1,4 +1,6 @@
 // Stand-in for the game's server: the casino floor's requests: the game list, rewards, shops and exchanges, rankings, friends and the rest of the floor.
+using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
 namespace CasinoServer
@@ -28,6 +30,123 @@ namespace CasinoServer
 						reward["new"] = false;
 					}
 					return unlocked;
+
+				case "/ajax/casinoreward/getinfo":
+				case "/ajax/casinoreward/create":
+					// A reward's exchange: each costs the reward's reqChip; the chips are taken and the count kept
+					JsonNode exchangeReward = null;
+					foreach (JsonNode userReward in UserList(userData, "casinoRewards"))
+					{
+						exchangeReward = userReward["id"].ToString() == (string)data["casinoRewardId"] ? userReward : exchangeReward;
+					}
+					long exchanged = Num(exchangeReward["exchangeCount"]);
+					if (path == "/ajax/casinoreward/getinfo")
+					{
+						JsonArray reqChips = new JsonArray();
+						for (long index = 0; index < exchanged + 50; index++)
+						{
+							reqChips.Add(Num(exchangeReward["reqChip"]));
+						}
+						return new JsonObject { ["info"] = new JsonObject { ["exchangeCount"] = exchanged, ["havingCount"] = exchanged, ["maxIndex"] = 0, ["reqChips"] = reqChips } };
+					}
+					long count = long.Parse((string)data["count"]);
+					long chips = count * Num(exchangeReward["reqChip"]);
+					if (count <= 0 || chips > Num(my["chip"]))
+					{
+						return new JsonObject { ["error"] = "short chip" };
+					}
+					my["chip"] = Num(my["chip"]) - chips;
+					exchangeReward["exchangeCount"] = exchanged + count;
+					return new JsonObject { ["my"] = Copy(my) };
+
+				case "/ajax/ranking/mydivision":
+				case "/ajax/ranking/leaguelist":
+					// The user's division: the users of the user's league rank, by the chips they hold
+					List<JsonObject> division = new List<JsonObject>();
+					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
+					{
+						if ((string)other.Value["data"]["my"]["rank1"] == (string)my["rank1"])
+						{
+							division.Add(other.Value["data"]["my"].AsObject());
+						}
+					}
+					division.Sort((a, b) => Num(b["chip"]).CompareTo(Num(a["chip"])));
+					if (path == "/ajax/ranking/mydivision")
+					{
+						return new JsonObject { ["my"] = Copy(my), ["rNum"] = division.FindIndex(other => Num(other["id"]) == Num(my["id"])) + 1 };
+					}
+					JsonArray rankData = new JsonArray();
+					foreach (JsonObject other in division)
+					{
+						rankData.Add(new JsonObject { ["userId"] = Num(other["id"]), ["ranking"] = rankData.Count + 1, ["userName"] = (string)other["name"], ["winChip"] = Num(other["chip"]), ["userRank1"] = (string)other["rank1"], ["userRank2"] = (string)other["rank2"] });
+					}
+					return new JsonObject { ["userInfo"] = new JsonObject { ["border"] = new JsonObject { ["upper"] = 1, ["lower"] = division.Count, ["total"] = division.Count }, ["myData"] = new JsonObject { ["rank"] = (string)my["rank1"] }, ["rankData"] = rankData } };
+
+				case "/ajax/winranking/getstate":
+					// The grand prix: each game of the menu with the user's points in it (none until won)
+					JsonArray gameStates = new JsonArray();
+					foreach (JsonNode game in m_state["master"]["onlineGames"]["menu"].AsArray())
+					{
+						long points = Num(userData["winPoints"]?[game["id"].ToString()]);
+						gameStates.Add(new JsonObject { ["gameId"] = Num(game["id"]), ["rank"] = 0, ["lastPoint"] = points, ["totalPoint"] = points });
+					}
+					return new JsonObject { ["gameStates"] = gameStates, ["nextReward"] = new JsonObject { ["needPoint"] = 0, ["rewards"] = new JsonArray() }, ["skits"] = new JsonArray() };
+
+				case "/ajax/schedule/list":
+					// The master's daily events: those on now, and the others at their next time
+					JsonArray now = new JsonArray();
+					JsonArray next = new JsonArray();
+					foreach (JsonNode schedule in m_state["master"]["eventSchedules"].AsArray())
+					{
+						DateTime start = DateTime.Today.AddHours(Num(schedule["hour"]));
+						DateTime end = start.AddHours(Num(schedule["hours"]));
+						start = end <= DateTime.Now ? start.AddDays(1) : start;
+						JsonObject entry = schedule.DeepClone().AsObject();
+						entry["starttime"] = start.ToString("yyyy-MM-dd HH:mm:ss");
+						entry["endtime"] = start.AddHours(Num(schedule["hours"])).ToString("yyyy-MM-dd HH:mm:ss");
+						(start <= DateTime.Now ? now : next).Add(entry);
+					}
+					return new JsonObject { ["now"] = now, ["next"] = next };
+
+				case "/ajax/onlinegameapp/getbundleinfo":
+					// A game's bundles, and its live ranking while one of the schedule's events is on for it
+					JsonObject bundleInfo = Copy(m_state["answers"][path]);
+					foreach (JsonNode live in AnswerCasino("/ajax/schedule/list", data, userData, my)["now"].AsArray())
+					{
+						if (live["gameId"].ToString() == (string)data["gameId"])
+						{
+							bundleInfo["liveRanking"] = new JsonObject { ["gameId"] = Num(live["gameId"]), ["sTime"] = new DateTimeOffset(DateTime.Parse((string)live["starttime"])).ToUnixTimeSeconds(), ["eTime"] = new DateTimeOffset(DateTime.Parse((string)live["endtime"])).ToUnixTimeSeconds(), ["level"] = Num(live["level"]) };
+						}
+					}
+					return bundleInfo;
+
+				case "/ajax/ranking/live":
+				case "/ajax/ranking/live30":
+					// The live ranking of a game: the users by the chips they hold
+					List<JsonObject> ranked = new List<JsonObject>();
+					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
+					{
+						ranked.Add(other.Value["data"]["my"].AsObject());
+					}
+					ranked.Sort((a, b) => Num(b["chip"]).CompareTo(Num(a["chip"])));
+					JsonArray players = new JsonArray();
+					foreach (JsonObject player in ranked)
+					{
+						players.Add(new JsonObject { ["userId"] = Num(player["id"]), ["userRank"] = players.Count + 1, ["userName"] = (string)player["name"], ["userWinChip"] = Num(player["chip"]), ["rank1"] = (string)player["rank1"], ["avatarId"] = Num(player["avatarId"]) });
+					}
+					return new JsonObject { ["userInfo"] = players };
+
+				case "/ajax/user/addchip":
+					// The cashier: money for chips at the rate asked, within the money held and the user's exchange limit (exChip)
+					long addChip = long.Parse((string)data["addChip"]);
+					long cost = addChip * long.Parse((string)data["rate"]);
+					if (addChip <= 0 || cost > Num(my["money"]) || Num(my["chip"]) + addChip > Num(my["exChip"]))
+					{
+						return new JsonObject { ["error"] = "exchange refused" };
+					}
+					my["money"] = Num(my["money"]) - cost;
+					my["chip"] = Num(my["chip"]) + addChip;
+					return new JsonObject { ["my"] = Copy(my) };
 			}
 			return null;
 		}

@@ -87,19 +87,67 @@ public static partial class Player
 			Resources.RegisterPrefab("Sprites/Shop/eff/yellowbox_chip" + pack, typeof(UI2DSprite));
 		}
 
-		// The cashier's exchange popup: the animation it opens with, its breakthrough button's tap area, and the plus button's
+		// The cashier's exchange popup: the animation it opens with, its breakthrough and submit buttons' tap areas, and the plus button's
 		// blinking light and text
 		Resources.SetUpPrefab("prefabs/View/Casino/ExchangePopupView", prefab =>
 		{
 			ExchangePopupViewAbstract exchange = prefab.GetComponent<ExchangePopupViewAbstract>();
 			prefab.AddComponent<Animation>();
 			((GameObject)typeof(ExchangePopupViewAbstract).GetField("m_breakThroughButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange)).AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(exchange, "m_btnExchangeSubmit").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 			GameObject plus = (GameObject)typeof(ExchangePopupViewAbstract).GetField("m_btnPlus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange);
 			Transform blink = SceneChild(plus, "Blink");
 			blink.gameObject.AddComponent<Animation>();
 			blink.gameObject.AddComponent<SpriteRenderer>();
 			SceneChild(plus, "BtnText").gameObject.AddComponent<SpriteRenderer>();
 		});
+
+		// The token exchange: each board's reward (a TokenExchangeItem whose button takes taps) and
+		// the view's close button; its popup's animation, the reward type icons it picks from (blank,
+		// one a type), and its buttons
+		Resources.RegisterPrefab("CasinoScenes/TokenExchangeItem", typeof(TokenExchangeItem), prefab =>
+			SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		Resources.SetUpPrefab("prefabs/View/Casino/TokenExchangeView", prefab =>
+		{
+			TokenExchangeView view = prefab.GetComponent<TokenExchangeView>();
+			SetSceneField(SceneField<TokenExchangeBg>(view, "m_prefabTokenExchangeBg"), "m_prefabTokenExchangeItem", Resources.Load("CasinoScenes/TokenExchangeItem", typeof(GameObject)));
+			SceneButton(prefab, "BtnClose");
+		});
+		Resources.SetUpPrefab("prefabs/View/Casino/TokenExchangePopup", prefab =>
+		{
+			TokenExchangePopup popup = prefab.GetComponent<TokenExchangePopup>();
+			prefab.AddComponent<Animation>();
+			SetSceneField(popup, "m_RewardIcon", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+			foreach (string name in new[] { "BtnOK", "BtnClose", "BtnPlus", "BtnMinus" })
+			{
+				SceneButton(SceneField<GameObject>(popup, "m_PopupObject"), name);
+			}
+		});
+
+		// The gift got by an exchange: the root it opens with an animation, and its OK button
+		Resources.SetUpPrefab("Prefabs/View/Casino/GiftGetPopup", prefab =>
+		{
+			GiftGetPopup gift = prefab.GetComponent<GiftGetPopup>();
+			SceneField<GameObject>(gift, "m_uiRoot").AddComponent<Animation>();
+			GameObject ok = SceneField<Collider>(gift, "m_button").gameObject;
+			ok.name = "BtnOK";
+			ok.AddComponent<Button>();
+		});
+
+		// The grand prix: each game's row with its join button (the frame of its image), and the
+		// top screen's ranking and close buttons
+		Resources.SetUpPrefab("Prefabs/View/Casino/CasinoGrandPrixView", prefab =>
+		{
+			CasinoGrandPrixView grandPrix = prefab.GetComponent<CasinoGrandPrixView>();
+			CasinoGrandPrixTopGameListItem item = SceneField<CasinoGrandPrixTopGameListItem>(grandPrix, "m_gameStatePrefab");
+			SceneField<Component>(item, "m_joinButtonImage").transform.SetParent(SceneButton(item.gameObject, "Game").transform, false);
+			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "Ranking");
+			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "TopClose");
+		});
+
+		// The league ranking's and the event schedule's close buttons
+		Resources.SetUpPrefab("Prefabs/View/Casino/LeagueRankingView", prefab => SceneButton(prefab, "OK"));
+		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab => SceneButton(prefab, "OK"));
 
 		// A guest on the floor, a button that names the player it shows
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>
@@ -141,8 +189,8 @@ public static partial class Player
 		OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 		SceneField<Transform>(casino, "m_objTitle").gameObject.AddComponent<Animation>();
 		SceneField<Transform>(casino, "m_trans2dNGUI").gameObject.AddComponent<UIRoot>();
-		// The bottom menu's buttons: the game list, the gold shop and the chip-extension shop
-		foreach (string name in new[] { "BtnMenuLeft1", "DiaShop", "ChipExtensionShop" })
+		// The bottom menu's buttons: the game list, the gold shop, the chip-extension shop, the token exchange, the grand prix and the event schedule
+		foreach (string name in new[] { "BtnMenuLeft1", "DiaShop", "ChipExtensionShop", "TokenExchange", "WinRanking", "Schedule" })
 		{
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), name);
 		}
@@ -159,7 +207,7 @@ public static partial class Player
 		SceneButton(SceneField<Transform>(casino, "m_transRateList").gameObject, "BtnCloseRateList");
 		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
 		{
-			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>();
+			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		}
 	}
 }

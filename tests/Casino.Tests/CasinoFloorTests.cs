@@ -121,3 +121,36 @@ public class CasinoFloorTests
 		}
 	}
 }
+
+/// <summary>
+/// The floor's event schedule lists the server's daily events: those on now, with the time left,
+/// and the others at their next time; OK closes it.
+/// </summary>
+[Collection("GameStart")]
+public class EventScheduleTests
+{
+	private readonly GameStartFixture m_game;
+
+	public EventScheduleTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void ScheduleListsTheEventsOnNowAndNext()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+
+		// The all-day event is on now; the roulette hour is listed at its time, now or next.
+		Player.Do("tap Schedule");
+		Player.Do("wait 2");
+		string schedule = Player.Do("look");
+		Assert.Contains("(EventScheduleListView): \"00:00\" \"00:00\" \"Event schedule remain open title\"", schedule);
+		Assert.Contains("\"21:00\" \"22:00\"", schedule);
+		Player.Do("tap EventScheduleListView(Clone)/OK");
+		Player.Do("wait 1");
+		Assert.DoesNotContain("EventScheduleListView", Player.Do("look"));
+	}
+}

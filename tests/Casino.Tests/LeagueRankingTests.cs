@@ -1,14 +1,10 @@
-using System.Collections.Generic;
-using System.Reflection;
-using System.Text.Json.Nodes;
-using CasinoServer;
-using UnityEngine;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// The league ranking view asks the server for the player's league and lists it: each player in
-/// rank order, the promotion and demotion borders, and the player's own place for the division
-/// status.
+/// The floor's rankings: the league ranking lists the player's division with the player's place,
+/// which the division status shows; the grand prix lists each game with the player's standing;
+/// a table whose live ranking is on ranks its players on the panel.
 /// </summary>
 [Collection("GameStart")]
 public class LeagueRankingTests
@@ -21,40 +17,50 @@ public class LeagueRankingTests
 	}
 
 	[Fact]
-	public void RankingResponseFillsTheListAndGivesThePlayersPlace()
+	public void DivisionRankingListsThePlayersPlace()
 	{
-		ServerDataManager.I.ParseUser(new Dictionary<string, object> { { "my", new Dictionary<string, object> { { "id", 9301L }, { "name", "Tester" } } } });
-		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_game.server);
-		state["answers"]["/ajax/ranking/leaguelist"] = JsonNode.Parse(@"{ ""userInfo"": {
-			""border"": { ""upper"": 1, ""lower"": 3, ""total"": 3 },
-			""myData"": { ""rank"": ""F"" },
-			""rankData"": [
-				{ ""userId"": 9302, ""ranking"": 1, ""userName"": ""Ace"", ""winChip"": 9000, ""userRank1"": ""F"", ""userRank2"": ""1"" },
-				{ ""userId"": 9301, ""ranking"": 2, ""userName"": ""Tester"", ""winChip"": 5000, ""userRank1"": ""F"", ""userRank2"": ""1"" },
-				{ ""userId"": 9303, ""ranking"": 3, ""userName"": ""Last"", ""winChip"": 100, ""userRank1"": ""F"", ""userRank2"": ""1"" } ] } }");
-		TableScene.LoadBundle(AssetBundleLabel.Sprites__OnlineCasino__LeagueRanking.ToString());
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
 
-		int myRank = 0;
-		LeagueRankingView view = LeagueRankingView.CreateLeagueRankingView(new GameObject("Screen").transform);
-		view.rankingCallback = rank => myRank = rank;
-		view.Show();
+		// The division status shows the place the server gives (rNum); the list shows the player there.
+		string place = Regex.Match(Player.Do("look"), "\\(UserDivisionStatusView\\): \"League ranking header rank\" \"([1-9][0-9]*)\"").Groups[1].Value;
+		Assert.NotEqual("", place);
+		Player.Do("tap DivisionRanking");
+		Player.Do("wait 2");
+		Assert.Contains("\"Newcomer\" \"" + place + "位\"", Player.Do("look"));
+		Player.Do("tap LeagueRankingView(Clone)/OK");
+		Player.Do("wait 1");
+		Assert.DoesNotContain("LeagueRankingView", Player.Do("look"));
+	}
 
-		// The rows of the list, top down: players by name, and the borders between them.
-		UIGrid list = TableScene.Field<UIGrid>(view, "m_itemsParent");
-		List<string> Rows()
-		{
-			var rows = new List<string>();
-			foreach (Transform row in list.transform)
-			{
-				LeagueRankingListViewItem player = row.GetComponent<LeagueRankingListViewItem>();
-				rows.Add(player != null ? player.model.UserName : "border");
-			}
-			return rows;
-		}
+	[Fact]
+	public void GrandPrixListsTheGamesStandings()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
 
-		Assert.True(m_game.RunUntil(() => Rows().Count == 5, 600));
-		// Promotion below the first place, demotion above the last; the player is second.
-		Assert.Equal(new List<string> { "Ace", "border", "Tester", "border", "Last" }, Rows());
-		Assert.Equal(2, myRank);
+		// Each game of the menu, none yet with points.
+		Player.Do("tap WinRanking");
+		Player.Do("wait 2");
+		Assert.Contains("(CasinoGrandPrixView): \"ONLINE_GAME_TYPE_1(ONLINE_GAME_ROOMLEVEL_1)\" \"現在\" \"0\" \"Casino gp out of ranking\"", Player.Do("look"));
+		Player.Do("tap TopClose");
+		Assert.DoesNotContain("CasinoGrandPrixView", Player.Do("look"));
+	}
+
+	[Fact]
+	public void LiveRankingPanelListsThePlayersOfTheEventOn()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+
+		// Baccarat's all-day event is on: its table's panel ranks the players, the new user among them.
+		Assert.StartsWith("controller OnlineBaccarat", Player.Do("tap BtnMachineBakara"));
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
+		Player.Do("tap Cancel");
+		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests);
+		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
 	}
 }

@@ -1,9 +1,10 @@
+using System.Linq;
 using Xunit;
 
 /// <summary>
 /// The floor's shops list what the server sells: the gold shop its packs, the chip-extension shop
 /// its extensions, one of which costs more gold than held and is refused with the gold shortage;
-/// the cashier opens the exchange of the resort's money for chips.
+/// the cashier exchanges the resort's money for chips.
 /// </summary>
 [Collection("GameStart")]
 public class ShopTests
@@ -34,15 +35,26 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void CashierOpensTheExchange()
+	public void CashierExchangesMoneyForChipsAndSendsNothingForNone()
 	{
 		CasinoEntryTests.IntoCasino(m_game);
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
 
+		// The slider starts at half the money held: 1,500 for 15 chips at 100 each.
 		Player.Do("tap m_cashierCollider");
 		Player.Do("wait 1");
-		Assert.Contains("ExchangePopupView(Clone) (ExchangePopupView): \"/3,000\"", Player.Do("look"));
+		Assert.Contains("ExchangePopupView(Clone) (ExchangePopupView): \"/3,000\" \"1,500\" \"15\"", Player.Do("look"));
 		Assert.False(CommonUIManager.I.IsActive());
+		long chip = ServerDataManager.I.user.chip;
+		Player.Do("tap m_btnExchangeSubmit");
+		Player.Do("wait 2");
+		Assert.Contains("UserStatus(Clone) (UserStatusView): \"1,500\"", Player.Do("look"));
+		Assert.Equal(chip + 15, ServerDataManager.I.user.chip);
+
+		// The slider is back at none: the submit sends nothing.
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap m_btnExchangeSubmit");
+		Assert.DoesNotContain("POST /ajax/user/addchip", m_game.server.requests.Skip(sent));
 	}
 }

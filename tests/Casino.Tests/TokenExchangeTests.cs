@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -53,5 +54,50 @@ public class TokenExchangeTests
 		{
 			if (made) { Singleton<ServerDataManager>.Destroy(); }
 		}
+	}
+}
+
+/// <summary>
+/// On the floor, the token exchange trades chips for a reward: the reward's popup, its OK taking
+/// the chips and showing the gift; with fewer chips than the reward asks, OK is refused.
+/// </summary>
+[Collection("GameStart")]
+public class TokenExchangeFloorTests
+{
+	private readonly GameStartFixture m_game;
+
+	public TokenExchangeFloorTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void RewardTakesItsChipsAndMoreThanHeldIsRefused()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+
+		// The new user's avatar reward costs 300 chips.
+		Player.Do("tap TokenExchange");
+		Player.Do("wait 1");
+		Assert.Contains("(TokenExchangeView): \"???\" \"???\" \"???\" \"ONLINE_GAME_TYPE_1\" \"6\" \"Avatar no 2\" \"300\"", Player.Do("look"));
+		long chip = ServerDataManager.I.user.chip;
+		Player.Do("tap CasinoReward_401");
+		Player.Do("wait 1");
+		Player.Do("tap BtnOK");
+		Player.Do("wait 3");
+		Assert.Contains("GiftGetPopup(Clone) (GiftGetPopup): \"Avatar no 2\"", Player.Do("look"));
+		Assert.Equal(chip - 300, ServerDataManager.I.user.chip);
+		Player.Do("tap GiftGetPopup(Clone)/BtnOK");
+		Player.Do("wait 1");
+
+		// Fewer than 300 chips left: OK asks for chips and sends nothing.
+		Player.Do("tap CasinoReward_401");
+		Player.Do("wait 1");
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap BtnOK");
+		Assert.Contains("(CommonUIManager): \"Short chip\"", Player.Do("look"));
+		Assert.DoesNotContain("POST /ajax/casinoreward/create", m_game.server.requests.Skip(sent));
 	}
 }
