@@ -87,7 +87,7 @@ public static partial class Player
 			Resources.RegisterPrefab("Sprites/Shop/eff/yellowbox_chip" + pack, typeof(UI2DSprite));
 		}
 
-		// The cashier's exchange popup: the animation it opens with, its breakthrough and submit buttons' tap areas, and the plus button's
+		// The cashier's exchange popup: the animation it opens with, its breakthrough and submit buttons' tap areas, its close button, and the plus button's
 		// blinking light and text
 		Resources.SetUpPrefab("prefabs/View/Casino/ExchangePopupView", prefab =>
 		{
@@ -95,6 +95,7 @@ public static partial class Player
 			prefab.AddComponent<Animation>();
 			((GameObject)typeof(ExchangePopupViewAbstract).GetField("m_breakThroughButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange)).AddComponent<BoxCollider>().gameObject.layer = 10;
 			SceneField<Button>(exchange, "m_btnExchangeSubmit").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(prefab, "CloseExchangePopup");
 			GameObject plus = (GameObject)typeof(ExchangePopupViewAbstract).GetField("m_btnPlus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange);
 			Transform blink = SceneChild(plus, "Blink");
 			blink.gameObject.AddComponent<Animation>();

@@ -59,7 +59,7 @@ public class TokenExchangeTests
 
 /// <summary>
 /// On the floor, the token exchange trades chips for a reward: the reward's popup, its OK taking
-/// the chips and showing the gift; with fewer chips than the reward asks, OK is refused.
+/// the chips and showing the gift; a reward of more chips than held is refused.
 /// </summary>
 [Collection("GameStart")]
 public class TokenExchangeFloorTests
@@ -92,8 +92,8 @@ public class TokenExchangeFloorTests
 		Player.Do("tap GiftGetPopup(Clone)/BtnOK");
 		Player.Do("wait 1");
 
-		// Fewer than 300 chips left: OK asks for chips and sends nothing.
-		Player.Do("tap CasinoReward_401");
+		// A reward of 100,000 chips, more than held: OK asks for chips and sends nothing.
+		Player.Do("tap CasinoReward_402");
 		Player.Do("wait 1");
 		int sent = m_game.server.requests.Count;
 		Player.Do("tap BtnOK");
