@@ -251,6 +251,8 @@ public static partial class Player
 		if (resort is ResortController)
 		{
 			SetSceneField(resort, "m_buildingShadow", null);
+			// A building being moved stands in the map, which the map's camera sees
+			SceneField<Transform>(resort, "m_buildingParent").SetParent(manager.transform, false);
 		}
 		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
 		{

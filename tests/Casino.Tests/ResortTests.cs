@@ -75,8 +75,7 @@ public class ResortTests
 		return Util.ParseListDictionary(user, list).Find(item => Util.ParseInt(item, "id") == id);
 	}
 
-	// Open fault (issue 14): passes on the resort's branch; on main, in a whole run, BtnUserBuildingOK is missing after the list's pick
-	[Fact(Skip = "After the parts' merge the building list's OK is not there to tap in a whole run (issue 14)")]
+	[Fact]
 	public void TwoBuildingsAreBuiltMovedSpedUpAndUpgradedByTaps()
 	{
 		IntoResort(true);
