@@ -71,6 +71,14 @@ public static partial class Player
 			Resources.RegisterPrefab(imageId + "Prefab", typeof(BoxCollider));
 		}
 
+		// The coin over a building with income to collect: a button on the map's layer, on the collider it resizes
+		Resources.SetUpPrefab("Prefabs/Resort/ResortCoinView", prefab =>
+		{
+			prefab.layer = 10;
+			prefab.AddComponent<BoxCollider>();
+			SetSceneField(prefab.GetComponent<CoinView>(), "m_buttonCoinView", prefab.AddComponent<Button>());
+		});
+
 		// The views the resort copies with their own classes
 		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
 		Resources.RegisterPrefab("Prefabs/View/Resort/Map/IntersectionIcon", typeof(IntersectionIconView));
@@ -210,6 +218,23 @@ public static partial class Player
 	private static void SetUpResort(GameObject prefab)
 	{
 		ResortManager manager = prefab.GetComponentInChildren<ResortManager>(true);
+
+		// The screen's cameras each stand under a root of their own, apart from the map that the manager's 3D
+		// camera sees: the NGUI camera with the NGUI views (the resort's children but the manager), the 2D
+		// cameras with the views made under them
+		Transform nguiRoot = SceneChild(prefab, "UIRoot");
+		for (int i = prefab.transform.childCount - 1; i >= 0; i--)
+		{
+			Transform child = prefab.transform.GetChild(i);
+			if (child != nguiRoot && child != manager.transform)
+			{
+				child.SetParent(nguiRoot, false);
+			}
+		}
+		manager.cam2dUI.transform.SetParent(SceneChild(manager.gameObject, "UI2D"), false);
+		Transform root2d = SceneChild(manager.gameObject, "2D");
+		manager.cam2d.transform.SetParent(root2d, false);
+		manager.trans2d.SetParent(root2d, false);
 
 		// The animators the animator helpers (the field camera's start animation) drive
 		foreach (AnimatorHelper helper in prefab.GetComponentsInChildren<AnimatorHelper>(true))

@@ -124,26 +124,24 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void IncomeOfAnOpenBuildingIsCollected()
+	public void IncomeIsCollectedByATapOnItsCoin()
 	{
-		ResortController resort = IntoResort();
-		int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
-		resort.SendCreateUserBuilding(CAFE, pos);
-		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null));
-		UserBuilding cafe = Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos);
-		resort.SendOpenUserBuilding(cafe.id);
+		IntoResort(true);
+		Build(CAFE);
+		UserBuilding cafe = Built(CAFE);
+		Tap("UserBuilding_" + cafe.pos);
 		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
 		long money = Singleton<ServerDataManager>.I.user.money;
 
-		// An hour later: 120 an hour for each of its 2 guests
-		int hourLater = cafe.collectedAt + 3600;
-		resort.SendCollectUserBuilding(cafe, hourLater);
-		Assert.Equal(money + 240, Singleton<ServerDataManager>.I.user.money);
+		// The coin shows two minutes after the opening (300 an hour for each of its 2 guests: 20 by then)
+		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CoinView>() != null, 4500));
+		int syncs = m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
+		Tap("IconCoin_" + cafe.pos);
+		Assert.InRange(Singleton<ServerDataManager>.I.user.money - money, 20, 25);
 
 		// The next sync (at most 20 seconds on) hands it to the server
-		int syncs = m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
 		Assert.True(m_game.RunUntil(() => m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count > syncs, 900));
-		Assert.Equal(hourLater, Util.ParseInt(ServerItem("userBuildings", cafe.id), "colAt"));
+		Assert.Equal(cafe.collectedAt, Util.ParseInt(ServerItem("userBuildings", cafe.id), "colAt"));
 	}
 
 	[Fact]
