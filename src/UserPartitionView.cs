@@ -10,6 +10,8 @@ public class UserPartitionView : MonoBehaviour
 	[SerializeField] GameObject m_effectArea = null;
 	[SerializeField] GameObject m_selectObj = null;
 	[SerializeField] exSpriteFont m_remainingTimeFont = null;
+	// The clock tapped while the partition opens (the resort's "ClockPartition_<id>")
+	[SerializeField] Button m_clockButton = null;
 
 	Camera m_camera = null;
 	Camera m_camera2d = null;
@@ -68,6 +70,14 @@ public class UserPartitionView : MonoBehaviour
 		if (m_effectBefore != null)
 		{
 			m_effectBefore.SetActive(partition != null && partition.state == Partition.State.Close);
+		}
+		if (m_clockButton != null)
+		{
+			m_clockButton.gameObject.SetActive(opening && !m_others);
+			if (opening)
+			{
+				m_clockButton.SetBtnName("ClockPartition_" + partition.id);
+			}
 		}
 	}
 

@@ -86,8 +86,8 @@ namespace CasinoServer
 				case "/ajax/partition/open":
 				case "/ajax/partition/quickopen":
 					item = Find(UserList(userData, "partitions"), "id", data["pId"]);
-					// Only a partition that was created (state 2, being built) opens
-					if (item != null && path != "/ajax/partition/create" && Num(item["state"]) != 2)
+					// Only a partition that was created (state 2, being built) opens, and only a closed one (0 or 1) is created
+					if (item != null && (path == "/ajax/partition/create" ? Num(item["state"]) >= 2 : Num(item["state"]) != 2))
 					{
 						item = null;
 					}
@@ -101,6 +101,11 @@ namespace CasinoServer
 						}
 						else
 						{
+							// Opened before its time: a gold for each four minutes left
+							if (path == "/ajax/partition/quickopen")
+							{
+								userData["gold"] = Num(userData["gold"]) - (Math.Max(0, Num(item["completingAt"]) - now) + 239) / 240;
+							}
 							item["state"] = 3;
 							res["getExp"] = 0;
 							res["gold"] = userData["gold"].DeepClone();

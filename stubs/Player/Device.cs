@@ -119,7 +119,8 @@ public static partial class Player
 	private static Transform Find(string name, bool reachable)
 	{
 		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == name || path.EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
-		if (found.Count == 1)
+		// Objects with one path (a partition's two signboards, one shown at a time) can't be told apart: a tap takes the first
+		if (found.Count == 1 || found.Count > 1 && found.All(t => ObjectPath(t) == ObjectPath(found[0])))
 		{
 			return found[0];
 		}

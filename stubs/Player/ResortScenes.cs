@@ -59,7 +59,7 @@ public static partial class Player
 		// the volcano with its effect's place
 		foreach (string kanban in new[] { "KanbanLockPrefab", "KanbanUnlockedPrefab", "KanbanLock2Prefab", "KanbanUnlocked2Prefab", "KanbanLock3Prefab", "KanbanUnlocked3Prefab", "KanbanUpgradePrefab" })
 		{
-			Resources.RegisterPrefab(kanban, typeof(BoxCollider));
+			Resources.RegisterPrefab(kanban, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		}
 		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
 
@@ -80,7 +80,14 @@ public static partial class Player
 		});
 
 		// The views the resort copies with their own classes
-		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		// A partition's clock, tapped on the map while it opens
+		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView), prefab =>
+		{
+			GameObject clock = SceneField<Button>(prefab.GetComponent<UserPartitionView>(), "m_clockButton").gameObject;
+			clock.layer = GameObjectLayer.Collider3D;
+			clock.AddComponent<BoxCollider>();
+			clock.SetActive(false);
+		});
 		Resources.RegisterPrefab("Prefabs/View/Resort/Map/IntersectionIcon", typeof(IntersectionIconView));
 		Resources.SetUpPrefab("Prefabs/Resort/ResortStarView", prefab => prefab.AddComponent<Button>());
 
@@ -150,7 +157,10 @@ public static partial class Player
 			{
 				ScenePoints(prefab.GetComponent<UpgradePopup>(), "m_paramsPos" + count, count);
 			}
-			SceneButton(prefab, "BtnSubmit");
+			// The submit's text on its button, a sprite the tutorial's arrow points at
+			GameObject submit = SceneButton(prefab, "BtnSubmit");
+			submit.AddComponent<UISprite>();
+			SceneField<UILabel>(prefab.GetComponent<UpgradePopup>(), "m_btnSubmitText").transform.SetParent(submit.transform, false);
 			SceneButton(prefab, "BtnClose");
 		});
 

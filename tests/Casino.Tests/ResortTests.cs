@@ -145,16 +145,23 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void PartitionIsOpened()
+	public void PartitionIsOpenedByTaps()
 	{
-		ResortController resort = IntoResort();
-		Partition partition = CasinoApp.I.GetPartition(2);
-		Assert.Equal(Partition.State.Openable, partition.state);
+		IntoResort(true);
+		Assert.Equal(Partition.State.Close, CasinoApp.I.GetPartition(2).state);
 
-		resort.SendCreatePartition(2);
-		Assert.True(RunUntil(() => partition.state == Partition.State.Upgrading));
-		resort.SendOpenPartition(2);
-		Assert.True(RunUntil(() => partition.state == Partition.State.Open));
+		// The beach's signboard opens the area's popup; its submit starts the work, for 1000
+		Tap("BtnPartition_2");
+		Tap("BtnSubmit");
+		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Upgrading));
+		Assert.Equal(3000 - 1000, Singleton<ServerDataManager>.I.user.money);
+
+		// Ten minutes of work, sped up for 3 gold (one for each four minutes left): the partition's clock, its speed-up button, the gold popup
+		Tap("ClockPartition_2");
+		Tap("BtnUserBuildingSpeedup");
+		Tap("Gold");
+		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Open));
+		Assert.Equal(10 - 3, CasinoApp.I.gold);
 		Assert.Equal((int)Partition.State.Open, Util.ParseInt(ServerItem("partitions", 2), "state"));
 	}
 
