@@ -1,0 +1,32 @@
+using Xunit;
+
+/// <summary>
+/// A friend's resort, visited from a new user's resort as the start's `Other` does: it loads the
+/// friend's data from the server and is shown with the friend's building and the friend standing in it.
+/// </summary>
+[Collection("GameStart")]
+public class FriendResortTests
+{
+	private readonly GameStartFixture m_game;
+
+	public FriendResortTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void FriendsResortBecomesReadyAndShowsTheFriendsBuilding()
+	{
+		NewUser.IntoResort(m_game);
+		Player.SwitchTo(ControllerName.Other);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OtherResortController && Player.IsUp(), 1800));
+
+		// The friend's name and level, the building of the server's state tapped by its place,
+		// and the friend standing in the resort
+		string look = Player.Do("look");
+		Assert.Contains("\"Rosa\" \"5\"", look);
+		Assert.Contains("UserBuilding_1", look);
+		Assert.Contains("ResortCharaView(Clone)", look);
+		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
+	}
+}
