@@ -5,11 +5,47 @@ public static partial class Player
 {
 	private static void RegisterResortTrafficScenes()
 	{
-		// A friend's resort: the two places its owner stands between
-		foreach (string other in new[] { "prefabs/Controllers/Other", "prefabs/Controllers/OtherResort" })
+		// The category offices' models, by category and level (CategoryOfficeView.loadCategoryOffice),
+		// on the map's layer that their taps hit
+		for (int category = 1; category < Building.CATEGORY_NUM; category++)
 		{
-			Resources.SetUpPrefab(other, prefab =>
-				ScenePoints(prefab.GetComponentInChildren<ResortManager>(true).resortBgView, "m_otherCharaAppearancePoints", 2));
+			for (int level = 0; level <= 10; level++)
+			{
+				Resources.RegisterPrefab("CategoryOffice" + category + level.ToString("D3"), typeof(BoxCollider), prefab => prefab.layer = 10);
+			}
+		}
+		// The resort's model: the category offices' places, one a category, apart along the ground
+		Resources.SetUpPrefab("ResortBgV2Prefab", prefab =>
+		{
+			GameObject offices = SceneChild(prefab, "f_building_pos_group").gameObject;
+			for (int category = 1; category < Building.CATEGORY_NUM; category++)
+			{
+				SceneChild(offices, "f_building_pos_" + category).localPosition = new Vector3(10f * category, 0f, 20f);
+			}
+		});
+		// A category office's popup: its close button in the popup
+		Resources.SetUpPrefab("prefabs/View/Resort/CategoryOfficeInfoPopup", prefab =>
+			SceneButton(SceneField<GameObject>(prefab.GetComponent<CategoryOfficeInfoPopup>(), "m_popupObject"), "BtnClose"));
+
+		// The field camera looks down on the map, between its two tilts, within the limits of its
+		// moves, so its focus on a place meets the ground; a friend's resort holds the two places its owner stands between
+		foreach (string resort in new[] { "prefabs/Controllers/Resort", "prefabs/Controllers/Home", "prefabs/Controllers/Other", "prefabs/Controllers/OtherResort" })
+		{
+			Resources.SetUpPrefab(resort, prefab =>
+			{
+				ResortFieldCamera fieldCamera = prefab.GetComponentInChildren<ResortFieldCamera>(true);
+				SetSceneField(fieldCamera, "m_moveRotateMinX", 30f);
+				SetSceneField(fieldCamera, "m_moveRotateMaxX", 60f);
+				SetSceneField(fieldCamera, "m_moveLimitMinX", -100f);
+				SetSceneField(fieldCamera, "m_moveLimitMaxX", 100f);
+				SetSceneField(fieldCamera, "m_moveLimitMinZ", -100f);
+				SetSceneField(fieldCamera, "m_moveLimitMaxZ", 0f);
+				fieldCamera.camera3d.transform.localEulerAngles = new Vector3(45f, 0f, 0f);
+				if (resort.Contains("Other"))
+				{
+					ScenePoints(prefab.GetComponentInChildren<ResortManager>(true).resortBgView, "m_otherCharaAppearancePoints", 2);
+				}
+			});
 		}
 		// A guest (and the friend standing in the resort): its sound and the collider its taps hit
 		Resources.SetUpPrefab("Prefabs/View/Character/ResortCharaView", prefab =>
