@@ -23,6 +23,20 @@ public static partial class Player
 				SceneChild(offices, "f_building_pos_" + category).localPosition = new Vector3(10f * category, 0f, 20f);
 			}
 		});
+		// A plane's or ferry's item in the building list: the required level's label in the block
+		// the tutorial's lock hides
+		Resources.SetUpPrefab("Prefabs/BuildingList/ShoppingListItemPlaneFerry", prefab =>
+			SceneField<CasinoUILabel>(prefab.GetComponent<ShoppingListItemPlaneFerry>(), "m_textRequiredUserLevel").transform.SetParent(SceneChild(prefab, "Required"), false));
+		// A plane and a ferry: their engine's sound; their models (by model id, TrafficModels__),
+		// tapped on the map
+		foreach (string traffic in new[] { "Prefabs/Resort/AirPlane", "Prefabs/Resort/Ferry" })
+		{
+			Resources.SetUpPrefab(traffic, prefab => SetSceneField(prefab.AddComponent<SoundHelper>(), "m_soundAudioSource", prefab.AddComponent<AudioSource>()));
+		}
+		foreach (string model in new[] { "10Prefab", "20Prefab" })
+		{
+			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = 10);
+		}
 		// A category office's popup: its close button in the popup
 		Resources.SetUpPrefab("prefabs/View/Resort/CategoryOfficeInfoPopup", prefab =>
 			SceneButton(SceneField<GameObject>(prefab.GetComponent<CategoryOfficeInfoPopup>(), "m_popupObject"), "BtnClose"));
@@ -41,6 +55,8 @@ public static partial class Player
 				SetSceneField(fieldCamera, "m_moveLimitMinZ", -100f);
 				SetSceneField(fieldCamera, "m_moveLimitMaxZ", 0f);
 				fieldCamera.camera3d.transform.localEulerAngles = new Vector3(45f, 0f, 0f);
+				// The airport's places the planes park and take off at
+				ScenePoints(prefab.GetComponentInChildren<ResortAirplaneCtrl>(true), "m_AirportLocator", 5);
 				if (resort.Contains("Other"))
 				{
 					ScenePoints(prefab.GetComponentInChildren<ResortManager>(true).resortBgView, "m_otherCharaAppearancePoints", 2);
