@@ -56,6 +56,20 @@ public static partial class Player
 		RegisterTutorialScenes();
 		RegisterSettingScene();
 
+		// The resort's and the casino's menu: its button (which shows the open or the closed
+		// sprite) and, among the buttons it grows on opening, the settings'
+		Resources.SetUpPrefab("prefabs/View/Common/Menu", prefab =>
+		{
+			MenuView menu = prefab.GetComponent<MenuView>();
+			GameObject button = SceneField<GameObject>(menu, "m_buttonMenuImage");
+			button.name = "BtnMenu";
+			button.layer = 10;
+			button.AddComponent<BoxCollider>();
+			button.AddComponent<Button>();
+			ScenePlace(menu, button, "m_rendererBtnMenu", "m_rendererBtnMenuBack");
+			SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, "BtnSetting"));
+		});
+
 		// The account link's screen: its buttons (the account and password are typed into its inputs)
 		Resources.SetUpPrefab("prefabs/Controllers/AuthAccount", prefab =>
 		{

@@ -14,9 +14,9 @@ public class SettingsTests
 	public void TheStopperTheFamilySafeAndTheSoundAreKept()
 	{
 		ResortController resort = NewUser.IntoResort(m_game);
-		// As the menu's BtnSetting opens it
-		resort.menu.settingView.Show(resort);
-		((MenuViewListener)resort).OnShowPopup();
+		Player.Do("tap BtnMenu");
+		Player.Do("tap BtnSetting");
+		Assert.True(resort.menu.settingView.IsOpen());
 
 		Assert.Contains("Setting usestopper on 50,000", Player.Do("tap stopperOn") + Player.Do("look"));
 		Player.Do("tap OK");
