@@ -225,6 +225,9 @@ public class TutorialManager : Singleton<TutorialManager>
 		case TutorialActionId.ReturnResort:
 			m_returnResort = true;
 			break;
+		case TutorialActionId.StartTitlePlay:
+			((OnlineCasinoControllerAbstract)Singleton<CasinoApp>.I.currentController).StartTitlePlay();
+			break;
 		case TutorialActionId.Trigger:
 			Debug.Log("TutorialManager trigger " + string.Join(",", action.parameters));
 			break;
@@ -260,11 +263,12 @@ public class TutorialManager : Singleton<TutorialManager>
 	}
 
 	/// <summary>
-	/// Whether, with the tutorial just ended, every first-run tutorial of the master data is cleared.
+	/// Whether, with the tutorial just ended, every first-run tutorial of the master data is cleared: those before the
+	/// casino's; the casino's and the return to the resort are met on the first visit to the casino, after the first run.
 	/// </summary>
 	private bool IsFirstRunEnded(TutorialId ended)
 	{
-		for (int id = 1; id < GetEndTutorialId(); id++)
+		for (int id = 1; id < (int)TutorialId.CasinoOpening; id++)
 		{
 			if (id != (int)ended && Singleton<ServerDataManager>.I.ExistTutorial(id) && !IsEnded((TutorialId)id))
 			{
@@ -386,8 +390,8 @@ public class TutorialManager : Singleton<TutorialManager>
 		TutorialId id = TutorialId.None;
 		if (controllerName == ControllerName.Resort)
 		{
-			// The first run's resort tutorials that the master data has, in order, then the return
-			id = TutorialId.ResortReturn;
+			// The first run's resort tutorials that the master data has, in order, then the return from the casino
+			id = IsEnded(TutorialId.CasinoOpening) ? TutorialId.ResortReturn : TutorialId.None;
 			for (var next = TutorialId.ResortOpening; next <= TutorialId.ResortCasino; next++)
 			{
 				if (!IsEnded(next) && Singleton<ServerDataManager>.I.ExistTutorial((int)next))
@@ -396,6 +400,10 @@ public class TutorialManager : Singleton<TutorialManager>
 					break;
 				}
 			}
+		}
+		else if (controllerName == ControllerName.OnlineCasino)
+		{
+			id = TutorialId.CasinoOpening;
 		}
 		else if (controllerName == ControllerName.OnlineSlot2)
 		{

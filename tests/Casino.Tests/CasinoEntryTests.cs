@@ -27,8 +27,10 @@ public class CasinoEntryTests
 		string tapped = Player.Do("tap BtnHeadOfficeCasino");
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Player.Do("wait 2");
-		// A new user's first visit: the avatar chosen
+		// A new user's first visit: the casino's talk, the avatar chosen and its talk
+		Player.TalkThrough();
 		Player.Do("tap BtnEnter");
+		Player.TalkThrough();
 		return tapped;
 	}
 

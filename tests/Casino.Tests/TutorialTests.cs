@@ -28,4 +28,35 @@ public class TutorialTests
 			Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)cleared), cleared.ToString());
 		}
 	}
+
+	[Fact]
+	public void ANewUsersFirstCasinoVisitTalksBeforeAndAfterTheAvatarAndOnTheReturn()
+	{
+		NewUser.IntoResort(m_game);
+		Player.Settle();
+		Player.Do("tap BtnHeadOffice");
+		Player.Do("tap BtnHeadOfficeCasino");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 2");
+		Assert.Contains("Tutorial casino opening 1", Player.Do("look"));
+		Player.TalkThrough();
+		Player.Do("tap BtnEnter");
+		Assert.Contains("Tutorial casino avatar 1", Player.Do("look"));
+		Player.TalkThrough();
+
+		// Back to the title by the settings, and the resort loaded again
+		Player.Do("tap RewardUnlock");
+		Player.Do("tap BtnMenu");
+		Player.Do("tap BtnSetting");
+		Player.Do("tap BtnBackTitle");
+		Player.Do("tap OK");
+		Player.Do("tap TitleStart");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 1800));
+		Assert.Contains("Tutorial resort return 1", Player.Do("wait 1") + Player.Do("look"));
+		Player.TalkThrough();
+		foreach (TutorialId cleared in new[] { TutorialId.CasinoOpening, TutorialId.CasinoAvatar, TutorialId.ResortReturn })
+		{
+			Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)cleared), cleared.ToString());
+		}
+	}
 }
