@@ -77,6 +77,64 @@ public static partial class Player
 			SceneButton(prefab, "BtnReturn");
 		});
 
+		// The settings' account view: its panels in the order of its states (guest, casino account, Google account,
+		// confirm, already made, password change, attention), each with its labels, inputs and buttons; the
+		// first time's explanation with its animation; its close and return buttons
+		Resources.SetUpPrefab("prefabs/View/Common/CreateAccount", prefab =>
+		{
+			CreateAccountView account = prefab.GetComponent<CreateAccountView>();
+			ScenePoints(account, "m_uiPanels", 7);
+			System.Collections.Generic.List<Transform> panels = SceneField<System.Collections.Generic.List<Transform>>(account, "m_uiPanels");
+			string[][] panelFields =
+			{
+				new[] { "m_textBtnCreateCasino", "m_textBtnCreateGoogle", "m_bottunGoogleAccount" },
+				new[] { "m_uiInputAccount", "m_uiInputPassword", "m_uiInputPasswordConfirm", "m_uiPopupListSecretQuestion", "m_uiInputSecretQuestionAnswer",
+					"m_uiTextAccount", "m_uiTextPassword", "m_uiTextPasswordConfirm", "m_uiTextSecretQuestionAnswer",
+					"m_textInfoCasinoAccount", "m_textInfoCasinoPass", "m_textInfoCasinoPassConf", "m_textInfoCasinoQ", "m_textInfoCasinoA" },
+				new[] { "m_uiPopupListGoogleAccount", "m_uiInputGooglePassword", "m_uiInputGooglePasswordConfirm", "m_uiTextGooglePassword", "m_uiTextGooglePasswordConfirm",
+					"m_textInfoGoogleAccount", "m_textInfoGooglePass", "m_textInfoGooglePassConf" },
+				new[] { "m_uiTextConfirmPopupTitle", "m_uiTextConfirmPopupInfo" },
+				new[] { "m_uiTextAlreadyCreatedInfo", "m_uiTextAlreadyCreatedAccount", "m_textBtnChangePass" },
+				new[] { "m_uiInputCurrentPassword", "m_uiInputNewPassword", "m_uiInputNewPasswordConfirm", "m_uiTextCurrentPassword", "m_uiTextNewPassword",
+					"m_uiTextNewPasswordConfirm", "m_textInfoChangePass", "m_textInfoChangeCurrentPassword", "m_textInfoChangeNewPassword",
+					"m_textInfoChangeNewPasswordConfirm", "m_textChangeCurrentPassword", "m_textChangeNewPassword", "m_textChangeNewPasswordConfirm" },
+				new[] { "m_textAttentionTitle", "m_textAttentionInfo" },
+			};
+			string[][] panelButtons =
+			{
+				new[] { "AccountCasino" }, new[] { "AccountConfirm" }, new[] { "AccountConfirm" }, new[] { "AccountCreate", "BtnConfirmClose" },
+				new[] { "ChangePassword" }, new[] { "AccountConfirm" }, new[] { "BtnAttention" },
+			};
+			for (int panel = 0; panel < panels.Count; panel++)
+			{
+				ScenePlace(account, panels[panel].gameObject, panelFields[panel]);
+				foreach (string button in panelButtons[panel])
+				{
+					SceneButton(panels[panel].gameObject, button);
+				}
+				panels[panel].gameObject.SetActive(false);
+			}
+			foreach (string field in new[] { "m_uiInputAccount", "m_uiInputPassword", "m_uiInputPasswordConfirm", "m_uiInputSecretQuestionAnswer",
+				"m_uiInputGooglePassword", "m_uiInputGooglePasswordConfirm", "m_uiInputCurrentPassword", "m_uiInputNewPassword", "m_uiInputNewPasswordConfirm" })
+			{
+				SceneField<System.Collections.Generic.List<BoxCollider>>(account, "m_NGUIColliders").Add(SceneField<UIInput>(account, field).gameObject.AddComponent<BoxCollider>());
+			}
+			foreach (string[] button in new[] { new[] { "m_bottunGoogleAccount", "AccountGoogle" }, new[] { "m_btnClose", "BtnAccountClose" }, new[] { "m_btnReturn", "BtnReturn" } })
+			{
+				GameObject field = SceneField<Transform>(account, button[0]).gameObject;
+				field.name = button[1];
+				field.layer = 10;
+				field.AddComponent<BoxCollider>();
+				field.AddComponent<Button>();
+			}
+			Transform first = SceneField<Transform>(account, "m_objFirstPopup");
+			first.gameObject.AddComponent<Animation>();
+			ScenePlace(account, first.gameObject, "m_textFirstPopupTitle", "m_textFirstPopupInfo");
+			SceneButton(first.gameObject, "BtnFirstPopup");
+			first.gameObject.SetActive(false);
+			SceneField<Transform>(account, "m_objFirstPopupCollider").gameObject.SetActive(false);
+		});
+
 		// The web view's frame holds its title and its close button (the terms, the maintenance notice)
 		Resources.SetUpPrefab("BootScene/WebViewManager", prefab =>
 		{
