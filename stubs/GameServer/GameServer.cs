@@ -492,6 +492,14 @@ namespace CasinoServer
 							answer["orders"] = new JsonObject();
 							answer["trumps"] = new JsonObject();
 						}
+						if ((string)message["send"] == "chatFree" && table.user != null)
+						{
+							// A free chat line goes to the floor with its id, its sender's name and its time (AddFreeChat)
+							answer["id"] = Num(m_state["nextId"]);
+							m_state["nextId"] = Num(m_state["nextId"]) + 1;
+							answer["nm"] = (string)table.user["data"]["my"]["name"];
+							answer["ts"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+						}
 						table.Send(answer);
 					}
 					File.WriteAllText(m_statePath, m_state.ToJsonString());

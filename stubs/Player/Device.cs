@@ -1,7 +1,7 @@
 // Stand-in for the device's touch screen, keyboard and display: the user's lines become touches and typing, and `look`
 // prints what the screen shows.
 //
-//   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk where names repeat), up the next frame
+//   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk, or NAME:TEXT, where names repeat), up the next frame
 //   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
 //   wait SECONDS      the game runs on
 //   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach
@@ -118,7 +118,9 @@ public static partial class Player
 	/// </summary>
 	private static Transform Find(string name, bool reachable)
 	{
-		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == name || path.EndsWith("/" + name)) && (!reachable || Reachable(t))).ToList();
+		// A name that repeats, as a list's rows do, is told apart by a text it shows: ObjectAvatarList:002
+		string[] shown = name.Split(':');
+		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == shown[0] || path.EndsWith("/" + shown[0])) && (!reachable || Reachable(t)) && (shown.Length == 1 || Texts(t).Contains(shown[1]))).ToList();
 		if (found.Count == 1)
 		{
 			return found[0];

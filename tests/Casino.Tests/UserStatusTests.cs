@@ -1,0 +1,34 @@
+using Xunit;
+
+/// <summary>
+/// On the casino floor the menu's status button shows the user's own status popup, and the avatar
+/// list changes the avatar the user plays with.
+/// </summary>
+[Collection("GameStart")]
+public class UserStatusTests
+{
+	private readonly GameStartFixture m_game;
+
+	public UserStatusTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void StatusPopupShowsTheUserAndTheAvatarListChangesTheAvatar()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+
+		Player.Do("tap BtnMyStatus");
+		Assert.Contains("(UserStatusPopup): \"Newcomer\" \"1\"", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		Assert.DoesNotContain("(UserStatusPopup)", Player.Do("look"));
+
+		Player.Do("tap OpenAvatarList");
+		Player.Do("tap ObjectAvatarList:002");
+		Player.Do("tap BtnEnter");
+		Assert.Equal(2, Singleton<ServerDataManager>.I.user.avatarId);
+		Assert.DoesNotContain("(AvatarSelectView)", Player.Do("look"));
+	}
+}
