@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the casino user's own requests: skills, VIP, status, presents, friends and chat, level-up, login bonus, achievements.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace CasinoServer
@@ -18,6 +19,80 @@ namespace CasinoServer
 			}
 			switch (path)
 			{
+				case "/ajax/friend/searchbylevel":
+				case "/ajax/friend/searchbyname":
+				case "/ajax/friend/followlist":
+				case "/ajax/friend/followerlist":
+				case "/ajax/friend/mutuallist":
+					// The other players: all of them by level, those whose name holds the text typed by
+					// name, and those the user follows, is followed by, or both; each with its follow status
+					string list = path == "/ajax/friend/searchbylevel" ? "level" : path == "/ajax/friend/searchbyname" ? "name" : path == "/ajax/friend/followlist" ? "follow" : path == "/ajax/friend/followerlist" ? "follower" : "mutual";
+					JsonObject friends = new JsonObject();
+					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
+					{
+						JsonObject otherData = other.Value["data"].AsObject();
+						long uid = Num(otherData["my"]["id"]);
+						int status = (Follows(userData, uid) ? 1 : 0) + (Follows(otherData, Num(my["id"])) ? 2 : 0);
+						if (uid != Num(my["id"]) && (list == "level" || (list == "name" && ((string)otherData["my"]["name"]).Contains((string)data["name"]))
+							|| (list == "follow" && (status & 1) != 0) || (list == "follower" && (status & 2) != 0) || (list == "mutual" && status == 3)))
+						{
+							friends[friends.Count.ToString()] = new JsonObject { ["uid"] = uid, ["status"] = status };
+						}
+					}
+					friends["maxPage"] = 1;
+					friends["followCount"] = UserList(userData, "follows").Count;
+					friends["mFollowCount"] = 100;
+					return new JsonObject { ["result"] = new JsonObject { [list] = friends, ["pages"] = 1 } };
+
+				case "/ajax/friend/follow":
+				case "/ajax/friend/unfollow":
+					// The user follows the player, or no longer does
+					long friendId = long.Parse((string)data["id"]);
+					if (FindUser(friendId.ToString()) == null)
+					{
+						return new JsonObject { ["error"] = "unknown user" };
+					}
+					if (Follows(userData, friendId))
+					{
+						UserList(userData, "follows").Remove(UserList(userData, "follows").First(x => Num(x) == friendId));
+					}
+					if (path == "/ajax/friend/follow")
+					{
+						UserList(userData, "follows").Add(friendId);
+					}
+					int friendStatus = (Follows(userData, friendId) ? 1 : 0) + (Follows(FindUser(friendId.ToString())["data"].AsObject(), Num(my["id"])) ? 2 : 0);
+					return new JsonObject { ["my"] = Copy(my), ["result"] = new JsonObject { [path == "/ajax/friend/follow" ? "follow" : "unfollow"] = new JsonObject { ["uid"] = friendId, ["status"] = friendStatus } } };
+
+				case "/ajax/user/getloginbonus":
+					// One bonus a day, put in the present box; the day a user registers counts as given
+					string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+					if (userData["loginBonusDay"] == null || (string)userData["loginBonusDay"] == today)
+					{
+						userData["loginBonusDay"] = today;
+						return new JsonObject();
+					}
+					userData["loginBonusDay"] = today;
+					userData["loginCount"] = Num(userData["loginCount"]) + 1;
+					JsonObject bonus = Copy(m_state["master"]["loginBonus"]);
+					bonus["id"] = Num(m_state["nextId"]);
+					m_state["nextId"] = Num(m_state["nextId"]) + 1;
+					UserList(userData, "presents").Add(bonus.DeepClone());
+					return new JsonObject { ["presents"] = new JsonArray(bonus), ["presentCount"] = UserList(userData, "presents").Count, ["loginCount"] = Num(userData["loginCount"]) };
+
+				case "/ajax/nativeachievement/list":
+					// The achievements, each with the user's progress counted from what the user holds:
+					// the players followed (30) and the avatars acquired (7)
+					JsonArray achievements = new JsonArray();
+					foreach (JsonNode master in m_state["master"]["achievements"].AsArray())
+					{
+						JsonObject achievement = Copy(master);
+						long condition = Num(master["condition"]);
+						achievement["prog"] = condition == 30 ? UserList(userData, "follows").Count : condition == 7 ? UserList(userData, "userAvatars").Count(x => Num(x["acquired"]) == 1) : 0;
+						achievement["achieved"] = Num(achievement["prog"]) >= Num(master["goal"]);
+						achievements.Add(achievement);
+					}
+					return new JsonObject { ["achievements"] = achievements };
+
 				case "/ajax/userstatus/casino/":
 					// The casino figures the status popup's tabs show: none kept yet
 					return new JsonObject { ["casinostatus"] = new JsonObject(), ["casinoincome"] = new JsonObject() };
@@ -78,6 +153,11 @@ namespace CasinoServer
 					};
 			}
 			return null;
+		}
+
+		private static bool Follows(JsonObject userData, long uid)
+		{
+			return UserList(userData, "follows").Any(x => Num(x) == uid);
 		}
 	}
 }

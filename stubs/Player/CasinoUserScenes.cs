@@ -1,5 +1,6 @@
 // Stand-in for the scene data of the casino user's screens (skills, VIP, status, presents, friends and chat, level-up, login bonus, achievements): what a saved prefab holds beyond its component type.
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Player
@@ -13,6 +14,7 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
+			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
 		});
 
 		// The free chat's window: its close and send buttons, beside the input and the chat's lines
@@ -96,6 +98,64 @@ public static partial class Player
 			}
 			SetSceneField(casino, "m_paramList", rows);
 		});
+
+		// The friend list: its close button, its four tabs (follow, followers, search, messages), each a button over its panel of
+		// rows, the search buttons, the name search popup's input (its text shown in the popup's label) and buttons, and each row's
+		// buttons
+		Resources.SetUpPrefab("prefabs/View/Resort/FriendList2", prefab =>
+		{
+			FriendListView friends = prefab.GetComponent<FriendListView>();
+			GameObject wrapper = SceneField<GameObject>(friends, "m_objWrapper");
+			SceneButton(wrapper, "BtnClose");
+			string[] lists = { "m_uiScrollViewFollowList", "m_uiScrollViewFollowerList", "m_uiScrollViewSearchUserList", "m_uiScrollViewMutualList" };
+			for (int tab = 0; tab < lists.Length; tab++)
+			{
+				GameObject panel = SceneChild(wrapper, "Panel" + tab).gameObject;
+				SceneField<UIScrollView>(friends, lists[tab]).transform.SetParent(panel.transform, false);
+				SceneField<List<GameObject>>(friends, "m_listObjPanel").Add(panel);
+				GameObject button = SceneButton(wrapper, "Tab_" + tab);
+				SceneField<List<UISprite>>(friends, "m_listTabSprite").Add(button.AddComponent<UISprite>());
+				SceneField<List<UILabel>>(friends, "m_listTabLabel").Add(SceneChild(button, "Label").gameObject.AddComponent<UILabel>());
+			}
+			SceneButton(wrapper, "BtnRandomSearch");
+			SceneButton(wrapper, "BtnNameSearch");
+			UIInput input = SceneField<UIInput>(friends, "m_uiInputSearchPopup");
+			input.gameObject.AddComponent<BoxCollider>();
+			input.label = SceneField<UILabel>(friends, "m_uiTextNameSearchPopup");
+			GameObject search = SceneField<GameObject>(friends, "m_objSearchPopup");
+			input.transform.SetParent(search.transform, false);
+			SceneButton(search, "BtnSearchOK");
+			SceneButton(search, "BtnSearchCancel");
+			FriendTmpView row = SceneField<FriendTmpView>(friends, "m_prefabFriendView");
+			foreach (string button in new[] { "m_btnUserStatus", "m_btnResort", "m_btnFollow", "m_btnUnfollow", "m_btnMessage" })
+			{
+				SceneField<Button>(row, button).gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			}
+		});
+
+		// The achievements: its close button, its three tabs (resort, casino, achieved), each a button with its sprites and label
+		// over its panel of rows, and the count of those newly achieved in a badge of its own
+		Resources.SetUpPrefab("prefabs/View/Common/NativeAchievement", prefab =>
+		{
+			NativeAchievementView achievements = prefab.GetComponent<NativeAchievementView>();
+			SceneButton(prefab, "BtnClose");
+			string[] tabs = { "Resort", "Casino", "Achievement" };
+			string[] lists = { "m_nativeAchievementListResortPos", "m_nativeAchievementListCasinoPos", "m_nativeAchievementListPos" };
+			for (int tab = 0; tab < tabs.Length; tab++)
+			{
+				GameObject button = SceneButton(prefab, "BtnTab" + tab);
+				object sprites = SceneFieldInfo(achievements, "m_tab" + tabs[tab]).GetValue(achievements);
+				SetSceneField(sprites, "Icon", button.AddComponent<UI2DSprite>());
+				SetSceneField(sprites, "Bg", SceneChild(button, "Bg").gameObject.AddComponent<UISprite>());
+				SetSceneField(sprites, "Label", SceneChild(button, "Label").gameObject.AddComponent<UILabel>());
+				SetSceneField(achievements, "m_tab" + tabs[tab], sprites);
+				SceneField<UIPanel>(achievements, lists[tab]).transform.SetParent(SceneField<GameObject>(achievements, "m_panel" + tabs[tab]).transform, false);
+			}
+			SceneField<UILabel>(achievements, "m_clearAchievementText").transform.SetParent(SceneChild(prefab, "Badge"), false);
+		});
+
+		// The login bonus popup's OK button
+		Resources.SetUpPrefab("prefabs/View/Resort/LoginBonusGetPopup", prefab => SceneButton(prefab, "BtnOK"));
 
 		// The avatar list's rows, each a button the list centres on
 		Resources.SetUpPrefab("prefabs/View/Casino/AvatarSelectView", prefab =>

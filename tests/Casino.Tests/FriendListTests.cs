@@ -1,13 +1,8 @@
-using System.Collections.Generic;
-using System.Reflection;
-using System.Text.Json.Nodes;
-using CasinoServer;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The friend list searches players, follows and unfollows them through the server, and lists
-/// what the server answers.
+/// The friend list from the casino's menu: the players found at random, one followed and then in
+/// the follow list, and a search by name that finds nobody and one that finds the player.
 /// </summary>
 [Collection("GameStart")]
 public class FriendListTests
@@ -19,52 +14,34 @@ public class FriendListTests
 		m_game = game;
 	}
 
-	void Answer(string path, string json)
-	{
-		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_game.server);
-		state["answers"][path] = JsonNode.Parse(json);
-	}
-
 	[Fact]
-	public void SearchFollowAndUnfollowGoThroughTheServer()
+	public void PlayerFoundIsFollowedAndANameNobodyHasFindsNone()
 	{
-		Answer("/ajax/friend/searchbylevel", @"{ ""result"": { ""level"": { ""0"": { ""uid"": 9402, ""status"": 0 }, ""1"": { ""uid"": 9403, ""status"": 0 } }, ""pages"": 1 } }");
-		Answer("/ajax/friend/follow", @"{ ""result"": { ""follow"": { ""uid"": 9402, ""status"": 1 } } }");
-		Answer("/ajax/friend/unfollow", @"{ ""result"": {} }");
-		FriendListView view = null;
-		GameObject screen = new GameObject("Screen");
-		Util.GetResourceObject(ref view, "prefabs/View/Resort/FriendList2", screen.transform);
-		view.SetCamera(screen.AddComponent<Camera>());
-		var searched = TableScene.Field<Dictionary<int, UserFriend>>(view, "m_searchList");
-		var followed = TableScene.Field<Dictionary<int, UserFriend>>(view, "m_followList");
-		Transform searchRows = TableScene.Field<UIScrollView>(view, "m_uiScrollViewSearchUserList").transform;
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
 
-		// Each player found gets a row whose follow button names them.
-		view.GetSearchLevelList(1);
-		Assert.True(m_game.RunUntil(() => searchRows.GetComponentsInChildren<FriendTmpView>().Length == 2, 600));
-		var buttons = new List<string>();
-		foreach (Button button in searchRows.GetComponentsInChildren<Button>(true))
-		{
-			buttons.Add(button.btnName);
-		}
-		Assert.Contains("BtnFollowUser_9402", buttons);
-		Assert.Contains("BtnFollowUser_9403", buttons);
+		// Rosa (user 1) is among the players found
+		Player.Do("tap BtnFriendList");
+		Player.Do("tap BtnFollowUser_1");
+		Player.Do("tap OK");
+		Player.Do("tap Tab_0");
+		Assert.Contains("(FriendTmpView): \"1\"", Player.Do("look"));
+		Assert.Contains("BtnUnfollowUser_1", Player.Do("look"));
 
-		// A followed player moves from the search results to the follow list.
-		view.SendFollowRequest(9402);
-		Assert.True(m_game.RunUntil(() => followed.ContainsKey(9402), 600));
-		Assert.Equal(UserFriend.Status.FOLLOW_STATUS_MY_ONEWAY, followed[9402].status);
-		Assert.False(searched.ContainsKey(9402));
-		Assert.True(searched.ContainsKey(9403));
+		Player.Do("tap Tab_2");
+		Player.Do("tap BtnNameSearch");
+		Player.Do("wait 1");
+		Player.Do("type m_uiInputSearchPopup Nobody");
+		Player.Do("tap BtnSearchOK");
+		Assert.Contains("\"Friend no search\" \"Nobody\"", Player.Do("look"));
+		Assert.DoesNotContain("(FriendTmpView)", Player.Do("look"));
 
-		// Unfollowing clears the player's unread-message mark as soon as the server answers.
-		Singleton<LocalDataManager>.I.AddUnreadMessageUser(9402, "9402");
-		view.SendUnfollowRequest(9402);
-		Assert.True(m_game.RunUntil(() => !Singleton<LocalDataManager>.I.IsUnreadMessageUser(9402), 600));
-		Assert.Contains("POST /ajax/friend/unfollow", m_game.server.requests);
-
-		// The screen goes, as the friend list closes, so the tests after this one start without it.
-		Object.Destroy(screen);
-		m_game.RunUntil(() => false, 1);
+		Player.Do("tap BtnNameSearch");
+		Player.Do("wait 1");
+		Player.Do("type m_uiInputSearchPopup Ros");
+		Player.Do("tap BtnSearchOK");
+		Assert.Contains("(FriendTmpView): \"1\"", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		Assert.DoesNotContain("(FriendListView)", Player.Do("look"));
 	}
 }
