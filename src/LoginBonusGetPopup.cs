@@ -40,12 +40,12 @@ public class LoginBonusGetPopup : MonoBehaviour
 
 	public void HandleTouchEvent(ResortControllerAbstruct resort)
 	{
-		if (!m_isOpen || !Input.GetMouseButtonUp(0))
+		if (!m_isOpen)
 		{
 			return;
 		}
 		var camera = m_camera != null ? m_camera : Camera.main;
-		var button = camera != null ? Singleton<ButtonManager>.I.Raycast(Input.mousePosition, camera) : null;
+		var button = camera != null ? Singleton<ButtonManager>.I.GetReleasedButton(camera) : null;
 		if (button != null && button.btnName == "BtnOK")
 		{
 			Close();

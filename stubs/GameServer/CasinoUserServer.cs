@@ -63,6 +63,11 @@ namespace CasinoServer
 					int friendStatus = (Follows(userData, friendId) ? 1 : 0) + (Follows(FindUser(friendId.ToString())["data"].AsObject(), Num(my["id"])) ? 2 : 0);
 					return new JsonObject { ["my"] = Copy(my), ["result"] = new JsonObject { [path == "/ajax/friend/follow" ? "follow" : "unfollow"] = new JsonObject { ["uid"] = friendId, ["status"] = friendStatus } } };
 
+				case "/ajax/casinobg/check":
+					// The hall's tables of the season: which of the limited ones stand in the casino or the VIP room
+					JsonNode hall = m_state["master"]["casinoBg"][(string)data["locate"]];
+					return hall != null ? Copy(hall) : new JsonObject();
+
 				case "/ajax/user/getloginbonus":
 					// One bonus a day, put in the present box; the day a user registers counts as given
 					string today = DateTime.UtcNow.ToString("yyyy-MM-dd");

@@ -27,8 +27,12 @@ public static partial class Player
 			SceneField<UILabel>(prefab.GetComponent<FreeChatView>(), "m_chatLabel").transform.SetParent(window.transform, false);
 		});
 
-		// The VIP room's door in the casino hall, a button the hall makes of it
-		Resources.SetUpPrefab("CasinoBgPrefab", prefab => SceneChild(prefab, "door").localPosition = new Vector3(10f, 0f, 20f));
+		// The VIP room's door in the casino hall, and the daifugo table's machine, each a button the hall makes of it
+		Resources.SetUpPrefab("CasinoBgPrefab", prefab =>
+		{
+			SceneChild(prefab, "door").localPosition = new Vector3(10f, 0f, 20f);
+			SceneChild(prefab.transform.Find("BG_v00").Find("fugo_GP01").gameObject, "daifugo_01").localPosition = new Vector3(-10f, 0f, 20f);
+		});
 
 		// The present box: the animation it opens and closes with, its close and accept-all buttons, and each present's accept button
 		Resources.SetUpPrefab("prefabs/View/Resort/UserPresentList", prefab =>
@@ -154,8 +158,12 @@ public static partial class Player
 			SceneField<UILabel>(achievements, "m_clearAchievementText").transform.SetParent(SceneChild(prefab, "Badge"), false);
 		});
 
-		// The login bonus popup's OK button
-		Resources.SetUpPrefab("prefabs/View/Resort/LoginBonusGetPopup", prefab => SceneButton(prefab, "BtnOK"));
+		// The login bonus popup: the camera it takes taps through and its OK button
+		Resources.SetUpPrefab("prefabs/View/Resort/LoginBonusGetPopup", prefab =>
+		{
+			prefab.AddComponent<Camera>();
+			SceneButton(prefab, "BtnOK");
+		});
 
 		// The avatar list's rows, each a button the list centres on
 		Resources.SetUpPrefab("prefabs/View/Casino/AvatarSelectView", prefab =>
