@@ -27,11 +27,14 @@ public static partial class Player
 			SceneField<UILabel>(prefab.GetComponent<FreeChatView>(), "m_chatLabel").transform.SetParent(window.transform, false);
 		});
 
-		// The VIP room's door in the casino hall, and the daifugo table's machine, each a button the hall makes of it
+		// The VIP room's door in the casino hall, and the daifugo table's machine, each a button the hall makes of it; the daifugo
+		// table, a season's, stands hidden until the server's check opens it
 		Resources.SetUpPrefab("CasinoBgPrefab", prefab =>
 		{
 			SceneChild(prefab, "door").localPosition = new Vector3(10f, 0f, 20f);
-			SceneChild(prefab.transform.Find("BG_v00").Find("fugo_GP01").gameObject, "daifugo_01").localPosition = new Vector3(-10f, 0f, 20f);
+			GameObject daifugo = prefab.transform.Find("BG_v00").Find("fugo_GP01").gameObject;
+			SceneChild(daifugo, "daifugo_01").localPosition = new Vector3(-10f, 0f, 20f);
+			daifugo.SetActive(false);
 		});
 
 		// The present box: the animation it opens and closes with, its close and accept-all buttons, and each present's accept button

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using CasinoServer;
+using Xunit;
+
+/// <summary>
+/// The login bonus: none on the day a user registers; on a later day coming into the casino shows
+/// the bonus popup, and the bonus waits in the present box.
+/// </summary>
+[Collection("GameStart")]
+public class LoginBonusTests
+{
+	private readonly GameStartFixture m_game;
+
+	public LoginBonusTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void NextDaysVisitShowsTheBonusAndPutsItInTheBox()
+	{
+		m_game.NewDevice();
+		NewUser.IntoResort(m_game);
+		Player.Settle();
+		Assert.DoesNotContain("(LoginBonusGetPopup)", Player.Do("look"));
+
+		// A day goes by: the server last gave this user a bonus yesterday
+		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_game.server);
+		foreach (KeyValuePair<string, JsonNode> user in state["users"].AsObject())
+		{
+			if (user.Value["data"]["my"]["id"].ToString() == Singleton<ServerDataManager>.I.user.id.ToString())
+			{
+				user.Value["data"]["loginBonusDay"] = System.DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
+			}
+		}
+
+		Player.Do("tap BtnHeadOffice");
+		Player.Do("tap BtnHeadOfficeCasino");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 2");
+		Assert.Contains("(LoginBonusGetPopup): \"1\"", Player.Do("look"));
+		Player.Do("tap BtnOK");
+		Assert.DoesNotContain("(LoginBonusGetPopup)", Player.Do("look"));
+
+		// Then the first visit's avatar choice, the reward, and the bonus in the box
+		Player.Do("wait 2");
+		Player.Do("tap BtnEnter");
+		Player.Do("tap RewardUnlock");
+		Player.Do("tap BtnNoticePresent");
+		Assert.Contains("\"300Unit chip\" \"Login bonus\"", Player.Do("look"));
+	}
+}
