@@ -16,8 +16,7 @@ public class BaccaratTests
 		m_game = game;
 	}
 
-	// Open fault (issue 16): in a whole run, after other tests, no bet reaches the server
-	[Fact(Skip = "A round's bets are not sent when the table follows the other parts' tests in one run (issue 16)")]
+	[Fact]
 	public void RoundOfTwoBetsIsPaidByTheHandThatWins()
 	{
 		var table = TableScene.Join<OnlineBaccaratController>(m_game, ControllerName.OnlineBaccarat);

@@ -34,8 +34,6 @@ static class TableScene
 	public static T Join<T>(GameStartFixture game, ControllerName name) where T : OnlineGameControllerAbstruct
 	{
 		NewUser.IntoResort(game);
-		// The table's node is the new user's, not one an earlier socket was given
-		Singleton<WebSocketManager>.I.ResetConnectionInfo();
 		Player.SwitchTo(name);
 		game.RunUntil(() => CommonUIManager.I.IsActive() || (CasinoApp.I.currentController is T && CasinoApp.I.currentController.ready), 1800);
 		if (CommonUIManager.I.IsActive())
