@@ -119,7 +119,7 @@ namespace CasinoServer
 						table.bets["bet"] *= 2;
 					}
 					List<int> scores = BlackjackScores(table.hand);
-					bool more = scores[0] < 21 && (string)message["send"] == "hit";
+					bool more = scores.Last() < 21 && (string)message["send"] == "hit";
 					table.Send(new JsonObject
 					{
 						["msg"] = (string)message["send"], ["rId"] = table.gameId, ["state"] = 2, ["num"] = 1, ["actNum"] = more ? 1 : 0, ["ts"] = BET_SECONDS,
@@ -318,7 +318,7 @@ namespace CasinoServer
 			table.deck = Deck();
 			table.hand = Draw(table) + Draw(table);
 			table.dealer = Draw(table) + Draw(table);
-			bool blackjack = BlackjackScores(table.hand)[0] == 21;
+			bool blackjack = BlackjackScores(table.hand).Last() == 21;
 			table.Send(new JsonObject
 			{
 				["msg"] = "start", ["rId"] = table.gameId, ["state"] = 2, ["actNum"] = blackjack ? 0 : 1, ["ts"] = BET_SECONDS, ["actions"] = new JsonArray(1, 2, 4, 5),
@@ -336,12 +336,12 @@ namespace CasinoServer
 		// back, a surrender half of it
 		private void BlackjackResult(Table table)
 		{
-			int player = table.hand == "" ? 0 : BlackjackScores(table.hand)[0];
-			while (player <= 21 && player > 0 && BlackjackScores(table.dealer)[0] < 17)
+			int player = table.hand == "" ? 0 : BlackjackScores(table.hand).Last();
+			while (player <= 21 && player > 0 && BlackjackScores(table.dealer).Last() < 17)
 			{
 				table.dealer += Draw(table);
 			}
-			int dealer = BlackjackScores(table.dealer)[0];
+			int dealer = BlackjackScores(table.dealer).Last();
 			long bet = table.bets["bet"];
 			int result = player == 0 ? 6 : player > 21 ? 2 : player == 21 && table.hand.Length == 4 && !(dealer == 21 && table.dealer.Length == 4) ? 5
 				: dealer > 21 || player > dealer ? 3 : player == dealer ? 4 : 1;
@@ -350,7 +350,7 @@ namespace CasinoServer
 			my["chip"] = Num(my["chip"]) - bet + win;
 			table.Send(new JsonObject
 			{
-				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer,
+				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
 				["results"] = new JsonObject { ["1"] = new JsonObject { ["result"] = result, ["winChip"] = win } },
 				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) },
 			});

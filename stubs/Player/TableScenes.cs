@@ -94,8 +94,10 @@ public static partial class Player
 		});
 
 		// Five seats, the player's first; the bet button, the deal's Hit, Stand, Double and
-		// Surrender, a blank chip on the table, and the count of wins in a row on a win
+		// Surrender, a blank chip on the table (a stack of chips, one at first), the count of wins in a row on a win, and the
+		// amount won
 		Resources.RegisterPrefab("TableScenes/WinStreakEffect", typeof(WinStreakEffect));
+		Resources.RegisterPrefab("TableScenes/WinChip", typeof(NGUIWinChip));
 		Table<OnlineBlackjackController>(table =>
 		{
 			SceneChildren(table, "m_transPlayer2ds", 5);
@@ -110,12 +112,21 @@ public static partial class Player
 				SetField(button, "collider", SceneButton(((UIGrid)Field(dealUi, "grid").GetValue(dealUi)).gameObject, "Btn" + action).GetComponent<Collider>());
 				buttons.Add(button);
 			}
-			SetField(table, "m_prefabChipViews", new[] { new GameObject("ChipView").transform });
+			Transform chipView = new GameObject("ChipView").transform;
+			GameObject chip = new GameObject("Chip");
+			chip.transform.SetParent(chipView, false);
+			chip.AddComponent<BoxCollider>().enabled = false;
+			chip.AddComponent<MeshRenderer>();
+			SetField(table, "m_prefabChipViews", new[] { chipView });
 			foreach (object effect in (IList)Field(table, "m_effectPrefabs").GetValue(table))
 			{
 				if (Field(effect, "m_type").GetValue(effect).ToString() == "WinMy" || Field(effect, "m_type").GetValue(effect).ToString() == "WinOther")
 				{
 					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
+				}
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "WinChip")
+				{
+					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinChip", typeof(GameObject)));
 				}
 			}
 		});

@@ -1,15 +1,60 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xunit;
 
 /// <summary>
-/// A blackjack round: the screen scores the cards the server deals and shows the scores; the
-/// dealer's final score goes to the history.
+/// A blackjack round played by taps, the dealer's hand drawn and the bet paid by the server
+/// stand-in; the screen scores the cards the server deals and shows the scores; the dealer's
+/// final score goes to the history.
 /// </summary>
-[Collection("TableScene")]
+[Collection("GameStart")]
 public class BlackjackTests
 {
+	readonly GameStartFixture m_game;
+
+	public BlackjackTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void RoundIsBetDealtPlayedAndPaid()
+	{
+		var table = TableScene.Join<OnlineBlackjackController>(m_game, ControllerName.OnlineBlackjack, "m_myTimeGauge");
+		long chip = TableScene.Field<long>(table, "m_myChip");
+		int sent = m_game.server.requests.Count;
+		string said = Player.Do("tap Bet") + Player.Do("tap Bet") + Player.Do("look");
+		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bet") == 2, said);
+
+		// Dealt after the time for bets: a hit below 12, then a stand while it is the player's turn
+		Func<List<int>> scores = () => TableScene.Field<Dictionary<int, BlackjackPlayer>>(table, "m_blackjackPlayerMap")[1].scores;
+		Func<bool> myTurn = () => TableScene.Field<object>(table, "m_gameState").ToString() == "Deal" && TableScene.Field<int>(table, "m_activeNumber") == 1 && !TableScene.Field<bool>(table, "m_isPlayingScene");
+		m_game.RunUntil(() => scores().Count > 0 && !TableScene.Field<bool>(table, "m_isPlayingScene"), 1800);
+		if (myTurn() && scores().Max() < 12)
+		{
+			Player.Do("tap BtnHit");
+			m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlayingScene"), 300);
+		}
+		int player = scores().Where(score => score <= 21).DefaultIfEmpty(scores().Min()).Max();
+		bool blackjack = player == 21 && TableScene.Field<Dictionary<int, List<TrumpView>>>(table, "m_trumpViewsMap")[1].Count == 2;
+		if (myTurn())
+		{
+			Player.Do("tap BtnStand");
+		}
+
+		// The dealer's score in the history (a blackjack shows its mark alone); the win joins the chips
+		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
+		m_game.RunUntil(() => history.Count > 0, 1800);
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlayingScene"), 900);
+		UILabel dealerLabel = TableScene.Field<UILabel>(history[0], "m_textLabel");
+		int dealer = dealerLabel.gameObject.activeSelf ? int.Parse(dealerLabel.text) : 21;
+		bool dealerBlackjack = !dealerLabel.gameObject.activeSelf;
+		long win = player > 21 ? 0 : blackjack && !dealerBlackjack ? 5 : dealer > 21 || player > dealer ? 4 : player == dealer ? 2 : 0;
+		Assert.Equal(chip - 2 + win, TableScene.Field<long>(table, "m_myChip"));
+	}
 	static List<int> CalcScores(string trumps)
 	{
 		var controller = RuntimeHelpers.GetUninitializedObject(typeof(OnlineBlackjackController));

@@ -31,7 +31,7 @@ static class TableScene
 	/// A new user at the table of the game list's entry, as a tap on it opens it, past "See how to
 	/// play" where the game has one, once a round has time left for bets; returns the table.
 	/// </summary>
-	public static T Join<T>(GameStartFixture game, ControllerName name) where T : OnlineGameControllerAbstruct
+	public static T Join<T>(GameStartFixture game, ControllerName name, string timeGauge = "m_timeGauge") where T : OnlineGameControllerAbstruct
 	{
 		NewUser.IntoResort(game);
 		Player.SwitchTo(name);
@@ -42,7 +42,7 @@ static class TableScene
 		}
 		game.RunUntil(() => CasinoApp.I.currentController is T && CasinoApp.I.currentController.ready, 1800);
 		T table = (T)CasinoApp.I.currentController;
-		NGUITimeGauge gauge = Field<NGUITimeGauge>(table, "m_timeGauge");
+		NGUITimeGauge gauge = Field<NGUITimeGauge>(table, timeGauge);
 		game.RunUntil(() => gauge.CurrentTime >= 12f, 1800);
 		return table;
 	}
