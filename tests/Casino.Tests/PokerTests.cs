@@ -3,11 +3,50 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The poker screen cuts the dealt "trumps" into two-character codes and reads each with
-/// OnlinePokerCardInfo: the suit, then the rank as one hex digit.
+/// Video poker played by taps: five cards dealt for the bet, two held and the rest changed, the
+/// hand paid by the server stand-in. The screen cuts the dealt "trumps" into two-character codes
+/// and reads each with OnlinePokerCardInfo: the suit, then the rank as one hex digit.
 /// </summary>
+[Collection("GameStart")]
 public class PokerTests
 {
+	readonly GameStartFixture m_game;
+
+	public PokerTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void DealtHandIsHeldChangedAndPaid()
+	{
+		NewUser.IntoResort(m_game);
+		Player.SwitchTo(ControllerName.OnlinePoker);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlinePokerController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		var poker = (OnlinePokerController)CasinoApp.I.currentController;
+		var chips = TableScene.Field<UserChipView>(poker, "m_objUserChipView");
+		long chip = TableScene.Field<long>(chips, "m_chip");
+
+		// The bet of 2, the deal; the first two cards held, the other three changed
+		Player.Do("tap Bet");
+		Player.Do("tap Deal");
+		var cards = TableScene.Field<Dictionary<int, OnlinePokerCardInfo>>(poker, "m_cardMap");
+		Assert.Equal(5, cards.Count);
+		string held = cards[0].cardInfo + cards[1].cardInfo;
+		Player.Do("tap m_cardParent0/ChangeImage_0");
+		Player.Do("tap m_cardParent1/ChangeImage_1");
+		Assert.Equal(new[] { 2, 3, 4 }, TableScene.Field<Dictionary<int, OnlinePokerCardInfo>>(poker, "m_changeCard").Keys);
+		Player.Do("tap ChangeEnter");
+
+		cards = TableScene.Field<Dictionary<int, OnlinePokerCardInfo>>(poker, "m_cardMap");
+		Assert.Equal(held, cards[0].cardInfo + cards[1].cardInfo);
+		string hand = TableScene.Field<exSpriteFont>(poker, "m_handText").text;
+		Assert.NotEqual("", hand);
+		string winText = TableScene.Field<exSpriteFont>(poker, "m_winText").text;
+		long win = hand == "No Pair" ? 0 : long.Parse(winText);
+		Assert.Equal(chip - 2 + win, TableScene.Field<long>(chips, "m_chip"));
+	}
 	[Fact]
 	public void DealtTrumpsAreReadAsSuitAndRank()
 	{
