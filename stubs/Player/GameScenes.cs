@@ -126,5 +126,25 @@ public static partial class Player
 			SetField(prefab.GetComponent<OnlineSlotController>(), "m_symbolImagePathBase", "");
 			SetField(prefab.GetComponent<OnlineSlotController>(), "m_LineChips", 3);
 		});
+
+		// The five-reel slot's five video reels; its bonus and free spin counts each on a panel
+		// that shows it with an animation, the total won on a lamp that does
+		Resources.SetUpPrefab("prefabs/Controllers/OnlineFiveReels", prefab =>
+		{
+			OnlineFiveReelsController table = prefab.GetComponent<OnlineFiveReelsController>();
+			SceneChildren(table, "m_SlotReels", 5, typeof(FiveReelsReel));
+			foreach (string[] label in new[] { new[] { "m_BonusCountLabel", "BonusCount" }, new[] { "m_FreeCountLabel", "FreeCount" }, new[] { "m_TotalWinChipsLabel", "TotalWinLamp", "TotalWinTable" } })
+			{
+				Transform parent = prefab.transform;
+				for (int i = 1; i < label.Length; i++)
+				{
+					GameObject panel = new GameObject(label[i]);
+					panel.transform.SetParent(parent, false);
+					panel.AddComponent<Animation>();
+					parent = panel.transform;
+				}
+				SceneField<UILabel>(table, label[0]).transform.SetParent(parent, false);
+			}
+		});
 	}
 }
