@@ -97,4 +97,19 @@ public class Trump
 		if (!SUIT_STRINGS.TryGetValue(m_suit, out suit)) { suit = "?"; }
 		return suit + m_number.ToString("X");
 	}
+
+	/// <summary>
+	/// Two cards of one suit and number are the same card (the daifugo hand finds the cards a play
+	/// names by it).
+	/// </summary>
+	public override bool Equals(object obj)
+	{
+		Trump trump = obj as Trump;
+		return trump != null && trump.m_suit == m_suit && trump.m_number == m_number;
+	}
+
+	public override int GetHashCode()
+	{
+		return (int)m_suit * 16 + m_number;
+	}
 }

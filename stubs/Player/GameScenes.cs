@@ -92,6 +92,14 @@ public static partial class Player
 			}
 			play.name = "Play";
 			pass.name = "Pass";
+			// The chips won rise from the winner as a tool tip
+			foreach (object effect in (IList)Field(table, "m_effectPrefabs").GetValue(table))
+			{
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "Collect")
+				{
+					SetField(effect, "m_prefab", Resources.Load("prefabs/casino/ToolTip", typeof(GameObject)));
+				}
+			}
 			foreach (GameObject button in new[] { play, pass })
 			{
 				button.layer = 10;

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -58,8 +62,8 @@ public class DaifugoTests
 }
 
 /// <summary>
-/// A daifugo room joined from the start: dealt from the server stand-in's shuffled deck, a card
-/// played by taps, and the other seats' answers.
+/// A daifugo room joined from the start: dealt from the server stand-in's shuffled deck, a whole
+/// hand played by taps against the stand-in's seats to the result and the chips it leaves.
 /// </summary>
 [Collection("GameStart")]
 public class DaifugoRoomTests
@@ -71,28 +75,56 @@ public class DaifugoRoomTests
 		m_game = game;
 	}
 
-	[Fact]
-	public void DealtCardIsPlayedAndTheOthersAnswer()
+	static T Field<T>(object owner, string name)
 	{
-		m_game.NewDevice();
+		return (T)typeof(OnlineDaifugoController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+	}
+
+	[Fact]
+	public void HandIsPlayedByTapsToTheResult()
+	{
 		NewUser.IntoResort(m_game);
+		long before = ServerDataManager.I.user.chip;
 		Player.SwitchTo(ControllerName.OnlineDaifugo);
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineDaifugoController && CasinoApp.I.currentController.ready, 1800));
-		Player.Settle();
-		Player.Do("wait 3");
+		OnlineDaifugoController table = (OnlineDaifugoController)CasinoApp.I.currentController;
+		List<NGUITrumpView> hand = Field<List<NGUITrumpView>>(table, "m_myTrumpViews");
+		Collider play = Field<Collider>(table, "m_btnPlayCollider");
+		Func<bool> over = () => Field<object>(table, "m_state").ToString() == "Result";
+		bool refused = false, won = false;
+		for (int turn = 0; turn < 40 && !over(); turn++)
+		{
+			// The player's turn: the play buttons shown
+			Assert.True(m_game.RunUntil(() => over() || Field<Transform>(table, "m_transPlayUI").gameObject.activeInHierarchy, 3600));
+			if (over())
+			{
+				break;
+			}
+			Player.Settle();
+			List<int> selected = Field<List<int>>(table, "m_selectedMyTrumpIndexes");
+			// Once: a card that doesn't beat the field is masked, and the play button with it; nothing is sent
+			int weak = hand.FindIndex(card => card.IsMask());
+			if (!refused && weak >= 0)
+			{
+				int plays = m_game.server.requests.FindAll(request => request == "WS play").Count;
+				Player.Do("tap MyTrump_" + weak);
+				Player.Do("tap Play");
+				Assert.Empty(selected);
+				Assert.Equal(plays, m_game.server.requests.FindAll(request => request == "WS play").Count);
+				refused = true;
+			}
+			// The weakest cards that beat the field, else a pass
+			for (int card = hand.FindIndex(view => !view.IsMask() && !selected.Contains(hand.IndexOf(view))); !play.enabled && card >= 0; card = hand.FindIndex(view => !view.IsMask() && !selected.Contains(hand.IndexOf(view))))
+			{
+				Player.Do("tap MyTrump_" + card);
+			}
+			won = play.enabled && selected.Count == hand.Count;
+			Player.Do(play.enabled ? "tap Play" : "tap Pass");
+		}
+		Player.Do("wait 5");
 
-		// Thirteen cards each, the four bets of 100 in the pot
-		string dealt = Player.Do("look");
-		Assert.Contains("MyTrump_12", dealt);
-		Assert.Contains("\"400\"", dealt);
-
-		Player.Do("tap MyTrump_0");
-		Player.Do("tap Play");
-		Player.Do("wait 4");
-
-		Assert.Contains("WS play", m_game.server.requests);
-		// Each other seat played or passed on its turn: the three show 12 or 13 cards left, and
-		// the turn is the player's again
-		Assert.Contains("Pass", Player.Do("look"));
+		// The bet of 100 taken, the pot of four bets to the first out
+		Assert.True(refused);
+		Assert.Equal(before - 100 + (won ? 400 : 0), Field<NGUIGamePlayerBase>(table, "m_myPlayer").Chip);
 	}
 }
