@@ -135,6 +135,35 @@ public static partial class Player
 			SetField(prefab.GetComponent<OnlineSlotController>(), "m_LineChips", 3);
 		});
 
+		// Putter golf's places for the course, the ball and the players under "3D"; the course
+		// (a bundle asset, found by name) with its one stage and the cup's bottom, the tee of
+		// that stage, and the ball
+		Resources.SetUpPrefab("prefabs/Controllers/OnlinePutterGolf", prefab =>
+		{
+			Transform places = new GameObject("3D").transform;
+			places.SetParent(prefab.transform, false);
+			foreach (string place in new[] { "Map", "Ball", "Chara", "Arrow" })
+			{
+				new GameObject(place).transform.SetParent(places, false);
+			}
+			new GameObject("golf_arrow3").transform.SetParent(places.Find("Arrow"), false);
+		});
+		Resources.RegisterPrefab("Map", typeof(Transform), map =>
+		{
+			Transform stage = new GameObject("STAGE_1").transform;
+			stage.SetParent(new GameObject("golf_BG").transform, false);
+			stage.parent.SetParent(map.transform, false);
+			new GameObject("green_bottom").AddComponent<MeshFilter>().transform.SetParent(stage, false);
+		});
+		Resources.RegisterPrefab("StageData", typeof(Transform), data => new GameObject("StartPos1-STAGE_1").transform.SetParent(data.transform, false));
+		Resources.RegisterPrefab("Ball", typeof(Transform), ball =>
+		{
+			GameObject model = new GameObject("ball");
+			model.AddComponent<Rigidbody>();
+			model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			model.transform.SetParent(ball.transform, false);
+		});
+
 		// The five-reel slot's five video reels; its bonus and free spin counts each on a panel
 		// that shows it with an animation, the total won on a lamp that does
 		Resources.SetUpPrefab("prefabs/Controllers/OnlineFiveReels", prefab =>
