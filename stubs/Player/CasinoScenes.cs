@@ -17,10 +17,11 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(select, "m_closeButton"), "PopupClose");
 		});
 
-		// The casino halls' camera, which follows the player
+		// The casino halls' camera, which follows the player; it shows the hall, not the UI layer
 		Resources.RegisterPrefab("Prefabs/Casino/CasinoCamera", typeof(CasinoCamera), prefab =>
 		{
 			CasinoCamera camera = prefab.GetComponent<CasinoCamera>();
+			camera.mainCamera.cullingMask = camera.rayCamera.cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
 			CasinoPlayerCamera follower = prefab.AddComponent<CasinoPlayerCamera>();
 			SetSceneField(follower, "m_camera", camera.mainCamera);
 			SetSceneField(follower, "m_rayCamera", camera.rayCamera);

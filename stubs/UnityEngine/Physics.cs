@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: physics and navigation. Colliders, bodies and agents keep what is set on them; nothing collides.
-// A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask (and the casting camera's cullingMask) and it and its object are active and enabled.
+// A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask (and the casting camera shows it) and it and its object are active and enabled.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,13 +38,23 @@ namespace UnityEngine
 		public static void SetTouch(Collider collider) { s_touch = collider; }
 		internal static bool Touched(Collider collider) { return collider == s_touch && collider.enabled && collider.gameObject.activeInHierarchy; }
 
-		// The last ray cast through a camera's screen point: it meets only the layers the camera shows (its cullingMask)
+		// The last ray cast through a camera's screen point: it meets the layers the camera shows where its scene gives it a
+		// cullingMask; else only what is under the camera's parent (its UI root), as roots stand apart in the world
 		static Camera s_rayCamera;
 		static Ray s_cameraRay;
 		internal static void CastFrom(Camera camera, Ray ray) { s_rayCamera = camera; s_cameraRay = ray; }
 		static bool Shows(Vector3 origin, Vector3 direction)
 		{
-			return s_rayCamera == null || s_cameraRay.origin != origin || s_cameraRay.direction != direction.normalized || (s_rayCamera.cullingMask & (1 << s_touch.gameObject.layer)) != 0;
+			if (s_rayCamera == null || s_cameraRay.origin != origin || s_cameraRay.direction != direction.normalized)
+			{
+				return true;
+			}
+			if (s_rayCamera.cullingMask != -1)
+			{
+				return (s_rayCamera.cullingMask & (1 << s_touch.gameObject.layer)) != 0;
+			}
+			Transform root = s_rayCamera.transform.parent;
+			return root == null || s_touch.transform.IsChildOf(root);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity, DefaultRaycastLayers); }
