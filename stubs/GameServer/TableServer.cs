@@ -306,8 +306,8 @@ namespace CasinoServer
 			};
 		}
 
-		// Blackjack: two cards to the player and one shown of the dealer's, once the bets are in;
-		// a round with no bet starts again
+		// Blackjack: two cards to the player and two to the dealer, the second face down (a card of
+		// no suit, n0), once the bets are in; a round with no bet starts again
 		private void BlackjackDeal(Table table)
 		{
 			if (table.bets.Values.Sum() == 0)
@@ -323,7 +323,7 @@ namespace CasinoServer
 			{
 				["msg"] = "start", ["rId"] = table.gameId, ["state"] = 2, ["actNum"] = blackjack ? 0 : 1, ["ts"] = BET_SECONDS, ["actions"] = new JsonArray(1, 2, 4, 5),
 				["bets"] = new JsonObject { ["1"] = table.bets["bet"] },
-				["hands"] = new JsonObject { ["1"] = table.hand, ["-1"] = table.dealer.Substring(0, 2) },
+				["hands"] = new JsonObject { ["1"] = table.hand, ["-1"] = table.dealer.Substring(0, 2) + "n0" },
 				["scores"] = new JsonObject { ["1"] = new JsonArray(BlackjackScores(table.hand).Select(score => (JsonNode)score).ToArray()), ["-1"] = new JsonArray(BlackjackScores(table.dealer.Substring(0, 2)).Select(score => (JsonNode)score).ToArray()) },
 			});
 			if (blackjack)

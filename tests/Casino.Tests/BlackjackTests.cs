@@ -20,6 +20,13 @@ public class BlackjackTests
 		m_game = game;
 	}
 
+	// A hand's best score as its view shows it ("7/17" for a soft hand)
+	static int Shown(OnlineBlackjackController table, string scoreView)
+	{
+		List<int> scores = TableScene.Field<UILabel>(TableScene.Field<BlackjackScoreView>(table, scoreView), "m_scoreLabel").text.Split('/').Select(int.Parse).ToList();
+		return scores.Where(score => score <= 21).DefaultIfEmpty(scores.Min()).Max();
+	}
+
 	[Fact]
 	public void RoundIsBetDealtPlayedAndPaid()
 	{
@@ -38,23 +45,23 @@ public class BlackjackTests
 			Player.Do("tap BtnHit");
 			m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlayingScene"), 300);
 		}
-		int player = scores().Where(score => score <= 21).DefaultIfEmpty(scores().Min()).Max();
+		int player = Shown(table, "m_myScoreView");
 		bool blackjack = player == 21 && TableScene.Field<Dictionary<int, List<TrumpView>>>(table, "m_trumpViewsMap")[1].Count == 2;
 		if (myTurn())
 		{
 			Player.Do("tap BtnStand");
 		}
 
-		// The dealer's score in the history (a blackjack shows its mark alone); the win joins the chips
+		// The dealer draws; the history shows a blackjack or a bust by a mark alone; the win joins the chips
 		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
 		m_game.RunUntil(() => history.Count > 0, 1800);
 		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlayingScene"), 900);
-		UILabel dealerLabel = TableScene.Field<UILabel>(history[0], "m_textLabel");
-		int dealer = dealerLabel.gameObject.activeSelf ? int.Parse(dealerLabel.text) : 21;
-		bool dealerBlackjack = !dealerLabel.gameObject.activeSelf;
+		int dealer = Shown(table, "m_dealerScoreView");
+		bool dealerBlackjack = dealer == 21 && !TableScene.Field<UILabel>(history[0], "m_textLabel").gameObject.activeSelf;
 		long win = player > 21 ? 0 : blackjack && !dealerBlackjack ? 5 : dealer > 21 || player > dealer ? 4 : player == dealer ? 2 : 0;
 		Assert.Equal(chip - 2 + win, TableScene.Field<long>(table, "m_myChip"));
 	}
+
 	static List<int> CalcScores(string trumps)
 	{
 		var controller = RuntimeHelpers.GetUninitializedObject(typeof(OnlineBlackjackController));
