@@ -59,7 +59,7 @@ public static partial class Player
 		// the volcano with its effect's place
 		foreach (string kanban in new[] { "KanbanLockPrefab", "KanbanUnlockedPrefab", "KanbanLock2Prefab", "KanbanUnlocked2Prefab", "KanbanLock3Prefab", "KanbanUnlocked3Prefab", "KanbanUpgradePrefab" })
 		{
-			Resources.RegisterPrefab(kanban, typeof(BoxCollider));
+			Resources.RegisterPrefab(kanban, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		}
 		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
 
@@ -71,8 +71,23 @@ public static partial class Player
 			Resources.RegisterPrefab(imageId + "Prefab", typeof(BoxCollider));
 		}
 
+		// The coin over a building with income to collect: a button on the map's layer, on the collider it resizes
+		Resources.SetUpPrefab("Prefabs/Resort/ResortCoinView", prefab =>
+		{
+			prefab.layer = 10;
+			prefab.AddComponent<BoxCollider>();
+			SetSceneField(prefab.GetComponent<CoinView>(), "m_buttonCoinView", prefab.AddComponent<Button>());
+		});
+
 		// The views the resort copies with their own classes
-		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView));
+		// A partition's clock, tapped on the map while it opens
+		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView), prefab =>
+		{
+			GameObject clock = SceneField<Button>(prefab.GetComponent<UserPartitionView>(), "m_clockButton").gameObject;
+			clock.layer = GameObjectLayer.Collider3D;
+			clock.AddComponent<BoxCollider>();
+			clock.SetActive(false);
+		});
 		Resources.RegisterPrefab("Prefabs/View/Resort/Map/IntersectionIcon", typeof(IntersectionIconView));
 		Resources.SetUpPrefab("Prefabs/Resort/ResortStarView", prefab => prefab.AddComponent<Button>());
 
@@ -142,7 +157,10 @@ public static partial class Player
 			{
 				ScenePoints(prefab.GetComponent<UpgradePopup>(), "m_paramsPos" + count, count);
 			}
-			SceneButton(prefab, "BtnSubmit");
+			// The submit's text on its button, a sprite the tutorial's arrow points at
+			GameObject submit = SceneButton(prefab, "BtnSubmit");
+			submit.AddComponent<UISprite>();
+			SceneField<UILabel>(prefab.GetComponent<UpgradePopup>(), "m_btnSubmitText").transform.SetParent(submit.transform, false);
 			SceneButton(prefab, "BtnClose");
 		});
 
@@ -211,6 +229,23 @@ public static partial class Player
 	{
 		ResortManager manager = prefab.GetComponentInChildren<ResortManager>(true);
 
+		// The screen's cameras each stand under a root of their own, apart from the map that the manager's 3D
+		// camera sees: the NGUI camera with the NGUI views (the resort's children but the manager), the 2D
+		// cameras with the views made under them
+		Transform nguiRoot = SceneChild(prefab, "UIRoot");
+		for (int i = prefab.transform.childCount - 1; i >= 0; i--)
+		{
+			Transform child = prefab.transform.GetChild(i);
+			if (child != nguiRoot && child != manager.transform)
+			{
+				child.SetParent(nguiRoot, false);
+			}
+		}
+		manager.cam2dUI.transform.SetParent(SceneChild(manager.gameObject, "UI2D"), false);
+		Transform root2d = SceneChild(manager.gameObject, "2D");
+		manager.cam2d.transform.SetParent(root2d, false);
+		manager.trans2d.SetParent(root2d, false);
+
 		// The animators the animator helpers (the field camera's start animation) drive
 		foreach (AnimatorHelper helper in prefab.GetComponentsInChildren<AnimatorHelper>(true))
 		{
@@ -251,6 +286,8 @@ public static partial class Player
 		if (resort is ResortController)
 		{
 			SetSceneField(resort, "m_buildingShadow", null);
+			// A building being moved stands in the map, which the map's camera sees
+			SceneField<Transform>(resort, "m_buildingParent").SetParent(manager.transform, false);
 		}
 		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
 		{
