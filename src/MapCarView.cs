@@ -46,12 +46,12 @@ public class MapCarView : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ルートの中継点を順に走る
+	/// ルートの中継点を順に走る (null: no route, as the ghost route's clearing hands it)
 	/// </summary>
 	public void SetBusRoute(ReadOnlyCollection<int> busRoutes, ResortMap3DView mapView)
 	{
 		m_routePoses.Clear();
-		foreach (int id in busRoutes)
+		foreach (int id in busRoutes ?? new ReadOnlyCollection<int>(new int[0]))
 		{
 			RelayPointObjectInfo info = mapView.GetRelayPointObjectInfo(id);
 			if (info != null && info.iconObject != null)

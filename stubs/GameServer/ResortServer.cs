@@ -175,9 +175,15 @@ namespace CasinoServer
 					break;
 
 				case "/ajax/bus/create":
-					item = new JsonObject { ["id"] = NextId(), ["bId"] = Num(data["busId"]), ["lv"] = 1, ["r"] = "" };
-					UserList(userData, "userBuses").Add(item);
-					res["userBuses"] = new JsonArray(Copy(item));
+					// Only a bus of the user's bus list, for its price
+					JsonObject bus = Find(UserList(userData, "buses"), "id", data["busId"]);
+					item = bus == null ? null : new JsonObject { ["id"] = NextId(), ["bId"] = Num(bus["id"]), ["lv"] = 1, ["r"] = "" };
+					if (item != null)
+					{
+						UserList(userData, "userBuses").Add(item);
+						my["money"] = Num(my["money"]) - Num(bus["c"]);
+						res["userBuses"] = new JsonArray(Copy(item));
+					}
 					break;
 
 				case "/ajax/bus/busroute":

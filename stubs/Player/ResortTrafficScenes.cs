@@ -23,10 +23,13 @@ public static partial class Player
 				SceneChild(offices, "f_building_pos_" + category).localPosition = new Vector3(10f * category, 0f, 20f);
 			}
 		});
-		// A plane's or ferry's item in the building list: the required level's label in the block
-		// the tutorial's lock hides
-		Resources.SetUpPrefab("Prefabs/BuildingList/ShoppingListItemPlaneFerry", prefab =>
-			SceneField<CasinoUILabel>(prefab.GetComponent<ShoppingListItemPlaneFerry>(), "m_textRequiredUserLevel").transform.SetParent(SceneChild(prefab, "Required"), false));
+		// A plane's, ferry's or bus's item in the building list: the required level's label in the
+		// block the tutorial's lock hides
+		foreach (string item in new[] { "ShoppingListItemPlaneFerry", "ShoppingListItemBus" })
+		{
+			Resources.SetUpPrefab("Prefabs/BuildingList/" + item, prefab =>
+				SceneField<CasinoUILabel>(prefab.GetComponent<BuildingListItemAbstract>(), "m_textRequiredUserLevel").transform.SetParent(SceneChild(prefab, "Required"), false));
+		}
 		// A plane and a ferry: their engine's sound; their models (by model id, TrafficModels__),
 		// tapped on the map
 		foreach (string traffic in new[] { "Prefabs/Resort/AirPlane", "Prefabs/Resort/Ferry" })
@@ -37,6 +40,10 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = 10);
 		}
+		// The building list's popup for a bought bus (the path as the list loads it)
+		Resources.RegisterPrefab("Prefabs/BuildingList/TrafficShopppingPopup", typeof(TrafficShoppingPopup));
+		// The bus's small model running on the route editor's map (the bus's mini model id)
+		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
 		// A category office's popup: its close button in the popup
 		Resources.SetUpPrefab("prefabs/View/Resort/CategoryOfficeInfoPopup", prefab =>
 			SceneButton(SceneField<GameObject>(prefab.GetComponent<CategoryOfficeInfoPopup>(), "m_popupObject"), "BtnClose"));
@@ -57,6 +64,11 @@ public static partial class Player
 				fieldCamera.camera3d.transform.localEulerAngles = new Vector3(45f, 0f, 0f);
 				// The airport's places the planes park and take off at
 				ScenePoints(prefab.GetComponentInChildren<ResortAirplaneCtrl>(true), "m_AirportLocator", 5);
+				// The route editor's root slides in by its animation
+				if (prefab.GetComponent<ResortController>() != null)
+				{
+					SceneField<GameObject>(prefab.GetComponent<ResortController>(), "m_editMapViewRoot").AddComponent<Animation>();
+				}
 				if (resort.Contains("Other"))
 				{
 					ScenePoints(prefab.GetComponentInChildren<ResortManager>(true).resortBgView, "m_otherCharaAppearancePoints", 2);
