@@ -40,6 +40,9 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = 10);
 		}
+		// The building list's close button
+		Resources.SetUpPrefab("Prefabs/BuildingList/BuildingList", prefab =>
+			SceneButton(SceneField<Component>(prefab.GetComponent<BuildingListView>(), "m_closeBtn").gameObject, "BtnClose"));
 		// The building list's popup for a bought bus (the path as the list loads it)
 		Resources.RegisterPrefab("Prefabs/BuildingList/TrafficShopppingPopup", typeof(TrafficShoppingPopup));
 		// The bus's small model running on the route editor's map (the bus's mini model id)
