@@ -148,14 +148,6 @@ public static partial class Player
 			SceneField<GameObject>(web, "webViewFrame").SetActive(false);
 		});
 
-		// The casino's free chat: the button that opens it (the way to the age dialog, which the
-		// casino asks for first), carrying the unread alert
-		foreach (string chat in new[] { "Prefabs/View/Casino/FreeChat/FreeChat", "Prefabs/View/Casino/FreeChat/VipFreeChat" })
-		{
-			Resources.SetUpPrefab(chat, prefab =>
-				SceneField<GameObject>(prefab.GetComponent<FreeChatView>(), "m_chatAlert").transform.SetParent(SceneButton(prefab, "OpenFreeChat").transform, false));
-		}
-
 		// The age dialog: the year and month typed, its buttons; the inputs' colliders it turns off
 		// while a popup is up
 		Resources.SetUpPrefab("prefabs/View/Common/AgeDialog", prefab =>

@@ -41,12 +41,15 @@ public class LoginBonusTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Player.Do("wait 2");
 		Assert.Contains("(LoginBonusGetPopup): \"1\"", Player.Do("look"));
+		// The first visit's talk goes first
+		Player.TalkThrough();
 		Player.Do("tap BtnOK");
 		Assert.DoesNotContain("(LoginBonusGetPopup)", Player.Do("look"));
 
 		// Then the first visit's avatar choice, the reward, and the bonus in the box
 		Player.Do("wait 2");
 		Player.Do("tap BtnEnter");
+		Player.TalkThrough();
 		Player.Do("tap RewardUnlock");
 		Player.Do("tap BtnNoticePresent");
 		Assert.Contains("\"300Unit chip\" \"Login bonus\"", Player.Do("look"));

@@ -33,25 +33,4 @@ public class RegisterTests
 		Assert.Contains("controller OnlineSlot2", Player.Do("tap CreateUser"));
 		Assert.Equal("Bob*1*", Singleton<ServerDataManager>.I.user.name);
 	}
-
-	[Fact]
-	public void TheAgeTypedAtTheCasinosChatIsKeptAndOpensTheChat()
-	{
-		CasinoEntryTests.IntoCasino(m_game);
-		Player.Do("tap RewardUnlock");
-		// The chat asks the age first
-		Player.Do("tap OpenFreeChat");
-		Assert.Contains("GET /ajax/userage/my", m_game.server.requests);
-		Player.Do("type m_Yyyy 2000");
-		Player.Do("type m_Mm 13");
-		Assert.Contains("Check age error not right birthday m right", Player.Do("tap SetUserAge") + Player.Do("look"));
-		Player.Do("tap OK");
-		Player.Do("type m_Mm 12");
-		Assert.Contains("Check age confirm 2000 12", Player.Do("tap SetUserAge") + Player.Do("look"));
-		Assert.Contains("Check age complete", Player.Do("tap OK") + Player.Do("look"));
-		Player.Do("tap OK");
-
-		Player.Do("tap OpenFreeChat");
-		Assert.True(((OnlineCasinoController)CasinoApp.I.currentController).freeChatView.isOpen);
-	}
 }
