@@ -75,7 +75,91 @@ namespace CasinoServer
 
 		private partial bool PlayGameRoom(Table table, JsonObject message)
 		{
-			return table.gameId == REVERSI_GAME_ID ? PlayReversi(table, message) : table.gameId == DAIFUGO_GAME_ID && PlayDaifugo(table, message);
+			return table.gameId == REVERSI_GAME_ID ? PlayReversi(table, message) : table.gameId == DAIFUGO_GAME_ID ? PlayDaifugo(table, message) : table.gameId == PUTTER_GOLF_GAME_ID && PlayPutterGolf(table, message);
+		}
+
+		//==========================================================================
+		// Putter golf: one hole, the user (player 1) putts first, then the server's player 2.
+		// The shooter's game reports where its ball ended (result: type, pt); the server's own
+		// shot ends at a score drawn at random. The higher score takes the pot, both bets.
+		//==========================================================================
+
+		private const int PUTTER_GOLF_GAME_ID = 601;
+		private const long PUTTER_GOLF_BET = 100;
+		private const int PUTTER_GOLF_TIME = 30000;
+		// A cup-in (type 0) counts above any score (PutterGolfScoreBoard); a score is type 1
+		private const int PUTTER_GOLF_CUPIN = 1000;
+		private static readonly int[] PUTTER_GOLF_POINTS = { 0, 10, 30, 50 };
+
+		public partial class Table
+		{
+			public int userScore;
+		}
+
+		private bool PlayPutterGolf(Table table, JsonObject message)
+		{
+			JsonObject my = table.user["data"]["my"].AsObject();
+			switch ((string)message["send"])
+			{
+				case "in":
+					// A user who has chosen no avatar yet putts as the first one held (the game shows
+					// each player's avatar by the user's avatars)
+					long avatarId = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : Num(table.user["data"]["avatars"][0]["id"]);
+					table.Send(new JsonObject
+					{
+						["msg"] = "in", ["gameId"] = PUTTER_GOLF_GAME_ID, ["rId"] = 1, ["myNum"] = 1, ["map"] = 0, ["reward"] = 2 * PUTTER_GOLF_BET,
+						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
+					});
+					table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = 1, ["inPlayer"] = new JsonObject { ["num"] = 2, ["nm"] = "Dealer", ["c"] = 10000, ["uid"] = 0, ["aId"] = 1 } });
+					table.After(1f, () =>
+					{
+						my["chip"] = Num(my["chip"]) - PUTTER_GOLF_BET;
+						table.Send(new JsonObject { ["msg"] = "start", ["rId"] = 1, ["bet"] = PUTTER_GOLF_BET, ["num"] = 1 });
+						table.Send(new JsonObject { ["msg"] = "prepare", ["rId"] = 1, ["num"] = 1, ["rt"] = PUTTER_GOLF_TIME });
+					});
+					return true;
+
+				case "shot":
+					table.Send(new JsonObject { ["msg"] = "play", ["rId"] = 1, ["num"] = 1, ["y"] = message["y"]?.DeepClone(), ["power"] = message["power"]?.DeepClone(), ["impact"] = message["impact"]?.DeepClone() });
+					return true;
+
+				case "sync":
+					return true;
+
+				case "result":
+					int type = (int)Num(message["type"]);
+					int point = (int)Num(message["pt"]);
+					table.userScore = type == 0 ? PUTTER_GOLF_CUPIN : point;
+					table.Send(new JsonObject { ["msg"] = "result", ["rId"] = 1, ["num"] = 1, ["type"] = type, ["pt"] = point });
+					// The server's putt: it aims and strikes, its ball stops, and its score is drawn
+					table.Send(new JsonObject { ["msg"] = "prepare", ["rId"] = 1, ["num"] = 2, ["rt"] = PUTTER_GOLF_TIME });
+					table.After(2f, () =>
+					{
+						table.Send(new JsonObject { ["msg"] = "play", ["rId"] = 1, ["num"] = 2, ["y"] = 0, ["power"] = 50, ["impact"] = 0 });
+						table.Send(new JsonObject { ["msg"] = "sync", ["rId"] = 1, ["px"] = 0, ["py"] = 0, ["pz"] = 0, ["vx"] = 0, ["vy"] = 0, ["vz"] = 0, ["avx"] = 0, ["avy"] = 0, ["avz"] = 0 });
+						int serverPoint = PUTTER_GOLF_POINTS[s_random.Next(PUTTER_GOLF_POINTS.Length)];
+						table.Send(new JsonObject { ["msg"] = "result", ["rId"] = 1, ["num"] = 2, ["type"] = 1, ["pt"] = serverPoint });
+						bool isDraw = table.userScore == serverPoint;
+						bool userWins = table.userScore > serverPoint;
+						long reward = isDraw ? PUTTER_GOLF_BET : 2 * PUTTER_GOLF_BET;
+						if (isDraw || userWins)
+						{
+							my["chip"] = Num(my["chip"]) + reward;
+						}
+						JsonObject winPlayers = new JsonObject();
+						if (isDraw || userWins)
+						{
+							winPlayers["1"] = 1;
+						}
+						if (isDraw || !userWins)
+						{
+							winPlayers["2"] = 2;
+						}
+						table.Send(new JsonObject { ["msg"] = "finish", ["rId"] = 1, ["winPlayers"] = winPlayers, ["reward"] = reward, ["isDraw"] = isDraw, ["wintype"] = 0 });
+					});
+					return true;
+			}
+			return false;
 		}
 
 		//==========================================================================

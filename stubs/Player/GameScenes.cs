@@ -147,6 +147,43 @@ public static partial class Player
 				new GameObject(place).transform.SetParent(places, false);
 			}
 			new GameObject("golf_arrow3").transform.SetParent(places.Find("Arrow"), false);
+			// The two players' seats, the user's first; the shot button, then the power button that stops the meter
+			OnlinePutterGolfController table = prefab.GetComponent<OnlinePutterGolfController>();
+			SceneChildren(table, "m_PutterGolfPlayers", 2);
+			// The round and turn banner
+			Resources.RegisterPrefab("GameScenes/Yakuwari", typeof(Yakuwari));
+			foreach (object effect in (IList)Field(table, "m_EffectPrefabs").GetValue(table))
+			{
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "Yakuwari")
+				{
+					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
+				}
+			}
+			// The score board's upper and under rows, each with its avatar, frame, name and results
+			PutterGolfScoreBoard board = SceneField<PutterGolfScoreBoard>(table, "m_putterGolfScoreBoard");
+			IList rows = (IList)Field(board, "m_rowDataList").GetValue(board);
+			for (int i = 0; i < 2; i++)
+			{
+				object row = Activator.CreateInstance(rows.GetType().GetGenericArguments()[0], true);
+				foreach (FieldInfo field in row.GetType().GetFields())
+				{
+					if (typeof(Component).IsAssignableFrom(field.FieldType))
+					{
+						GameObject part = new GameObject(field.Name + i);
+						part.transform.SetParent(board.transform, false);
+						field.SetValue(row, part.AddComponent(field.FieldType));
+					}
+				}
+				rows.Add(row);
+			}
+			foreach (string[] button in new[] { new[] { "m_ShotButton", "Shot" }, new[] { "m_PowerButton", "Power" } })
+			{
+				GameObject buttonObject = SceneField<GameObject>(table, button[0]);
+				buttonObject.name = button[1];
+				buttonObject.layer = 10;
+				buttonObject.AddComponent<Button>();
+				buttonObject.AddComponent<BoxCollider>();
+			}
 		});
 		Resources.RegisterPrefab("Map", typeof(Transform), map =>
 		{
