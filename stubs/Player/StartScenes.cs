@@ -56,11 +56,83 @@ public static partial class Player
 		RegisterTutorialScenes();
 		RegisterSettingScene();
 
+		// The resort's and the casino's menu: its button (which shows the open or the closed
+		// sprite) and, among the buttons it grows on opening, the settings'
+		Resources.SetUpPrefab("prefabs/View/Common/Menu", prefab =>
+		{
+			MenuView menu = prefab.GetComponent<MenuView>();
+			GameObject button = SceneField<GameObject>(menu, "m_buttonMenuImage");
+			button.name = "BtnMenu";
+			button.layer = 10;
+			button.AddComponent<BoxCollider>();
+			button.AddComponent<Button>();
+			ScenePlace(menu, button, "m_rendererBtnMenu", "m_rendererBtnMenuBack");
+			SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, "BtnSetting"));
+		});
+
 		// The account link's screen: its buttons (the account and password are typed into its inputs)
 		Resources.SetUpPrefab("prefabs/Controllers/AuthAccount", prefab =>
 		{
 			SceneButton(prefab, "AuthAccount");
 			SceneButton(prefab, "BtnReturn");
+		});
+
+		// The settings' account view: its panels in the order of its states (guest, casino account, Google account,
+		// confirm, already made, password change, attention), each with its labels, inputs and buttons; the
+		// first time's explanation with its animation; its close and return buttons
+		Resources.SetUpPrefab("prefabs/View/Common/CreateAccount", prefab =>
+		{
+			CreateAccountView account = prefab.GetComponent<CreateAccountView>();
+			ScenePoints(account, "m_uiPanels", 7);
+			System.Collections.Generic.List<Transform> panels = SceneField<System.Collections.Generic.List<Transform>>(account, "m_uiPanels");
+			string[][] panelFields =
+			{
+				new[] { "m_textBtnCreateCasino", "m_textBtnCreateGoogle", "m_bottunGoogleAccount" },
+				new[] { "m_uiInputAccount", "m_uiInputPassword", "m_uiInputPasswordConfirm", "m_uiPopupListSecretQuestion", "m_uiInputSecretQuestionAnswer",
+					"m_uiTextAccount", "m_uiTextPassword", "m_uiTextPasswordConfirm", "m_uiTextSecretQuestionAnswer",
+					"m_textInfoCasinoAccount", "m_textInfoCasinoPass", "m_textInfoCasinoPassConf", "m_textInfoCasinoQ", "m_textInfoCasinoA" },
+				new[] { "m_uiPopupListGoogleAccount", "m_uiInputGooglePassword", "m_uiInputGooglePasswordConfirm", "m_uiTextGooglePassword", "m_uiTextGooglePasswordConfirm",
+					"m_textInfoGoogleAccount", "m_textInfoGooglePass", "m_textInfoGooglePassConf" },
+				new[] { "m_uiTextConfirmPopupTitle", "m_uiTextConfirmPopupInfo" },
+				new[] { "m_uiTextAlreadyCreatedInfo", "m_uiTextAlreadyCreatedAccount", "m_textBtnChangePass" },
+				new[] { "m_uiInputCurrentPassword", "m_uiInputNewPassword", "m_uiInputNewPasswordConfirm", "m_uiTextCurrentPassword", "m_uiTextNewPassword",
+					"m_uiTextNewPasswordConfirm", "m_textInfoChangePass", "m_textInfoChangeCurrentPassword", "m_textInfoChangeNewPassword",
+					"m_textInfoChangeNewPasswordConfirm", "m_textChangeCurrentPassword", "m_textChangeNewPassword", "m_textChangeNewPasswordConfirm" },
+				new[] { "m_textAttentionTitle", "m_textAttentionInfo" },
+			};
+			string[][] panelButtons =
+			{
+				new[] { "AccountCasino" }, new[] { "AccountConfirm" }, new[] { "AccountConfirm" }, new[] { "AccountCreate", "BtnConfirmClose" },
+				new[] { "ChangePassword" }, new[] { "AccountConfirm" }, new[] { "BtnAttention" },
+			};
+			for (int panel = 0; panel < panels.Count; panel++)
+			{
+				ScenePlace(account, panels[panel].gameObject, panelFields[panel]);
+				foreach (string button in panelButtons[panel])
+				{
+					SceneButton(panels[panel].gameObject, button);
+				}
+				panels[panel].gameObject.SetActive(false);
+			}
+			foreach (string field in new[] { "m_uiInputAccount", "m_uiInputPassword", "m_uiInputPasswordConfirm", "m_uiInputSecretQuestionAnswer",
+				"m_uiInputGooglePassword", "m_uiInputGooglePasswordConfirm", "m_uiInputCurrentPassword", "m_uiInputNewPassword", "m_uiInputNewPasswordConfirm" })
+			{
+				SceneField<System.Collections.Generic.List<BoxCollider>>(account, "m_NGUIColliders").Add(SceneField<UIInput>(account, field).gameObject.AddComponent<BoxCollider>());
+			}
+			foreach (string[] button in new[] { new[] { "m_bottunGoogleAccount", "AccountGoogle" }, new[] { "m_btnClose", "BtnAccountClose" }, new[] { "m_btnReturn", "BtnReturn" } })
+			{
+				GameObject field = SceneField<Transform>(account, button[0]).gameObject;
+				field.name = button[1];
+				field.layer = 10;
+				field.AddComponent<BoxCollider>();
+				field.AddComponent<Button>();
+			}
+			Transform first = SceneField<Transform>(account, "m_objFirstPopup");
+			first.gameObject.AddComponent<Animation>();
+			ScenePlace(account, first.gameObject, "m_textFirstPopupTitle", "m_textFirstPopupInfo");
+			SceneButton(first.gameObject, "BtnFirstPopup");
+			first.gameObject.SetActive(false);
+			SceneField<Transform>(account, "m_objFirstPopupCollider").gameObject.SetActive(false);
 		});
 
 		// The web view's frame holds its title and its close button (the terms, the maintenance notice)
@@ -75,6 +147,14 @@ public static partial class Player
 			close.AddComponent<Button>();
 			SceneField<GameObject>(web, "webViewFrame").SetActive(false);
 		});
+
+		// The casino's free chat: the button that opens it (the way to the age dialog, which the
+		// casino asks for first), carrying the unread alert
+		foreach (string chat in new[] { "Prefabs/View/Casino/FreeChat/FreeChat", "Prefabs/View/Casino/FreeChat/VipFreeChat" })
+		{
+			Resources.SetUpPrefab(chat, prefab =>
+				SceneField<GameObject>(prefab.GetComponent<FreeChatView>(), "m_chatAlert").transform.SetParent(SceneButton(prefab, "OpenFreeChat").transform, false));
+		}
 
 		// The age dialog: the year and month typed, its buttons; the inputs' colliders it turns off
 		// while a popup is up
@@ -222,6 +302,17 @@ public static partial class Player
 		}
 		return CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
 			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial();
+	}
+
+	/// <summary>
+	/// A tap on each line of the open tutorial's talk, until it is ended (the casino's on a new user's first visit).
+	/// </summary>
+	public static void TalkThrough()
+	{
+		for (int line = 0; line < 10 && Singleton<TutorialManager>.I.IsOpened(); line++)
+		{
+			Do("tap TalkNext");
+		}
 	}
 
 	/// <summary>

@@ -75,8 +75,7 @@ public class ResortTests
 		return Util.ParseListDictionary(user, list).Find(item => Util.ParseInt(item, "id") == id);
 	}
 
-	// Open fault (issue 14): passes on the resort's branch; on main, in a whole run, BtnUserBuildingOK is missing after the list's pick
-	[Fact(Skip = "After the parts' merge the building list's OK is not there to tap in a whole run (issue 14)")]
+	[Fact]
 	public void TwoBuildingsAreBuiltMovedSpedUpAndUpgradedByTaps()
 	{
 		IntoResort(true);
@@ -125,39 +124,44 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void IncomeOfAnOpenBuildingIsCollected()
+	public void IncomeIsCollectedByATapOnItsCoin()
 	{
-		ResortController resort = IntoResort();
-		int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
-		resort.SendCreateUserBuilding(CAFE, pos);
-		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null));
-		UserBuilding cafe = Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos);
-		resort.SendOpenUserBuilding(cafe.id);
+		IntoResort(true);
+		Build(CAFE);
+		UserBuilding cafe = Built(CAFE);
+		Tap("UserBuilding_" + cafe.pos);
 		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
 		long money = Singleton<ServerDataManager>.I.user.money;
 
-		// An hour later: 120 an hour for each of its 2 guests
-		int hourLater = cafe.collectedAt + 3600;
-		resort.SendCollectUserBuilding(cafe, hourLater);
-		Assert.Equal(money + 240, Singleton<ServerDataManager>.I.user.money);
+		// The coin shows two minutes after the opening (300 an hour for each of its 2 guests: 20 by then)
+		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CoinView>() != null, 4500));
+		int syncs = m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
+		Tap("IconCoin_" + cafe.pos);
+		Assert.InRange(Singleton<ServerDataManager>.I.user.money - money, 20, 25);
 
 		// The next sync (at most 20 seconds on) hands it to the server
-		int syncs = m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
 		Assert.True(m_game.RunUntil(() => m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count > syncs, 900));
-		Assert.Equal(hourLater, Util.ParseInt(ServerItem("userBuildings", cafe.id), "colAt"));
+		Assert.Equal(cafe.collectedAt, Util.ParseInt(ServerItem("userBuildings", cafe.id), "colAt"));
 	}
 
 	[Fact]
-	public void PartitionIsOpened()
+	public void PartitionIsOpenedByTaps()
 	{
-		ResortController resort = IntoResort();
-		Partition partition = CasinoApp.I.GetPartition(2);
-		Assert.Equal(Partition.State.Openable, partition.state);
+		IntoResort(true);
+		Assert.Equal(Partition.State.Close, CasinoApp.I.GetPartition(2).state);
 
-		resort.SendCreatePartition(2);
-		Assert.True(RunUntil(() => partition.state == Partition.State.Upgrading));
-		resort.SendOpenPartition(2);
-		Assert.True(RunUntil(() => partition.state == Partition.State.Open));
+		// The beach's signboard opens the area's popup; its submit starts the work, for 1000
+		Tap("BtnPartition_2");
+		Tap("BtnSubmit");
+		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Upgrading));
+		Assert.Equal(3000 - 1000, Singleton<ServerDataManager>.I.user.money);
+
+		// Ten minutes of work, sped up for 3 gold (one for each four minutes left): the partition's clock, its speed-up button, the gold popup
+		Tap("ClockPartition_2");
+		Tap("BtnUserBuildingSpeedup");
+		Tap("Gold");
+		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Open));
+		Assert.Equal(10 - 3, CasinoApp.I.gold);
 		Assert.Equal((int)Partition.State.Open, Util.ParseInt(ServerItem("partitions", 2), "state"));
 	}
 
