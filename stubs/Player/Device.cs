@@ -119,7 +119,8 @@ public static partial class Player
 	private static Transform Find(string name, bool reachable)
 	{
 		// A name that repeats, as a list's rows do, is told apart by a text it shows: ObjectAvatarList:002
-		string[] shown = name.Split(':');
+		// (a whole name that holds a colon, as reversi's cells do, Row:2_Column:3, is taken as it is)
+		string[] shown = Active().Any(t => ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name)) ? new[] { name } : name.Split(':');
 		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == shown[0] || path.EndsWith("/" + shown[0])) && (!reachable || Reachable(t)) && (shown.Length == 1 || Texts(t).Contains(shown[1]))).ToList();
 		// Objects with one path (a partition's two signboards, one shown at a time) can't be told apart: a tap takes the first
 		if (found.Count == 1 || found.Count > 1 && found.All(t => ObjectPath(t) == ObjectPath(found[0])))
