@@ -76,3 +76,34 @@ public class PutterGolfTests
 		Assert.Equal(1000, Score(rows[1]));
 	}
 }
+
+/// <summary>
+/// A putter golf room joined from the start: the course laid out from its blank bundle models, the
+/// bet taken as the game starts, and the user's turn offers the shot.
+/// </summary>
+[Collection("GameStart")]
+public class PutterGolfRoomTests
+{
+	private readonly GameStartFixture m_game;
+
+	public PutterGolfRoomTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void CourseIsLaidOutAndTheUsersTurnOffersTheShot()
+	{
+		NewUser.IntoResort(m_game);
+		long before = ServerDataManager.I.user.chip;
+		Player.SwitchTo(ControllerName.OnlinePutterGolf);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlinePutterGolfController && CasinoApp.I.currentController.ready, 1800));
+		OnlinePutterGolfController table = (OnlinePutterGolfController)CasinoApp.I.currentController;
+		GameObject shot = TableScene.Field<GameObject>(table, "m_ShotButton");
+		Assert.True(m_game.RunUntil(() => shot.activeInHierarchy, 1800));
+
+		string screen = Player.Do("look");
+		Assert.Contains("Shot", screen);
+		Assert.Contains("\"" + Util.FormatNumber(before - 100) + "\"", screen);
+	}
+}
