@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the resort's requests that change the user's state.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace CasinoServer
@@ -160,9 +161,25 @@ namespace CasinoServer
 
 				case "/ajax/decoration/create":
 				case "/ajax/decoration/buy":
-					item = new JsonObject { ["id"] = NextId(), ["dId"] = Num(data["dId"]), ["pos"] = Num(data["pos"]), ["dir"] = Num(data["dir"]) };
-					UserList(userData, "userDecorations").Add(item);
-					res["userDecoration"] = Copy(item);
+					// One of the user's decorations: bought from the shop at its price, or placed from those held
+					// ("cnt", less those placed)
+					JsonObject decoration = Find(UserList(userData, "decorations"), "id", data["dId"]);
+					JsonObject shopDecoration = Find(m_state["master"]["shopDecos"].AsArray(), "dId", data["dId"]);
+					int placed = UserList(userData, "userDecorations").Count(placedItem => placedItem["dId"].ToString() == data["dId"].ToString());
+					bool buy = path == "/ajax/decoration/buy";
+					item = decoration == null || (buy ? shopDecoration == null : placed >= Num(decoration["cnt"])) ? null
+						: new JsonObject { ["id"] = NextId(), ["dId"] = Num(data["dId"]), ["pos"] = Num(data["pos"]), ["dir"] = Num(data["dir"]) };
+					if (item != null)
+					{
+						if (buy)
+						{
+							decoration["cnt"] = Num(decoration["cnt"]) + 1;
+							my["money"] = Num(my["money"]) - Num(shopDecoration["price"]);
+						}
+						UserList(userData, "userDecorations").Add(item);
+						res["userDecoration"] = Copy(item);
+						res["decorations"] = new JsonArray(Copy(decoration));
+					}
 					break;
 
 				case "/ajax/decoration/move":
@@ -176,7 +193,13 @@ namespace CasinoServer
 					break;
 
 				case "/ajax/decoration/sell":
+					// Sold: one fewer held
 					item = Take(UserList(userData, "userDecorations"), "id", data["udId"]);
+					decoration = item == null ? null : Find(UserList(userData, "decorations"), "id", item["dId"]);
+					if (decoration != null)
+					{
+						decoration["cnt"] = Num(decoration["cnt"]) - 1;
+					}
 					break;
 
 				case "/ajax/bus/create":

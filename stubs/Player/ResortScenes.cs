@@ -79,8 +79,21 @@ public static partial class Player
 			SetSceneField(prefab.GetComponent<CoinView>(), "m_buttonCoinView", prefab.AddComponent<Button>());
 		});
 
-		// The views the resort copies with their own classes
-		// A partition's clock, tapped on the map while it opens
+		// The decorations' models (the server stand-in's 1011 and 1021 use the models 1010 and 1020), the
+		// collider their taps hit
+		foreach (string model in new[] { "1010Prefab", "1020Prefab" })
+		{
+			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
+		}
+
+		// A guest of the resort: its sound and the collider a tap on it hits
+		Resources.SetUpPrefab("Prefabs/View/Character/ResortCharaView", prefab =>
+		{
+			SetSceneField(prefab.AddComponent<SoundHelper>(), "m_soundAudioSource", prefab.AddComponent<AudioSource>());
+			prefab.AddComponent<BoxCollider>();
+		});
+
+		// The views the resort copies with their own classes; a partition's clock, tapped on the map while it opens
 		Resources.RegisterPrefab("Prefabs/View/Resort/UserPartitionView", typeof(UserPartitionView), prefab =>
 		{
 			GameObject clock = SceneField<Button>(prefab.GetComponent<UserPartitionView>(), "m_clockButton").gameObject;
@@ -209,6 +222,9 @@ public static partial class Player
 			{
 				SceneBuildingPlace(open, pos);
 			}
+			// and the decorations' places (40000 and up: on land)
+			SceneBuildingPlace(open, 40001, "deco");
+			SceneBuildingPlace(open, 40002, "deco");
 			Transform beach = SceneChild(prefab, "part_2");
 			SceneChild(SceneChild(beach.gameObject, "closed").gameObject, "rough");
 			open = SceneChild(beach.gameObject, "open").gameObject;
@@ -216,6 +232,7 @@ public static partial class Player
 			{
 				SceneBuildingPlace(open, pos);
 			}
+			SceneBuildingPlace(open, 40003, "deco");
 			Transform airport = SceneChild(prefab, "airport");
 			SceneChild(airport.gameObject, "closed");
 			SceneChild(airport.gameObject, "open");
@@ -277,6 +294,9 @@ public static partial class Player
 		ScenePoints(manager.resortBgView, "m_uminekoWalkRoot", 2);
 		ScenePoints(manager.resortBgView, "m_trashAppearancePoints", 2);
 
+		// The two ends of the beach where its guests appear
+		ScenePoints(manager.resortBgView, "m_bikiniCharaAppearancePoints", 2);
+
 		// Where the ferry comes in, shown while the map is touched
 		ScenePoints(manager.resortBgView, "m_ferryPoints", 1);
 
@@ -322,12 +342,12 @@ public static partial class Player
 
 	/// <summary>
 	/// A building place of the resort's model, ten apart along the ground: a plane lit while a
-	/// building is placed.
+	/// building is placed (a decoration's place a row behind).
 	/// </summary>
-	private static void SceneBuildingPlace(GameObject partition, int pos)
+	private static void SceneBuildingPlace(GameObject partition, int pos, string kind = "building")
 	{
-		Transform place = SceneChild(partition, "building_pos_" + pos);
-		place.localPosition = new Vector3(10f * pos, 0f, 0f);
+		Transform place = SceneChild(partition, kind + "_pos_" + pos);
+		place.localPosition = new Vector3(10f * (pos % 100), 0f, kind == "deco" ? 10f : 0f);
 		place.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 	}
 

@@ -166,6 +166,25 @@ public class ResortTests
 	}
 
 	[Fact]
+	public void TwoDecorationsAreBoughtByTaps()
+	{
+		IntoResort(true);
+		// The bottom menu's decoration button opens the list on its tab; a decoration none of which is held is
+		// bought from the shop, at the free place the list puts it
+		foreach (int decoration in new[] { 1011, 1021 })
+		{
+			Tap("BtnUserBuildingDeco");
+			Tap("DecorationBuy_" + decoration);
+			Tap("BtnUserBuildingOK");
+			Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Exists(placed => placed.decorationId == decoration)));
+		}
+		Assert.Equal(3000 - 100 - 150, Singleton<ServerDataManager>.I.user.money);
+		Assert.Equal(1, CasinoApp.I.GetDecoration(1011).count);
+		Assert.NotEqual(CasinoApp.I.userDecorations[0].pos, CasinoApp.I.userDecorations[1].pos);
+		Assert.NotNull(ServerItem("userDecorations", CasinoApp.I.userDecorations[1].id));
+	}
+
+	[Fact]
 	public void PlaneIsPutAwayAndSetUpAgain()
 	{
 		ResortController resort = IntoResort();
