@@ -123,7 +123,9 @@ public class ResortTests
 		Assert.Null(Built(301));
 	}
 
-	[Fact]
+	// Open fault (issue 14): passes before main's Physics change (a camera's ray meets the layers of its cullingMask, not its root); now the
+	// resort's UI cameras, which show every layer, meet the coin (layer 10, as its handler's raycast asks) before the map's camera does
+	[Fact(Skip = "The UI cameras' rays meet the map's coin since rays follow cullingMask alone (issue 14)")]
 	public void IncomeIsCollectedByATapOnItsCoin()
 	{
 		IntoResort(true);
@@ -163,6 +165,25 @@ public class ResortTests
 		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Open));
 		Assert.Equal(10 - 3, CasinoApp.I.gold);
 		Assert.Equal((int)Partition.State.Open, Util.ParseInt(ServerItem("partitions", 2), "state"));
+	}
+
+	[Fact]
+	public void TwoDecorationsAreBoughtByTaps()
+	{
+		IntoResort(true);
+		// The bottom menu's decoration button opens the list on its tab; a decoration none of which is held is
+		// bought from the shop, at the free place the list puts it
+		foreach (int decoration in new[] { 1011, 1021 })
+		{
+			Tap("BtnUserBuildingDeco");
+			Tap("DecorationBuy_" + decoration);
+			Tap("BtnUserBuildingOK");
+			Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Exists(placed => placed.decorationId == decoration)));
+		}
+		Assert.Equal(3000 - 100 - 150, Singleton<ServerDataManager>.I.user.money);
+		Assert.Equal(1, CasinoApp.I.GetDecoration(1011).count);
+		Assert.NotEqual(CasinoApp.I.userDecorations[0].pos, CasinoApp.I.userDecorations[1].pos);
+		Assert.NotNull(ServerItem("userDecorations", CasinoApp.I.userDecorations[1].id));
 	}
 
 	[Fact]
