@@ -121,7 +121,8 @@ public static partial class Player
 		// A name that repeats, as a list's rows do, is told apart by a text it shows: ObjectAvatarList:002
 		string[] shown = name.Split(':');
 		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == shown[0] || path.EndsWith("/" + shown[0])) && (!reachable || Reachable(t)) && (shown.Length == 1 || Texts(t).Contains(shown[1]))).ToList();
-		if (found.Count == 1)
+		// Objects with one path (a partition's two signboards, one shown at a time) can't be told apart: a tap takes the first
+		if (found.Count == 1 || found.Count > 1 && found.All(t => ObjectPath(t) == ObjectPath(found[0])))
 		{
 			return found[0];
 		}

@@ -92,6 +92,14 @@ public static partial class Player
 			}
 			play.name = "Play";
 			pass.name = "Pass";
+			// The chips won rise from the winner as a tool tip
+			foreach (object effect in (IList)Field(table, "m_effectPrefabs").GetValue(table))
+			{
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "Collect")
+				{
+					SetField(effect, "m_prefab", Resources.Load("prefabs/casino/ToolTip", typeof(GameObject)));
+				}
+			}
 			foreach (GameObject button in new[] { play, pass })
 			{
 				button.layer = 10;
@@ -125,6 +133,55 @@ public static partial class Player
 			SceneChildren(prefab.GetComponent<OnlineSlotController>(), "m_SlotReels", 3, typeof(ThirdSlotReel));
 			SetField(prefab.GetComponent<OnlineSlotController>(), "m_symbolImagePathBase", "");
 			SetField(prefab.GetComponent<OnlineSlotController>(), "m_LineChips", 3);
+		});
+
+		// Putter golf's places for the course, the ball and the players under "3D"; the course
+		// (a bundle asset, found by name) with its one stage and the cup's bottom, the tee of
+		// that stage, and the ball
+		Resources.SetUpPrefab("prefabs/Controllers/OnlinePutterGolf", prefab =>
+		{
+			Transform places = new GameObject("3D").transform;
+			places.SetParent(prefab.transform, false);
+			foreach (string place in new[] { "Map", "Ball", "Chara", "Arrow" })
+			{
+				new GameObject(place).transform.SetParent(places, false);
+			}
+			new GameObject("golf_arrow3").transform.SetParent(places.Find("Arrow"), false);
+		});
+		Resources.RegisterPrefab("Map", typeof(Transform), map =>
+		{
+			Transform stage = new GameObject("STAGE_1").transform;
+			stage.SetParent(new GameObject("golf_BG").transform, false);
+			stage.parent.SetParent(map.transform, false);
+			new GameObject("green_bottom").AddComponent<MeshFilter>().transform.SetParent(stage, false);
+		});
+		Resources.RegisterPrefab("StageData", typeof(Transform), data => new GameObject("StartPos1-STAGE_1").transform.SetParent(data.transform, false));
+		Resources.RegisterPrefab("Ball", typeof(Transform), ball =>
+		{
+			GameObject model = new GameObject("ball");
+			model.AddComponent<Rigidbody>();
+			model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			model.transform.SetParent(ball.transform, false);
+		});
+
+		// The five-reel slot's five video reels; its bonus and free spin counts each on a panel
+		// that shows it with an animation, the total won on a lamp that does
+		Resources.SetUpPrefab("prefabs/Controllers/OnlineFiveReels", prefab =>
+		{
+			OnlineFiveReelsController table = prefab.GetComponent<OnlineFiveReelsController>();
+			SceneChildren(table, "m_SlotReels", 5, typeof(FiveReelsReel));
+			foreach (string[] label in new[] { new[] { "m_BonusCountLabel", "BonusCount" }, new[] { "m_FreeCountLabel", "FreeCount" }, new[] { "m_TotalWinChipsLabel", "TotalWinLamp", "TotalWinTable" } })
+			{
+				Transform parent = prefab.transform;
+				for (int i = 1; i < label.Length; i++)
+				{
+					GameObject panel = new GameObject(label[i]);
+					panel.transform.SetParent(parent, false);
+					panel.AddComponent<Animation>();
+					parent = panel.transform;
+				}
+				SceneField<UILabel>(table, label[0]).transform.SetParent(parent, false);
+			}
 		});
 	}
 }
