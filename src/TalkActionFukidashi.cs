@@ -34,6 +34,11 @@ public class TalkActionFukidashi : TalkAction
 
     public void HandleTouchEvent()
     {
+        // A touch before the line is shown (its character still loading) goes to nothing
+        if (m_talkPlayer == null)
+        {
+            return;
+        }
         if (!m_talkPlayer.IsFinishTyping())
         {
             m_talkPlayer.SkipText();

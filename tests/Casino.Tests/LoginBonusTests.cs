@@ -40,13 +40,16 @@ public class LoginBonusTests
 		Player.Do("tap BtnHeadOfficeCasino");
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Player.Do("wait 2");
+		Player.TalkThrough();
 		Assert.Contains("(LoginBonusGetPopup): \"1\"", Player.Do("look"));
 		Player.Do("tap BtnOK");
 		Assert.DoesNotContain("(LoginBonusGetPopup)", Player.Do("look"));
 
-		// Then the first visit's avatar choice, the reward, and the bonus in the box
+		// Then the first visit's avatar choice and its talk, the reward, and the bonus in the box
 		Player.Do("wait 2");
+		Player.TalkThrough();
 		Player.Do("tap BtnEnter");
+		Player.TalkThrough();
 		Player.Do("tap RewardUnlock");
 		Player.Do("tap BtnNoticePresent");
 		Assert.Contains("\"300Unit chip\" \"Login bonus\"", Player.Do("look"));
