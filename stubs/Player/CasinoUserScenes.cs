@@ -13,6 +13,7 @@ public static partial class Player
 			OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 			SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
+			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
 		});
 

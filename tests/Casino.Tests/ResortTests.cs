@@ -125,7 +125,7 @@ public class ResortTests
 
 	// Open fault (issue 14): passes before main's Physics change (a camera's ray meets the layers of its cullingMask, not its root); now the
 	// resort's UI cameras, which show every layer, meet the coin (layer 10, as its handler's raycast asks) before the map's camera does
-	[Fact(Skip = "The UI cameras' rays meet the map's coin since rays follow cullingMask alone (issue 14)")]
+	[Fact]
 	public void IncomeIsCollectedByATapOnItsCoin()
 	{
 		IntoResort(true);
