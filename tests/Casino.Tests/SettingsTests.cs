@@ -31,7 +31,7 @@ public class SettingsTests
 		Player.Do("type m_uiInputConfPopup 1234");
 		Player.Do("tap BtnOK");
 		Player.Do("tap OK");
-		Player.Do("tap BtnClose");
+		Player.Do("tap m_SettingPopup/BtnClose");
 
 		Assert.False(resort.menu.settingView.IsOpen());
 		Assert.Equal((int)SettingView.UseStopperState.On, Singleton<ServerDataManager>.I.userSetting.useStopperFlag);

@@ -20,7 +20,7 @@ static class TableScene
 			return;
 		}
 		s_managers = new GameObject("TableManagers");
-		foreach (Type type in new[] { typeof(AssetBundleManifestManager), typeof(AssetBundleManager), typeof(AssetBundleDownloader), typeof(ResourceManager), typeof(LocalDataManager), typeof(SoundManager) })
+		foreach (Type type in new[] { typeof(AssetBundleManifestManager), typeof(AssetBundleManager), typeof(AssetBundleDownloader), typeof(ResourceManager), typeof(LocalDataManager), typeof(SoundManager), typeof(Util) })
 		{
 			s_managers.AddComponent(type);
 		}
