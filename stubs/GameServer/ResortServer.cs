@@ -61,6 +61,16 @@ namespace CasinoServer
 						if (Num(item["state"]) == 2)
 						{
 							item["lv"] = Num(item["lv"]) + 1;
+							// The office of the building's category goes up a level with each upgrade that opens
+							JsonNode category = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"])["cat"];
+							JsonObject office = Find(UserList(userData, "userCategoryOffices"), "cat", category) ?? new JsonObject { ["cat"] = Num(category), ["lv"] = 0 };
+							if (office.Parent == null)
+							{
+								UserList(userData, "userCategoryOffices").Add(office);
+							}
+							office["lv"] = Num(office["lv"]) + 1;
+							res["userCategoryOffices"] = new JsonArray(Copy(office));
+							res["categoryOfficeAddExp"] = 1;
 						}
 						item["state"] = 1;
 						item["compAt"] = now;

@@ -29,4 +29,30 @@ public class OfficeTests
 		Player.Do("wait 1");
 		Assert.Contains("CategoryOfficeInfoPopup(Clone) (CategoryOfficeInfoPopup): \"Hotel\" \"0\"", Player.Do("look"));
 	}
+
+	[Fact]
+	public void CategoryOfficeGoesUpALevelWhenAnUpgradedBuildingOpens()
+	{
+		NewUser.IntoResort(m_game);
+
+		// A cafe built and opened, upgraded and sped up, by taps
+		Assert.Equal("", Player.Do("tap BtnUserBuildingBuild"));
+		Assert.Equal("", Player.Do("tap Building_401"));
+		Assert.Equal("", Player.Do("tap BtnUserBuildingOK"));
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings.Count == 1, 300));
+		string cafe = "tap UserBuilding_" + Singleton<ServerDataManager>.I.userBuildings[0].pos;
+		Assert.Equal("", Player.Do(cafe));
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].state == UserBuilding.State.Open, 300));
+		foreach (string line in new[] { cafe, "tap BtnUserBuildingUpgrade", "tap BtnSubmit", cafe, "tap BtnUserBuildingSpeedup", "tap Gold" })
+		{
+			Assert.Equal("", Player.Do(line));
+		}
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].level == 2, 300));
+		Player.Do("wait 3");
+
+		// The hotels' office (the cafe's category) shows its new level
+		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));
+		Player.Do("wait 1");
+		Assert.Contains("CategoryOfficeInfoPopup(Clone) (CategoryOfficeInfoPopup): \"Hotel\" \"1\"", Player.Do("look"));
+	}
 }
