@@ -2,6 +2,7 @@
 // prints what the screen shows.
 //
 //   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk, or NAME:TEXT, where names repeat), up the next frame
+//   drag NAME NAME... a finger down on the first object, moved over each (a frame or more each), lifted on the last
 //   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
 //   wait SECONDS      the game runs on
 //   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach
@@ -46,6 +47,15 @@ public static partial class Player
 				Settle();
 			}
 		}
+		else if (command == "drag" && words.Length == 3)
+		{
+			List<Transform> targets = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(name => Find(name, true)).ToList();
+			if (!targets.Contains(null))
+			{
+				Drag(targets.Select(target => target.GetComponent<Collider>()).ToList());
+				Settle();
+			}
+		}
 		else if (command == "type" && words.Length >= 2)
 		{
 			Transform target = Find(words[1], false);
@@ -62,7 +72,7 @@ public static partial class Player
 		}
 		else
 		{
-			Say("lines: tap NAME | type NAME TEXT | wait SECONDS | look");
+			Say("lines: tap NAME | drag NAME NAME... | type NAME TEXT | wait SECONDS | look");
 		}
 		string said = s_said.ToString();
 		s_said = null;
@@ -92,6 +102,28 @@ public static partial class Player
 		Step();
 		Input.SetMouseButton(0, false);
 		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Ended });
+		Step();
+		Physics.SetTouch(null);
+	}
+
+	/// <summary>
+	/// The finger down on the first collider, moved over each of the others for two frames, lifted
+	/// on the last; rays hit the collider it is over.
+	/// </summary>
+	private static void Drag(List<Collider> colliders)
+	{
+		for (int i = 0; i < colliders.Count; i++)
+		{
+			Vector3 point = ScreenPoint(colliders[i].transform);
+			Input.SetMousePosition(point);
+			Physics.SetTouch(colliders[i]);
+			Input.SetMouseButton(0, true);
+			Input.SetTouches(new Touch { position = point, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
+			Step();
+			Step();
+		}
+		Input.SetMouseButton(0, false);
+		Input.SetTouches(new Touch { position = Input.mousePosition, phase = TouchPhase.Ended });
 		Step();
 		Physics.SetTouch(null);
 	}

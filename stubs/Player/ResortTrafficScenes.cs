@@ -45,6 +45,13 @@ public static partial class Player
 			SceneButton(SceneField<Component>(prefab.GetComponent<BuildingListView>(), "m_closeBtn").gameObject, "BtnClose"));
 		// The building list's popup for a bought bus (the path as the list loads it)
 		Resources.RegisterPrefab("Prefabs/BuildingList/TrafficShopppingPopup", typeof(TrafficShoppingPopup));
+		// The route editor's 2D camera shows its panels, not the map's layer (10) that the relay points' taps hit;
+		// its map's route line (a material, blank)
+		Resources.SetUpPrefab("Prefabs/View/Resort/ResortEditMapView", prefab =>
+		{
+			SceneField<Camera>(prefab.GetComponent<ResortEditMapView>(), "m_camera2d").cullingMask = ~(1 << 10);
+			SetSceneField(SceneField<ResortMap3DView>(prefab.GetComponent<ResortEditMapView>(), "m_mapView"), "m_routeLineMaterial", new Material(Shader.Find("Standard")));
+		});
 		// The bus's small model running on the route editor's map (the bus's mini model id)
 		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
 		// A category office's popup: its close button in the popup

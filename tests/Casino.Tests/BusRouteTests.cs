@@ -45,6 +45,9 @@ public class BusRouteTests
 		// The route editor opens on the bought bus
 		Player.Do("wait 2");
 		Assert.Contains("ResortEditMapView(Clone) (ResortEditMapView): \"Edit bus route title1\"", Player.Do("look"));
+		// The route starts at a bus stop of the open partition, tapped on the editor's map
+		Tap("BtnBusstop_2305");
+		Assert.Equal("2305", string.Join(",", resort.editMapViewFactory.editMapView.mapView.currentRoute));
 
 		// A bus the user's list lacks is refused, and the user keeps the one bus
 		string refused = null;
