@@ -17,6 +17,31 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
 		});
 
+		// The roulette table's Home button, which leaves the table for the casino (OnlineGameControllerAbstruct.CommonHandleTouchEvent),
+		// under the table's 2D camera that its taps are cast through
+		Resources.SetUpPrefab("prefabs/Controllers/OnlineRoulette", prefab =>
+		{
+			SceneButton(SceneField<Camera>(prefab.GetComponent<OnlineRouletteController>(), "m_cam2dNGUI").transform.parent.gameObject, "Home");
+		});
+		// The bet picker's chips, on the layer the tables' taps are cast to (a chip is picked to lose all in a few rounds)
+		Resources.SetUpPrefab("prefabs/casino/BetUI", prefab =>
+		{
+			SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject.layer = 10;
+		});
+		// A guest's name on the floor, whose collider is sized to it and whose button names the player (the dealers' are
+		// named as the hall is loaded again, from a table or the chip recovery)
+		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>
+		{
+			GameObject name = SceneField<GameObject>(prefab.GetComponent<CasinoCharaView>(), "m_nameButton");
+			name.AddComponent<BoxCollider>();
+			name.AddComponent<Button>();
+		});
+		// The result shown on leaving a table: its background's collider, which it turns on or off
+		Resources.SetUpPrefab("Prefabs/View/Casino/GameResultPopup", prefab =>
+		{
+			SceneField<GameObject>(prefab.GetComponent<NGUIGameResultPopup>(), "m_Background").AddComponent<BoxCollider>();
+		});
+
 		// The free chat's window: its close and send buttons, beside the input and the chat's lines
 		Resources.SetUpPrefab("Prefabs/View/Casino/FreeChat/FreeChat", prefab =>
 		{

@@ -2,11 +2,59 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// A game that leaves the player without chips asks the server for a recovery; its answer becomes
-/// the RecoveryResult the chip recovery screen spins and pays out.
+/// A user who loses every chip at a table and goes home is given chips back: the server stand-in
+/// recovers them (only while none are held), and the chip recovery screen's talk shows before the floor.
+/// A game's recovery answer becomes the RecoveryResult that screen spins and pays out.
 /// </summary>
+[Collection("GameStart")]
 public class ChipRecoveryTests
 {
+	private readonly GameStartFixture m_game;
+
+	public ChipRecoveryTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void LosingEveryChipAtRouletteBringsTheRecoveryOnGoingHome()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("tap BtnMachineRoulette");
+		Player.Do("tap Cancel");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
+		var table = (OnlineRouletteController)CasinoApp.I.currentController;
+		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
+		foreach (string bet in new[] { "SelectBet_5", "SelectBet_10", "SelectBet_50", "SelectBet_100" })
+		{
+			Player.Do("tap " + bet);
+		}
+		Assert.Equal(100, TableScene.Field<NGUIBetUI>(table, "m_betUi").selectBet);
+
+		// All on 17, the room's most (300) a round, until no chip is left when the next round opens
+		for (int round = 0; round < 6; round++)
+		{
+			Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
+			if (me.Chip == 0)
+			{
+				break;
+			}
+			Player.Do("tap n_17");
+			Player.Do("tap n_17");
+			Player.Do("tap n_17");
+			m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() != "Bet", 1800);
+		}
+		Assert.Equal(0, me.Chip);
+
+		int sent = m_game.server.requests.Count;
+		string said = Player.Do("tap Home");
+		Assert.Contains("controller ChipRecovery", said);
+		Assert.Contains("POST /ajax/userrecovery/addchip", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Assert.Equal(1000, ServerDataManager.I.user.chip);
+	}
+
 	[Fact]
 	public void AddChipAnswerGivesTheWinTheBoardAndTheGame()
 	{
