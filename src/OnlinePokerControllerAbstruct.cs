@@ -247,6 +247,9 @@ public abstract class OnlinePokerControllerAbstruct : OnlineGameControllerAbstru
 		m_myTimeGauge.Reset();
 
 		simpleExchangePopup.gameObject.SetActive(false);
+
+		// The cards' pictures
+		AddLoadingAssetBundleLabels(new List<AssetBundleLabel> { AssetBundleLabel.Sprites__OnlineGame__Trumps });
 	}
 
 	protected override void OnLoaded(object param)
@@ -1254,6 +1257,11 @@ public abstract class OnlinePokerControllerAbstruct : OnlineGameControllerAbstru
 
 		m_objHands.Clear();
 
+		foreach (var key in m_trumpViewsMap.Keys.ToList())
+		{
+			HideTrumps(key);
+		}
+
 		if (IsOpenOnlineChat())
 		{
 			OnlineChatListView.Close();
@@ -1588,6 +1596,205 @@ public abstract class OnlinePokerControllerAbstruct : OnlineGameControllerAbstru
 		return isWin;
 	}
 
+
+	//--------------------------------------------------
+	// Touches, messages and the hand's scenes
+	//--------------------------------------------------
+
+	// The cards shown: each seat's hand by its number (0 the cards on the table)
+	protected Dictionary<int, List<NGUITrumpView>>	m_trumpViewsMap		= new Dictionary<int, List<NGUITrumpView>>();
+
+	public override void HandleTouchEvent()
+	{
+		if (!CommonHandleTouchEvent()) { return; }
+		if (!onlineCasinoSkill.HandleTouchEvent()) { return; }
+
+		if (Input.GetMouseButtonDown(0))
+		{
+			Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_cam2dNGUI);
+		}
+		if (Input.GetMouseButtonUp(0))
+		{
+			Button hitButton = Singleton<ButtonManager>.I.hitButton;
+			if (hitButton != null)
+			{
+				HandleButtonEvent(hitButton.btnName);
+				HandleHandButtonEvent(hitButton.btnName);
+			}
+		}
+	}
+
+	// The buttons of a game's own part of the hand (the draw's cards)
+	protected virtual void HandleHandButtonEvent(string btnName)
+	{
+	}
+
+	public override bool OnMessage(BestHTTP.WebSocket.WebSocket web, Dictionary<string, object> json)
+	{
+		if (!base.OnMessage(web, json)) { return false; }
+		if (!json.ContainsKey("msg")) { return true; }
+
+		switch (json["msg"] as string)
+		{
+		case "in":
+			// The seats' views are mapped before the players' scenes seat them; then the chips to
+			// play with are taken to the table
+			ParseIn(json);
+			ParseTs(json);
+			Enter();
+			break;
+		case "start":
+			PlayScene(new SceneMessage(StartHandCoroutine, json));
+			break;
+		case "next":
+			PlayScene(new SceneMessage(NextCoroutine, json));
+			break;
+		case "bet":
+			PlayScene(new SceneMessage(BetCoroutine, json));
+			break;
+		case "result":
+			PlayScene(new SceneMessage(ResultCoroutine, json));
+			break;
+		}
+		return true;
+	}
+
+	// A message's scene: its coroutine, then the next scene
+	protected class SceneMessage : Scene
+	{
+		private Func<Dictionary<string, object>, IEnumerator> m_coroutine;
+		private Dictionary<string, object> m_json;
+
+		public SceneMessage(Func<Dictionary<string, object>, IEnumerator> coroutine, Dictionary<string, object> json)
+		{
+			m_coroutine = coroutine;
+			m_json = json;
+		}
+
+		public void Play(OnlinePokerControllerAbstruct ctrl)
+		{
+			ctrl.StartCoroutine(PlayCoroutine(ctrl));
+		}
+
+		private IEnumerator PlayCoroutine(OnlinePokerControllerAbstruct ctrl)
+		{
+			yield return ctrl.StartCoroutine(m_coroutine(m_json));
+			ctrl.EndScene();
+		}
+	}
+
+	// A hand starts: the antes in, each seat's chips, the player's cards dealt
+	private IEnumerator StartHandCoroutine(Dictionary<string, object> json)
+	{
+		HideWaiting();
+		Clear();
+		HideMyActionEffect();
+		m_bestBet = 0;
+		ParseTs(json);
+		ParseBets(json);
+		ParsePokerChips(json);
+		UpdateTotalBet();
+		ShowHand(myNumber, Trump.ParseTrumps(Util.ParseString(json, "trumps")));
+		yield return new WaitForSeconds(1);
+	}
+
+	// Whose turn it is; on the player's, the bet UI and the time
+	private IEnumerator NextCoroutine(Dictionary<string, object> json)
+	{
+		m_activeNum = Util.ParseInt(json, "num", 0);
+		ParseTs(json);
+		if (m_activeNum == myNumber)
+		{
+			ShowBetUI();
+			ShowMyTimerGauge();
+		}
+		yield break;
+	}
+
+	// A seat's move: its action, its bet and its chips
+	private IEnumerator BetCoroutine(Dictionary<string, object> json)
+	{
+		ParseAct(json);
+		ParseBet(json);
+		ParsePokerChips(json);
+		UpdateTotalBet();
+		if (Util.ParseInt(json, "num", 0) == myNumber)
+		{
+			ShowMyActionEffect(m_pokerPlayerMap[myNumber].action);
+		}
+		yield return new WaitForSeconds(0.5f);
+	}
+
+	// The showdown: the hands shown with their names, the bets to the winners, each seat's chips
+	private IEnumerator ResultCoroutine(Dictionary<string, object> json)
+	{
+		m_activeNum = 0;
+		HideBetUI();
+		ClearMyTimerGauge();
+		var hands = Util.ParseDictionary(json, "hands");
+		foreach (var pair in hands)
+		{
+			ShowHand(int.Parse(pair.Key), Trump.ParseTrumps(pair.Value as string));
+		}
+		foreach (var pair in Util.ParseDictionary(json, "handIds"))
+		{
+			var handEffect = InstantiateHandEffect(Util.ConvertInt(pair.Value));
+			if (handEffect == null) { continue; }
+			handEffect.parent = GetTrumpTransform(int.Parse(pair.Key));
+			handEffect.localPosition = Vector3.back * 10;
+			m_objHands.Add(handEffect);
+		}
+
+		Dictionary<int, long> finalBets;
+		CommonParseResults(json, out finalBets);
+		var winner = Util.ParseInt((json["wins"] as List<object>)[0] as Dictionary<string, object>, "num", 0);
+		MoveWinChip(new List<int>(finalBets.Keys), winner == myNumber ? m_transObjBet.position : m_playerViewMap[winner].objBet.transform.position);
+		ParsePokerChips(json);
+		OnMessageUserChips(json);
+		UpdateCasinoGpPoints(json);
+		yield return new WaitForSeconds(2);
+	}
+
+	// The pot: every seat's bet
+	protected void UpdateTotalBet()
+	{
+		m_totalBetText.gameObject.SetActive(true);
+		m_totalBetText.text = Util.FormatNumber(m_pokerPlayers.Sum(player => player.bet));
+	}
+
+	// A seat's cards at its place, the player's taken by taps where they may be chosen
+	protected void ShowHand(int number, List<Trump> trumps, bool selectable = false)
+	{
+		if (m_pokerPlayerMap.ContainsKey(number)) { m_pokerPlayerMap[number].trumps = trumps; }
+		ShowTrumps(number, GetTrumpTransform(number), trumps, selectable);
+	}
+
+	protected void ShowTrumps(int key, Transform parent, List<Trump> trumps, bool selectable = false)
+	{
+		HideTrumps(key);
+		var views = new List<NGUITrumpView>();
+		for (int i = 0; i < trumps.Count; i++)
+		{
+			var view = NGUITrumpView.InstantiateTrumpView(m_trumpViewDesign, m_trans2dNGUI.gameObject.layer, i, selectable ? "Trump_" + i : null);
+			view.transform.parent = parent;
+			view.transform.localPosition = Vector3.right * 70 * i;
+			view.transform.localScale = Vector3.one;
+			view.SetTrump(trumps[i]);
+			views.Add(view);
+		}
+		m_trumpViewsMap[key] = views;
+	}
+
+	protected void HideTrumps(int key)
+	{
+		List<NGUITrumpView> views = null;
+		if (!m_trumpViewsMap.TryGetValue(key, out views)) { return; }
+		foreach (var view in views)
+		{
+			GameObject.Destroy(view.gameObject);
+		}
+		m_trumpViewsMap.Remove(key);
+	}
 
 	// ゲーム開始演出
 	protected override IEnumerator ShowGameStartEffect()

@@ -33,6 +33,10 @@ namespace CasinoServer
 			public List<string> deck;
 			public string hand = "";
 			public string dealer = "";
+			// Poker: the player's chips at the table, the cards on it, the hand's phase
+			public long stack;
+			public string cards = "";
+			public int phase;
 		}
 
 		private JsonObject AnswerTables(string path, JsonObject data, JsonObject userData, JsonObject my)
@@ -67,6 +71,10 @@ namespace CasinoServer
 		private partial bool PlayCasinoTable(Table table, JsonObject message)
 		{
 			int game = table.gameId / 100;
+			if (game == 2 || game == 8)
+			{
+				return PlayPoker(table, message);
+			}
 			if (game != 1 && game != 4 && game != 7 && game != 11)
 			{
 				return false;
@@ -382,6 +390,186 @@ namespace CasinoServer
 			string card = table.deck[0];
 			table.deck.RemoveAt(0);
 			return card;
+		}
+
+		// Draw poker (2) and Texas hold'em (8): the user (1) against Rosa (2), who calls every bet
+		// and changes no card; each antes the minimum bet, the best hand takes the pot
+		private const long POKER_MIN_BET = 10;
+		private const long POKER_MAX_CHIP = 200;
+		private const long POKER_OTHER_CHIP = 1000;
+
+		private bool PlayPoker(Table table, JsonObject message)
+		{
+			JsonObject my = table.user["data"]["my"].AsObject();
+			switch ((string)message["send"])
+			{
+				case "in":
+					JsonObject rosa = FindUser("1")["data"]["my"].AsObject();
+					long avatarId = Num(table.user["data"]["avatars"][0]["id"]);
+					table.Send(new JsonObject
+					{
+						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = 0, ["ts"] = BET_SECONDS, ["minBet"] = POKER_MIN_BET, ["maxChip"] = POKER_MAX_CHIP,
+						["players"] = new JsonArray(
+							new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : avatarId },
+							new JsonObject { ["num"] = 2, ["nm"] = (string)rosa["name"], ["c"] = POKER_OTHER_CHIP, ["uid"] = Num(rosa["id"]), ["aId"] = avatarId }),
+					});
+					break;
+				case "enter":
+					table.stack = Math.Min(table.stack + long.Parse((string)message["addChip"]), Num(my["chip"]));
+					table.After(1, () => PokerDeal(table));
+					break;
+				case "bet":
+					if (!table.betting)
+					{
+						break;
+					}
+					table.betting = false;
+					int act = (int)Num(message["act"]);
+					if (act == 4)
+					{
+						PokerResult(table, true);
+						break;
+					}
+					long best = table.bets.Values.Max();
+					long bet = act == 3 || act == 5 ? Math.Min(Num(message["bet"]), table.stack + table.bets["1"]) : Math.Min(best, table.stack + table.bets["1"]);
+					table.stack -= bet - table.bets["1"];
+					table.bets["1"] = bet;
+					table.Send(new JsonObject { ["msg"] = "bet", ["rId"] = table.gameId, ["num"] = 1, ["act"] = act, ["bet"] = bet, ["pokerChips"] = PokerChips(table) });
+					int otherAct = table.bets["2"] < bet ? 2 : 1;
+					table.bets["2"] = Math.Max(bet, table.bets["2"]);
+					table.Send(new JsonObject { ["msg"] = "bet", ["rId"] = table.gameId, ["num"] = 2, ["act"] = otherAct, ["bet"] = table.bets["2"], ["pokerChips"] = PokerChips(table) });
+					table.After(1, () => PokerNextPhase(table));
+					break;
+				// Draw poker: the cards asked for changed from the deck
+				case "change":
+					if (table.phase != 1 || table.betting || table.gameId / 100 != 2)
+					{
+						break;
+					}
+					foreach (string index in ((string)message["changeCards"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+					{
+						table.hand = table.hand.Remove(int.Parse(index) * 2, 2).Insert(int.Parse(index) * 2, Draw(table));
+					}
+					table.Send(new JsonObject { ["msg"] = "change", ["rId"] = table.gameId, ["num"] = 1, ["trumps"] = table.hand });
+					table.Send(new JsonObject { ["msg"] = "change", ["rId"] = table.gameId, ["num"] = 2 });
+					PokerTurn(table);
+					break;
+				default:
+					return false;
+			}
+			return true;
+		}
+
+		// A hand: the antes in, five cards each (two at hold'em), the user's turn
+		private void PokerDeal(Table table)
+		{
+			if (table.stack < POKER_MIN_BET)
+			{
+				return;
+			}
+			table.deck = Deck();
+			int cards = table.gameId / 100 == 2 ? 5 : 2;
+			table.hand = string.Concat(Enumerable.Range(0, cards).Select(_ => Draw(table)));
+			table.dealer = string.Concat(Enumerable.Range(0, cards).Select(_ => Draw(table)));
+			table.cards = "";
+			table.phase = 0;
+			table.bets.Clear();
+			table.bets["1"] = POKER_MIN_BET;
+			table.bets["2"] = POKER_MIN_BET;
+			table.stack -= POKER_MIN_BET;
+			table.Send(new JsonObject
+			{
+				["msg"] = "start", ["rId"] = table.gameId, ["state"] = 2, ["ts"] = BET_SECONDS, ["trumps"] = table.hand,
+				["bets"] = new JsonObject { ["1"] = POKER_MIN_BET, ["2"] = POKER_MIN_BET }, ["pokerChips"] = PokerChips(table),
+			});
+			PokerTurn(table);
+		}
+
+		private void PokerTurn(Table table)
+		{
+			table.betting = true;
+			table.Send(new JsonObject { ["msg"] = "next", ["rId"] = table.gameId, ["num"] = 1, ["ts"] = BET_SECONDS });
+		}
+
+		// After a round of bets: draw poker's draw, then the showdown; hold'em's flop, turn and
+		// river, each with a round of bets, then the showdown
+		private void PokerNextPhase(Table table)
+		{
+			table.phase++;
+			bool draw = table.gameId / 100 == 2;
+			if (table.phase > (draw ? 1 : 3))
+			{
+				PokerResult(table, false);
+			}
+			else if (draw)
+			{
+				table.Send(new JsonObject { ["msg"] = "draw", ["rId"] = table.gameId, ["ts"] = BET_SECONDS });
+			}
+			else
+			{
+				table.cards += string.Concat(Enumerable.Range(0, table.phase == 1 ? 3 : 1).Select(_ => Draw(table)));
+				table.Send(new JsonObject { ["msg"] = "board", ["rId"] = table.gameId, ["trumps"] = table.cards });
+				PokerTurn(table);
+			}
+		}
+
+		// The pot to the best hand (halves on a tie), or to Rosa where the user folds; the chips kept
+		private void PokerResult(Table table, bool fold)
+		{
+			JsonObject my = table.user["data"]["my"].AsObject();
+			string mine = fold ? "" : BestHand(table.hand + table.cards);
+			string other = fold ? "" : BestHand(table.dealer + table.cards);
+			long pot = table.bets.Values.Sum();
+			int compare = fold ? -1 : PokerScore(mine).CompareTo(PokerScore(other));
+			long won = compare > 0 ? pot : compare == 0 ? pot / 2 : 0;
+			JsonArray wins = new JsonArray();
+			if (won > 0)
+			{
+				wins.Add(new JsonObject { ["num"] = 1, ["chip"] = won });
+			}
+			if (won < pot)
+			{
+				wins.Add(new JsonObject { ["num"] = 2, ["chip"] = pot - won });
+			}
+			table.stack += won;
+			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
+			table.Send(new JsonObject
+			{
+				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),
+				["bets"] = new JsonObject { ["1"] = table.bets["1"], ["2"] = table.bets["2"] },
+				["hands"] = fold ? new JsonObject() : new JsonObject { ["1"] = table.hand, ["2"] = table.dealer },
+				["handIds"] = fold ? new JsonObject() : new JsonObject { ["1"] = PokerHand(mine), ["2"] = PokerHand(other) },
+				["pokerChips"] = PokerChips(table), ["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) },
+			});
+			table.After(RESULT_SECONDS, () => PokerDeal(table));
+		}
+
+		private static JsonObject PokerChips(Table table)
+		{
+			return new JsonObject { ["1"] = table.stack, ["2"] = POKER_OTHER_CHIP - table.bets["2"] };
+		}
+
+		// The best five cards of a hand and the cards on the table
+		private static string BestHand(string cards)
+		{
+			List<string> all = Enumerable.Range(0, cards.Length / 2).Select(i => cards.Substring(i * 2, 2)).ToList();
+			IEnumerable<string> fives = all.Count == 5 ? new[] { cards }
+				: from i in Enumerable.Range(0, all.Count) from j in Enumerable.Range(i + 1, all.Count - i - 1) select string.Concat(all.Where((card, k) => k != i && k != j));
+			return fives.OrderByDescending(PokerScore).First();
+		}
+
+		// A five-card hand's strength: its kind, then its ranks by how many of each and how high
+		// (an ace high, but low in a straight from it to five)
+		private static long PokerScore(string five)
+		{
+			int hand = PokerHand(five);
+			List<int> ranks = Enumerable.Range(0, 5).Select(i => Convert.ToInt32(five.Substring(i * 2 + 1, 1), 16)).Select(rank => rank == 1 ? 14 : rank).ToList();
+			if ((hand == 3 || hand == 7) && ranks.Contains(14) && ranks.Contains(2))
+			{
+				ranks = ranks.Select(rank => rank == 14 ? 1 : rank).ToList();
+			}
+			return ranks.GroupBy(rank => rank).OrderByDescending(group => group.Count()).ThenByDescending(group => group.Key).SelectMany(group => group)
+				.Aggregate((long)(hand == 0 ? 0 : 11 - hand), (score, rank) => score * 15 + rank);
 		}
 
 		// A five-card hand as OnlinePokerController.Hand: 2 royal straight flush ... 10 one pair, 0 none

@@ -132,13 +132,22 @@ public static partial class Player
 			}
 		});
 
-		// The player's seat and the four others
+		// The player's seat and the four others; the bet UI's fold, raise up and down and bet (a
+		// call or the raise); the hands' names shown at the showdown (by OnlinePokerController.Hand)
 		Action<OnlinePokerControllerAbstruct> pokerSeats = table =>
 		{
 			SceneChildren(table, "m_transTrumps", 5);
 			SceneChildren(table, "m_transEffects", 5);
+			SetField(table, "m_betButtonColliders", new[] { "Fold", "RaiseUp", "RaiseDown", "RaiseOk" }.Select(button => SceneButton(SceneField<GameObject>(table, "m_betUI"), button).GetComponent<BoxCollider>()).ToList());
+			List<OnlinePokerControllerAbstruct.HandInfo> hands = SceneField<List<OnlinePokerControllerAbstruct.HandInfo>>(table, "m_handInfos");
+			hands.AddRange(Enumerable.Range(0, 11).Select(hand => new OnlinePokerControllerAbstruct.HandInfo { handId = hand, effectType = hand == 0 ? OnlinePokerEffectType.NoPairs : (OnlinePokerEffectType)(99 + hand) }));
 		};
-		Table<OnlineDrawPokerController>(pokerSeats);
+		// The draw's button
+		Table<OnlineDrawPokerController>(table =>
+		{
+			pokerSeats(table);
+			SceneButton(SceneField<GameObject>(table, "m_btnChange"), "Change");
+		});
 		Table<OnlineTexasHoldEmController>(pokerSeats);
 
 		// Five cards with a hold button under each (both taken by taps), the bet, deal and change

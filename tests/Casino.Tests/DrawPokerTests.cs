@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// A hand of draw poker played by taps against the server stand-in's seat: the ante, a call, two
+/// cards changed, a call, and the showdown paid to the chips at the table and the user's.
+/// </summary>
+[Collection("GameStart")]
+public class DrawPokerTests
+{
+	readonly GameStartFixture m_game;
+
+	public DrawPokerTests(GameStartFixture game)
+	{
+		m_game = game;
+	}
+
+	[Fact]
+	public void HandIsBetDrawnAndPaid()
+	{
+		var table = TableScene.Join<OnlineDrawPokerController>(m_game, ControllerName.OnlineDrawPoker, "m_myTimeGauge");
+		long wallet = table.players.First(player => player.number == 1).Chip;
+		Assert.Contains("Fillup chip 200", Player.Do("look"));
+		Player.Do("tap OK");
+		var me = TableScene.Field<UIGamePlayerBase>(table, "m_myPlayer");
+		Assert.Equal(190, me.Chip);
+
+		// A bet lowered below the call is refused: it stays the call, and the call is sent
+		Player.Do("tap RaiseDown");
+		Assert.Equal("0", TableScene.Field<UILabel>(table, "m_raiseBetText").text);
+		Player.Do("tap RaiseOk");
+		m_game.RunUntil(() => TableScene.Field<bool>(table, "m_isDrawTime"), 300);
+		Assert.Equal(PokerPlayer.Action.Call, TableScene.Field<Dictionary<int, PokerPlayer>>(table, "m_pokerPlayerMap")[1].action);
+
+		// The first and third cards changed, the others kept
+		var hands = TableScene.Field<Dictionary<int, List<NGUITrumpView>>>(table, "m_trumpViewsMap");
+		System.Func<int, string> card = i => hands[1][i].Trump.suit + "" + hands[1][i].Trump.number;
+		string kept = card(1) + card(3) + card(4);
+		Player.Do("tap Trump_0");
+		Player.Do("tap Trump_2");
+		Player.Do("tap Change");
+		m_game.RunUntil(() => TableScene.Field<int>(table, "m_activeNum") == 1, 300);
+		Assert.Equal(kept, card(1) + card(3) + card(4));
+
+		// The showdown: Rosa's hand shown, the pot of 20 won, split or lost
+		Player.Do("tap RaiseOk");
+		m_game.RunUntil(() => hands.ContainsKey(2) && !TableScene.Field<bool>(table, "m_isPlayingScene"), 600);
+		Assert.Equal(5, hands[2].Count);
+		long won = TableScene.Field<long>(table, "m_TotalWinChip");
+		Assert.Contains(won, new long[] { 0, 10, 20 });
+		Assert.Equal(190 + won, me.Chip);
+		Assert.Equal(wallet - 10 + won, table.players.First(player => player.number == 1).Chip);
+	}
+}
