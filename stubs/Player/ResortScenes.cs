@@ -118,18 +118,10 @@ public static partial class Player
 				icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
 			}
 			SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
-			// The arrows around a building being moved, tapped to move it a place on (layer 28)
-			UserBuildingCursorView cursor = SceneField<UserBuildingCursorView>(building, "m_userBuildingCursorView");
-			cursor.gameObject.SetActive(false);
-			foreach (string side in new[] { "Left", "Right", "Top", "Bottom" })
-			{
-				GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
-				arrow.name = "BtnBuildingCursor" + side;
-				arrow.layer = 28;
-				arrow.AddComponent<BoxCollider>();
-				arrow.AddComponent<Button>();
-			}
+			SceneCursor(building);
 		});
+		// A decoration moves by the same arrows
+		Resources.SetUpPrefab("prefabs/View/Resort/UserDecoration", prefab => SceneCursor(prefab.GetComponent<UserDecorationView>()));
 
 		// The building list's items, one view class a kind
 		// (the tiles that only lead on: their base class); the buttons they name, tapped
@@ -312,6 +304,23 @@ public static partial class Player
 		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
+		}
+	}
+
+	/// <summary>
+	/// The arrows around a building or decoration being moved, tapped to move it a place on (layer 28).
+	/// </summary>
+	private static void SceneCursor(BuildingViewAbstract view)
+	{
+		UserBuildingCursorView cursor = SceneField<UserBuildingCursorView>(view, "m_userBuildingCursorView");
+		cursor.gameObject.SetActive(false);
+		foreach (string side in new[] { "Left", "Right", "Top", "Bottom" })
+		{
+			GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
+			arrow.name = "BtnBuildingCursor" + side;
+			arrow.layer = 28;
+			arrow.AddComponent<BoxCollider>();
+			arrow.AddComponent<Button>();
 		}
 	}
 

@@ -187,6 +187,33 @@ public class ResortTests
 	}
 
 	[Fact]
+	public void DecorationIsMovedAndSoldByTaps()
+	{
+		IntoResort(true);
+		Tap("BtnUserBuildingDeco");
+		Tap("DecorationBuy_1011");
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
+		UserDecoration palm = CasinoApp.I.userDecorations[0];
+		Assert.Equal(40002, palm.pos);
+
+		// Its bubble's move: the arrows set it on its place, then on the next place to the left
+		Tap("UserDecoration_40002");
+		Tap("BtnMove");
+		Tap("BtnBuildingCursorBottom");
+		Tap("BtnBuildingCursorLeft");
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations[0].pos == 40001));
+		Assert.Equal(40001, Util.ParseInt(ServerItem("userDecorations", palm.id), "pos"));
+
+		// Its bubble's put sells it: none placed, none held
+		Tap("UserDecoration_40001");
+		Tap("BtnUserBuildingPut");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 0));
+		Assert.Null(ServerItem("userDecorations", palm.id));
+	}
+
+	[Fact]
 	public void PlaneIsPutAwayAndSetUpAgain()
 	{
 		ResortController resort = IntoResort();
