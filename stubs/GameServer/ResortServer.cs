@@ -118,7 +118,9 @@ namespace CasinoServer
 								userData["gold"] = Num(userData["gold"]) - (Math.Max(0, Num(item["completingAt"]) - now) + 239) / 240;
 							}
 							item["state"] = 3;
-							res["getExp"] = 0;
+							// A point of experience for each 10 of the money the area cost
+							res["getExp"] = Num(item["cost"]) / 10;
+							AddExp(my, Num(item["cost"]) / 10, res);
 							res["gold"] = userData["gold"].DeepClone();
 						}
 						res["partitions"] = new JsonArray(Copy(item));
@@ -280,6 +282,27 @@ namespace CasinoServer
 			}
 			my["money"] = Num(my["money"]) + Num(data["syncAddMoney"]) + Num(data["syncAddLittleMoney"]);
 			my["exp"] = Num(my["exp"]) + Num(data["syncAddExp"]) + Num(data["syncAddLittleExp"]);
+		}
+
+		/// <summary>
+		/// Experience gained: each level's worth (reqExp, 50 more a level) takes the user a level up, answered as
+		/// "levelup" with the buildings the new level opens.
+		/// </summary>
+		private void AddExp(JsonObject my, long exp, JsonObject res)
+		{
+			my["exp"] = Num(my["exp"]) + exp;
+			while (Num(my["exp"]) >= Num(my["reqExp"]))
+			{
+				my["exp"] = Num(my["exp"]) - Num(my["reqExp"]);
+				my["level"] = Num(my["level"]) + 1;
+				my["reqExp"] = Num(my["reqExp"]) + 50;
+				JsonArray newBuildings = new JsonArray();
+				foreach (JsonNode building in m_state["master"]["buildings"].AsArray().Where(building => Num(building["reqULv"]) == Num(my["level"])))
+				{
+					newBuildings.Add(new JsonObject { ["bId"] = Num(building["id"]), ["addCnt"] = Num(building["cnt"]), ["new"] = 1, ["oldCnt"] = 0 });
+				}
+				res["levelup"] = new JsonObject { ["level"] = Num(my["level"]), ["newBuildings"] = newBuildings, ["buildings"] = m_state["master"]["buildings"].DeepClone(), ["addExChip"] = 0 };
+			}
 		}
 
 		/// <summary>

@@ -109,15 +109,7 @@ public static partial class Player
 		{
 			UserBuildingView building = prefab.GetComponent<UserBuildingView>();
 			SetSceneField(building, "m_userBuilding", new UserBuilding());
-			UserBuildingCollectEffect collectEffect = SceneField<UserBuildingCollectEffect>(building, "m_prefabUserBuildingCollectEffect");
-			collectEffect.gameObject.AddComponent<exSpriteFont>();
-			List<Transform> icons = new List<Transform>();
-			foreach (UserBuildingCollectEffect.EffectType type in System.Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
-			{
-				icons.Add(SceneChild(collectEffect.gameObject, type.ToString()));
-				icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
-			}
-			SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
+			SceneCollectEffect(SceneField<UserBuildingCollectEffect>(building, "m_prefabUserBuildingCollectEffect"));
 			SceneCursor(building);
 		});
 		// A decoration moves by the same arrows
@@ -149,6 +141,14 @@ public static partial class Player
 			{
 				SceneField<CasinoUILabel>(list, "m_" + name + "Label").transform.SetParent(SceneButton(prefab, "Btn" + name).transform, false);
 			}
+		});
+
+		// The level-up popup's OK, on the layer its camera's ray asks, and its blue star's glossy mesh
+		Resources.SetUpPrefab("prefabs/View/Resort/LevelupPopup", prefab =>
+		{
+			LevelupPopup popup = prefab.GetComponent<LevelupPopup>();
+			SceneButton(SceneField<GameObject>(popup, "m_popup"), "BtnOK", 24);
+			SceneField<Transform>(SceneField<BlueStarSpecular>(popup, "m_buleStarSpecular"), "m_objIcon").gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		});
 
 		// The crane over an upgrading building, its mesh given the upgrade's texture
@@ -294,6 +294,8 @@ public static partial class Player
 
 		// The bottom menu's buttons, each opening the building list on its tab
 		ResortControllerAbstruct resort = prefab.GetComponent<ResortControllerAbstruct>();
+		// The collect effect the screen shows over a partition or a plane (the experience an opened area gives)
+		SceneCollectEffect(SceneField<UserBuildingCollectEffect>(resort, "m_prefabUserBuildingCollectEffect"));
 		// The moved building's shadow is made while it is dragged: the saved prefab holds none
 		if (resort is ResortController)
 		{
@@ -305,6 +307,21 @@ public static partial class Player
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
 		}
+	}
+
+	/// <summary>
+	/// A collect effect's font, and an icon for each kind.
+	/// </summary>
+	private static void SceneCollectEffect(UserBuildingCollectEffect collectEffect)
+	{
+		collectEffect.gameObject.AddComponent<exSpriteFont>();
+		List<Transform> icons = new List<Transform>();
+		foreach (UserBuildingCollectEffect.EffectType type in System.Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
+		{
+			icons.Add(SceneChild(collectEffect.gameObject, type.ToString()));
+			icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
+		}
+		SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
 	}
 
 	/// <summary>

@@ -147,9 +147,9 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void PartitionIsOpenedByTaps()
+	public void PartitionIsOpenedByTapsAndTheUserGoesUpALevel()
 	{
-		IntoResort(true);
+		ResortController resort = IntoResort(true);
 		Assert.Equal(Partition.State.Close, CasinoApp.I.GetPartition(2).state);
 
 		// The beach's signboard opens the area's popup; its submit starts the work, for 1000
@@ -165,6 +165,14 @@ public class ResortTests
 		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Open));
 		Assert.Equal(10 - 3, CasinoApp.I.gold);
 		Assert.Equal((int)Partition.State.Open, Util.ParseInt(ServerItem("partitions", 2), "state"));
+
+		// The area's 100 experience (one for each 10 it cost) is level 1's worth: the level-up popup shows the beach shop
+		// that level 2 opens, and its OK closes it
+		Assert.True(RunUntil(resort.IsOpenLevelupPopup));
+		Assert.Equal(2, Singleton<ServerDataManager>.I.user.level);
+		Assert.Contains("\"Beach Shop\"", Player.Do("wait 2") + Player.Do("look"));
+		Tap("BtnOK");
+		Assert.False(resort.IsOpenLevelupPopup());
 	}
 
 	[Fact]
