@@ -171,7 +171,16 @@ public static partial class Player
 	private static bool Reachable(Transform t)
 	{
 		Collider collider = t.GetComponent<Collider>();
-		return collider != null && collider.enabled;
+		return collider != null && collider.enabled && !PlayedBack(t);
+	}
+
+	/// <summary>
+	/// Under an animation played back to its start: in the clip's first pose, before it showed (the building list
+	/// slides out so), off the screen.
+	/// </summary>
+	private static bool PlayedBack(Transform t)
+	{
+		return t.GetComponentsInParent<Animation>().Any(animation => animation.Cast<AnimationState>().Any(state => state.speed < 0f && state.time <= 0f));
 	}
 
 	private static string ObjectPath(Transform t)
@@ -233,7 +242,7 @@ public static partial class Player
 	{
 		CasinoApp app = CasinoApp.I;
 		Say("controller " + app.currentControllerName + (app.currentController != null ? " (" + app.currentController.GetType().Name + ")" : ""));
-		foreach (Transform view in Active().Where(IsView))
+		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view)))
 		{
 			List<string> texts = Texts(view).Where(text => text.Trim() != "").Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
 			if (texts.Count > 0)

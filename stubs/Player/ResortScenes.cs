@@ -135,6 +135,8 @@ public static partial class Player
 		{
 			BuildingListView list = prefab.GetComponent<BuildingListView>();
 			prefab.AddComponent<Animation>();
+			// Its close button shows once it opens
+			SceneField<Component>(list, "m_closeBtn").gameObject.SetActive(false);
 			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
 			// The filter, sort and order labels sit on their buttons
 			foreach (string name in new[] { "Filter", "Sort", "Order" })

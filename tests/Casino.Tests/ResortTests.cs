@@ -222,6 +222,21 @@ public class ResortTests
 	}
 
 	[Fact]
+	public void BuildingListIsClosedByItsCloseButton()
+	{
+		ResortController resort = IntoResort();
+		Tap("BtnUserBuildingBuild");
+		Tap("BtnClose");
+		Assert.False(resort.buildingListView.isOpen);
+
+		// The closed list's close is out of reach: the settings' close is the one a tap finds, and then none is left
+		Tap("BtnMenu");
+		Tap("BtnSetting");
+		Tap("BtnClose");
+		Assert.DoesNotContain("BtnClose", Player.Do("look"));
+	}
+
+	[Fact]
 	public void PlaneIsPutAwayAndSetUpAgain()
 	{
 		ResortController resort = IntoResort();
