@@ -42,6 +42,23 @@ namespace CasinoServer
 					}
 					break;
 
+				case "/ajax/building/house":
+					// Stored: off the map, kept with its level and its picture (image <id><level>), to be built again in its time
+					item = Take(UserList(userData, "userBuildings"), "id", data["userBuildingId"]);
+					if (item != null)
+					{
+						MoveGuests(userData, item["pos"], null);
+						JsonObject master = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"]);
+						JsonObject stored = new JsonObject
+						{
+							["ubId"] = Num(item["id"]), ["bId"] = Num(item["bId"]), ["lv"] = Num(item["lv"]), ["img"] = Num(item["bId"]) * 100 + Num(item["lv"]),
+							["params"] = (item["params"] ?? master["lvParams"]).DeepClone(), ["rbTs"] = Num(master["time"]), ["r"] = Num(master["rare"]),
+						};
+						UserList(userData, "userBuildingStorages").Add(stored);
+						res["userBuildingStorages"] = new JsonArray(Copy(stored));
+					}
+					break;
+
 				case "/ajax/building/upgrade":
 					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
 					if (item != null)

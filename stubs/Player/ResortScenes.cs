@@ -145,6 +145,14 @@ public static partial class Player
 			}
 		});
 
+		// The move popup's yes, named by what it confirms (BtnHouseYes: store the building)
+		Resources.SetUpPrefab("prefabs/View/Resort/UserBuildingMovePopup", prefab =>
+		{
+			GameObject yes = SceneField<Button>(prefab.GetComponent<UserBuildingMovePopup>(), "m_button").gameObject;
+			yes.layer = 10;
+			yes.AddComponent<BoxCollider>();
+		});
+
 		// The level-up popup's OK, on the layer its camera's ray asks, and its blue star's glossy mesh
 		Resources.SetUpPrefab("prefabs/View/Resort/LevelupPopup", prefab =>
 		{

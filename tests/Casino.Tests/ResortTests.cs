@@ -147,6 +147,37 @@ public class ResortTests
 	}
 
 	[Fact]
+	public void BuildingIsStoredByTaps()
+	{
+		IntoResort(true);
+		// The hotel, alone and a minute from done: its move's put is refused, as the last building stays
+		Build(HOTEL);
+		UserBuilding hotel = Built(HOTEL);
+		Tap("UserBuilding_" + hotel.pos);
+		Tap("BtnMove");
+		Tap("BtnUserBuildingPut");
+		Assert.True(Singleton<CommonUIManager>.I.IsActive());
+		Tap("OK");
+		Tap("BtnUserBuildingCancel");
+		Assert.DoesNotContain("POST /ajax/building/house", m_game.server.requests);
+
+		// Sped up, it frees the builder for the casino, five minutes from done, which its move's put and the popup's yes store
+		Tap("UserBuilding_" + hotel.pos);
+		Tap("BtnUserBuildingSpeedup");
+		Tap("Gold");
+		Assert.True(RunUntil(() => Built(HOTEL).state == UserBuilding.State.Open));
+		Build(201);
+		UserBuilding casino = Built(201);
+		Tap("UserBuilding_" + casino.pos);
+		Tap("BtnMove");
+		Tap("BtnUserBuildingPut");
+		Tap("BtnHouseYes");
+		Assert.True(RunUntil(() => Built(201) == null));
+		Assert.True(Singleton<ServerDataManager>.I.userBuildingStorages.Exists(stored => stored.buildingId == 201));
+		Assert.Null(ServerItem("userBuildings", casino.id));
+	}
+
+	[Fact]
 	public void PartitionIsOpenedByTapsAndTheUserGoesUpALevel()
 	{
 		ResortController resort = IntoResort(true);
