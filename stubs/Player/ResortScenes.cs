@@ -109,27 +109,11 @@ public static partial class Player
 		{
 			UserBuildingView building = prefab.GetComponent<UserBuildingView>();
 			SetSceneField(building, "m_userBuilding", new UserBuilding());
-			UserBuildingCollectEffect collectEffect = SceneField<UserBuildingCollectEffect>(building, "m_prefabUserBuildingCollectEffect");
-			collectEffect.gameObject.AddComponent<exSpriteFont>();
-			List<Transform> icons = new List<Transform>();
-			foreach (UserBuildingCollectEffect.EffectType type in System.Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
-			{
-				icons.Add(SceneChild(collectEffect.gameObject, type.ToString()));
-				icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
-			}
-			SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
-			// The arrows around a building being moved, tapped to move it a place on (layer 28)
-			UserBuildingCursorView cursor = SceneField<UserBuildingCursorView>(building, "m_userBuildingCursorView");
-			cursor.gameObject.SetActive(false);
-			foreach (string side in new[] { "Left", "Right", "Top", "Bottom" })
-			{
-				GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
-				arrow.name = "BtnBuildingCursor" + side;
-				arrow.layer = 28;
-				arrow.AddComponent<BoxCollider>();
-				arrow.AddComponent<Button>();
-			}
+			SceneCollectEffect(SceneField<UserBuildingCollectEffect>(building, "m_prefabUserBuildingCollectEffect"));
+			SceneCursor(building);
 		});
+		// A decoration moves by the same arrows
+		Resources.SetUpPrefab("prefabs/View/Resort/UserDecoration", prefab => SceneCursor(prefab.GetComponent<UserDecorationView>()));
 
 		// The building list's items, one view class a kind
 		// (the tiles that only lead on: their base class); the buttons they name, tapped
@@ -151,12 +135,30 @@ public static partial class Player
 		{
 			BuildingListView list = prefab.GetComponent<BuildingListView>();
 			prefab.AddComponent<Animation>();
+			// Its close button shows once it opens
+			SceneField<Component>(list, "m_closeBtn").gameObject.SetActive(false);
 			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
 			// The filter, sort and order labels sit on their buttons
 			foreach (string name in new[] { "Filter", "Sort", "Order" })
 			{
 				SceneField<CasinoUILabel>(list, "m_" + name + "Label").transform.SetParent(SceneButton(prefab, "Btn" + name).transform, false);
 			}
+		});
+
+		// The move popup's yes, named by what it confirms (BtnHouseYes: store the building)
+		Resources.SetUpPrefab("prefabs/View/Resort/UserBuildingMovePopup", prefab =>
+		{
+			GameObject yes = SceneField<Button>(prefab.GetComponent<UserBuildingMovePopup>(), "m_button").gameObject;
+			yes.layer = 10;
+			yes.AddComponent<BoxCollider>();
+		});
+
+		// The level-up popup's OK, on the layer its camera's ray asks, and its blue star's glossy mesh
+		Resources.SetUpPrefab("prefabs/View/Resort/LevelupPopup", prefab =>
+		{
+			LevelupPopup popup = prefab.GetComponent<LevelupPopup>();
+			SceneButton(SceneField<GameObject>(popup, "m_popup"), "BtnOK", 24);
+			SceneField<Transform>(SceneField<BlueStarSpecular>(popup, "m_buleStarSpecular"), "m_objIcon").gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		});
 
 		// The crane over an upgrading building, its mesh given the upgrade's texture
@@ -302,6 +304,8 @@ public static partial class Player
 
 		// The bottom menu's buttons, each opening the building list on its tab
 		ResortControllerAbstruct resort = prefab.GetComponent<ResortControllerAbstruct>();
+		// The collect effect the screen shows over a partition or a plane (the experience an opened area gives)
+		SceneCollectEffect(SceneField<UserBuildingCollectEffect>(resort, "m_prefabUserBuildingCollectEffect"));
 		// The moved building's shadow is made while it is dragged: the saved prefab holds none
 		if (resort is ResortController)
 		{
@@ -312,6 +316,38 @@ public static partial class Player
 		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
+		}
+	}
+
+	/// <summary>
+	/// A collect effect's font, and an icon for each kind.
+	/// </summary>
+	private static void SceneCollectEffect(UserBuildingCollectEffect collectEffect)
+	{
+		collectEffect.gameObject.AddComponent<exSpriteFont>();
+		List<Transform> icons = new List<Transform>();
+		foreach (UserBuildingCollectEffect.EffectType type in System.Enum.GetValues(typeof(UserBuildingCollectEffect.EffectType)))
+		{
+			icons.Add(SceneChild(collectEffect.gameObject, type.ToString()));
+			icons[icons.Count - 1].gameObject.AddComponent<SpriteRenderer>();
+		}
+		SetSceneField(collectEffect, "m_effectIcons", icons.ToArray());
+	}
+
+	/// <summary>
+	/// The arrows around a building or decoration being moved, tapped to move it a place on (layer 28).
+	/// </summary>
+	private static void SceneCursor(BuildingViewAbstract view)
+	{
+		UserBuildingCursorView cursor = SceneField<UserBuildingCursorView>(view, "m_userBuildingCursorView");
+		cursor.gameObject.SetActive(false);
+		foreach (string side in new[] { "Left", "Right", "Top", "Bottom" })
+		{
+			GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
+			arrow.name = "BtnBuildingCursor" + side;
+			arrow.layer = 28;
+			arrow.AddComponent<BoxCollider>();
+			arrow.AddComponent<Button>();
 		}
 	}
 

@@ -147,9 +147,40 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void PartitionIsOpenedByTaps()
+	public void BuildingIsStoredByTaps()
 	{
 		IntoResort(true);
+		// The hotel, alone and a minute from done: its move's put is refused, as the last building stays
+		Build(HOTEL);
+		UserBuilding hotel = Built(HOTEL);
+		Tap("UserBuilding_" + hotel.pos);
+		Tap("BtnMove");
+		Tap("BtnUserBuildingPut");
+		Assert.True(Singleton<CommonUIManager>.I.IsActive());
+		Tap("OK");
+		Tap("BtnUserBuildingCancel");
+		Assert.DoesNotContain("POST /ajax/building/house", m_game.server.requests);
+
+		// Sped up, it frees the builder for the casino, five minutes from done, which its move's put and the popup's yes store
+		Tap("UserBuilding_" + hotel.pos);
+		Tap("BtnUserBuildingSpeedup");
+		Tap("Gold");
+		Assert.True(RunUntil(() => Built(HOTEL).state == UserBuilding.State.Open));
+		Build(201);
+		UserBuilding casino = Built(201);
+		Tap("UserBuilding_" + casino.pos);
+		Tap("BtnMove");
+		Tap("BtnUserBuildingPut");
+		Tap("BtnHouseYes");
+		Assert.True(RunUntil(() => Built(201) == null));
+		Assert.True(Singleton<ServerDataManager>.I.userBuildingStorages.Exists(stored => stored.buildingId == 201));
+		Assert.Null(ServerItem("userBuildings", casino.id));
+	}
+
+	[Fact]
+	public void PartitionIsOpenedByTapsAndTheUserGoesUpALevel()
+	{
+		ResortController resort = IntoResort(true);
 		Assert.Equal(Partition.State.Close, CasinoApp.I.GetPartition(2).state);
 
 		// The beach's signboard opens the area's popup; its submit starts the work, for 1000
@@ -165,6 +196,14 @@ public class ResortTests
 		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Open));
 		Assert.Equal(10 - 3, CasinoApp.I.gold);
 		Assert.Equal((int)Partition.State.Open, Util.ParseInt(ServerItem("partitions", 2), "state"));
+
+		// The area's 100 experience (one for each 10 it cost) is level 1's worth: the level-up popup shows the beach shop
+		// that level 2 opens, and its OK closes it
+		Assert.True(RunUntil(resort.IsOpenLevelupPopup));
+		Assert.Equal(2, Singleton<ServerDataManager>.I.user.level);
+		Assert.Contains("\"Beach Shop\"", Player.Do("wait 2") + Player.Do("look"));
+		Tap("BtnOK");
+		Assert.False(resort.IsOpenLevelupPopup());
 	}
 
 	[Fact]
@@ -184,6 +223,48 @@ public class ResortTests
 		Assert.Equal(1, CasinoApp.I.GetDecoration(1011).count);
 		Assert.NotEqual(CasinoApp.I.userDecorations[0].pos, CasinoApp.I.userDecorations[1].pos);
 		Assert.NotNull(ServerItem("userDecorations", CasinoApp.I.userDecorations[1].id));
+	}
+
+	[Fact]
+	public void DecorationIsMovedAndSoldByTaps()
+	{
+		IntoResort(true);
+		Tap("BtnUserBuildingDeco");
+		Tap("DecorationBuy_1011");
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
+		UserDecoration palm = CasinoApp.I.userDecorations[0];
+		Assert.Equal(40002, palm.pos);
+
+		// Its bubble's move: the arrows set it on its place, then on the next place to the left
+		Tap("UserDecoration_40002");
+		Tap("BtnMove");
+		Tap("BtnBuildingCursorBottom");
+		Tap("BtnBuildingCursorLeft");
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations[0].pos == 40001));
+		Assert.Equal(40001, Util.ParseInt(ServerItem("userDecorations", palm.id), "pos"));
+
+		// Its bubble's put sells it: none placed, none held
+		Tap("UserDecoration_40001");
+		Tap("BtnUserBuildingPut");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 0));
+		Assert.Null(ServerItem("userDecorations", palm.id));
+	}
+
+	[Fact]
+	public void BuildingListIsClosedByItsCloseButton()
+	{
+		ResortController resort = IntoResort();
+		Tap("BtnUserBuildingBuild");
+		Tap("BtnClose");
+		Assert.False(resort.buildingListView.isOpen);
+
+		// The closed list's close is out of reach: the settings' close is the one a tap finds, and then none is left
+		Tap("BtnMenu");
+		Tap("BtnSetting");
+		Tap("BtnClose");
+		Assert.DoesNotContain("BtnClose", Player.Do("look"));
 	}
 
 	[Fact]
