@@ -67,6 +67,19 @@ class EditBusRoute
         }
 
         /// <summary>
+        /// 決定: 引いたルートを送り、その返事を待つ間は始点を選ぶ状態に戻る
+        /// </summary>
+        protected override ResortEditMapView.TouchEventState GetNextTouchEventState()
+        {
+            return SimpleSingleton<CreatingRouteStartingPointTouchEventState>.I;
+        }
+
+        protected override void OnFinish(ResortEditMapView editMapView)
+        {
+            editMapView.SendBusRoute();
+        }
+
+        /// <summary>
         /// バスの間引く停留所数
         /// </summary>
         protected override int GetSkipBusstopCount(ResortEditMapView editMapView)

@@ -215,7 +215,7 @@ namespace CasinoServer
 				case "/ajax/bus/create":
 					// Only a bus of the user's bus list, for its price
 					JsonObject bus = Find(UserList(userData, "buses"), "id", data["busId"]);
-					item = bus == null ? null : new JsonObject { ["id"] = NextId(), ["bId"] = Num(bus["id"]), ["lv"] = 1, ["r"] = "" };
+					item = bus == null ? null : new JsonObject { ["id"] = NextId(), ["bId"] = Num(bus["id"]), ["lv"] = 1, ["r"] = "", ["mId"] = Num(bus["mId"]), ["p"] = bus["p"].DeepClone() };
 					if (item != null)
 					{
 						UserList(userData, "userBuses").Add(item);

@@ -45,13 +45,62 @@ public static partial class Player
 			SceneButton(SceneField<Component>(prefab.GetComponent<BuildingListView>(), "m_closeBtn").gameObject, "BtnClose"));
 		// The building list's popup for a bought bus (the path as the list loads it)
 		Resources.RegisterPrefab("Prefabs/BuildingList/TrafficShopppingPopup", typeof(TrafficShoppingPopup));
-		// The route editor's 2D camera shows its panels, not the map's layer (10) that the relay points' taps hit;
-		// its map's route line (a material, blank)
+		// The route editor's 2D camera in its UI root with its close and decide buttons (the route states' "BtnEditMapNext"),
+		// apart from the map whose relay points' taps the 3D camera takes; its map's route line (a material, blank)
 		Resources.SetUpPrefab("Prefabs/View/Resort/ResortEditMapView", prefab =>
 		{
-			SceneField<Camera>(prefab.GetComponent<ResortEditMapView>(), "m_camera2d").cullingMask = ~(1 << 10);
+			Transform ui = SceneChild(prefab, "UI");
+			SceneField<Camera>(prefab.GetComponent<ResortEditMapView>(), "m_camera2d").transform.SetParent(ui, false);
+			foreach (string[] button in new[] { new[] { "m_closedButton", "BtnClose" }, new[] { "m_decideButton", "BtnEditMapNext" } })
+			{
+				Button uiButton = SceneField<Button>(prefab.GetComponent<ResortEditMapView>(), button[0]);
+				uiButton.transform.SetParent(ui, false);
+				uiButton.gameObject.layer = 10;
+				uiButton.gameObject.AddComponent<BoxCollider>();
+				uiButton.SetBtnName(button[1]);
+			}
 			SetSceneField(SceneField<ResortMap3DView>(prefab.GetComponent<ResortEditMapView>(), "m_mapView"), "m_routeLineMaterial", new Material(Shader.Find("Standard")));
 		});
+		// The road map's links as the game's tutorial route runs them (ResortController.8.cs: 1506, 2506, 1505,
+		// 2505, 2305, 1305; the map's arrow 1506, 2506, 1505): column 5 down from 1105 through 1205, 1305 and
+		// its stops 2305 and 2505 to 1505, then right through 2506 to 1506; each stop beside its intersection
+		Resources.SetUpPrefab("BootScene/ResortRelayPointManager", prefab =>
+		{
+			var nodes = new System.Collections.Generic.Dictionary<int, RelayPointNode>();
+			foreach (RelayPointNode node in prefab.GetComponentsInChildren<RelayPointNode>(true))
+			{
+				nodes[node.nodeId] = node;
+			}
+			nodes[2305].transform.localPosition = new Vector3(50f, 0f, -34f);
+			nodes[2505].transform.localPosition = new Vector3(50f, 0f, -46f);
+			nodes[2506].transform.localPosition = new Vector3(56f, 0f, -50f);
+			// each stop the bus stop of its own id, with one place a bus stops at (a child named by the place's id)
+			foreach (int stop in new[] { 2305, 2505, 2506 })
+			{
+				nodes[stop].busstopIds.Add(stop);
+				SceneChild(nodes[stop].gameObject, (stop * 10 + 1).ToString());
+			}
+			int[] column = { 1105, 1205, 1305, 2305, 2505, 1505 };
+			for (int i = 1; i < column.Length; i++)
+			{
+				nodes[column[i - 1]].bottom = nodes[column[i]];
+				nodes[column[i]].top = nodes[column[i - 1]];
+			}
+			int[] row = { 1505, 2506, 1506 };
+			for (int i = 1; i < row.Length; i++)
+			{
+				nodes[row[i - 1]].right = nodes[row[i]];
+				nodes[row[i]].left = nodes[row[i - 1]];
+			}
+		});
+		// The bus's model (model id 1011, TrafficModels__1010) running the resort's roads: its animator and the collider its taps hit
+		Resources.RegisterPrefab("1010Prefab", typeof(Animator), prefab =>
+		{
+			prefab.AddComponent<BoxCollider>();
+			prefab.layer = 10;
+		});
+		// The marker a relay point added to the route plays (blank art)
+		Resources.RegisterPrefab("Prefabs/Effect/Marker2", typeof(Animation));
 		// The bus's small model running on the route editor's map (the bus's mini model id)
 		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
 		// A category office's popup: its close button in the popup

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -19,10 +20,12 @@ public class BusRouteTests
 		Assert.Equal("", Player.Do("tap " + name));
 	}
 
-	[Fact]
-	public void BusIsBoughtFromItsTabAndItsRouteEditorOpens()
+	/// <summary>
+	/// A new user's bus bought from its tab by taps (a bus is sold once a plane stands, and a plane
+	/// once three buildings are open); the route editor opens on it.
+	/// </summary>
+	private ResortController BusBought()
 	{
-		// A bus is sold once a plane stands, and a plane once three buildings are open
 		ResortController resort = NewUser.IntoResort(m_game);
 		foreach (int building in new[] { 401, 401, 101 })
 		{
@@ -42,8 +45,15 @@ public class BusRouteTests
 		Tap("OK");
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuses.Count == 1, 300));
 		Assert.Equal(money - 300, Singleton<ServerDataManager>.I.user.money);
-		// The route editor opens on the bought bus
 		Player.Do("wait 2");
+		return resort;
+	}
+
+	[Fact]
+	public void BusIsBoughtFromItsTabAndItsRouteEditorOpens()
+	{
+		ResortController resort = BusBought();
+		// The route editor opens on the bought bus
 		Assert.Contains("ResortEditMapView(Clone) (ResortEditMapView): \"Edit bus route title1\"", Player.Do("look"));
 		// The route starts at a bus stop of the open partition, tapped on the editor's map
 		Tap("BtnBusstop_2305");
@@ -55,5 +65,27 @@ public class BusRouteTests
 		Assert.True(m_game.RunUntil(() => refused != null, 300));
 		Assert.Equal("unknown id", refused);
 		Assert.Single(Singleton<ServerDataManager>.I.userBuses);
+	}
+
+	[Fact]
+	public void RouteThroughTwoStopsIsSavedAndTheBusRunsIt()
+	{
+		ResortController resort = BusBought();
+		// The start at one stop, then the next stop down the road; the decide button sends it
+		Tap("BtnBusstop_2305");
+		Tap("BtnBusstop_2505");
+		Assert.Equal("2305,2505", string.Join(",", resort.editMapViewFactory.editMapView.mapView.currentRoute));
+		Tap("BtnEditMapNext");
+		UserBus userBus = Singleton<ServerDataManager>.I.userBuses[0];
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBus(userBus.id).routesInt.Count >= 2, 300));
+		Assert.Contains("Bus route enter", Player.Do("look"));
+		Tap("OK");
+		Assert.StartsWith("2305,2505", Singleton<ServerDataManager>.I.GetUserBus(userBus.id).routes);
+
+		// The bus runs its route on the map
+		CarView bus = resort.resortManager.carManager.GetCarView(userBus.id);
+		Vector3 start = bus.transform.position;
+		Player.Do("wait 3");
+		Assert.NotEqual(start, bus.transform.position);
 	}
 }
