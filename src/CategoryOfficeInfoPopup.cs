@@ -16,7 +16,7 @@ public class CategoryOfficeInfoPopup : PopupAbstract
 	}
 
 	/// <summary>
-	/// 閉じるボタンが押されたらtrue
+	/// 閉じるボタンが押されたら閉じてtrue
 	/// </summary>
 	public bool HandleTouchEvent()
 	{
@@ -25,6 +25,11 @@ public class CategoryOfficeInfoPopup : PopupAbstract
 			return false;
 		}
 		Button btn = Singleton<ButtonManager>.I.Raycast(Input.mousePosition, m_camera);
-		return btn != null && btn.btnName == "BtnClose";
+		if (btn == null || btn.btnName != "BtnClose")
+		{
+			return false;
+		}
+		Close();
+		return true;
 	}
 }

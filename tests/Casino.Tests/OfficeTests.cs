@@ -14,7 +14,7 @@ public class OfficeTests
 	}
 
 	[Fact]
-	public void HeadOfficeShowsItsButtonsAndACategoryOfficeItsLevel()
+	public void HeadOfficeShowsItsButtonsAndACategoryOfficeItsLevelTillClosed()
 	{
 		NewUser.IntoResort(m_game);
 
@@ -28,6 +28,11 @@ public class OfficeTests
 		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));
 		Player.Do("wait 1");
 		Assert.Contains("CategoryOfficeInfoPopup(Clone) (CategoryOfficeInfoPopup): \"Hotel\" \"0\"", Player.Do("look"));
+
+		// Its close button closes it
+		Assert.Equal("", Player.Do("tap m_popupObject/BtnClose"));
+		Player.Do("wait 1");
+		Assert.DoesNotContain("CategoryOfficeInfoPopup(Clone)", Player.Do("look"));
 	}
 
 	[Fact]
