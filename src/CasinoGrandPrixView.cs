@@ -98,7 +98,7 @@ public class CasinoGrandPrixView : MonoBehaviour
 		foreach (WinRankingState.GameState gameState in Singleton<ServerDataManager>.I.winRankingState.gameStateList)
 		{
 			CasinoGrandPrixTopGameListItem item = Util.GetInstantiateObject<CasinoGrandPrixTopGameListItem>(this.m_gameStatePrefab, this.m_itemsParent.transform, null);
-			item.transform.Initialize(this.m_itemsParent.transform);
+			item.transform.Initialize(null);
 			item.Set(gameState);
 		}
 		this.m_itemsParent.Reposition();

@@ -44,11 +44,14 @@ public static class ExtensionMethod
 	}
 
 	/// <summary>
-	/// Puts the transform under parent with no offset, rotation or scale of its own.
+	/// Puts the transform under parent (where one is given; else it stays where it is) with no offset, rotation or scale of its own.
 	/// </summary>
 	public static void Initialize(this Transform transform, Transform parent = null)
 	{
-		transform.parent = parent;
+		if (parent != null)
+		{
+			transform.parent = parent;
+		}
 		transform.localPosition = Vector3.zero;
 		transform.localRotation = Quaternion.identity;
 		transform.localScale = Vector3.one;

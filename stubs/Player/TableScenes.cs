@@ -72,14 +72,19 @@ public static partial class Player
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
 
-		// The ranking panels' top-30 buttons take taps; its camera shows the UI layer, not the tables' buttons (layer 10)
+		// The ranking panels' buttons take taps (layer 10, which the view's camera shows): the panel's own, its top-30
+		// button, and the list's close button
 		Resources.RegisterPrefab("Prefabs/View/Casino/GameRankingView", typeof(GameRankingView), prefab =>
 		{
-			SceneField<UICamera>(prefab.GetComponent<GameRankingView>(), "m_UiCamera").camera.cullingMask = 1 << LayerMask.NameToLayer("UI");
 			foreach (string panel in new[] { "m_liveRankingPanelView", "m_casinoGpPanelView" })
 			{
-				SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button").AddComponent<BoxCollider>();
+				SceneButton(SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_button"), "Ranking");
+				GameObject top30 = SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button");
+				top30.layer = 10;
+				top30.AddComponent<BoxCollider>();
+				top30.AddComponent<Button>().SetBtnName("Top30");
 			}
+			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_liveRankingListView").gameObject, "Close");
 		});
 
 		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's

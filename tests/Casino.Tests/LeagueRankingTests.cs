@@ -50,7 +50,7 @@ public class LeagueRankingTests
 	}
 
 	[Fact]
-	public void LiveRankingPanelListsThePlayersOfTheEventOn()
+	public void LiveRankingPanelListsThePlayersAndItsTop30()
 	{
 		CasinoEntryTests.IntoCasino(m_game);
 		Player.Do("tap RewardUnlock");
@@ -62,5 +62,15 @@ public class LeagueRankingTests
 		Player.Do("tap Cancel");
 		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests);
 		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
+
+		// The panel's Top30 opens the top players' list (live30); its close button closes it, its rows go
+		Player.Do("tap Ranking");
+		Player.Do("tap Top30");
+		Player.Do("wait 1");
+		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests);
+		Assert.Matches("\\(LiveRankingListView\\): .*\"Newcomer\" \"Live ranking point unit ", Player.Do("look"));
+		Player.Do("tap GameRankingView(Clone)/m_liveRankingListView/Close");
+		Player.Do("wait 1");
+		Assert.DoesNotMatch("\\(LiveRankingListView\\): .*\"Newcomer\"", Player.Do("look"));
 	}
 }
