@@ -2,6 +2,7 @@
 // prints what the screen shows.
 //
 //   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk, or NAME:TEXT, where names repeat), up the next frame
+//   tap NAME SECONDS  the same, then the game runs on for SECONDS only (a meter stopped by the next tap)
 //   drag NAME NAME... a finger down on the first object, moved over each (a frame or more each), lifted on the last
 //   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
 //   wait SECONDS      the game runs on
@@ -38,13 +39,21 @@ public static partial class Player
 		{
 			RunFrames((int)(float.Parse(words[1], CultureInfo.InvariantCulture) / FRAME_TIME));
 		}
-		else if (command == "tap" && words.Length == 2)
+		else if (command == "tap" && words.Length >= 2)
 		{
 			Transform target = Find(words[1], true);
 			if (target != null)
 			{
 				Tap(target.GetComponent<Collider>());
-				Settle();
+				// A tap followed by SECONDS runs on only that long, as a user taps again while the game moves
+				if (words.Length == 3)
+				{
+					RunFrames((int)(float.Parse(words[2], CultureInfo.InvariantCulture) / FRAME_TIME));
+				}
+				else
+				{
+					Settle();
+				}
 			}
 		}
 		else if (command == "drag" && words.Length == 3)
@@ -72,7 +81,7 @@ public static partial class Player
 		}
 		else
 		{
-			Say("lines: tap NAME | drag NAME NAME... | type NAME TEXT | wait SECONDS | look");
+			Say("lines: tap NAME [SECONDS] | drag NAME NAME... | type NAME TEXT | wait SECONDS | look");
 		}
 		string said = s_said.ToString();
 		s_said = null;

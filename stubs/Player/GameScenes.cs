@@ -176,6 +176,8 @@ public static partial class Player
 				}
 				rows.Add(row);
 			}
+			// The chips won, shown with an animation
+			SceneField<UILabel>(table, "m_winChipLabel").gameObject.AddComponent<Animation>();
 			foreach (string[] button in new[] { new[] { "m_ShotButton", "Shot" }, new[] { "m_PowerButton", "Power" } })
 			{
 				GameObject buttonObject = SceneField<GameObject>(table, button[0]);
@@ -192,11 +194,21 @@ public static partial class Player
 			stage.parent.SetParent(map.transform, false);
 			new GameObject("green_bottom").AddComponent<MeshFilter>().transform.SetParent(stage, false);
 		});
-		Resources.RegisterPrefab("StageData", typeof(Transform), data => new GameObject("StartPos1-STAGE_1").transform.SetParent(data.transform, false));
+		// The tee four metres before the cup, turned so that the aim (its turn less 90 degrees) looks at the cup
+		Resources.RegisterPrefab("StageData", typeof(Transform), data =>
+		{
+			Transform tee = new GameObject("StartPos1-STAGE_1").transform;
+			tee.SetParent(data.transform, false);
+			tee.localPosition = new Vector3(0f, 0f, -4f);
+			tee.localEulerAngles = new Vector3(0f, 90f, 0f);
+		});
+		// A golf ball's weight, and the green's hold on it
 		Resources.RegisterPrefab("Ball", typeof(Transform), ball =>
 		{
 			GameObject model = new GameObject("ball");
-			model.AddComponent<Rigidbody>();
+			Rigidbody body = model.AddComponent<Rigidbody>();
+			body.mass = 0.046f;
+			body.drag = 2f;
 			model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 			model.transform.SetParent(ball.transform, false);
 		});

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the frame loop, Time, coroutines and the messages sent to MonoBehaviours.
 //
 // The Player drives it: `UnityEngine.Engine.Step(deltaTime)` runs one frame - it advances Time, calls Start on
-// behaviours not yet started, then FixedUpdate and Update, resumes coroutines, calls LateUpdate, resumes end-of-frame
+// behaviours not yet started, then FixedUpdate, moves the bodies (Rigidbody), Update, resumes coroutines, calls LateUpdate, resumes end-of-frame
 // coroutines, resets the per-frame input edges and carries out the pending Destroy calls.
 // `Engine.Broadcast(message, arg)` sends an application message such as OnApplicationPause to every active behaviour.
 using System;
@@ -27,6 +27,7 @@ namespace UnityEngine
 				if (!b.m_started && b.isActiveAndEnabled && !b.m_destroyed) { b.m_started = true; Call(b, "Start", null); }
 			foreach (MonoBehaviour b in live)
 				if (b.m_started && b.isActiveAndEnabled && !b.m_destroyed) Call(b, "FixedUpdate", null);
+			Rigidbody.Simulate(deltaTime);
 			foreach (MonoBehaviour b in live)
 				if (b.m_started && b.isActiveAndEnabled && !b.m_destroyed) Call(b, "Update", null);
 			RunCoroutines(false);

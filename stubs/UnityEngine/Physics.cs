@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: physics and navigation. Colliders, bodies and agents keep what is set on them; nothing collides.
+// Stand-in for the Unity engine: physics and navigation. Colliders and agents keep what is set on them; a body moves by the forces put on it (Rigidbody); nothing collides.
 // A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask (and the casting camera shows it) and it and its object are active and enabled.
 using System.Collections.Generic;
 
@@ -126,14 +126,36 @@ namespace UnityEngine
 	{
 	}
 
+	// A body in motion: a force pushes it on the next step (velocity += force / mass × step), drag slows it, and its
+	// place moves by its velocity each frame until it is nearly still; as nothing collides, no floor holds it, so
+	// it moves in the plane it is pushed in and gravity is only kept.
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity { get; set; }
+		static readonly List<Rigidbody> s_moving = new List<Rigidbody>();
+		Vector3 m_velocity, m_force;
+		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; Move(); } }
 		public Vector3 angularVelocity { get; set; }
+		public float mass { get; set; } = 1f;
+		public float drag { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public bool freezeRotation { get; set; }
-		public void AddForce(Vector3 force) { }
+		public void AddForce(Vector3 force) { m_force += force; Move(); }
+		void Move() { if (!s_moving.Contains(this)) s_moving.Add(this); }
+
+		// The physics step, after the behaviours' FixedUpdate
+		internal static void Simulate(float step)
+		{
+			foreach (Rigidbody body in s_moving.ToArray())
+			{
+				if (body.m_destroyed || body.isKinematic || !body.gameObject.activeInHierarchy) { body.m_force = Vector3.zero; s_moving.Remove(body); continue; }
+				body.m_velocity = (body.m_velocity + body.m_force / body.mass * step) * Mathf.Clamp01(1f - body.drag * step);
+				body.m_force = Vector3.zero;
+				body.transform.position += body.m_velocity * step;
+				// Asleep when nearly still
+				if (body.m_velocity.sqrMagnitude < 0.01f) { body.m_velocity = Vector3.zero; s_moving.Remove(body); }
+			}
+		}
 	}
 
 	public class Collision

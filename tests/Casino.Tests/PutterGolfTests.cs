@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using ResultType = OnlinePutterGolfController.ResultType;
@@ -79,7 +80,8 @@ public class PutterGolfTests
 
 /// <summary>
 /// A putter golf room joined from the start: the course laid out from its blank bundle models, the
-/// bet taken as the game starts, and the user's turn offers the shot.
+/// bet taken as the game starts; the user's putt, its power stopped on the meter by a tap, rolls the
+/// ball, its result is sent, the server's putt follows and the round ends.
 /// </summary>
 [Collection("GameStart")]
 public class PutterGolfRoomTests
@@ -92,7 +94,7 @@ public class PutterGolfRoomTests
 	}
 
 	[Fact]
-	public void CourseIsLaidOutAndTheUsersTurnOffersTheShot()
+	public void APuttStoppedOnTheMeterRollsTheBallAndTheRoundEnds()
 	{
 		NewUser.IntoResort(m_game);
 		long before = ServerDataManager.I.user.chip;
@@ -101,9 +103,20 @@ public class PutterGolfRoomTests
 		OnlinePutterGolfController table = (OnlinePutterGolfController)CasinoApp.I.currentController;
 		GameObject shot = TableScene.Field<GameObject>(table, "m_ShotButton");
 		Assert.True(m_game.RunUntil(() => shot.activeInHierarchy, 1800));
+		Assert.Contains("\"" + Util.FormatNumber(before - 100) + "\"", Player.Do("look"));
+		Transform ball = TableScene.Field<Transform>(table, "m_ballChildTrans");
+		Vector3 tee = ball.position;
 
-		string screen = Player.Do("look");
-		Assert.Contains("Shot", screen);
-		Assert.Contains("\"" + Util.FormatNumber(before - 100) + "\"", screen);
+		// The meter fills in two seconds: the power tap a second in putts at about half; the swing
+		// takes 0.7 seconds, then the ball rolls
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap Shot 1");
+		Player.Do("tap Power 1.2");
+		Assert.True(Vector3.Distance(tee, ball.position) > 0.5f, "the ball stayed at " + ball.position);
+
+		// The ball stops, its result is sent; the server's putt, its result, and the round's end asks whether to go on
+		Player.Do("wait 16");
+		Assert.Contains("WS result", m_game.server.requests.Skip(sent));
+		Assert.Contains("Putter golf continue", Player.Do("look"));
 	}
 }
