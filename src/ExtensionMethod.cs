@@ -44,7 +44,7 @@ public static class ExtensionMethod
 	}
 
 	/// <summary>
-	/// Puts the transform under parent (without one, where it already is) with no offset, rotation or scale of its own.
+	/// Puts the transform under parent (where one is given; else it stays where it is) with no offset, rotation or scale of its own.
 	/// </summary>
 	public static void Initialize(this Transform transform, Transform parent = null)
 	{

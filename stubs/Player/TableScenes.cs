@@ -72,14 +72,19 @@ public static partial class Player
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
 
-		// The ranking panels' top-30 buttons take taps; its camera shows the UI layer, not the tables' buttons (layer 10)
+		// The ranking panels' buttons take taps (layer 10, which the view's camera shows): the panel's own, its top-30
+		// button, and the list's close button
 		Resources.RegisterPrefab("Prefabs/View/Casino/GameRankingView", typeof(GameRankingView), prefab =>
 		{
-			SceneField<UICamera>(prefab.GetComponent<GameRankingView>(), "m_UiCamera").camera.cullingMask = 1 << LayerMask.NameToLayer("UI");
 			foreach (string panel in new[] { "m_liveRankingPanelView", "m_casinoGpPanelView" })
 			{
-				SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button").AddComponent<BoxCollider>();
+				SceneButton(SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_button"), "Ranking");
+				GameObject top30 = SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button");
+				top30.layer = 10;
+				top30.AddComponent<BoxCollider>();
+				top30.AddComponent<Button>().SetBtnName("Top30");
 			}
+			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_liveRankingListView").gameObject, "Close");
 		});
 
 		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's
@@ -132,13 +137,22 @@ public static partial class Player
 			}
 		});
 
-		// The player's seat and the four others
+		// The player's seat and the four others; the bet UI's fold, raise up and down and bet (a
+		// call or the raise); the hands' names shown at the showdown (by OnlinePokerController.Hand)
 		Action<OnlinePokerControllerAbstruct> pokerSeats = table =>
 		{
 			SceneChildren(table, "m_transTrumps", 5);
 			SceneChildren(table, "m_transEffects", 5);
+			SetField(table, "m_betButtonColliders", new[] { "Fold", "RaiseUp", "RaiseDown", "RaiseOk" }.Select(button => SceneButton(SceneField<GameObject>(table, "m_betUI"), button).GetComponent<BoxCollider>()).ToList());
+			List<OnlinePokerControllerAbstruct.HandInfo> hands = SceneField<List<OnlinePokerControllerAbstruct.HandInfo>>(table, "m_handInfos");
+			hands.AddRange(Enumerable.Range(0, 11).Select(hand => new OnlinePokerControllerAbstruct.HandInfo { handId = hand, effectType = hand == 0 ? OnlinePokerEffectType.NoPairs : (OnlinePokerEffectType)(99 + hand) }));
 		};
-		Table<OnlineDrawPokerController>(pokerSeats);
+		// The draw's button
+		Table<OnlineDrawPokerController>(table =>
+		{
+			pokerSeats(table);
+			SceneButton(SceneField<GameObject>(table, "m_btnChange"), "Change");
+		});
 		Table<OnlineTexasHoldEmController>(pokerSeats);
 
 		// Five cards with a hold button under each (both taken by taps), the bet, deal and change
