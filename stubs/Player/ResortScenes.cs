@@ -312,6 +312,10 @@ public static partial class Player
 			SetSceneField(resort, "m_buildingShadow", null);
 			// A building being moved stands in the map, which the map's camera sees
 			SceneField<Transform>(resort, "m_buildingParent").SetParent(manager.transform, false);
+			// The route editor stands in its root, shown only while it is open
+			GameObject editMapViewRoot = SceneField<GameObject>(resort, "m_editMapViewRoot");
+			SceneField<GameObject>(resort, "m_editMapViewWrapper").transform.SetParent(editMapViewRoot.transform, false);
+			editMapViewRoot.SetActive(false);
 		}
 		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
 		{
