@@ -19,6 +19,25 @@ public class ChipRecoveryTests
 	[Fact]
 	public void LosingEveryChipAtRouletteBringsTheRecoveryOnGoingHome()
 	{
+		// The wheel may land on 17 (1 in 38 a round): then a new user tries again
+		for (int attempt = 0; attempt < 3 && !LoseEveryChipAtRoulette(); attempt++)
+		{
+		}
+
+		var table = (OnlineRouletteController)CasinoApp.I.currentController;
+		Assert.Equal(0, TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer").Chip);
+
+		int sent = m_game.server.requests.Count;
+		string said = Player.Do("tap Home");
+		Assert.Contains("controller ChipRecovery", said);
+		Assert.Contains("POST /ajax/userrecovery/addchip", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Assert.Equal(1000, ServerDataManager.I.user.chip);
+	}
+
+	// A new user at roulette: whether every chip is lost
+	private bool LoseEveryChipAtRoulette()
+	{
 		CasinoEntryTests.IntoCasino(m_game);
 		Player.Do("tap RewardUnlock");
 		Player.Do("tap BtnMachineRoulette");
@@ -45,14 +64,7 @@ public class ChipRecoveryTests
 			Player.Do("tap n_17");
 			m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() != "Bet", 1800);
 		}
-		Assert.Equal(0, me.Chip);
-
-		int sent = m_game.server.requests.Count;
-		string said = Player.Do("tap Home");
-		Assert.Contains("controller ChipRecovery", said);
-		Assert.Contains("POST /ajax/userrecovery/addchip", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
-		Assert.Equal(1000, ServerDataManager.I.user.chip);
+		return me.Chip == 0;
 	}
 
 	[Fact]
