@@ -57,7 +57,15 @@ namespace CasinoServer
 					}
 					my["chip"] = Num(my["chip"]) - chips;
 					exchangeReward["exchangeCount"] = exchanged + count;
-					return new JsonObject { ["my"] = Copy(my) };
+					JsonObject exchangeAnswer = new JsonObject { ["my"] = Copy(my) };
+					if (Num(exchangeReward["type"]) == 8)
+					{
+						// A plane or ferry won: the user's, waiting at level 0 to be set up
+						JsonObject won = new JsonObject { ["id"] = NextId(), ["pfId"] = Num(exchangeReward["itemId"]), ["lv"] = 0, ["mId"] = Num(Find(UserList(userData, "planeFerries"), "id", exchangeReward["itemId"])["mId"]) };
+						UserList(userData, "userPlaneFerries").Add(won);
+						exchangeAnswer["userPlaneFerries"] = new JsonArray(Copy(won));
+					}
+					return exchangeAnswer;
 
 				case "/ajax/ranking/mydivision":
 				case "/ajax/ranking/leaguelist":

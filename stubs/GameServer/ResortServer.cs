@@ -146,6 +146,17 @@ namespace CasinoServer
 
 				case "/ajax/planeferry/create":
 					JsonObject planeFerry = Find(UserList(userData, "planeFerries"), "id", data["planeFerryId"]);
+					if (planeFerry != null && Num(planeFerry["sT"]) == 2)
+					{
+						// A casino reward is not sold: the one won, waiting at level 0, is set up
+						item = UserList(userData, "userPlaneFerries").Select(won => won.AsObject()).FirstOrDefault(won => Num(won["pfId"]) == Num(planeFerry["id"]) && Num(won["lv"]) == 0);
+						if (item != null)
+						{
+							item["lv"] = 1;
+							res["userPlaneFerries"] = new JsonArray(Copy(item));
+						}
+						break;
+					}
 					item = planeFerry == null ? null : new JsonObject
 					{
 						["id"] = NextId(),

@@ -56,4 +56,62 @@ public class FerryAndPlaneTests
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2) != null, 300));
 		Assert.Equal(money - 500 - 400, Singleton<ServerDataManager>.I.user.money);
 	}
+
+	[Fact]
+	public void CasinoRewardPlaneIsPutAwayAndSetUpAgain()
+	{
+		// The seaplane won at the casino's token exchange for 100 chips waits at level 0 in the plane tab
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+		Player.Do("tap TokenExchange");
+		Player.Do("wait 1");
+		Player.Do("tap CasinoReward_403");
+		Player.Do("wait 1");
+		Player.Do("tap BtnOK");
+		Player.Do("wait 3");
+		Assert.Contains("GiftGetPopup(Clone) (GiftGetPopup): \"Seaplane\"", Player.Do("look"));
+		Player.Do("tap GiftGetPopup(Clone)/BtnOK");
+		Player.Do("tap TokenExchangeView(Clone)/BtnClose");
+		Player.Do("tap Btn3DObjectResort");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 1800));
+		ResortController resort = (ResortController)CasinoApp.I.currentController;
+		Open(resort, 401);
+		Open(resort, 401);
+		Open(resort, 101);
+		Player.Do("wait 2");
+		// The first tap after the casino only clears the resort's news check
+		Tap("BtnUserBuildingAirplane");
+		Player.Do("wait 1");
+		Tap("BtnUserBuildingAirplane");
+		Player.Do("wait 2");
+		Tap("PlaneFerryList_3");
+		Tap("OK");
+		Player.Do("wait 3");
+
+		// A tap on it offers Put; put away, it waits in storage and is set up again from the tab
+		Tap("AirPlane_3");
+		Player.Do("wait 2");
+		Tap("BtnUserBuildingPut");
+		Player.Do("wait 2");
+		Assert.Contains("\"Put away car Seaplane\"", Player.Do("look"));
+		Tap("OK");
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userPlaneFerryStorages.Count == 1, 300));
+		Assert.Null(Singleton<ServerDataManager>.I.GetUserPlaneFerryById(3));
+		int stored = Singleton<ServerDataManager>.I.userPlaneFerryStorages[0].userPlaneFerryId;
+		Player.Do("wait 2");
+		Tap("BtnUserBuildingAirplane");
+		Player.Do("wait 2");
+		Tap("UserPlaneFerryStorageList_" + stored);
+		Tap("OK");
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(3) != null, 300));
+		Assert.Empty(Singleton<ServerDataManager>.I.userPlaneFerryStorages);
+		Player.Do("wait 3");
+
+		// One plane may stand (mpfc): with the seaplane up, the jet is locked and can't be bought
+		Tap("BtnUserBuildingAirplane");
+		Player.Do("wait 2");
+		Assert.Contains("\"Jet\" \"500\" \"Plane ferry max setup text\"", Player.Do("look"));
+		Assert.StartsWith("nothing to tap", Player.Do("tap PlaneFerryList_1"));
+	}
 }
