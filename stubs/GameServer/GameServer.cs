@@ -296,6 +296,7 @@ namespace CasinoServer
 						["pos"] = int.Parse((string)data["pos"]),
 						["state"] = 0,
 						["compAt"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Num(building["time"]),
+						["params"] = building["lvParams"].DeepClone(),
 					};
 					UserList(userData, "userBuildings").Add(userBuilding);
 					my["money"] = Num(my["money"]) - Num(building["cost"]);
