@@ -41,6 +41,7 @@ namespace CasinoServer
 		private readonly List<string> m_requests = new List<string>();
 		private readonly Dictionary<string, string> m_errors = new Dictionary<string, string>();
 		private readonly string m_url;
+		private int m_timed;
 
 		/// <summary>
 		/// Serves on 127.0.0.1 at the port, working on a copy of state.json in a temp folder.
@@ -71,6 +72,14 @@ namespace CasinoServer
 		/// <summary>
 		/// "GET /ajax/user/metadata", ... in the order received.
 		/// </summary>
+		/// <summary>
+		/// A table's phase is timed: its next message goes out on the clock.
+		/// </summary>
+		public bool timing
+		{
+			get { return m_timed > 0; }
+		}
+
 		public List<string> requests
 		{
 			get { lock (m_lock) { return new List<string>(m_requests); } }
@@ -565,8 +574,10 @@ namespace CasinoServer
 			/// </summary>
 			public void After(float seconds, Action action)
 			{
+				Interlocked.Increment(ref m_server.m_timed);
 				Task.Delay(TimeSpan.FromSeconds(seconds), m_closed.Token).ContinueWith(task =>
 				{
+					Interlocked.Decrement(ref m_server.m_timed);
 					if (!task.IsCanceled)
 					{
 						lock (m_server.m_lock)

@@ -260,12 +260,13 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// One frame, held to 30 a second so the game's timers and the network keep their pace.
+	/// One frame. Held to 30 a second while the network or a table's timed phase is under way, so the
+	/// game's timers keep their pace; otherwise the next frame comes at once.
 	/// </summary>
 	public static void Step()
 	{
 		long wait = s_nextFrameTicks - s_clock.ElapsedTicks;
-		if (wait > 0)
+		if (wait > 0 && (Engine.paced || s_server.timing))
 		{
 			Thread.Sleep(TimeSpan.FromTicks(wait * TimeSpan.TicksPerSecond / Stopwatch.Frequency));
 		}

@@ -19,6 +19,25 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 
+		static long s_heldUntil;
+
+		/// <summary>
+		/// Something outside the frames is under way (a request out, an answer on its way): the Player holds
+		/// its frames to the clock meanwhile, as a device's frames are.
+		/// </summary>
+		public static bool paced
+		{
+			get { return WWW.s_waiting > 0 || Time.s_clock.ElapsedTicks < System.Threading.Interlocked.Read(ref s_heldUntil); }
+		}
+
+		/// <summary>
+		/// Holds the frames to the clock for the seconds from now: a message sent has its answer on the way.
+		/// </summary>
+		public static void HoldPace(float seconds)
+		{
+			System.Threading.Interlocked.Exchange(ref s_heldUntil, Time.s_clock.ElapsedTicks + (long)(seconds * System.Diagnostics.Stopwatch.Frequency));
+		}
+
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
@@ -218,7 +237,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
+		internal static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }

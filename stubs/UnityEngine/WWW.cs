@@ -14,6 +14,8 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
+		// Requests sent and not yet answered
+		internal static int s_waiting;
 		readonly Task m_task;
 		byte[] m_bytes = new byte[0];
 		string m_error;
@@ -43,7 +45,8 @@ namespace UnityEngine
 				request.Content = new ByteArrayContent(postData);
 				request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
 			}
-			m_task = Send(request);
+			System.Threading.Interlocked.Increment(ref s_waiting);
+			m_task = Send(request).ContinueWith(_ => System.Threading.Interlocked.Decrement(ref s_waiting));
 		}
 
 		internal static Uri Redirect(string url)

@@ -44,6 +44,8 @@ public class GameStartFixture : IDisposable
 	/// </summary>
 	public void NewDevice()
 	{
+		// The old device's table closes with it
+		Singleton<WebSocketManager>.I.Close();
 		Application.RegisterLogCallback(null);
 		PlayerPrefs.DeleteAll();
 		foreach (Transform root in Object.FindObjectsOfType<Transform>())

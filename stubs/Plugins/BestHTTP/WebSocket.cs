@@ -58,6 +58,7 @@ namespace BestHTTP.WebSocket
 			m_closing = false;
 			m_closedRaised = 0;
 			ClientWebSocket socket = m_socket;
+			Engine.HoldPace(1f);
 			Task.Run(() => Receive(socket));
 		}
 
@@ -102,6 +103,7 @@ namespace BestHTTP.WebSocket
 			ClientWebSocket socket = m_socket;
 			if (socket == null) return;
 			byte[] data = Encoding.UTF8.GetBytes(message);
+			Engine.HoldPace(1f);
 			m_sending = m_sending.ContinueWith(_ => socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Text, true, CancellationToken.None)).Unwrap()
 				.ContinueWith(t => { if (t.IsFaulted) s_events.Enqueue(() => { if (OnError != null) OnError(this, t.Exception.InnerException); }); });
 		}
