@@ -123,8 +123,6 @@ public class ResortTests
 		Assert.Null(Built(301));
 	}
 
-	// Open fault (issue 14): passes before main's Physics change (a camera's ray meets the layers of its cullingMask, not its root); now the
-	// resort's UI cameras, which show every layer, meet the coin (layer 10, as its handler's raycast asks) before the map's camera does
 	[Fact]
 	public void IncomeIsCollectedByATapOnItsCoin()
 	{
@@ -135,7 +133,9 @@ public class ResortTests
 		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
 		long money = Singleton<ServerDataManager>.I.user.money;
 
-		// The coin shows two minutes after the opening (300 an hour for each of its 2 guests: 20 by then)
+		// The coin shows two minutes after the opening (300 an hour for each of its 2 guests: 20 by then), on the
+		// clock: the device's frames keep to it meanwhile
+		UnityEngine.Engine.HoldPace(150f);
 		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CoinView>() != null, 4500));
 		int syncs = m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
 		Tap("IconCoin_" + cafe.pos);
