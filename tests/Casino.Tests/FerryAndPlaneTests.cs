@@ -15,15 +15,18 @@ public class FerryAndPlaneTests
 	}
 
 	/// <summary>
-	/// A building at the first free place of the first partition, open.
+	/// The three open buildings, built from the list by taps: the cafe opens at once, the hotel and the casino once sped up.
 	/// </summary>
-	private void Open(ResortController resort, int buildingId)
+	private static void BuildThreeOpen()
 	{
-		int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
-		resort.SendCreateUserBuilding(buildingId, pos);
-		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null, 300));
-		resort.SendSpeedupUserBuilding(Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).id);
-		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).state == UserBuilding.State.Open, 300));
+		foreach (string name in new[] { "BtnUserBuildingBuild", "Building_401", "BtnUserBuildingOK", "UserBuilding_3",
+			"BtnUserBuildingBuild", "Building_101", "BtnUserBuildingOK", "UserBuilding_2", "BtnUserBuildingSpeedup", "Gold", "UserBuilding_2",
+			"BtnUserBuildingBuild", "Building_201", "BtnUserBuildingOK", "UserBuilding_1", "BtnUserBuildingSpeedup", "Gold", "UserBuilding_1" })
+		{
+			Tap(name);
+		}
+		Assert.Equal(3, Singleton<ServerDataManager>.I.userBuildings.FindAll(building => building.state == UserBuilding.State.Open).Count);
+		Player.Do("wait 2");
 	}
 
 	private static void Tap(string name)
@@ -34,11 +37,8 @@ public class FerryAndPlaneTests
 	[Fact]
 	public void PlaneAndFerryAreBoughtFromTheirTabs()
 	{
-		ResortController resort = NewUser.IntoResort(m_game);
-		Open(resort, 401);
-		Open(resort, 401);
-		Open(resort, 101);
-		Player.Do("wait 2");
+		NewUser.IntoResort(m_game);
+		BuildThreeOpen();
 
 		// The plane's tab: the jet bought for its price; then the ferry's tab and its ferry
 		long money = Singleton<ServerDataManager>.I.user.money;
@@ -75,14 +75,10 @@ public class FerryAndPlaneTests
 		Player.Do("tap TokenExchangeView(Clone)/BtnClose");
 		Player.Do("tap Btn3DObjectResort");
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 1800));
-		ResortController resort = (ResortController)CasinoApp.I.currentController;
-		Open(resort, 401);
-		Open(resort, 401);
-		Open(resort, 101);
-		Player.Do("wait 2");
-		// The first tap after the casino only clears the resort's news check
-		Tap("BtnUserBuildingAirplane");
-		Player.Do("wait 1");
+		// Back in the resort its return talk (tutorial 8) shows first and takes the first tap, wherever it lands
+		Assert.Contains("Tutorial resort return 1", Player.Do("look"));
+		Tap("TalkNext");
+		BuildThreeOpen();
 		Tap("BtnUserBuildingAirplane");
 		Player.Do("wait 2");
 		Tap("PlaneFerryList_3");
