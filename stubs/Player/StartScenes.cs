@@ -56,6 +56,16 @@ public static partial class Player
 		RegisterTutorialScenes();
 		RegisterSettingScene();
 
+		// The loading view: "Nowloading", its bar and rate in the panel that shows them, the tips'
+		// title, image and text in the tip shown when there is one, inside the panel of the tips
+		Resources.SetUpPrefab("BootScene/PostUIView", prefab =>
+		{
+			NowloadingView view = prefab.GetComponent<PostUIView>().nowloadingView;
+			ScenePlace(view, SceneField<GameObject>(view, "m_nowloadingObj"), "m_nowloadingLabel", "m_nowloadingBarView", "m_nowloadingProgressLabel");
+			ScenePlace(view, SceneField<GameObject>(view, "m_tipsObj"), "m_objTips");
+			ScenePlace(view, SceneField<GameObject>(view, "m_objTips"), "m_tipsTitle", "m_tipsImage", "m_tipsLabel");
+		});
+
 		// The resort's and the casino's menu: its button (which shows the open or the closed
 		// sprite) and, among the buttons it grows on opening, the settings'
 		Resources.SetUpPrefab("prefabs/View/Common/Menu", prefab =>
