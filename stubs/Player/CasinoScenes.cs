@@ -45,23 +45,6 @@ public static partial class Player
 			}
 		});
 
-		// The common popup: its message and buttons in it, OK, Cancel and its close button
-		Resources.SetUpPrefab("BootScene/CommonUIManager", prefab =>
-		{
-			CommonUIManager popup = prefab.GetComponent<CommonUIManager>();
-			Transform root = SceneField<GameObject>(popup, "m_popupRoot").transform;
-			foreach (string name in new[] { "m_Message", "m_Buttons", "m_BtnOkText", "m_BtnCancelText", "m_BtnGoldText" })
-			{
-				SceneField<Component>(popup, name).transform.SetParent(root, false);
-			}
-			foreach (string name in new[] { "OK", "Cancel", "Close" })
-			{
-				GameObject button = SceneField<GameObject>(popup, name == "OK" ? "m_BtnOk" : "m_Btn" + name);
-				button.transform.SetParent(root, false);
-				SceneButton(button, name);
-			}
-		});
-
 		// The reward unlock popup: its button, the animation it opens and closes with, and the
 		// blank category and plate sprites it picks from, one a category
 		Resources.RegisterPrefab("Prefabs/View/Casino/RewardUnlockPopup", typeof(RewardUnlockPopup), prefab =>

@@ -96,6 +96,8 @@ public class FerryAndPlaneTests
 		Assert.Null(Singleton<ServerDataManager>.I.GetUserPlaneFerryById(3));
 		int stored = Singleton<ServerDataManager>.I.userPlaneFerryStorages[0].userPlaneFerryId;
 		Player.Do("wait 2");
+		// The put-away's connecting showed the loading view, and none of its loading panel
+		Assert.DoesNotContain("Nowloading", Player.Do("look"));
 		Tap("BtnUserBuildingAirplane");
 		Player.Do("wait 2");
 		Tap("UserPlaneFerryStorageList_" + stored);
