@@ -37,7 +37,10 @@ public static partial class Player
 		}
 		else if (command == "wait" && words.Length == 2)
 		{
-			RunFrames((int)(float.Parse(words[1], CultureInfo.InvariantCulture) / FRAME_TIME));
+			// The user waits on the clock: the server's time passes with the game's
+			float seconds = float.Parse(words[1], CultureInfo.InvariantCulture);
+			Engine.HoldPace(seconds);
+			RunFrames((int)(seconds / FRAME_TIME));
 		}
 		else if (command == "tap" && words.Length >= 2)
 		{
