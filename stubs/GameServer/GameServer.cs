@@ -73,7 +73,7 @@ namespace CasinoServer
 		/// "GET /ajax/user/metadata", ... in the order received.
 		/// </summary>
 		/// <summary>
-		/// A table's phase is timed: its next message goes out on the clock.
+		/// A table's phase is timed: its next message goes out on the clock (or went out within the second).
 		/// </summary>
 		public bool timing
 		{
@@ -577,7 +577,8 @@ namespace CasinoServer
 				Interlocked.Increment(ref m_server.m_timed);
 				Task.Delay(TimeSpan.FromSeconds(seconds), m_closed.Token).ContinueWith(task =>
 				{
-					Interlocked.Decrement(ref m_server.m_timed);
+					// Its messages are on their way: a second more on the clock, as after a message the client sends
+					Task.Delay(TimeSpan.FromSeconds(task.IsCanceled ? 0 : 1)).ContinueWith(_ => Interlocked.Decrement(ref m_server.m_timed));
 					if (!task.IsCanceled)
 					{
 						lock (m_server.m_lock)
