@@ -112,10 +112,11 @@ public class PutterGolfRoomTests
 		int sent = m_game.server.requests.Count;
 		Player.Do("tap Shot 1");
 		Player.Do("tap Power 1.2");
-		Assert.True(Vector3.Distance(tee, ball.position) > 0.5f, "the ball stayed at " + ball.position);
+		Assert.True(m_game.RunUntil(() => Vector3.Distance(tee, ball.position) > 0.5f, 300), "the ball stayed at " + ball.position);
 
-		// The ball stops, its result is sent; the server's putt, its result, and the round's end asks whether to go on
-		Player.Do("wait 16");
+		// The ball stops, its result is sent; the server's putt, its result on the server's clock, and the
+		// round's end asks whether to go on
+		Assert.True(m_game.RunUntil(() => CommonUIManager.I.IsActive(), 1800));
 		Assert.Contains("WS result", m_game.server.requests.Skip(sent));
 		Assert.Contains("Putter golf continue", Player.Do("look"));
 	}

@@ -84,25 +84,30 @@ public class ReversiRoomTests
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineReversiController && CasinoApp.I.currentController.ready, 1800));
 		Player.Settle();
 		ReversiBoardController board = Object.FindObjectOfType<ReversiBoardController>();
+		// The user's turn: the server's first "next", sent on its clock, lists the cells to put on
+		Assert.True(game.RunUntil(() => TableScene.Field<int[][]>(board, "m_PutableBlanks") != null, 300));
 
 		// A corner turns nothing and is refused; the cell above the white disc turns it
 		Player.Do("tap Row:0_Column:0");
 		Assert.DoesNotContain("WS put", game.server.requests);
 		Player.Do("tap Row:2_Column:3");
-		Player.Do("wait 2");
 
 		Assert.Equal(CellType.Black, board.GetTargetCell(2, 3).CellType);
 		Assert.Equal(CellType.Blank, board.GetTargetCell(0, 0).CellType);
-		// The black disc turned one white; the server's white disc turned one black back
+		// The black disc turned one white; the server's white disc, sent on its clock, turned one black back
 		int[] discs = new int[3];
-		for (int x = 0; x < 8; x++)
+		Assert.True(game.RunUntil(() =>
 		{
-			for (int y = 0; y < 8; y++)
+			discs = new int[3];
+			for (int x = 0; x < 8; x++)
 			{
-				discs[(int)board.GetTargetCell(x, y).CellType]++;
+				for (int y = 0; y < 8; y++)
+				{
+					discs[(int)board.GetTargetCell(x, y).CellType]++;
+				}
 			}
-		}
+			return discs[(int)CellType.White] == 3;
+		}, 300));
 		Assert.Equal(3, discs[(int)CellType.Black]);
-		Assert.Equal(3, discs[(int)CellType.White]);
 	}
 }

@@ -29,10 +29,13 @@ public class SlotTests
 
 		Player.Do("tap BtnChipBet");
 		Player.Do("tap Spin");
-		Player.Do("wait 3");
+		// The reels stopped and the spin's result shown: a reach or a win takes longer than a plain stop
+		FieldInfo resultField = typeof(OnlineSlotControllerAbstruct).GetField("m_Result", BindingFlags.Instance | BindingFlags.NonPublic);
+		FieldInfo state = typeof(OnlineSlotControllerAbstruct).GetField("m_SpinState", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.True(m_game.RunUntil(() => resultField.GetValue(slot) != null && state.GetValue(slot).ToString() == "Stop", 1800));
 
 		// 50 on each of 3 lines taken from the chips held, the win the server drew paid back
-		SlotResult result = (SlotResult)typeof(OnlineSlotControllerAbstruct).GetField("m_Result", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
+		SlotResult result = (SlotResult)resultField.GetValue(slot);
 		Assert.Equal(150L, result.bets);
 		Assert.Equal(before - 150L + result.winChip, result.chips);
 		Assert.Equal(result.chips, player.Chip);
