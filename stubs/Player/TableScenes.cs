@@ -64,8 +64,11 @@ public static partial class Player
 				}
 			}
 		});
-		// Sic bo's dice and total, shown over the table (a bundle asset)
+		// Sic bo's dice and total, shown over the table (a bundle asset), and in its history on pieces of
+		// their own kind (SetSicBoHistory sets no other)
 		Resources.RegisterPrefab("SicBoNumberResult", typeof(SicBoNumberResult));
+		Resources.RegisterPrefab("TableScenes/GameHistoryPieceSicBo", typeof(NGUIGameHistoryPieceSicBo));
+		Resources.SetUpPrefab("Prefabs/Casino/GameHistorySicBo", prefab => SetField(prefab.GetComponent<NGUIGameHistorySicBo>(), "m_piecePrefab", Resources.Load<NGUIGameHistoryPieceSicBo>("TableScenes/GameHistoryPieceSicBo")));
 		Resources.RegisterPrefab("RouletteBallPrefab", typeof(Animator), ball => new GameObject("RouletteBall").transform.SetParent(ball.transform, false));
 
 		// The player's casino skill, shown from the table

@@ -27,8 +27,10 @@ public class BaccaratTests
 		string said = Player.Do("tap player") + Player.Do("tap draw") + Player.Do("tap banker") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
 		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
-		var history = TableScene.Field<NGUIGameHistory>(table, "m_gameHistory");
-		m_game.RunUntil(() => TableScene.Field<List<NGUIGameHistoryPiece>>(history, "m_pieces").Count > 0, 1800);
+		// The round the bets are in: its winner joins the history
+		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
+		int shown = history.Count;
+		m_game.RunUntil(() => history.Count > shown, 1800);
 		int player = TableScene.Field<List<BaccaratTrump>>(table, "m_PlayerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
 		int banker = TableScene.Field<List<BaccaratTrump>>(table, "m_BankerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
 		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);

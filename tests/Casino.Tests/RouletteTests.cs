@@ -26,14 +26,15 @@ public class RouletteTests
 		string said = Player.Do("tap n_17") + Player.Do("tap red") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
 		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
-		// Once the bets are closed a tap places none
+		// Once the bets are closed a tap places none; the round the bets are in adds its number to the history
+		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
+		int shown = history.Count;
 		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Result", 900);
 		sent = m_game.server.requests.Count;
 		Player.Do("tap n_17");
 		Assert.DoesNotContain("WS bets", m_game.server.requests.Skip(sent));
 
-		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
-		m_game.RunUntil(() => history.Count > 0, 1800);
+		m_game.RunUntil(() => history.Count > shown, 1800);
 		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
 		string number = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
 		bool red = number != "0" && number != "00" && CasinoRouletteView.GetNumberColor(int.Parse(number)) == CasinoRouletteView.POCKET_COLOR_RED;

@@ -26,10 +26,12 @@ public class SicBoTests
 		string said = Player.Do("tap d_2") + Player.Do("tap p_1_2") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
 		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
+		// The round the bets are in: its dice join the history, then its result plays out
 		var history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistorySicBo>(table, "m_gameHistory"), "m_pieces");
-		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Result", 900);
-		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 1800);
+		int shown = history.Count;
+		m_game.RunUntil(() => history.Count > shown && !TableScene.Field<bool>(table, "m_isPlaying"), 2700);
 		string dice = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
+		Assert.Equal(3, dice.Length);
 		Assert.Equal(chip - 2 + (dice.Count(die => die == '2') >= 2 ? 11 : 0) + (dice.Contains('1') && dice.Contains('2') ? 6 : 0), me.Chip);
 	}
 
@@ -53,7 +55,6 @@ public class SicBoTests
 	public void HistoryShowsTheDiceAndTheirTotal()
 	{
 		var history = TableScene.Create<NGUIGameHistorySicBo>("Prefabs/Casino/GameHistorySicBo");
-		TableScene.SetField(history, "m_piecePrefab", TableScene.Create<NGUIGameHistoryPieceSicBo>());
 		history.Init(OnlineGameControllerAbstruct.UiType.Vip);
 		history.SetSicBoHistory(new List<int> { 6, 5, 1 });
 
