@@ -45,16 +45,19 @@ public class ChipRecoveryTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
 		var table = (OnlineRouletteController)CasinoApp.I.currentController;
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
+		// The chip of 100 picked in a stroke, as a user does, so the round joined keeps its time for bets
 		foreach (string bet in new[] { "SelectBet_5", "SelectBet_10", "SelectBet_50", "SelectBet_100" })
 		{
-			Player.Do("tap " + bet);
+			Player.Do("tap " + bet + " 0.2");
 		}
 		Assert.Equal(100, TableScene.Field<NGUIBetUI>(table, "m_betUi").selectBet);
 
-		// All on 17, the room's most (300) a round, until no chip is left when the next round opens
+		// All on 17, the room's most (300) a round (three taps, with the time for them), until no chip
+		// is left when the next round opens
+		NGUITimeGauge gauge = TableScene.Field<NGUITimeGauge>(table, "m_timeGauge");
 		for (int round = 0; round < 6; round++)
 		{
-			Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
+			Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet" && gauge.CurrentTime >= 12f, 1800));
 			if (me.Chip == 0)
 			{
 				break;
