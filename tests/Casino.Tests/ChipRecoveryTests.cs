@@ -19,8 +19,8 @@ public class ChipRecoveryTests
 	[Fact]
 	public void LosingEveryChipAtRouletteBringsTheRecoveryOnGoingHome()
 	{
-		// The wheel may land on 17 (1 in 38 a round): then a new user tries again
-		for (int attempt = 0; attempt < 3 && !LoseEveryChipAtRoulette(); attempt++)
+		// The wheel may land on 17 (1 in 38 a round, 1 in 19 over a user's two): then a new user tries again
+		for (int attempt = 0; attempt < 6 && !LoseEveryChipAtRoulette(); attempt++)
 		{
 		}
 
@@ -51,11 +51,13 @@ public class ChipRecoveryTests
 		}
 		Assert.Equal(100, TableScene.Field<NGUIBetUI>(table, "m_betUi").selectBet);
 
-		// All on 17, the room's most (300) a round, until no chip is left when the next round opens
+		// All on 17, the room's most (300) a round, until no chip is left when the next round opens;
+		// a round won leaves more than the user came with, and this user gives up
+		long came = me.Chip;
 		for (int round = 0; round < 6; round++)
 		{
 			Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
-			if (me.Chip == 0)
+			if (me.Chip == 0 || me.Chip > came)
 			{
 				break;
 			}

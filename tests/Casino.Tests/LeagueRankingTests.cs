@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -57,17 +58,18 @@ public class LeagueRankingTests
 		Player.Do("wait 2");
 
 		// Baccarat's all-day event is on: its table's panel ranks the players, the new user among them.
+		int sent = m_game.server.requests.Count;
 		Assert.StartsWith("controller OnlineBaccarat", Player.Do("tap BtnMachineBakara"));
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Player.Do("tap Cancel");
-		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests);
+		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests.Skip(sent));
 		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
 
 		// The panel's Top30 opens the top players' list (live30); its close button closes it, its rows go
 		Player.Do("tap Ranking");
 		Player.Do("tap Top30");
 		Player.Do("wait 1");
-		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests);
+		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests.Skip(sent));
 		Assert.Matches("\\(LiveRankingListView\\): .*\"Newcomer\" \"Live ranking point unit ", Player.Do("look"));
 		Player.Do("tap GameRankingView(Clone)/m_liveRankingListView/Close");
 		Player.Do("wait 1");
