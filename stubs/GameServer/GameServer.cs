@@ -70,9 +70,6 @@ namespace CasinoServer
 		}
 
 		/// <summary>
-		/// "GET /ajax/user/metadata", ... in the order received.
-		/// </summary>
-		/// <summary>
 		/// A table's phase is timed: its next message goes out on the clock (or went out within the second).
 		/// </summary>
 		public bool timing
@@ -80,6 +77,9 @@ namespace CasinoServer
 			get { return m_timed > 0; }
 		}
 
+		/// <summary>
+		/// "GET /ajax/user/metadata", ... in the order received.
+		/// </summary>
 		public List<string> requests
 		{
 			get { lock (m_lock) { return new List<string>(m_requests); } }
