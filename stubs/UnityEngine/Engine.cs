@@ -31,11 +31,22 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Holds the frames to the clock for the seconds from now: a message sent has its answer on the way.
+		/// Holds the frames to the clock for at least the seconds from now (a longer hold already made stands):
+		/// a message sent has its answer on the way, or the user waits.
 		/// </summary>
 		public static void HoldPace(float seconds)
 		{
-			System.Threading.Interlocked.Exchange(ref s_heldUntil, Time.s_clock.ElapsedTicks + (long)(seconds * System.Diagnostics.Stopwatch.Frequency));
+			long until = Time.s_clock.ElapsedTicks + (long)(seconds * System.Diagnostics.Stopwatch.Frequency);
+			long held = System.Threading.Interlocked.Read(ref s_heldUntil);
+			while (held < until)
+			{
+				long was = System.Threading.Interlocked.CompareExchange(ref s_heldUntil, until, held);
+				if (was == held)
+				{
+					break;
+				}
+				held = was;
+			}
 		}
 
 		public static void Step(float deltaTime)
