@@ -30,12 +30,10 @@ public class SlotTests
 		Player.Do("tap BtnChipBet");
 		Player.Do("tap Spin");
 		// The reels stopped and the spin's result shown: a reach or a win takes longer than a plain stop
-		FieldInfo resultField = typeof(OnlineSlotControllerAbstruct).GetField("m_Result", BindingFlags.Instance | BindingFlags.NonPublic);
-		FieldInfo state = typeof(OnlineSlotControllerAbstruct).GetField("m_SpinState", BindingFlags.Instance | BindingFlags.NonPublic);
-		Assert.True(m_game.RunUntil(() => resultField.GetValue(slot) != null && state.GetValue(slot).ToString() == "Stop", 1800));
+		Assert.True(m_game.RunUntil(() => TableScene.Field<SlotResult>(slot, "m_Result") != null && TableScene.Field<object>(slot, "m_SpinState").ToString() == "Stop", 1800));
 
 		// 50 on each of 3 lines taken from the chips held, the win the server drew paid back
-		SlotResult result = (SlotResult)resultField.GetValue(slot);
+		SlotResult result = TableScene.Field<SlotResult>(slot, "m_Result");
 		Assert.Equal(150L, result.bets);
 		Assert.Equal(before - 150L + result.winChip, result.chips);
 		Assert.Equal(result.chips, player.Chip);
