@@ -31,9 +31,12 @@ public static partial class Player
 		Resources.RegisterPrefab("prefabs/Controllers/OnlineCasino", typeof(OnlineCasinoController), SetUpCasino);
 		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), SetUpCasino);
 
-		// The way in from the resort: the head office's model, tapped as BtnHeadOffice, and the
+		// The way in from the resort: the head office's model of each level band (HeadOffice01 to 20), tapped as BtnHeadOffice, and the
 		// coin button's sprite and the casino button among the head office's buttons, at the places of one to five buttons
-		Resources.RegisterPrefab("HeadOffice01", typeof(BoxCollider), prefab => prefab.layer = 10);
+		for (int band = 1; band <= 20; band++)
+		{
+			Resources.RegisterPrefab("HeadOffice" + band.ToString("D2"), typeof(BoxCollider), prefab => prefab.layer = 10);
+		}
 		Resources.SetUpPrefab("prefabs/View/Resort/HeadOfficeButtons", prefab =>
 		{
 			HeadOfficeButtonsView buttons = prefab.GetComponent<HeadOfficeButtonsView>();
