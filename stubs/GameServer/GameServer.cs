@@ -37,6 +37,7 @@ namespace CasinoServer
 		private readonly HttpListener m_listener = new HttpListener();
 		private readonly object m_lock = new object();
 		private readonly string m_statePath;
+		private readonly string m_tempFolder;
 		private readonly JsonObject m_state;
 		private readonly List<string> m_requests = new List<string>();
 		private readonly Dictionary<string, string> m_errors = new Dictionary<string, string>();
@@ -44,17 +45,26 @@ namespace CasinoServer
 		private int m_timed;
 
 		/// <summary>
-		/// Serves on 127.0.0.1 at the port, working on a copy of state.json in a temp folder.
+		/// Serves on 127.0.0.1 at the port, working on the state file the setting CASINO_SERVER_STATE
+		/// names, kept between runs and made from state.json where it is missing; unset, on a copy of
+		/// state.json in a temp folder.
 		/// </summary>
 		public GameServer(int port)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "casino-server-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			m_statePath = Path.Combine(folder, "state.json");
-			using (Stream resource = typeof(GameServer).Assembly.GetManifestResourceStream("state.json"))
-			using (FileStream file = File.Create(m_statePath))
+			m_statePath = Environment.GetEnvironmentVariable("CASINO_SERVER_STATE");
+			if (string.IsNullOrEmpty(m_statePath))
 			{
-				resource.CopyTo(file);
+				m_tempFolder = Path.Combine(Path.GetTempPath(), "casino-server-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(m_tempFolder);
+				m_statePath = Path.Combine(m_tempFolder, "state.json");
+			}
+			if (!File.Exists(m_statePath))
+			{
+				using (Stream resource = typeof(GameServer).Assembly.GetManifestResourceStream("state.json"))
+				using (FileStream file = File.Create(m_statePath))
+				{
+					resource.CopyTo(file);
+				}
 			}
 			m_state = JsonNode.Parse(File.ReadAllText(m_statePath)).AsObject();
 
@@ -116,7 +126,10 @@ namespace CasinoServer
 		public void Dispose()
 		{
 			m_listener.Close();
-			Directory.Delete(Path.GetDirectoryName(m_statePath), true);
+			if (m_tempFolder != null)
+			{
+				Directory.Delete(m_tempFolder, true);
+			}
 		}
 
 		private async Task Listen()

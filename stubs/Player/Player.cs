@@ -204,9 +204,10 @@ public static partial class Player
 		{
 			TitleController title = prefab.GetComponent<TitleController>();
 			SceneButton(SceneField<GameObject>(title, "m_objStartButton"), "TitleStart");
-			// The account link's button is in its content, shown to a user not yet registered
+			// The account link's button and label are in its content, shown to a user not yet registered
 			Object.DestroyImmediate(SceneField<GameObject>(title, "m_authAccountButton"));
 			SetSceneField(title, "m_authAccountButton", SceneButton(SceneField<GameObject>(title, "m_authAccountContent"), "BtnAuthAccount"));
+			SceneField<UILabel>(title, "m_authAccountLabel").transform.SetParent(SceneField<GameObject>(title, "m_authAccountContent").transform, false);
 			SceneButton(prefab, "BtnClearCache");
 		});
 	}
