@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 [Collection("GameStart")]
@@ -11,7 +13,7 @@ public class AuthAccountTests
 	}
 
 	[Fact]
-	public void AWrongPasswordIsRefusedAndTheRightOneTakesTheAccountOver()
+	public void AWrongPasswordIsRefusedAndRosasTakeoverReachesHerCasinoByTaps()
 	{
 		m_game.NewDevice();
 		Assert.StartsWith("controller AuthAccount", Player.Do("tap BtnAuthAccount"));
@@ -27,10 +29,40 @@ public class AuthAccountTests
 		// The device is now the account's user, kept for the next start
 		Assert.Equal("friend-pt", Singleton<HttpAuth>.I.pt);
 		Assert.Equal("Rosa", Singleton<ServerDataManager>.I.user.name);
+
+		// She is past the first run: her resort shows her money, level and menus, and her level's
+		// head office takes her into the casino
+		Player.Settle();
+		string resort = Player.Do("look");
+		Assert.Contains("\"5,000\" \"20\"", resort);
+		foreach (string button in new[] { "BtnUserBuildingBuild", "BtnMenu", "BtnSetting", "BtnHeadOffice" })
+		{
+			Assert.Contains(button, resort);
+		}
+		Player.Do("tap BtnHeadOffice");
+		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnHeadOfficeCasino"));
+		Assert.Contains("\"Rosa\"", Player.Do("look"));
 	}
 
 	[Fact]
-	public void AnAccountMadeInTheSettingsIsTakenOverOnANewDevice()
+	public void AnAccountMadeInTheSettingsIsTakenOverOnANewDeviceInAnotherRunOfTheServer()
+	{
+		string stateFile = Path.Combine(Path.GetTempPath(), "casino-state-" + Guid.NewGuid().ToString("N") + ".json");
+		Environment.SetEnvironmentVariable("CASINO_SERVER_STATE", stateFile);
+		try
+		{
+			m_game.RestartServer();
+			MakeAnAccountAndTakeItOverOnANewDevice();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("CASINO_SERVER_STATE", null);
+			m_game.RestartServer();
+			File.Delete(stateFile);
+		}
+	}
+
+	private void MakeAnAccountAndTakeItOverOnANewDevice()
 	{
 		NewUser.IntoResort(m_game);
 		int userId = Singleton<ServerDataManager>.I.user.id;
@@ -50,6 +82,8 @@ public class AuthAccountTests
 		Assert.Contains("Account create complete", Player.Do("tap AccountCreate") + Player.Do("look"));
 		Player.Do("tap OK");
 
+		// The server's state is kept in its file for its next run, where the second device starts
+		m_game.RestartServer();
 		m_game.NewDevice();
 		Player.Do("tap BtnAuthAccount");
 		Player.Do("type m_uiInputAccount newcomer@example.com");

@@ -39,6 +39,16 @@ public class GameStartFixture : IDisposable
 	}
 
 	/// <summary>
+	/// The server stand-in ended and started again, as by another run of the start: on the state
+	/// file the setting CASINO_SERVER_STATE names, or unset, on a fresh copy of state.json.
+	/// </summary>
+	public void RestartServer()
+	{
+		s_server.Dispose();
+		s_server = Player.StartServer();
+	}
+
+	/// <summary>
 	/// The game started anew on a new device: nothing kept, the boot scene's managers loaded
 	/// again, up to the title.
 	/// </summary>
