@@ -5,7 +5,7 @@ public class Define
 {
 	public enum Charact
 	{
-		LEADER_BBOTTI_N = 1,
-		UNCLE_HAG_N = 2,
+		LEADER_BBOTTI_N = 3020101,
+		UNCLE_HAG_N = 3030101,
 	}
 }

@@ -256,7 +256,7 @@ public static partial class Player
 		Say("controller " + app.currentControllerName + (app.currentController != null ? " (" + app.currentController.GetType().Name + ")" : ""));
 		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view)))
 		{
-			List<string> texts = Texts(view).Where(text => text.Trim() != "").Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
+			List<string> texts = Texts(view).Where(text => !string.IsNullOrWhiteSpace(text)).Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
 			if (texts.Count > 0)
 			{
 				Say("  " + view.name + " (" + View(view).GetType().Name + "): " + string.Join(" ", texts));

@@ -363,7 +363,7 @@ public static partial class Player
 				{
 					continue;
 				}
-				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker))
+				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker || target == ControllerName.OnlineSlot))
 				{
 					registered = true;
 					SwitchTo(ControllerName.Register);

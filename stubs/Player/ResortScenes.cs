@@ -321,6 +321,12 @@ public static partial class Player
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
 		}
+		// A friend's resort's left menu: the old slot and video poker
+		if (resort is OtherResortController)
+		{
+			SceneButton(SceneField<Animator>(resort, "m_animatorLeftMenu").gameObject, "BtnMenuLeft1");
+			SceneButton(SceneField<Animator>(resort, "m_animatorLeftMenu").gameObject, "BtnMenuLeft2");
+		}
 	}
 
 	/// <summary>
