@@ -35,6 +35,20 @@ public static partial class Player
 			});
 		}
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
+		// The tables' chip exchange pop-up: the caution shown on its slider on a plate of its own, and
+		// its exchange and close buttons on their colliders
+		Resources.SetUpPrefab("Prefabs/Casino/SimpleExchangePopup", prefab =>
+		{
+			SimpleExchangePoupView popup = prefab.GetComponent<SimpleExchangePoupView>();
+			SceneField<UILabel>(popup, "m_maskLabel").transform.SetParent(SceneChild(prefab, "MaskPlate"), false);
+			foreach (string button in new[] { "ExchangeOK", "GoToExchangeClose" })
+			{
+				GameObject collider = SceneField<BoxCollider>(popup, "m_colliderGoTo" + button.Replace("GoTo", "")).gameObject;
+				collider.name = button;
+				collider.layer = 10;
+				collider.AddComponent<Button>();
+			}
+		});
 
 		// The common pop-up's buttons (a table's "See how to play" first of all)
 		Resources.SetUpPrefab("BootScene/CommonUIManager", manager =>
@@ -248,8 +262,10 @@ public static partial class Player
 					Transform place = new GameObject("Trump" + i).transform;
 					place.SetParent(root, false);
 					((List<Transform>)Field(objects, "trumpParents").GetValue(objects)).Add(place);
+					// The score on its plate, which the table shows once the card is turned
 					GameObject score = new GameObject("Score");
-					score.transform.SetParent(place, false);
+					score.transform.SetParent(new GameObject("ScorePlate").transform, false);
+					score.transform.parent.SetParent(place, false);
 					((List<TextMesh>)Field(objects, "trumpScores").GetValue(objects)).Add(score.AddComponent<TextMesh>());
 				}
 			}
