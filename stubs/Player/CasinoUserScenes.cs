@@ -17,12 +17,6 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
 		});
 
-		// The roulette table's Home button, which leaves the table for the casino (OnlineGameControllerAbstruct.CommonHandleTouchEvent),
-		// under the table's 2D camera that its taps are cast through
-		Resources.SetUpPrefab("prefabs/Controllers/OnlineRoulette", prefab =>
-		{
-			SceneButton(SceneField<Camera>(prefab.GetComponent<OnlineRouletteController>(), "m_cam2dNGUI").transform.parent.gameObject, "Home");
-		});
 		// The bet picker's chips, on the layer the tables' taps are cast to (a chip is picked to lose all in a few rounds)
 		Resources.SetUpPrefab("prefabs/casino/BetUI", prefab =>
 		{

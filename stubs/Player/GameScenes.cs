@@ -150,13 +150,17 @@ public static partial class Player
 			// The two players' seats, the user's first; the shot button, then the power button that stops the meter
 			OnlinePutterGolfController table = prefab.GetComponent<OnlinePutterGolfController>();
 			SceneChildren(table, "m_PutterGolfPlayers", 2);
-			// The round and turn banner
+			// The round and turn banner, and the count of wins in a row on a win
 			Resources.RegisterPrefab("GameScenes/Yakuwari", typeof(Yakuwari));
 			foreach (object effect in (IList)Field(table, "m_EffectPrefabs").GetValue(table))
 			{
 				if (Field(effect, "m_type").GetValue(effect).ToString() == "Yakuwari")
 				{
 					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
+				}
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "Win")
+				{
+					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
 				}
 			}
 			// The score board's upper and under rows, each with its avatar, frame, name and results
@@ -192,7 +196,11 @@ public static partial class Player
 			Transform stage = new GameObject("STAGE_1").transform;
 			stage.SetParent(new GameObject("golf_BG").transform, false);
 			stage.parent.SetParent(map.transform, false);
-			new GameObject("green_bottom").AddComponent<MeshFilter>().transform.SetParent(stage, false);
+			GameObject cup = new GameObject("green_bottom");
+			cup.AddComponent<MeshFilter>().transform.SetParent(stage, false);
+			// The cup's hole, a trigger the ball drops into (PutterGolfBallHit)
+			cup.AddComponent<BoxCollider>().isTrigger = true;
+			cup.GetComponent<BoxCollider>().size = new Vector3(0.11f, 0.11f, 0.11f);
 		});
 		// The tee four metres before the cup, turned so that the aim (its turn less 90 degrees) looks at the cup
 		Resources.RegisterPrefab("StageData", typeof(Transform), data =>
@@ -209,6 +217,7 @@ public static partial class Player
 			Rigidbody body = model.AddComponent<Rigidbody>();
 			body.mass = 0.046f;
 			body.drag = 2f;
+			model.AddComponent<SphereCollider>();
 			model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 			model.transform.SetParent(ball.transform, false);
 		});

@@ -385,6 +385,11 @@ public static partial class Player
 				if (target != null && !switched)
 				{
 					switched = true;
+					// A table is opened from the casino, whose first visit chooses the avatar the tables show
+					if (TABLE_GAME_IDS.ContainsKey(target.Value))
+					{
+						IntoCasino();
+					}
 					Console.WriteLine("[player] frame " + frame + ": switching to " + target.Value);
 					SwitchTo(target.Value);
 					continue;

@@ -318,6 +318,21 @@ public static partial class Player
 	}
 
 	/// <summary>
+	/// From the resort onto the casino's floor by the head office's casino button; a new user's first
+	/// visit talks and has the avatar chosen. Returns what the casino button's tap printed.
+	/// </summary>
+	public static string IntoCasino()
+	{
+		Do("tap BtnHeadOffice");
+		string tapped = Do("tap BtnHeadOfficeCasino");
+		Do("wait 2");
+		TalkThrough();
+		Do("tap BtnEnter");
+		TalkThrough();
+		return tapped;
+	}
+
+	/// <summary>
 	/// Moves the owner's fields of those names (objects or components) under the parent.
 	/// </summary>
 	private static void ScenePlace(Component owner, GameObject parent, params string[] names)

@@ -365,6 +365,10 @@ public static partial class Player
 					}
 				}
 			}
+			// The table's Home button, which leaves it for the casino (OnlineGameControllerAbstruct.CommonHandleTouchEvent,
+			// video poker's own handler), under the 2D camera its taps are cast through
+			FieldInfo camera2d = new[] { "m_cam2dNGUI", "m_camera2dNGUI", "m_camera2d" }.Select(camera => SceneFieldInfo(prefab.GetComponent<T>(), camera)).First(field => field != null);
+			SceneButton(((Camera)camera2d.GetValue(prefab.GetComponent<T>())).transform.parent.gameObject, "Home");
 			if (setUp != null)
 			{
 				setUp(prefab.GetComponent<T>());

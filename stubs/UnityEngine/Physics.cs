@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: physics and navigation. Colliders and agents keep what is set on them; a body moves by the forces put on it (Rigidbody); nothing collides.
+// Stand-in for the Unity engine: physics and navigation. Colliders and agents keep what is set on them; a body moves by the forces put on it (Rigidbody); nothing collides,
+// but a trigger collider is told (OnTriggerEnter/OnTriggerExit) where a moving body's collider enters or leaves its bounds.
 // A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask (and the casting camera shows it) and it and its object are active and enabled.
 using System.Collections.Generic;
 
@@ -128,10 +129,12 @@ namespace UnityEngine
 
 	// A body in motion: a force pushes it on the next step (velocity += force / mass × step), drag slows it, and its
 	// place moves by its velocity each frame until it is nearly still; as nothing collides, no floor holds it, so
-	// it moves in the plane it is pushed in and gravity is only kept.
+	// it moves in the plane it is pushed in and gravity is only kept. Where its collider, over the way of a step,
+	// enters or leaves the bounds of a trigger collider, the trigger's object and its own are told.
 	public class Rigidbody : Component
 	{
 		static readonly List<Rigidbody> s_moving = new List<Rigidbody>();
+		readonly List<Collider> m_triggers = new List<Collider>();
 		Vector3 m_velocity, m_force;
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; Move(); } }
 		public Vector3 angularVelocity { get; set; }
@@ -151,9 +154,29 @@ namespace UnityEngine
 				if (body.m_destroyed || body.isKinematic || !body.gameObject.activeInHierarchy) { body.m_force = Vector3.zero; s_moving.Remove(body); continue; }
 				body.m_velocity = (body.m_velocity + body.m_force / body.mass * step) * Mathf.Clamp01(1f - body.drag * step);
 				body.m_force = Vector3.zero;
+				Collider own = body.GetComponent<Collider>();
+				Bounds way = own != null ? own.bounds : new Bounds();
 				body.transform.position += body.m_velocity * step;
+				if (own != null)
+				{
+					way.Encapsulate(own.bounds);
+					body.Trigger(own, way);
+				}
 				// Asleep when nearly still
 				if (body.m_velocity.sqrMagnitude < 0.01f) { body.m_velocity = Vector3.zero; s_moving.Remove(body); }
+			}
+		}
+
+		void Trigger(Collider own, Bounds way)
+		{
+			foreach (Collider trigger in FindObjectsOfType<Collider>())
+			{
+				bool within = trigger.bounds.Intersects(way);
+				if (trigger == own || !trigger.isTrigger || !trigger.enabled || within == m_triggers.Contains(trigger)) continue;
+				string message = within ? "OnTriggerEnter" : "OnTriggerExit";
+				if (within) m_triggers.Add(trigger); else m_triggers.Remove(trigger);
+				trigger.gameObject.SendMessage(message, own, SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

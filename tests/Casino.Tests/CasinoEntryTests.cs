@@ -23,14 +23,9 @@ public class CasinoEntryTests
 		game.NewDevice();
 		NewUser.IntoResort(game);
 		Player.Settle();
-		Player.Do("tap BtnHeadOffice");
-		string tapped = Player.Do("tap BtnHeadOfficeCasino");
-		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
-		Player.Do("wait 2");
 		// A new user's first visit: the casino's talk, the avatar chosen and its talk
-		Player.TalkThrough();
-		Player.Do("tap BtnEnter");
-		Player.TalkThrough();
+		string tapped = Player.IntoCasino();
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		return tapped;
 	}
 

@@ -2,7 +2,8 @@ using Xunit;
 
 /// <summary>
 /// A friend's resort, visited from a new user's resort as the start's `Other` does: it loads the
-/// friend's data from the server and is shown with the friend's building and the friend standing in it.
+/// friend's data from the server and is shown with the friend's building and the friend standing in it;
+/// its left menu leads to video poker and the old slot.
 /// </summary>
 [Collection("GameStart")]
 public class FriendResortTests
@@ -28,5 +29,9 @@ public class FriendResortTests
 		Assert.Contains("UserBuilding_1", look);
 		Assert.Contains("ResortCharaView(Clone)", look);
 		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
+
+		// The left menu's video poker (the rival's talk first, the first time), whose Home goes to the casino
+		Assert.Contains("controller OnlinePoker", Player.Do("tap BtnMenuLeft2"));
+		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
 	}
 }

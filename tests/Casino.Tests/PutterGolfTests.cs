@@ -79,9 +79,10 @@ public class PutterGolfTests
 }
 
 /// <summary>
-/// A putter golf room joined from the start: the course laid out from its blank bundle models, the
+/// A putter golf room joined from the casino: the course laid out from its blank bundle models, the
 /// bet taken as the game starts; the user's putt, its power stopped on the meter by a tap, rolls the
-/// ball, its result is sent, the server's putt follows and the round ends.
+/// ball; one of the right power drops into the cup (its trigger tells the ball), a short one doesn't;
+/// the result is sent, the server's putt follows, and the round's end asks whether to go on.
 /// </summary>
 [Collection("GameStart")]
 public class PutterGolfRoomTests
@@ -94,30 +95,48 @@ public class PutterGolfRoomTests
 	}
 
 	[Fact]
-	public void APuttStoppedOnTheMeterRollsTheBallAndTheRoundEnds()
+	public void APuttOfTheRightPowerCupsInAndAShortOneDoesNot()
 	{
-		NewUser.IntoResort(m_game);
+		// Through the casino, whose first visit chooses the avatar the result shows on leaving
+		CasinoEntryTests.IntoCasino(m_game);
 		long before = ServerDataManager.I.user.chip;
 		Player.SwitchTo(ControllerName.OnlinePutterGolf);
+		Assert.Contains("\"" + Util.FormatNumber(before - 100) + "\"", Join());
+
+		// The meter fills in two seconds: the power tap a second in putts at about half, which reaches
+		// the cup four metres on; a cup-in beats any score, so the user takes the pot
+		Assert.True(Putt("1"), "the ball missed the cup");
+		Assert.Contains("\"" + Util.FormatNumber(before + 100) + "\"", Player.Do("look"));
+
+		// Going on: the next game's putt, half a second in, stops short
+		Player.Do("tap OK");
+		Join();
+		Assert.False(Putt("0.5"), "a short putt cupped in");
+
+		// Leaving by Cancel shows the result with the user's avatar and goes back to the casino
+		Assert.Contains("controller OnlineCasino", Player.Do("tap Cancel"));
+	}
+
+	// The table ready and the user's turn shown; what it shows
+	private string Join()
+	{
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlinePutterGolfController && CasinoApp.I.currentController.ready, 1800));
-		OnlinePutterGolfController table = (OnlinePutterGolfController)CasinoApp.I.currentController;
-		GameObject shot = TableScene.Field<GameObject>(table, "m_ShotButton");
+		GameObject shot = TableScene.Field<GameObject>(CasinoApp.I.currentController, "m_ShotButton");
 		Assert.True(m_game.RunUntil(() => shot.activeInHierarchy, 1800));
-		Assert.Contains("\"" + Util.FormatNumber(before - 100) + "\"", Player.Do("look"));
-		Transform ball = TableScene.Field<Transform>(table, "m_ballChildTrans");
-		Vector3 tee = ball.position;
+		return Player.Do("look");
+	}
 
-		// The meter fills in two seconds: the power tap a second in putts at about half; the swing
-		// takes 0.7 seconds, then the ball rolls
+	// The putt stopped on the meter that long after the shot (the swing takes 0.7 seconds, then the ball
+	// rolls): whether it cupped in as its result was sent; the round then ends with the continue question
+	private bool Putt(string seconds)
+	{
 		int sent = m_game.server.requests.Count;
-		Player.Do("tap Shot 1");
+		Player.Do("tap Shot " + seconds);
 		Player.Do("tap Power 1.2");
-		Assert.True(m_game.RunUntil(() => Vector3.Distance(tee, ball.position) > 0.5f, 300), "the ball stayed at " + ball.position);
-
-		// The ball stops, its result is sent; the server's putt, its result on the server's clock, and the
-		// round's end asks whether to go on
+		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(sent).Contains("WS result"), 1800));
+		bool cupIn = TableScene.Field<bool>(CasinoApp.I.currentController, "m_isCupin");
 		Assert.True(m_game.RunUntil(() => CommonUIManager.I.IsActive(), 1800));
-		Assert.Contains("WS result", m_game.server.requests.Skip(sent));
 		Assert.Contains("Putter golf continue", Player.Do("look"));
+		return cupIn;
 	}
 }
