@@ -364,7 +364,7 @@ public static partial class Player
 				{
 					continue;
 				}
-				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker))
+				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker || target == ControllerName.OnlineSlot))
 				{
 					registered = true;
 					SwitchTo(ControllerName.Register);
@@ -386,6 +386,11 @@ public static partial class Player
 				if (target != null && !switched)
 				{
 					switched = true;
+					// A table is opened from the casino, whose first visit chooses the avatar the tables show
+					if (TABLE_GAME_IDS.ContainsKey(target.Value))
+					{
+						IntoCasino();
+					}
 					Console.WriteLine("[player] frame " + frame + ": switching to " + target.Value);
 					SwitchTo(target.Value);
 					continue;
