@@ -60,8 +60,10 @@ namespace CasinoServer
 					JsonObject exchangeAnswer = new JsonObject { ["my"] = Copy(my) };
 					if (Num(exchangeReward["type"]) == 8)
 					{
-						// A plane or ferry won: the user's, waiting at level 0 to be set up
-						JsonObject won = new JsonObject { ["id"] = NextId(), ["pfId"] = Num(exchangeReward["itemId"]), ["lv"] = 0, ["mId"] = Num(Find(UserList(userData, "planeFerries"), "id", exchangeReward["itemId"])["mId"]) };
+						// A plane or ferry won: the user's, waiting at level 0 to be set up, and offered meanwhile
+						JsonObject wonPlaneFerry = Find(UserList(userData, "planeFerries"), "id", exchangeReward["itemId"]);
+						wonPlaneFerry["avail"] = 1;
+						JsonObject won = new JsonObject { ["id"] = NextId(), ["pfId"] = Num(exchangeReward["itemId"]), ["lv"] = 0, ["mId"] = Num(wonPlaneFerry["mId"]) };
 						UserList(userData, "userPlaneFerries").Add(won);
 						exchangeAnswer["userPlaneFerries"] = new JsonArray(Copy(won));
 					}

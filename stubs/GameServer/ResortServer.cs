@@ -76,6 +76,12 @@ namespace CasinoServer
 					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
 					if (item != null)
 					{
+						// Opened before its time: a gold for each goldRate seconds left (the building's, else 240)
+						if (path == "/ajax/building/speedup")
+						{
+							JsonNode goldRate = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"])["goldRate"];
+							userData["gold"] = Num(userData["gold"]) - SpeedupGold(Num(item["compAt"]) - now, goldRate == null ? 240 : Num(goldRate));
+						}
 						if (Num(item["state"]) == 2)
 						{
 							item["lv"] = Num(item["lv"]) + 1;
@@ -132,7 +138,7 @@ namespace CasinoServer
 							// Opened before its time: a gold for each four minutes left
 							if (path == "/ajax/partition/quickopen")
 							{
-								userData["gold"] = Num(userData["gold"]) - (Math.Max(0, Num(item["completingAt"]) - now) + 239) / 240;
+								userData["gold"] = Num(userData["gold"]) - SpeedupGold(Num(item["completingAt"]) - now, 240);
 							}
 							item["state"] = 3;
 							// A point of experience for each 10 of the money the area cost
@@ -153,6 +159,7 @@ namespace CasinoServer
 						if (item != null)
 						{
 							item["lv"] = 1;
+							planeFerry["avail"] = 0;
 							res["userPlaneFerries"] = new JsonArray(Copy(item));
 						}
 						break;
@@ -233,12 +240,24 @@ namespace CasinoServer
 					break;
 
 				case "/ajax/decoration/sell":
-					// Sold: one fewer held
+					// Off the map: still held, as the client keeps its count and offers it again
 					item = Take(UserList(userData, "userDecorations"), "id", data["udId"]);
-					decoration = item == null ? null : Find(UserList(userData, "decorations"), "id", item["dId"]);
-					if (decoration != null)
+					break;
+
+				case "/ajax/builderextension/list":
+					// The master's offer of builders for gold
+					item = m_state["master"]["builderExtension"].AsObject();
+					res["builderExtension"] = Copy(item);
+					break;
+
+				case "/ajax/builderextension/create":
+					// The builders the offer adds, for its gold
+					item = Num(m_state["master"]["builderExtension"]["id"]) == Num(data["extensionId"]) ? m_state["master"]["builderExtension"].AsObject() : null;
+					if (item != null)
 					{
-						decoration["cnt"] = Num(decoration["cnt"]) - 1;
+						userData["gold"] = Num(userData["gold"]) - Num(item["cost"]);
+						my["builder"] = Num(my["builder"]) + Num(item["qty"]);
+						res["gold"] = userData["gold"].DeepClone();
 					}
 					break;
 
@@ -349,6 +368,14 @@ namespace CasinoServer
 			{
 				guests[to.ToString()] = count;
 			}
+		}
+
+		/// <summary>
+		/// The gold that opens work before its time: one for each rate's seconds left, rounded up.
+		/// </summary>
+		private static long SpeedupGold(long secondsLeft, long rate)
+		{
+			return (Math.Max(0, secondsLeft) + rate - 1) / rate;
 		}
 
 		private long NextId()

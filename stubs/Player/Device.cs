@@ -183,7 +183,24 @@ public static partial class Player
 	private static bool Reachable(Transform t)
 	{
 		Collider collider = t.GetComponent<Collider>();
-		return collider != null && collider.enabled && !PlayedBack(t);
+		return collider != null && collider.enabled && !PlayedBack(t) && Shown(t);
+	}
+
+	/// <summary>
+	/// Seen through a camera: one of the cameras nearest to it in the hierarchy is on (where no camera stands above it,
+	/// the screen shows it as it is).
+	/// </summary>
+	private static bool Shown(Transform t)
+	{
+		for (Transform above = t; above != null; above = above.parent)
+		{
+			Camera[] cameras = above.GetComponentsInChildren<Camera>(true);
+			if (cameras.Length > 0)
+			{
+				return cameras.Any(camera => camera.enabled && camera.gameObject.activeInHierarchy);
+			}
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -254,7 +271,7 @@ public static partial class Player
 	{
 		CasinoApp app = CasinoApp.I;
 		Say("controller " + app.currentControllerName + (app.currentController != null ? " (" + app.currentController.GetType().Name + ")" : ""));
-		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view)))
+		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view) && Shown(view)))
 		{
 			List<string> texts = Texts(view).Where(text => text.Trim() != "").Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
 			if (texts.Count > 0)

@@ -138,11 +138,23 @@ public static partial class Player
 			// Its close button shows once it opens
 			SceneField<Component>(list, "m_closeBtn").gameObject.SetActive(false);
 			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
+			// and its tabs on its wheel, one a TabInfo (BuildingCategory_7: the hotels)
+			for (int tab = 0; tab <= (int)BuildingListView.TabInfo.Leisure; tab++)
+			{
+				SceneButton(SceneField<Transform>(SceneField<TabSlider>(list, "m_objTabSlider"), "m_transTabListItems").gameObject, "BuildingCategory_" + tab);
+			}
 			// The filter, sort and order labels sit on their buttons
 			foreach (string name in new[] { "Filter", "Sort", "Order" })
 			{
 				SceneField<CasinoUILabel>(list, "m_" + name + "Label").transform.SetParent(SceneButton(prefab, "Btn" + name).transform, false);
 			}
+		});
+
+		// The builder-extension shop's buy and close buttons
+		Resources.SetUpPrefab("prefabs/View/Common/BuilderExtensionShop", prefab =>
+		{
+			SceneButton(prefab, "BtnOK");
+			SceneButton(prefab, "BtnClose");
 		});
 
 		// The move popup's yes, named by what it confirms (BtnHouseYes: store the building)
@@ -230,7 +242,8 @@ public static partial class Player
 			Transform beach = SceneChild(prefab, "part_2");
 			SceneChild(SceneChild(beach.gameObject, "closed").gameObject, "rough");
 			open = SceneChild(beach.gameObject, "open").gameObject;
-			for (int pos = 4; pos <= 5; pos++)
+			// (10000-19999: the beach's)
+			for (int pos = 10001; pos <= 10002; pos++)
 			{
 				SceneBuildingPlace(open, pos);
 			}
@@ -264,6 +277,13 @@ public static partial class Player
 		Transform root2d = SceneChild(manager.gameObject, "2D");
 		manager.cam2d.transform.SetParent(root2d, false);
 		manager.trans2d.SetParent(root2d, false);
+		// and the level-up popup's camera with the popup made under it
+		if (prefab.GetComponent<ResortController>() != null)
+		{
+			Transform rootLevelup = SceneChild(nguiRoot.gameObject, "2DLevelup");
+			SceneField<Camera>(prefab.GetComponent<ResortController>(), "m_cameraLevelup").transform.SetParent(rootLevelup, false);
+			SceneField<Transform>(prefab.GetComponent<ResortController>(), "m_trans2dLevelup").SetParent(rootLevelup, false);
+		}
 
 		// The animators the animator helpers (the field camera's start animation) drive
 		foreach (AnimatorHelper helper in prefab.GetComponentsInChildren<AnimatorHelper>(true))

@@ -14,6 +14,12 @@ public static partial class Player
 				Resources.RegisterPrefab("CategoryOffice" + category + level.ToString("D3"), typeof(BoxCollider), prefab => prefab.layer = 10);
 			}
 		}
+		// The screw an opened building's office effect throws, its sprite coloured by the category
+		Resources.SetUpPrefab("Prefabs/View/Resort/CategoryOfficeView", prefab =>
+		{
+			GameObject screw = SceneField<DropItemEffect>(prefab.GetComponent<CategoryOfficeView>(), "m_dropScrewEffect").gameObject;
+			SetSceneField(screw.AddComponent<ScrewView>(), "m_spriteRenderer", screw.AddComponent<SpriteRenderer>());
+		});
 		// The resort's model: the category offices' places, one a category, apart along the ground
 		Resources.SetUpPrefab("ResortBgV2Prefab", prefab =>
 		{
