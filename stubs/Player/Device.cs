@@ -187,15 +187,15 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// Seen through a camera: one of the cameras nearest to it in the hierarchy is on (where no camera stands above it,
-	/// the screen shows it as it is).
+	/// Seen through a camera: one of the cameras nearest to it in the hierarchy (on it or beside it, or beside a parent of
+	/// it) is on; where no camera stands so, the screen shows it as it is.
 	/// </summary>
 	private static bool Shown(Transform t)
 	{
 		for (Transform above = t; above != null; above = above.parent)
 		{
-			Camera[] cameras = above.GetComponentsInChildren<Camera>(true);
-			if (cameras.Length > 0)
+			List<Camera> cameras = above.Cast<Transform>().Append(above).Select(near => near.GetComponent<Camera>()).Where(camera => camera != null).ToList();
+			if (cameras.Count > 0)
 			{
 				return cameras.Any(camera => camera.enabled && camera.gameObject.activeInHierarchy);
 			}

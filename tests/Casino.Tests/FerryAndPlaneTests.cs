@@ -73,7 +73,11 @@ public class FerryAndPlaneTests
 		Assert.Contains("GiftGetPopup(Clone) (GiftGetPopup): \"Seaplane\"", Player.Do("look"));
 		Player.Do("tap GiftGetPopup(Clone)/BtnOK");
 		Player.Do("tap TokenExchangeView(Clone)/BtnClose");
-		Player.Do("tap Btn3DObjectResort");
+		// It is offered once the game loads the user's data again: back at the title, the cache cleared, started anew
+		foreach (string line in new[] { "tap BtnMenu", "tap BtnSetting", "tap BtnBackTitle", "tap OK", "tap BtnClearCache", "tap OK", "tap OK", "tap TitleStart" })
+		{
+			Player.Do(line);
+		}
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready, 1800));
 		// Back in the resort its return talk (tutorial 8) shows first and takes the first tap, wherever it lands
 		Assert.Contains("Tutorial resort return 1", Player.Do("look"));

@@ -124,6 +124,32 @@ public class ResortTests
 	}
 
 	[Fact]
+	public void SecondBuildingWhileTheOnlyBuilderIsBusyOffersTheBuilderExtension()
+	{
+		ResortController resort = IntoResort(true);
+		// The hotel, a minute from done, keeps the one builder
+		Build(HOTEL);
+
+		// The casino finds no builder: the game's popup offers the extension, and its button the shop (the master's
+		// builder for 30 gold)
+		Tap("BtnUserBuildingBuild");
+		Tap("Building_201");
+		Assert.True(Singleton<CommonUIManager>.I.IsActive());
+		Tap("OK");
+		Assert.True(resort.menu.IsOpenBuilderExtensionShopView());
+
+		// A new user's 10 gold is short: the buy asks nothing of the server and offers the gold shop instead
+		Tap("BtnOK");
+		Assert.True(Singleton<CommonUIManager>.I.IsActive());
+		Assert.DoesNotContain(m_game.server.requests, request => request.EndsWith("/ajax/builderextension/create"));
+		Tap("Close");
+		Tap("BtnClose");
+		Assert.False(resort.menu.IsOpenBuilderExtensionShopView());
+		Assert.Equal(1, Singleton<ServerDataManager>.I.user.builder);
+		Assert.Null(Built(201));
+	}
+
+	[Fact]
 	public void IncomeIsCollectedByATapOnItsCoin()
 	{
 		IntoResort(true);
@@ -178,7 +204,7 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void PartitionIsOpenedByTapsAndTheUserGoesUpALevel()
+	public void PartitionIsOpenedByTapsTheUserGoesUpALevelAndTheBeachShopStandsThere()
 	{
 		ResortController resort = IntoResort(true);
 		Assert.Equal(Partition.State.Close, CasinoApp.I.GetPartition(2).state);
@@ -204,6 +230,10 @@ public class ResortTests
 		Assert.Contains("\"Beach Shop\"", Player.Do("wait 2") + Player.Do("look"));
 		Tap("BtnOK");
 		Assert.False(resort.IsOpenLevelupPopup());
+
+		// The beach's places (10001, 10002) take the beach shop now
+		Build(301);
+		Assert.InRange(Built(301).pos, 10001, 10002);
 	}
 
 	[Fact]
@@ -245,11 +275,15 @@ public class ResortTests
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations[0].pos == 40001));
 		Assert.Equal(40001, Util.ParseInt(ServerItem("userDecorations", palm.id), "pos"));
 
-		// Its bubble's put sells it: none placed, none held
+		// Its bubble's put sells it off the map: none placed, still held, so it is placed again
 		Tap("UserDecoration_40001");
 		Tap("BtnUserBuildingPut");
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 0));
 		Assert.Null(ServerItem("userDecorations", palm.id));
+		Tap("BtnUserBuildingDeco");
+		Tap("Decoration_1011");
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
 	}
 
 	[Fact]
