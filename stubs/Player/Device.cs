@@ -6,7 +6,7 @@
 //   drag NAME NAME... a finger down on the first object, moved over each (a frame or more each), lifted on the last
 //   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
 //   wait SECONDS      the game runs on
-//   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach
+//   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach, as a camera shows them
 using System;
 using System.Collections.Generic;
 using System.Globalization;
