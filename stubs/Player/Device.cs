@@ -6,7 +6,7 @@
 //   drag NAME NAME... a finger down on the first object, moved over each (a frame or more each), lifted on the last
 //   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
 //   wait SECONDS      the game runs on
-//   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach
+//   look              the controller, the open views and popups with their labels' texts, and the names a tap can reach, as a camera shows them
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -183,7 +183,24 @@ public static partial class Player
 	private static bool Reachable(Transform t)
 	{
 		Collider collider = t.GetComponent<Collider>();
-		return collider != null && collider.enabled && !PlayedBack(t);
+		return collider != null && collider.enabled && !PlayedBack(t) && Shown(t);
+	}
+
+	/// <summary>
+	/// Seen through a camera: one of the cameras nearest to it in the hierarchy (on it or beside it, or beside a parent of
+	/// it) is on; where no camera stands so, the screen shows it as it is.
+	/// </summary>
+	private static bool Shown(Transform t)
+	{
+		for (Transform above = t; above != null; above = above.parent)
+		{
+			List<Camera> cameras = above.Cast<Transform>().Append(above).Select(near => near.GetComponent<Camera>()).Where(camera => camera != null).ToList();
+			if (cameras.Count > 0)
+			{
+				return cameras.Any(camera => camera.enabled && camera.gameObject.activeInHierarchy);
+			}
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -254,7 +271,7 @@ public static partial class Player
 	{
 		CasinoApp app = CasinoApp.I;
 		Say("controller " + app.currentControllerName + (app.currentController != null ? " (" + app.currentController.GetType().Name + ")" : ""));
-		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view)))
+		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view) && Shown(view)))
 		{
 			List<string> texts = Texts(view).Where(text => !string.IsNullOrWhiteSpace(text)).Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
 			if (texts.Count > 0)
