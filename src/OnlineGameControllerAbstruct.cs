@@ -1916,7 +1916,7 @@ public abstract class OnlineGameControllerAbstruct : ControllerAbstruct, WebSock
 			Singleton<ServerDataManager>.I.casinoChipExtensionInfo.SetLastServerTime(Singleton<ServerDataManager>.I.serverNow);
 			// The coroutine is started by its name so it can be stopped by name. Its only argument
 			// is the refresh time in seconds.
-			StartCoroutine("ShowExtensionChipBreakThroughNotice", Singleton<ServerDataManager>.I.casinoChipExtensionInfo.refreshingAt);
+			StartCoroutine("ShowExtensionChipBreakThroughNotice", (int)Singleton<ServerDataManager>.I.casinoChipExtensionInfo.refreshingAt);
 		});
 	}
 

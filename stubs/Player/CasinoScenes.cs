@@ -85,6 +85,17 @@ public static partial class Player
 			blink.gameObject.AddComponent<Animation>();
 			blink.gameObject.AddComponent<SpriteRenderer>();
 			SceneChild(plus, "BtnText").gameObject.AddComponent<SpriteRenderer>();
+			// The slider: its thumb, and the minus and plus buttons at the ends of its track (the thumb at 0 moves 10 below to 392 above),
+			// seen flat, as through the floor's 2D camera, which Init hands it for the finger's place
+			foreach (Camera own in prefab.GetComponentsInChildren<Camera>(true))
+			{
+				own.orthographic = true;
+				own.orthographicSize = Aspect.contentHeight / 2f;
+			}
+			GameObject thumb = SceneField<GameObject>(exchange, "m_objTsumami");
+			SceneButton(thumb, "BtnExchangeTsumami");
+			SceneButton(prefab, "BtnExchangeMinus").transform.localPosition = thumb.transform.localPosition + new Vector3(-20f, 0f, 0f);
+			SceneButton(prefab, "BtnExchangePlus").transform.localPosition = thumb.transform.localPosition + new Vector3(400f, 0f, 0f);
 		});
 
 		// The token exchange: each board's reward (a TokenExchangeItem whose button takes taps) and
@@ -174,6 +185,9 @@ public static partial class Player
 		OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 		SceneField<Transform>(casino, "m_objTitle").gameObject.AddComponent<Animation>();
 		SceneField<Transform>(casino, "m_trans2dNGUI").gameObject.AddComponent<UIRoot>();
+		// The 2D camera draws flat and is the one the screen's size is fitted to (the cashier's slider reads the finger's place through it)
+		SceneField<Camera>(casino, "m_camera2d").orthographic = true;
+		SceneField<FlexibleScreen>(casino, "m_flexibleScreen").SetCamera(SceneField<Camera>(casino, "m_camera2d"));
 		// The bottom menu's buttons: the game list, the gold shop, the chip-extension shop, the token exchange, the grand prix and the event schedule
 		foreach (string name in new[] { "BtnMenuLeft1", "DiaShop", "ChipExtensionShop", "TokenExchange", "WinRanking", "Schedule" })
 		{
