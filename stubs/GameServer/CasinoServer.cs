@@ -155,6 +155,34 @@ namespace CasinoServer
 					my["money"] = Num(my["money"]) - cost;
 					my["chip"] = Num(my["chip"]) + addChip;
 					return new JsonObject { ["my"] = Copy(my) };
+
+				case "/ajax/casinochipextension/list":
+				case "/ajax/casinochipextension/create":
+					// The master's chip extensions, each with the times the user bought it; one bought (within its
+					// limit and the gold held) takes its cost in gold and raises the user's exchange limit by its qty
+					JsonObject extensions = Copy(m_state["answers"]["/ajax/casinochipextension/list"]);
+					JsonObject bought = userData["chipExtensions"] as JsonObject ?? new JsonObject();
+					userData["chipExtensions"] = bought;
+					JsonNode extension = null;
+					foreach (JsonNode item in extensions["chipExtensionList"].AsArray())
+					{
+						item["purchase"] = Num(bought[item["id"].ToString()]);
+						extension = item["id"].ToString() == (string)data["extensionId"] ? item : extension;
+					}
+					if (path == "/ajax/casinochipextension/list")
+					{
+						return extensions;
+					}
+					if (extension == null || Num(extension["cost"]) > Num(userData["gold"]) || Num(extension["purchase"]) >= Num(extension["limit"]))
+					{
+						return new JsonObject { ["error"] = "extension refused" };
+					}
+					userData["gold"] = Num(userData["gold"]) - Num(extension["cost"]);
+					my["exChip"] = Num(my["exChip"]) + Num(extension["qty"]);
+					bought[extension["id"].ToString()] = Num(extension["purchase"]) + 1;
+					extensions["my"] = Copy(my);
+					extensions["gold"] = Num(userData["gold"]);
+					return extensions;
 			}
 			return null;
 		}

@@ -60,11 +60,17 @@ public static partial class Player
 			}
 		});
 
-		// The gold shop: its packs' purchase buttons and the sparkle each pack's icon shows, as the chip-extension shop's
+		// The gold shop: its packs' purchase buttons and the sparkle each pack's icon shows, as the chip-extension shop's; each shop's close
 		Resources.SetUpPrefab("prefabs/View/Common/DiaShop", prefab =>
-			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		{
+			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(prefab, "BtnClose");
+		});
 		Resources.SetUpPrefab("prefabs/View/Common/ChipExtensionShop", prefab =>
-			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		{
+			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(prefab, "BtnClose");
+		});
 		for (int pack = 1; pack <= 6; pack++)
 		{
 			Resources.RegisterPrefab("Sprites/Shop/eff/dia" + pack, typeof(UI2DSprite));
