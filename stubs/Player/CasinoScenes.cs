@@ -45,15 +45,16 @@ public static partial class Player
 			}
 		});
 
-		// The reward unlock popup: its button, the animation it opens and closes with, and the
-		// blank category and plate sprites it picks from, one a category
+		// The reward unlock popup: its button, the animation it opens and closes with (on the whole popup, so
+		// that closed it shows nothing), and the blank category and plate sprites it picks from, one a category
 		Resources.RegisterPrefab("Prefabs/View/Casino/RewardUnlockPopup", typeof(RewardUnlockPopup), prefab =>
 		{
 			RewardUnlockPopup popup = prefab.GetComponent<RewardUnlockPopup>();
 			Button button = SceneField<Button>(popup, "m_button");
 			button.SetBtnName("RewardUnlock");
 			button.gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
-			SceneField<GameObject>(popup, "m_child").AddComponent<Animation>();
+			SetSceneField(popup, "m_child", prefab);
+			prefab.AddComponent<Animation>();
 			foreach (string table in new[] { "m_categorySpriteTable", "m_plateTable" })
 			{
 				SetSceneField(popup, table, new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
@@ -191,6 +192,8 @@ public static partial class Player
 		OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 		SceneField<Transform>(casino, "m_objTitle").gameObject.AddComponent<Animation>();
 		SceneField<Transform>(casino, "m_trans2dNGUI").gameObject.AddComponent<UIRoot>();
+		// The reward unlock popup is loaded when a reward shows; the saved controller holds none
+		Object.DestroyImmediate(casino.m_rewardUnlockPopup.gameObject);
 		// The 2D camera draws flat and is the one the screen's size is fitted to (the cashier's slider reads the finger's place through it)
 		SceneField<Camera>(casino, "m_camera2d").orthographic = true;
 		SceneField<FlexibleScreen>(casino, "m_flexibleScreen").SetCamera(SceneField<Camera>(casino, "m_camera2d"));

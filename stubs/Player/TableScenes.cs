@@ -88,6 +88,13 @@ public static partial class Player
 				top30.AddComponent<Button>().SetBtnName("Top30");
 			}
 			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_liveRankingListView").gameObject, "Close");
+			// The lists' rows are the game's list row, which hides a reward the ranking has not
+			Resources.RegisterPrefab("TableScenes/RankingListViewPlayer", typeof(RankingListViewPlayer));
+			foreach (GameRankingListViewBase list in prefab.GetComponentsInChildren<GameRankingListViewBase>(true))
+			{
+				SetSceneField(list, "m_topPlayerPrefab", Resources.Load<RankingListViewPlayer>("TableScenes/RankingListViewPlayer"));
+				SetSceneField(list, "m_otherPlayerPrefab", Resources.Load<RankingListViewPlayer>("TableScenes/RankingListViewPlayer"));
+			}
 		});
 
 		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's

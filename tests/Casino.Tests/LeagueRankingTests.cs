@@ -70,7 +70,9 @@ public class LeagueRankingTests
 		Player.Do("tap Top30");
 		Player.Do("wait 1");
 		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(LiveRankingListView\\): .*\"Newcomer\" \"Live ranking point unit ", Player.Do("look"));
+		string top30 = Player.Do("look");
+		Assert.Matches("\\(LiveRankingListView\\): .*\"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\" \"Newcomer\"", top30);
+		Assert.DoesNotContain("-2,147,483,648", top30);
 		Player.Do("tap GameRankingView(Clone)/m_liveRankingListView/Close");
 		Player.Do("wait 1");
 		Assert.DoesNotMatch("\\(LiveRankingListView\\): .*\"Newcomer\"", Player.Do("look"));
