@@ -186,5 +186,14 @@ namespace CasinoServer
 			}
 			return null;
 		}
+
+		/// <summary>
+		/// The game a table plays: its menu game's type (the VIP roulette, 1201, is a roulette), else the hundreds of its id.
+		/// </summary>
+		private int TableGame(int gameId)
+		{
+			JsonObject menuGame = Find(m_state["master"]["onlineGames"]["menu"].AsArray(), "id", gameId);
+			return menuGame != null ? (int)Num(menuGame["type"]) : gameId / 100;
+		}
 	}
 }

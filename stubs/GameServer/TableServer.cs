@@ -70,7 +70,7 @@ namespace CasinoServer
 
 		private partial bool PlayCasinoTable(Table table, JsonObject message)
 		{
-			int game = table.gameId / 100;
+			int game = TableGame(table.gameId);
 			if (game == 2 || game == 8)
 			{
 				return PlayPoker(table, message);
@@ -155,7 +155,7 @@ namespace CasinoServer
 		{
 			table.betting = true;
 			table.bets.Clear();
-			int game = table.gameId / 100;
+			int game = TableGame(table.gameId);
 			table.Send(game == 7
 				? new JsonObject { ["msg"] = "state", ["rId"] = table.gameId, ["state"] = 1, ["ts"] = BET_SECONDS }
 				: new JsonObject { ["msg"] = "start", ["rId"] = table.gameId, ["state"] = 1, ["ts"] = BET_SECONDS, ["bets"] = new JsonObject() });

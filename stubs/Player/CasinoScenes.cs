@@ -29,7 +29,12 @@ public static partial class Player
 
 		// The league ranking button's tap area
 		Resources.RegisterPrefab("prefabs/Controllers/OnlineCasino", typeof(OnlineCasinoController), SetUpCasino);
-		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), SetUpCasino);
+		// (the VIP room's bottom menu has the casino's button too, BtnMenuLeft4, which goes back to the casino)
+		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), prefab =>
+		{
+			SetUpCasino(prefab);
+			SceneButton(SceneField<GameObject>(prefab.GetComponent<OnlineVipRoomController>(), "m_bottomMenuNormal"), "BtnMenuLeft4");
+		});
 
 		// The way in from the resort: the head office's model of each level band (HeadOffice01 to 20), tapped as BtnHeadOffice, and the
 		// coin button's sprite and the casino button among the head office's buttons, at the places of one to five buttons
