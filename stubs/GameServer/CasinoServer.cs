@@ -188,6 +188,36 @@ namespace CasinoServer
 		}
 
 		/// <summary>
+		/// A friend room, asked on the floor's socket: "create" opens a room of the game asked, with a code of its own, and "join"
+		/// names a room by its code; either is answered "create", with the room's game, id and code, which takes the client into
+		/// it. A code no room has is refused; false where the message is neither.
+		/// </summary>
+		private bool PlayFriendRoom(Table table, JsonObject message)
+		{
+			string send = (string)message["send"];
+			if (send != "create" && send != "join")
+			{
+				return false;
+			}
+			JsonObject rooms = m_state["friendRooms"] as JsonObject ?? new JsonObject();
+			m_state["friendRooms"] = rooms;
+			string code = message["code"]?.ToString();
+			while (send == "create" && (code == null || rooms[code] != null))
+			{
+				code = m_random.Next(100000, 1000000).ToString();
+			}
+			if (send == "create")
+			{
+				rooms[code] = new JsonObject { ["gameId"] = Num(message["gameId"]), ["roomId"] = NextId() };
+			}
+			JsonNode room = code != null ? rooms[code] : null;
+			table.Send(room == null
+				? new JsonObject { ["msg"] = "error", ["text"] = "No friend room has the code " + code }
+				: new JsonObject { ["msg"] = "create", ["gameId"] = Num(room["gameId"]), ["roomId"] = Num(room["roomId"]), ["code"] = code });
+			return true;
+		}
+
+		/// <summary>
 		/// The game a table plays: its menu game's type (the VIP roulette, 1201, is a roulette), else the hundreds of its id.
 		/// </summary>
 		private int TableGame(int gameId)

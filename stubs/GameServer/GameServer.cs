@@ -504,7 +504,7 @@ namespace CasinoServer
 					{
 						table.gameId = (int)Num(message["gameId"]);
 					}
-					if (!PlayCasinoTable(table, message) && !PlayGameRoom(table, message))
+					if (!PlayCasinoTable(table, message) && !PlayGameRoom(table, message) && !PlayFriendRoom(table, message))
 					{
 						JsonObject answer = Copy(message);
 						answer.Remove("send");

@@ -156,6 +156,14 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "TopClose");
 		});
 
+		// The friend room's code: the view a code is typed into (its field, close and enter buttons), and the panel a room shows its code on
+		Resources.RegisterPrefab("Prefabs/View/Casino/FriendRoomView", typeof(FriendRoomView), prefab =>
+		{
+			SceneButton(prefab, "BtnClose");
+			SceneButton(prefab, "BtnEnter");
+		});
+		Resources.RegisterPrefab("Prefabs/View/Casino/FriendRoomCode", typeof(FriendRoomCode));
+
 		// The league ranking's and the event schedule's close buttons
 		Resources.SetUpPrefab("Prefabs/View/Casino/LeagueRankingView", prefab => SceneButton(prefab, "OK"));
 		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab => SceneButton(prefab, "OK"));
