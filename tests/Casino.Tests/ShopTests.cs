@@ -57,4 +57,33 @@ public class ShopTests
 		Player.Do("tap m_btnExchangeSubmit");
 		Assert.DoesNotContain("POST /ajax/user/addchip", m_game.server.requests.Skip(sent));
 	}
+
+	[Fact]
+	public void CashierSliderExchangesTheAmountTheUserSets()
+	{
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
+		Player.Do("wait 2");
+		Player.Do("tap m_cashierCollider");
+		Player.Do("wait 1");
+		long chip = ServerDataManager.I.user.chip;
+
+		// Two steps of the plus button over half: 1,600 for 16 chips
+		Player.Do("tap BtnExchangePlus");
+		Player.Do("tap BtnExchangePlus");
+		Assert.Contains("(ExchangePopupView): \"/3,000\" \"1,600\" \"16\"", Player.Do("look"));
+		Player.Do("tap m_btnExchangeSubmit");
+		Player.Do("wait 2");
+		Assert.Equal(chip + 16, ServerDataManager.I.user.chip);
+
+		// The thumb drawn to the track's end takes all the money held, a step of the minus button one chip less
+		Player.Do("drag BtnExchangeTsumami BtnExchangePlus");
+		Assert.Contains("(ExchangePopupView): \"/1,400\" \"1,400\" \"14\"", Player.Do("look"));
+		Player.Do("tap BtnExchangeMinus");
+		Assert.Contains("(ExchangePopupView): \"/1,400\" \"1,300\" \"13\"", Player.Do("look"));
+		Player.Do("tap m_btnExchangeSubmit");
+		Player.Do("wait 2");
+		Assert.Equal(chip + 29, ServerDataManager.I.user.chip);
+		Assert.Contains("UserStatus(Clone) (UserStatusView): \"100\"", Player.Do("look"));
+	}
 }

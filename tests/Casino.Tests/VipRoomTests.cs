@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
 /// The VIP room's door in the casino hall: a user not yet let into the VIP room is turned away by
-/// the guard, who comes to talk, and stays on the floor.
+/// the guard, who comes to talk, and stays on the floor; Rosa, whom the server holds as a VIP, is
+/// let in and plays the VIP roulette.
 /// </summary>
 [Collection("GameStart")]
 public class VipRoomTests
@@ -28,5 +30,50 @@ public class VipRoomTests
 		Assert.IsType<OnlineCasinoController>(CasinoApp.I.currentController);
 		Player.Do("tap BtnMenuLeft1");
 		Assert.Contains("Game list tips1", Player.Do("look"));
+	}
+
+	/// <summary>
+	/// Rosa's account taken over on a new device, and from her resort onto the casino floor.
+	/// </summary>
+	public static void RosaIntoCasino(GameStartFixture game)
+	{
+		game.NewDevice();
+		Player.Do("tap BtnAuthAccount");
+		Player.Do("type m_uiInputAccount rosa@example.com");
+		Player.Do("type m_uiInputPassword rosa1234");
+		Player.Do("tap AuthAccount");
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is ResortController, 900));
+		Player.Settle();
+		Player.Do("tap BtnHeadOffice");
+		Player.Do("tap BtnHeadOfficeCasino");
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 2");
+	}
+
+	[Fact]
+	public void RosaIsLetInAndTheVipRouletteGetsARound()
+	{
+		RosaIntoCasino(m_game);
+		Assert.Contains("controller OnlineVipRoom", Player.Do("tap BtnMachineVip"));
+		// The casino's button goes back to the floor, and the door lets her in again
+		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnMenuLeft4"));
+		Assert.Contains("controller OnlineVipRoom", Player.Do("tap BtnMachineVip"));
+
+		// The room's list holds its one game, the VIP roulette, whose table seats her
+		Player.Do("tap BtnMenuLeft1");
+		Player.Do("tap BtnGame_0");
+		Player.Do("tap BtnGame_0");
+		Player.Do("tap Cancel");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
+		OnlineRouletteController table = (OnlineRouletteController)CasinoApp.I.currentController;
+		Assert.Equal(1201, table.gameId);
+
+		// A bet on red, and the round's number comes into the history
+		Player.Do("wait 2");
+		Player.Do("tap red");
+		List<NGUIGameHistoryPiece> history = TableScene.Field<List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
+		int shown = history.Count;
+		Assert.True(m_game.RunUntil(() => history.Count > shown, 1800));
+		Assert.DoesNotContain("ROULETTE_WAITING_TEXT", Player.Do("look"));
 	}
 }
