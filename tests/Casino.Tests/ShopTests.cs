@@ -3,8 +3,8 @@ using Xunit;
 
 /// <summary>
 /// The floor's shops list what the server sells: the gold shop its packs, the chip-extension shop
-/// its extensions, one of which costs more gold than held and is refused with the gold shortage;
-/// the cashier exchanges the resort's money for chips.
+/// its extensions, one of which costs more gold than held and is refused with the gold shortage,
+/// another bought; the cashier exchanges the resort's money for chips, as much as its slider is set to.
 /// </summary>
 [Collection("GameStart")]
 public class ShopTests
@@ -16,12 +16,25 @@ public class ShopTests
 		m_game = game;
 	}
 
-	[Fact]
-	public void ShopsListThePacksAndRefuseWhatTheGoldDoesNotCover()
+	/// <summary>
+	/// A new user onto the floor, the reward shown on coming in closed; the cashier's exchange opened where asked.
+	/// </summary>
+	private void OntoTheFloor(bool cashier = false)
 	{
 		CasinoEntryTests.IntoCasino(m_game);
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
+		if (cashier)
+		{
+			Player.Do("tap m_cashierCollider");
+			Player.Do("wait 1");
+		}
+	}
+
+	[Fact]
+	public void ShopsListThePacksAndRefuseWhatTheGoldDoesNotCover()
+	{
+		OntoTheFloor();
 
 		Player.Do("tap ChipExtensionShop");
 		Assert.Contains("(ChipExtensionShopView): \"10\" \"+5,000\" \"50\" \"+30,000\"", Player.Do("look"));
@@ -32,18 +45,24 @@ public class ShopTests
 		Player.Do("tap OK");
 		Player.Do("wait 1");
 		Assert.Contains("(DiaShopView): \"120\" \"10\" \"600\" \"60\"", Player.Do("look"));
+
+		// Its close closes it; the extension the gold covers is bought: the gold taken, the exchange limit raised by its 5,000
+		Player.Do("tap BtnClose");
+		Player.Do("wait 1");
+		Assert.DoesNotContain("DiaShopView", Player.Do("look"));
+		Player.Do("tap ChipExtensionShop");
+		Player.Do("tap BtnChipExtension_1");
+		Player.Do("tap OK");
+		Assert.Contains("\"Chip extension complete 5,000\"", Player.Do("look"));
+		Assert.Equal(0, CasinoApp.I.gold);
+		Assert.Equal(10000, ServerDataManager.I.user.exchangeChip);
 	}
 
 	[Fact]
 	public void CashierExchangesMoneyForChipsAndSendsNothingForNone()
 	{
-		CasinoEntryTests.IntoCasino(m_game);
-		Player.Do("tap RewardUnlock");
-		Player.Do("wait 2");
-
 		// The slider starts at half the money held: 1,500 for 15 chips at 100 each.
-		Player.Do("tap m_cashierCollider");
-		Player.Do("wait 1");
+		OntoTheFloor(true);
 		Assert.Contains("ExchangePopupView(Clone) (ExchangePopupView): \"/3,000\" \"1,500\" \"15\"", Player.Do("look"));
 		Assert.False(CommonUIManager.I.IsActive());
 		long chip = ServerDataManager.I.user.chip;
@@ -61,11 +80,7 @@ public class ShopTests
 	[Fact]
 	public void CashierSliderExchangesTheAmountTheUserSets()
 	{
-		CasinoEntryTests.IntoCasino(m_game);
-		Player.Do("tap RewardUnlock");
-		Player.Do("wait 2");
-		Player.Do("tap m_cashierCollider");
-		Player.Do("wait 1");
+		OntoTheFloor(true);
 		long chip = ServerDataManager.I.user.chip;
 
 		// Two steps of the plus button over half: 1,600 for 16 chips
