@@ -157,8 +157,75 @@ namespace CasinoServer
 					my["money"] = Num(my["money"]) - cost;
 					my["chip"] = Num(my["chip"]) + addChip;
 					return new JsonObject { ["my"] = Copy(my) };
+
+				case "/ajax/casinochipextension/list":
+				case "/ajax/casinochipextension/create":
+					// The master's chip extensions, each with the times the user bought it; one bought (within its
+					// limit and the gold held) takes its cost in gold and raises the user's exchange limit by its qty
+					JsonObject extensions = Copy(m_state["answers"]["/ajax/casinochipextension/list"]);
+					JsonObject bought = userData["chipExtensions"] as JsonObject ?? new JsonObject();
+					userData["chipExtensions"] = bought;
+					JsonNode extension = null;
+					foreach (JsonNode item in extensions["chipExtensionList"].AsArray())
+					{
+						item["purchase"] = Num(bought[item["id"].ToString()]);
+						extension = item["id"].ToString() == (string)data["extensionId"] ? item : extension;
+					}
+					if (path == "/ajax/casinochipextension/list")
+					{
+						return extensions;
+					}
+					if (extension == null || Num(extension["cost"]) > Num(userData["gold"]) || Num(extension["purchase"]) >= Num(extension["limit"]))
+					{
+						return new JsonObject { ["error"] = "extension refused" };
+					}
+					userData["gold"] = Num(userData["gold"]) - Num(extension["cost"]);
+					my["exChip"] = Num(my["exChip"]) + Num(extension["qty"]);
+					bought[extension["id"].ToString()] = Num(extension["purchase"]) + 1;
+					extensions["my"] = Copy(my);
+					extensions["gold"] = Num(userData["gold"]);
+					return extensions;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// A friend room, asked on the floor's socket: "create" opens a room of the game asked, with a code of its own, and "join"
+		/// names a room by its code; either is answered "create", with the room's game, id and code, which takes the client into
+		/// it. A code no room has is refused; false where the message is neither.
+		/// </summary>
+		private bool PlayFriendRoom(Table table, JsonObject message)
+		{
+			string send = (string)message["send"];
+			if (send != "create" && send != "join")
+			{
+				return false;
+			}
+			JsonObject rooms = m_state["friendRooms"] as JsonObject ?? new JsonObject();
+			m_state["friendRooms"] = rooms;
+			string code = message["code"]?.ToString();
+			while (send == "create" && (code == null || rooms[code] != null))
+			{
+				code = m_random.Next(100000, 1000000).ToString();
+			}
+			if (send == "create")
+			{
+				rooms[code] = new JsonObject { ["gameId"] = Num(message["gameId"]), ["roomId"] = NextId() };
+			}
+			JsonNode room = code != null ? rooms[code] : null;
+			table.Send(room == null
+				? new JsonObject { ["msg"] = "error", ["text"] = "No friend room has the code " + code }
+				: new JsonObject { ["msg"] = "create", ["gameId"] = Num(room["gameId"]), ["roomId"] = Num(room["roomId"]), ["code"] = code });
+			return true;
+		}
+
+		/// <summary>
+		/// The game a table plays: its menu game's type (the VIP roulette, 1201, is a roulette), else the hundreds of its id.
+		/// </summary>
+		private int TableGame(int gameId)
+		{
+			JsonObject menuGame = Find(m_state["master"]["onlineGames"]["menu"].AsArray(), "id", gameId);
+			return menuGame != null ? (int)Num(menuGame["type"]) : gameId / 100;
 		}
 	}
 }

@@ -29,7 +29,12 @@ public static partial class Player
 
 		// The league ranking button's tap area
 		Resources.RegisterPrefab("prefabs/Controllers/OnlineCasino", typeof(OnlineCasinoController), SetUpCasino);
-		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), SetUpCasino);
+		// (the VIP room's bottom menu has the casino's button too, BtnMenuLeft4, which goes back to the casino)
+		Resources.RegisterPrefab("prefabs/Controllers/OnlineVipRoom", typeof(OnlineVipRoomController), prefab =>
+		{
+			SetUpCasino(prefab);
+			SceneButton(SceneField<GameObject>(prefab.GetComponent<OnlineVipRoomController>(), "m_bottomMenuNormal"), "BtnMenuLeft4");
+		});
 
 		// The way in from the resort: the head office's model of each level band (HeadOffice01 to 20), tapped as BtnHeadOffice, and the
 		// coin button's sprite and the casino button among the head office's buttons, at the places of one to five buttons
@@ -48,26 +53,33 @@ public static partial class Player
 			}
 		});
 
-		// The reward unlock popup: its button, the animation it opens and closes with, and the
-		// blank category and plate sprites it picks from, one a category
+		// The reward unlock popup: its button, the animation it opens and closes with (on the whole popup, so
+		// that closed it shows nothing), and the blank category and plate sprites it picks from, one a category
 		Resources.RegisterPrefab("Prefabs/View/Casino/RewardUnlockPopup", typeof(RewardUnlockPopup), prefab =>
 		{
 			RewardUnlockPopup popup = prefab.GetComponent<RewardUnlockPopup>();
 			Button button = SceneField<Button>(popup, "m_button");
 			button.SetBtnName("RewardUnlock");
 			button.gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
-			SceneField<GameObject>(popup, "m_child").AddComponent<Animation>();
+			SetSceneField(popup, "m_child", prefab);
+			prefab.AddComponent<Animation>();
 			foreach (string table in new[] { "m_categorySpriteTable", "m_plateTable" })
 			{
 				SetSceneField(popup, table, new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
 			}
 		});
 
-		// The gold shop: its packs' purchase buttons and the sparkle each pack's icon shows, as the chip-extension shop's
+		// The gold shop: its packs' purchase buttons and the sparkle each pack's icon shows, as the chip-extension shop's; each shop's close
 		Resources.SetUpPrefab("prefabs/View/Common/DiaShop", prefab =>
-			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		{
+			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(prefab, "BtnClose");
+		});
 		Resources.SetUpPrefab("prefabs/View/Common/ChipExtensionShop", prefab =>
-			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		{
+			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(prefab, "BtnClose");
+		});
 		for (int pack = 1; pack <= 6; pack++)
 		{
 			Resources.RegisterPrefab("Sprites/Shop/eff/dia" + pack, typeof(UI2DSprite));
@@ -88,6 +100,17 @@ public static partial class Player
 			blink.gameObject.AddComponent<Animation>();
 			blink.gameObject.AddComponent<SpriteRenderer>();
 			SceneChild(plus, "BtnText").gameObject.AddComponent<SpriteRenderer>();
+			// The slider: its thumb, and the minus and plus buttons at the ends of its track (the thumb at 0 moves 10 below to 392 above),
+			// seen flat, as through the floor's 2D camera, which Init hands it for the finger's place
+			foreach (Camera own in prefab.GetComponentsInChildren<Camera>(true))
+			{
+				own.orthographic = true;
+				own.orthographicSize = Aspect.contentHeight / 2f;
+			}
+			GameObject thumb = SceneField<GameObject>(exchange, "m_objTsumami");
+			SceneButton(thumb, "BtnExchangeTsumami");
+			SceneButton(prefab, "BtnExchangeMinus").transform.localPosition = thumb.transform.localPosition + new Vector3(-20f, 0f, 0f);
+			SceneButton(prefab, "BtnExchangePlus").transform.localPosition = thumb.transform.localPosition + new Vector3(400f, 0f, 0f);
 		});
 
 		// The token exchange: each board's reward (a TokenExchangeItem whose button takes taps) and
@@ -133,6 +156,14 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "TopClose");
 		});
 
+		// The friend room's code: the view a code is typed into (its field, close and enter buttons), and the panel a room shows its code on
+		Resources.RegisterPrefab("Prefabs/View/Casino/FriendRoomView", typeof(FriendRoomView), prefab =>
+		{
+			SceneButton(prefab, "BtnClose");
+			SceneButton(prefab, "BtnEnter");
+		});
+		Resources.RegisterPrefab("Prefabs/View/Casino/FriendRoomCode", typeof(FriendRoomCode));
+
 		// The league ranking's and the event schedule's close buttons
 		Resources.SetUpPrefab("Prefabs/View/Casino/LeagueRankingView", prefab => SceneButton(prefab, "OK"));
 		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab => SceneButton(prefab, "OK"));
@@ -177,6 +208,11 @@ public static partial class Player
 		OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
 		SceneField<Transform>(casino, "m_objTitle").gameObject.AddComponent<Animation>();
 		SceneField<Transform>(casino, "m_trans2dNGUI").gameObject.AddComponent<UIRoot>();
+		// The reward unlock popup is loaded when a reward shows; the saved controller holds none
+		Object.DestroyImmediate(casino.m_rewardUnlockPopup.gameObject);
+		// The 2D camera draws flat and is the one the screen's size is fitted to (the cashier's slider reads the finger's place through it)
+		SceneField<Camera>(casino, "m_camera2d").orthographic = true;
+		SceneField<FlexibleScreen>(casino, "m_flexibleScreen").SetCamera(SceneField<Camera>(casino, "m_camera2d"));
 		// The bottom menu's buttons: the game list, the gold shop, the chip-extension shop, the token exchange, the grand prix and the event schedule
 		foreach (string name in new[] { "BtnMenuLeft1", "DiaShop", "ChipExtensionShop", "TokenExchange", "WinRanking", "Schedule" })
 		{
