@@ -24,7 +24,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 
 	private float m_startTime;
 	private float m_ts;
-	private Dictionary<int, float> m_surrenderRateMap;
+	private Dictionary<int, float> m_surrenderRateMap = new Dictionary<int, float>();
 
 	#endregion
 

@@ -87,7 +87,7 @@ namespace CasinoServer
 					long avatarId = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : Num(avatars[0]["id"]);
 					table.Send(new JsonObject
 					{
-						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = 0, ["history"] = new JsonArray(),
+						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(Find(m_state["master"]["onlineGames"]["menu"].AsArray(), "id", table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
 					});
 					StartRound(table);
@@ -337,7 +337,10 @@ namespace CasinoServer
 			if (blackjack)
 			{
 				table.After(4, () => BlackjackResult(table));
+				return;
 			}
+			// The player's turn, once the deal is shown
+			table.After(1, () => table.Send(new JsonObject { ["msg"] = "state", ["rId"] = table.gameId, ["state"] = 2, ["actNum"] = 1, ["ts"] = BET_SECONDS, ["actions"] = new JsonArray(1, 2, 4, 5) }));
 		}
 
 		// The dealer draws to 17; a win pays 2 times the bet, a blackjack 2.5, a draw gives it

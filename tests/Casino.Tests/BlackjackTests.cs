@@ -62,6 +62,34 @@ public class BlackjackTests
 		Assert.Equal(chip - 2 + win, TableScene.Field<long>(table, "m_myChip"));
 	}
 
+	[Fact]
+	public void NextRoundOpensTheTurnAgainAndASurrenderGivesHalfTheBetBack()
+	{
+		var table = TableScene.Join<OnlineBlackjackController>(m_game, ControllerName.OnlineBlackjack, "m_myTimeGauge");
+		Func<string> state = () => TableScene.Field<object>(table, "m_gameState").ToString();
+		Func<bool> playing = () => TableScene.Field<bool>(table, "m_isPlayingScene");
+		Func<bool> myTurn = () => state() == "Deal" && TableScene.Field<int>(table, "m_activeNumber") == 1 && TableScene.Field<bool>(table, "m_isActivateDealUI");
+		// A round's turn is stood on, the next round's is given up (a blackjack dealt has no turn: its round is played out)
+		for (int turns = 0; turns < 2;)
+		{
+			long chip = TableScene.Field<long>(table, "m_myChip");
+			Player.Do("tap Bet");
+			Player.Do("tap Bet");
+			Assert.True(m_game.RunUntil(() => myTurn() || state() == "Result", 2400), Player.Do("look"));
+			if (myTurn())
+			{
+				Player.Do(++turns == 1 ? "tap BtnStand" : "tap BtnSurrender");
+			}
+			Assert.True(m_game.RunUntil(() => state() == "Result" && !playing(), 2400));
+			if (turns == 2)
+			{
+				Assert.Equal(chip - 2 + 1, TableScene.Field<long>(table, "m_myChip"));
+				break;
+			}
+			Assert.True(m_game.RunUntil(() => state() == "Bet" && TableScene.Field<NGUITimeGauge>(table, "m_myTimeGauge").CurrentTime >= 12f, 2400));
+		}
+	}
+
 	static List<int> CalcScores(string trumps)
 	{
 		var controller = RuntimeHelpers.GetUninitializedObject(typeof(OnlineBlackjackController));
