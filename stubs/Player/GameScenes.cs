@@ -75,7 +75,14 @@ public static partial class Player
 				{
 					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
 				}
+				// The user's win counts the wins in a row
+				if (Field(effect, "m_type").GetValue(effect).ToString() == "Win")
+				{
+					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
+				}
 			}
+			// The chips won, shown with an animation
+			SceneField<UILabel>(table, "m_winChipLabel").gameObject.AddComponent<Animation>();
 		});
 
 		// Daifugo's play and pass buttons, shown with the play UI they sit in

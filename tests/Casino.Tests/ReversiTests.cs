@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -75,8 +77,9 @@ public class ReversiRoomTests
 		this.game = game;
 	}
 
-	[Fact]
-	public void TappedCellTakesTheDiscAndTheServerAnswers()
+	// A new user's reversi room, at the user's first turn: the server's first "next", sent on its
+	// clock, lists the cells to put on
+	private ReversiBoardController Join()
 	{
 		game.NewDevice();
 		NewUser.IntoResort(game);
@@ -84,12 +87,19 @@ public class ReversiRoomTests
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineReversiController && CasinoApp.I.currentController.ready, 1800));
 		Player.Settle();
 		ReversiBoardController board = Object.FindObjectOfType<ReversiBoardController>();
-		// The user's turn: the server's first "next", sent on its clock, lists the cells to put on
 		Assert.True(game.RunUntil(() => TableScene.Field<int[][]>(board, "m_PutableBlanks") != null, 300));
+		return board;
+	}
+
+	[Fact]
+	public void TappedCellTakesTheDiscAndTheServerAnswers()
+	{
+		ReversiBoardController board = Join();
 
 		// A corner turns nothing and is refused; the cell above the white disc turns it
+		int sent = game.server.requests.Count;
 		Player.Do("tap Row:0_Column:0");
-		Assert.DoesNotContain("WS put", game.server.requests);
+		Assert.DoesNotContain("WS put", game.server.requests.Skip(sent));
 		Player.Do("tap Row:2_Column:3");
 
 		Assert.Equal(CellType.Black, board.GetTargetCell(2, 3).CellType);
@@ -109,5 +119,25 @@ public class ReversiRoomTests
 			return discs[(int)CellType.White] == 3;
 		}, 300));
 		Assert.Equal(3, discs[(int)CellType.Black]);
+	}
+
+	[Fact]
+	public void WonGameIsPaidAndAsksToGoOn()
+	{
+		ReversiBoardController board = Join();
+		var table = (OnlineReversiController)CasinoApp.I.currentController;
+		NGUIGamePlayerBase me = TableScene.Field<List<OnlineReversiController.ReversiPlayer>>(table, "m_reversiPlayers")[0].gamePlayer;
+		long chip = me.Chip;
+
+		// Eight discs that leave the server's white none (it puts where it turns the most), each on the user's turn
+		foreach (string cell in new[] { "4_5", "2_3", "2_5", "4_7", "4_2", "6_3", "4_1", "3_0" })
+		{
+			Assert.True(game.RunUntil(() => TableScene.Field<int[][]>(board, "m_PutableBlanks") != null, 300), cell);
+			Player.Do("tap Row:" + cell.Replace("_", "_Column:"));
+		}
+
+		// The pot of both bets joins the user's chips, and the game asks whether to go on
+		Assert.True(game.RunUntil(() => CommonUIManager.I.IsActive(), 600));
+		Assert.True(game.RunUntil(() => me.Chip == chip + 200, 300));
 	}
 }
