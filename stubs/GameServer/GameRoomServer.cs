@@ -178,6 +178,8 @@ namespace CasinoServer
 			public List<string> field = new List<string>();
 			public int turn;
 			public int lastPlayed;
+			// Daifugo: the server seats' chips at the table
+			public Dictionary<int, long> seatChips;
 		}
 
 		private bool PlayReversi(Table table, JsonObject message)
@@ -361,11 +363,12 @@ namespace CasinoServer
 			{
 				case "in":
 					JsonArray players = new JsonArray();
+					table.seatChips = Enumerable.Range(2, DAIFUGO_SEATS - 1).ToDictionary(num => num, num => 10000L);
 					for (int num = 1; num <= DAIFUGO_SEATS; num++)
 					{
 						players.Add(num == 1
 							? new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = Num(my["avatarId"]) }
-							: new JsonObject { ["num"] = num, ["nm"] = "Dealer " + num, ["c"] = 10000, ["uid"] = -num, ["aId"] = 1 });
+							: new JsonObject { ["num"] = num, ["nm"] = "Dealer " + num, ["c"] = table.seatChips[num], ["uid"] = -num, ["aId"] = 1 });
 					}
 					table.Send(new JsonObject
 					{
@@ -410,6 +413,17 @@ namespace CasinoServer
 			return seats;
 		}
 
+		// Each seat's chips by its user id: the user's, and the server seats' (-num)
+		private static JsonObject DaifugoUserChips(Table table, JsonObject my)
+		{
+			JsonObject chips = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) };
+			foreach (KeyValuePair<int, long> seat in table.seatChips)
+			{
+				chips[(-seat.Key).ToString()] = seat.Value;
+			}
+			return chips;
+		}
+
 		private void DaifugoDeal(Table table, JsonObject my)
 		{
 			List<string> deck = "shdc".SelectMany(suit => Enumerable.Range(1, 13).Select(number => suit + number.ToString("X"))).OrderBy(card => s_random.Next()).ToList();
@@ -417,10 +431,11 @@ namespace CasinoServer
 			table.field.Clear();
 			table.turn = table.lastPlayed = 1;
 			my["chip"] = Num(my["chip"]) - DAIFUGO_BET;
+			table.seatChips.Keys.ToList().ForEach(num => table.seatChips[num] -= DAIFUGO_BET);
 			table.Send(new JsonObject
 			{
 				["msg"] = "start", ["rId"] = 1, ["bets"] = DaifugoSeats(num => DAIFUGO_BET), ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET,
-				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) }, ["myTrumps"] = string.Concat(table.hands[1]),
+				["userChips"] = DaifugoUserChips(table, my), ["myTrumps"] = string.Concat(table.hands[1]),
 				["trumpCounts"] = DaifugoSeats(num => 13), ["ranks"] = new JsonObject(),
 			});
 			table.Send(new JsonObject { ["msg"] = "nextState", ["rId"] = 1, ["state"] = 3, ["ts"] = DAIFUGO_TIME });
@@ -464,11 +479,15 @@ namespace CasinoServer
 			{
 				my["chip"] = Num(my["chip"]) + DAIFUGO_SEATS * DAIFUGO_BET;
 			}
+			else
+			{
+				table.seatChips[num] += DAIFUGO_SEATS * DAIFUGO_BET;
+			}
 			table.hands = null;
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = 1, ["state"] = 4, ["results"] = new JsonObject { ["winNumber"] = num, ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET },
-				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) }, ["skipId"] = 1,
+				["userChips"] = DaifugoUserChips(table, my), ["skipId"] = 1,
 			});
 		}
 
