@@ -33,8 +33,9 @@ namespace CasinoServer
 			public List<string> deck;
 			public string hand = "";
 			public string dealer = "";
-			// Poker: the player's chips at the table, the cards on it, the hand's phase
+			// Poker: the player's chips at the table and Rosa's, the cards on it, the hand's phase
 			public long stack;
+			public long otherStack;
 			public string cards = "";
 			public int phase;
 		}
@@ -408,6 +409,7 @@ namespace CasinoServer
 			{
 				case "in":
 					JsonObject rosa = FindUser("1")["data"]["my"].AsObject();
+					table.otherStack = POKER_OTHER_CHIP;
 					long avatarId = Num(table.user["data"]["avatars"][0]["id"]);
 					table.Send(new JsonObject
 					{
@@ -439,6 +441,7 @@ namespace CasinoServer
 					table.bets["1"] = bet;
 					table.Send(new JsonObject { ["msg"] = "bet", ["rId"] = table.gameId, ["num"] = 1, ["act"] = act, ["bet"] = bet, ["pokerChips"] = PokerChips(table) });
 					int otherAct = table.bets["2"] < bet ? 2 : 1;
+					table.otherStack -= Math.Max(bet, table.bets["2"]) - table.bets["2"];
 					table.bets["2"] = Math.Max(bet, table.bets["2"]);
 					table.Send(new JsonObject { ["msg"] = "bet", ["rId"] = table.gameId, ["num"] = 2, ["act"] = otherAct, ["bet"] = table.bets["2"], ["pokerChips"] = PokerChips(table) });
 					table.After(1, () => PokerNextPhase(table));
@@ -480,6 +483,7 @@ namespace CasinoServer
 			table.bets["1"] = POKER_MIN_BET;
 			table.bets["2"] = POKER_MIN_BET;
 			table.stack -= POKER_MIN_BET;
+			table.otherStack -= POKER_MIN_BET;
 			table.Send(new JsonObject
 			{
 				["msg"] = "start", ["rId"] = table.gameId, ["state"] = 2, ["ts"] = BET_SECONDS, ["trumps"] = table.hand,
@@ -535,6 +539,7 @@ namespace CasinoServer
 				wins.Add(new JsonObject { ["num"] = 2, ["chip"] = pot - won });
 			}
 			table.stack += won;
+			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
 			table.Send(new JsonObject
 			{
@@ -549,7 +554,7 @@ namespace CasinoServer
 
 		private static JsonObject PokerChips(Table table)
 		{
-			return new JsonObject { ["1"] = table.stack, ["2"] = POKER_OTHER_CHIP - table.bets["2"] };
+			return new JsonObject { ["1"] = table.stack, ["2"] = table.otherStack };
 		}
 
 		// The best five cards of a hand and the cards on the table

@@ -51,5 +51,7 @@ public class DrawPokerTests
 		Assert.Contains(won, new long[] { 0, 10, 20 });
 		Assert.Equal(190 + won, me.Chip);
 		Assert.Equal(wallet - 10 + won, table.players.First(player => player.number == 1).Chip);
+		// Rosa's chips at the table: her 1,000 less her ante and call, what the user didn't win added
+		Assert.Equal(990 + 20 - won, TableScene.Field<Dictionary<int, OnlinePokerPlayerView>>(table, "m_playerViewMap")[2].otherPlayer.Chip);
 	}
 }
