@@ -127,7 +127,7 @@ public class DaifugoRoomTests
 		// The bet of 100 taken, the pot of four bets to the first out
 		Assert.True(refused);
 		Assert.Equal(before - 100 + (won ? 400 : 0), Field<NGUIGamePlayerBase>(table, "m_myPlayer").Chip);
-		// Each seat's chips as the result leaves them: the three others' 10,000 less their bets, the pot with the winner
-		Assert.Equal(before + 3 * 10000, table.players.Sum(player => player.Chip));
+		// Each seat's chips, once the result draws them: the three others' 10,000 less their bets, the pot with the winner
+		Assert.True(m_game.RunUntil(() => table.players.Sum(player => player.Chip) == before + 3 * 10000, 600));
 	}
 }
