@@ -220,11 +220,19 @@ namespace CasinoServer
 		}
 
 		/// <summary>
+		/// The master's menu game of the id, or null.
+		/// </summary>
+		private JsonObject MenuGame(int gameId)
+		{
+			return Find(m_state["master"]["onlineGames"]["menu"].AsArray(), "id", gameId);
+		}
+
+		/// <summary>
 		/// The game a table plays: its menu game's type (the VIP roulette, 1201, is a roulette), else the hundreds of its id.
 		/// </summary>
 		private int TableGame(int gameId)
 		{
-			JsonObject menuGame = Find(m_state["master"]["onlineGames"]["menu"].AsArray(), "id", gameId);
+			JsonObject menuGame = MenuGame(gameId);
 			return menuGame != null ? (int)Num(menuGame["type"]) : gameId / 100;
 		}
 	}

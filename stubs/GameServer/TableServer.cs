@@ -88,7 +88,7 @@ namespace CasinoServer
 					long avatarId = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : Num(avatars[0]["id"]);
 					table.Send(new JsonObject
 					{
-						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(Find(m_state["master"]["onlineGames"]["menu"].AsArray(), "id", table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
+						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(MenuGame(table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
 					});
 					StartRound(table);

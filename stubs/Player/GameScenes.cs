@@ -68,19 +68,7 @@ public static partial class Player
 			{
 				SceneEffect(board, "m_effectPrefabs", type);
 			}
-			Resources.RegisterPrefab("GameScenes/Yakuwari", typeof(Yakuwari));
-			foreach (object effect in (IList)Field(table, "m_EffectPrefabs").GetValue(table))
-			{
-				if (Field(effect, "m_type").GetValue(effect).ToString() == "Yakuwari")
-				{
-					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
-				}
-				// The user's win counts the wins in a row
-				if (Field(effect, "m_type").GetValue(effect).ToString() == "Win")
-				{
-					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
-				}
-			}
+			BoardGameEffects(table);
 			// The chips won, shown with an animation
 			SceneField<UILabel>(table, "m_winChipLabel").gameObject.AddComponent<Animation>();
 		});
@@ -158,18 +146,7 @@ public static partial class Player
 			OnlinePutterGolfController table = prefab.GetComponent<OnlinePutterGolfController>();
 			SceneChildren(table, "m_PutterGolfPlayers", 2);
 			// The round and turn banner, and the count of wins in a row on a win
-			Resources.RegisterPrefab("GameScenes/Yakuwari", typeof(Yakuwari));
-			foreach (object effect in (IList)Field(table, "m_EffectPrefabs").GetValue(table))
-			{
-				if (Field(effect, "m_type").GetValue(effect).ToString() == "Yakuwari")
-				{
-					SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
-				}
-				if (Field(effect, "m_type").GetValue(effect).ToString() == "Win")
-				{
-					SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
-				}
-			}
+			BoardGameEffects(table);
 			// The score board's upper and under rows, each with its avatar, frame, name and results
 			PutterGolfScoreBoard board = SceneField<PutterGolfScoreBoard>(table, "m_putterGolfScoreBoard");
 			IList rows = (IList)Field(board, "m_rowDataList").GetValue(board);
@@ -248,5 +225,23 @@ public static partial class Player
 				SceneField<UILabel>(table, label[0]).transform.SetParent(parent, false);
 			}
 		});
+	}
+
+	// A board game's round and turn banner, and the count of wins in a row on the user's win
+	private static void BoardGameEffects(Component table)
+	{
+		Resources.RegisterPrefab("GameScenes/Yakuwari", typeof(Yakuwari));
+		foreach (object effect in (IList)Field(table, "m_EffectPrefabs").GetValue(table))
+		{
+			string type = Field(effect, "m_type").GetValue(effect).ToString();
+			if (type == "Yakuwari")
+			{
+				SetField(effect, "m_prefab", Resources.Load("GameScenes/Yakuwari", typeof(GameObject)));
+			}
+			if (type == "Win")
+			{
+				SetField(effect, "m_prefab", Resources.Load("TableScenes/WinStreakEffect", typeof(GameObject)));
+			}
+		}
 	}
 }
