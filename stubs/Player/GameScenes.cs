@@ -141,10 +141,25 @@ public static partial class Player
 			{
 				new GameObject(place).transform.SetParent(places, false);
 			}
-			new GameObject("golf_arrow3").transform.SetParent(places.Find("Arrow"), false);
+			// The aim's arrow, at the ball and turned as the aim is; the green beside the ball, on its
+			// left and right as the aim camera shows it, where a finger drawn from the ball turns the aim
+			Transform arrow = new GameObject("golf_arrow3").transform;
+			arrow.SetParent(places.Find("Arrow"), false);
+			foreach (string side in new[] { "BallLeft", "BallRight" })
+			{
+				GameObject green = new GameObject(side);
+				green.transform.SetParent(arrow, false);
+				green.transform.localPosition = new Vector3(side == "BallLeft" ? -0.5f : 0.5f, 0f, 0f);
+				green.AddComponent<BoxCollider>();
+			}
 			// The two players' seats, the user's first; the shot button, then the power button that stops the meter
 			OnlinePutterGolfController table = prefab.GetComponent<OnlinePutterGolfController>();
 			SceneChildren(table, "m_PutterGolfPlayers", 2);
+			// The aim camera's widest view, the scale of its turn (a finger drawn 10 pixels across turns it a degree at its view
+			// of 60), and the turn it may take, all round
+			PutterGolfCamera aim = SceneField<PutterGolfCamera>(table, "m_putterGolfCamera");
+			SetField(aim, "m_viewSizeMax", 60f);
+			aim.m_rotYMax = 360f;
 			// The round and turn banner, and the count of wins in a row on a win
 			BoardGameEffects(table);
 			// The score board's upper and under rows, each with its avatar, frame, name and results

@@ -81,7 +81,8 @@ public class PutterGolfTests
 /// <summary>
 /// A putter golf room joined from the casino: the course laid out from its blank bundle models, the
 /// bet taken as the game starts; the user's putt, its power stopped on the meter by a tap, rolls the
-/// ball; one of the right power drops into the cup (its trigger tells the ball), a short one doesn't;
+/// ball; one of the right power drops into the cup (its trigger tells the ball), one aimed off by a drag
+/// across the green or a short one doesn't;
 /// the result is sent, the server's putt follows, and the round's end asks whether to go on.
 /// </summary>
 [Collection("GameStart")]
@@ -95,7 +96,7 @@ public class PutterGolfRoomTests
 	}
 
 	[Fact]
-	public void APuttOfTheRightPowerCupsInAndAShortOneDoesNot()
+	public void APuttOfTheRightPowerCupsInAndAnAimedOffOrShortOneDoesNot()
 	{
 		// Through the casino, whose first visit chooses the avatar the result shows on leaving
 		CasinoEntryTests.IntoCasino(m_game);
@@ -107,6 +108,16 @@ public class PutterGolfRoomTests
 		// the cup four metres on; a cup-in beats any score, so the user takes the pot
 		Assert.True(Putt("1"), "the ball missed the cup");
 		Assert.Contains("\"" + Util.FormatNumber(before + 100) + "\"", Player.Do("look"));
+
+		// Going on: a finger drawn from the ball to the green on its right turns the aim left, a degree
+		// for each 10 pixels across (the camera's widest view 60 over its view of 60); the putt sends
+		// the aim's angle, and one of the power that cupped in passes left of the cup
+		Player.Do("tap OK");
+		Join();
+		Player.Do("drag ball BallRight");
+		PutterGolfCamera aim = ((OnlinePutterGolfController)CasinoApp.I.currentController).putterGolfCamera;
+		Assert.InRange(aim.transform.localEulerAngles.y, 350f, 359f);
+		Assert.False(Putt("1"), "a putt aimed off cupped in");
 
 		// Going on: the next game's putt, half a second in, stops short
 		Player.Do("tap OK");
