@@ -112,9 +112,15 @@ public static partial class Player
 		});
 
 		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's
-		// panel clips
+		// panel clips; its arrows are the buttons the tables switch on to scroll it, "left" and "right"
 		Resources.RegisterPrefab("prefabs/casino/BetUI", typeof(NGUIBetUI), prefab =>
 		{
+			foreach (string arrow in new[] { "left", "right" })
+			{
+				GameObject button = SceneField<Collider>(prefab.GetComponent<NGUIBetUI>(), "m_" + arrow + "BtnCollider").gameObject;
+				button.layer = 10;
+				button.AddComponent<Button>().SetBtnName(arrow);
+			}
 			UIScrollView scrollView = SceneField<UIScrollView>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsScrollView");
 			scrollView.gameObject.AddComponent<UIPanel>();
 			SceneField<UIGrid>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsGrid").transform.SetParent(scrollView.transform, false);

@@ -3,8 +3,8 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// A roulette round played by taps, paid by the server stand-in; the screen shows the number a
-/// result message names and keeps it in the history.
+/// A roulette round played by taps, the bets picked by the picker's arrows, paid by the server
+/// stand-in; the screen shows the number a result message names and keeps it in the history.
 /// </summary>
 [Collection("GameStart")]
 public class RouletteTests
@@ -23,7 +23,10 @@ public class RouletteTests
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;
-		string said = Player.Do("tap n_17") + Player.Do("tap red") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
+
+		// The picker's arrows scroll it a chip on or back (none back from the first): 5 on n_17, 1 on red
+		Assert.Contains("nothing to tap named left", Player.Do("tap left"));
+		string said = Player.Do("tap right 0.5") + Player.Do("tap n_17") + Player.Do("tap left 0.5") + Player.Do("tap red") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
 		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
 
 		// Once the bets are closed a tap places none; the round the bets are in adds its number to the history
@@ -36,9 +39,11 @@ public class RouletteTests
 
 		m_game.RunUntil(() => history.Count > shown, 1800);
 		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
+		// Between rounds the table shows its waiting text
+		Assert.Contains("Roulette waiting text", Player.Do("look"));
 		string number = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
 		bool red = number != "0" && number != "00" && CasinoRouletteView.GetNumberColor(int.Parse(number)) == CasinoRouletteView.POCKET_COLOR_RED;
-		Assert.Equal(chip - 2 + (number == "17" ? 36 : 0) + (red ? 2 : 0), me.Chip);
+		Assert.Equal(chip - 6 + (number == "17" ? 180 : 0) + (red ? 2 : 0), me.Chip);
 	}
 
 	[Fact]
