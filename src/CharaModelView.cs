@@ -58,6 +58,12 @@ public class CharaModelView : MonoBehaviour
 		m_charaId = charaId;
 		m_shaderKind = shaderKind;
 		m_ready = false;
+		// No avatar set (model 0, as a new user's before the casino's first visit): no model to load
+		if (!IsValidCharaId(charaId))
+		{
+			m_parser = null;
+			return;
+		}
 		m_parser = new CharaModelFileParser(charaId);
 		int loadCount = ++m_loadCount;
 		Singleton<ResourceManager>.I.InstantiateGameObjectAsync(PartialAssetBundleLabel.CharaPrefabs__ + m_parser.prefabId.ToString(), m_parser.prefabName, instantiatedObject =>

@@ -30,7 +30,19 @@ public class FriendResortTests
 		Assert.Contains("ResortCharaView(Clone)", look);
 		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
 
-		// The left menu's video poker (the rival's talk first, the first time), whose Home goes to the casino
+		// The left menu's old slot (the rival's talk first, the first time): after a spin, Home shows the
+		// result (with no avatar drawn: a new user has none before the casino's first visit) and goes to the casino
+		Assert.Contains("controller OnlineSlot (", Player.Do("tap BtnMenuLeft1"));
+		Player.Do("tap Spin");
+		Assert.Contains("POST /ajax/slot/spin", m_game.server.requests);
+		Player.Do("wait 8");
+		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
+
+		// The casino's first talk, then back at her resort, the left menu's video poker, whose Home goes to the casino
+		Player.Do("tap TalkNext");
+		Player.Do("tap TalkNext");
+		Player.SwitchTo(ControllerName.Other);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OtherResortController && Player.IsUp(), 1800));
 		Assert.Contains("controller OnlinePoker", Player.Do("tap BtnMenuLeft2"));
 		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
 	}
