@@ -159,8 +159,12 @@ namespace CasinoServer
 						if (item != null)
 						{
 							item["lv"] = 1;
+							// No longer offered: the client reads the offers only with the user's whole data, so
+							// the user it is sent asks for that at once (the refresh's user waits as before)
 							planeFerry["avail"] = 0;
 							res["userPlaneFerries"] = new JsonArray(Copy(item));
+							res["my"] = Copy(my);
+							res["my"]["refreshingAt"] = 0;
 						}
 						break;
 					}
@@ -296,7 +300,7 @@ namespace CasinoServer
 			{
 				return new JsonObject { ["error"] = "unknown id" };
 			}
-			res["my"] = Copy(my);
+			res["my"] ??= Copy(my);
 			res["resortStats"] = Copy(userData["resortStats"]);
 			return res;
 		}

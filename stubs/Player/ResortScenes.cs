@@ -18,11 +18,12 @@ public static partial class Player
 			Resources.RegisterPrefab("Prefabs/View/Resort/Fish/Fish_" + (int)fish + "Prefab", typeof(Transform));
 		}
 
-		// A building's picture, a sprite tapped as a button on the map's layer
+		// A building's picture, a sprite tapped as a button on the map's layer, with the animator its touch plays
 		Resources.RegisterPrefab("Prefabs/BuildingImages/BuildingImageCommon", typeof(BuildingImageView), prefab =>
 		{
 			prefab.layer = GameObjectLayer.Collider3D;
 			prefab.AddComponent<SpriteRenderer>();
+			prefab.AddComponent<Animator>();
 			prefab.AddComponent<BoxCollider>();
 			prefab.AddComponent<Button>();
 		});
@@ -341,9 +342,12 @@ public static partial class Player
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
 		}
-		// A friend's resort's left menu: the old slot and video poker
+		// A friend's resort's left menu: the old slot and video poker; its talk player is made
+		// when the rival's talk plays, the saved prefab holds none
 		if (resort is OtherResortController)
 		{
+			Object.DestroyImmediate(((OtherResortController)resort).m_talkPlayer.gameObject);
+			((OtherResortController)resort).m_talkPlayer = null;
 			SceneButton(SceneField<Animator>(resort, "m_animatorLeftMenu").gameObject, "BtnMenuLeft1");
 			SceneButton(SceneField<Animator>(resort, "m_animatorLeftMenu").gameObject, "BtnMenuLeft2");
 		}

@@ -1,8 +1,10 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
 /// A plane and a ferry bought from the building list's tabs by taps, once the resort has the
-/// three open buildings the list asks for (fewer lock them, as the first run's rule).
+/// three open buildings the list asks for (fewer lock them, as the first run's rule); the plane's
+/// info popup, opened and closed.
 /// </summary>
 [Collection("GameStart")]
 public class FerryAndPlaneTests
@@ -49,6 +51,13 @@ public class FerryAndPlaneTests
 		Assert.Equal(money - 500, Singleton<ServerDataManager>.I.user.money);
 		Player.Do("wait 2");
 		Assert.Contains("AirPlane_1", Player.Do("look"));
+
+		// A tap on the plane shows its info button, whose popup its close button closes; the resort takes taps again
+		Tap("AirPlane_1");
+		Tap("BtnUserBuildingInfo");
+		Assert.Contains("PlaneFerryInfoPopup(Clone) (PlaneFerryInfoPopup): \"Jet\"", Player.Do("look"));
+		Tap("BtnClose");
+		Assert.DoesNotContain("PlaneFerryInfoPopup", Player.Do("look"));
 
 		Tap("BtnUserBuildingFerry");
 		Tap("PlaneFerryList_2");
@@ -104,6 +113,8 @@ public class FerryAndPlaneTests
 		Assert.DoesNotContain("Nowloading", Player.Do("look"));
 		Tap("BtnUserBuildingAirplane");
 		Player.Do("wait 2");
+		// Listed once, by its storage row: set up, it was no longer offered
+		Assert.Single(Regex.Matches(Player.Do("look"), "\"Seaplane\""));
 		Tap("UserPlaneFerryStorageList_" + stored);
 		Tap("OK");
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(3) != null, 300));

@@ -28,7 +28,15 @@ public class FriendResortTests
 		Assert.Contains("\"Rosa\" \"5\"", look);
 		Assert.Contains("UserBuilding_1", look);
 		Assert.Contains("ResortCharaView(Clone)", look);
+		Assert.DoesNotContain("Unit second", look);
 		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
+
+		// A tap on her building opens its info, and the game logs no fault to the server
+		int logged = m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count;
+		Player.Do("tap UserBuilding_1");
+		Player.Do("wait 1");
+		Assert.Contains("UserBuildingInfo(Clone) (UserBuildingInfoView): \"Grade 2\" \"Hotel\"", Player.Do("look"));
+		Assert.Equal(logged, m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count);
 
 		// The left menu's video poker (the rival's talk first, the first time), whose Home goes to the casino
 		Assert.Contains("controller OnlinePoker", Player.Do("tap BtnMenuLeft2"));
