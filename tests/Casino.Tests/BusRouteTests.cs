@@ -21,8 +21,8 @@ public class BusRouteTests
 	}
 
 	/// <summary>
-	/// A new user's bus bought from its tab by taps (a bus is sold once a plane stands, and a plane
-	/// once three buildings are open); the route editor opens on it.
+	/// A new user's bus bought from its tab by taps (a bus is sold once a plane or a ferry stands,
+	/// and a plane once three buildings are open); the route editor opens on it.
 	/// </summary>
 	private ResortController BusBought()
 	{
