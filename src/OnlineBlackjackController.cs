@@ -2707,6 +2707,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 
 			yield return new WaitForSeconds(waitTime);
 			
+			ctrl.ShowUI(ctrl.ParseActions(m_dic));
 			ctrl.EndScene ();
 		}
 	}

@@ -559,7 +559,7 @@ namespace CasinoServer
 		{
 			private readonly GameServer m_server;
 			private readonly WebSocket m_socket;
-			private readonly CancellationTokenSource m_closed = new CancellationTokenSource();
+			private CancellationTokenSource m_closed = new CancellationTokenSource();
 			private Task m_sending = Task.CompletedTask;
 
 			public Table(GameServer server, WebSocket socket)
@@ -575,7 +575,7 @@ namespace CasinoServer
 			public void Send(JsonObject message)
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(message.ToJsonString());
-				lock (m_closed)
+				lock (m_socket)
 				{
 					m_sending = m_sending.ContinueWith(_ => m_socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None).Wait()).ContinueWith(_ => { });
 				}
@@ -603,9 +603,14 @@ namespace CasinoServer
 				});
 			}
 
+			/// <summary>
+			/// Ends the timed phases of the room left or of a closed socket; a room joined next on the
+			/// same socket times its own.
+			/// </summary>
 			public void Close()
 			{
 				m_closed.Cancel();
+				m_closed = new CancellationTokenSource();
 			}
 		}
 	}

@@ -119,6 +119,16 @@ namespace CasinoServer
 						table.Send(new JsonObject { ["msg"] = "cancel", ["rId"] = table.gameId, ["num"] = 1 });
 					}
 					break;
+				// Leaving mid-round loses the bets placed in it (blackjack's, once dealt and until paid);
+				// the round ends with the room
+				case "out":
+					if (game == 7 && !table.betting)
+					{
+						my["chip"] = Num(my["chip"]) - table.bets.Values.Sum();
+					}
+					table.bets.Clear();
+					table.Close();
+					break;
 				// Blackjack: the player's moves, then the dealer draws to 17
 				case "hit":
 				case "double":
@@ -316,7 +326,8 @@ namespace CasinoServer
 		}
 
 		// Blackjack: two cards to the player and two to the dealer, the second face down (a card of
-		// no suit, n0), once the bets are in; a round with no bet starts again
+		// no suit, n0), once the bets are in, and the player's turn with them (none on a blackjack,
+		// whose round is played out); a round with no bet starts again
 		private void BlackjackDeal(Table table)
 		{
 			if (table.bets.Values.Sum() == 0)
@@ -338,10 +349,7 @@ namespace CasinoServer
 			if (blackjack)
 			{
 				table.After(4, () => BlackjackResult(table));
-				return;
 			}
-			// The player's turn, once the deal is shown
-			table.After(1, () => table.Send(new JsonObject { ["msg"] = "state", ["rId"] = table.gameId, ["state"] = 2, ["actNum"] = 1, ["ts"] = BET_SECONDS, ["actions"] = new JsonArray(1, 2, 4, 5) }));
 		}
 
 		// The dealer draws to 17; a win pays 2 times the bet, a blackjack 2.5, a draw gives it
@@ -366,6 +374,7 @@ namespace CasinoServer
 				["results"] = new JsonObject { ["1"] = new JsonObject { ["result"] = result, ["winChip"] = win } },
 				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) },
 			});
+			table.bets.Clear();
 			table.After(RESULT_SECONDS, () => StartRound(table));
 		}
 
@@ -460,6 +469,12 @@ namespace CasinoServer
 					table.Send(new JsonObject { ["msg"] = "change", ["rId"] = table.gameId, ["num"] = 2 });
 					PokerTurn(table);
 					break;
+				// Leaving mid-hand loses the ante and the bets placed in it; the hand ends with the room
+				case "out":
+					my["chip"] = Num(my["chip"]) - table.bets.GetValueOrDefault("1");
+					table.bets.Clear();
+					table.Close();
+					break;
 				default:
 					return false;
 			}
@@ -549,6 +564,7 @@ namespace CasinoServer
 				["handIds"] = fold ? new JsonObject() : new JsonObject { ["1"] = PokerHand(mine), ["2"] = PokerHand(other) },
 				["pokerChips"] = PokerChips(table), ["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) },
 			});
+			table.bets.Clear();
 			table.After(RESULT_SECONDS, () => PokerDeal(table));
 		}
 

@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Xunit;
 
 /// <summary>
 /// A blackjack round played by taps, the dealer's hand drawn and the bet paid by the server
 /// stand-in; the screen scores the cards the server deals and shows the scores; the dealer's
-/// final score goes to the history.
+/// final score goes to the history; a hand left mid-round loses its bet.
 /// </summary>
 [Collection("GameStart")]
 public class BlackjackTests
@@ -63,28 +64,41 @@ public class BlackjackTests
 	}
 
 	[Fact]
-	public void NextRoundOpensTheTurnAgainAndASurrenderGivesHalfTheBetBack()
+	public void EveryDealOpensTheTurnASurrenderGivesHalfTheBetBackAndAHandLeftLosesItsBet()
 	{
 		var table = TableScene.Join<OnlineBlackjackController>(m_game, ControllerName.OnlineBlackjack, "m_myTimeGauge");
 		Func<string> state = () => TableScene.Field<object>(table, "m_gameState").ToString();
 		Func<bool> playing = () => TableScene.Field<bool>(table, "m_isPlayingScene");
 		Func<bool> myTurn = () => state() == "Deal" && TableScene.Field<int>(table, "m_activeNumber") == 1 && TableScene.Field<bool>(table, "m_isActivateDealUI");
-		// A round's turn is stood on, the next round's is given up (a blackjack dealt has no turn: its round is played out)
-		for (int turns = 0; turns < 2;)
+		// A round's turn is stood on, the next round's is given up, the third's is left for the casino
+		// (a blackjack dealt has no turn: its round is played out)
+		for (int turns = 0; turns < 3;)
 		{
 			long chip = TableScene.Field<long>(table, "m_myChip");
 			Player.Do("tap Bet");
 			Player.Do("tap Bet");
+			// After the first turn the device idles through the deal, whose messages then come in one frame
+			if (turns > 0)
+			{
+				Thread.Sleep(TimeSpan.FromSeconds(TableScene.Field<NGUITimeGauge>(table, "m_myTimeGauge").CurrentTime + 4));
+			}
 			Assert.True(m_game.RunUntil(() => myTurn() || state() == "Result", 2400), Player.Do("look"));
+			if (myTurn() && ++turns == 3)
+			{
+				// Left mid-round after the game's warning: the table joined again seats the user without the bet
+				Player.Do("tap Home");
+				Assert.Contains("Room out confirm lose", Player.Do("look"));
+				Assert.Equal(chip - 2, TableScene.Rejoin(m_game, "tap OK", ControllerName.OnlineBlackjack).players.First(player => player.number == 1).Chip);
+				break;
+			}
 			if (myTurn())
 			{
-				Player.Do(++turns == 1 ? "tap BtnStand" : "tap BtnSurrender");
+				Player.Do(turns == 1 ? "tap BtnStand" : "tap BtnSurrender");
 			}
 			Assert.True(m_game.RunUntil(() => state() == "Result" && !playing(), 2400));
 			if (turns == 2)
 			{
 				Assert.Equal(chip - 2 + 1, TableScene.Field<long>(table, "m_myChip"));
-				break;
 			}
 			Assert.True(m_game.RunUntil(() => state() == "Bet" && TableScene.Field<NGUITimeGauge>(table, "m_myTimeGauge").CurrentTime >= 12f, 2400));
 		}

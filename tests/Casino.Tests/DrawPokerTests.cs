@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>
 /// A hand of draw poker played by taps against the server stand-in's seat: the ante, a call, two
-/// cards changed, a call, and the showdown paid to the chips at the table and the user's.
+/// cards changed, a call, and the showdown paid to the chips at the table and the user's; the next
+/// hand left after its ante loses it.
 /// </summary>
 [Collection("GameStart")]
 public class DrawPokerTests
@@ -53,5 +54,9 @@ public class DrawPokerTests
 		Assert.Equal(wallet - 10 + won, table.players.First(player => player.number == 1).Chip);
 		// Rosa's chips at the table: her 1,000 less her ante and call, what the user didn't win added
 		Assert.Equal(990 + 20 - won, TableScene.Field<Dictionary<int, OnlinePokerPlayerView>>(table, "m_playerViewMap")[2].otherPlayer.Chip);
+
+		// The next hand left after its ante: the table joined again seats the user without it
+		Assert.True(m_game.RunUntil(() => me.Chip == 180 + won, 1200));
+		Assert.Equal(wallet - 20 + won, TableScene.Rejoin(m_game, "tap Home", ControllerName.OnlineDrawPoker).players.First(player => player.number == 1).Chip);
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -45,6 +46,21 @@ static class TableScene
 		NGUITimeGauge gauge = Field<NGUITimeGauge>(table, timeGauge);
 		game.RunUntil(() => gauge.CurrentTime >= 12f, 1800);
 		return table;
+	}
+
+	/// <summary>
+	/// The table left by the user's line, once the leaving is sent, and joined again as the game
+	/// list's entry opens it; returns the table joined, its seats' chips the server's.
+	/// </summary>
+	public static OnlineGameControllerAbstruct Rejoin(GameStartFixture game, string leave, ControllerName name)
+	{
+		ControllerAbstruct left = CasinoApp.I.currentController;
+		int sent = game.server.requests.Count;
+		Player.Do(leave);
+		game.RunUntil(() => game.server.requests.Skip(sent).Contains("GET /ajax/onlinegameapp/check"), 600);
+		Player.SwitchTo(name);
+		game.RunUntil(() => CasinoApp.I.currentController != left && CasinoApp.I.currentController is OnlineGameControllerAbstruct table && table.players.Any(player => player.number == 1), 1800);
+		return (OnlineGameControllerAbstruct)CasinoApp.I.currentController;
 	}
 
 	/// <summary>A view instantiated from the prefab registered at path for its class.</summary>
