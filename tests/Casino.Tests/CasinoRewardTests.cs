@@ -18,7 +18,7 @@ public class CasinoRewardTests
 	public void NewRewardIsShownOnceAndClosed()
 	{
 		CasinoEntryTests.IntoCasino(m_game);
-		Assert.Contains("\"REWARD_UNLOCK_BACCARAT\" \"Avatar no 2\"", Player.Do("look"));
+		Assert.Contains("\"Reward unlock baccarat\" \"Avatar no 2\"", Player.Do("look"));
 
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
