@@ -92,6 +92,8 @@ public static partial class Player
 		{
 			ExchangePopupViewAbstract exchange = prefab.GetComponent<ExchangePopupViewAbstract>();
 			prefab.AddComponent<Animation>();
+			// The floor it opens on is handed to it (Init); the saved popup holds none
+			Object.DestroyImmediate(exchange.m_ctrl.gameObject);
 			((GameObject)typeof(ExchangePopupViewAbstract).GetField("m_breakThroughButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange)).AddComponent<BoxCollider>().gameObject.layer = 10;
 			SceneField<Button>(exchange, "m_btnExchangeSubmit").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 			SceneButton(prefab, "CloseExchangePopup");
@@ -229,6 +231,9 @@ public static partial class Player
 		}
 		SceneButton(SceneField<Transform>(casino, "m_transGameList").gameObject, "BtnCloseGameList");
 		SceneButton(SceneField<Transform>(casino, "m_transRateList").gameObject, "BtnCloseRateList");
+		// (each wheel's items inside the list they close with)
+		ScenePlace(casino, SceneField<Transform>(casino, "m_transGameList").gameObject, "m_transGameListItems");
+		ScenePlace(casino, SceneField<Transform>(casino, "m_transRateList").gameObject, "m_transRateListItems");
 		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
 		{
 			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;

@@ -126,8 +126,8 @@ public static partial class Player
 		});
 
 		// The friend list: its close button, its four tabs (follow, followers, search, messages), each a button over its panel of
-		// rows, the search buttons, the name search popup's input (its text shown in the popup's label) and buttons, and each row's
-		// buttons
+		// rows, the search buttons on the search tab's panel, the name search popup's input (its text shown in the popup's label)
+		// and buttons, and each row's buttons
 		Resources.SetUpPrefab("prefabs/View/Resort/FriendList2", prefab =>
 		{
 			FriendListView friends = prefab.GetComponent<FriendListView>();
@@ -143,8 +143,9 @@ public static partial class Player
 				SceneField<List<UISprite>>(friends, "m_listTabSprite").Add(button.AddComponent<UISprite>());
 				SceneField<List<UILabel>>(friends, "m_listTabLabel").Add(SceneChild(button, "Label").gameObject.AddComponent<UILabel>());
 			}
-			SceneButton(wrapper, "BtnRandomSearch");
-			SceneButton(wrapper, "BtnNameSearch");
+			GameObject searchPanel = SceneField<List<GameObject>>(friends, "m_listObjPanel")[FriendListView.TAB_SEARCH_FRIEND];
+			SceneButton(searchPanel, "BtnRandomSearch");
+			SceneButton(searchPanel, "BtnNameSearch");
 			UIInput input = SceneField<UIInput>(friends, "m_uiInputSearchPopup");
 			input.gameObject.AddComponent<BoxCollider>();
 			input.label = SceneField<UILabel>(friends, "m_uiTextNameSearchPopup");

@@ -183,7 +183,7 @@ public static partial class Player
 	private static bool Reachable(Transform t)
 	{
 		Collider collider = t.GetComponent<Collider>();
-		return collider != null && collider.enabled && !PlayedBack(t) && Shown(t);
+		return collider != null && collider.enabled && !PlayedBack(t) && Shown(t) && Physics.HasSize(t);
 	}
 
 	/// <summary>
@@ -271,7 +271,7 @@ public static partial class Player
 	{
 		CasinoApp app = CasinoApp.I;
 		Say("controller " + app.currentControllerName + (app.currentController != null ? " (" + app.currentController.GetType().Name + ")" : ""));
-		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view) && Shown(view)))
+		foreach (Transform view in Active().Where(view => IsView(view) && !PlayedBack(view) && Shown(view) && Physics.HasSize(view)))
 		{
 			List<string> texts = Texts(view).Where(text => !string.IsNullOrWhiteSpace(text)).Select(text => "\"" + text.Replace("\n", " ") + "\"").ToList();
 			if (texts.Count > 0)
@@ -294,13 +294,13 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// The texts of the visible labels under the view, not those of a view inside it.
+	/// The texts of the visible labels under the view (active and of some size), not those of a view inside it.
 	/// </summary>
 	private static IEnumerable<string> Texts(Transform view)
 	{
 		foreach (Transform child in view)
 		{
-			if (!child.gameObject.activeInHierarchy || IsView(child))
+			if (!child.gameObject.activeInHierarchy || !Physics.HasSize(child) || IsView(child))
 			{
 				continue;
 			}

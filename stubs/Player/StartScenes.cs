@@ -292,13 +292,13 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// One step of a new user's first run: a tap on the line a talk says; true once the resort is
+	/// One step of a new user's first run: a tap on the line a talk says (once its bubble has grown); true once the resort is
 	/// up and ready with the first run ended.
 	/// </summary>
 	public static bool FirstRunStep()
 	{
 		TalkPlayer talk = Object.FindObjectOfType<TalkPlayer>();
-		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened())
+		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened() && Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.name == "TalkNext" && Reachable(t)))
 		{
 			Do("tap TalkNext");
 		}

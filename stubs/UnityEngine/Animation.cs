@@ -18,7 +18,8 @@ namespace UnityEngine
 	// A state plays its clip from `time` at `speed` until it passes either end (looping modes never end).
 	public class AnimationState
 	{
-		float m_time0, m_started, m_speed = 1f;
+		float m_time0, m_speed = 1f;
+		internal float m_started;
 		internal bool m_playing;
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }

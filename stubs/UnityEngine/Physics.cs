@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine: physics and navigation. Colliders and agents keep what is set on them; a body moves by the forces put on it (Rigidbody); nothing collides,
 // but a trigger collider is told (OnTriggerEnter/OnTriggerExit) where a moving body's collider enters or leaves its bounds.
-// A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask (and the casting camera shows it) and it and its object are active and enabled.
+// A ray hits the collider the finger is on (SetTouch, from the Player's taps) where its layer is in the mask (and the casting camera shows it), it and its object are active and enabled,
+// and it has a size on the screen (HasSize: no zero scale on it or a parent, as a button shrunk to nothing before its menu opens).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -37,7 +39,21 @@ namespace UnityEngine
 
 		// The collider under the finger while it is down; null when nothing is touched.
 		public static void SetTouch(Collider collider) { s_touch = collider; }
-		internal static bool Touched(Collider collider) { return collider == s_touch && collider.enabled && collider.gameObject.activeInHierarchy; }
+		internal static bool Touched(Collider collider) { return collider == s_touch && collider.enabled && collider.gameObject.activeInHierarchy && HasSize(collider.transform); }
+
+		// Of some size on the screen: no zero scale on it or a parent, save one under an Animation played forward since the
+		// scale was set, whose clip poses it (as a popup's open clip grows it from nothing) where this stand-in moves nothing
+		public static bool HasSize(Transform t)
+		{
+			for (Transform above = t; above != null; above = above.parent)
+			{
+				if ((above.localScale.x == 0f || above.localScale.y == 0f) && !above.GetComponentsInParent<Animation>().Any(animation => animation.Cast<AnimationState>().Any(state => state.m_playing && state.speed > 0f && state.m_started >= above.m_scaledAt)))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
 
 		// The last ray cast through a camera's screen point: it meets the layers the camera shows where its scene gives it a
 		// cullingMask; else only what is under the camera's parent (its UI root), as roots stand apart in the world

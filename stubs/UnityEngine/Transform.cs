@@ -13,10 +13,12 @@ namespace UnityEngine
 		Vector3 m_localPosition;
 		Quaternion m_localRotation = Quaternion.identity;
 		Vector3 m_localScale = Vector3.one;
+		// When the scale was last set: an Animation played since poses it (Physics.HasSize)
+		internal float m_scaledAt;
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
-		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
+		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; m_scaledAt = Time.time; } }
 		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position

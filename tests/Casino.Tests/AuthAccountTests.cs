@@ -33,12 +33,14 @@ public class AuthAccountTests
 		// She is past the first run: her resort shows her money, level and menus, and her level's
 		// head office takes her into the casino
 		Player.Settle();
+		Player.Do("tap BtnMenu");
 		string resort = Player.Do("look");
 		Assert.Contains("\"5,000\" \"20\"", resort);
 		foreach (string button in new[] { "BtnUserBuildingBuild", "BtnMenu", "BtnSetting", "BtnHeadOffice" })
 		{
 			Assert.Contains(button, resort);
 		}
+		Player.Do("tap BtnMenu");
 		Player.Do("tap BtnHeadOffice");
 		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnHeadOfficeCasino"));
 		Assert.Contains("\"Rosa\"", Player.Do("look"));

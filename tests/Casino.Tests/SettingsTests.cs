@@ -14,6 +14,10 @@ public class SettingsTests
 	public void TheStopperTheFamilySafeAndTheSoundAreKept()
 	{
 		ResortController resort = NewUser.IntoResort(m_game);
+		// The menu's buttons are shrunk to nothing until it opens: none is shown or touched
+		Assert.DoesNotContain("BtnSetting", Player.Do("look"));
+		Assert.Contains("nothing to tap named BtnSetting", Player.Do("tap BtnSetting"));
+		Assert.False(resort.menu.settingView.IsOpen());
 		Player.Do("tap BtnMenu");
 		Player.Do("tap BtnSetting");
 		Assert.True(resort.menu.settingView.IsOpen());

@@ -218,9 +218,12 @@ public class iTween : MonoBehaviour
 		}
 	}
 
+	// The eased share of the way at t; at the end, the whole way, so a tween to none ends at zero (not at a rounding's
+	// remainder, which would still show)
 	static float Ease(EaseType ease, float t)
 	{
 		const float back = 1.70158f;
+		if (t >= 1f) return 1f;
 		switch (ease)
 		{
 			case EaseType.easeInQuad: return t * t;
