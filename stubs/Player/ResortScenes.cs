@@ -320,8 +320,12 @@ public static partial class Player
 		// The two ends of the beach where its guests appear
 		ScenePoints(manager.resortBgView, "m_bikiniCharaAppearancePoints", 2);
 
-		// Where the ferry comes in, shown while the map is touched
+		// Where the ferry comes in, shown while the map is touched: its pier at the ferry port, and the
+		// point out at sea it sails in from and back out to, straight in front as the camera looks, so the
+		// ferry is on the sea a while (a tap reaches it) and stays mid-screen as a tap's camera follows it
 		ScenePoints(manager.resortBgView, "m_ferryPoints", 1);
+		SceneField<Transform>(manager.resortBgView, "m_ferryInPoint").localPosition = new Vector3(0f, 0f, -60f);
+		SceneField<Transform>(manager.resortBgView, "m_ferryOutsidePoint").localPosition = new Vector3(0f, 0f, -60f);
 
 		// The bottom menu's buttons, each opening the building list on its tab
 		ResortControllerAbstruct resort = prefab.GetComponent<ResortControllerAbstruct>();

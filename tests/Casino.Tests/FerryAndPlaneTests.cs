@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>
 /// A plane and a ferry bought from the building list's tabs by taps, once the resort has the
 /// three open buildings the list asks for (fewer lock them, as the first run's rule); the plane's
-/// info popup, opened and closed.
+/// and the ferry's info popups, opened and closed.
 /// </summary>
 [Collection("GameStart")]
 public class FerryAndPlaneTests
@@ -64,6 +64,15 @@ public class FerryAndPlaneTests
 		Tap("OK");
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2) != null, 300));
 		Assert.Equal(money - 500 - 400, Singleton<ServerDataManager>.I.user.money);
+
+		// The ferry sailing in to its pier: a tap on it shows its info button, its popup closes as the plane's
+		Tap("Ferry_" + Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).id);
+		Tap("BtnUserBuildingInfo");
+		Assert.Contains("PlaneFerryInfoPopup(Clone) (PlaneFerryInfoPopup): \"Ferry\"", Player.Do("look"));
+		Tap("BtnClose");
+		Assert.DoesNotContain("PlaneFerryInfoPopup", Player.Do("look"));
+		Tap("UserBuilding_1");
+		Assert.Contains("UserBuildingInfo(Clone) (UserBuildingInfoView)", Player.Do("look"));
 	}
 
 	[Fact]

@@ -85,10 +85,15 @@ public class ResortTests
 		UserBuilding hotel = Built(HOTEL);
 		Assert.Equal(3000 - 200 - 300, Singleton<ServerDataManager>.I.user.money);
 
-		// The cafe, built at once, opens at a tap; the next tap selects it, and its arrows move it
-		// past the hotel to the first place
+		// The cafe, built at once, opens at a tap; the next tap selects it: its info popup closes at
+		// any tap, and the next selects it again; its arrows move it past the hotel to the first place
 		Tap("UserBuilding_" + cafe.pos);
 		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
+		Tap("UserBuilding_" + cafe.pos);
+		Tap("BtnUserBuildingInfo");
+		Assert.Contains("UserBuildingInfoPopup(Clone) (UserBuildingInfoPopup): \"Cafe\"", Player.Do("look"));
+		Tap("UserBuilding_" + cafe.pos);
+		Assert.DoesNotContain("UserBuildingInfoPopup", Player.Do("look"));
 		Tap("UserBuilding_" + cafe.pos);
 		Tap("BtnMove");
 		Tap("BtnBuildingCursorLeft");
@@ -266,7 +271,13 @@ public class ResortTests
 		UserDecoration palm = CasinoApp.I.userDecorations[0];
 		Assert.Equal(40002, palm.pos);
 
-		// Its bubble's move: the arrows set it on its place, then on the next place to the left
+		// Its bubble's info popup closes at any tap, and the next shows the bubble again; its move:
+		// the arrows set it on its place, then on the next place to the left
+		Tap("UserDecoration_40002");
+		Tap("BtnUserBuildingInfo");
+		Assert.Contains("DecorationInfoPopup(Clone) (DecorationInfoPopup): \"Palm\"", Player.Do("look"));
+		Tap("UserDecoration_40002");
+		Assert.DoesNotContain("DecorationInfoPopup", Player.Do("look"));
 		Tap("UserDecoration_40002");
 		Tap("BtnMove");
 		Tap("BtnBuildingCursorBottom");
