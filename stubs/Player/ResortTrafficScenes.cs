@@ -109,11 +109,13 @@ public static partial class Player
 		Resources.RegisterPrefab("Prefabs/Effect/Marker2", typeof(Animation));
 		// The bus's small model running on the route editor's map (the bus's mini model id)
 		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
-		// A category office's popup and a plane's or ferry's: their close button in the popup
+		// A category office's popup, a plane's or ferry's and a bus's: their close button in the popup
 		Resources.SetUpPrefab("prefabs/View/Resort/CategoryOfficeInfoPopup", prefab =>
 			SceneButton(SceneField<GameObject>(prefab.GetComponent<CategoryOfficeInfoPopup>(), "m_popupObject"), "BtnClose"));
 		Resources.SetUpPrefab("prefabs/View/Resort/PlaneFerryInfoPopup", prefab =>
 			SceneButton(SceneField<GameObject>(prefab.GetComponent<PlaneFerryInfoPopup>(), "m_popupObject"), "BtnClose"));
+		Resources.SetUpPrefab("prefabs/View/Resort/BusInfoPopup", prefab =>
+			SceneButton(SceneField<GameObject>(prefab.GetComponent<BusInfoPopup>(), "m_popupObject"), "BtnClose"));
 
 		// The field camera looks down on the map, between its two tilts, within the limits of its
 		// moves, so its focus on a place meets the ground; a friend's resort holds the two places its owner stands between

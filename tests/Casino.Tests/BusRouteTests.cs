@@ -87,5 +87,10 @@ public class BusRouteTests
 		Vector3 start = bus.transform.position;
 		Player.Do("wait 3");
 		Assert.NotEqual(start, bus.transform.position);
+
+		// The camera follows the device's first bus and the map takes no taps; started again, the bus
+		// is tapped: its info popup, closed by its close button, and the resort takes taps again
+		m_game.StartAgain();
+		FerryAndPlaneTests.InfoPopupIsClosedByItsCloseButton("Bus_" + userBus.id, "BusInfoPopup", "Shuttle");
 	}
 }

@@ -66,11 +66,20 @@ public class FerryAndPlaneTests
 		Assert.Equal(money - 500 - 400, Singleton<ServerDataManager>.I.user.money);
 
 		// The ferry sailing in to its pier: a tap on it shows its info button, its popup closes as the plane's
-		Tap("Ferry_" + Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).id);
+		InfoPopupIsClosedByItsCloseButton("Ferry_" + Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).id, "PlaneFerryInfoPopup", "Ferry");
+	}
+
+	/// <summary>
+	/// A tap on a plane, ferry or bus shows its info button, whose popup shows its name; the popup's
+	/// close button closes it, and the resort takes taps again (a building's tap shows its bubble).
+	/// </summary>
+	internal static void InfoPopupIsClosedByItsCloseButton(string vehicle, string popup, string name)
+	{
+		Tap(vehicle);
 		Tap("BtnUserBuildingInfo");
-		Assert.Contains("PlaneFerryInfoPopup(Clone) (PlaneFerryInfoPopup): \"Ferry\"", Player.Do("look"));
+		Assert.Contains(popup + "(Clone) (" + popup + "): \"" + name + "\"", Player.Do("look"));
 		Tap("BtnClose");
-		Assert.DoesNotContain("PlaneFerryInfoPopup", Player.Do("look"));
+		Assert.DoesNotContain(popup, Player.Do("look"));
 		Tap("UserBuilding_1");
 		Assert.Contains("UserBuildingInfo(Clone) (UserBuildingInfoView)", Player.Do("look"));
 	}

@@ -54,10 +54,19 @@ public class GameStartFixture : IDisposable
 	/// </summary>
 	public void NewDevice()
 	{
-		// The old device's table closes with it
+		PlayerPrefs.DeleteAll();
+		StartAgain();
+	}
+
+	/// <summary>
+	/// The game started anew on this device: what it keeps kept, the boot scene's managers loaded
+	/// again, up to the first screen that takes taps (a known user's resort).
+	/// </summary>
+	public void StartAgain()
+	{
+		// The old run's table closes with it
 		Singleton<WebSocketManager>.I.Close();
 		Application.RegisterLogCallback(null);
-		PlayerPrefs.DeleteAll();
 		foreach (Transform root in Object.FindObjectsOfType<Transform>())
 		{
 			if (root.parent == null)
