@@ -112,21 +112,34 @@ public static partial class Player
 		});
 
 		// Each chip of the bet picker is a button with a collider, in the grid its scroll view's
-		// panel clips; its arrows are the buttons the tables switch on to scroll it, "left" and "right"
+		// panel clips, made from a chip prefab of its own (the picker holds no chip it does not show); its
+		// arrows, Reset and Rebet are the buttons the tables switch on, "left", "right", "Reset" and "Rebet"
+		Resources.RegisterPrefab("TableScenes/SelectBet", typeof(NGUIBetUISelectBet), chip =>
+		{
+			chip.AddComponent<Button>();
+			chip.AddComponent<BoxCollider>();
+		});
 		Resources.RegisterPrefab("prefabs/casino/BetUI", typeof(NGUIBetUI), prefab =>
 		{
-			foreach (string arrow in new[] { "left", "right" })
+			foreach (string button in new[] { "left", "right", "Reset", "Rebet" })
 			{
-				GameObject button = SceneField<Collider>(prefab.GetComponent<NGUIBetUI>(), "m_" + arrow + "BtnCollider").gameObject;
-				button.layer = 10;
-				button.AddComponent<Button>().SetBtnName(arrow);
+				GameObject collider = SceneField<Collider>(prefab.GetComponent<NGUIBetUI>(), "m_" + char.ToLower(button[0]) + button.Substring(1) + "BtnCollider").gameObject;
+				collider.layer = 10;
+				collider.AddComponent<Button>().SetBtnName(button);
 			}
 			UIScrollView scrollView = SceneField<UIScrollView>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsScrollView");
 			scrollView.gameObject.AddComponent<UIPanel>();
 			SceneField<UIGrid>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsGrid").transform.SetParent(scrollView.transform, false);
-			GameObject chip = SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject;
-			chip.AddComponent<Button>();
-			chip.AddComponent<BoxCollider>();
+			UnityEngine.Object.DestroyImmediate(SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject);
+			SetField(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet", Resources.Load<NGUIBetUISelectBet>("TableScenes/SelectBet"));
+		});
+		// The shout button beside the picker, which the tables switch on as "Shout" and turn on and off by its collider
+		Resources.SetUpPrefab("prefabs/casino/BetLeftUI", prefab =>
+		{
+			GameObject shout = SceneField<GameObject>(prefab.GetComponent<NGUIBetLeftUI>(), "m_shoutRootObj");
+			shout.layer = 10;
+			shout.AddComponent<BoxCollider>();
+			shout.AddComponent<Button>().SetBtnName("Shout");
 		});
 
 		// Five seats, the player's first; the bet button, the deal's Hit, Stand, Double and
@@ -382,6 +395,12 @@ public static partial class Player
 			// video poker's own handler), under the 2D camera its taps are cast through
 			FieldInfo camera2d = new[] { "m_cam2dNGUI", "m_camera2dNGUI", "m_camera2d" }.Select(camera => SceneFieldInfo(prefab.GetComponent<T>(), camera)).First(field => field != null);
 			SceneButton(((Camera)camera2d.GetValue(prefab.GetComponent<T>())).transform.parent.gameObject, "Home");
+			// A table with the bet picker's shout button (BetLeftUI, whose collider it takes at Init) has no shout collider of its own
+			if (typeof(T).GetField("m_betLeftUi", BindingFlags.Instance | BindingFlags.NonPublic) != null)
+			{
+				UnityEngine.Object.DestroyImmediate(SceneField<BoxCollider>(prefab.GetComponent<T>(), "m_shoutCollider").gameObject);
+				SetSceneField(prefab.GetComponent<T>(), "m_shoutCollider", null);
+			}
 			if (setUp != null)
 			{
 				setUp(prefab.GetComponent<T>());

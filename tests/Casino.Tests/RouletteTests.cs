@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// A roulette round played by taps, the bets picked by the picker's arrows, paid by the server
-/// stand-in; the screen shows the number a result message names and keeps it in the history.
+/// stand-in, then placed again by its Rebet; the screen shows the number a result message names and keeps it in the history.
 /// </summary>
 [Collection("GameStart")]
 public class RouletteTests
@@ -44,6 +44,17 @@ public class RouletteTests
 		string number = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
 		bool red = number != "0" && number != "00" && CasinoRouletteView.GetNumberColor(int.Parse(number)) == CasinoRouletteView.POCKET_COLOR_RED;
 		Assert.Equal(chip - 6 + (number == "17" ? 180 : 0) + (red ? 2 : 0), me.Chip);
+
+		// The picker's Rebet places the last round's bets again and its Reset takes them back; its shout button opens the chat
+		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 900);
+		sent = m_game.server.requests.Count;
+		Player.Do("tap Rebet");
+		Assert.Equal(6L, me.GetTotalBet());
+		Player.Do("tap Reset");
+		Assert.Equal(new[] { "WS bets", "WS cancel" }, m_game.server.requests.Skip(sent).Where(request => request.StartsWith("WS")));
+		Assert.Equal(0L, me.GetTotalBet());
+		Player.Do("tap Shout");
+		Assert.True(TableScene.Field<OnlineChatView>(table, "m_onlineChatView").isOpen);
 	}
 
 	[Fact]
