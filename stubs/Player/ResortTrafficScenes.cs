@@ -1,4 +1,5 @@
 // Stand-in for the scene data of the resort's traffic, offices and a friend's resort: what a saved prefab holds beyond its component type.
+using System;
 using UnityEngine;
 
 public static partial class Player
@@ -110,12 +111,11 @@ public static partial class Player
 		// The bus's small model running on the route editor's map (the bus's mini model id)
 		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
 		// A category office's popup, a plane's or ferry's and a bus's: their close button in the popup
-		Resources.SetUpPrefab("prefabs/View/Resort/CategoryOfficeInfoPopup", prefab =>
-			SceneButton(SceneField<GameObject>(prefab.GetComponent<CategoryOfficeInfoPopup>(), "m_popupObject"), "BtnClose"));
-		Resources.SetUpPrefab("prefabs/View/Resort/PlaneFerryInfoPopup", prefab =>
-			SceneButton(SceneField<GameObject>(prefab.GetComponent<PlaneFerryInfoPopup>(), "m_popupObject"), "BtnClose"));
-		Resources.SetUpPrefab("prefabs/View/Resort/BusInfoPopup", prefab =>
-			SceneButton(SceneField<GameObject>(prefab.GetComponent<BusInfoPopup>(), "m_popupObject"), "BtnClose"));
+		foreach (Type popup in new[] { typeof(CategoryOfficeInfoPopup), typeof(PlaneFerryInfoPopup), typeof(BusInfoPopup) })
+		{
+			Resources.SetUpPrefab("prefabs/View/Resort/" + popup.Name, prefab =>
+				SceneButton(SceneField<GameObject>(prefab.GetComponent(popup), "m_popupObject"), "BtnClose"));
+		}
 
 		// The field camera looks down on the map, between its two tilts, within the limits of its
 		// moves, so its focus on a place meets the ground; a friend's resort holds the two places its owner stands between

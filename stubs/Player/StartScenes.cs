@@ -1,5 +1,6 @@
 // Stand-in for the scene data of the start's prefabs (registration, account, settings, tutorial): what a saved prefab holds beyond its component type.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -298,7 +299,7 @@ public static partial class Player
 	public static bool FirstRunStep()
 	{
 		TalkPlayer talk = Object.FindObjectOfType<TalkPlayer>();
-		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened() && Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.name == "TalkNext" && Reachable(t)))
+		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened() && Active().Any(t => t.name == "TalkNext" && Reachable(t)))
 		{
 			Do("tap TalkNext");
 		}

@@ -53,11 +53,7 @@ public class FerryAndPlaneTests
 		Assert.Contains("AirPlane_1", Player.Do("look"));
 
 		// A tap on the plane shows its info button, whose popup its close button closes; the resort takes taps again
-		Tap("AirPlane_1");
-		Tap("BtnUserBuildingInfo");
-		Assert.Contains("PlaneFerryInfoPopup(Clone) (PlaneFerryInfoPopup): \"Jet\"", Player.Do("look"));
-		Tap("BtnClose");
-		Assert.DoesNotContain("PlaneFerryInfoPopup", Player.Do("look"));
+		InfoPopupIsClosedByItsCloseButton("AirPlane_1", "PlaneFerryInfoPopup", "Jet");
 
 		Tap("BtnUserBuildingFerry");
 		Tap("PlaneFerryList_2");
