@@ -11,7 +11,7 @@ using UnityEngine;
 public class WebSocketManager : Singleton<WebSocketManager>
 {
 	private WebSocket m_webSocket;
-	private OnlineGameAppInfoModel m_nodeInfo;
+	private OnlineGameAppInfoModel m_nodeInfo = OnlineGameAppInfoModel.ParseResponse(null);
 	private List<WebSocketListener> m_listeners = new List<WebSocketListener>();
 	private Action m_openCallback;
 	private bool m_isOpened;
@@ -25,7 +25,7 @@ public class WebSocketManager : Singleton<WebSocketManager>
 
 	public void ResetConnectionInfo()
 	{
-		m_nodeInfo = null;
+		m_nodeInfo = OnlineGameAppInfoModel.ParseResponse(null);
 	}
 
 	public void AddListener(WebSocketListener listener)

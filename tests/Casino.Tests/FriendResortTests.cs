@@ -54,4 +54,20 @@ public class FriendResortTests
 		Assert.Contains("controller OnlinePoker", Player.Do("tap BtnMenuLeft2"));
 		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
 	}
+
+	[Fact]
+	public void AReturningUsersHomeFromTheOldSlotGoesToTheCasino()
+	{
+		// Started again on the device, no table's socket opened since: Home from her resort's old slot,
+		// after a spin, still goes to the casino
+		NewUser.IntoResort(m_game);
+		m_game.StartAgain();
+		Player.Do("tap BtnFriendList");
+		Assert.Contains("controller OtherResort", Player.Do("tap BtnFriendResort_1"));
+		Assert.True(m_game.RunUntil(Player.IsUp, 1800));
+		Assert.Contains("controller OnlineSlot (", Player.Do("tap BtnMenuLeft1"));
+		Player.Do("tap Spin");
+		Player.Do("wait 8");
+		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
+	}
 }

@@ -40,6 +40,7 @@ public class WebSocketManagerTests
 		var table = new Table();
 		var manager = Singleton<WebSocketManager>.I;
 		manager.ResetConnectionInfo();
+		Assert.True(string.IsNullOrEmpty(manager.NodeInfo.NodeHost));
 		manager.AddListener(table);
 		bool opened = false;
 
