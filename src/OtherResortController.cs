@@ -950,6 +950,14 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 							UnsetSelect(resort);
 							return null;
 
+						// 戻るボタン: 自分のリゾートか、来たカジノへ
+						case "BtnBackResort":
+							Singleton<CasinoApp>.I.SwitchController(ControllerName.Resort);
+							return null;
+						case "BtnBackCasino":
+							Singleton<CasinoApp>.I.SwitchController(Singleton<CasinoApp>.I.oldControllerName);
+							return null;
+
 						case "BtnShark":
 							Singleton<SoundManager>.I.PlaySound(512, false);
 							if (resort.resortBgView.GoOutShark(int.Parse(split[1])) == SharkView.BeatenState.Death) {

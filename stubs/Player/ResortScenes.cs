@@ -354,6 +354,9 @@ public static partial class Player
 			((OtherResortController)resort).m_talkPlayer = null;
 			SceneButton(SceneField<Animator>(resort, "m_animatorLeftMenu").gameObject, "BtnMenuLeft1");
 			SceneButton(SceneField<Animator>(resort, "m_animatorLeftMenu").gameObject, "BtnMenuLeft2");
+			// and its back button, to the user's resort or to the casino, shown by where the visit came from
+			SceneButton(SceneField<GameObject>(resort, "m_backResort"), "BtnBackResort");
+			SceneButton(SceneField<GameObject>(resort, "m_backCasino"), "BtnBackCasino");
 		}
 	}
 

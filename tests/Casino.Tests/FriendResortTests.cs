@@ -3,7 +3,7 @@ using Xunit;
 /// <summary>
 /// A friend's resort, visited from a new user's resort as the start's `Other` does: it loads the
 /// friend's data from the server and is shown with the friend's building and the friend standing in it;
-/// its left menu leads to video poker and the old slot.
+/// its left menu leads to video poker and the old slot, and its back button to where the visit came from.
 /// </summary>
 [Collection("GameStart")]
 public class FriendResortTests
@@ -38,6 +38,12 @@ public class FriendResortTests
 		Assert.Contains("UserBuildingInfo(Clone) (UserBuildingInfoView): \"Grade 2\" \"Hotel\"", Player.Do("look"));
 		Assert.Equal(logged, m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count);
 
+		// Visited from the resort, her back button goes home to it; her resort again from the resort's friend list
+		Assert.DoesNotContain("BtnBackCasino", look);
+		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
+		Player.Do("tap BtnFriendList");
+		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
+
 		// The left menu's old slot (the rival's talk first, the first time): after a spin, Home shows the
 		// result (with no avatar drawn: a new user has none before the casino's first visit) and goes to the casino
 		Assert.Contains("controller OnlineSlot (", Player.Do("tap BtnMenuLeft1"));
@@ -53,5 +59,14 @@ public class FriendResortTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OtherResortController && Player.IsUp(), 1800));
 		Assert.Contains("controller OnlinePoker", Player.Do("tap BtnMenuLeft2"));
 		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
+
+		// The avatar chosen and its talk, then visited from the casino's friend list, her back button goes back to the casino
+		Player.Do("tap BtnEnter");
+		Player.Do("tap TalkNext");
+		Player.Do("tap RewardUnlock");
+		Player.Do("tap BtnFriendList");
+		Player.Do("tap BtnFriendResort_1");
+		Assert.DoesNotContain("BtnBackResort", Player.Do("look"));
+		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnBackCasino"));
 	}
 }
