@@ -59,6 +59,22 @@ namespace CasinoServer
 					}
 					break;
 
+				case "/ajax/building/rebuild":
+					// Put back from storage on a free place: built again (state 3) in the stored entry's time
+					item = Find(UserList(userData, "userBuildings"), "pos", data["pos"]) != null ? null : Take(UserList(userData, "userBuildingStorages"), "ubId", data["ubId"]);
+					if (item != null)
+					{
+						JsonObject rebuilt = new JsonObject
+						{
+							["id"] = Num(item["ubId"]), ["bId"] = Num(item["bId"]), ["lv"] = Num(item["lv"]), ["img"] = Num(item["img"]), ["pos"] = Num(data["pos"]),
+							["state"] = 3, ["compAt"] = now + Num(item["rbTs"]), ["reTime"] = Num(item["rbTs"]), ["params"] = item["params"].DeepClone(),
+						};
+						UserList(userData, "userBuildings").Add(rebuilt);
+						res["userBuilding"] = Copy(rebuilt);
+						res["delUserBuildingStorageIds"] = new JsonArray(Num(item["ubId"]));
+					}
+					break;
+
 				case "/ajax/building/upgrade":
 					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
 					if (item != null)

@@ -178,7 +178,7 @@ public class ResortTests
 	}
 
 	[Fact]
-	public void BuildingIsStoredByTaps()
+	public void BuildingIsStoredAndPutBackByTaps()
 	{
 		IntoResort(true);
 		// The hotel, alone and a minute from done: its move's put is refused, as the last building stays
@@ -206,6 +206,27 @@ public class ResortTests
 		Assert.True(RunUntil(() => Built(201) == null));
 		Assert.True(Singleton<ServerDataManager>.I.userBuildingStorages.Exists(stored => stored.buildingId == 201));
 		Assert.Null(ServerItem("userBuildings", casino.id));
+
+		// Put back on a taken place (the hotel's, which the game itself offers no OK for) the server refuses it
+		string refused = null;
+		Singleton<NetworkManager>.I.Post("/ajax/building/rebuild", new[] { "ubId", casino.id.ToString(), "pos", hotel.pos.ToString() }, null,
+			res => refused = "", (message, res) => refused = message, NetworkManager.RequestOptions.NO_ERROR_POPUP);
+		Assert.True(RunUntil(() => refused != null));
+		Assert.NotEmpty(refused);
+
+		// Put back by the storage tab's entry and OK on its own place: it stands there, built again in its stored time
+		// (the casino's five minutes), and the storage is empty
+		Tap("BtnUserBuildingStorage");
+		Tap("UserBuildingStorage_" + casino.id);
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => Built(201) != null));
+		Assert.Equal(casino.pos, Built(201).pos);
+		Assert.Equal(UserBuilding.State.ReBuilding, Built(201).state);
+		Assert.Empty(Singleton<ServerDataManager>.I.userBuildingStorages);
+		Dictionary<string, object> rebuilt = ServerItem("userBuildings", casino.id);
+		Assert.Equal(casino.pos, Util.ParseInt(rebuilt, "pos"));
+		Assert.Equal((int)UserBuilding.State.ReBuilding, Util.ParseInt(rebuilt, "state"));
+		Assert.InRange(Util.ParseInt(rebuilt, "compAt") - Util.UnixTimestamp, 290, 300);
 	}
 
 	[Fact]
