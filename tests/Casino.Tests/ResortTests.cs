@@ -302,6 +302,9 @@ public class ResortTests
 	{
 		ResortController resort = IntoResort();
 		Tap("BtnUserBuildingBuild");
+		// The hotels' tab shows its filter, sort and order by their texts, not their keys
+		Tap("BuildingCategory_7");
+		Assert.Contains("\"Resort list filter all\" \"Resort list sort get\" \"Resort list order ascend\"", Player.Do("look"));
 		Tap("BtnClose");
 		Assert.False(resort.buildingListView.isOpen);
 
