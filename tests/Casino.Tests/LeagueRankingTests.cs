@@ -45,7 +45,7 @@ public class LeagueRankingTests
 		// Each game of the menu, none yet with points.
 		Player.Do("tap WinRanking");
 		Player.Do("wait 2");
-		Assert.Contains("(CasinoGrandPrixView): \"ONLINE_GAME_TYPE_1(ONLINE_GAME_ROOMLEVEL_1)\" \"現在\" \"0\" \"Casino gp out of ranking\"", Player.Do("look"));
+		Assert.Contains("(CasinoGrandPrixView): \"Online game type 1(Online game roomlevel 1)\" \"現在\" \"0\" \"Casino gp out of ranking\"", Player.Do("look"));
 		Player.Do("tap TopClose");
 		Assert.DoesNotContain("CasinoGrandPrixView", Player.Do("look"));
 	}

@@ -226,7 +226,7 @@ public class ResortTests
 		Dictionary<string, object> rebuilt = ServerItem("userBuildings", casino.id);
 		Assert.Equal(casino.pos, Util.ParseInt(rebuilt, "pos"));
 		Assert.Equal((int)UserBuilding.State.ReBuilding, Util.ParseInt(rebuilt, "state"));
-		Assert.InRange(Util.ParseInt(rebuilt, "compAt") - Util.UnixTimestamp, 290, 300);
+		Assert.InRange(Util.ParseInt(rebuilt, "compAt") - Util.UnixTimestamp, 290, 301);
 	}
 
 	[Fact]

@@ -38,9 +38,10 @@ public class RouletteTests
 		Assert.DoesNotContain("WS bets", m_game.server.requests.Skip(sent));
 
 		m_game.RunUntil(() => history.Count > shown, 1800);
-		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
 		// Between rounds the table shows its waiting text
+		m_game.RunUntil(() => TableScene.Field<GameWaiting>(table, "m_gameWaiting") != null, 900);
 		Assert.Contains("Roulette waiting text", Player.Do("look"));
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
 		string number = TableScene.Field<UILabel>(history[0], "m_textLabel").text;
 		bool red = number != "0" && number != "00" && CasinoRouletteView.GetNumberColor(int.Parse(number)) == CasinoRouletteView.POCKET_COLOR_RED;
 		Assert.Equal(chip - 6 + (number == "17" ? 180 : 0) + (red ? 2 : 0), me.Chip);
