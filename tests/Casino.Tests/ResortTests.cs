@@ -326,6 +326,11 @@ public class ResortTests
 		// The hotels' tab shows its filter, sort and order by their texts, not their keys
 		Tap("BuildingCategory_7");
 		Assert.Contains("\"Resort list filter all\" \"Resort list sort get\" \"Resort list order ascend\"", Player.Do("look"));
+		// Its sort steps on to the guests the buildings attract, the master's seventh level parameter
+		Tap("BtnSort");
+		Tap("BtnSort");
+		Tap("BtnSort");
+		Assert.Contains("\"Resort list sort attract\"", Player.Do("look"));
 		Tap("BtnClose");
 		Assert.False(resort.buildingListView.isOpen);
 
