@@ -75,6 +75,32 @@ namespace CasinoServer
 					}
 					break;
 
+				case "/ajax/building/change":
+				case "/ajax/decoration/change":
+					// Two of the user's buildings (or decorations) trade places; the decoration from beforePos takes the direction sent
+					string kind = path == "/ajax/building/change" ? "Building" : "Decoration";
+					JsonObject before = Find(UserList(userData, "user" + kind + "s"), "pos", data["beforePos"]);
+					item = before == null ? null : Find(UserList(userData, "user" + kind + "s"), "pos", data["afterPos"]);
+					if (item != null)
+					{
+						before["pos"] = Num(data["afterPos"]);
+						item["pos"] = Num(data["beforePos"]);
+						if (kind == "Decoration")
+						{
+							before["dir"] = Num(data["dir"]);
+						}
+						else
+						{
+							// The guests counted at each place go with their building (through the unused place 0)
+							MoveGuests(userData, data["beforePos"], JsonValue.Create(0));
+							MoveGuests(userData, data["afterPos"], data["beforePos"]);
+							MoveGuests(userData, JsonValue.Create(0), data["afterPos"]);
+						}
+						res["beforeUser" + kind] = Copy(before);
+						res["afterUser" + kind] = Copy(item);
+					}
+					break;
+
 				case "/ajax/building/upgrade":
 					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
 					if (item != null)

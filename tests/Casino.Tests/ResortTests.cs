@@ -86,7 +86,10 @@ public class ResortTests
 		Assert.Equal(3000 - 200 - 300, Singleton<ServerDataManager>.I.user.money);
 
 		// The cafe, built at once, opens at a tap; the next tap selects it: its info popup closes at
-		// any tap, and the next selects it again; its arrows move it past the hotel to the first place
+		// any tap, and the next selects it again; its arrow onto the hotel's place offers the swap, whose
+		// popup's yes trades their places; its arrow moves it on to the free first place
+		int hotelPos = hotel.pos;
+		int cafePos = cafe.pos;
 		Tap("UserBuilding_" + cafe.pos);
 		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
 		Tap("UserBuilding_" + cafe.pos);
@@ -97,6 +100,12 @@ public class ResortTests
 		Tap("UserBuilding_" + cafe.pos);
 		Tap("BtnMove");
 		Tap("BtnBuildingCursorLeft");
+		Tap("BtnUserBuildingChange");
+		Tap("BtnChangeYes");
+		Assert.True(RunUntil(() => cafe.pos == hotelPos && hotel.pos == cafePos));
+		Assert.Equal(hotelPos, Util.ParseInt(ServerItem("userBuildings", cafe.id), "pos"));
+		Tap("UserBuilding_" + cafe.pos);
+		Tap("BtnMove");
 		Tap("BtnBuildingCursorLeft");
 		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => cafe.pos == 1));
@@ -307,15 +316,39 @@ public class ResortTests
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations[0].pos == 40001));
 		Assert.Equal(40001, Util.ParseInt(ServerItem("userDecorations", palm.id), "pos"));
 
-		// Its bubble's put sells it off the map: none placed, still held, so it is placed again
-		Tap("UserDecoration_40001");
+		// The fountain, bought at the free 40002, turned and carried onto the palm's place: the swap
+		// trades their places, the fountain facing as turned
+		Tap("BtnUserBuildingDeco");
+		Tap("DecorationBuy_1021");
+		Tap("BtnUserBuildingOK");
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 2));
+		UserDecoration fountain = CasinoApp.I.userDecorations.Find(placed => placed.decorationId == 1021);
+		Tap("UserDecoration_40002");
+		Tap("BtnMove");
+		Tap("BtnBuildingCursorBottom");
+		Tap("BtnBuildingCursorLeft");
+		Tap("BtnUserBuildingRotate");
+		Tap("BtnUserBuildingChange");
+		Assert.True(RunUntil(() => fountain.pos == 40001 && palm.pos == 40002));
+		Assert.Equal(1, fountain.direction);
+		Assert.Equal(40001, Util.ParseInt(ServerItem("userDecorations", fountain.id), "pos"));
+
+		// A swap from a place that holds none of the user's decorations (the closed beach's 40003) the server refuses
+		string refused = null;
+		Singleton<NetworkManager>.I.Post("/ajax/decoration/change", new[] { "beforePos", "40003", "afterPos", "40001", "dir", "0" }, null,
+			res => refused = "", (message, res) => refused = message, NetworkManager.RequestOptions.NO_ERROR_POPUP);
+		Assert.True(RunUntil(() => refused != null));
+		Assert.NotEmpty(refused);
+
+		// The palm's bubble's put sells it off the map: still held, so it is placed again
+		Tap("UserDecoration_40002");
 		Tap("BtnUserBuildingPut");
-		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 0));
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
 		Assert.Null(ServerItem("userDecorations", palm.id));
 		Tap("BtnUserBuildingDeco");
 		Tap("Decoration_1011");
 		Tap("BtnUserBuildingOK");
-		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
+		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 2));
 	}
 
 	[Fact]
