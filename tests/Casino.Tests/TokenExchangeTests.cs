@@ -81,7 +81,7 @@ public class TokenExchangeFloorTests
 		// The new user's avatar reward costs 300 chips.
 		Player.Do("tap TokenExchange");
 		Player.Do("wait 1");
-		Assert.Contains("(TokenExchangeView): \"???\" \"???\" \"???\" \"ONLINE_GAME_TYPE_1\" \"6\" \"Avatar no 2\" \"300\"", Player.Do("look"));
+		Assert.Contains("(TokenExchangeView): \"???\" \"???\" \"???\" \"Online game type 1\" \"6\" \"Avatar no 2\" \"300\"", Player.Do("look"));
 		long chip = ServerDataManager.I.user.chip;
 		Player.Do("tap CasinoReward_401");
 		Player.Do("wait 1");
