@@ -79,8 +79,9 @@ namespace CasinoServer
 				case "/ajax/decoration/change":
 					// Two of the user's buildings (or decorations) trade places; the decoration from beforePos takes the direction sent
 					string kind = path == "/ajax/building/change" ? "Building" : "Decoration";
-					JsonObject before = Find(UserList(userData, "user" + kind + "s"), "pos", data["beforePos"]);
-					item = before == null ? null : Find(UserList(userData, "user" + kind + "s"), "pos", data["afterPos"]);
+					JsonArray owned = UserList(userData, "user" + kind + "s");
+					JsonObject before = Find(owned, "pos", data["beforePos"]);
+					item = before == null ? null : Find(owned, "pos", data["afterPos"]);
 					if (item != null)
 					{
 						before["pos"] = Num(data["afterPos"]);

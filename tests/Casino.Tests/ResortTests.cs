@@ -75,6 +75,16 @@ public class ResortTests
 		return Util.ParseListDictionary(user, list).Find(item => Util.ParseInt(item, "id") == id);
 	}
 
+	/// <summary>
+	/// Whether the server refuses the request (answers it with an error message).
+	/// </summary>
+	private bool Refused(string path, params string[] data)
+	{
+		string refused = null;
+		Singleton<NetworkManager>.I.Post(path, data, null, res => refused = "", (message, res) => refused = message, NetworkManager.RequestOptions.NO_ERROR_POPUP);
+		return RunUntil(() => refused != null) && refused != "";
+	}
+
 	[Fact]
 	public void TwoBuildingsAreBuiltMovedSpedUpAndUpgradedByTaps()
 	{
@@ -217,11 +227,7 @@ public class ResortTests
 		Assert.Null(ServerItem("userBuildings", casino.id));
 
 		// Put back on a taken place (the hotel's, which the game itself offers no OK for) the server refuses it
-		string refused = null;
-		Singleton<NetworkManager>.I.Post("/ajax/building/rebuild", new[] { "ubId", casino.id.ToString(), "pos", hotel.pos.ToString() }, null,
-			res => refused = "", (message, res) => refused = message, NetworkManager.RequestOptions.NO_ERROR_POPUP);
-		Assert.True(RunUntil(() => refused != null));
-		Assert.NotEmpty(refused);
+		Assert.True(Refused("/ajax/building/rebuild", "ubId", casino.id.ToString(), "pos", hotel.pos.ToString()));
 
 		// Put back by the storage tab's entry and OK on its own place: it stands there, built again in its stored time
 		// (the casino's five minutes), and the storage is empty
@@ -334,11 +340,7 @@ public class ResortTests
 		Assert.Equal(40001, Util.ParseInt(ServerItem("userDecorations", fountain.id), "pos"));
 
 		// A swap from a place that holds none of the user's decorations (the closed beach's 40003) the server refuses
-		string refused = null;
-		Singleton<NetworkManager>.I.Post("/ajax/decoration/change", new[] { "beforePos", "40003", "afterPos", "40001", "dir", "0" }, null,
-			res => refused = "", (message, res) => refused = message, NetworkManager.RequestOptions.NO_ERROR_POPUP);
-		Assert.True(RunUntil(() => refused != null));
-		Assert.NotEmpty(refused);
+		Assert.True(Refused("/ajax/decoration/change", "beforePos", "40003", "afterPos", "40001", "dir", "0"));
 
 		// The palm's bubble's put sells it off the map: still held, so it is placed again
 		Tap("UserDecoration_40002");
