@@ -56,6 +56,7 @@ public class MenuView : MonoBehaviour
     private BuilderExtensionShopView m_builderExtensionShopView;
     private SettingView m_settingView;
     private CreateAccountView m_createAccountView;
+    private InputSerialCodePopup m_inputSerialCodePopup;
 
     private MenuViewListener m_listener;
 
@@ -524,6 +525,16 @@ public class MenuView : MonoBehaviour
             return true;
         }
 
+        if (m_inputSerialCodePopup != null && m_inputSerialCodePopup.isOpen)
+        {
+            m_inputSerialCodePopup.TouchHandleEvent(this);
+            if (!m_inputSerialCodePopup.isOpen)
+            {
+                m_listener.OnHidePopup();
+            }
+            return true;
+        }
+
         // A multi-touch gesture closes the menu and is left to the caller, e.g. for pinch zoom.
         if (Input.touchCount > 1)
         {
@@ -592,6 +603,11 @@ public class MenuView : MonoBehaviour
                     return true;
                 case "BtnHelp":
                     ShowHelpView();
+                    return true;
+                case "BtnSerialCode":
+                    Util.GetResourceObject(ref m_inputSerialCodePopup, "prefabs/View/Common/InputSerialCodePopup", m_trans2dNGUI, Vector3.back * 100f).Init(m_cam2dNGUI);
+                    m_inputSerialCodePopup.Open();
+                    m_listener.OnShowPopup();
                     return true;
                 default:
                     break;

@@ -41,7 +41,9 @@ public static class NetworkNative
 
     public static GoogleAccountsModel getGoogleAccounts()
     {
-        return new GoogleAccountsModel { googleAccounts = new System.Collections.Generic.List<GoogleAccountModel>(), deviceId = getUniqueDeviceId() };
+        // The device's one account, named after the device
+        GoogleAccountModel account = new GoogleAccountModel { name = "player-" + getUniqueDeviceId().Substring(0, 8) + "@example.com", key = getUniqueDeviceId() };
+        return new GoogleAccountsModel { googleAccounts = new System.Collections.Generic.List<GoogleAccountModel> { account }, deviceId = getUniqueDeviceId() };
     }
 
     public static void CheckReferrerSendToAppBrowser()

@@ -32,7 +32,7 @@ namespace CasinoServer
 					{
 						JsonObject otherData = other.Value["data"].AsObject();
 						long uid = Num(otherData["my"]["id"]);
-						int status = (Follows(userData, uid) ? 1 : 0) + (Follows(otherData, Num(my["id"])) ? 2 : 0);
+						int status = FollowStatus(userData, otherData);
 						if (uid != Num(my["id"]) && (list == "level" || (list == "name" && ((string)otherData["my"]["name"]).Contains((string)data["name"]))
 							|| (list == "follow" && (status & 1) != 0) || (list == "follower" && (status & 2) != 0) || (list == "mutual" && status == 3)))
 						{
@@ -43,6 +43,50 @@ namespace CasinoServer
 					friends["followCount"] = UserList(userData, "follows").Count;
 					friends["mFollowCount"] = 100;
 					return new JsonObject { ["result"] = new JsonObject { [list] = friends, ["pages"] = 1 } };
+
+				case "/ajax/friend/followstatus":
+					// How the user and the player follow each other, as the lists give it
+					JsonObject toUser = FindUser((string)data["toUserId"]);
+					return toUser == null ? new JsonObject { ["error"] = "unknown user" } : new JsonObject { ["status"] = FollowStatus(userData, toUser["data"].AsObject()) };
+
+				case "/ajax/friend/removefollower":
+					// The player who follows the user follows no more
+					JsonObject follower = FindUser((string)data["id"]);
+					if (follower == null || !Follows(follower["data"].AsObject(), Num(my["id"])))
+					{
+						return new JsonObject { ["error"] = "not a follower" };
+					}
+					JsonArray followerFollows = UserList(follower["data"].AsObject(), "follows");
+					followerFollows.Remove(followerFollows.First(x => Num(x) == Num(my["id"])));
+					return new JsonObject { ["my"] = Copy(my), ["result"] = new JsonObject { ["removefollower"] = new JsonObject { ["uid"] = Num(follower["data"]["my"]["id"]), ["status"] = FollowStatus(userData, follower["data"].AsObject()) } } };
+
+				case "/ajax/friend/messagelist":
+				case "/ajax/friend/message":
+					// The messages between the user and a mutual friend, oldest first, each with its sender's name; a message
+					// sent is kept, and one to a player who is no mutual friend, or an empty one, refused
+					JsonObject partner = FindUser((string)data["id"]);
+					if (partner == null || FollowStatus(userData, partner["data"].AsObject()) != 3)
+					{
+						return new JsonObject { ["error"] = "not a mutual friend" };
+					}
+					long partnerId = Num(partner["data"]["my"]["id"]);
+					if (path == "/ajax/friend/message")
+					{
+						if (string.IsNullOrWhiteSpace((string)data["text"]))
+						{
+							return new JsonObject { ["error"] = "empty message" };
+						}
+						UserList(m_state, "messages").Add(new JsonObject { ["from"] = Num(my["id"]), ["to"] = partnerId, ["text"] = (string)data["text"] });
+					}
+					JsonArray messages = new JsonArray();
+					foreach (JsonNode message in UserList(m_state, "messages"))
+					{
+						if ((Num(message["from"]) == Num(my["id"]) && Num(message["to"]) == partnerId) || (Num(message["from"]) == partnerId && Num(message["to"]) == Num(my["id"])))
+						{
+							messages.Add(new JsonObject { ["userName"] = (string)FindUser(message["from"].ToString())["data"]["my"]["name"], ["text"] = message["text"].DeepClone() });
+						}
+					}
+					return new JsonObject { ["messages"] = messages };
 
 				case "/ajax/friend/follow":
 				case "/ajax/friend/unfollow":
@@ -60,7 +104,7 @@ namespace CasinoServer
 					{
 						UserList(userData, "follows").Add(friendId);
 					}
-					int friendStatus = (Follows(userData, friendId) ? 1 : 0) + (Follows(FindUser(friendId.ToString())["data"].AsObject(), Num(my["id"])) ? 2 : 0);
+					int friendStatus = FollowStatus(userData, FindUser(friendId.ToString())["data"].AsObject());
 					return new JsonObject { ["my"] = Copy(my), ["result"] = new JsonObject { [path == "/ajax/friend/follow" ? "follow" : "unfollow"] = new JsonObject { ["uid"] = friendId, ["status"] = friendStatus } } };
 
 				case "/ajax/casinobg/check":
@@ -78,11 +122,9 @@ namespace CasinoServer
 					}
 					userData["loginBonusDay"] = today;
 					userData["loginCount"] = Num(userData["loginCount"]) + 1;
-					JsonObject bonus = Copy(m_state["master"]["loginBonus"]);
-					bonus["id"] = Num(m_state["nextId"]);
-					m_state["nextId"] = Num(m_state["nextId"]) + 1;
-					UserList(userData, "presents").Add(bonus.DeepClone());
-					return new JsonObject { ["presents"] = new JsonArray(bonus), ["presentCount"] = UserList(userData, "presents").Count, ["loginCount"] = Num(userData["loginCount"]) };
+					JsonObject bonus = GivePresent(userData, m_state["master"]["loginBonus"]);
+					bonus["loginCount"] = Num(userData["loginCount"]);
+					return bonus;
 
 				case "/ajax/nativeachievement/list":
 					// The achievements, each with the user's progress counted from what the user holds:
@@ -163,6 +205,12 @@ namespace CasinoServer
 		private static bool Follows(JsonObject userData, long uid)
 		{
 			return UserList(userData, "follows").Any(x => Num(x) == uid);
+		}
+
+		// 1 where the user follows the other, 2 where the other follows the user, 3 both (UserFriend.Status)
+		private static int FollowStatus(JsonObject userData, JsonObject otherData)
+		{
+			return (Follows(userData, Num(otherData["my"]["id"])) ? 1 : 0) + (Follows(otherData, Num(userData["my"]["id"])) ? 2 : 0);
 		}
 	}
 }

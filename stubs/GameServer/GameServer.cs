@@ -283,6 +283,10 @@ namespace CasinoServer
 					my["name"] = (string)data["name"];
 					return new JsonObject { ["my"] = Copy(my) };
 
+				case "/ajax/user/updateappeal":
+					my["comment"] = (string)data["ac"];
+					return new JsonObject { ["my"] = Copy(my) };
+
 				case "/ajax/debug/addexp":
 					my["exp"] = Num(my["exp"]) + Num(data["exp"]);
 					return new JsonObject { ["my"] = Copy(my) };
@@ -343,6 +347,9 @@ namespace CasinoServer
 								["othersPartitions"] = UserList(otherData, "partitions").DeepClone(),
 								["othersDecorations"] = UserList(otherData, "userDecorations").DeepClone(),
 								["resortStats"] = otherData["resortStats"].DeepClone(),
+								// How the two follow each other; a follower may be removed
+								["friendStatus"] = FollowStatus(userData, otherData),
+								["isAbleRemoveFollower"] = Follows(otherData, Num(my["id"])),
 							};
 						}
 					}
@@ -364,7 +371,7 @@ namespace CasinoServer
 			// the slots' and the board games' (GameRoomServer.cs)
 			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
 				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
-				?? AnswerCasinoUser(path, data, userData, my);
+				?? AnswerCasinoUser(path, data, userData, my) ?? AnswerSerial(path, data, userData, my);
 			if (partAnswer != null)
 			{
 				return partAnswer;
@@ -381,6 +388,7 @@ namespace CasinoServer
 			JsonObject data = Copy(m_state["newUser"]);
 			data["my"]["id"] = id;
 			data["my"]["name"] = name;
+			data["my"]["inviteCode"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(3));
 			JsonObject user = new JsonObject
 			{
 				["pt"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant(),

@@ -14,6 +14,9 @@ namespace CasinoServer
 		// An account made with an address and a password (CreateAccountView's AccountType.Casino)
 		private const int ACCOUNT_CASINO = 3;
 
+		// An account linked to the device's account (AccountType.Google)
+		private const int ACCOUNT_GOOGLE = 4;
+
 		/// <summary>
 		/// Puts the path under maintenance, or takes it out: the state's "maintenance" list.
 		/// </summary>
@@ -50,7 +53,11 @@ namespace CasinoServer
 			switch (path)
 			{
 				case "/ajax/user/createaccount":
-					if (FindAccount((string)data["account"]) != null || (string)data["account"] == "")
+				case "/ajax/user/creategoogleaccount":
+					// An account made with an address, or the device's account linked (the sign-in service is not here: a
+					// device account sent with its key is taken as it is), with a password typed twice the same
+					bool google = path == "/ajax/user/creategoogleaccount";
+					if (FindAccount((string)data["account"]) != null || (string)data["account"] == "" || (google && (string)data["accountKey"] == ""))
 					{
 						return new JsonObject { ["error"] = "That account cannot be used." };
 					}
@@ -58,12 +65,26 @@ namespace CasinoServer
 					{
 						return new JsonObject { ["error"] = "The passwords do not match." };
 					}
-					user["account"] = new JsonObject { ["account"] = (string)data["account"], ["password"] = (string)data["password"] };
+					user["account"] = new JsonObject { ["account"] = (string)data["account"], ["password"] = (string)data["password"], ["userType"] = google ? ACCOUNT_GOOGLE : ACCOUNT_CASINO };
+					return new JsonObject();
+
+				case "/ajax/user/changeaccountpass":
+				case "/ajax/user/changepasswordgoogle":
+					// The account's password, given the one it has and the new one twice
+					if (user["account"] == null || (string)user["account"]["password"] != (string)data["currentPassword"])
+					{
+						return new JsonObject { ["error"] = "The current password is wrong." };
+					}
+					if ((string)data["newPassword"] == "" || (string)data["newPassword"] != (string)data["confirmNewPassword"])
+					{
+						return new JsonObject { ["error"] = "The passwords do not match." };
+					}
+					user["account"]["password"] = (string)data["newPassword"];
 					return new JsonObject();
 
 				case "/ajax/user/checkaccount":
 					return user != null && user["account"] != null
-						? new JsonObject { ["account"] = new JsonObject { ["account"] = (string)user["account"]["account"], ["userType"] = ACCOUNT_CASINO } }
+						? new JsonObject { ["account"] = new JsonObject { ["account"] = (string)user["account"]["account"], ["userType"] = (int?)user["account"]["userType"] ?? ACCOUNT_CASINO } }
 						: new JsonObject();
 
 				case "/ajax/user/authaccount":

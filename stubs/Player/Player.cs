@@ -4,8 +4,8 @@
 //   frames      frames to run at 30 a second; 0 or none: until the first screen after Setup is shown
 //               (with a controller: until the screens it leads to have settled)
 //   controller  a ControllerName to switch to once the game is up, as a tap on its button would
-//               (Other, OtherResort, ChipRecovery: a new user registered and taken through the
-//               first run's talks into the resort first)
+//               (Other, OtherResort, ChipRecovery, OnlineCasino, Resort and the tables: a new user
+//               registered and taken through the first run's talks into the resort first)
 // Then the user's lines from standard input, until it ends: tap, type, wait, look (Device.cs).
 using System;
 using System.Collections;
@@ -123,6 +123,7 @@ public static partial class Player
 		RegisterGameScenes();
 		RegisterResortTrafficScenes();
 		RegisterCasinoUserScenes();
+		RegisterFriendScenes();
 		RegisterStartScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
@@ -364,7 +365,8 @@ public static partial class Player
 				{
 					continue;
 				}
-				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker || target == ControllerName.OnlineSlot))
+				if (target != null && !switched && !registered && (target == ControllerName.Other || target == ControllerName.OtherResort || target == ControllerName.ChipRecovery || TABLE_GAME_IDS.ContainsKey(target.Value) || target == ControllerName.OnlinePoker || target == ControllerName.OnlineSlot
+					|| target == ControllerName.OnlineCasino || target == ControllerName.Resort))
 				{
 					registered = true;
 					SwitchTo(ControllerName.Register);

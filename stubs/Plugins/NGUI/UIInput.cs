@@ -70,7 +70,14 @@ public class UIInput : MonoBehaviour
 public class UIPopupList : MonoBehaviour
 {
 	public List<string> items = new List<string>();
-	public string value;
+	string m_value;
+
+	// Until one is picked, the list shows its first item
+	public string value
+	{
+		get { return m_value ?? (items.Count > 0 ? items[0] : null); }
+		set { m_value = value; }
+	}
 }
 
 [RequireComponent(typeof(Camera))]
