@@ -47,7 +47,7 @@ public class AuthAccountTests
 	}
 
 	[Fact]
-	public void AnAccountMadeInTheSettingsIsTakenOverOnANewDeviceInAnotherRunOfTheServer()
+	public void AnAccountMadeInTheSettingsGetsANewPasswordAndIsTakenOverWithItOnANewDeviceInAnotherRunOfTheServer()
 	{
 		string stateFile = Path.Combine(Path.GetTempPath(), "casino-state-" + Guid.NewGuid().ToString("N") + ".json");
 		Environment.SetEnvironmentVariable("CASINO_SERVER_STATE", stateFile);
@@ -75,14 +75,17 @@ public class AuthAccountTests
 		Player.Do("tap AccountCasino");
 		Player.Do("type m_uiInputAccount newcomer@example.com");
 		Player.Do("type m_uiInputPassword new1234");
-		Player.Do("type m_uiInputPasswordConfirm new123");
-		Player.Do("tap AccountConfirm");
-		Assert.Contains("The passwords do not match.", Player.Do("tap AccountCreate") + Player.Do("look"));
-		Player.Do("tap OK");
-		Player.Do("type m_uiInputPasswordConfirm new1234");
-		Player.Do("tap AccountConfirm");
-		Assert.Contains("Account create complete", Player.Do("tap AccountCreate") + Player.Do("look"));
-		Player.Do("tap OK");
+		Confirmed("m_uiInputPasswordConfirm new123", "The passwords do not match.");
+		Confirmed("m_uiInputPasswordConfirm new1234", "Account create complete");
+
+		// Its password is changed once the current one is given right
+		Player.Do("tap BtnAccount");
+		Player.Do("tap BtnAttention");
+		Player.Do("tap ChangePassword");
+		Player.Do("type m_uiInputNewPassword new5678");
+		Player.Do("type m_uiInputNewPasswordConfirm new5678");
+		Confirmed("m_uiInputCurrentPassword new123", "The current password is wrong.");
+		Confirmed("m_uiInputCurrentPassword new1234", "Account change password");
 
 		// The server's state is kept in its file for its next run, where the second device starts
 		m_game.RestartServer();
@@ -91,7 +94,20 @@ public class AuthAccountTests
 		Player.Do("type m_uiInputAccount newcomer@example.com");
 		Player.Do("type m_uiInputPassword new1234");
 		Player.Do("tap AuthAccount");
+		Assert.Contains("The account or the password is wrong.", Player.Do("look"));
+		Player.Do("tap OK");
+		Player.Do("type m_uiInputPassword new5678");
+		Player.Do("tap AuthAccount");
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is ResortController, 900));
 		Assert.Equal(userId, Singleton<ServerDataManager>.I.user.id);
+	}
+
+	// The account view's input typed, confirmed and sent: the text the answer shows, then OK
+	private static void Confirmed(string typed, string shown)
+	{
+		Player.Do("type " + typed);
+		Player.Do("tap AccountConfirm");
+		Assert.Contains(shown, Player.Do("tap AccountCreate") + Player.Do("look"));
+		Player.Do("tap OK");
 	}
 }

@@ -11,7 +11,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void TheStopperTheFamilySafeAndTheSoundAreKept()
+	public void TheStopperTheFamilySafeAndTheSoundAreKeptAndTheDevicesAccountIsLinked()
 	{
 		ResortController resort = NewUser.IntoResort(m_game);
 		// The menu's buttons are shrunk to nothing until it opens: none is shown or touched
@@ -41,5 +41,20 @@ public class SettingsTests
 		Assert.Equal((int)SettingView.UseStopperState.On, Singleton<ServerDataManager>.I.userSetting.useStopperFlag);
 		Assert.Equal((int)SettingView.FamilySafeState.On, Singleton<ServerDataManager>.I.userSetting.familySafeFlag);
 		Assert.Equal((int)SettingView.SoundEffectState.Off, Singleton<LocalDataManager>.I.CheckLocalSettingSoundEffect());
+
+		// The account view links the device's account with a password typed twice the same, and shows it linked after
+		string account = NetworkNative.getGoogleAccounts().googleAccounts[0].name;
+		Player.Do("tap BtnSetting");
+		Player.Do("tap BtnAccount");
+		Player.Do("tap BtnFirstPopup");
+		Player.Do("tap AccountGoogle");
+		Player.Do("type m_uiInputGooglePassword pass1");
+		Player.Do("type m_uiInputGooglePasswordConfirm pass1");
+		Player.Do("tap AccountConfirm");
+		Assert.Contains("Account create complete", Player.Do("tap AccountCreate") + Player.Do("look"));
+		Player.Do("tap OK");
+		Player.Do("tap BtnAccount");
+		Player.Do("tap BtnAttention");
+		Assert.Contains("\"" + account + "\"", Player.Do("look"));
 	}
 }
