@@ -1613,6 +1613,7 @@ public class ResortCharaView : NavMeshAgentView {
 	public void SetVisitorCoin(int uid, int money)
 	{
 		m_visitorId = uid;
+		m_button.SetBtnName("VisitorCoin_" + uid + "_" + money);
 	}
 
 	public int VisitorPos

@@ -154,7 +154,7 @@ public static partial class Player
 		{ "Prefabs/Resort/TrashBin/TrashBinBPrefab", "" },
 		{ "Prefabs/Resort/Driftwood", "" },
 		{ "Prefabs/View/Resort/SharkView", "" },
-		{ "Prefabs/View/Resort/KrakenView", "" },
+		{ "Prefabs/View/Resort/KrakenView", "KrakenView" },
 		{ "Prefabs/Resort/BuildingArrow/BuildingArrowPrefab", "" },
 		{ "Prefabs/View/Resort/SeaLightView/SeaLightView", "" },
 		{ "Prefabs/Effect/Resort/WaterSurfaceEffect", "" },

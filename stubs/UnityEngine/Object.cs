@@ -17,13 +17,16 @@ namespace UnityEngine
 
 		public static bool operator ==(Object a, Object b)
 		{
-			bool an = a is null || a.m_destroyed, bn = b is null || b.m_destroyed;
+			bool an = a is null || a.dead, bn = b is null || b.dead;
 			if (an || bn) return an && bn;
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !(o is null) && !o.m_destroyed; }
-		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && m_destroyed); }
+		public static implicit operator bool(Object o) { return !(o is null) && !o.dead; }
+		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && dead); }
+
+		// Destroyed, or a component made with new, on no GameObject: Unity takes either for null
+		bool dead { get { return m_destroyed || this is Component c && c.m_gameObject == null; } }
 		public override int GetHashCode() { return m_id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 

@@ -3,7 +3,8 @@ using Xunit;
 /// <summary>
 /// A friend's resort, visited from a new user's resort as the start's `Other` does: it loads the
 /// friend's data from the server and is shown with the friend's building and the friend standing in it;
-/// its left menu leads to video poker and the old slot, and its back button to where the visit came from.
+/// its left menu leads to video poker and the old slot, and its back button to where the visit came from; her
+/// shark and trash pay the visitor.
 /// </summary>
 [Collection("GameStart")]
 public class FriendResortTests
@@ -27,7 +28,7 @@ public class FriendResortTests
 		string look = Player.Do("look");
 		Assert.Contains("\"Rosa\" \"5\"", look);
 		Assert.Contains("UserBuilding_1", look);
-		Assert.Contains("ResortCharaView(Clone)", look);
+		Assert.Contains("Chara_", look);
 		Assert.DoesNotContain("Unit second", look);
 		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
 
@@ -38,9 +39,18 @@ public class FriendResortTests
 		Assert.Contains("UserBuildingInfo(Clone) (UserBuildingInfoView): \"Grade 2\" \"Hotel\"", Player.Do("look"));
 		Assert.Equal(logged, m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count);
 
+		// Her shark (two hits) and a piece of her trash pay the visitor their rewards (200, 50), had from the server
+		// back home
+		long money = Singleton<ServerDataManager>.I.user.money;
+		Player.Do("tap BtnShark_0");
+		Player.Do("tap BtnShark_0");
+		Player.Do("tap BtnTrash_1_50");
+		Assert.Contains("POST /ajax/communication/pickuptrash", m_game.server.requests);
+
 		// Visited from the resort, her back button goes home to it; her resort again from the resort's friend list
 		Assert.DoesNotContain("BtnBackCasino", look);
 		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.user.money == money + 250, 300));
 		Player.Do("tap BtnFriendList");
 		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
 

@@ -395,4 +395,59 @@ public class ResortTests
 		Assert.False(Singleton<ServerDataManager>.I.ExistUserPlaneFerryStorage(id));
 		Assert.NotNull(ServerItem("userPlaneFerries", id));
 	}
+
+	[Fact]
+	public void SeaCreaturesAreBeatenTrashPickedUpAndAVisitorsCoinTakenByTaps()
+	{
+		// After the first run the server stand-in's new user has a shark (at 2, reward 300), three pieces of trash, a
+		// kraken (three hits, 1000) and Rosa visiting on the beach (her coin: 100)
+		IntoResort(true);
+		User user = Singleton<ServerDataManager>.I.user;
+		long money = user.money;
+		int exp = user.experience;
+		int beaten = m_game.server.requests.FindAll(request => request == "POST /ajax/communication/beatshark").Count;
+
+		// The shark takes two hits; the second beats it, and only then is the server told
+		Tap("BtnShark_1");
+		Assert.Equal(beaten, m_game.server.requests.FindAll(request => request == "POST /ajax/communication/beatshark").Count);
+		Tap("BtnShark_1");
+		Assert.Equal(beaten + 1, m_game.server.requests.FindAll(request => request == "POST /ajax/communication/beatshark").Count);
+
+		// A piece of trash gives a point of experience, handed on with its request, whose answer brings the shark's reward
+		Tap("BtnTrash_1_10");
+		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.user.money == money + 300));
+		Assert.Equal(exp + 1, Singleton<ServerDataManager>.I.user.experience);
+		Assert.DoesNotContain("BtnTrash_1_10", Player.Do("look"));
+
+		// The kraken, beaten by its third hit (its coins shown four seconds on), and the visitor's coin: its answer
+		// has the money with all three rewards
+		Tap("BtnKraken_1");
+		Tap("BtnKraken_1");
+		Tap("BtnKraken_1");
+		Assert.Contains("POST /ajax/communication/beatkraken", m_game.server.requests);
+		Player.Do("wait 2");
+		Tap("VisitorCoin_1_0");
+		Assert.Equal(money + 1400, Singleton<ServerDataManager>.I.user.money);
+		Assert.DoesNotContain("VisitorCoin_1_0", Player.Do("look"));
+	}
+
+	[Fact]
+	public void TreasureChestIsOpenedByATapAndItsPresentWaitsInTheBox()
+	{
+		// After the first run a chest waits in the new user's sea: a tap opens it, its popup names the present
+		// (500 money), which goes to the present box, and OK closes it
+		IntoResort(true);
+		int presents = Singleton<ServerDataManager>.I.presentCount;
+		Tap("Takarabako_" + Singleton<ServerDataManager>.I.user.id);
+		Player.Do("wait 3");
+		Assert.Contains("(TakarabakoGetPopup): \"500Unit money\"", Player.Do("look"));
+		Assert.Equal(presents + 1, Singleton<ServerDataManager>.I.presentCount);
+		Tap("BtnOK");
+		string look = Player.Do("look");
+		Assert.DoesNotContain("TakarabakoGetPopup", look);
+		Assert.DoesNotContain("Takarabako_", look);
+
+		// Once opened, it is gone: the server opens no second
+		Assert.True(Refused("/ajax/treasure/open"));
+	}
 }
