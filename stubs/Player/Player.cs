@@ -125,6 +125,7 @@ public static partial class Player
 		RegisterCasinoUserScenes();
 		RegisterFriendScenes();
 		RegisterStartScenes();
+		RegisterResortSeaScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
 	}
