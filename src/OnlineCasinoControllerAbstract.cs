@@ -4292,6 +4292,8 @@ public class OnlineCasinoControllerAbstract :
 						// Webview開く //
 						ctrl.menu.OpenDiaShop();
 						return null;
+					case "Restore":
+						return SimpleSingleton<RestoreViewTouchEventState>.I;
 					}
 				}
 			}

@@ -24,6 +24,8 @@ namespace CasinoServer
 					{
 						["casinoRewards"] = UserList(userData, "casinoRewards").DeepClone(),
 						["casinoPlaySummary"] = new JsonObject { ["totalBetChip"] = 0, ["totalWinChip"] = 0 },
+						// The token exchange's restore: the planes and ferries won as limited rewards may be handed back (RestoreViewListItem.ItemType 8)
+						["restore"] = new JsonObject { ["isUse"] = true, ["types"] = "8" },
 					};
 					foreach (JsonNode reward in UserList(userData, "casinoRewards"))
 					{
@@ -132,7 +134,7 @@ namespace CasinoServer
 
 				case "/ajax/ranking/live":
 				case "/ajax/ranking/live30":
-					// The live ranking of a game: the users by the chips they hold
+					// The live ranking of a game: the users by the chips they hold, each with the chips its place pays (the master's liveRankingPays)
 					List<JsonObject> ranked = new List<JsonObject>();
 					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
 					{
@@ -142,7 +144,7 @@ namespace CasinoServer
 					JsonArray players = new JsonArray();
 					foreach (JsonObject player in ranked)
 					{
-						players.Add(new JsonObject { ["userId"] = Num(player["id"]), ["userRank"] = players.Count + 1, ["userName"] = (string)player["name"], ["userWinChip"] = Num(player["chip"]), ["rank1"] = (string)player["rank1"], ["avatarId"] = Num(player["avatarId"]) });
+						players.Add(new JsonObject { ["userId"] = Num(player["id"]), ["userRank"] = players.Count + 1, ["userName"] = (string)player["name"], ["userWinChip"] = Num(player["chip"]), ["rank1"] = (string)player["rank1"], ["avatarId"] = Num(player["avatarId"]), ["userPayChip"] = Num(m_state["master"]["liveRankingPays"][Math.Min(players.Count, m_state["master"]["liveRankingPays"].AsArray().Count - 1)]) });
 					}
 					return new JsonObject { ["userInfo"] = players };
 

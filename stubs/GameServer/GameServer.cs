@@ -362,7 +362,7 @@ namespace CasinoServer
 			// Each part's requests that change the state: the start's (StartServer.cs), the resort's
 			// (ResortServer.cs), the casino floor's (CasinoServer.cs), the tables' (TableServer.cs),
 			// the slots' and the board games' (GameRoomServer.cs)
-			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
+			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerFloor(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
 				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
 				?? AnswerCasinoUser(path, data, userData, my);
 			if (partAnswer != null)

@@ -124,6 +124,7 @@ public static partial class Player
 		RegisterResortTrafficScenes();
 		RegisterCasinoUserScenes();
 		RegisterStartScenes();
+		RegisterFloorScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
 	}

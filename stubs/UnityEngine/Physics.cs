@@ -125,13 +125,18 @@ namespace UnityEngine
 	{
 	}
 
+	// Moved by its Move; as a body does, it tells the triggers whose bounds its collider enters or leaves on the way
 	public class CharacterController : Collider
 	{
+		readonly List<Collider> m_triggers = new List<Collider>();
 		public Vector3 velocity { get; private set; }
 		public void Move(Vector3 motion)
 		{
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+			Bounds way = bounds;
 			transform.position += motion;
+			way.Encapsulate(bounds);
+			Rigidbody.Trigger(gameObject, this, way, m_triggers);
 		}
 	}
 
@@ -176,21 +181,21 @@ namespace UnityEngine
 				if (own != null)
 				{
 					way.Encapsulate(own.bounds);
-					body.Trigger(own, way);
+					Trigger(body.gameObject, own, way, body.m_triggers);
 				}
 				// Asleep when nearly still
 				if (body.m_velocity.sqrMagnitude < 0.01f) { body.m_velocity = Vector3.zero; s_moving.Remove(body); }
 			}
 		}
 
-		void Trigger(Collider own, Bounds way)
+		internal static void Trigger(GameObject gameObject, Collider own, Bounds way, List<Collider> triggers)
 		{
 			foreach (Collider trigger in FindObjectsOfType<Collider>())
 			{
 				bool within = trigger.bounds.Intersects(way);
-				if (trigger == own || !trigger.isTrigger || !trigger.enabled || within == m_triggers.Contains(trigger)) continue;
+				if (trigger == own || !trigger.isTrigger || !trigger.enabled || within == triggers.Contains(trigger)) continue;
 				string message = within ? "OnTriggerEnter" : "OnTriggerExit";
-				if (within) m_triggers.Add(trigger); else m_triggers.Remove(trigger);
+				if (within) triggers.Add(trigger); else triggers.Remove(trigger);
 				trigger.gameObject.SendMessage(message, own, SendMessageOptions.DontRequireReceiver);
 				gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
 			}
