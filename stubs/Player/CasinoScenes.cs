@@ -88,7 +88,9 @@ public static partial class Player
 
 		// The cashier's exchange popup: the animation it opens with, its breakthrough and submit buttons' tap areas, its close button, and the plus button's
 		// blinking light and text
-		Resources.SetUpPrefab("prefabs/View/Casino/ExchangePopupView", prefab =>
+		// (the VIP room's cashier the same)
+		foreach (string exchangePath in new[] { "prefabs/View/Casino/ExchangePopupView", "prefabs/View/Casino/VipExchangePopupView" })
+		Resources.SetUpPrefab(exchangePath, prefab =>
 		{
 			ExchangePopupViewAbstract exchange = prefab.GetComponent<ExchangePopupViewAbstract>();
 			prefab.AddComponent<Animation>();

@@ -75,6 +75,17 @@ public class ShopTests
 		int sent = m_game.server.requests.Count;
 		Player.Do("tap m_btnExchangeSubmit");
 		Assert.DoesNotContain("POST /ajax/user/addchip", m_game.server.requests.Skip(sent));
+
+		// The breakthrough, for the gold held (10): the exchange limit rises by 5,000 for an hour, its countdown shown
+		Player.Do("tap ChipExtensionBreakThroughShop");
+		Assert.Contains("(ChipExtensionBreakThroughShopPopup): \"Exchange chip popup title text +5,000\" \"10\" \"+5,000\" \"5000\" \"10000\"", Player.Do("look"));
+		Player.Do("tap BtnChipExtensionBreakthrough");
+		Player.Do("tap OK");
+		Assert.Contains("\"Chip extension breakthrough complete +5,000\"", Player.Do("look"));
+		Player.Do("tap OK");
+		Assert.Equal(0, CasinoApp.I.gold);
+		Assert.Equal(10000, ServerDataManager.I.user.exchangeChip);
+		Assert.Matches("\\(ExchangePopupView\\): .*\"10,000\" \"(1Unit hour 0Unit second|59Unit minute 5[0-9]Unit second)\"", Player.Do("look"));
 	}
 
 	[Fact]
