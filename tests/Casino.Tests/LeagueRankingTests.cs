@@ -63,7 +63,8 @@ public class LeagueRankingTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Player.Do("tap Cancel");
 		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
+		// (each row with the chips its place pays, so the score in the live ranking's unit)
+		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\".*\"Live ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
 
 		// The panel's Top30 opens the top players' list (live30); its close button closes it, its rows go
 		Player.Do("tap Ranking");
@@ -71,7 +72,8 @@ public class LeagueRankingTests
 		Player.Do("wait 1");
 		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests.Skip(sent));
 		string top30 = Player.Do("look");
-		Assert.Matches("\\(LiveRankingListView\\): .*\"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\" \"Newcomer\"", top30);
+		Assert.Matches("\\(LiveRankingListView\\): .*\"Live ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", top30);
+		Assert.Contains("\"Newcomer\"", top30);
 		Assert.DoesNotContain("-2,147,483,648", top30);
 		Player.Do("tap GameRankingView(Clone)/m_liveRankingListView/Close");
 		Player.Do("wait 1");
