@@ -56,6 +56,16 @@ public static partial class Player
 			SceneButton(prefab, "BtnClose");
 		});
 
+		// The count of new token rewards on the token exchange's button, in its badge (which the token exchange hides with it where there is none)
+		foreach (string controllerPath in new[] { "prefabs/Controllers/OnlineCasino", "prefabs/Controllers/OnlineVipRoom" })
+		{
+			Resources.SetUpPrefab(controllerPath, prefab =>
+			{
+				OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
+				SceneField<UILabel>(casino, "m_NewTokenExchangeCountText").transform.SetParent(SceneField<GameObject>(casino, "m_ObjNewTokenExchangeCountText").transform, false);
+			});
+		}
+
 		// The token exchange's restore: the floor's button to it, the view's restore and close buttons, and each entry's button
 		Resources.SetUpPrefab("prefabs/Controllers/OnlineCasino", prefab =>
 		{

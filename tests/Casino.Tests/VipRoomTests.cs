@@ -68,6 +68,17 @@ public class VipRoomTests
 		Assert.DoesNotContain("LeagueRankingResultPopup", floor);
 		Assert.Contains("BtnMachineStatueGold", floor);
 
+		// The token exchange's restore lists her seaplane put away, a limited reward: handed back, its 100 chips come back
+		long chip = ServerDataManager.I.user.chip;
+		Player.Do("tap TokenExchange");
+		Player.Do("tap Restore");
+		Player.Do("tap RestoreItem");
+		Player.Do("tap BtnRestore");
+		Assert.Equal(chip + 100, ServerDataManager.I.user.chip);
+		Assert.Empty(ServerDataManager.I.userPlaneFerryStorages);
+		Player.Do("tap RestoreView(Clone)/BtnClose");
+		Player.Do("tap TokenExchangeView(Clone)/BtnClose");
+
 		Assert.Contains("controller OnlineVipRoom", Player.Do("tap BtnMachineVip"));
 		// The casino's button goes back to the floor, and the door lets her in again
 		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnMenuLeft4"));
