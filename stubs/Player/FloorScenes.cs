@@ -7,7 +7,7 @@ public static partial class Player
 	private static void RegisterFloorScenes()
 	{
 		// The hall: the league's top three as statues (each model's place under its numbered pedestal, beside the machines),
-		// and the points chips are dropped on, the first a step to the player's right where the player starts
+		// and the points chips are dropped on, the first a step from where the player starts
 		Resources.SetUpPrefab("CasinoBgPrefab", prefab =>
 		{
 			GameObject statues = SceneChild(prefab, "TopRankCharaRoot").gameObject;
@@ -15,7 +15,7 @@ public static partial class Player
 			{
 				SceneChild(SceneChild(statues, rank.ToString()).gameObject, "Chara").parent.localPosition = new Vector3(4f * rank, 0f, 10f);
 			}
-			SceneChild(SceneChild(prefab, "DropChips").gameObject, "DropPoint1").localPosition = new Vector3(5f, 0f, -2f);
+			SceneChild(SceneChild(prefab, "DropChips").gameObject, "DropPoint1").localPosition = new Vector3(1f, 0f, 1f);
 		});
 		// The player's walk moves the player (its character controller is on it), and a dropped chip is a trigger the player walks into
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoPlayerView", prefab =>

@@ -68,7 +68,7 @@ public static partial class Player
 		{ "Prefabs/View/Resort/BonusMoneyPopup", "BonusMoneyPopup" },
 		{ "prefabs/View/Resort/ResortCharaStatusView", "ResortCharaStatusView" },
 		{ "prefabs/View/Resort/UserPresentList", "UserPresentListView" },
-		{ "Prefabs/Effect/Collect/DropChip", "" },
+		{ "Prefabs/Effect/Collect/DropChip", "DropItemEffect" },
 		{ "prefabs/View/Common/Menu", "MenuView" },
 		{ "prefabs/View/Resort/HeadOfficeButtons", "HeadOfficeButtonsView" },
 		{ "prefabs/View/Resort/ResortNavigate", "ResortNavigateView" },

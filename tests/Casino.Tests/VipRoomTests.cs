@@ -68,6 +68,13 @@ public class VipRoomTests
 		Assert.DoesNotContain("LeagueRankingResultPopup", floor);
 		Assert.Contains("BtnMachineStatueGold", floor);
 
+		// The chip the server dropped waits on the floor: she walks into it and its 10 chips are hers
+		long dropped = ServerDataManager.I.user.chip;
+		Player.Do("drag CasinoPlayerView DropChipView(Clone)");
+		Player.Do("wait 2");
+		Assert.Equal(dropped + 10, ServerDataManager.I.user.chip);
+		Assert.DoesNotContain("DropChipView", Player.Do("look"));
+
 		// The token exchange's restore lists her seaplane put away, a limited reward: handed back, its 100 chips come back
 		long chip = ServerDataManager.I.user.chip;
 		Player.Do("tap TokenExchange");
