@@ -360,7 +360,7 @@ namespace CasinoServer
 					return new JsonObject { ["recoveried"] = 0, ["result"] = recovered, ["totalCount"] = Num(my["recoveryCount"]), ["my"] = Copy(my) };
 			}
 			// Each part's requests that change the state: the start's (StartServer.cs), the resort's
-			// (ResortServer.cs), the casino floor's (CasinoServer.cs), the tables' (TableServer.cs),
+			// (ResortServer.cs), the casino floor's (FloorServer.cs, CasinoServer.cs), the tables' (TableServer.cs),
 			// the slots' and the board games' (GameRoomServer.cs)
 			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerFloor(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
 				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
