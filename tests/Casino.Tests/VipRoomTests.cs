@@ -67,6 +67,10 @@ public class VipRoomTests
 		string floor = Player.Do("look");
 		Assert.DoesNotContain("LeagueRankingResultPopup", floor);
 		Assert.Contains("BtnMachineStatueGold", floor);
+		Player.Do("tap BtnMachineStatueGold");
+		Assert.Contains("(UserStatusPopup)", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		Assert.DoesNotContain("(UserStatusPopup)", Player.Do("look"));
 
 		// The chip the server dropped waits on the floor: she walks into it and its 10 chips are hers
 		long dropped = ServerDataManager.I.user.chip;
