@@ -126,6 +126,7 @@ public static partial class Player
 		RegisterFriendScenes();
 		RegisterStartScenes();
 		RegisterResortSeaScenes();
+		RegisterFloorScenes();
 		controllerSetUps.ForEach(setUp => setUp());
 		return missing;
 	}
