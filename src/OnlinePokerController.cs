@@ -158,6 +158,7 @@ public class OnlinePokerController : OnlineGameControllerAbstruct
     {
         // The incoming param is ignored; the assignment only changes the local copy.
         param = 5;
+        Singleton<ServerDataManager>.I.ExpireUser();
         GetPokerInfo();
 
         m_betIndex = 0;

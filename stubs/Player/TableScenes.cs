@@ -217,6 +217,16 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(table, "m_btnBet"), "Bet");
 			SceneButton(SceneField<GameObject>(table, "m_btnDeal"), "Deal");
 			SceneButton(SceneField<GameObject>(table, "m_btnChangeEnter"), "ChangeEnter");
+			// The pay table's button, and its view (a prefab of its own): two blank pages, with the buttons that turn them
+			SceneButton(table.gameObject, "PayTable");
+			Resources.RegisterPrefab("TableScenes/PokerInfoView", typeof(OnlinePokerInfoView), view =>
+			{
+				SetField(view.GetComponent<OnlinePokerInfoView>(), "m_sprites", new List<Sprite> { new Sprite(), new Sprite() });
+				SceneButton(SceneField<GameObject>(view.GetComponent<OnlinePokerInfoView>(), "m_nextButton"), "InfoNext");
+				SceneButton(SceneField<GameObject>(view.GetComponent<OnlinePokerInfoView>(), "m_prevButton"), "InfoPrev");
+			});
+			UnityEngine.Object.DestroyImmediate(SceneField<OnlinePokerInfoView>(table, "m_prefabPokerInfoView").gameObject);
+			SetField(table, "m_prefabPokerInfoView", Resources.Load<OnlinePokerInfoView>("TableScenes/PokerInfoView"));
 			SetField(table, "m_betTable", new List<int> { 1, 2, 3, 4, 5 });
 			SetField(table, "m_ConnectWebSocket", false);
 		});

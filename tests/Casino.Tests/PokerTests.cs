@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -31,6 +32,13 @@ public class PokerTests
 		// The bet of 2, the deal; the first two cards held, the other three changed
 		Player.Do("tap Bet");
 		Player.Do("tap Deal");
+		// The pay table opens over the hand, turns its page and closes
+		Player.Do("tap PayTable");
+		Assert.Contains("(OnlinePokerInfoView): \"1/2\"", Player.Do("look"));
+		Player.Do("tap InfoNext");
+		Assert.Contains("(OnlinePokerInfoView): \"2/2\"", Player.Do("look"));
+		Player.Do("tap PayTable");
+		Assert.DoesNotContain("OnlinePokerInfoView", Player.Do("look"));
 		var cards = TableScene.Field<Dictionary<int, OnlinePokerCardInfo>>(poker, "m_cardMap");
 		Assert.Equal(5, cards.Count);
 		string held = cards[0].cardInfo + cards[1].cardInfo;
@@ -46,6 +54,12 @@ public class PokerTests
 		string winText = TableScene.Field<exSpriteFont>(poker, "m_winText").text;
 		long win = hand == "No Pair" ? 0 : long.Parse(winText);
 		Assert.Equal(chip - 2 + win, TableScene.Field<long>(chips, "m_chip"));
+
+		// Home: the floor asks for the user's chips anew and shows what the hand left
+		int asked = m_game.server.requests.Count;
+		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
+		Assert.Contains("GET /ajax/user/my", m_game.server.requests.Skip(asked));
+		Assert.Contains("m_userChipView (UserChipView): \"" + Util.FormatNumber(chip - 2 + win) + "\"", Player.Do("look"));
 	}
 	[Fact]
 	public void DealtTrumpsAreReadAsSuitAndRank()
