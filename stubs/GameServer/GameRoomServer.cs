@@ -386,12 +386,14 @@ namespace CasinoServer
 						table.Send(new JsonObject { ["msg"] = "playErr", ["rId"] = 1 });
 						return true;
 					}
+					table.turns++;
 					DaifugoPlay(table, my, 1, cards);
 					return true;
 
 				case "pass":
 					if (table.hands != null && table.turn == 1)
 					{
+						table.turns++;
 						table.Send(new JsonObject { ["msg"] = "pass", ["rId"] = 1, ["num"] = 1 });
 						DaifugoNext(table, my);
 					}
@@ -440,6 +442,7 @@ namespace CasinoServer
 			});
 			table.Send(new JsonObject { ["msg"] = "nextState", ["rId"] = 1, ["state"] = 3, ["ts"] = DAIFUGO_TIME });
 			table.Send(new JsonObject { ["msg"] = "nextActNum", ["rId"] = 1, ["actNum"] = 1, ["ts"] = DAIFUGO_TIME });
+			TimeTurn(table, DAIFUGO_TIME, "pass");
 		}
 
 		// 3 the weakest, 2 the strongest
@@ -507,6 +510,10 @@ namespace CasinoServer
 			if (table.turn != 1)
 			{
 				table.After(1f, () => DaifugoPlayServer(table, my));
+			}
+			else
+			{
+				TimeTurn(table, DAIFUGO_TIME, "pass");
 			}
 		}
 

@@ -583,15 +583,16 @@ namespace CasinoServer
 
 			/// <summary>
 			/// Runs the action after the seconds, holding the server's state, unless the table has
-			/// closed by then.
+			/// closed by then; untimed (a turn's time, which waits on the user), it holds no frame to the clock.
 			/// </summary>
-			public void After(float seconds, Action action)
+			public void After(float seconds, Action action, bool timed = true)
 			{
-				Interlocked.Increment(ref m_server.m_timed);
+				int timing = timed ? 1 : 0;
+				Interlocked.Add(ref m_server.m_timed, timing);
 				Task.Delay(TimeSpan.FromSeconds(seconds), m_closed.Token).ContinueWith(task =>
 				{
 					// Its messages are on their way: a second more on the clock, as after a message the client sends
-					Task.Delay(TimeSpan.FromSeconds(task.IsCanceled ? 0 : 1)).ContinueWith(_ => Interlocked.Decrement(ref m_server.m_timed));
+					Task.Delay(TimeSpan.FromSeconds(task.IsCanceled ? 0 : 1)).ContinueWith(_ => Interlocked.Add(ref m_server.m_timed, -timing));
 					if (!task.IsCanceled)
 					{
 						lock (m_server.m_lock)

@@ -38,6 +38,8 @@ namespace CasinoServer
 			public long otherStack;
 			public string cards = "";
 			public int phase;
+			// The turns begun and the moves played: a turn's time runs out only where none came since it began
+			public int turns;
 		}
 
 		private JsonObject AnswerTables(string path, JsonObject data, JsonObject userData, JsonObject my)
@@ -132,6 +134,7 @@ namespace CasinoServer
 				// Blackjack: the player's moves, then the dealer draws to 17
 				case "hit":
 				case "double":
+					table.turns++;
 					table.hand += Draw(table);
 					if ((string)message["send"] == "double")
 					{
@@ -148,9 +151,14 @@ namespace CasinoServer
 					{
 						table.After(2, () => BlackjackResult(table));
 					}
+					else
+					{
+						TimeTurn(table, BET_SECONDS, "stand");
+					}
 					break;
 				case "stand":
 				case "surrender":
+					table.turns++;
 					table.Send(new JsonObject { ["msg"] = (string)message["send"], ["rId"] = table.gameId, ["state"] = 2, ["num"] = 1, ["actNum"] = 0 });
 					table.hand = (string)message["send"] == "surrender" ? "" : table.hand;
 					table.After(2, () => BlackjackResult(table));
@@ -349,7 +357,26 @@ namespace CasinoServer
 			if (blackjack)
 			{
 				table.After(4, () => BlackjackResult(table));
+				return;
 			}
+			TimeTurn(table, BET_SECONDS, "stand");
+		}
+
+		// A turn of the seconds: where the player plays no move in them, the server plays the idle
+		// player's plainest move (blackjack's stand, poker's fold, daifugo's pass), as if it was sent
+		private void TimeTurn(Table table, float seconds, string move, JsonObject values = null)
+		{
+			int turn = ++table.turns;
+			table.After(seconds, () =>
+			{
+				if (table.turns == turn)
+				{
+					JsonObject message = values ?? new JsonObject();
+					message["send"] = move;
+					Console.WriteLine("[server] turn timed out, played " + message.ToJsonString());
+					_ = PlayCasinoTable(table, message) || PlayGameRoom(table, message);
+				}
+			}, false);
 		}
 
 		// The dealer draws to 17; a win pays 2 times the bet, a blackjack 2.5, a draw gives it
@@ -416,8 +443,11 @@ namespace CasinoServer
 			JsonObject my = table.user["data"]["my"].AsObject();
 			switch ((string)message["send"])
 			{
+				// A room joined anew: no chips at the table yet; the rival is Rosa, or for Rosa herself the
+				// stand-in's dealer, as at the board games
 				case "in":
-					JsonObject rosa = FindUser("1")["data"]["my"].AsObject();
+					JsonObject rosa = Num(my["id"]) != 1 ? FindUser("1")["data"]["my"].AsObject() : new JsonObject { ["name"] = "Dealer", ["id"] = 0 };
+					table.stack = 0;
 					table.otherStack = POKER_OTHER_CHIP;
 					long avatarId = Num(table.user["data"]["avatars"][0]["id"]);
 					table.Send(new JsonObject
@@ -438,6 +468,7 @@ namespace CasinoServer
 						break;
 					}
 					table.betting = false;
+					table.turns++;
 					int act = (int)Num(message["act"]);
 					if (act == 4)
 					{
@@ -461,6 +492,7 @@ namespace CasinoServer
 					{
 						break;
 					}
+					table.turns++;
 					foreach (string index in ((string)message["changeCards"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
 					{
 						table.hand = table.hand.Remove(int.Parse(index) * 2, 2).Insert(int.Parse(index) * 2, Draw(table));
@@ -511,6 +543,7 @@ namespace CasinoServer
 		{
 			table.betting = true;
 			table.Send(new JsonObject { ["msg"] = "next", ["rId"] = table.gameId, ["num"] = 1, ["ts"] = BET_SECONDS });
+			TimeTurn(table, BET_SECONDS, "bet", new JsonObject { ["act"] = 4 });
 		}
 
 		// After a round of bets: draw poker's draw, then the showdown; hold'em's flop, turn and
@@ -526,6 +559,8 @@ namespace CasinoServer
 			else if (draw)
 			{
 				table.Send(new JsonObject { ["msg"] = "draw", ["rId"] = table.gameId, ["ts"] = BET_SECONDS });
+				// (a draw left to its time changes no card)
+				TimeTurn(table, BET_SECONDS, "change");
 			}
 			else
 			{

@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// A hand of draw poker played by taps against the server stand-in's seat: the ante, a call, two
 /// cards changed, a call, and the showdown paid to the chips at the table and the user's; the next
-/// hand left after its ante loses it.
+/// hand's turn left to its time is folded by the server, and the table joined again takes the fill-up's chips alone.
 /// </summary>
 [Collection("GameStart")]
 public class DrawPokerTests
@@ -55,8 +55,17 @@ public class DrawPokerTests
 		// Rosa's chips at the table: her 1,000 less her ante and call, what the user didn't win added
 		Assert.Equal(990 + 20 - won, TableScene.Field<Dictionary<int, OnlinePokerPlayerView>>(table, "m_playerViewMap")[2].otherPlayer.Chip);
 
-		// The next hand left after its ante: the table joined again seats the user without it
+		// The next hand's turn left to its time: the server folds it for the user, Rosa takes the antes
 		Assert.True(m_game.RunUntil(() => me.Chip == 180 + won, 1200));
-		Assert.Equal(wallet - 20 + won, TableScene.Rejoin(m_game, "tap Home", ControllerName.OnlineDrawPoker).players.First(player => player.number == 1).Chip);
+		var rosa = TableScene.Field<Dictionary<int, OnlinePokerPlayerView>>(table, "m_playerViewMap")[2].otherPlayer;
+		Player.Do("wait 21");
+		Assert.True(m_game.RunUntil(() => rosa.Chip == 1020 - won, 300), Player.Do("look"));
+		Assert.Equal(180 + won, me.Chip);
+
+		// The table left and joined again seats the user without the ante lost; the chips taken to it are the fill-up's alone
+		table = (OnlineDrawPokerController)TableScene.Rejoin(m_game, "tap Home", ControllerName.OnlineDrawPoker);
+		Assert.Equal(wallet - 20 + won, table.players.First(player => player.number == 1).Chip);
+		Player.Do("tap OK");
+		Assert.Equal(190, TableScene.Field<UIGamePlayerBase>(table, "m_myPlayer").Chip);
 	}
 }
