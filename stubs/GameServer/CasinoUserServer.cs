@@ -99,8 +99,9 @@ namespace CasinoServer
 					return new JsonObject { ["achievements"] = achievements };
 
 				case "/ajax/userstatus/casino/":
-					// The casino figures the status popup's tabs show: none kept yet
-					return new JsonObject { ["casinostatus"] = new JsonObject(), ["casinoincome"] = new JsonObject() };
+					// The casino figures the status popup's tabs show: the user's records of each game (TableServer.cs)
+					JsonObject statusUser = FindUser((string)data["userId"]);
+					return new JsonObject { ["casinostatus"] = CasinoStatus(statusUser != null ? statusUser["data"].AsObject() : userData).DeepClone(), ["casinoincome"] = new JsonObject() };
 
 				case "/ajax/news/latestnews":
 				case "/ajax/present/list":

@@ -25,7 +25,12 @@ namespace CasinoServer
 				case "/ajax/slot2/spin":
 				case "/ajax/slot302/spin":
 				case "/ajax/fivereels/spin":
-					return Spin(path, data, my);
+					JsonObject spun = Spin(path, data, my);
+					if (spun["error"] == null)
+					{
+						Record(userData, path == "/ajax/fivereels/spin" ? 9 : 3, Num(spun["bets"]), Num(spun["winChip"]));
+					}
+					return spun;
 			}
 			return null;
 		}
@@ -146,6 +151,7 @@ namespace CasinoServer
 						{
 							my["chip"] = Num(my["chip"]) + reward;
 						}
+						Record(table.user["data"].AsObject(), 6, PUTTER_GOLF_BET, isDraw || userWins ? reward : 0);
 						JsonObject winPlayers = new JsonObject();
 						if (isDraw || userWins)
 						{
@@ -272,6 +278,7 @@ namespace CasinoServer
 			{
 				my["chip"] = Num(my["chip"]) + reward;
 			}
+			Record(table.user["data"].AsObject(), 5, REVERSI_BET, winPlayers["1"] != null ? reward : 0);
 			table.board = null;
 			table.Send(new JsonObject
 			{
@@ -487,6 +494,7 @@ namespace CasinoServer
 				table.seatChips[num] += DAIFUGO_SEATS * DAIFUGO_BET;
 			}
 			table.hands = null;
+			Record(table.user["data"].AsObject(), 10, DAIFUGO_BET, num == 1 ? DAIFUGO_SEATS * DAIFUGO_BET : 0, 0, num == 1 ? "daifugo" : null);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = 1, ["state"] = 4, ["results"] = new JsonObject { ["winNumber"] = num, ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET },

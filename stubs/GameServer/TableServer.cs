@@ -208,6 +208,10 @@ namespace CasinoServer
 			result["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) };
 			result["winPlayers"] = payout > 0 ? new JsonObject { ["1"] = payout } : new JsonObject();
 			table.Send(result);
+			if (bet > 0)
+			{
+				Record(table.user["data"].AsObject(), TableGame(table.gameId), bet, payout);
+			}
 		}
 
 		// A number of 0, 00 (-1) and 1 to 36; a spot covering n of them pays 36 / n times the bet
@@ -395,6 +399,7 @@ namespace CasinoServer
 			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
+			Record(table.user["data"].AsObject(), 7, bet, win, 0, result == 5 ? "blackjack" : null);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
@@ -591,6 +596,7 @@ namespace CasinoServer
 			table.stack += won;
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
+			Record(table.user["data"].AsObject(), TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),
@@ -629,6 +635,53 @@ namespace CasinoServer
 			}
 			return ranks.GroupBy(rank => rank).OrderByDescending(group => group.Count()).ThenByDescending(group => group.Key).SelectMany(group => group)
 				.Aggregate((long)(hand == 0 ? 0 : 11 - hand), (score, rank) => score * 15 + rank);
+		}
+
+		// The user's casino records, as the status's casino tab reads them (UserCasinoStatus): each game's
+		// plays, wins, losses and draws (by what a play paid against its bet), chips bet and won, the most
+		// won in a play, the best poker hand (the lowest hand id) and the game's own counts, today's and in total
+		private static readonly string[] STATUS_GAMES = { null, "roulette", "poker", "slot", "baccarat", "reversi", "putter", "blackjack", "texas", "fivereel", "daifugo", "sicbo" };
+
+		private static void Record(JsonObject userData, int game, long bet, long win, int hand = 0, string count = null)
+		{
+			JsonObject records = CasinoStatus(userData);
+			string outcome = win > bet ? "win" : win == bet ? "draw" : "lose";
+			foreach (string period in new[] { "daily", "total" })
+			{
+				JsonObject record = records[STATUS_GAMES[game]][period].AsObject();
+				record["play"] = Num(record["play"]) + 1;
+				record[outcome] = Num(record[outcome]) + 1;
+				record["totalBet"] = Num(record["totalBet"]) + bet;
+				record["totalWin"] = Num(record["totalWin"]) + win;
+				record["maxWin"] = Math.Max(Num(record["maxWin"]), win);
+				if (hand > 0 && (Num(record["yaku"]) == 0 || hand < Num(record["yaku"])))
+				{
+					record["yaku"] = hand;
+				}
+				if (count != null)
+				{
+					record[count] = Num(record[count]) + 1;
+				}
+			}
+		}
+
+		// Each game's records, kept in the user's data; today's start anew on a new day (UTC)
+		private static JsonObject CasinoStatus(JsonObject userData)
+		{
+			if (userData["casinoStatus"] == null)
+			{
+				userData["casinoStatus"] = new JsonObject();
+			}
+			JsonObject records = userData["casinoStatus"].AsObject();
+			string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			foreach (string game in STATUS_GAMES.Skip(1))
+			{
+				if ((string)records[game]?["day"] != today)
+				{
+					records[game] = new JsonObject { ["day"] = today, ["daily"] = new JsonObject(), ["total"] = records[game]?["total"]?.DeepClone() ?? new JsonObject() };
+				}
+			}
+			return records;
 		}
 
 		// A five-card hand as OnlinePokerController.Hand: 2 royal straight flush ... 10 one pair, 0 none

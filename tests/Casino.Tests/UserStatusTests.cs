@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -21,7 +24,26 @@ public class UserStatusTests
 		Player.Do("tap RewardUnlock");
 
 		Player.Do("tap BtnMyStatus");
-		Assert.Contains("(UserStatusPopup): \"Newcomer\" \"1\"", Player.Do("look"));
+		Assert.Matches("\\(UserStatusPopup\\): .*\"Newcomer\" \"1\"", Player.Do("look"));
+		// The casino tab's records, in total: the first run's spin is the slot's one play, of 10 on 3 lines, and
+		// what it won; roulette, not played, shows a row of none, draw poker no best hand
+		var tab = UnityEngine.Object.FindObjectOfType<UserStatusTabCasino>();
+		Func<OnlineGame.Type, string[]> row = game =>
+		{
+			foreach (object list in TableScene.Field<Array>(tab, "m_paramList"))
+			{
+				if (TableScene.Field<OnlineGame.Type>(list, "type") == game && TableScene.Field<GameObject>(list, "m_onlineGame").activeSelf)
+				{
+					return TableScene.Field<UILabel[]>(list, "m_param").Select(label => label.text).ToArray();
+				}
+			}
+			return null;
+		};
+		// (total won, most won, total bet, jackpots, big bonuses, free spins, rushes, plays)
+		long won = ServerDataManager.I.user.chip - 470;
+		Assert.Equal(new[] { Util.FormatNumber(won), Util.FormatNumber(won), "30", "0", "0", "0", "0", "1" }, row(OnlineGame.Type.Slot));
+		Assert.Equal(new[] { "0", "0", "0", "0", "0" }, row(OnlineGame.Type.Roulette).Take(5));
+		Assert.Equal("---", row(OnlineGame.Type.DrawPoker)[5]);
 		Player.Do("tap BtnClose");
 		Assert.DoesNotContain("(UserStatusPopup)", Player.Do("look"));
 
