@@ -28,9 +28,22 @@ namespace CasinoServer
 					JsonObject spun = Spin(path, data, my);
 					if (spun["error"] == null)
 					{
-						Record(userData, path == "/ajax/fivereels/spin" ? 9 : 3, Num(spun["bets"]), Num(spun["winChip"]));
+						bool rush = path == "/ajax/slot302/spin" && Rush(spun, data, userData);
+						Record(userData, path == "/ajax/fivereels/spin" ? 9 : 3, Num(spun["bets"]), Num(spun["winChip"]), 0, rush ? "rush" : null);
 					}
 					return spun;
+
+				// The rush's end, its figure broken by the taps: its bonus and prizes paid
+				case "/ajax/slot302/rush":
+					JsonObject pending = userData["rush"] as JsonObject;
+					if (pending == null)
+					{
+						return new JsonObject { ["error"] = "no rush" };
+					}
+					userData.Remove("rush");
+					my["chip"] = Num(my["chip"]) + Num(pending["bonusChip"]) + Num(pending["tapChip"]);
+					pending["chips"] = Num(my["chip"]);
+					return pending;
 			}
 			return null;
 		}
@@ -76,6 +89,27 @@ namespace CasinoServer
 					: stops[reel]);
 			}
 			return new JsonObject { ["stop"] = stop, ["bets"] = bets, ["winLines"] = winLines, ["winChip"] = winChip, ["chips"] = Num(my["chip"]) };
+		}
+
+		// Slot 302's rush comes with the user's first spin there and every RUSH_SPINS-th after (the count kept
+		// in the user's data): its figure holds RUSH_PRIZES prizes of the line bet, one a tap, and its bonus
+		// is the spin's whole bet; both are paid at its end (/ajax/slot302/rush)
+		private const int RUSH_SPINS = 5;
+		private const int RUSH_PRIZES = 5;
+
+		private static bool Rush(JsonObject spun, JsonObject data, JsonObject userData)
+		{
+			long spins = Num(userData["slot302Spins"]);
+			userData["slot302Spins"] = spins + 1;
+			if (spins % RUSH_SPINS != 0)
+			{
+				return false;
+			}
+			long bet = long.Parse((string)data["bet"]);
+			spun["bonus"] = 6; // SlotResult.BonusType.Rush
+			spun["rush"] = new JsonObject { [bet.ToString()] = RUSH_PRIZES };
+			userData["rush"] = new JsonObject { ["bonusChip"] = Num(spun["bets"]), ["tapChip"] = bet * RUSH_PRIZES };
+			return true;
 		}
 
 		private partial bool PlayGameRoom(Table table, JsonObject message)

@@ -258,7 +258,35 @@ public static partial class Player
 			SetField(table, "m_betChipList", new List<long> { 10, 50, 100 });
 		});
 		Table<OnlineSlot2Controller>(threeReels);
-		Table<OnlineSlot302Controller>(threeReels);
+		// Slot 302's rush (a view of its own): the figure the taps break ("Rush", a button under the view's camera), its
+		// five stages of cracks, the four prizes a tap shows, and the result's plate, which animates
+		Resources.RegisterPrefab("TableScenes/SlotRushView", typeof(SlotRushView), prefab =>
+		{
+			SlotRushView rush = prefab.GetComponent<SlotRushView>();
+			GameObject figure = SceneField<Button>(rush, "m_RushBtn").gameObject;
+			figure.name = "Rush";
+			figure.layer = 10;
+			figure.AddComponent<BoxCollider>();
+			SetField(rush, "m_HibiSprs", Enumerable.Range(0, 5).Select(_ => new Sprite()).ToArray());
+			object total = Field(rush, "m_TotalChipResult").GetValue(rush);
+			((GameObject)Field(total, "Root").GetValue(total)).AddComponent<Animation>();
+			Type tapEffect = Field(rush, "m_TapEffect").FieldType.GetElementType();
+			Array tapEffects = Array.CreateInstance(tapEffect, 4);
+			for (int i = 0; i < tapEffects.Length; i++)
+			{
+				object effect = Activator.CreateInstance(tapEffect);
+				GameObject root = SceneChild(prefab, "TapEffect" + i).gameObject;
+				SetField(effect, "Root", root);
+				SetField(effect, "Label", SceneChild(root, "Label").gameObject.AddComponent<UILabel>());
+				tapEffects.SetValue(effect, i);
+			}
+			SetField(rush, "m_TapEffect", tapEffects);
+		});
+		Table<OnlineSlot302Controller>(table =>
+		{
+			threeReels(table);
+			SetField(table, "m_SlotRegularViewPrefab", Resources.Load<SlotRushView>("TableScenes/SlotRushView"));
+		});
 		Table<OnlineFiveReelsController>(slot);
 
 		// The grid of 1 to 36 (cells a unit wide) under the table's camera, looking down on it,

@@ -38,6 +38,25 @@ public class SlotTests
 		Assert.Equal(before - 150L + result.winChip, result.chips);
 		Assert.Equal(result.chips, player.Chip);
 		Assert.Contains("\"150\"", Player.Do("look"));
+
+		// Slot 302: the user's first spin there brings the rush; five taps break its figure, and its bonus (the
+		// spin's whole bet, 10 on 3 lines) and its five prizes of the line bet are paid
+		Player.SwitchTo(ControllerName.OnlineSlot302);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlot302Controller && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		OnlineSlot302Controller rushSlot = (OnlineSlot302Controller)CasinoApp.I.currentController;
+		player = TableScene.Field<NGUIGamePlayerBase>(rushSlot, "m_GamePlayer");
+		before = player.Chip;
+		Player.Do("tap Spin");
+		Assert.True(m_game.RunUntil(() => TableScene.Field<SlotRegularAbstractView>(rushSlot, "m_SlotRegularView") is SlotRushView rush && TableScene.Field<object>(rush, "m_State").ToString() == "Tap", 1800));
+		long won = TableScene.Field<SlotResult>(rushSlot, "m_Result").winChip;
+		for (int tap = 0; tap < 5; tap++)
+		{
+			Player.Do("tap Rush");
+		}
+		Assert.Contains("POST /ajax/slot302/rush", m_game.server.requests);
+		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(rushSlot, "m_SpinState").ToString() == "Stop", 1800));
+		Assert.Equal(before - 30 + won + 30 + 50, player.Chip);
 	}
 
 	static Dictionary<string, object> WinLine(long line, long count, long symbol)
