@@ -29,7 +29,7 @@ namespace CasinoServer
 					if (spun["error"] == null)
 					{
 						bool rush = path == "/ajax/slot302/spin" && Rush(spun, data, userData);
-						Record(userData, path == "/ajax/fivereels/spin" ? 9 : 3, Num(spun["bets"]), Num(spun["winChip"]), 0, rush ? "rush" : null);
+						Record(userData, (int)Num(data["gameId"]), path == "/ajax/fivereels/spin" ? 9 : 3, Num(spun["bets"]), Num(spun["winChip"]), 0, rush ? "rush" : null);
 					}
 					return spun;
 
@@ -185,7 +185,7 @@ namespace CasinoServer
 						{
 							my["chip"] = Num(my["chip"]) + reward;
 						}
-						Record(table.user["data"].AsObject(), 6, PUTTER_GOLF_BET, isDraw || userWins ? reward : 0);
+						Record(table.user["data"].AsObject(), PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET, isDraw || userWins ? reward : 0);
 						JsonObject winPlayers = new JsonObject();
 						if (isDraw || userWins)
 						{
@@ -312,7 +312,7 @@ namespace CasinoServer
 			{
 				my["chip"] = Num(my["chip"]) + reward;
 			}
-			Record(table.user["data"].AsObject(), 5, REVERSI_BET, winPlayers["1"] != null ? reward : 0);
+			Record(table.user["data"].AsObject(), REVERSI_GAME_ID, 5, REVERSI_BET, winPlayers["1"] != null ? reward : 0);
 			table.board = null;
 			table.Send(new JsonObject
 			{
@@ -528,7 +528,7 @@ namespace CasinoServer
 				table.seatChips[num] += DAIFUGO_SEATS * DAIFUGO_BET;
 			}
 			table.hands = null;
-			Record(table.user["data"].AsObject(), 10, DAIFUGO_BET, num == 1 ? DAIFUGO_SEATS * DAIFUGO_BET : 0, 0, num == 1 ? "daifugo" : null);
+			Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, num == 1 ? DAIFUGO_SEATS * DAIFUGO_BET : 0, 0, num == 1 ? "daifugo" : null);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = 1, ["state"] = 4, ["results"] = new JsonObject { ["winNumber"] = num, ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET },

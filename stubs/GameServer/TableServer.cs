@@ -46,6 +46,18 @@ namespace CasinoServer
 		{
 			switch (path)
 			{
+				// A game the client left in play (its state saved at a bet and never cleared, as when the app
+				// ended mid-spin), asked on the next floor: the user's last play, where it was at that game
+				case "/ajax/onlinegameapp/gameresult":
+					JsonObject lastPlay = userData["lastPlay"] as JsonObject;
+					if (lastPlay == null || lastPlay["gameId"].ToString() != (string)data["gameId"])
+					{
+						return new JsonObject();
+					}
+					userData.Remove("lastPlay");
+					lastPlay.Remove("gameId");
+					return new JsonObject { ["result"] = lastPlay };
+
 				// Video poker: five cards for the bet, then the cards asked for changed and the hand paid
 				case "/ajax/poker/deal":
 					long bet = long.Parse((string)data["bet"]);
@@ -124,9 +136,10 @@ namespace CasinoServer
 				// Leaving mid-round loses the bets placed in it (blackjack's, once dealt and until paid);
 				// the round ends with the room
 				case "out":
-					if (game == 7 && !table.betting)
+					if (game == 7 && !table.betting && table.bets.Values.Sum() > 0)
 					{
 						my["chip"] = Num(my["chip"]) - table.bets.Values.Sum();
+						Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets.Values.Sum(), 0);
 					}
 					table.bets.Clear();
 					table.Close();
@@ -210,7 +223,7 @@ namespace CasinoServer
 			table.Send(result);
 			if (bet > 0)
 			{
-				Record(table.user["data"].AsObject(), TableGame(table.gameId), bet, payout);
+				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout);
 			}
 		}
 
@@ -399,7 +412,7 @@ namespace CasinoServer
 			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
-			Record(table.user["data"].AsObject(), 7, bet, win, 0, result == 5 ? "blackjack" : null);
+			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
@@ -509,6 +522,10 @@ namespace CasinoServer
 				// Leaving mid-hand loses the ante and the bets placed in it; the hand ends with the room
 				case "out":
 					my["chip"] = Num(my["chip"]) - table.bets.GetValueOrDefault("1");
+					if (table.bets.GetValueOrDefault("1") > 0)
+					{
+						Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], 0);
+					}
 					table.bets.Clear();
 					table.Close();
 					break;
@@ -596,7 +613,7 @@ namespace CasinoServer
 			table.stack += won;
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
-			Record(table.user["data"].AsObject(), TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
+			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),
@@ -642,8 +659,10 @@ namespace CasinoServer
 		// won in a play, the best poker hand (the lowest hand id) and the game's own counts, today's and in total
 		private static readonly string[] STATUS_GAMES = { null, "roulette", "poker", "slot", "baccarat", "reversi", "putter", "blackjack", "texas", "fivereel", "daifugo", "sicbo" };
 
-		private static void Record(JsonObject userData, int game, long bet, long win, int hand = 0, string count = null)
+		private static void Record(JsonObject userData, int gameId, int game, long bet, long win, int hand = 0, string count = null)
 		{
+			// The user's last play, reported to a game that was left in it (onlinegameapp/gameresult)
+			userData["lastPlay"] = new JsonObject { ["gameId"] = gameId, ["bet"] = bet, ["win"] = win, ["penalty"] = 0 };
 			JsonObject records = CasinoStatus(userData);
 			string outcome = win > bet ? "win" : win == bet ? "draw" : "lose";
 			foreach (string period in new[] { "daily", "total" })

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
 /// <summary>
-/// The slot screens hand each spin response to SlotResult and play what it reads.
+/// The slot screens hand each spin response to SlotResult and play what it reads: a spin, slot 302's rush, and a
+/// spin left mid-spin, reported on the next start's floor.
 /// </summary>
 [Collection("GameStart")]
 public class SlotTests
@@ -18,8 +20,9 @@ public class SlotTests
 	[Fact]
 	public void SpinTakesTheBetAndPaysWhatTheServerDrew()
 	{
-		m_game.NewDevice();
-		NewUser.IntoResort(m_game);
+		// (a new user who has seen the casino, whose floor then reports a game left in play)
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
 		Player.SwitchTo(ControllerName.OnlineSlot2);
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlot2Controller && CasinoApp.I.currentController.ready, 1800));
 		Player.Settle();
@@ -57,6 +60,23 @@ public class SlotTests
 		Assert.Contains("POST /ajax/slot302/rush", m_game.server.requests);
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(rushSlot, "m_SpinState").ToString() == "Stop", 1800));
 		Assert.Equal(before - 30 + won + 30 + 50, player.Chip);
+
+		// A spin there left mid-spin (the game ended on the device): the next start's floor asks for the game left
+		// in play and reports it, named by its game type, with its bet and win
+		int asked = m_game.server.requests.Count;
+		Assert.True(m_game.RunUntil(() => TableScene.Field<UnityEngine.GameObject>(rushSlot, "m_SpinButton").activeInHierarchy, 900));
+		Player.Do("tap Spin 0.1");
+		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(asked).Contains("POST /ajax/slot302/spin"), 300));
+		m_game.StartAgain();
+		// (the resort's talk on the return from the casino first)
+		Player.Do("tap TalkNext");
+		Player.SwitchTo(ControllerName.OnlineCasino);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		Assert.Contains("GET /ajax/onlinegameapp/gameresult", m_game.server.requests.Skip(asked));
+		Assert.Matches("\\(CommonUIManager\\): \"Interrupted online game title Online game type 3\\(Online game roomlevel 1\\) Interrupted online game bet 30 Interrupted online game win [0-9,]+\"", Player.Do("look"));
+		Player.Do("tap OK");
+		Assert.DoesNotContain("Interrupted online game", Player.Do("look"));
 	}
 
 	static Dictionary<string, object> WinLine(long line, long count, long symbol)
