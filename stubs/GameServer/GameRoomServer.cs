@@ -25,7 +25,25 @@ namespace CasinoServer
 				case "/ajax/slot2/spin":
 				case "/ajax/slot302/spin":
 				case "/ajax/fivereels/spin":
-					return Spin(path, data, my);
+					JsonObject spun = Spin(path, data, my);
+					if (spun["error"] == null)
+					{
+						bool rush = path == "/ajax/slot302/spin" && Rush(spun, data, userData);
+						Record(userData, (int)Num(data["gameId"]), path == "/ajax/fivereels/spin" ? 9 : 3, Num(spun["bets"]), Num(spun["winChip"]), 0, rush ? "rush" : null);
+					}
+					return spun;
+
+				// The rush's end, its figure broken by the taps: its bonus and prizes paid
+				case "/ajax/slot302/rush":
+					JsonObject pending = userData["rush"] as JsonObject;
+					if (pending == null)
+					{
+						return new JsonObject { ["error"] = "no rush" };
+					}
+					userData.Remove("rush");
+					my["chip"] = Num(my["chip"]) + Num(pending["bonusChip"]) + Num(pending["tapChip"]);
+					pending["chips"] = Num(my["chip"]);
+					return pending;
 			}
 			return null;
 		}
@@ -71,6 +89,27 @@ namespace CasinoServer
 					: stops[reel]);
 			}
 			return new JsonObject { ["stop"] = stop, ["bets"] = bets, ["winLines"] = winLines, ["winChip"] = winChip, ["chips"] = Num(my["chip"]) };
+		}
+
+		// Slot 302's rush comes with the user's first spin there and every RUSH_SPINS-th after (the count kept
+		// in the user's data): its figure holds RUSH_PRIZES prizes of the line bet, one a tap, and its bonus
+		// is the spin's whole bet; both are paid at its end (/ajax/slot302/rush)
+		private const int RUSH_SPINS = 5;
+		private const int RUSH_PRIZES = 5;
+
+		private static bool Rush(JsonObject spun, JsonObject data, JsonObject userData)
+		{
+			long spins = Num(userData["slot302Spins"]);
+			userData["slot302Spins"] = spins + 1;
+			if (spins % RUSH_SPINS != 0)
+			{
+				return false;
+			}
+			long bet = long.Parse((string)data["bet"]);
+			spun["bonus"] = 6; // SlotResult.BonusType.Rush
+			spun["rush"] = new JsonObject { [bet.ToString()] = RUSH_PRIZES };
+			userData["rush"] = new JsonObject { ["bonusChip"] = Num(spun["bets"]), ["tapChip"] = bet * RUSH_PRIZES };
+			return true;
 		}
 
 		private partial bool PlayGameRoom(Table table, JsonObject message)
@@ -146,6 +185,7 @@ namespace CasinoServer
 						{
 							my["chip"] = Num(my["chip"]) + reward;
 						}
+						Record(table.user["data"].AsObject(), PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET, isDraw || userWins ? reward : 0);
 						JsonObject winPlayers = new JsonObject();
 						if (isDraw || userWins)
 						{
@@ -272,6 +312,7 @@ namespace CasinoServer
 			{
 				my["chip"] = Num(my["chip"]) + reward;
 			}
+			Record(table.user["data"].AsObject(), REVERSI_GAME_ID, 5, REVERSI_BET, winPlayers["1"] != null ? reward : 0);
 			table.board = null;
 			table.Send(new JsonObject
 			{
@@ -386,12 +427,14 @@ namespace CasinoServer
 						table.Send(new JsonObject { ["msg"] = "playErr", ["rId"] = 1 });
 						return true;
 					}
+					table.turns++;
 					DaifugoPlay(table, my, 1, cards);
 					return true;
 
 				case "pass":
 					if (table.hands != null && table.turn == 1)
 					{
+						table.turns++;
 						table.Send(new JsonObject { ["msg"] = "pass", ["rId"] = 1, ["num"] = 1 });
 						DaifugoNext(table, my);
 					}
@@ -440,6 +483,7 @@ namespace CasinoServer
 			});
 			table.Send(new JsonObject { ["msg"] = "nextState", ["rId"] = 1, ["state"] = 3, ["ts"] = DAIFUGO_TIME });
 			table.Send(new JsonObject { ["msg"] = "nextActNum", ["rId"] = 1, ["actNum"] = 1, ["ts"] = DAIFUGO_TIME });
+			TimeTurn(table, DAIFUGO_TIME, "pass");
 		}
 
 		// 3 the weakest, 2 the strongest
@@ -484,6 +528,7 @@ namespace CasinoServer
 				table.seatChips[num] += DAIFUGO_SEATS * DAIFUGO_BET;
 			}
 			table.hands = null;
+			Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, num == 1 ? DAIFUGO_SEATS * DAIFUGO_BET : 0, 0, num == 1 ? "daifugo" : null);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = 1, ["state"] = 4, ["results"] = new JsonObject { ["winNumber"] = num, ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET },
@@ -507,6 +552,10 @@ namespace CasinoServer
 			if (table.turn != 1)
 			{
 				table.After(1f, () => DaifugoPlayServer(table, my));
+			}
+			else
+			{
+				TimeTurn(table, DAIFUGO_TIME, "pass");
 			}
 		}
 

@@ -38,12 +38,26 @@ namespace CasinoServer
 			public long otherStack;
 			public string cards = "";
 			public int phase;
+			// The turns begun and the moves played: a turn's time runs out only where none came since it began
+			public int turns;
 		}
 
 		private JsonObject AnswerTables(string path, JsonObject data, JsonObject userData, JsonObject my)
 		{
 			switch (path)
 			{
+				// A game the client left in play (its state saved at a bet and never cleared, as when the app
+				// ended mid-spin), asked on the next floor: the user's last play, where it was at that game
+				case "/ajax/onlinegameapp/gameresult":
+					JsonObject lastPlay = userData["lastPlay"] as JsonObject;
+					if (lastPlay == null || lastPlay["gameId"].ToString() != (string)data["gameId"])
+					{
+						return new JsonObject();
+					}
+					userData.Remove("lastPlay");
+					lastPlay.Remove("gameId");
+					return new JsonObject { ["result"] = lastPlay };
+
 				// Video poker: five cards for the bet, then the cards asked for changed and the hand paid
 				case "/ajax/poker/deal":
 					long bet = long.Parse((string)data["bet"]);
@@ -122,9 +136,10 @@ namespace CasinoServer
 				// Leaving mid-round loses the bets placed in it (blackjack's, once dealt and until paid);
 				// the round ends with the room
 				case "out":
-					if (game == 7 && !table.betting)
+					if (game == 7 && !table.betting && table.bets.Values.Sum() > 0)
 					{
 						my["chip"] = Num(my["chip"]) - table.bets.Values.Sum();
+						Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets.Values.Sum(), 0);
 					}
 					table.bets.Clear();
 					table.Close();
@@ -132,6 +147,7 @@ namespace CasinoServer
 				// Blackjack: the player's moves, then the dealer draws to 17
 				case "hit":
 				case "double":
+					table.turns++;
 					table.hand += Draw(table);
 					if ((string)message["send"] == "double")
 					{
@@ -148,9 +164,14 @@ namespace CasinoServer
 					{
 						table.After(2, () => BlackjackResult(table));
 					}
+					else
+					{
+						TimeTurn(table, BET_SECONDS, "stand");
+					}
 					break;
 				case "stand":
 				case "surrender":
+					table.turns++;
 					table.Send(new JsonObject { ["msg"] = (string)message["send"], ["rId"] = table.gameId, ["state"] = 2, ["num"] = 1, ["actNum"] = 0 });
 					table.hand = (string)message["send"] == "surrender" ? "" : table.hand;
 					table.After(2, () => BlackjackResult(table));
@@ -200,6 +221,10 @@ namespace CasinoServer
 			result["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) };
 			result["winPlayers"] = payout > 0 ? new JsonObject { ["1"] = payout } : new JsonObject();
 			table.Send(result);
+			if (bet > 0)
+			{
+				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout);
+			}
 		}
 
 		// A number of 0, 00 (-1) and 1 to 36; a spot covering n of them pays 36 / n times the bet
@@ -349,7 +374,26 @@ namespace CasinoServer
 			if (blackjack)
 			{
 				table.After(4, () => BlackjackResult(table));
+				return;
 			}
+			TimeTurn(table, BET_SECONDS, "stand");
+		}
+
+		// A turn of the seconds: where the player plays no move in them, the server plays the idle
+		// player's plainest move (blackjack's stand, poker's fold, daifugo's pass), as if it was sent
+		private void TimeTurn(Table table, float seconds, string move, JsonObject values = null)
+		{
+			int turn = ++table.turns;
+			table.After(seconds, () =>
+			{
+				if (table.turns == turn)
+				{
+					JsonObject message = values ?? new JsonObject();
+					message["send"] = move;
+					Console.WriteLine("[server] turn timed out, played " + message.ToJsonString());
+					_ = PlayCasinoTable(table, message) || PlayGameRoom(table, message);
+				}
+			}, false);
 		}
 
 		// The dealer draws to 17; a win pays 2 times the bet, a blackjack 2.5, a draw gives it
@@ -368,6 +412,7 @@ namespace CasinoServer
 			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
+			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
@@ -416,8 +461,11 @@ namespace CasinoServer
 			JsonObject my = table.user["data"]["my"].AsObject();
 			switch ((string)message["send"])
 			{
+				// A room joined anew: no chips at the table yet; the rival is Rosa, or for Rosa herself the
+				// stand-in's dealer, as at the board games
 				case "in":
-					JsonObject rosa = FindUser("1")["data"]["my"].AsObject();
+					JsonObject rosa = Num(my["id"]) != 1 ? FindUser("1")["data"]["my"].AsObject() : new JsonObject { ["name"] = "Dealer", ["id"] = 0 };
+					table.stack = 0;
 					table.otherStack = POKER_OTHER_CHIP;
 					long avatarId = Num(table.user["data"]["avatars"][0]["id"]);
 					table.Send(new JsonObject
@@ -438,6 +486,7 @@ namespace CasinoServer
 						break;
 					}
 					table.betting = false;
+					table.turns++;
 					int act = (int)Num(message["act"]);
 					if (act == 4)
 					{
@@ -461,6 +510,7 @@ namespace CasinoServer
 					{
 						break;
 					}
+					table.turns++;
 					foreach (string index in ((string)message["changeCards"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
 					{
 						table.hand = table.hand.Remove(int.Parse(index) * 2, 2).Insert(int.Parse(index) * 2, Draw(table));
@@ -472,6 +522,10 @@ namespace CasinoServer
 				// Leaving mid-hand loses the ante and the bets placed in it; the hand ends with the room
 				case "out":
 					my["chip"] = Num(my["chip"]) - table.bets.GetValueOrDefault("1");
+					if (table.bets.GetValueOrDefault("1") > 0)
+					{
+						Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], 0);
+					}
 					table.bets.Clear();
 					table.Close();
 					break;
@@ -511,6 +565,7 @@ namespace CasinoServer
 		{
 			table.betting = true;
 			table.Send(new JsonObject { ["msg"] = "next", ["rId"] = table.gameId, ["num"] = 1, ["ts"] = BET_SECONDS });
+			TimeTurn(table, BET_SECONDS, "bet", new JsonObject { ["act"] = 4 });
 		}
 
 		// After a round of bets: draw poker's draw, then the showdown; hold'em's flop, turn and
@@ -526,6 +581,8 @@ namespace CasinoServer
 			else if (draw)
 			{
 				table.Send(new JsonObject { ["msg"] = "draw", ["rId"] = table.gameId, ["ts"] = BET_SECONDS });
+				// (a draw left to its time changes no card)
+				TimeTurn(table, BET_SECONDS, "change");
 			}
 			else
 			{
@@ -556,6 +613,7 @@ namespace CasinoServer
 			table.stack += won;
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
+			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),
@@ -594,6 +652,55 @@ namespace CasinoServer
 			}
 			return ranks.GroupBy(rank => rank).OrderByDescending(group => group.Count()).ThenByDescending(group => group.Key).SelectMany(group => group)
 				.Aggregate((long)(hand == 0 ? 0 : 11 - hand), (score, rank) => score * 15 + rank);
+		}
+
+		// The user's casino records, as the status's casino tab reads them (UserCasinoStatus): each game's
+		// plays, wins, losses and draws (by what a play paid against its bet), chips bet and won, the most
+		// won in a play, the best poker hand (the lowest hand id) and the game's own counts, today's and in total
+		private static readonly string[] STATUS_GAMES = { null, "roulette", "poker", "slot", "baccarat", "reversi", "putter", "blackjack", "texas", "fivereel", "daifugo", "sicbo" };
+
+		private static void Record(JsonObject userData, int gameId, int game, long bet, long win, int hand = 0, string count = null)
+		{
+			// The user's last play, reported to a game that was left in it (onlinegameapp/gameresult)
+			userData["lastPlay"] = new JsonObject { ["gameId"] = gameId, ["bet"] = bet, ["win"] = win, ["penalty"] = 0 };
+			JsonObject records = CasinoStatus(userData);
+			string outcome = win > bet ? "win" : win == bet ? "draw" : "lose";
+			foreach (string period in new[] { "daily", "total" })
+			{
+				JsonObject record = records[STATUS_GAMES[game]][period].AsObject();
+				record["play"] = Num(record["play"]) + 1;
+				record[outcome] = Num(record[outcome]) + 1;
+				record["totalBet"] = Num(record["totalBet"]) + bet;
+				record["totalWin"] = Num(record["totalWin"]) + win;
+				record["maxWin"] = Math.Max(Num(record["maxWin"]), win);
+				if (hand > 0 && (Num(record["yaku"]) == 0 || hand < Num(record["yaku"])))
+				{
+					record["yaku"] = hand;
+				}
+				if (count != null)
+				{
+					record[count] = Num(record[count]) + 1;
+				}
+			}
+		}
+
+		// Each game's records, kept in the user's data; today's start anew on a new day (UTC)
+		private static JsonObject CasinoStatus(JsonObject userData)
+		{
+			if (userData["casinoStatus"] == null)
+			{
+				userData["casinoStatus"] = new JsonObject();
+			}
+			JsonObject records = userData["casinoStatus"].AsObject();
+			string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			foreach (string game in STATUS_GAMES.Skip(1))
+			{
+				if ((string)records[game]?["day"] != today)
+				{
+					records[game] = new JsonObject { ["day"] = today, ["daily"] = new JsonObject(), ["total"] = records[game]?["total"]?.DeepClone() ?? new JsonObject() };
+				}
+			}
+			return records;
 		}
 
 		// A five-card hand as OnlinePokerController.Hand: 2 royal straight flush ... 10 one pair, 0 none

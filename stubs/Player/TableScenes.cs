@@ -217,6 +217,16 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(table, "m_btnBet"), "Bet");
 			SceneButton(SceneField<GameObject>(table, "m_btnDeal"), "Deal");
 			SceneButton(SceneField<GameObject>(table, "m_btnChangeEnter"), "ChangeEnter");
+			// The pay table's button, and its view (a prefab of its own): two blank pages, with the buttons that turn them
+			SceneButton(table.gameObject, "PayTable");
+			Resources.RegisterPrefab("TableScenes/PokerInfoView", typeof(OnlinePokerInfoView), view =>
+			{
+				SetField(view.GetComponent<OnlinePokerInfoView>(), "m_sprites", new List<Sprite> { new Sprite(), new Sprite() });
+				SceneButton(SceneField<GameObject>(view.GetComponent<OnlinePokerInfoView>(), "m_nextButton"), "InfoNext");
+				SceneButton(SceneField<GameObject>(view.GetComponent<OnlinePokerInfoView>(), "m_prevButton"), "InfoPrev");
+			});
+			UnityEngine.Object.DestroyImmediate(SceneField<OnlinePokerInfoView>(table, "m_prefabPokerInfoView").gameObject);
+			SetField(table, "m_prefabPokerInfoView", Resources.Load<OnlinePokerInfoView>("TableScenes/PokerInfoView"));
 			SetField(table, "m_betTable", new List<int> { 1, 2, 3, 4, 5 });
 			SetField(table, "m_ConnectWebSocket", false);
 		});
@@ -248,7 +258,35 @@ public static partial class Player
 			SetField(table, "m_betChipList", new List<long> { 10, 50, 100 });
 		});
 		Table<OnlineSlot2Controller>(threeReels);
-		Table<OnlineSlot302Controller>(threeReels);
+		// Slot 302's rush (a view of its own): the figure the taps break ("Rush", a button under the view's camera), its
+		// five stages of cracks, the four prizes a tap shows, and the result's plate, which animates
+		Resources.RegisterPrefab("TableScenes/SlotRushView", typeof(SlotRushView), prefab =>
+		{
+			SlotRushView rush = prefab.GetComponent<SlotRushView>();
+			GameObject figure = SceneField<Button>(rush, "m_RushBtn").gameObject;
+			figure.name = "Rush";
+			figure.layer = 10;
+			figure.AddComponent<BoxCollider>();
+			SetField(rush, "m_HibiSprs", Enumerable.Range(0, 5).Select(_ => new Sprite()).ToArray());
+			object total = Field(rush, "m_TotalChipResult").GetValue(rush);
+			((GameObject)Field(total, "Root").GetValue(total)).AddComponent<Animation>();
+			Type tapEffect = Field(rush, "m_TapEffect").FieldType.GetElementType();
+			Array tapEffects = Array.CreateInstance(tapEffect, 4);
+			for (int i = 0; i < tapEffects.Length; i++)
+			{
+				object effect = Activator.CreateInstance(tapEffect);
+				GameObject root = SceneChild(prefab, "TapEffect" + i).gameObject;
+				SetField(effect, "Root", root);
+				SetField(effect, "Label", SceneChild(root, "Label").gameObject.AddComponent<UILabel>());
+				tapEffects.SetValue(effect, i);
+			}
+			SetField(rush, "m_TapEffect", tapEffects);
+		});
+		Table<OnlineSlot302Controller>(table =>
+		{
+			threeReels(table);
+			SetField(table, "m_SlotRegularViewPrefab", Resources.Load<SlotRushView>("TableScenes/SlotRushView"));
+		});
 		Table<OnlineFiveReelsController>(slot);
 
 		// The grid of 1 to 36 (cells a unit wide) under the table's camera, looking down on it,
@@ -354,6 +392,17 @@ public static partial class Player
 		});
 	}
 
+	private static readonly Dictionary<Type, OnlineGame.Type> TableGameTypes = new Dictionary<Type, OnlineGame.Type>
+	{
+		{ typeof(OnlineRouletteController), OnlineGame.Type.Roulette }, { typeof(OnlineDrawPokerController), OnlineGame.Type.DrawPoker },
+		{ typeof(OnlineSlotController), OnlineGame.Type.Slot }, { typeof(OnlineSlot2Controller), OnlineGame.Type.Slot },
+		{ typeof(OnlineSlot302Controller), OnlineGame.Type.Slot }, { typeof(OnlineBaccaratController), OnlineGame.Type.Baccarat },
+		{ typeof(OnlineReversiController), OnlineGame.Type.Reversi }, { typeof(OnlinePutterGolfController), OnlineGame.Type.PutterGolf },
+		{ typeof(OnlineBlackjackController), OnlineGame.Type.Blackjack }, { typeof(OnlineTexasHoldEmController), OnlineGame.Type.TexasHoldEm },
+		{ typeof(OnlineFiveReelsController), OnlineGame.Type.FiveReels }, { typeof(OnlineDaifugoController), OnlineGame.Type.Daifugo },
+		{ typeof(OnlineSicBoController), OnlineGame.Type.SicBo },
+	};
+
 	// A table's prefab, prefabs/Controllers/<ControllerName>, with a panel for each depth
 	// priority its effects and pop-ups are shown at, and a blank effect of each type its lists of
 	// effects name
@@ -362,6 +411,13 @@ public static partial class Player
 		string name = typeof(T).Name;
 		Resources.RegisterPrefab("prefabs/Controllers/" + name.Substring(0, name.Length - "Controller".Length), typeof(T), prefab =>
 		{
+			// The table's game type (m_onlineGameType), which it sends and matches quests, rewards and its history by;
+			// video poker, a resort's game, is none of the menu's
+			OnlineGame.Type gameType;
+			if (TableGameTypes.TryGetValue(typeof(T), out gameType))
+			{
+				SetField(prefab.GetComponent<T>(), "m_onlineGameType", gameType);
+			}
 			List<DepthPriorityPanel> panels = new List<DepthPriorityPanel>();
 			foreach (DepthPriority priority in new[] { DepthPriority.Low, DepthPriority.Normal, DepthPriority.High, DepthPriority.Higher })
 			{

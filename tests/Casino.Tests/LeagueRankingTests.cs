@@ -63,6 +63,8 @@ public class LeagueRankingTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Player.Do("tap Cancel");
 		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests.Skip(sent));
+		// It asks for its own game's ranking: the scene gives the table its game type
+		Assert.Equal(OnlineGame.Type.Baccarat, ((OnlineGameControllerAbstruct)CasinoApp.I.currentController).onlineGameType);
 		// (each row with the chips its place pays, so the score in the live ranking's unit)
 		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\".*\"Live ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
 
