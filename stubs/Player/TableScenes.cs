@@ -354,6 +354,17 @@ public static partial class Player
 		});
 	}
 
+	private static readonly Dictionary<Type, OnlineGame.Type> TableGameTypes = new Dictionary<Type, OnlineGame.Type>
+	{
+		{ typeof(OnlineRouletteController), OnlineGame.Type.Roulette }, { typeof(OnlineDrawPokerController), OnlineGame.Type.DrawPoker },
+		{ typeof(OnlineSlotController), OnlineGame.Type.Slot }, { typeof(OnlineSlot2Controller), OnlineGame.Type.Slot },
+		{ typeof(OnlineSlot302Controller), OnlineGame.Type.Slot }, { typeof(OnlineBaccaratController), OnlineGame.Type.Baccarat },
+		{ typeof(OnlineReversiController), OnlineGame.Type.Reversi }, { typeof(OnlinePutterGolfController), OnlineGame.Type.PutterGolf },
+		{ typeof(OnlineBlackjackController), OnlineGame.Type.Blackjack }, { typeof(OnlineTexasHoldEmController), OnlineGame.Type.TexasHoldEm },
+		{ typeof(OnlineFiveReelsController), OnlineGame.Type.FiveReels }, { typeof(OnlineDaifugoController), OnlineGame.Type.Daifugo },
+		{ typeof(OnlineSicBoController), OnlineGame.Type.SicBo },
+	};
+
 	// A table's prefab, prefabs/Controllers/<ControllerName>, with a panel for each depth
 	// priority its effects and pop-ups are shown at, and a blank effect of each type its lists of
 	// effects name
@@ -362,6 +373,13 @@ public static partial class Player
 		string name = typeof(T).Name;
 		Resources.RegisterPrefab("prefabs/Controllers/" + name.Substring(0, name.Length - "Controller".Length), typeof(T), prefab =>
 		{
+			// The table's game type (m_onlineGameType), which it sends and matches quests, rewards and its history by;
+			// video poker, a resort's game, is none of the menu's
+			OnlineGame.Type gameType;
+			if (TableGameTypes.TryGetValue(typeof(T), out gameType))
+			{
+				SetField(prefab.GetComponent<T>(), "m_onlineGameType", gameType);
+			}
 			List<DepthPriorityPanel> panels = new List<DepthPriorityPanel>();
 			foreach (DepthPriority priority in new[] { DepthPriority.Low, DepthPriority.Normal, DepthPriority.High, DepthPriority.Higher })
 			{

@@ -63,6 +63,8 @@ public class LeagueRankingTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Player.Do("tap Cancel");
 		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests.Skip(sent));
+		// It asks for its own game's ranking: the scene gives the table its game type
+		Assert.Equal(OnlineGame.Type.Baccarat, ((OnlineGameControllerAbstruct)CasinoApp.I.currentController).onlineGameType);
 		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
 
 		// The panel's Top30 opens the top players' list (live30); its close button closes it, its rows go
