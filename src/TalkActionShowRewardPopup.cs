@@ -1,5 +1,5 @@
 /// <summary>
-/// Shows a reward in the reward popup and waits until it is closed.
+/// Shows a reward in the reward popup and waits until a tap closes it.
 /// </summary>
 public class TalkActionShowRewardPopup : TalkAction
 {
@@ -29,7 +29,7 @@ public class TalkActionShowRewardPopup : TalkAction
 
     public void HandleTouchEvent()
     {
-        if (m_popup != null)
+        if (m_popup != null && UnityEngine.Input.GetMouseButtonUp(0))
         {
             m_popup.Close();
         }

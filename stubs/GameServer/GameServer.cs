@@ -364,7 +364,7 @@ namespace CasinoServer
 			// the slots' and the board games' (GameRoomServer.cs)
 			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
 				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
-				?? AnswerCasinoUser(path, data, userData, my);
+				?? AnswerCasinoUser(path, data, userData, my) ?? AnswerCasinoQuest(path, data, userData, my);
 			if (partAnswer != null)
 			{
 				return partAnswer;

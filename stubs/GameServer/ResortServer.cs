@@ -156,6 +156,10 @@ namespace CasinoServer
 						userData["resortStats"]["posGuests"][item["pos"].ToString()] = item["params"].AsArray().Count > 1 ? Num(item["params"][1]) : 0;
 						res["userBuilding"] = Copy(item);
 						res["gold"] = userData["gold"].DeepClone();
+						if (path == "/ajax/building/open")
+						{
+							GiveCasinoQuestChara(userData, res);
+						}
 					}
 					break;
 

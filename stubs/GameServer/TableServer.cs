@@ -192,6 +192,7 @@ namespace CasinoServer
 			long bet = table.bets.Values.Sum();
 			long payout = winPoints.Sum(point => Num(point.Value["1"])) + (result["backChips"] != null ? Num(result["backChips"]["1"]) : 0);
 			my["chip"] = Num(my["chip"]) - bet + payout;
+			CountCasinoQuests(table.user["data"].AsObject(), TableGame(table.gameId), payout);
 			result["msg"] = "result";
 			result["rId"] = table.gameId;
 			result["state"] = 2;
@@ -368,6 +369,7 @@ namespace CasinoServer
 			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
+			CountCasinoQuests(table.user["data"].AsObject(), 7, result == 3 || result == 5 ? win : 0);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
@@ -556,6 +558,7 @@ namespace CasinoServer
 			table.stack += won;
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
+			CountCasinoQuests(table.user["data"].AsObject(), TableGame(table.gameId), compare > 0 ? won : 0);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),

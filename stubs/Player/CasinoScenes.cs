@@ -177,6 +177,30 @@ public static partial class Player
 			prefab.AddComponent<Button>();
 		});
 
+		// A quest character's bubble, one for each state of its quest: a button, which the character names CharaQuest_<its id>
+		foreach (string bubble in new[] { "CasinoQuest_Challenge", "CasinoQuest_Playing", "CasinoQuest_Finish" })
+		{
+			Resources.RegisterPrefab("Prefabs/Effect/Fukidashi/" + bubble, typeof(Button), prefab =>
+			{
+				prefab.layer = 10;
+				prefab.AddComponent<BoxCollider>();
+			});
+		}
+
+		// The quest character's popup in the talk: its start button (hidden once the quest runs) and its close button
+		Resources.SetUpPrefab("prefabs/View/Common/TalkPLayer", prefab =>
+		{
+			CasinoQuestCharaPopup popup = SceneField<CasinoQuestCharaPopup>(prefab.GetComponent<TalkPlayer>(), "m_casinoQuestCharaPopup");
+			GameObject yes = SceneField<Transform>(popup, "m_btnYes").gameObject;
+			yes.name = "BtnYes";
+			yes.layer = 10;
+			yes.AddComponent<BoxCollider>();
+			yes.AddComponent<Button>();
+			SceneButton(popup.gameObject, "BtnClose");
+		});
+		// The reward a quest gives, shown in the talk with the animation it opens with (the next tap closes it)
+		Resources.RegisterPrefab("Prefabs/View/Common/RewardPopup", typeof(RewardPopup), prefab => prefab.AddComponent<Animation>());
+
 		// The casino hall's model: the floor whose reflections it sets up, the baccarat and daifugo
 		// tables, the machines it makes buttons of (baccarat, roulette, a slot), the guests' seats
 		// and walking nodes, the dealers' places and where the player starts
