@@ -65,6 +65,17 @@ public class CasinoGrandPrixRankingView : CasinoScrollViewBase<WinRankingViewIte
 	public override void Show()
 	{
 		base.Show();
+		// The game list: the grand prix's games, each centred on showing its ranking, the first at once
+		this.m_gameListCenterOnChild.onCenter = this.GameListOnCenter;
+		foreach (WinRankingState.GameState gameState in Singleton<ServerDataManager>.I.winRankingState.gameStateList)
+		{
+			OnlineGame game = Singleton<ServerDataManager>.I.onlineGameList.Find((OnlineGame x) => x.id == gameState.gameId);
+			WinRankingSelectGameItem item = Util.GetInstantiateObject<WinRankingSelectGameItem>(this.m_gameListPrefab, this.m_gameListItemsParent.transform, null);
+			item.Set(new WinRankingSelectGameItem.Model { gameId = game.id, gameType = game.type, roomLevel = game.roomLevel });
+			this.m_gameListItems.Add(item);
+		}
+		this.m_gameListItemsParent.Reposition();
+		this.m_gameListCenterOnChild.CenterOn(this.m_gameListItems[0].transform);
 	}
 
 	/// <summary>

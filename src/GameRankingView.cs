@@ -122,6 +122,17 @@ public class GameRankingView : MonoBehaviour
 
         // set transform position
         transform.localPosition = CustomViewPosition.OnlineGameRankingViewPosition;
+
+        // A game of the running grand prix ranks its players by their points in it, until a live ranking starts
+        WinRankingState winRanking = ServerDataManager.I.winRankingState;
+        if (!ServerDataManager.I.winRankingTermed && winRanking != null && winRanking.gameStateList.Exists(x => x.gameId == m_gameId))
+        {
+            m_isRankingNow = true;
+            m_viewType = RankingViewType.CasinoGrandPrix;
+            m_casinoGpPanelView.gameObject.SetActive(true);
+            m_casinoGpPanelView.ActiveTop30(true);
+            RefleshPanelRanking();
+        }
     }
 
     // set panel ui
@@ -217,6 +228,7 @@ public class GameRankingView : MonoBehaviour
 
         m_slotPanelView.gameObject.SetActive(m_viewType == RankingViewType.Slot);
         m_liveRankingPanelView.gameObject.SetActive(m_viewType == RankingViewType.LiveRanking);
+        m_casinoGpPanelView.gameObject.SetActive(m_viewType == RankingViewType.CasinoGrandPrix);
 
         // Only the live ranking list is switched here; the grand prix list is not touched.
         m_liveRankingListView.gameObject.SetActive(m_viewType == RankingViewType.LiveRanking);

@@ -102,6 +102,25 @@ namespace CasinoServer
 					}
 					return new JsonObject { ["gameStates"] = gameStates, ["nextReward"] = new JsonObject { ["needPoint"] = 0, ["rewards"] = new JsonArray() }, ["skits"] = new JsonArray() };
 
+				case "/ajax/winranking/gettop10rankersplus":
+				case "/ajax/winranking/getpanelstate":
+				case "/ajax/winranking/gettop30rankers":
+					// A game's grand prix ranking (the floor's top ten, a table's panel and top 30): the users by their points in it
+					List<JsonObject> gpUsers = new List<JsonObject>();
+					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
+					{
+						gpUsers.Add(other.Value["data"].AsObject());
+					}
+					gpUsers.Sort((a, b) => Num(b["winPoints"]?[(string)data["gameId"]]).CompareTo(Num(a["winPoints"]?[(string)data["gameId"]])));
+					JsonArray gpRankers = new JsonArray();
+					foreach (JsonObject other in gpUsers)
+					{
+						gpRankers.Add(new JsonObject { ["userId"] = Num(other["my"]["id"]), ["userRank"] = gpRankers.Count + 1, ["userName"] = (string)other["my"]["name"], ["userPoint"] = Num(other["winPoints"]?[(string)data["gameId"]]), ["rank1"] = (string)other["my"]["rank1"], ["avatarId"] = Num(other["my"]["avatarId"]) });
+					}
+					return path == "/ajax/winranking/gettop10rankersplus"
+						? new JsonObject { ["userInfo"] = new JsonObject { ["rankData"] = gpRankers, ["interval"] = 3600 } }
+						: new JsonObject { ["userInfo"] = gpRankers };
+
 				case "/ajax/schedule/list":
 					// The master's daily events: those on now, and the others at their next time
 					JsonArray now = new JsonArray();

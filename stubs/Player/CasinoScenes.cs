@@ -156,6 +156,10 @@ public static partial class Player
 			SceneField<Component>(item, "m_joinButtonImage").transform.SetParent(SceneButton(item.gameObject, "Game").transform, false);
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "Ranking");
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "TopClose");
+			// Its ranking view: the game list's items take taps, and its close button
+			CasinoGrandPrixRankingView ranking = SceneField<CasinoGrandPrixRankingView>(grandPrix, "m_rankingView");
+			SceneField<Button>(SceneField<WinRankingSelectGameItem>(ranking, "m_gameListPrefab"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(ranking.gameObject, "RankingClose");
 		});
 
 		// The friend room's code: the view a code is typed into (its field, close and enter buttons), and the panel a room shows its code on

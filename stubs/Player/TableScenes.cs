@@ -102,6 +102,7 @@ public static partial class Player
 				top30.AddComponent<Button>().SetBtnName("Top30");
 			}
 			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_liveRankingListView").gameObject, "Close");
+			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_casinoGpRankingListView").gameObject, "Close");
 			// The lists' rows are the game's list row, which hides a reward the ranking has not
 			Resources.RegisterPrefab("TableScenes/RankingListViewPlayer", typeof(RankingListViewPlayer));
 			foreach (GameRankingListViewBase list in prefab.GetComponentsInChildren<GameRankingListViewBase>(true))

@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>
 /// The floor's rankings: the league ranking lists the player's division with the player's place,
-/// which the division status shows; the grand prix lists each game with the player's standing;
+/// which the division status shows; the grand prix lists each game with the player's standing, and
+/// ranks each game's players on the floor and at its table;
 /// a table whose live ranking is on ranks its players on the panel.
 /// </summary>
 [Collection("GameStart")]
@@ -46,8 +47,27 @@ public class LeagueRankingTests
 		Player.Do("tap WinRanking");
 		Player.Do("wait 2");
 		Assert.Contains("(CasinoGrandPrixView): \"Online game type 1(Online game roomlevel 1)\" \"現在\" \"0\" \"Casino gp out of ranking\"", Player.Do("look"));
+
+		// Its Ranking: the first game's (roulette's) players by their points, Rosa's 1200 first; its close goes back to the list
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap Ranking");
+		Player.Do("wait 2");
+		Assert.Contains("POST /ajax/winranking/gettop10rankersplus", m_game.server.requests.Skip(sent));
+		Assert.Matches("\\(CasinoGrandPrixRankingView\\): \"1Unit hour\" \"Rosa\" \"1位\" \"Live ranking point unit 1200\" .*\"Newcomer\"", Player.Do("look"));
+		Player.Do("tap RankingClose");
 		Player.Do("tap TopClose");
 		Assert.DoesNotContain("CasinoGrandPrixView", Player.Do("look"));
+
+		// At a table of a game in the grand prix (daifugo, with no live ranking), its panel and top 30 rank the players by their points in it
+		Assert.StartsWith("controller OnlineDaifugo", Player.Do("tap BtnMachineDaifugo"));
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
+		Assert.Contains("GET /ajax/winranking/getpanelstate", m_game.server.requests.Skip(sent));
+		Assert.Matches("\\(CasinoGrandPrixPanelView\\): .*\"Rosa\" \"Win ranking point unit 800\" .*\"Newcomer\" \"Win ranking point unit 0\"", Player.Do("look"));
+		Player.Do("tap Ranking");
+		Player.Do("tap Top30");
+		Player.Do("wait 1");
+		Assert.Contains("GET /ajax/winranking/gettop30rankers", m_game.server.requests.Skip(sent));
+		Assert.Matches("\\(CasinoGrandPrixRankingListView\\): .*\"Win ranking point unit 800\" \"Rosa\"", Player.Do("look"));
 	}
 
 	[Fact]
