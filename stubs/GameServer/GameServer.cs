@@ -372,7 +372,8 @@ namespace CasinoServer
 			JsonObject partAnswer = AnswerStart(path, data, ref user) ?? AnswerResort(path, data, userData, my) ?? AnswerFloor(path, data, userData, my) ?? AnswerCasino(path, data, userData, my)
 				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
 				?? AnswerCasinoUser(path, data, userData, my) ?? AnswerSerial(path, data, userData, my)
-				?? AnswerResortSea(path, data, userData, my);
+				?? AnswerResortSea(path, data, userData, my)
+				?? AnswerCasinoQuest(path, data, userData, my);
 			if (partAnswer != null)
 			{
 				return partAnswer;

@@ -213,6 +213,7 @@ namespace CasinoServer
 			long bet = table.bets.Values.Sum();
 			long payout = winPoints.Sum(point => Num(point.Value["1"])) + (result["backChips"] != null ? Num(result["backChips"]["1"]) : 0);
 			my["chip"] = Num(my["chip"]) - bet + payout;
+			CountCasinoQuests(table.user["data"].AsObject(), TableGame(table.gameId), payout);
 			result["msg"] = "result";
 			result["rId"] = table.gameId;
 			result["state"] = 2;
@@ -413,6 +414,7 @@ namespace CasinoServer
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
 			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null);
+			CountCasinoQuests(table.user["data"].AsObject(), 7, result == 3 || result == 5 ? win : 0);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
@@ -614,6 +616,7 @@ namespace CasinoServer
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
 			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
+			CountCasinoQuests(table.user["data"].AsObject(), TableGame(table.gameId), compare > 0 ? won : 0);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),

@@ -158,6 +158,10 @@ public static partial class Player
 			SceneField<Component>(item, "m_joinButtonImage").transform.SetParent(SceneButton(item.gameObject, "Game").transform, false);
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "Ranking");
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "TopClose");
+			// Its ranking view: the game list's items take taps, and its close button
+			CasinoGrandPrixRankingView ranking = SceneField<CasinoGrandPrixRankingView>(grandPrix, "m_rankingView");
+			SceneField<Button>(SceneField<WinRankingSelectGameItem>(ranking, "m_gameListPrefab"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneButton(ranking.gameObject, "RankingClose");
 		});
 
 		// The friend room's code: the view a code is typed into (its field, close and enter buttons), and the panel a room shows its code on
@@ -178,6 +182,30 @@ public static partial class Player
 			prefab.AddComponent<BoxCollider>();
 			prefab.AddComponent<Button>();
 		});
+
+		// A quest character's bubble, one for each state of its quest: a button, which the character names CharaQuest_<its id>
+		foreach (string bubble in new[] { "CasinoQuest_Challenge", "CasinoQuest_Playing", "CasinoQuest_Finish" })
+		{
+			Resources.RegisterPrefab("Prefabs/Effect/Fukidashi/" + bubble, typeof(Button), prefab =>
+			{
+				prefab.layer = 10;
+				prefab.AddComponent<BoxCollider>();
+			});
+		}
+
+		// The quest character's popup in the talk: its start button (hidden once the quest runs) and its close button
+		Resources.SetUpPrefab("prefabs/View/Common/TalkPLayer", prefab =>
+		{
+			CasinoQuestCharaPopup popup = SceneField<CasinoQuestCharaPopup>(prefab.GetComponent<TalkPlayer>(), "m_casinoQuestCharaPopup");
+			GameObject yes = SceneField<Transform>(popup, "m_btnYes").gameObject;
+			yes.name = "BtnYes";
+			yes.layer = 10;
+			yes.AddComponent<BoxCollider>();
+			yes.AddComponent<Button>();
+			SceneButton(popup.gameObject, "BtnClose");
+		});
+		// The reward a quest gives, shown in the talk with the animation it opens with (the next tap closes it)
+		Resources.RegisterPrefab("Prefabs/View/Common/RewardPopup", typeof(RewardPopup), prefab => prefab.AddComponent<Animation>());
 
 		// The casino hall's model: the floor whose reflections it sets up, the baccarat and daifugo
 		// tables, the machines it makes buttons of (baccarat, roulette, a slot), the guests' seats
