@@ -220,9 +220,28 @@ namespace CasinoServer
 					};
 					if (item != null)
 					{
+						PlaneFerryLevel(item, planeFerry);
 						UserList(userData, "userPlaneFerries").Add(item);
 						my["money"] = Num(my["money"]) - Num(planeFerry["c"]);
 						res["userPlaneFerries"] = new JsonArray(Copy(item));
+					}
+					break;
+
+				case "/ajax/planeferry/upgrade":
+					// To the next of its master's levels ("lvs"), for that level's cost; a point of experience for each 10 of it
+					item = Find(UserList(userData, "userPlaneFerries"), "id", data["upfId"]);
+					if (item != null && Num(item["nextMId"]) != 0)
+					{
+						my["money"] = Num(my["money"]) - Num(item["nextCost"]);
+						res["getExp"] = Num(item["nextCost"]) / 10;
+						AddExp(my, Num(item["nextCost"]) / 10, res);
+						item["lv"] = Num(item["lv"]) + 1;
+						PlaneFerryLevel(item, Find(UserList(userData, "planeFerries"), "id", item["pfId"]));
+						res["userPlaneFerries"] = new JsonArray(Copy(item));
+					}
+					else
+					{
+						item = null;
 					}
 					break;
 
@@ -397,6 +416,25 @@ namespace CasinoServer
 				}
 				res["levelup"] = new JsonObject { ["level"] = Num(my["level"]), ["newBuildings"] = newBuildings, ["buildings"] = m_state["master"]["buildings"].DeepClone(), ["addExChip"] = 0 };
 			}
+		}
+
+		/// <summary>
+		/// A plane's or ferry's model and guests at its level, and the next level's where its master has one.
+		/// </summary>
+		private static void PlaneFerryLevel(JsonObject item, JsonObject planeFerry)
+		{
+			JsonArray levels = planeFerry["lvs"] as JsonArray;
+			int level = (int)Num(item["lv"]);
+			if (levels == null || level < 1 || level > levels.Count)
+			{
+				return;
+			}
+			item["mId"] = Num(levels[level - 1]["mId"]);
+			item["attract"] = Num(levels[level - 1]["attract"]);
+			JsonNode next = level < levels.Count ? levels[level] : null;
+			item["nextMId"] = next != null ? Num(next["mId"]) : 0;
+			item["nextCost"] = next != null ? Num(next["c"]) : 0;
+			item["nextAttract"] = next != null ? Num(next["attract"]) : 0;
 		}
 
 		/// <summary>

@@ -52,6 +52,17 @@ public class FerryAndPlaneTests
 		Player.Do("wait 2");
 		Assert.Contains("AirPlane_1", Player.Do("look"));
 
+		// Its bubble's upgrade: the popup shows the next level's guests and cost, its submit pays it; the top level offers none
+		Tap("AirPlane_1");
+		Tap("BtnUserBuildingUpgrade");
+		Assert.Contains("\"Update title 1 2\" \"Update message Jet 2\" \"Island visitors\" \"+5%\" \"+10%\" \"600\"", Player.Do("look"));
+		Tap("BtnSubmit");
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1).level == 2, 300));
+		Assert.Equal(money - 500 - 600, Singleton<ServerDataManager>.I.user.money);
+		Assert.Equal(13, Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1).modelId);
+		Assert.False(Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1).isUpgradable);
+		Player.Do("wait 2");
+
 		// A tap on the plane shows its info button, whose popup its close button closes; the resort takes taps again
 		InfoPopupIsClosedByItsCloseButton("AirPlane_1", "PlaneFerryInfoPopup", "Jet");
 
@@ -59,10 +70,20 @@ public class FerryAndPlaneTests
 		Tap("PlaneFerryList_2");
 		Tap("OK");
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2) != null, 300));
-		Assert.Equal(money - 500 - 400, Singleton<ServerDataManager>.I.user.money);
+		Assert.Equal(money - 500 - 600 - 400, Singleton<ServerDataManager>.I.user.money);
+
+		// The ferry's upgrade costs more than is held: the game refuses it and sends nothing
+		string ferry = "Ferry_" + Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).id;
+		Tap(ferry);
+		Tap("BtnUserBuildingUpgrade");
+		Tap("BtnSubmit");
+		Assert.Contains("\"Short money\"", Player.Do("look"));
+		Tap("OK");
+		Assert.Equal(1, Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).level);
+		Assert.Single(m_game.server.requests, request => request == "POST /ajax/planeferry/upgrade");
 
 		// The ferry sailing in to its pier: a tap on it shows its info button, its popup closes as the plane's
-		InfoPopupIsClosedByItsCloseButton("Ferry_" + Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).id, "PlaneFerryInfoPopup", "Ferry");
+		InfoPopupIsClosedByItsCloseButton(ferry, "PlaneFerryInfoPopup", "Ferry");
 	}
 
 	/// <summary>
