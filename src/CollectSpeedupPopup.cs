@@ -411,11 +411,11 @@ public class CollectSpeedupPopup : MonoBehaviour
 		m_textMoneyHour1.text = Util.FormatNumber(currentMoney1Hour);
 		// The cost is shown from the same total that SetConfirmationPopupText parses back, so the
 		// label and the charge stay in step.
-		m_textDiaHour1.text = Util.FormatNumber(CalcRequiredGold((int)currentCost1Hour));
+		m_textDiaHour1.text = Util.FormatNumber(CalcRequiredGold((int)currentCost1Hour, m_resort));
 		m_textMoneyHour3.text = Util.FormatNumber(currentMoney3Hour);
-		m_textDiaHour3.text = Util.FormatNumber(CalcRequiredGold((int)currentCost3Hour));
+		m_textDiaHour3.text = Util.FormatNumber(CalcRequiredGold((int)currentCost3Hour, m_resort));
 		m_textMoneyHour6.text = Util.FormatNumber(currentMoney6Hour);
-		m_textDiaHour6.text = Util.FormatNumber(CalcRequiredGold((int)currentCost6Hour));
+		m_textDiaHour6.text = Util.FormatNumber(CalcRequiredGold((int)currentCost6Hour, m_resort));
 
 	}
 
@@ -424,7 +424,7 @@ public class CollectSpeedupPopup : MonoBehaviour
 	/// cumulative hour boundary and each Value is the price per hour inside that tier. 0 seconds
 	/// always costs 0.
 	/// </summary>
-	private int CalcRequiredGold(int remainingTime)
+	public static int CalcRequiredGold(int remainingTime, ResortController resort)
 	{
 		if (remainingTime == 0)
 		{
@@ -462,9 +462,9 @@ public class CollectSpeedupPopup : MonoBehaviour
 			price += (remainingTime / unit) * lastRate; // 割引がない時間帯での料金
 		}
 
-		if (m_resort.collectSpeedup.IsUnderway())
+		if (resort.collectSpeedup.IsUnderway())
 		{
-			price *= 1.0f - m_resort.collectSpeedup.GetDiscountRate(true); // 回収速度上昇バランスの適用
+			price *= 1.0f - resort.collectSpeedup.GetDiscountRate(true); // 回収速度上昇バランスの適用
 		}
 
 		// The result is rounded up, so any fraction is charged as a whole unit of gold.

@@ -159,6 +159,24 @@ namespace CasinoServer
 					}
 					break;
 
+				case "/ajax/building/collectspeedup":
+				case "/ajax/building/collectspeedupcustom":
+					// Each open building's income brought forward by the time (an hour count, or seconds), as far as it can still
+					// fill, for the gold of the time billed
+					long seconds = data["hour"] != null ? Num(data["hour"]) * 3600 : Num(data["seconds"]);
+					long billed = 0;
+					foreach (JsonNode open in UserList(userData, "userBuildings").Where(building => Num(building["state"]) == 1))
+					{
+						long forward = Math.Min(seconds, Math.Max(0, Num(open["params"][2]) - (now - Num(open["colAt"]))));
+						open["colAt"] = Num(open["colAt"]) - forward;
+						billed += forward;
+					}
+					userData["gold"] = Num(userData["gold"]) - CollectSpeedupGold(billed);
+					item = new JsonObject();
+					res["userBuildings"] = UserList(userData, "userBuildings").DeepClone();
+					res["gold"] = userData["gold"].DeepClone();
+					break;
+
 				case "/ajax/partition/create":
 				case "/ajax/partition/open":
 				case "/ajax/partition/quickopen":
@@ -453,6 +471,30 @@ namespace CasinoServer
 			{
 				guests[to.ToString()] = count;
 			}
+		}
+
+		/// <summary>
+		/// The gold of a collect speed-up's seconds: the master's discount tiers (up to each hour count, its gold an
+		/// hour), beyond them the last tier's rate for each whole hour; rounded up.
+		/// </summary>
+		private long CollectSpeedupGold(long seconds)
+		{
+			double price = 0;
+			double rate = 1;
+			long hours = 0;
+			foreach (KeyValuePair<string, JsonNode> tier in m_state["master"]["discount"].AsObject())
+			{
+				long tierSeconds = (long.Parse(tier.Key) - hours) * 3600;
+				if (seconds < tierSeconds)
+				{
+					return (long)Math.Ceiling(price + seconds * (double)tier.Value / 3600);
+				}
+				rate = (double)tier.Value;
+				price += rate * tierSeconds / 3600;
+				seconds -= tierSeconds;
+				hours = long.Parse(tier.Key);
+			}
+			return (long)Math.Ceiling(price + seconds / 3600 * rate);
 		}
 
 		/// <summary>

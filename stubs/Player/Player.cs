@@ -122,6 +122,7 @@ public static partial class Player
 		RegisterTableScenes();
 		RegisterGameScenes();
 		RegisterResortTrafficScenes();
+		RegisterResortEventScenes();
 		RegisterCasinoUserScenes();
 		RegisterStartScenes();
 		controllerSetUps.ForEach(setUp => setUp());

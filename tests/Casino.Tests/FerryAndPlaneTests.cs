@@ -19,7 +19,7 @@ public class FerryAndPlaneTests
 	/// <summary>
 	/// The three open buildings, built from the list by taps: the cafe opens at once, the hotel and the casino once sped up.
 	/// </summary>
-	private static void BuildThreeOpen()
+	internal static void BuildThreeOpen()
 	{
 		foreach (string name in new[] { "BtnUserBuildingBuild", "Building_401", "BtnUserBuildingOK", "UserBuilding_3",
 			"BtnUserBuildingBuild", "Building_101", "BtnUserBuildingOK", "UserBuilding_2", "BtnUserBuildingSpeedup", "Gold", "UserBuilding_2",

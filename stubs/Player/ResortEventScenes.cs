@@ -1,0 +1,52 @@
+// Stand-in for the scene data of the resort's speed-ups, volcano and rewards: what a saved prefab holds beyond its component type.
+using UnityEngine;
+
+public static partial class Player
+{
+	private static void RegisterResortEventScenes()
+	{
+		// The resort's collect speed-up button, on its discount's control
+		foreach (string resort in new[] { "prefabs/Controllers/Resort", "prefabs/Controllers/Home" })
+		{
+			Resources.SetUpPrefab(resort, prefab => SceneButton(SceneField<CollectSpeedupBtnCtrl>(prefab.GetComponent<ResortController>(), "m_collectSpeedup").gameObject, "CollectSpeedup"));
+		}
+
+		// The collect speed-up by the time picked: its steps, OK and close on its popup, with its labels
+		Resources.SetUpPrefab("prefabs/View/Resort/CollectSpeedupCustomPopup", prefab =>
+		{
+			CollectSpeedupCustomPopup popup = prefab.GetComponent<CollectSpeedupCustomPopup>();
+			GameObject window = SceneField<GameObject>(popup, "m_popup");
+			foreach (string name in new[] { "BtnMinus", "BtnPlus", "BtnOK", "BtnClose" })
+			{
+				SceneButton(window, name);
+			}
+			foreach (string label in new[] { "m_textTime", "m_textMoney", "m_textDia" })
+			{
+				SceneField<UILabel>(popup, label).transform.SetParent(window.transform, false);
+			}
+		});
+
+		// The collect speed-up by hours: its three hours' buttons (the colliders it turns on and off) and its close
+		Resources.SetUpPrefab("prefabs/View/Resort/CollectSpeedupPopup", prefab =>
+		{
+			CollectSpeedupPopup popup = prefab.GetComponent<CollectSpeedupPopup>();
+			System.Collections.Generic.List<BoxCollider> colliders = new System.Collections.Generic.List<BoxCollider>();
+			foreach (int hour in new[] { 1, 3, 6 })
+			{
+				GameObject button = SceneField<GameObject>(popup, "m_hour" + hour);
+				button.name = "BtnHour_" + hour;
+				button.layer = 10;
+				button.AddComponent<Button>();
+				colliders.Add(button.AddComponent<BoxCollider>());
+				button.transform.SetParent(popup.m_selectPopup.transform, false);
+			}
+			SetSceneField(popup, "m_colliderButtons", colliders);
+			GameObject close = SceneField<GameObject>(popup, "m_close");
+			close.name = "BtnClose";
+			close.layer = 10;
+			close.AddComponent<Button>();
+			colliders.Add(close.AddComponent<BoxCollider>());
+			close.transform.SetParent(popup.m_selectPopup.transform, false);
+		});
+	}
+}
