@@ -399,6 +399,9 @@ public class LocalDataManager : Singleton<LocalDataManager> {
                 if (res.ContainsKey("usedIds")) {
                     List<int> usedIds = Util.ParseListInt(res, "usedIds");
                     foreach(Decoration deco in Singleton<CasinoApp>.I.decorations){
+                        // A decoration held and never placed is badged
+                        if (deco.count == 0 || usedIds.Contains(deco.id)) continue;
+                        AddNewDecorationList(deco.id, deco.id.ToString());
                     }
                 }
             });

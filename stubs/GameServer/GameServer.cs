@@ -318,6 +318,7 @@ namespace CasinoServer
 						["pos"] = int.Parse((string)data["pos"]),
 						["state"] = 0,
 						["compAt"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Num(building["time"]),
+						["reTime"] = Num(building["time"]),
 						["params"] = building["lvParams"].DeepClone(),
 					};
 					UserList(userData, "userBuildings").Add(userBuilding);

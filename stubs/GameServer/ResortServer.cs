@@ -313,6 +313,18 @@ namespace CasinoServer
 					}
 					break;
 
+				case "/ajax/decoration/text":
+					item = Find(UserList(userData, "decorations"), "id", data["dId"]);
+					res["text"] = item?["text"]?.DeepClone();
+					break;
+
+				case "/ajax/userhaving/listused":
+					// The ids of the kind (1 buildings, 2 decorations, 3 buses, 4 planes and ferries) the user has had on the map
+					string[] used = new[] { "userBuildings:bId", "userDecorations:dId", "userBuses:bId", "userPlaneFerries:pfId" }[Num(data["itemType"]) - 1].Split(':');
+					res["usedIds"] = new JsonArray(UserList(userData, used[0]).Select(usedItem => Num(usedItem[used[1]])).Distinct().Select(id => (JsonNode)id).ToArray());
+					item = new JsonObject();
+					break;
+
 				case "/ajax/decoration/move":
 					item = Find(UserList(userData, "userDecorations"), "id", data["udId"]);
 					if (item != null)

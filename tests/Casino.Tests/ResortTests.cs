@@ -221,6 +221,8 @@ public class ResortTests
 		Tap("UserBuilding_" + casino.pos);
 		Tap("BtnMove");
 		Tap("BtnUserBuildingPut");
+		// The popup tells the time it will take to build again
+		Assert.Contains("\"House message 5Unit minute 0Unit second\"", Player.Do("look"));
 		Tap("BtnHouseYes");
 		Assert.True(RunUntil(() => Built(201) == null));
 		Assert.True(Singleton<ServerDataManager>.I.userBuildingStorages.Exists(stored => stored.buildingId == 201));
@@ -311,7 +313,7 @@ public class ResortTests
 		// the arrows set it on its place, then on the next place to the left
 		Tap("UserDecoration_40002");
 		Tap("BtnUserBuildingInfo");
-		Assert.Contains("DecorationInfoPopup(Clone) (DecorationInfoPopup): \"Palm\"", Player.Do("look"));
+		Assert.Contains("DecorationInfoPopup(Clone) (DecorationInfoPopup): \"Palm\" \"+1%\" \"A palm that shades the guests\"", Player.Do("look"));
 		Tap("UserDecoration_40002");
 		Assert.DoesNotContain("DecorationInfoPopup", Player.Do("look"));
 		Tap("UserDecoration_40002");
