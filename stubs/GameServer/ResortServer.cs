@@ -177,6 +177,21 @@ namespace CasinoServer
 					res["gold"] = userData["gold"].DeepClone();
 					break;
 
+				case "/ajax/building/rewind":
+					// The resort's reactions (the volcano's eruptions, …) counted per reaction; their money came with the sync
+					if (!(userData["reactionCounts"] is JsonObject))
+					{
+						userData["reactionCounts"] = new JsonObject();
+					}
+					foreach (KeyValuePair<string, JsonNode> reaction in JsonNode.Parse((string)data["reactionParam"]).AsObject())
+					{
+						userData["reactionCounts"][reaction.Key] = Num(userData["reactionCounts"][reaction.Key]) + Num(reaction.Value["count"]);
+					}
+					item = new JsonObject();
+					res["userBuildings"] = UserList(userData, "userBuildings").DeepClone();
+					res["reactionCounts"] = userData["reactionCounts"].DeepClone();
+					break;
+
 				case "/ajax/partition/create":
 				case "/ajax/partition/open":
 				case "/ajax/partition/quickopen":

@@ -26,6 +26,14 @@ public static partial class Player
 			}
 		});
 
+		// The volcano's model, tapped on the map's layer, and the coin effect its eruption shows, with its icons
+		Resources.SetUpPrefab("ResortVolcanoPrefab", prefab =>
+		{
+			prefab.layer = GameObjectLayer.Collider3D;
+			prefab.AddComponent<BoxCollider>();
+		});
+		Resources.SetUpPrefab("Prefabs/View/Resort/UserBuildingCollectEffect", prefab => SceneCollectEffect(prefab.GetComponent<UserBuildingCollectEffect>()));
+
 		// The collect speed-up by hours: its three hours' buttons (the colliders it turns on and off) and its close
 		Resources.SetUpPrefab("prefabs/View/Resort/CollectSpeedupPopup", prefab =>
 		{

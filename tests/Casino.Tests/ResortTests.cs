@@ -177,7 +177,20 @@ public class ResortTests
 	public void IncomeIsCollectedByATapOnItsCoin()
 	{
 		IntoResort(true);
+		// The volcano erupts at the fifth tap, with 5 to 10 coins; the next request that spends money reports the
+		// reaction, which the server counts
+		for (int tap = 0; tap < 5; tap++)
+		{
+			Tap("BtnVolcano");
+		}
+		Assert.InRange(Singleton<ServerDataManager>.I.user.money, 3005, 3010);
+		int rewinds = m_game.server.requests.FindAll(request => request == "POST /ajax/building/rewind").Count;
 		Build(CAFE);
+		Assert.True(RunUntil(() => m_game.server.requests.FindAll(request => request == "POST /ajax/building/rewind").Count > rewinds));
+		Dictionary<string, object> user = null;
+		Singleton<NetworkManager>.I.Get("/ajax/user/refresh", null, null, res => user = res);
+		Assert.True(RunUntil(() => user != null));
+		Assert.Equal(1, Util.ParseInt(Util.ParseDictionary(user, "reactionCounts"), "1"));
 		UserBuilding cafe = Built(CAFE);
 		Tap("UserBuilding_" + cafe.pos);
 		Assert.True(RunUntil(() => cafe.state == UserBuilding.State.Open));
