@@ -192,6 +192,23 @@ namespace CasinoServer
 					res["reactionCounts"] = userData["reactionCounts"].DeepClone();
 					break;
 
+				case "/ajax/user/totalguestreward":
+					// The master's rewards for the resort's total guests (guestRewards: the goal tg and its reward, "type:itemId:count"):
+					// the user's next goal, once reached, is paid (6 money, 7 chips) and the next one set, 0 after the last
+					JsonArray guestRewards = m_state["master"]["guestRewards"].AsArray();
+					JsonObject goal = Find(guestRewards, "tg", my["nextGuestReward"]);
+					if (goal != null && Num(data["tg"]) == Num(goal["tg"]) && Num(userData["resortStats"]["totalGuest"]) >= Num(goal["tg"]))
+					{
+						string[] reward = ((string)goal["reward"]).Split(':');
+						string paid = reward[0] == "7" ? "chip" : "money";
+						my[paid] = Num(my[paid]) + long.Parse(reward[2]);
+						int next = guestRewards.IndexOf(goal) + 1;
+						my["nextGuestReward"] = next < guestRewards.Count ? Num(guestRewards[next]["tg"]) : 0;
+						res["reward"] = (string)goal["reward"];
+					}
+					item = new JsonObject();
+					break;
+
 				case "/ajax/partition/create":
 				case "/ajax/partition/open":
 				case "/ajax/partition/quickopen":
@@ -408,6 +425,11 @@ namespace CasinoServer
 				return new JsonObject { ["error"] = "unknown id" };
 			}
 			res["my"] ??= Copy(my);
+			// The resort's total guests: those its buildings take
+			if (userData["resortStats"]["posGuests"] is JsonObject posGuests)
+			{
+				userData["resortStats"]["totalGuest"] = posGuests.Sum(guests => Num(guests.Value));
+			}
 			res["resortStats"] = Copy(userData["resortStats"]);
 			return res;
 		}

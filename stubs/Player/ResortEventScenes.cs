@@ -34,6 +34,17 @@ public static partial class Player
 		});
 		Resources.SetUpPrefab("Prefabs/View/Resort/UserBuildingCollectEffect", prefab => SceneCollectEffect(prefab.GetComponent<UserBuildingCollectEffect>()));
 
+		// The total-guest reward's popup, whose opening scales the whole of it (the resort makes it at a zero scale): its
+		// OK on its frame, and its reward's accept
+		Resources.SetUpPrefab("prefabs/View/Resort/PersonAchievementPopup", prefab =>
+		{
+			PersonAchievementPopup popup = prefab.GetComponent<PersonAchievementPopup>();
+			Object.DestroyImmediate(SceneField<GameObject>(popup, "m_popupObject"));
+			SetSceneField(popup, "m_popupObject", prefab);
+			SceneButton(SceneField<GameObject>(popup, "m_frame"), "BtnOK");
+			SceneButton(SceneField<GameObject>(popup, "m_rewardPopup"), "BtnAccept");
+		});
+
 		// The collect speed-up by hours: its three hours' buttons (the colliders it turns on and off) and its close
 		Resources.SetUpPrefab("prefabs/View/Resort/CollectSpeedupPopup", prefab =>
 		{
