@@ -139,6 +139,8 @@ public static partial class Player
 		{ "prefabs/View/Resort/LevelupPopup", "LevelupPopup" },
 		{ "prefabs/View/Resort/CollectSpeedupPopup", "CollectSpeedupPopup" },
 		{ "prefabs/View/Resort/CollectSpeedupCustomPopup", "CollectSpeedupCustomPopup" },
+		// (the casino floor's jump flag manager, which its controller's prefab holds)
+		{ "CasinoScenes/JumpFlagManager", "JumpFlagManager" },
 		{ "prefabs/View/Resort/LineRenderer", "LineRendererDot" },
 		{ "prefabs/View/Resort/PersonAchievementPopup", "PersonAchievementPopup" },
 		{ "Prefabs/View/Character/SlotCharaView", "SlotCharaView" },

@@ -45,6 +45,24 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(popup, "m_rewardPopup"), "BtnAccept");
 		});
 
+		// The casino floor's jump flags: their manager on the floor's NGUI root (the floor's, as the boot scene holds none:
+		// Prefabs.cs names it a prefab's), and the flag's model with its collider (the button the manager names) and its
+		// cloth's mesh
+		Resources.SetUpPrefab("prefabs/Controllers/OnlineCasino", prefab =>
+		{
+			Transform root = SceneChild(SceneField<Transform>(prefab.GetComponent<OnlineCasinoControllerAbstract>(), "m_trans2dNGUI").gameObject, "JumpFlagManager");
+			JumpFlagManager flags = root.gameObject.AddComponent<JumpFlagManager>();
+			SetSceneField(flags, "m_SceneType", JumpFlagManager.eSceneType.Casino);
+			SetSceneField(flags, "m_ButtonAnimClip", new AnimationClip[0]);
+		});
+		Resources.RegisterPrefab("FlagUICommon", typeof(Transform), prefab =>
+		{
+			GameObject flag = SceneChild(prefab, "Flag").gameObject;
+			flag.layer = 10;
+			flag.AddComponent<BoxCollider>();
+			SceneChild(flag, "Cloth").gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		});
+
 		// The collect speed-up by hours: its three hours' buttons (the colliders it turns on and off) and its close
 		Resources.SetUpPrefab("prefabs/View/Resort/CollectSpeedupPopup", prefab =>
 		{

@@ -79,6 +79,7 @@ namespace UnityEngine
 			if (type == typeof(Sprite)) o = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
 			else if (type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(1, 1);
 			else if (type == typeof(Material)) o = new Material(Shader.Find("Standard"));
+			else if (type == typeof(Mesh)) o = new Mesh();
 			else if (type == typeof(AudioClip)) o = new AudioClip();
 			else if (type == typeof(TextAsset)) o = new TextAsset("");
 			else if (type == typeof(Shader)) o = Shader.Find(name);
