@@ -163,6 +163,56 @@ namespace CasinoServer
 					}
 					break;
 
+				case "/ajax/building/collectspeedup":
+				case "/ajax/building/collectspeedupcustom":
+					// Each open building's income brought forward by the time (an hour count, or seconds), as far as it can still
+					// fill, for the gold of the time billed
+					long seconds = data["hour"] != null ? Num(data["hour"]) * 3600 : Num(data["seconds"]);
+					long billed = 0;
+					foreach (JsonNode open in UserList(userData, "userBuildings").Where(building => Num(building["state"]) == 1))
+					{
+						long forward = Math.Min(seconds, Math.Max(0, Num(open["params"][2]) - (now - Num(open["colAt"]))));
+						open["colAt"] = Num(open["colAt"]) - forward;
+						billed += forward;
+					}
+					userData["gold"] = Num(userData["gold"]) - CollectSpeedupGold(billed);
+					item = new JsonObject();
+					res["userBuildings"] = UserList(userData, "userBuildings").DeepClone();
+					res["gold"] = userData["gold"].DeepClone();
+					break;
+
+				case "/ajax/building/rewind":
+					// The resort's reactions (the volcano's eruptions, …) counted per reaction; their money came with the sync
+					if (!(userData["reactionCounts"] is JsonObject))
+					{
+						userData["reactionCounts"] = new JsonObject();
+					}
+					foreach (KeyValuePair<string, JsonNode> reaction in JsonNode.Parse((string)data["reactionParam"]).AsObject())
+					{
+						userData["reactionCounts"][reaction.Key] = Num(userData["reactionCounts"][reaction.Key]) + Num(reaction.Value["count"]);
+					}
+					item = new JsonObject();
+					res["userBuildings"] = UserList(userData, "userBuildings").DeepClone();
+					res["reactionCounts"] = userData["reactionCounts"].DeepClone();
+					break;
+
+				case "/ajax/user/totalguestreward":
+					// The master's rewards for the resort's total guests (guestRewards: the goal tg and its reward, "type:itemId:count"):
+					// the user's next goal, once reached, is paid (6 money, 7 chips) and the next one set, 0 after the last
+					JsonArray guestRewards = m_state["master"]["guestRewards"].AsArray();
+					JsonObject goal = Find(guestRewards, "tg", my["nextGuestReward"]);
+					if (goal != null && Num(data["tg"]) == Num(goal["tg"]) && Num(userData["resortStats"]["totalGuest"]) >= Num(goal["tg"]))
+					{
+						string[] reward = ((string)goal["reward"]).Split(':');
+						string paid = reward[0] == "7" ? "chip" : "money";
+						my[paid] = Num(my[paid]) + long.Parse(reward[2]);
+						int next = guestRewards.IndexOf(goal) + 1;
+						my["nextGuestReward"] = next < guestRewards.Count ? Num(guestRewards[next]["tg"]) : 0;
+						res["reward"] = (string)goal["reward"];
+					}
+					item = new JsonObject();
+					break;
+
 				case "/ajax/partition/create":
 				case "/ajax/partition/open":
 				case "/ajax/partition/quickopen":
@@ -224,9 +274,28 @@ namespace CasinoServer
 					};
 					if (item != null)
 					{
+						PlaneFerryLevel(item, planeFerry);
 						UserList(userData, "userPlaneFerries").Add(item);
 						my["money"] = Num(my["money"]) - Num(planeFerry["c"]);
 						res["userPlaneFerries"] = new JsonArray(Copy(item));
+					}
+					break;
+
+				case "/ajax/planeferry/upgrade":
+					// To the next of its master's levels ("lvs"), for that level's cost; a point of experience for each 10 of it
+					item = Find(UserList(userData, "userPlaneFerries"), "id", data["upfId"]);
+					if (item != null && Num(item["nextMId"]) != 0)
+					{
+						my["money"] = Num(my["money"]) - Num(item["nextCost"]);
+						res["getExp"] = Num(item["nextCost"]) / 10;
+						AddExp(my, Num(item["nextCost"]) / 10, res);
+						item["lv"] = Num(item["lv"]) + 1;
+						PlaneFerryLevel(item, Find(UserList(userData, "planeFerries"), "id", item["pfId"]));
+						res["userPlaneFerries"] = new JsonArray(Copy(item));
+					}
+					else
+					{
+						item = null;
 					}
 					break;
 
@@ -278,6 +347,18 @@ namespace CasinoServer
 						res["userDecoration"] = Copy(item);
 						res["decorations"] = new JsonArray(Copy(decoration));
 					}
+					break;
+
+				case "/ajax/decoration/text":
+					item = Find(UserList(userData, "decorations"), "id", data["dId"]);
+					res["text"] = item?["text"]?.DeepClone();
+					break;
+
+				case "/ajax/userhaving/listused":
+					// The ids of the kind (1 buildings, 2 decorations, 3 buses, 4 planes and ferries) the user has had on the map
+					string[] used = new[] { "userBuildings:bId", "userDecorations:dId", "userBuses:bId", "userPlaneFerries:pfId" }[Num(data["itemType"]) - 1].Split(':');
+					res["usedIds"] = new JsonArray(UserList(userData, used[0]).Select(usedItem => Num(usedItem[used[1]])).Distinct().Select(id => (JsonNode)id).ToArray());
+					item = new JsonObject();
 					break;
 
 				case "/ajax/decoration/move":
@@ -348,6 +429,11 @@ namespace CasinoServer
 				return new JsonObject { ["error"] = "unknown id" };
 			}
 			res["my"] ??= Copy(my);
+			// The resort's total guests: those its buildings take
+			if (userData["resortStats"]["posGuests"] is JsonObject posGuests)
+			{
+				userData["resortStats"]["totalGuest"] = posGuests.Sum(guests => Num(guests.Value));
+			}
 			res["resortStats"] = Copy(userData["resortStats"]);
 			return res;
 		}
@@ -404,6 +490,25 @@ namespace CasinoServer
 		}
 
 		/// <summary>
+		/// A plane's or ferry's model and guests at its level, and the next level's where its master has one.
+		/// </summary>
+		private static void PlaneFerryLevel(JsonObject item, JsonObject planeFerry)
+		{
+			JsonArray levels = planeFerry["lvs"] as JsonArray;
+			int level = (int)Num(item["lv"]);
+			if (levels == null || level < 1 || level > levels.Count)
+			{
+				return;
+			}
+			item["mId"] = Num(levels[level - 1]["mId"]);
+			item["attract"] = Num(levels[level - 1]["attract"]);
+			JsonNode next = level < levels.Count ? levels[level] : null;
+			item["nextMId"] = next != null ? Num(next["mId"]) : 0;
+			item["nextCost"] = next != null ? Num(next["c"]) : 0;
+			item["nextAttract"] = next != null ? Num(next["attract"]) : 0;
+		}
+
+		/// <summary>
 		/// The guests counted at a building's place go with it; with no place to go, they leave.
 		/// </summary>
 		private static void MoveGuests(JsonObject userData, JsonNode from, JsonNode to)
@@ -419,6 +524,30 @@ namespace CasinoServer
 			{
 				guests[to.ToString()] = count;
 			}
+		}
+
+		/// <summary>
+		/// The gold of a collect speed-up's seconds: the master's discount tiers (up to each hour count, its gold an
+		/// hour), beyond them the last tier's rate for each whole hour; rounded up.
+		/// </summary>
+		private long CollectSpeedupGold(long seconds)
+		{
+			double price = 0;
+			double rate = 1;
+			long hours = 0;
+			foreach (KeyValuePair<string, JsonNode> tier in m_state["master"]["discount"].AsObject())
+			{
+				long tierSeconds = (long.Parse(tier.Key) - hours) * 3600;
+				if (seconds < tierSeconds)
+				{
+					return (long)Math.Ceiling(price + seconds * (double)tier.Value / 3600);
+				}
+				rate = (double)tier.Value;
+				price += rate * tierSeconds / 3600;
+				seconds -= tierSeconds;
+				hours = long.Parse(tier.Key);
+			}
+			return (long)Math.Ceiling(price + seconds / 3600 * rate);
 		}
 
 		/// <summary>

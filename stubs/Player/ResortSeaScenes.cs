@@ -70,8 +70,6 @@ public static partial class Player
 			prefab.layer = GameObjectLayer.Chara;
 			SetSceneField(prefab.GetComponent<ResortCharaView>(), "m_button", prefab.AddComponent<Button>());
 		});
-		// The coin a visitor's tap shows: a font and an icon for each kind
-		Resources.SetUpPrefab("Prefabs/View/Resort/UserBuildingCollectEffect", prefab => SceneCollectEffect(prefab.GetComponent<UserBuildingCollectEffect>()));
 
 		// The beaches where friends visiting walk: two, each between two points; the chest's popup is made when a
 		// chest opens, the saved prefab holds none
