@@ -40,7 +40,8 @@ public static partial class Player
 		// coin button's sprite and the casino button among the head office's buttons, at the places of one to five buttons
 		for (int band = 1; band <= 20; band++)
 		{
-			Resources.RegisterPrefab("HeadOffice" + band.ToString("D2"), typeof(BoxCollider), prefab => prefab.layer = 10);
+			// (its Root is where the view puts the casino's item, once the user has a casino status)
+			Resources.RegisterPrefab("HeadOffice" + band.ToString("D2"), typeof(BoxCollider), prefab => { prefab.layer = 10; SceneChild(prefab, "Root"); });
 		}
 		Resources.SetUpPrefab("prefabs/View/Resort/HeadOfficeButtons", prefab =>
 		{
