@@ -223,7 +223,7 @@ public class OnlineCasinoSkillController : MonoBehaviour
             if (skill.IsValidGameType(m_gameController.onlineGameType) && skill.IsValid && isMe(gamePlayer))
             {
                 // Event-only skills show nothing outside an event. A passive skill opens the info
-                // view.
+                // view, an active one its menu.
                 if (skill.IsInEventSkill && m_gameController.IsInOnlineGameEvent == false)
                 {
                     return; // イベント中のみ有効なスキル
@@ -231,6 +231,12 @@ public class OnlineCasinoSkillController : MonoBehaviour
                 else if (skill.IsPassive)
                 {
                     ShowInfo();
+                }
+                else
+                {
+                    // An active skill's menu: Run and Info, on the player's thumbnail
+                    onlineCasinoSkillView.SetCasinoSkill(skill);
+                    onlineCasinoSkillMenu.Show(s_activeButtonsOn, thumbnailPosition);
                 }
             }
         }

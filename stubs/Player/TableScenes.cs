@@ -32,6 +32,8 @@ public static partial class Player
 				}
 				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipPrefabs", chips);
 				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipEffectPrefabs", effects);
+				// The seat's tap area: the user's own opens the skill menu, another's the commu
+				SceneButton(prefab, "Player");
 			});
 		}
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
@@ -87,7 +89,25 @@ public static partial class Player
 
 		// The player's casino skill, shown from the table
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
-		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
+		// and its active skill's menu: the buttons Info, Run and Cancel, each named as its handler's case, and their places
+		// for one to four buttons
+		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons), prefab =>
+		{
+			OnlineCasinoSkillButtons menu = prefab.GetComponent<OnlineCasinoSkillButtons>();
+			for (int count = 1; count <= 4; count++)
+			{
+				ScenePoints(menu, "m_btn" + count + "Roots", count);
+			}
+			foreach (OnlineCasinoSkillButtons.Button type in Enum.GetValues(typeof(OnlineCasinoSkillButtons.Button)))
+			{
+				GameObject button = SceneButton(prefab, "BtnSkill" + type);
+				OnlineCasinoSkillButtons.ButtonObject entry = new OnlineCasinoSkillButtons.ButtonObject();
+				SetSceneField(entry, "m_btn", type);
+				SetSceneField(entry, "m_obj", button);
+				SetSceneField(entry, "m_sprite", button.AddComponent<SpriteRenderer>());
+				SceneField<List<OnlineCasinoSkillButtons.ButtonObject>>(menu, "m_btnObjects").Add(entry);
+			}
+		});
 
 		// The ranking panels' buttons take taps (layer 10, which the view's camera shows): the panel's own, its top-30
 		// button, and the list's close button
@@ -376,6 +396,9 @@ public static partial class Player
 			Camera camera = skillCamera != null ? (Camera)skillCamera.GetValue(prefab.GetComponent<T>()) : new GameObject("SkillCamera").AddComponent<Camera>();
 			camera.transform.SetParent(camera.transform.parent ?? prefab.transform, false);
 			SetField(skill, "m_camera2d", camera);
+			// its menu and info view made under places the skill camera shows
+			SetField(skill, "m_skillMenuParent", SceneChild(camera.transform.parent.gameObject, "SkillMenu"));
+			SetField(skill, "m_skillInfoParent", SceneChild(camera.transform.parent.gameObject, "SkillInfo"));
 			SetField(skill, "m_EffectPrefabs", Activator.CreateInstance(Field(skill, "m_EffectPrefabs").FieldType));
 			for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
 			{

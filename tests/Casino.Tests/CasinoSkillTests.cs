@@ -2,11 +2,13 @@ using Xunit;
 
 /// <summary>
 /// Casino skills: an avatar that carries one shows it in the avatar list, with the skill's name
-/// and text from the skills master; the avatar chosen, the skill is the user's.
+/// and text from the skills master; the avatar chosen, the skill is the user's, and at a table its
+/// menu runs it.
 /// </summary>
 [Collection("GameStart")]
 public class CasinoSkillTests
 {
+	private const string SEAT = "m_myGamePlayerParent/BetGamePlayer(Clone)/Player";
 	private readonly GameStartFixture m_game;
 
 	public CasinoSkillTests(GameStartFixture game)
@@ -32,5 +34,23 @@ public class CasinoSkillTests
 
 		Avatar avatar = Singleton<ServerDataManager>.I.GetAvatar(Singleton<ServerDataManager>.I.user.avatarId);
 		Assert.Equal("Lucky hand", Singleton<ServerDataManager>.I.GetCasinoSkill(avatar.casinoSkillId).name);
+
+		// At a table, the active skill's menu opens from the user's own seat: Run sends it, Info shows it
+		Player.Do("tap BtnMachineRoulette");
+		Player.Do("tap Cancel");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
+		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(CasinoApp.I.currentController, "m_touchEventState").ToString() == "Bet", 1800));
+		Player.Do("tap " + SEAT);
+		string menu = Player.Do("look");
+		Assert.Contains("BtnSkillRun", menu);
+		Assert.Contains("BtnSkillInfo", menu);
+		Assert.DoesNotContain("BtnSkillCancel", menu);
+		int sent = m_game.server.requests.Count;
+		Player.Do("tap BtnSkillRun");
+		Assert.Contains("WS skill", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
+		Assert.DoesNotContain("BtnSkillRun", Player.Do("look"));
+		Player.Do("tap " + SEAT);
+		Player.Do("tap BtnSkillInfo");
+		Assert.Contains("(OnlineMyCasinoSkillView): ", Player.Do("look"));
 	}
 }
