@@ -24,6 +24,13 @@ namespace CasinoServer
 			JsonObject item;
 			switch (path)
 			{
+				case "/ajax/user/addbonusmoney":
+					// The coins the guests brought while the user was away (the game's simulator counts them), added
+					item = my;
+					my["money"] = Num(my["money"]) + Num(data["addMoney"]);
+					res["addMoney"] = Num(data["addMoney"]);
+					break;
+
 				case "/ajax/building/move":
 					item = Find(UserList(userData, "userBuildings"), "id", data["ubId"]);
 					if (item != null)

@@ -3,7 +3,8 @@ using Xunit;
 /// <summary>
 /// A friend's resort, visited from a new user's resort as the start's `Other` does: it loads the
 /// friend's data from the server and is shown with the friend's building and the friend standing in it;
-/// its left menu leads to video poker and the old slot, and its back button to where the visit came from.
+/// its left menu leads to video poker and the old slot, and its back button to where the visit came from,
+/// the stay's earnings while away paid on coming home.
 /// </summary>
 [Collection("GameStart")]
 public class FriendResortTests
@@ -42,7 +43,19 @@ public class FriendResortTests
 		Assert.DoesNotContain("BtnBackCasino", look);
 		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
 		Player.Do("tap BtnFriendList");
+		// (the coins the resort's guests brought while the user stayed, as their collects count them)
+		Singleton<ResortSimulator>.I.AddMoney(3000);
+		Player.Do("wait 1");
 		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
+		// Back home from it, the stay's earnings while away (as much a second as the stay brought) are the user's, and told
+		long money = Singleton<ServerDataManager>.I.user.money;
+		Player.Do("wait 1");
+		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
+		Assert.Contains("POST /ajax/user/addbonusmoney", m_game.server.requests);
+		Assert.True(Singleton<ServerDataManager>.I.user.money > money);
+		Assert.Contains("Get resort bonus", Player.Do("look"));
+		Player.Do("tap BtnFriendList");
+		Player.Do("tap BtnFriendResort_1");
 
 		// The left menu's old slot (the rival's talk first, the first time): after a spin, Home shows the
 		// result (with no avatar drawn: a new user has none before the casino's first visit) and goes to the casino
