@@ -63,6 +63,11 @@ public static partial class Player
 			Resources.RegisterPrefab(kanban, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		}
 		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
+		// and the seagull and its egg on the beach, tapped on their colliders
+		foreach (string umineko in new[] { "UminekoView", "UminekoEggView" })
+		{
+			Resources.RegisterPrefab(umineko, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
+		}
 
 		// A building's pictures, by image id (UserBuildingView.SetImageId): under construction and
 		// its kinds (00001, 00004-00006), a category's place holder (000<category><4|6>) and each
