@@ -47,6 +47,9 @@ public static partial class Player
 			HeadOfficeButtonsView buttons = prefab.GetComponent<HeadOfficeButtonsView>();
 			SceneField<Transform>(buttons, "m_objBtnCoin").gameObject.AddComponent<SpriteRenderer>();
 			SceneButton(SceneField<Transform>(buttons, "m_objBtnCasino").gameObject, "BtnHeadOfficeCasino");
+			// the user's status and the builders' shop, on the free builders' count
+			SceneButton(SceneField<Transform>(buttons, "m_objBtnInfo").gameObject, "BtnHeadOfficeInfo");
+			SceneButton(SceneField<Transform>(buttons, "m_objBtnBuilderExtension").gameObject, "BuilderExtensionShop");
 			for (int count = 1; count <= 5; count++)
 			{
 				ScenePoints(buttons, "m_btn" + count + "Roots", count);

@@ -346,6 +346,9 @@ public static partial class Player
 			GameObject editMapViewRoot = SceneField<GameObject>(resort, "m_editMapViewRoot");
 			SceneField<GameObject>(resort, "m_editMapViewWrapper").transform.SetParent(editMapViewRoot.transform, false);
 			editMapViewRoot.SetActive(false);
+			// The present box's button (shown while presents wait) and the secretary, who opens the achievements
+			SceneButton(SceneField<GameObject>(resort, "m_objNoticePresentBtn"), "BtnNoticePresent");
+			SceneButton(((ResortController)resort).m_secretary, "BtnSecretary");
 		}
 		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
 		{

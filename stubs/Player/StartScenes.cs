@@ -79,6 +79,11 @@ public static partial class Player
 			button.AddComponent<Button>();
 			ScenePlace(menu, button, "m_rendererBtnMenu", "m_rendererBtnMenuBack");
 			SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, "BtnSetting"));
+			// and the news', the gold shop's, the account view's and help's
+			foreach (string name in new[] { "BtnInfomation", "BtnShop", "BtnCreateAccount", "BtnHelp" })
+			{
+				SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, name));
+			}
 		});
 
 		// The account link's screen: its buttons (the account and password are typed into its inputs)

@@ -23,6 +23,21 @@ public class OfficeTests
 		string look = Player.Do("look");
 		Assert.Contains("HeadOfficeButtons(Clone) (HeadOfficeButtonsView): \"1/1\"", look);
 		Assert.Contains("BtnHeadOfficeCasino", look);
+		// its info shows the user's status, its builders' count the builders' shop
+		Player.Do("tap BtnHeadOfficeInfo");
+		Assert.Contains("m_UserStatusPopup (UserStatusPopup): \"Newcomer\"", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		Player.Do("tap BtnHeadOffice");
+		Player.Do("tap BuilderExtensionShop");
+		Assert.Contains("BuilderExtensionShop(Clone) (BuilderExtensionShopView)", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		// The resort's present box and secretary: the presents waiting, the achievements
+		Player.Do("tap BtnNoticePresent");
+		Assert.Contains("\"Welcome to the resort\"", Player.Do("look"));
+		Player.Do("tap UserPresentList(Clone)/BtnClose");
+		Player.Do("tap BtnSecretary");
+		Assert.Contains("NativeAchievement(Clone) (NativeAchievementView)", Player.Do("look"));
+		Player.Do("tap BtnClose");
 
 		// The hotels' office, not yet built up: the camera goes to it, then its popup
 		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));

@@ -41,5 +41,18 @@ public class SettingsTests
 		Assert.Equal((int)SettingView.UseStopperState.On, Singleton<ServerDataManager>.I.userSetting.useStopperFlag);
 		Assert.Equal((int)SettingView.FamilySafeState.On, Singleton<ServerDataManager>.I.userSetting.familySafeFlag);
 		Assert.Equal((int)SettingView.SoundEffectState.Off, Singleton<LocalDataManager>.I.CheckLocalSettingSoundEffect());
+
+		// The menu's other buttons, still open: the news and help pages, the gold shop and the account view
+		Player.Do("tap BtnInfomation");
+		Assert.Contains("\"Game help view news\"", Player.Do("look"));
+		Player.Do("tap BtnWebViewClose");
+		Player.Do("tap BtnHelp");
+		Assert.Contains("WebViewManager (WebViewManager): \"Game help view title\"", Player.Do("look"));
+		Player.Do("tap BtnWebViewClose");
+		Player.Do("tap BtnShop");
+		Assert.Contains("DiaShop(Clone) (DiaShopView)", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		Player.Do("tap BtnCreateAccount");
+		Assert.Contains("CreateAccount(Clone) (CreateAccountView)", Player.Do("look"));
 	}
 }
