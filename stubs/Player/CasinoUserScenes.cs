@@ -83,6 +83,8 @@ public static partial class Player
 			SceneButton(prefab, "BtnClose");
 			UserStatusPopup popup = SceneField<UserStatusPopup>(prefab.GetComponent<UserStatusPopupView>(), "m_UserStatusPopup");
 			SceneField<GameObject>(popup, "m_resortButton").AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<GameObject>(popup, "m_resortButton").AddComponent<Button>().SetBtnName("BtnResort");
+			SceneButton(SceneField<GameObject>(popup, "m_objChangeNameButton"), "BtnChangeName");
 			SceneField<GameObject>(popup, "m_followButton").AddComponent<BoxCollider>().gameObject.layer = 10;
 			IList tabs = SceneField<IList>(popup, "m_tabDataList");
 			foreach (UserStatusPopup.Tab type in new[] { UserStatusPopup.Tab.Resort, UserStatusPopup.Tab.Status, UserStatusPopup.Tab.Income })
@@ -98,7 +100,23 @@ public static partial class Player
 			}
 		});
 		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabResort", typeof(UserStatusTabResort));
-		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabIncome", typeof(UserStatusTabIncome));
+		// The name change popup: the animation it opens and closes with, its input (the name shown in its label) and its two buttons
+		Resources.SetUpPrefab("Prefabs/View/Common/ChangeNamePopup", prefab =>
+		{
+			ChangeNamePopupView popup = prefab.GetComponent<ChangeNamePopupView>();
+			prefab.AddComponent<Animation>();
+			SceneField<UIInput>(popup, "m_uiInput").label = SceneField<UILabel>(popup, "m_uiTextName");
+			foreach (string name in new[] { "BtnChangeNameOK", "BtnChangeNameCancel" })
+			{
+				SceneField<List<BoxCollider>>(popup, "m_buttonColliders").Add(SceneButton(prefab, name).GetComponent<BoxCollider>());
+			}
+		});
+		// (the income tab's and the casino tab's today and total buttons)
+		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabIncome", typeof(UserStatusTabIncome), prefab =>
+		{
+			SceneButton(prefab, "BtnIncomeToday");
+			SceneButton(prefab, "BtnIncomeTotal");
+		});
 		// (the casino tab's rows, one a game, each shown or hidden with its figures)
 		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabStatus", typeof(UserStatusTabCasino), prefab =>
 		{
@@ -123,6 +141,8 @@ public static partial class Player
 				rows.SetValue(list, index++);
 			}
 			SetSceneField(casino, "m_paramList", rows);
+			SceneButton(prefab, "BtnCasinoToday");
+			SceneButton(prefab, "BtnCasinoTotal");
 		});
 
 		// The friend list: its close button, its four tabs (follow, followers, search, messages), each a button over its panel of
