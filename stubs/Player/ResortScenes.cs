@@ -350,7 +350,8 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(resort, "m_objNoticePresentBtn"), "BtnNoticePresent");
 			SceneButton(((ResortController)resort).m_secretary, "BtnSecretary");
 		}
-		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
+		// (the user's own resort's: a friend's has no build menu)
+		foreach (string name in resort is ResortController ? new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" } : new string[0])
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
 		}
@@ -365,6 +366,13 @@ public static partial class Player
 			// and its back button, to the user's resort or to the casino, shown by where the visit came from
 			SceneButton(SceneField<GameObject>(resort, "m_backResort"), "BtnBackResort");
 			SceneButton(SceneField<GameObject>(resort, "m_backCasino"), "BtnBackCasino");
+			// Its bar of the friend: follow, stop following, and the friend's status on the bar's own tap area
+			GameObject bar = SceneField<FriendStatus>(resort, "m_friendStatus").gameObject;
+			SceneButton(bar, "BtnFollow");
+			SceneButton(bar, "BtnRemove");
+			GameObject status = SceneField<GameObject>(bar.GetComponent<FriendStatus>(), "m_collider");
+			status.AddComponent<BoxCollider>();
+			status.AddComponent<Button>().SetBtnName("BtnFriendStatus");
 		}
 	}
 

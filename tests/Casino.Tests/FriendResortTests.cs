@@ -31,6 +31,12 @@ public class FriendResortTests
 		Assert.Contains("ResortCharaView(Clone)", look);
 		Assert.DoesNotContain("Unit second", look);
 		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
+		// No build menu of her resort; her bar follows her and stops following
+		Assert.DoesNotContain("BtnUserBuildingBuild", look);
+		Assert.Contains("\"Friend follow\"", Player.Do("tap BtnFollow") + Player.Do("look"));
+		Player.Do("tap OK");
+		Assert.Contains("\"Friend unfollow\"", Player.Do("tap BtnRemove") + Player.Do("look"));
+		Player.Do("tap OK");
 
 		// A tap on her building opens its info, and the game logs no fault to the server
 		int logged = m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count;
