@@ -9,6 +9,7 @@ public class BuildingListItemView : BuildingListItemAbstract
 	[SerializeField] CasinoUILabel m_textCost = null;
 	[SerializeField] CasinoUILabel m_textCount = null;
 	[SerializeField] Button m_button = null;
+	[SerializeField] Button m_infoButton = null;
 	[SerializeField] UI2DSprite m_image = null;
 
 	Building m_building = null;
@@ -21,6 +22,7 @@ public class BuildingListItemView : BuildingListItemAbstract
 		m_textCost.text = building.buildCost.ToString();
 		m_textCount.text = count.ToString();
 		m_button.SetBtnName("Building_" + building.id);
+		m_infoButton.SetBtnName("BuildingInfo_" + building.id);
 	}
 
 	/// <summary>
@@ -34,6 +36,7 @@ public class BuildingListItemView : BuildingListItemAbstract
 		m_textCost.text = "0";
 		m_textCount.text = string.Empty;
 		m_button.SetBtnName("UserBuildingStorage_" + userBuildingStorage.userBuildingId);
+		m_infoButton.SetBtnName("BuildingStorageInfo_" + userBuildingStorage.userBuildingId);
 	}
 
 	protected override void OnVisible()

@@ -128,11 +128,26 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab("Prefabs/BuildingList/" + item.Substring(item.IndexOf(':') + 1), System.Type.GetType(item.Split(':')[0] + ", Casino"), prefab =>
 			{
+				// (the token exchange's tile is a button of itself)
+				if (item.EndsWith("MoveToTokenExchange"))
+				{
+					SceneButton(prefab, "MoveToTokenExchange");
+				}
 				foreach (Button button in prefab.GetComponentsInChildren<Button>(true))
 				{
 					button.gameObject.layer = 10;
 					button.gameObject.AddComponent<BoxCollider>();
 				}
+			});
+		}
+		// A building's info popup from the list (a skill building's too): its close and OK in the popup
+		foreach (string popup in new[] { "BuildingInfoPopup", "SkillBuildingInfoPopup" })
+		{
+			Resources.SetUpPrefab("prefabs/View/Common/" + popup, prefab =>
+			{
+				GameObject window = SceneField<GameObject>(prefab.GetComponent<BuildingInfoPopup>(), "m_popupObject");
+				SceneButton(window, "BtnClose");
+				SceneButton(window, "BtnOK");
 			});
 		}
 
@@ -141,6 +156,8 @@ public static partial class Player
 		{
 			BuildingListView list = prefab.GetComponent<BuildingListView>();
 			prefab.AddComponent<Animation>();
+			// Its gold, a way to the gold shop
+			SceneButton(prefab, "DiaShop");
 			// Its close button shows once it opens
 			SceneField<Component>(list, "m_closeBtn").gameObject.SetActive(false);
 			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();

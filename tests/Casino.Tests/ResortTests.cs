@@ -232,6 +232,10 @@ public class ResortTests
 		// Put back by the storage tab's entry and OK on its own place: it stands there, built again in its stored time
 		// (the casino's five minutes), and the storage is empty
 		Tap("BtnUserBuildingStorage");
+		// (its entry's info first: the stored casino's details)
+		Tap("BuildingStorageInfo_" + casino.id);
+		Assert.Contains("BuildingInfoPopup(Clone) (BuildingInfoPopup): \"Casino\"", Player.Do("look"));
+		Tap("BtnOK");
 		Tap("UserBuildingStorage_" + casino.id);
 		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => Built(201) != null));
@@ -358,6 +362,14 @@ public class ResortTests
 	{
 		ResortController resort = IntoResort();
 		Tap("BtnUserBuildingBuild");
+		// The hotels' tab: a hotel's details before it is built, closed by their OK; the gold shop from the list's gold
+		Tap("BuildingCategory_7");
+		Tap("BuildingInfo_101");
+		Assert.Contains("BuildingInfoPopup(Clone) (BuildingInfoPopup): \"Hotel\"", Player.Do("look"));
+		Tap("BtnOK");
+		Tap("DiaShop");
+		Assert.Contains("DiaShop(Clone) (DiaShopView)", Player.Do("look"));
+		Tap("DiaShop(Clone)/BtnClose");
 		// The hotels' tab shows its filter, sort and order by their texts, not their keys
 		Tap("BuildingCategory_7");
 		Assert.Contains("\"Resort list filter all\" \"Resort list sort get\" \"Resort list order ascend\"", Player.Do("look"));
@@ -374,6 +386,11 @@ public class ResortTests
 		Tap("BtnSetting");
 		Tap("BtnClose");
 		Assert.DoesNotContain("BtnClose", Player.Do("look"));
+
+		// A shopping tab's last tile goes to the casino's token exchange
+		Tap("BtnUserBuildingBuild");
+		Tap("BuildingCategory_5");
+		Assert.Contains("controller OnlineCasino", Player.Do("tap MoveToTokenExchange"));
 	}
 
 	[Fact]
