@@ -7,15 +7,18 @@ public static partial class Player
 {
 	private static void RegisterCasinoUserScenes()
 	{
-		// The casino's own buttons for the user: the present box's (shown while presents wait) and the avatar list's
-		Resources.SetUpPrefab("prefabs/Controllers/OnlineCasino", prefab =>
+		// The casino's own buttons for the user, the VIP room's too: the present box's (shown while presents wait) and the avatar list's
+		foreach (string path in new[] { "prefabs/Controllers/OnlineCasino", "prefabs/Controllers/OnlineVipRoom" })
 		{
-			OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
-			SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
-		});
+			Resources.SetUpPrefab(path, prefab =>
+			{
+				OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
+				SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
+			});
+		}
 
 		// The bet picker's chips, on the layer the tables' taps are cast to (a chip is picked to lose all in a few rounds)
 		Resources.SetUpPrefab("prefabs/casino/BetUI", prefab =>

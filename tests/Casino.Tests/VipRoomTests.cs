@@ -58,6 +58,13 @@ public class VipRoomTests
 		// The casino's button goes back to the floor, and the door lets her in again
 		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnMenuLeft4"));
 		Assert.Contains("controller OnlineVipRoom", Player.Do("tap BtnMachineVip"));
+		// The room's own avatar list and achievements, as the floor's
+		Player.Do("tap OpenAvatarList");
+		Assert.Contains("(AvatarSelectView)", Player.Do("look"));
+		Player.Do("tap PopupClose");
+		Player.Do("tap BtnSecretary");
+		Assert.Contains("(NativeAchievementView)", Player.Do("look"));
+		Player.Do("tap BtnClose");
 
 		// The room's list holds its one game, the VIP roulette, whose table seats her
 		Player.Do("tap BtnMenuLeft1");
