@@ -190,7 +190,8 @@ public static partial class Player
 			{
 				SceneChild(bg, name);
 			}
-			foreach (string name in new[] { "bakara_01", "ru_01", "surotto_03_surotto_kobetu1_lambert47" })
+			// (and poker, reversi, golf, blackjack, hold'em and sic bo)
+			foreach (string name in new[] { "bakara_01", "ru_01", "surotto_03_surotto_kobetu1_lambert47", "po_01", "lambert53", "golf_BG_v001_lambert71", "bk_01", "texas_01", "daisyo_dragon_mat" })
 			{
 				SceneChild(prefab, name).localPosition = new Vector3(-10f * prefab.transform.childCount, 0f, 10f);
 			}
@@ -204,6 +205,14 @@ public static partial class Player
 			SceneChild(walking, "node2");
 			SceneChild(SceneChild(prefab, "DealerPos").gameObject, "ru1");
 			SceneChild(prefab, "PlayerStartPos").localPosition = new Vector3(3f, 0f, -2f);
+		});
+		// The VIP room's model: its machines (roulette, poker, baccarat, blackjack, the slots, five reels and sic bo)
+		Resources.RegisterPrefab("VipRoomBgPrefab", typeof(Transform), prefab =>
+		{
+			foreach (string name in new[] { "ru_01", "po_01", "bakara_01", "bk_01", "slot_01", "five_01", "daisyo_dragon_mat" })
+			{
+				SceneChild(prefab, name).localPosition = new Vector3(-10f * prefab.transform.childCount, 0f, 10f);
+			}
 		});
 	}
 

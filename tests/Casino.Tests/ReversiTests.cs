@@ -83,7 +83,10 @@ public class ReversiRoomTests
 	{
 		game.NewDevice();
 		NewUser.IntoResort(game);
-		Player.SwitchTo(ControllerName.OnlineReversi);
+		// (by the hall's reversi table, walked to)
+		Player.IntoCasino();
+		Player.Do("tap RewardUnlock");
+		Player.Do("tap BtnMachineReversi");
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineReversiController && CasinoApp.I.currentController.ready, 1800));
 		Player.Settle();
 		ReversiBoardController board = Object.FindObjectOfType<ReversiBoardController>();
