@@ -121,8 +121,14 @@ public static partial class Player
 		// The token exchange: each board's reward (a TokenExchangeItem whose button takes taps) and
 		// the view's close button; its popup's animation, the reward type icons it picks from (blank,
 		// one a type), and its buttons
+		// (and its info button, the details of what it gives)
 		Resources.RegisterPrefab("CasinoScenes/TokenExchangeItem", typeof(TokenExchangeItem), prefab =>
-			SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		{
+			foreach (string button in new[] { "m_button", "m_btnRewardInfo" })
+			{
+				SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), button).gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			}
+		});
 		Resources.SetUpPrefab("prefabs/View/Casino/TokenExchangeView", prefab =>
 		{
 			TokenExchangeView view = prefab.GetComponent<TokenExchangeView>();
@@ -171,7 +177,13 @@ public static partial class Player
 
 		// The league ranking's and the event schedule's close buttons
 		Resources.SetUpPrefab("Prefabs/View/Casino/LeagueRankingView", prefab => SceneButton(prefab, "OK"));
-		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab => SceneButton(prefab, "OK"));
+		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab =>
+		{
+			SceneButton(prefab, "OK");
+			// each event's right button: to its game while it is on, else to book a notice of the next
+			EventScheduleListViewItem item = SceneField<EventScheduleListViewItem>(prefab.GetComponent<EventScheduleListView>(), "m_itemPrefab");
+			SceneField<Button>(item, "m_scheduleRightButton").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+		});
 
 		// A guest on the floor, a button that names the player it shows
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>

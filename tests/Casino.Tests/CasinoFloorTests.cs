@@ -152,5 +152,10 @@ public class EventScheduleTests
 		Player.Do("tap EventScheduleListView(Clone)/OK");
 		Player.Do("wait 1");
 		Assert.DoesNotContain("EventScheduleListView", Player.Do("look"));
+
+		// The event on now leads to its game: the floor again, its game list open on it
+		Player.Do("tap Schedule");
+		Assert.Contains("controller OnlineCasino", Player.Do("tap GoToGame_401"));
+		Assert.Contains("\"Game list tips1\"", Player.Do("look"));
 	}
 }

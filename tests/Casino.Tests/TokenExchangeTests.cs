@@ -82,6 +82,11 @@ public class TokenExchangeFloorTests
 		Player.Do("tap TokenExchange");
 		Player.Do("wait 1");
 		Assert.Contains("(TokenExchangeView): \"???\" \"???\" \"???\" \"Online game type 1\" \"6\" \"Avatar no 2\" \"300\"", Player.Do("look"));
+		// A reward's details first: the seaplane's, closed by their close
+		Player.Do("tap BtnRewardInfo_403");
+		Assert.Contains("PlaneFerryInfoPopup(Clone) (PlaneFerryInfoPopup): \"Seaplane\"", Player.Do("look"));
+		Player.Do("tap m_popupObject/BtnClose");
+		Assert.DoesNotContain("(PlaneFerryInfoPopup)", Player.Do("look"));
 		long chip = ServerDataManager.I.user.chip;
 		Player.Do("tap CasinoReward_401");
 		Player.Do("wait 1");
