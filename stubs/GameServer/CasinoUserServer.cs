@@ -82,7 +82,13 @@ namespace CasinoServer
 					bonus["id"] = Num(m_state["nextId"]);
 					m_state["nextId"] = Num(m_state["nextId"]) + 1;
 					UserList(userData, "presents").Add(bonus.DeepClone());
-					return new JsonObject { ["presents"] = new JsonArray(bonus), ["presentCount"] = UserList(userData, "presents").Count, ["loginCount"] = Num(userData["loginCount"]) };
+					JsonObject given = new JsonObject { ["presents"] = new JsonArray(bonus), ["presentCount"] = UserList(userData, "presents").Count, ["loginCount"] = Num(userData["loginCount"]) };
+					// and, to a user with no account yet, the suggestion to make one
+					if (userData.Parent["account"] == null)
+					{
+						given["showAccountPopup"] = 1;
+					}
+					return given;
 
 				case "/ajax/nativeachievement/list":
 					// The achievements, each with the user's progress counted from what the user holds:

@@ -86,6 +86,20 @@ public static partial class Player
 			}
 		});
 
+		// The popup suggesting an account: its OK and Cancel on their colliders, in the popup
+		Resources.SetUpPrefab("Prefabs/View/Resort/SuggestAccountPopup", prefab =>
+		{
+			SuggestAccountPopup popup = prefab.GetComponent<SuggestAccountPopup>();
+			foreach (string name in new[] { "OK", "Cancel" })
+			{
+				GameObject button = SceneField<BoxCollider>(popup, "m_colliderButton" + name).gameObject;
+				button.name = "Btn" + name;
+				button.layer = 10;
+				button.AddComponent<Button>();
+				button.transform.SetParent(SceneField<GameObject>(popup, "m_popupObject").transform, false);
+			}
+		});
+
 		// The account link's screen: its buttons (the account and password are typed into its inputs)
 		Resources.SetUpPrefab("prefabs/Controllers/AuthAccount", prefab =>
 		{

@@ -53,6 +53,11 @@ public class LoginBonusTests
 		Player.Do("tap BtnEnter");
 		Player.TalkThrough();
 		Player.Do("tap RewardUnlock");
+		// The user, having no account, is asked to make one: OK opens the account view
+		Assert.Contains("(SuggestAccountPopup)", Player.Do("look"));
+		Player.Do("tap BtnOK");
+		Assert.Contains("(CreateAccountView)", Player.Do("look"));
+		Player.Do("tap BtnAccountClose");
 		Player.Do("tap BtnNoticePresent");
 		Assert.Contains("\"300Unit chip\" \"Login bonus\"", Player.Do("look"));
 	}
