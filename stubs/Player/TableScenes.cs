@@ -89,6 +89,49 @@ public static partial class Player
 
 		// The player's casino skill, shown from the table
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
+		// The tables' chat: each phrase a button (Message_<id>), the tabs of the first five categories (CategoryChat_1-5)
+		// and the game's own (its name the game sets)
+		// (made from a phrase prefab of its own: the view holds no phrase it does not show)
+		Resources.RegisterPrefab("TableScenes/OnlineChatListViewItem", typeof(OnlineChatListViewItem), phrase =>
+		{
+			phrase.layer = 10;
+			phrase.AddComponent<BoxCollider>();
+			phrase.AddComponent<Button>();
+		});
+		Resources.SetUpPrefab("prefabs/View/Casino/OnlineChatView", prefab =>
+		{
+			OnlineChatView chat = prefab.GetComponent<OnlineChatView>();
+			UnityEngine.Object.DestroyImmediate(SceneField<OnlineChatListViewItem>(chat, "m_onlineChatListViewItemPrefab").gameObject);
+			SetSceneField(chat, "m_onlineChatListViewItemPrefab", Resources.Load<OnlineChatListViewItem>("TableScenes/OnlineChatListViewItem"));
+			// (the phrase said shows in a bubble that fades by its animation)
+			SceneField<OnlineChat>(chat, "m_onlineChatPrefab").gameObject.AddComponent<Animation>();
+			for (int category = 1; category <= 5; category++)
+			{
+				SceneField<List<CasinoUI2DSprite>>(chat, "m_tabButtons").Add(SceneButton(prefab, "CategoryChat_" + category).AddComponent<CasinoUI2DSprite>());
+			}
+			GameObject own = SceneField<Button>(chat, "m_bttonSonota").gameObject;
+			own.layer = 10;
+			own.AddComponent<BoxCollider>();
+			SceneField<List<CasinoUI2DSprite>>(chat, "m_tabButtons").Add(own.AddComponent<CasinoUI2DSprite>());
+		});
+
+		// The tables' menu: its button, and the how-to-play and event schedule buttons it grows on opening (the bar's Home
+		// is the table's own)
+		Resources.SetUpPrefab("Prefabs/Casino/OnlineCasinoMenu", prefab =>
+		{
+			OnlineCasinoMenu menu = prefab.GetComponent<OnlineCasinoMenu>();
+			SceneButton(prefab, "Menu");
+			IList buttons = SceneField<IList>(menu, "m_gameMenuButtons");
+			foreach (OnlineCasinoMenu.GameMenuButtonType type in new[] { OnlineCasinoMenu.GameMenuButtonType.Help, OnlineCasinoMenu.GameMenuButtonType.Event })
+			{
+				GameObject button = SceneButton(SceneField<Transform>(menu, "m_transBackGround").gameObject, type.ToString());
+				object entry = Activator.CreateInstance(buttons.GetType().GetGenericArguments()[0]);
+				SetSceneField(entry, "type", type);
+				SetSceneField(entry, "trans", button.transform);
+				SetSceneField(entry, "buttonImage", button.AddComponent<UI2DSprite>());
+				buttons.Add(entry);
+			}
+		});
 		// and its active skill's menu: the buttons Info, Run and Cancel, each named as its handler's case, and their places
 		// for one to four buttons
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons), prefab =>

@@ -56,6 +56,20 @@ public class RouletteTests
 		Assert.Equal(0L, me.GetTotalBet());
 		Player.Do("tap Shout");
 		Assert.True(TableScene.Field<OnlineChatView>(table, "m_onlineChatView").isOpen);
+		// its tabs list their phrases, a phrase is said
+		Player.Do("tap CategoryChat_2");
+		Assert.Contains("(OnlineChatView): \"I won!\"", Player.Do("look"));
+		sent = m_game.server.requests.Count;
+		Player.Do("tap Message_3");
+		Assert.Contains("WS chat", m_game.server.requests.Skip(sent));
+		// The table's menu: how to play, and the event schedule
+		Player.Do("tap Menu");
+		Player.Do("tap Help");
+		Assert.Contains("WebViewManager (WebViewManager): \"Game help view title\"", Player.Do("look"));
+		Player.Do("tap BtnWebViewClose");
+		Player.Do("tap Menu");
+		Player.Do("tap Event");
+		Assert.Contains("(EventScheduleListView)", Player.Do("look"));
 	}
 
 	[Fact]
