@@ -39,6 +39,15 @@ public static partial class Player
 			SceneField<GameObject>(prefab.GetComponent<NGUIGameResultPopup>(), "m_Background").AddComponent<BoxCollider>();
 		});
 
+		// A live ranking's result: its close button, its rows made from a row prefab of their own
+		Resources.RegisterPrefab("CasinoUserScenes/RankingResultListViewItem", typeof(RankingResultListViewItem));
+		Resources.SetUpPrefab("Prefabs/View/Casino/LiveRankingResultView", prefab =>
+		{
+			SceneButton(prefab, "BtnClose");
+			Object.DestroyImmediate(SceneField<RankingResultListViewItem>(prefab.GetComponent<LiveRankingResultView>(), "m_itemPrefab").gameObject);
+			SetSceneField(prefab.GetComponent<LiveRankingResultView>(), "m_itemPrefab", Resources.Load<RankingResultListViewItem>("CasinoUserScenes/RankingResultListViewItem"));
+		});
+
 		// The free chat's window: its close and send buttons, beside the input and the chat's lines
 		Resources.SetUpPrefab("Prefabs/View/Casino/FreeChat/FreeChat", prefab =>
 		{
@@ -66,6 +75,8 @@ public static partial class Player
 			prefab.AddComponent<Animation>();
 			SceneButton(prefab, "BtnClose");
 			SceneButton(SceneField<GameObject>(presents, "m_btnPageAccept"), "BtnPageAccept");
+			SceneButton(SceneField<GameObject>(presents, "m_btnLeft"), "BtnLeft");
+			SceneButton(SceneField<GameObject>(presents, "m_btnRight"), "BtnRight");
 			SceneField<Button>(SceneField<UserPresentTmpView>(presents, "m_prefabUserPresentTmpView"), "m_BtnUserPresent").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		});
 

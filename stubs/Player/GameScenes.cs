@@ -227,6 +227,11 @@ public static partial class Player
 		{
 			OnlineFiveReelsController table = prefab.GetComponent<OnlineFiveReelsController>();
 			SceneChildren(table, "m_SlotReels", 5, typeof(FiveReelsReel));
+			// and a stop button over each reel
+			for (int reel = 0; reel < 5; reel++)
+			{
+				SceneButton(prefab, "Stop_" + reel);
+			}
 			foreach (string[] label in new[] { new[] { "m_BonusCountLabel", "BonusCount" }, new[] { "m_FreeCountLabel", "FreeCount" }, new[] { "m_TotalWinChipsLabel", "TotalWinLamp", "TotalWinTable" } })
 			{
 				Transform parent = prefab.transform;

@@ -95,6 +95,8 @@ public static partial class Player
 		{ "Prefabs/View/Resort/ResortMap3DView", "ResortMap3DView" },
 		{ "Prefabs/View/Resort/Map/MapBusIcon", "MapBusIconView" },
 		{ "Prefabs/View/Casino/GameResultPopup", "NGUIGameResultPopup" },
+		{ "Prefabs/View/Casino/CasinoGrandPrixGameResultPopup", "CasinoGrandPrixGameResultPopup" },
+		{ "Prefabs/View/Casino/LiveRankingResultView", "LiveRankingResultView" },
 		{ "Prefabs/View/Casino/CasinoGrandPrixView", "CasinoGrandPrixView" },
 		{ "prefabs/View/Casino/ExchangePopupView", "ExchangePopupView" },
 		{ "prefabs/View/Casino/TokenExchangeView", "TokenExchangeView" },

@@ -166,7 +166,15 @@ public static partial class Player
 			}
 			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_liveRankingListView").gameObject, "Close");
 			// The lists' rows are the game's list row, which hides a reward the ranking has not
-			Resources.RegisterPrefab("TableScenes/RankingListViewPlayer", typeof(RankingListViewPlayer));
+			// (each row, the list's and the panel's, a button over it: the ranked player's status)
+			Resources.RegisterPrefab("TableScenes/RankingListViewPlayer", typeof(RankingListViewPlayer), row => SceneButton(row, "ListViewPlayer"));
+			Resources.RegisterPrefab("TableScenes/RankingPanelPlayer", typeof(RankingPanelPlayer), row => SceneButton(row, "PanelPlayer"));
+			foreach (string panel in new[] { "m_liveRankingPanelView", "m_casinoGpPanelView" })
+			{
+				Component view = SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel);
+				UnityEngine.Object.DestroyImmediate(SceneField<RankingPanelPlayer>(view, "m_rankingPlayerPrefab").gameObject);
+				SetSceneField(view, "m_rankingPlayerPrefab", Resources.Load<RankingPanelPlayer>("TableScenes/RankingPanelPlayer"));
+			}
 			foreach (GameRankingListViewBase list in prefab.GetComponentsInChildren<GameRankingListViewBase>(true))
 			{
 				SetSceneField(list, "m_topPlayerPrefab", Resources.Load<RankingListViewPlayer>("TableScenes/RankingListViewPlayer"));
