@@ -124,6 +124,11 @@ namespace CasinoServer
 					userData["loginCount"] = Num(userData["loginCount"]) + 1;
 					JsonObject bonus = GivePresent(userData, m_state["master"]["loginBonus"]);
 					bonus["loginCount"] = Num(userData["loginCount"]);
+					// and, to a user with no account yet, the suggestion to make one
+					if (userData.Parent["account"] == null)
+					{
+						bonus["showAccountPopup"] = 1;
+					}
 					return bonus;
 
 				case "/ajax/nativeachievement/list":

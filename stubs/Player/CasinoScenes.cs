@@ -48,6 +48,9 @@ public static partial class Player
 			HeadOfficeButtonsView buttons = prefab.GetComponent<HeadOfficeButtonsView>();
 			SceneField<Transform>(buttons, "m_objBtnCoin").gameObject.AddComponent<SpriteRenderer>();
 			SceneButton(SceneField<Transform>(buttons, "m_objBtnCasino").gameObject, "BtnHeadOfficeCasino");
+			// the user's status and the builders' shop, on the free builders' count
+			SceneButton(SceneField<Transform>(buttons, "m_objBtnInfo").gameObject, "BtnHeadOfficeInfo");
+			SceneButton(SceneField<Transform>(buttons, "m_objBtnBuilderExtension").gameObject, "BuilderExtensionShop");
 			for (int count = 1; count <= 5; count++)
 			{
 				ScenePoints(buttons, "m_btn" + count + "Roots", count);
@@ -121,8 +124,14 @@ public static partial class Player
 		// The token exchange: each board's reward (a TokenExchangeItem whose button takes taps) and
 		// the view's close button; its popup's animation, the reward type icons it picks from (blank,
 		// one a type), and its buttons
+		// (and its info button, the details of what it gives)
 		Resources.RegisterPrefab("CasinoScenes/TokenExchangeItem", typeof(TokenExchangeItem), prefab =>
-			SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		{
+			foreach (string button in new[] { "m_button", "m_btnRewardInfo" })
+			{
+				SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), button).gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			}
+		});
 		Resources.SetUpPrefab("prefabs/View/Casino/TokenExchangeView", prefab =>
 		{
 			TokenExchangeView view = prefab.GetComponent<TokenExchangeView>();
@@ -175,7 +184,13 @@ public static partial class Player
 
 		// The league ranking's and the event schedule's close buttons
 		Resources.SetUpPrefab("Prefabs/View/Casino/LeagueRankingView", prefab => SceneButton(prefab, "OK"));
-		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab => SceneButton(prefab, "OK"));
+		Resources.SetUpPrefab("Prefabs/View/Casino/EventScheduleListView", prefab =>
+		{
+			SceneButton(prefab, "OK");
+			// each event's right button: to its game while it is on, else to book a notice of the next
+			EventScheduleListViewItem item = SceneField<EventScheduleListViewItem>(prefab.GetComponent<EventScheduleListView>(), "m_itemPrefab");
+			SceneField<Button>(item, "m_scheduleRightButton").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+		});
 
 		// A guest on the floor, a button that names the player it shows
 		Resources.SetUpPrefab("Prefabs/View/Character/CasinoCharaView", prefab =>
@@ -218,7 +233,8 @@ public static partial class Player
 			{
 				SceneChild(bg, name);
 			}
-			foreach (string name in new[] { "bakara_01", "ru_01", "surotto_03_surotto_kobetu1_lambert47" })
+			// (and poker, reversi, golf, blackjack, hold'em and sic bo)
+			foreach (string name in new[] { "bakara_01", "ru_01", "surotto_03_surotto_kobetu1_lambert47", "po_01", "lambert53", "golf_BG_v001_lambert71", "bk_01", "texas_01", "daisyo_dragon_mat" })
 			{
 				SceneChild(prefab, name).localPosition = new Vector3(-10f * prefab.transform.childCount, 0f, 10f);
 			}
@@ -232,6 +248,14 @@ public static partial class Player
 			SceneChild(walking, "node2");
 			SceneChild(SceneChild(prefab, "DealerPos").gameObject, "ru1");
 			SceneChild(prefab, "PlayerStartPos").localPosition = new Vector3(3f, 0f, -2f);
+		});
+		// The VIP room's model: its machines (roulette, poker, baccarat, blackjack, the slots, five reels and sic bo)
+		Resources.RegisterPrefab("VipRoomBgPrefab", typeof(Transform), prefab =>
+		{
+			foreach (string name in new[] { "ru_01", "po_01", "bakara_01", "bk_01", "slot_01", "five_01", "daisyo_dragon_mat" })
+			{
+				SceneChild(prefab, name).localPosition = new Vector3(-10f * prefab.transform.childCount, 0f, 10f);
+			}
 		});
 	}
 

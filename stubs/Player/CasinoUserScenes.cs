@@ -7,15 +7,18 @@ public static partial class Player
 {
 	private static void RegisterCasinoUserScenes()
 	{
-		// The casino's own buttons for the user: the present box's (shown while presents wait) and the avatar list's
-		Resources.SetUpPrefab("prefabs/Controllers/OnlineCasino", prefab =>
+		// The casino's own buttons for the user, the VIP room's too: the present box's (shown while presents wait) and the avatar list's
+		foreach (string path in new[] { "prefabs/Controllers/OnlineCasino", "prefabs/Controllers/OnlineVipRoom" })
 		{
-			OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
-			SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
-		});
+			Resources.SetUpPrefab(path, prefab =>
+			{
+				OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
+				SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
+			});
+		}
 
 		// The bet picker's chips, on the layer the tables' taps are cast to (a chip is picked to lose all in a few rounds)
 		Resources.SetUpPrefab("prefabs/casino/BetUI", prefab =>
@@ -34,6 +37,15 @@ public static partial class Player
 		Resources.SetUpPrefab("Prefabs/View/Casino/GameResultPopup", prefab =>
 		{
 			SceneField<GameObject>(prefab.GetComponent<NGUIGameResultPopup>(), "m_Background").AddComponent<BoxCollider>();
+		});
+
+		// A live ranking's result: its close button, its rows made from a row prefab of their own
+		Resources.RegisterPrefab("CasinoUserScenes/RankingResultListViewItem", typeof(RankingResultListViewItem));
+		Resources.SetUpPrefab("Prefabs/View/Casino/LiveRankingResultView", prefab =>
+		{
+			SceneButton(prefab, "BtnClose");
+			Object.DestroyImmediate(SceneField<RankingResultListViewItem>(prefab.GetComponent<LiveRankingResultView>(), "m_itemPrefab").gameObject);
+			SetSceneField(prefab.GetComponent<LiveRankingResultView>(), "m_itemPrefab", Resources.Load<RankingResultListViewItem>("CasinoUserScenes/RankingResultListViewItem"));
 		});
 
 		// The free chat's window: its close and send buttons, beside the input and the chat's lines
@@ -63,6 +75,8 @@ public static partial class Player
 			prefab.AddComponent<Animation>();
 			SceneButton(prefab, "BtnClose");
 			SceneButton(SceneField<GameObject>(presents, "m_btnPageAccept"), "BtnPageAccept");
+			SceneButton(SceneField<GameObject>(presents, "m_btnLeft"), "BtnLeft");
+			SceneButton(SceneField<GameObject>(presents, "m_btnRight"), "BtnRight");
 			SceneField<Button>(SceneField<UserPresentTmpView>(presents, "m_prefabUserPresentTmpView"), "m_BtnUserPresent").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		});
 
@@ -83,6 +97,8 @@ public static partial class Player
 			SceneButton(prefab, "BtnClose");
 			UserStatusPopup popup = SceneField<UserStatusPopup>(prefab.GetComponent<UserStatusPopupView>(), "m_UserStatusPopup");
 			SceneField<GameObject>(popup, "m_resortButton").AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<GameObject>(popup, "m_resortButton").AddComponent<Button>().SetBtnName("BtnResort");
+			SceneButton(SceneField<GameObject>(popup, "m_objChangeNameButton"), "BtnChangeName");
 			SceneField<GameObject>(popup, "m_followButton").AddComponent<BoxCollider>().gameObject.layer = 10;
 			IList tabs = SceneField<IList>(popup, "m_tabDataList");
 			foreach (UserStatusPopup.Tab type in new[] { UserStatusPopup.Tab.Resort, UserStatusPopup.Tab.Status, UserStatusPopup.Tab.Income })
@@ -98,7 +114,23 @@ public static partial class Player
 			}
 		});
 		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabResort", typeof(UserStatusTabResort));
-		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabIncome", typeof(UserStatusTabIncome));
+		// The name change popup: the animation it opens and closes with, its input (the name shown in its label) and its two buttons
+		Resources.SetUpPrefab("Prefabs/View/Common/ChangeNamePopup", prefab =>
+		{
+			ChangeNamePopupView popup = prefab.GetComponent<ChangeNamePopupView>();
+			prefab.AddComponent<Animation>();
+			SceneField<UIInput>(popup, "m_uiInput").label = SceneField<UILabel>(popup, "m_uiTextName");
+			foreach (string name in new[] { "BtnChangeNameOK", "BtnChangeNameCancel" })
+			{
+				SceneField<List<BoxCollider>>(popup, "m_buttonColliders").Add(SceneButton(prefab, name).GetComponent<BoxCollider>());
+			}
+		});
+		// (the income tab's and the casino tab's today and total buttons)
+		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabIncome", typeof(UserStatusTabIncome), prefab =>
+		{
+			SceneButton(prefab, "BtnIncomeToday");
+			SceneButton(prefab, "BtnIncomeTotal");
+		});
 		// (the casino tab's rows, one a game, each shown or hidden with its figures)
 		Resources.RegisterPrefab("Prefabs/View/Common/UserStatusTabStatus", typeof(UserStatusTabCasino), prefab =>
 		{
@@ -123,6 +155,8 @@ public static partial class Player
 				rows.SetValue(list, index++);
 			}
 			SetSceneField(casino, "m_paramList", rows);
+			SceneButton(prefab, "BtnCasinoToday");
+			SceneButton(prefab, "BtnCasinoTotal");
 		});
 
 		// The friend list: its close button, its four tabs (follow, followers, search, messages), each a button over its panel of

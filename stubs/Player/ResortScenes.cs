@@ -63,6 +63,11 @@ public static partial class Player
 			Resources.RegisterPrefab(kanban, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		}
 		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
+		// and the seagull and its egg on the beach, tapped on their colliders
+		foreach (string umineko in new[] { "UminekoView", "UminekoEggView" })
+		{
+			Resources.RegisterPrefab(umineko, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
+		}
 
 		// A building's pictures, by image id (UserBuildingView.SetImageId): under construction and
 		// its kinds (00001, 00004-00006), a category's place holder (000<category><4|6>) and each
@@ -123,11 +128,26 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab("Prefabs/BuildingList/" + item.Substring(item.IndexOf(':') + 1), System.Type.GetType(item.Split(':')[0] + ", Casino"), prefab =>
 			{
+				// (the token exchange's tile is a button of itself)
+				if (item.EndsWith("MoveToTokenExchange"))
+				{
+					SceneButton(prefab, "MoveToTokenExchange");
+				}
 				foreach (Button button in prefab.GetComponentsInChildren<Button>(true))
 				{
 					button.gameObject.layer = 10;
 					button.gameObject.AddComponent<BoxCollider>();
 				}
+			});
+		}
+		// A building's info popup from the list (a skill building's too): its close and OK in the popup
+		foreach (string popup in new[] { "BuildingInfoPopup", "SkillBuildingInfoPopup" })
+		{
+			Resources.SetUpPrefab("prefabs/View/Common/" + popup, prefab =>
+			{
+				GameObject window = SceneField<GameObject>(prefab.GetComponent<BuildingInfoPopup>(), "m_popupObject");
+				SceneButton(window, "BtnClose");
+				SceneButton(window, "BtnOK");
 			});
 		}
 
@@ -136,6 +156,8 @@ public static partial class Player
 		{
 			BuildingListView list = prefab.GetComponent<BuildingListView>();
 			prefab.AddComponent<Animation>();
+			// Its gold, a way to the gold shop
+			SceneButton(prefab, "DiaShop");
 			// Its close button shows once it opens
 			SceneField<Component>(list, "m_closeBtn").gameObject.SetActive(false);
 			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
@@ -341,8 +363,12 @@ public static partial class Player
 			GameObject editMapViewRoot = SceneField<GameObject>(resort, "m_editMapViewRoot");
 			SceneField<GameObject>(resort, "m_editMapViewWrapper").transform.SetParent(editMapViewRoot.transform, false);
 			editMapViewRoot.SetActive(false);
+			// The present box's button (shown while presents wait) and the secretary, who opens the achievements
+			SceneButton(SceneField<GameObject>(resort, "m_objNoticePresentBtn"), "BtnNoticePresent");
+			SceneButton(((ResortController)resort).m_secretary, "BtnSecretary");
 		}
-		foreach (string name in new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" })
+		// (the user's own resort's: a friend's has no build menu)
+		foreach (string name in resort is ResortController ? new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" } : new string[0])
 		{
 			SceneButton(SceneField<GameObject>(resort, "m_bottomMenu"), name);
 		}
@@ -357,6 +383,13 @@ public static partial class Player
 			// and its back button, to the user's resort or to the casino, shown by where the visit came from
 			SceneButton(SceneField<GameObject>(resort, "m_backResort"), "BtnBackResort");
 			SceneButton(SceneField<GameObject>(resort, "m_backCasino"), "BtnBackCasino");
+			// Its bar of the friend: follow, stop following, and the friend's status on the bar's own tap area
+			GameObject bar = SceneField<FriendStatus>(resort, "m_friendStatus").gameObject;
+			SceneButton(bar, "BtnFollow");
+			SceneButton(bar, "BtnRemove");
+			GameObject status = SceneField<GameObject>(bar.GetComponent<FriendStatus>(), "m_collider");
+			status.AddComponent<BoxCollider>();
+			status.AddComponent<Button>().SetBtnName("BtnFriendStatus");
 		}
 	}
 

@@ -79,6 +79,25 @@ public static partial class Player
 			button.AddComponent<Button>();
 			ScenePlace(menu, button, "m_rendererBtnMenu", "m_rendererBtnMenuBack");
 			SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, "BtnSetting"));
+			// and the news', the gold shop's, the account view's and help's
+			foreach (string name in new[] { "BtnInfomation", "BtnShop", "BtnCreateAccount", "BtnHelp" })
+			{
+				SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, name));
+			}
+		});
+
+		// The popup suggesting an account: its OK and Cancel on their colliders, in the popup
+		Resources.SetUpPrefab("Prefabs/View/Resort/SuggestAccountPopup", prefab =>
+		{
+			SuggestAccountPopup popup = prefab.GetComponent<SuggestAccountPopup>();
+			foreach (string name in new[] { "OK", "Cancel" })
+			{
+				GameObject button = SceneField<BoxCollider>(popup, "m_colliderButton" + name).gameObject;
+				button.name = "Btn" + name;
+				button.layer = 10;
+				button.AddComponent<Button>();
+				button.transform.SetParent(SceneField<GameObject>(popup, "m_popupObject").transform, false);
+			}
 		});
 
 		// The account link's screen: its buttons (the account and password are typed into its inputs)

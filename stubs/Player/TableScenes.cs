@@ -32,6 +32,8 @@ public static partial class Player
 				}
 				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipPrefabs", chips);
 				SetField(prefab.GetComponent<NGUIBetGamePlayer>(), "m_chipEffectPrefabs", effects);
+				// The seat's tap area: the user's own opens the skill menu, another's the commu
+				SceneButton(prefab, "Player");
 			});
 		}
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
@@ -87,7 +89,68 @@ public static partial class Player
 
 		// The player's casino skill, shown from the table
 		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineMyCasinoSkillView", typeof(OnlineMyCasinoSkillView));
-		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons));
+		// The tables' chat: each phrase a button (Message_<id>), the tabs of the first five categories (CategoryChat_1-5)
+		// and the game's own (its name the game sets)
+		// (made from a phrase prefab of its own: the view holds no phrase it does not show)
+		Resources.RegisterPrefab("TableScenes/OnlineChatListViewItem", typeof(OnlineChatListViewItem), phrase =>
+		{
+			phrase.layer = 10;
+			phrase.AddComponent<BoxCollider>();
+			phrase.AddComponent<Button>();
+		});
+		Resources.SetUpPrefab("prefabs/View/Casino/OnlineChatView", prefab =>
+		{
+			OnlineChatView chat = prefab.GetComponent<OnlineChatView>();
+			UnityEngine.Object.DestroyImmediate(SceneField<OnlineChatListViewItem>(chat, "m_onlineChatListViewItemPrefab").gameObject);
+			SetSceneField(chat, "m_onlineChatListViewItemPrefab", Resources.Load<OnlineChatListViewItem>("TableScenes/OnlineChatListViewItem"));
+			// (the phrase said shows in a bubble that fades by its animation)
+			SceneField<OnlineChat>(chat, "m_onlineChatPrefab").gameObject.AddComponent<Animation>();
+			for (int category = 1; category <= 5; category++)
+			{
+				SceneField<List<CasinoUI2DSprite>>(chat, "m_tabButtons").Add(SceneButton(prefab, "CategoryChat_" + category).AddComponent<CasinoUI2DSprite>());
+			}
+			GameObject own = SceneField<Button>(chat, "m_bttonSonota").gameObject;
+			own.layer = 10;
+			own.AddComponent<BoxCollider>();
+			SceneField<List<CasinoUI2DSprite>>(chat, "m_tabButtons").Add(own.AddComponent<CasinoUI2DSprite>());
+		});
+
+		// The tables' menu: its button, and the how-to-play and event schedule buttons it grows on opening (the bar's Home
+		// is the table's own)
+		Resources.SetUpPrefab("Prefabs/Casino/OnlineCasinoMenu", prefab =>
+		{
+			OnlineCasinoMenu menu = prefab.GetComponent<OnlineCasinoMenu>();
+			SceneButton(prefab, "Menu");
+			IList buttons = SceneField<IList>(menu, "m_gameMenuButtons");
+			foreach (OnlineCasinoMenu.GameMenuButtonType type in new[] { OnlineCasinoMenu.GameMenuButtonType.Help, OnlineCasinoMenu.GameMenuButtonType.Event })
+			{
+				GameObject button = SceneButton(SceneField<Transform>(menu, "m_transBackGround").gameObject, type.ToString());
+				object entry = Activator.CreateInstance(buttons.GetType().GetGenericArguments()[0]);
+				SetSceneField(entry, "type", type);
+				SetSceneField(entry, "trans", button.transform);
+				SetSceneField(entry, "buttonImage", button.AddComponent<UI2DSprite>());
+				buttons.Add(entry);
+			}
+		});
+		// and its active skill's menu: the buttons Info, Run and Cancel, each named as its handler's case, and their places
+		// for one to four buttons
+		Resources.RegisterPrefab("Prefabs/View/Casino/OnlineCasinoSkillButtons", typeof(OnlineCasinoSkillButtons), prefab =>
+		{
+			OnlineCasinoSkillButtons menu = prefab.GetComponent<OnlineCasinoSkillButtons>();
+			for (int count = 1; count <= 4; count++)
+			{
+				ScenePoints(menu, "m_btn" + count + "Roots", count);
+			}
+			foreach (OnlineCasinoSkillButtons.Button type in Enum.GetValues(typeof(OnlineCasinoSkillButtons.Button)))
+			{
+				GameObject button = SceneButton(prefab, "BtnSkill" + type);
+				OnlineCasinoSkillButtons.ButtonObject entry = new OnlineCasinoSkillButtons.ButtonObject();
+				SetSceneField(entry, "m_btn", type);
+				SetSceneField(entry, "m_obj", button);
+				SetSceneField(entry, "m_sprite", button.AddComponent<SpriteRenderer>());
+				SceneField<List<OnlineCasinoSkillButtons.ButtonObject>>(menu, "m_btnObjects").Add(entry);
+			}
+		});
 
 		// The ranking panels' buttons take taps (layer 10, which the view's camera shows): the panel's own, its top-30
 		// button, and the list's close button
@@ -104,7 +167,15 @@ public static partial class Player
 			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_liveRankingListView").gameObject, "Close");
 			SceneButton(SceneField<Component>(prefab.GetComponent<GameRankingView>(), "m_casinoGpRankingListView").gameObject, "Close");
 			// The lists' rows are the game's list row, which hides a reward the ranking has not
-			Resources.RegisterPrefab("TableScenes/RankingListViewPlayer", typeof(RankingListViewPlayer));
+			// (each row, the list's and the panel's, a button over it: the ranked player's status)
+			Resources.RegisterPrefab("TableScenes/RankingListViewPlayer", typeof(RankingListViewPlayer), row => SceneButton(row, "ListViewPlayer"));
+			Resources.RegisterPrefab("TableScenes/RankingPanelPlayer", typeof(RankingPanelPlayer), row => SceneButton(row, "PanelPlayer"));
+			foreach (string panel in new[] { "m_liveRankingPanelView", "m_casinoGpPanelView" })
+			{
+				Component view = SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel);
+				UnityEngine.Object.DestroyImmediate(SceneField<RankingPanelPlayer>(view, "m_rankingPlayerPrefab").gameObject);
+				SetSceneField(view, "m_rankingPlayerPrefab", Resources.Load<RankingPanelPlayer>("TableScenes/RankingPanelPlayer"));
+			}
 			foreach (GameRankingListViewBase list in prefab.GetComponentsInChildren<GameRankingListViewBase>(true))
 			{
 				SetSceneField(list, "m_topPlayerPrefab", Resources.Load<RankingListViewPlayer>("TableScenes/RankingListViewPlayer"));
@@ -433,6 +504,9 @@ public static partial class Player
 			Camera camera = skillCamera != null ? (Camera)skillCamera.GetValue(prefab.GetComponent<T>()) : new GameObject("SkillCamera").AddComponent<Camera>();
 			camera.transform.SetParent(camera.transform.parent ?? prefab.transform, false);
 			SetField(skill, "m_camera2d", camera);
+			// its menu and info view made under places the skill camera shows
+			SetField(skill, "m_skillMenuParent", SceneChild(camera.transform.parent.gameObject, "SkillMenu"));
+			SetField(skill, "m_skillInfoParent", SceneChild(camera.transform.parent.gameObject, "SkillInfo"));
 			SetField(skill, "m_EffectPrefabs", Activator.CreateInstance(Field(skill, "m_EffectPrefabs").FieldType));
 			for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
 			{

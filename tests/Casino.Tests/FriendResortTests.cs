@@ -4,7 +4,7 @@ using Xunit;
 /// A friend's resort, visited from a new user's resort as the start's `Other` does: it loads the
 /// friend's data from the server and is shown with the friend's building and the friend standing in it;
 /// its left menu leads to video poker and the old slot, and its back button to where the visit came from; her
-/// shark and trash pay the visitor.
+/// shark and trash pay the visitor, and the stay's earnings while away are paid on coming home.
 /// </summary>
 [Collection("GameStart")]
 public class FriendResortTests
@@ -31,6 +31,12 @@ public class FriendResortTests
 		Assert.Contains("Chara_", look);
 		Assert.DoesNotContain("Unit second", look);
 		Assert.Contains("POST /ajax/visitor/visit", m_game.server.requests);
+		// No build menu of her resort; her bar follows her and stops following
+		Assert.DoesNotContain("BtnUserBuildingBuild", look);
+		Assert.Contains("\"Friend follow\"", Player.Do("tap BtnFollow") + Player.Do("look"));
+		Player.Do("tap OK");
+		Assert.Contains("\"Friend unfollow\"", Player.Do("tap BtnRemove") + Player.Do("look"));
+		Player.Do("tap OK");
 
 		// A tap on her building opens its info, and the game logs no fault to the server
 		int logged = m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count;
@@ -52,7 +58,19 @@ public class FriendResortTests
 		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.user.money == money + 250, 300));
 		Player.Do("tap BtnFriendList");
+		// (the coins the resort's guests brought while the user stayed, as their collects count them)
+		Singleton<ResortSimulator>.I.AddMoney(3000);
+		Player.Do("wait 1");
 		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
+		// Back home from it, the stay's earnings while away (as much a second as the stay brought) are the user's, and told
+		money = Singleton<ServerDataManager>.I.user.money;
+		Player.Do("wait 1");
+		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
+		Assert.Contains("POST /ajax/user/addbonusmoney", m_game.server.requests);
+		Assert.True(Singleton<ServerDataManager>.I.user.money > money);
+		Assert.Contains("Get resort bonus", Player.Do("look"));
+		Player.Do("tap BtnFriendList");
+		Player.Do("tap BtnFriendResort_1");
 
 		// The left menu's old slot (the rival's talk first, the first time): after a spin, Home shows the
 		// result (with no avatar drawn: a new user has none before the casino's first visit) and goes to the casino

@@ -42,10 +42,20 @@ public class SettingsTests
 		Assert.Equal((int)SettingView.FamilySafeState.On, Singleton<ServerDataManager>.I.userSetting.familySafeFlag);
 		Assert.Equal((int)SettingView.SoundEffectState.Off, Singleton<LocalDataManager>.I.CheckLocalSettingSoundEffect());
 
-		// The account view links the device's account with a password typed twice the same, and shows it linked after
+		// The menu's other buttons, still open: the news and help pages, the gold shop and the account view
+		Player.Do("tap BtnInfomation");
+		Assert.Contains("\"Game help view news\"", Player.Do("look"));
+		Player.Do("tap BtnWebViewClose");
+		Player.Do("tap BtnHelp");
+		Assert.Contains("WebViewManager (WebViewManager): \"Game help view title\"", Player.Do("look"));
+		Player.Do("tap BtnWebViewClose");
+		Player.Do("tap BtnShop");
+		Assert.Contains("DiaShop(Clone) (DiaShopView)", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		// The account view (the menu's BtnCreateAccount opens it as the settings' BtnAccount does) links the device's account with a password typed twice the same, and shows it linked after
 		string account = NetworkNative.getGoogleAccounts().googleAccounts[0].name;
-		Player.Do("tap BtnSetting");
-		Player.Do("tap BtnAccount");
+		Player.Do("tap BtnCreateAccount");
+		Assert.Contains("CreateAccount(Clone) (CreateAccountView)", Player.Do("look"));
 		Player.Do("tap BtnFirstPopup");
 		Player.Do("tap AccountGoogle");
 		Player.Do("type m_uiInputGooglePassword pass1");
@@ -53,7 +63,7 @@ public class SettingsTests
 		Player.Do("tap AccountConfirm");
 		Assert.Contains("Account create complete", Player.Do("tap AccountCreate") + Player.Do("look"));
 		Player.Do("tap OK");
-		Player.Do("tap BtnAccount");
+		Player.Do("tap BtnCreateAccount");
 		Player.Do("tap BtnAttention");
 		Assert.Contains("\"" + account + "\"", Player.Do("look"));
 	}
