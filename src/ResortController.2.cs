@@ -330,7 +330,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                         // the last queued level-up has been closed.
                         if (m_levelupLevel.Count <= 0) {
                             StartTutorialLevelup();
-                            SetHeadOfficeLevel(Singleton<ServerDataManager>.I.user);
+                            SetHeadOfficeLevel(Singleton<ServerDataManager>.I.user, false);
                         }
                     }
                     break;

@@ -1177,7 +1177,9 @@ public class ServerDataManager : Singleton<ServerDataManager>
             if(dicItem == null) { continue; }
             var achievement = new Achievement();
             achievement.Parse(dicItem);
-            list.Add(achievement);
+            var listed = new Achievement();
+            listed.Parse(dicItem);
+            list.Add(listed);
 
             if(m_achievementMap.ContainsKey(achievement.condition)){
                 var dicCondition = m_achievementMap[achievement.condition];

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the casino floor's requests: the game list, rewards, shops and exchanges, rankings, friends and the rest of the floor.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace CasinoServer
@@ -24,6 +25,8 @@ namespace CasinoServer
 					{
 						["casinoRewards"] = UserList(userData, "casinoRewards").DeepClone(),
 						["casinoPlaySummary"] = new JsonObject { ["totalBetChip"] = 0, ["totalWinChip"] = 0 },
+						// The ticker's notices of the server; the device shows each once
+						["gameTextInfoes"] = m_state["master"]["gameTextInfoes"].DeepClone(),
 					};
 					foreach (JsonNode reward in UserList(userData, "casinoRewards"))
 					{
@@ -108,7 +111,7 @@ namespace CasinoServer
 					JsonArray next = new JsonArray();
 					foreach (JsonNode schedule in m_state["master"]["eventSchedules"].AsArray())
 					{
-						DateTime start = DateTime.Today.AddHours(Num(schedule["hour"]));
+						DateTime start = DateTime.Today.AddHours(double.Parse(schedule["hour"].ToString(), System.Globalization.CultureInfo.InvariantCulture));
 						DateTime end = start.AddHours(Num(schedule["hours"]));
 						start = end <= DateTime.Now ? start.AddDays(1) : start;
 						JsonObject entry = schedule.DeepClone().AsObject();
@@ -119,9 +122,11 @@ namespace CasinoServer
 					return new JsonObject { ["now"] = now, ["next"] = next };
 
 				case "/ajax/onlinegameapp/getbundleinfo":
-					// A game's bundles, and its live ranking while one of the schedule's events is on for it
+					// A game's bundles, and its live ranking of the schedule's event for it that is on, else its next (the
+					// table starts the ranking when that one starts, while the user is seated)
 					JsonObject bundleInfo = Copy(m_state["answers"][path]);
-					foreach (JsonNode live in AnswerCasino("/ajax/schedule/list", data, userData, my)["now"].AsArray())
+					JsonObject schedules = AnswerCasino("/ajax/schedule/list", data, userData, my);
+					foreach (JsonNode live in schedules["next"].AsArray().Concat(schedules["now"].AsArray()))
 					{
 						if (live["gameId"].ToString() == (string)data["gameId"])
 						{
@@ -144,7 +149,8 @@ namespace CasinoServer
 					{
 						players.Add(new JsonObject { ["userId"] = Num(player["id"]), ["userRank"] = players.Count + 1, ["userName"] = (string)player["name"], ["userWinChip"] = Num(player["chip"]), ["rank1"] = (string)player["rank1"], ["avatarId"] = Num(player["avatarId"]) });
 					}
-					return new JsonObject { ["userInfo"] = players };
+					// The prize chips the event pays out over its ranking (the master's eventPayChips)
+					return new JsonObject { ["userInfo"] = players, ["totalPayChips"] = Num(m_state["master"]["eventPayChips"]) };
 
 				case "/ajax/user/addchip":
 					// The cashier: money for chips at the rate asked, within the money held and the user's exchange limit (exChip)

@@ -85,18 +85,21 @@ namespace CasinoServer
 					return new JsonObject { ["presents"] = new JsonArray(bonus), ["presentCount"] = UserList(userData, "presents").Count, ["loginCount"] = Num(userData["loginCount"]) };
 
 				case "/ajax/nativeachievement/list":
-					// The achievements, each with the user's progress counted from what the user holds:
-					// the players followed (30) and the avatars acquired (7)
-					JsonArray achievements = new JsonArray();
-					foreach (JsonNode master in m_state["master"]["achievements"].AsArray())
+					return new JsonObject { ["achievements"] = Achievements(userData) };
+
+				case "/ajax/nativeachievement/create":
+					// An achievement the game found reached: kept as the user's, its reward (gold) put in the present box
+					JsonObject reached = Achievements(userData).Select(x => x.AsObject()).FirstOrDefault(x => x["id"].ToString() == (string)data["achievementId"]);
+					if (reached == null || (bool)reached["achieved"] || Num(reached["prog"]) < Num(reached["goal"]))
 					{
-						JsonObject achievement = Copy(master);
-						long condition = Num(master["condition"]);
-						achievement["prog"] = condition == 30 ? UserList(userData, "follows").Count : condition == 7 ? UserList(userData, "userAvatars").Count(x => Num(x["acquired"]) == 1) : 0;
-						achievement["achieved"] = Num(achievement["prog"]) >= Num(master["goal"]);
-						achievements.Add(achievement);
+						return new JsonObject { ["error"] = "not achieved" };
 					}
-					return new JsonObject { ["achievements"] = achievements };
+					UserList(userData, "achieved").Add(Num(reached["id"]));
+					reached["achieved"] = true;
+					reached["notified"] = true;
+					JsonObject reward = new JsonObject { ["id"] = NextId(), ["type"] = 10, ["itemId"] = 0, ["amount"] = Num(reached["reward"]), ["text"] = (string)reached["title"] };
+					UserList(userData, "presents").Add(reward.DeepClone());
+					return new JsonObject { ["achievements"] = new JsonArray(reached.DeepClone()), ["presents"] = new JsonArray(reward), ["presentCount"] = UserList(userData, "presents").Count };
 
 				case "/ajax/userstatus/casino/":
 					// The casino figures the status popup's tabs show: none kept yet
@@ -114,7 +117,13 @@ namespace CasinoServer
 							presents.Insert(0, present.DeepClone());
 						}
 					}
-					return new JsonObject { ["presents"] = presents, ["presentCount"] = UserList(userData, "presents").Count };
+					JsonObject box = new JsonObject { ["presents"] = presents, ["presentCount"] = UserList(userData, "presents").Count };
+					if (path == "/ajax/news/latestnews")
+					{
+						// The latest news item's id: the device shows the news page while its kept id differs
+						box["latestNewsId"] = Num(m_state["master"]["latestNewsId"]);
+					}
+					return box;
 
 				case "/ajax/present/accept":
 					// Each present named is taken out of the box and given: money, chips, experience or gold
@@ -163,6 +172,28 @@ namespace CasinoServer
 		private static bool Follows(JsonObject userData, long uid)
 		{
 			return UserList(userData, "follows").Any(x => Num(x) == uid);
+		}
+
+		/// <summary>
+		/// The achievements of the master, each with the value that reaches it (its goal), the user's progress counted
+		/// from what the user holds (the level, avatars acquired, players followed, decorations placed, buildings built)
+		/// and whether the game has told the server it is reached.
+		/// </summary>
+		private JsonArray Achievements(JsonObject userData)
+		{
+			JsonArray achievements = new JsonArray();
+			foreach (JsonNode master in m_state["master"]["achievements"].AsArray())
+			{
+				JsonObject achievement = Copy(master);
+				long condition = Num(master["condition"]);
+				achievement["value"] = Num(master["goal"]);
+				achievement["prog"] = condition == 1 ? Num(userData["my"]["level"]) : condition == 7 ? UserList(userData, "userAvatars").Count(x => Num(x["acquired"]) == 1)
+					: condition == 8 ? UserList(userData, "follows").Count : condition == 10 ? UserList(userData, "userDecorations").Count
+					: condition == 17 ? UserList(userData, "userBuildings").Count : 0;
+				achievement["achieved"] = UserList(userData, "achieved").Any(id => Num(id) == Num(master["id"]));
+				achievements.Add(achievement);
+			}
+			return achievements;
 		}
 	}
 }

@@ -273,7 +273,9 @@ namespace CasinoServer
 					{
 						return new JsonObject { ["error"] = "unknown user" };
 					}
-					return Copy(userData);
+					JsonObject loaded = Copy(userData);
+					loaded["achievements"] = Achievements(userData);
+					return loaded;
 
 				case "/ajax/user/setavatarid":
 					my["avatarId"] = int.Parse((string)data["avatarId"]);
@@ -322,7 +324,8 @@ namespace CasinoServer
 					};
 					UserList(userData, "userBuildings").Add(userBuilding);
 					my["money"] = Num(my["money"]) - Num(building["cost"]);
-					return new JsonObject { ["my"] = Copy(my), ["userBuilding"] = Copy(userBuilding) };
+					// The buildings built, counted for the achievements (AchievementType.BUILDING_COUNT, 21)
+					return new JsonObject { ["my"] = Copy(my), ["userBuilding"] = Copy(userBuilding), ["reactionCounts"] = new JsonObject { ["21"] = UserList(userData, "userBuildings").Count } };
 
 				case "/ajax/building/sync":
 					return new JsonObject { ["my"] = Copy(my), ["userBuildings"] = UserList(userData, "userBuildings").DeepClone() };

@@ -273,6 +273,7 @@ namespace CasinoServer
 						UserList(userData, "userDecorations").Add(item);
 						res["userDecoration"] = Copy(item);
 						res["decorations"] = new JsonArray(Copy(decoration));
+						res["decorationCount"] = UserList(userData, "userDecorations").Count;
 					}
 					break;
 
@@ -390,12 +391,15 @@ namespace CasinoServer
 				my["exp"] = Num(my["exp"]) - Num(my["reqExp"]);
 				my["level"] = Num(my["level"]) + 1;
 				my["reqExp"] = Num(my["reqExp"]) + 50;
+				// The exchange limit goes up by the level's master value
+				long addExChip = Num(m_state["master"]["levelExChip"][my["level"].ToString()]);
+				my["exChip"] = Num(my["exChip"]) + addExChip;
 				JsonArray newBuildings = new JsonArray();
 				foreach (JsonNode building in m_state["master"]["buildings"].AsArray().Where(building => Num(building["reqULv"]) == Num(my["level"])))
 				{
 					newBuildings.Add(new JsonObject { ["bId"] = Num(building["id"]), ["addCnt"] = Num(building["cnt"]), ["new"] = 1, ["oldCnt"] = 0 });
 				}
-				res["levelup"] = new JsonObject { ["level"] = Num(my["level"]), ["newBuildings"] = newBuildings, ["buildings"] = m_state["master"]["buildings"].DeepClone(), ["addExChip"] = 0 };
+				res["levelup"] = new JsonObject { ["level"] = Num(my["level"]), ["newBuildings"] = newBuildings, ["buildings"] = m_state["master"]["buildings"].DeepClone(), ["addExChip"] = addExChip };
 			}
 		}
 

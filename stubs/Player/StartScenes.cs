@@ -77,6 +77,8 @@ public static partial class Player
 			button.layer = 10;
 			button.AddComponent<BoxCollider>();
 			button.AddComponent<Button>();
+			// Its press animation, which the casino stops on a press while its reward popup is up
+			button.AddComponent<Animation>();
 			ScenePlace(menu, button, "m_rendererBtnMenu", "m_rendererBtnMenuBack");
 			SceneField<System.Collections.Generic.List<GameObject>>(menu, "m_listButtons").Add(SceneButton(prefab, "BtnSetting"));
 		});
@@ -293,8 +295,8 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// One step of a new user's first run: a tap on the line a talk says (once its bubble has grown); true once the resort is
-	/// up and ready with the first run ended.
+	/// One step of a new user's first run: a tap on the line a talk says (once its bubble has grown), and on the news page's
+	/// close once the resort shows it; true once the resort is up and ready with the first run ended and the news seen.
 	/// </summary>
 	public static bool FirstRunStep()
 	{
@@ -303,8 +305,13 @@ public static partial class Player
 		{
 			Do("tap TalkNext");
 		}
+		if (WebViewPopup.isOpen && Active().Any(t => t.name == "BtnWebViewClose" && Reachable(t)))
+		{
+			Do("tap BtnWebViewClose");
+		}
 		return CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
-			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial();
+			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial()
+			&& Singleton<LocalDataManager>.I.newsViewFlag && !WebViewPopup.isOpen;
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using Xunit;
 
 /// <summary>
 /// The secretary's achievements on the casino floor: the casino's still to do with the user's
-/// progress, those achieved in their own tab, and the resort's.
+/// progress, those achieved in their own tab, and the resort's; one found reached is told and rewarded.
 /// </summary>
 [Collection("GameStart")]
 public class AchievementTests
@@ -30,8 +30,21 @@ public class AchievementTests
 		Assert.Contains("\"Dressed up\" \"Hold two avatars\"", Player.Do("look"));
 		Player.Do("tap BtnTab0");
 		Assert.Contains("\"A first friend\" \"Follow a player\" \"     × 5\" \"0/1\"", Player.Do("look"));
+		int presents = Singleton<ServerDataManager>.I.presentCount;
 		Player.Do("tap BtnClose");
 		Player.Do("wait 1");
-		Assert.DoesNotContain("(NativeAchievementView)", Player.Do("look"));
+		string look = Player.Do("look");
+		Assert.DoesNotContain("(NativeAchievementView)", look);
+
+		// Closed, the achievement found reached is told to the server, once; the floor's notice shows it, and its reward
+		// (10 gold) waits in the present box, where the box's accept takes it
+		Assert.Single(m_game.server.requests.FindAll(request => request == "POST /ajax/nativeachievement/create"));
+		Assert.Contains("Native achievement title Dressed up", Player.Do("wait 3") + Player.Do("look"));
+		Assert.Equal(presents + 1, Singleton<ServerDataManager>.I.presentCount);
+		int gold = CasinoApp.I.gold;
+		Player.Do("tap BtnNoticePresent");
+		Player.Do("tap BtnPageAccept");
+		Player.Do("tap OK");
+		Assert.Equal(gold + 10, CasinoApp.I.gold);
 	}
 }

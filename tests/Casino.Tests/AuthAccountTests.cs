@@ -30,6 +30,18 @@ public class AuthAccountTests
 		Assert.Equal("friend-pt", Singleton<HttpAuth>.I.pt);
 		Assert.Equal("Rosa", Singleton<ServerDataManager>.I.user.name);
 
+		// The server's latest news shows once on the device: its page, closed, is not shown on the next start
+		Player.Settle();
+		Assert.True(WebViewPopup.isOpen);
+		Player.Do("tap BtnWebViewClose");
+		Assert.False(WebViewPopup.isOpen);
+		Func<int> newsAsked = () => m_game.server.requests.FindAll(request => request == "GET /ajax/news/latestnews").Count;
+		int asked = newsAsked();
+		m_game.StartAgain();
+		Assert.True(m_game.RunUntil(() => newsAsked() > asked, 900));
+		Player.Settle();
+		Assert.False(WebViewPopup.isOpen);
+
 		// She is past the first run: her resort shows her money, level and menus, and her level's
 		// head office takes her into the casino
 		Player.Settle();

@@ -18,6 +18,8 @@ public class BusRouteTests
 	private static void Tap(string name)
 	{
 		Assert.Equal("", Player.Do("tap " + name));
+		// The secretary's talk that a tutorial met the first time brings (the first building built or opened, a level-up, …)
+		Player.TalkThrough();
 	}
 
 	/// <summary>
@@ -38,6 +40,8 @@ public class BusRouteTests
 		resort.buildingListView.SendCreatePlaneFerry(1);
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1) != null, 300));
 		Player.Do("wait 2");
+		// The secretary's talk on the first building built
+		Player.TalkThrough();
 
 		long money = Singleton<ServerDataManager>.I.user.money;
 		Tap("BtnUserBuildingBusstop");
@@ -79,8 +83,11 @@ public class BusRouteTests
 		UserBus userBus = Singleton<ServerDataManager>.I.userBuses[0];
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBus(userBus.id).routesInt.Count >= 2, 300));
 		Assert.Contains("Bus route enter", Player.Do("look"));
-		Tap("OK");
+		Assert.Equal("", Player.Do("tap OK"));
 		Assert.StartsWith("2305,2505", Singleton<ServerDataManager>.I.GetUserBus(userBus.id).routes);
+		// The first route decided: the secretary's talk (tutorial 35)
+		Assert.Contains("Tutorial resort bus route reset 1", Player.Do("wait 1") + Player.Do("look"));
+		Player.Do("tap TalkNext");
 
 		// The bus runs its route on the map
 		CarView bus = resort.resortManager.carManager.GetCarView(userBus.id);
@@ -88,8 +95,16 @@ public class BusRouteTests
 		Player.Do("wait 3");
 		Assert.NotEqual(start, bus.transform.position);
 
-		// The camera follows the device's first bus and the map takes no taps; started again, the bus
-		// is tapped: its info popup, closed by its close button, and the resort takes taps again
+		// The camera follows the first bus, and the map takes no taps, until it reaches its stop: then the secretary's
+		// talk (tutorial 13), and once it is tapped through the map takes taps again
+		Assert.True(m_game.RunUntil(() => Singleton<TutorialManager>.I.openedId == TutorialId.ResortBusMoveEnd, 1800));
+		Assert.Contains("Tutorial resort bus move end 1", Player.Do("wait 1") + Player.Do("look"));
+		Player.TalkThrough();
+		Tap("BtnUserBuildingDeco");
+		Assert.Contains("DecorationBuy_1011", Player.Do("look"));
+
+		// Started again, the camera follows no bus: the bus is tapped: its info popup, closed by its close button, and the
+		// resort takes taps again
 		m_game.StartAgain();
 		FerryAndPlaneTests.InfoPopupIsClosedByItsCloseButton("Bus_" + userBus.id, "BusInfoPopup", "Shuttle");
 	}

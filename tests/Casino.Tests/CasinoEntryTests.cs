@@ -36,5 +36,8 @@ public class CasinoEntryTests
 		Assert.Contains("POST /ajax/casinoreward/getunlocked", m_game.server.requests);
 		Assert.False(CommonUIManager.I.IsActive());
 		Assert.Contains("CasinoPlayerView (CasinoPlayerView)", Player.Do("look"));
+		// Once the reward shown on coming in is closed, the server's ticker notice (shown once on the device)
+		Player.Do("tap RewardUnlock");
+		Assert.Contains("GameInformationView(Clone) (GameInformationView): \"Welcome to the casino floor\"", Player.Do("look"));
 	}
 }

@@ -34,6 +34,8 @@ public class FerryAndPlaneTests
 	private static void Tap(string name)
 	{
 		Assert.Equal("", Player.Do("tap " + name));
+		// The secretary's talk that a tutorial met the first time brings (the first building built or opened, a level-up, …)
+		Player.TalkThrough();
 	}
 
 	[Fact]
@@ -88,7 +90,9 @@ public class FerryAndPlaneTests
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
 		Player.Do("tap TokenExchange");
-		Player.Do("wait 1");
+		// Its first opening: the secretary's line on it (tutorial 36)
+		Assert.Contains("Tutorial casino gift explain 1", Player.Do("wait 2") + Player.Do("look"));
+		Player.Do("tap TalkNext");
 		Player.Do("tap CasinoReward_403");
 		Player.Do("wait 1");
 		Player.Do("tap BtnOK");

@@ -49,6 +49,33 @@ public class GameStartFixture : IDisposable
 	}
 
 	/// <summary>
+	/// The test run on a server stand-in started again on state.json as edited (a user the real server would hold, an
+	/// event at another time), then the server started again as before.
+	/// </summary>
+	public void OnState(Action<System.Text.Json.Nodes.JsonNode> edit, Action test)
+	{
+		string stateFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "casino-state-" + Guid.NewGuid().ToString("N") + ".json");
+		using (System.IO.Stream resource = typeof(GameServer).Assembly.GetManifestResourceStream("state.json"))
+		{
+			System.Text.Json.Nodes.JsonNode state = System.Text.Json.Nodes.JsonNode.Parse(resource);
+			edit(state);
+			System.IO.File.WriteAllText(stateFile, state.ToJsonString());
+		}
+		Environment.SetEnvironmentVariable("CASINO_SERVER_STATE", stateFile);
+		try
+		{
+			RestartServer();
+			test();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("CASINO_SERVER_STATE", null);
+			RestartServer();
+			System.IO.File.Delete(stateFile);
+		}
+	}
+
+	/// <summary>
 	/// The game started anew on a new device: nothing kept, the boot scene's managers loaded
 	/// again, up to the title.
 	/// </summary>

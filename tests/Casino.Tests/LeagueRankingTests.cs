@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -63,7 +64,10 @@ public class LeagueRankingTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Player.Do("tap Cancel");
 		Assert.Contains("GET /ajax/ranking/live", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", Player.Do("look"));
+		string panel = Player.Do("look");
+		Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\" \"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\"", panel);
+		// The prize chips the event pays out (the stand-in's master: 10,000)
+		Assert.Matches("\\(LiveRankingPanelView\\): .*\"10,000\"", panel);
 
 		// The panel's Top30 opens the top players' list (live30); its close button closes it, its rows go
 		Player.Do("tap Ranking");
@@ -76,5 +80,29 @@ public class LeagueRankingTests
 		Player.Do("tap GameRankingView(Clone)/m_liveRankingListView/Close");
 		Player.Do("wait 1");
 		Assert.DoesNotMatch("\\(LiveRankingListView\\): .*\"Newcomer\"", Player.Do("look"));
+	}
+
+	[Fact]
+	public void LiveRankingStartsWhileTheUserIsSeated()
+	{
+		// Baccarat's daily event set to start three quarters of a minute from now
+		m_game.OnState(state => state["master"]["eventSchedules"][0]["hour"] = (DateTime.Now - DateTime.Today).TotalHours + 45 / 3600.0, () =>
+		{
+			CasinoEntryTests.IntoCasino(m_game);
+			Player.Do("tap RewardUnlock");
+			Player.Do("wait 2");
+			Assert.StartsWith("controller OnlineBaccarat", Player.Do("tap BtnMachineBakara"));
+			Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
+			Player.Do("tap Cancel");
+			int sent = m_game.server.requests.Count;
+			Assert.DoesNotMatch("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("look"));
+
+			// Seated, the event starts: the table's ranking starts, its panel ranking the players
+			for (int waited = 0; waited < 60 && !m_game.server.requests.Skip(sent).Contains("GET /ajax/ranking/live"); waited += 5)
+			{
+				Player.Do("wait 5");
+			}
+			Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("wait 1") + Player.Do("look"));
+		});
 	}
 }

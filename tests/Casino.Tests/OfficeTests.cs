@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>
@@ -36,6 +37,41 @@ public class OfficeTests
 	}
 
 	[Fact]
+	public void HeadOfficeGrowsInViewAtLevelFive()
+	{
+		// A user the server holds at level 4 (past the level-up's talk, met at level 2), a level's worth short of 5:
+		// the server on a state where new users start so
+		m_game.OnState(state =>
+		{
+			state["newUser"]["my"]["level"] = 4;
+			state["newUser"]["userTutorials"].AsArray().Add(new JsonObject { ["tId"] = (int)TutorialId.ResortLevelup });
+		}, () =>
+		{
+			ResortController resort = NewUser.IntoResort(m_game);
+
+			// The beach opened at once for gold: its 100 experience takes the user to level 5; the popup's OKs close it
+			foreach (string name in new[] { "BtnPartition_2", "BtnSubmit", "ClockPartition_2", "BtnUserBuildingSpeedup", "Gold" })
+			{
+				Assert.Equal("", Player.Do("tap " + name));
+			}
+			Assert.True(m_game.RunUntil(Singleton<TutorialManager>.I.IsOpened, 300));
+			Player.Do("wait 2");
+			Player.TalkThrough();
+			Assert.True(m_game.RunUntil(resort.IsOpenLevelupPopup, 300));
+			Assert.Equal(5, Singleton<ServerDataManager>.I.user.level);
+			int asked = m_game.server.requests.Count;
+			Player.Do("tap BtnOK");
+			Player.Do("tap BtnOK");
+
+			// The head office grows in view: the camera goes to it, its level-5 model is loaded, and with its effect the
+			// secretary's talk on it (tutorial 33)
+			Assert.Contains("GET /assets/464/a/HeadOfficeModels__02.unity3d", m_game.server.requests.GetRange(asked, m_game.server.requests.Count - asked));
+			Assert.True(m_game.RunUntil(() => Singleton<TutorialManager>.I.openedId == TutorialId.ResortHeadOfficeUpdate, 300));
+			Assert.Contains("Tutorial resort head office update 1", Player.Do("wait 2") + Player.Do("look"));
+		});
+	}
+
+	[Fact]
 	public void CategoryOfficeGoesUpALevelWhenAnUpgradedBuildingOpens()
 	{
 		NewUser.IntoResort(m_game);
@@ -45,9 +81,13 @@ public class OfficeTests
 		Assert.Equal("", Player.Do("tap Building_401"));
 		Assert.Equal("", Player.Do("tap BtnUserBuildingOK"));
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings.Count == 1, 300));
+		// The secretary's talks on the first building built, and a few seconds after it opened
+		Player.TalkThrough();
 		string cafe = "tap UserBuilding_" + Singleton<ServerDataManager>.I.userBuildings[0].pos;
 		Assert.Equal("", Player.Do(cafe));
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].state == UserBuilding.State.Open, 300));
+		Player.Do("wait 3");
+		Player.TalkThrough();
 		foreach (string line in new[] { cafe, "tap BtnUserBuildingUpgrade", "tap BtnSubmit", cafe, "tap BtnUserBuildingSpeedup", "tap Gold" })
 		{
 			Assert.Equal("", Player.Do(line));

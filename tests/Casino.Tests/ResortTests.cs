@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The resort of a new user, as the start leads into it (registered by typing, the first run's
-/// talks tapped through), on the Player's scene; the news the resort shows first is closed.
+/// talks tapped through, the news the resort shows first closed), on the Player's scene.
 /// </summary>
 [Collection("GameStart")]
 public class ResortTests
@@ -30,9 +30,7 @@ public class ResortTests
 			return CasinoApp.I.currentController as ResortController;
 		}
 		m_game.NewDevice();
-		ResortController resort = NewUser.IntoResort(m_game);
-		Player.Do("tap BtnWebViewClose");
-		return resort;
+		return NewUser.IntoResort(m_game);
 	}
 
 	/// <summary>
@@ -41,6 +39,8 @@ public class ResortTests
 	private static void Tap(string name)
 	{
 		Assert.Equal("", Player.Do("tap " + name));
+		// The secretary's talk that a tutorial met the first time brings (the first building built or opened, a level-up, …)
+		Player.TalkThrough();
 	}
 
 	private bool RunUntil(Func<bool> condition)
@@ -187,6 +187,9 @@ public class ResortTests
 		// clock: the device's frames keep to it meanwhile
 		UnityEngine.Engine.HoldPace(150f);
 		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CoinView>() != null, 4500));
+		// Meanwhile the secretary's talk on the first building opened (tutorial 9) has shown
+		Assert.Equal(TutorialId.ResortHotel, Singleton<TutorialManager>.I.openedId);
+		Player.TalkThrough();
 		int syncs = m_game.server.requests.FindAll(request => request == "POST /ajax/building/sync").Count;
 		Tap("IconCoin_" + cafe.pos);
 		Assert.InRange(Singleton<ServerDataManager>.I.user.money - money, 20, 25);
@@ -264,11 +267,20 @@ public class ResortTests
 		Assert.Equal(10 - 3, CasinoApp.I.gold);
 		Assert.Equal((int)Partition.State.Open, Util.ParseInt(ServerItem("partitions", 2), "state"));
 
+		// The area's opening effect, then the secretary's talk on the first area opened (tutorial 32), tapped through
+		Assert.True(RunUntil(Singleton<TutorialManager>.I.IsOpened));
+		Assert.Contains("Tutorial resort area open 1", Player.Do("wait 2") + Player.Do("look"));
+		Player.TalkThrough();
+
 		// The area's 100 experience (one for each 10 it cost) is level 1's worth: the level-up popup shows the beach shop
 		// that level 2 opens, and its OK closes it
 		Assert.True(RunUntil(resort.IsOpenLevelupPopup));
 		Assert.Equal(2, Singleton<ServerDataManager>.I.user.level);
 		Assert.Contains("\"Beach Shop\"", Player.Do("wait 2") + Player.Do("look"));
+		// Its OK shows the exchange limit raised by the level's 1,000, the next closes it
+		Tap("BtnOK");
+		Assert.Equal(5000 + 1000, Singleton<ServerDataManager>.I.user.exchangeChip);
+		Assert.Contains("\"5000\" \"6000\"", Player.Do("look"));
 		Tap("BtnOK");
 		Assert.False(resort.IsOpenLevelupPopup());
 

@@ -22,8 +22,8 @@ public class TutorialTests
 		Assert.Equal(ControllerName.Resort, shown[shown.Count - 1]);
 		List<string> requests = m_game.server.requests;
 		int opening = requests.LastIndexOf("POST /ajax/user/create");
-		Assert.Equal(4, requests.GetRange(opening, requests.Count - opening).FindAll(r => r == "POST /ajax/tutorial/clear").Count);
-		foreach (TutorialId cleared in new[] { TutorialId.Opening, TutorialId.ResortOpening, TutorialId.ResortHeadOffice, TutorialId.TutorialAfterNone })
+		Assert.Equal(6, requests.GetRange(opening, requests.Count - opening).FindAll(r => r == "POST /ajax/tutorial/clear").Count);
+		foreach (TutorialId cleared in new[] { TutorialId.Opening, TutorialId.ResortOpening, TutorialId.ResortHeadOffice, TutorialId.ResortGround, TutorialId.ResortCasino, TutorialId.TutorialAfterNone })
 		{
 			Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)cleared), cleared.ToString());
 		}

@@ -44,6 +44,8 @@ public class VipRoomTests
 		Player.Do("tap AuthAccount");
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is ResortController, 900));
 		Player.Settle();
+		// The news shown on a new device
+		Player.Do("tap BtnWebViewClose");
 		Player.Do("tap BtnHeadOffice");
 		Player.Do("tap BtnHeadOfficeCasino");
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
