@@ -265,6 +265,7 @@ namespace CasinoServer
 					user = CreateUser((string)data["name"]);
 					JsonObject created = Copy(user["data"]);
 					created["userHash"] = (string)user["userHash"];
+					created["achievements"] = Achievements(user["data"].AsObject());
 					return created;
 
 				case "/ajax/user/init":

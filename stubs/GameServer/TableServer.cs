@@ -91,6 +91,14 @@ namespace CasinoServer
 						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(MenuGame(table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
 					});
+					// The schedule's event on now at this table, with the event skills it makes work
+					foreach (JsonNode skillEvent in AnswerCasino("/ajax/schedule/list", new JsonObject(), table.user["data"].AsObject(), my)["now"].AsArray())
+					{
+						if (Num(skillEvent["gameId"]) == table.gameId && skillEvent["skillIds"] != null)
+						{
+							table.Send(new JsonObject { ["msg"] = "event", ["rId"] = table.gameId, ["event"] = new JsonObject { ["skillIds"] = skillEvent["skillIds"].DeepClone() } });
+						}
+					}
 					StartRound(table);
 					break;
 				// A bet is taken while the round takes bets and the chips cover it

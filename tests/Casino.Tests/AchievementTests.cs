@@ -31,6 +31,8 @@ public class AchievementTests
 		Player.Do("tap BtnTab0");
 		Assert.Contains("\"A first friend\" \"Follow a player\" \"     × 5\" \"0/1\"", Player.Do("look"));
 		int presents = Singleton<ServerDataManager>.I.presentCount;
+		System.Func<int> told = () => m_game.server.requests.FindAll(request => request == "POST /ajax/nativeachievement/create").Count;
+		int toldBefore = told();
 		Player.Do("tap BtnClose");
 		Player.Do("wait 1");
 		string look = Player.Do("look");
@@ -38,7 +40,7 @@ public class AchievementTests
 
 		// Closed, the achievement found reached is told to the server, once; the floor's notice shows it, and its reward
 		// (10 gold) waits in the present box, where the box's accept takes it
-		Assert.Single(m_game.server.requests.FindAll(request => request == "POST /ajax/nativeachievement/create"));
+		Assert.Equal(toldBefore + 1, told());
 		Assert.Contains("Native achievement title Dressed up", Player.Do("wait 3") + Player.Do("look"));
 		Assert.Equal(presents + 1, Singleton<ServerDataManager>.I.presentCount);
 		int gold = CasinoApp.I.gold;

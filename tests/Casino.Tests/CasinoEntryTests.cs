@@ -36,7 +36,11 @@ public class CasinoEntryTests
 		Assert.Contains("POST /ajax/casinoreward/getunlocked", m_game.server.requests);
 		Assert.False(CommonUIManager.I.IsActive());
 		Assert.Contains("CasinoPlayerView (CasinoPlayerView)", Player.Do("look"));
-		// Once the reward shown on coming in is closed, the server's ticker notice (shown once on the device)
+		// A press on the menu button while the reward shown on coming in is up stops the button's animation (no exception the game would log); once the
+		// reward is closed, the server's ticker notice (shown once on the device)
+		int logged = m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count;
+		Player.Do("tap BtnMenu");
+		Assert.Equal(logged, m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count);
 		Player.Do("tap RewardUnlock");
 		Assert.Contains("GameInformationView(Clone) (GameInformationView): \"Welcome to the casino floor\"", Player.Do("look"));
 	}

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -25,12 +26,15 @@ public class PresentTests
 		string box = Player.Do("look");
 		Assert.Contains("\"1000Unit chip\" \"Welcome to the casino\"", box);
 		Assert.Contains("\"500Unit money\" \"Welcome to the resort\"", box);
+		int told = m_game.server.requests.Count;
 		Player.Do("tap BtnPageAccept");
 		Assert.Contains("\"Accept user present num 2\"", Player.Do("look"));
 		Player.Do("tap OK");
 
 		Assert.Equal(chip + 1000, Singleton<ServerDataManager>.I.user.chip);
 		Assert.DoesNotContain("(UserPresentListView)", Player.Do("look"));
-		Assert.DoesNotContain("BtnNoticePresent", Player.Do("look"));
+		// The box closed counts the avatars held: two reach "Dressed up", told to the server, whose reward then waits
+		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(told).Contains("POST /ajax/nativeachievement/create"), 300));
+		Assert.Contains("BtnNoticePresent", Player.Do("wait 1") + Player.Do("look"));
 	}
 }
