@@ -6,7 +6,7 @@ static class NewUser
 	/// <summary>
 	/// On a new device started to the title, registers a new user as one types it (the terms ticked, a name typed and confirmed), taps
 	/// through the first run's talks (the slot's story, the resort's opening) and waits until the
-	/// resort is up and ready for taps, with the first run ended.
+	/// resort is up and ready for taps, with the first run ended and the news it then shows closed.
 	/// </summary>
 	public static ResortController IntoResort(GameStartFixture game)
 	{
