@@ -63,6 +63,8 @@ public static partial class Player
 			Resources.RegisterPrefab(kanban, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		}
 		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
+		// the airport's and the ferry port's models of level 1 (each "01" in its own bundle), tapped on their colliders,
+		Resources.RegisterPrefab("01", typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		// and the seagull and its egg on the beach, tapped on their colliders
 		foreach (string umineko in new[] { "UminekoView", "UminekoEggView" })
 		{

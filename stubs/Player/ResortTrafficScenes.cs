@@ -110,6 +110,14 @@ public static partial class Player
 		Resources.RegisterPrefab("Prefabs/Effect/Marker2", typeof(Animation));
 		// The bus's small model running on the route editor's map (the bus's mini model id)
 		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
+		// The port's view: the list buttons of the airport's and the ferry port's traffic (each port's touch state takes its own),
+		// and the traffic list's close
+		Resources.SetUpPrefab("prefabs/View/Resort/PlaneFerryPortView", prefab =>
+		{
+			SceneButton(prefab, "BtnTrafficListPlane");
+			SceneButton(prefab, "BtnTrafficListFerry");
+		});
+		Resources.SetUpPrefab("prefabs/View/Resort/TrafficPopupView", prefab => SceneButton(prefab, "BtnTrafficPopupClose"));
 		// A category office's popup, a plane's or ferry's and a bus's: their close button in the popup
 		foreach (Type popup in new[] { typeof(CategoryOfficeInfoPopup), typeof(PlaneFerryInfoPopup), typeof(BusInfoPopup) })
 		{

@@ -38,6 +38,16 @@ public class OfficeTests
 		Player.Do("tap BtnSecretary");
 		Assert.Contains("NativeAchievement(Clone) (NativeAchievementView)", Player.Do("look"));
 		Player.Do("tap BtnClose");
+		// The airport and the ferry port: their passengers, and from there their traffic's list
+		Player.Do("tap BtnAirport");
+		Assert.Contains("(PlaneFerryPortView)", Player.Do("look"));
+		Player.Do("tap BtnTrafficListPlane");
+		Assert.Contains("(TrafficPopupView): \"Traffic list title plane\" \"Jet\"", Player.Do("look"));
+		Player.Do("tap BtnTrafficPopupClose");
+		Player.Do("tap BtnFerryPort");
+		Player.Do("tap BtnTrafficListFerry");
+		Assert.Contains("(TrafficPopupView): \"Traffic list title ferry\" \"Ferry\"", Player.Do("look"));
+		Player.Do("tap BtnTrafficPopupClose");
 
 		// The hotels' office, not yet built up: the camera goes to it, then its popup
 		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));
