@@ -43,6 +43,10 @@ public static partial class Player
 		{
 			SimpleExchangePoupView popup = prefab.GetComponent<SimpleExchangePoupView>();
 			SceneField<UILabel>(popup, "m_maskLabel").transform.SetParent(SceneChild(prefab, "MaskPlate"), false);
+			// its slider's thumb, dragged, and the steps up and down beside it
+			SceneButton(SceneField<Transform>(popup, "m_transExchangeSlider").gameObject, "BtnExchangeSlider");
+			SceneButton(prefab, "ExchangeDown");
+			SceneButton(prefab, "ExchangeUp");
 			foreach (string button in new[] { "ExchangeOK", "GoToExchangeClose" })
 			{
 				GameObject collider = SceneField<BoxCollider>(popup, "m_colliderGoTo" + button.Replace("GoTo", "")).gameObject;
@@ -402,6 +406,8 @@ public static partial class Player
 			}
 			betTable.CreateBetPointMap();
 			SceneSpots(betTable, SceneField<Dictionary<string, SicBoBetTableController.SicBoBetPoint>>(betTable, "m_BetPointMap").Values);
+			// Its rules, beside its Home
+			SceneButton(HomeOf(table).parent.gameObject, "Rule");
 		});
 		Table<OnlineReversiController>();
 		// The effects shown over the whole table take their art (none here) from a bundle
@@ -414,6 +420,15 @@ public static partial class Player
 					SetField(((GameObject)Field(effect, "m_prefab").GetValue(effect)).AddComponent<GameObjectBundleHelper>(), "m_names", new string[0]);
 				}
 			}
+			// Its rules beside its Home, and the play UI's Back (the picked cards back to the hand)
+			SceneButton(HomeOf(table).parent.gameObject, "Rule");
+			SceneButton(SceneField<Transform>(table, "m_transPlayUI").gameObject, "Back");
+		});
+		// The switch of the chips shown on a table: everyone's and the user's own
+		Resources.SetUpPrefab("Prefabs/Casino/ChipViewSwitch", prefab =>
+		{
+			SceneButton(prefab, "AllChipView");
+			SceneButton(prefab, "MyChipView");
 		});
 
 		// The timer's animator, the power gauge's texture, and the sprites of the first to third game
@@ -483,6 +498,12 @@ public static partial class Player
 	}
 
 	// A place to tap on each of the table's spots, named as the spot, where its code maps a touch
+	// A table's Home button, which the table's prefab holds under its 2D camera's root
+	private static Transform HomeOf(Component table)
+	{
+		return table.GetComponentsInChildren<Transform>(true).First(child => child.name == "Home");
+	}
+
 	private static void SceneSpots(Component betTable, IEnumerable<BetPoint> points)
 	{
 		foreach (BetPoint point in points)
