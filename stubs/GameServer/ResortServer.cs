@@ -145,6 +145,20 @@ namespace CasinoServer
 							office["lv"] = Num(office["lv"]) + 1;
 							res["userCategoryOffices"] = new JsonArray(Copy(office));
 							res["categoryOfficeAddExp"] = 1;
+							// At its top level (the master's last, the one after the first) the building gives its avatar
+							JsonObject avatarBuilding = Find(m_state["master"]["buildings"].AsArray(), "id", item["bId"]);
+							if (avatarBuilding["maxLvAvatar"] != null)
+							{
+								JsonObject given = Find(UserList(userData, "userAvatars"), "aId", avatarBuilding["maxLvAvatar"]);
+								if (given == null)
+								{
+									given = new JsonObject { ["aId"] = Num(avatarBuilding["maxLvAvatar"]), ["cAt"] = now };
+									UserList(userData, "userAvatars").Add(given);
+								}
+								given["acquired"] = 1;
+								res["avatarReward"] = "5:" + Num(avatarBuilding["maxLvAvatar"]) + ":1";
+								res["userAvatars"] = new JsonArray(Copy(given));
+							}
 						}
 						item["state"] = 1;
 						item["compAt"] = now;

@@ -175,6 +175,9 @@ public static partial class Player
 			}
 		});
 
+		// The popup of an avatar a building gives: its OK
+		Resources.SetUpPrefab("prefabs/View/Resort/AvatarGetPopup", prefab => SceneButton(SceneField<Transform>(prefab.GetComponent<AvatarGetPopup>(), "m_btnOK").gameObject, "BtnYes"));
+
 		// The builder-extension shop's buy and close buttons
 		Resources.SetUpPrefab("prefabs/View/Common/BuilderExtensionShop", prefab =>
 		{

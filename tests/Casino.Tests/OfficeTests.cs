@@ -79,6 +79,11 @@ public class OfficeTests
 		}
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].level == 2, 300));
 		Player.Do("wait 3");
+		// At its top level it gives its avatar: the popup's OK closes it
+		Assert.Contains("POST /ajax/building/speedup", m_game.server.requests);
+		Assert.Contains("BtnYes", Player.Do("look"));
+		Player.Do("tap BtnYes");
+		Assert.DoesNotContain("BtnYes", Player.Do("look"));
 
 		// The hotels' office (the cafe's category) shows its new level
 		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));
