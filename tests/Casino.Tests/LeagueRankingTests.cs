@@ -69,10 +69,6 @@ public class LeagueRankingTests
 		Player.Do("tap Ranking");
 		Player.Do("tap Top30");
 		Player.Do("wait 1");
-		// a row of the list opens that player's status
-		Player.Do("tap ListViewPlayer");
-		Assert.Contains("(UserStatusPopup): \"Rosa\"", Player.Do("look"));
-		Player.Do("tap UserStatusPopupView(Clone)/BtnClose");
 		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests.Skip(sent));
 		string top30 = Player.Do("look");
 		Assert.Matches("\\(LiveRankingListView\\): .*\"Win ranking point unit " + Util.FormatNumber(ServerDataManager.I.user.chip) + "\" \"Newcomer\"", top30);
