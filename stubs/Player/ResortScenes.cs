@@ -63,6 +63,8 @@ public static partial class Player
 			Resources.RegisterPrefab(kanban, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		}
 		Resources.RegisterPrefab("ResortVolcanoPrefab", typeof(Transform), prefab => SceneChild(prefab, "Effect"));
+		// the airport's and the ferry port's models of level 1 (each "01" in its own bundle), tapped on their colliders,
+		Resources.RegisterPrefab("01", typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		// and the seagull and its egg on the beach, tapped on their colliders
 		foreach (string umineko in new[] { "UminekoView", "UminekoEggView" })
 		{
@@ -172,6 +174,9 @@ public static partial class Player
 				SceneField<CasinoUILabel>(list, "m_" + name + "Label").transform.SetParent(SceneButton(prefab, "Btn" + name).transform, false);
 			}
 		});
+
+		// The popup of an avatar a building gives: its OK
+		Resources.SetUpPrefab("prefabs/View/Resort/AvatarGetPopup", prefab => SceneButton(SceneField<Transform>(prefab.GetComponent<AvatarGetPopup>(), "m_btnOK").gameObject, "BtnYes"));
 
 		// The builder-extension shop's buy and close buttons
 		Resources.SetUpPrefab("prefabs/View/Common/BuilderExtensionShop", prefab =>

@@ -39,6 +39,16 @@ public class OfficeTests
 		Player.Do("tap BtnSecretary");
 		Assert.Contains("NativeAchievement(Clone) (NativeAchievementView)", Player.Do("look"));
 		Player.Do("tap BtnClose");
+		// The airport and the ferry port: their passengers, and from there their traffic's list
+		Player.Do("tap BtnAirport");
+		Assert.Contains("(PlaneFerryPortView)", Player.Do("look"));
+		Player.Do("tap BtnTrafficListPlane");
+		Assert.Contains("(TrafficPopupView): \"Traffic list title plane\" \"Jet\"", Player.Do("look"));
+		Player.Do("tap BtnTrafficPopupClose");
+		Player.Do("tap BtnFerryPort");
+		Player.Do("tap BtnTrafficListFerry");
+		Assert.Contains("(TrafficPopupView): \"Traffic list title ferry\" \"Ferry\"", Player.Do("look"));
+		Player.Do("tap BtnTrafficPopupClose");
 
 		// The hotels' office, not yet built up: the camera goes to it, then its popup
 		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));
@@ -109,6 +119,11 @@ public class OfficeTests
 		}
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].level == 2, 300));
 		Player.Do("wait 3");
+		// At its top level it gives its avatar: the popup's OK closes it
+		Assert.Contains("POST /ajax/building/speedup", m_game.server.requests);
+		Assert.Contains("BtnYes", Player.Do("look"));
+		Player.Do("tap BtnYes");
+		Assert.DoesNotContain("BtnYes", Player.Do("look"));
 
 		// The hotels' office (the cafe's category) shows its new level
 		Assert.Equal("", Player.Do("tap BtnCategoryOffice_1"));
