@@ -330,7 +330,7 @@ public static partial class Player
 		}
 		return CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
 			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial()
-			&& Singleton<LocalDataManager>.I.newsViewFlag && !WebViewPopup.isOpen;
+			&& Singleton<LocalDataManager>.I.CheckLocalLastNewsId() != 0 && !WebViewPopup.isOpen;
 	}
 
 	/// <summary>
