@@ -68,6 +68,8 @@ public class FriendResortTests
 		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
 		Assert.Contains("POST /ajax/user/addbonusmoney", m_game.server.requests);
 		Assert.True(Singleton<ServerDataManager>.I.user.money > money);
+		// (told after the alerts of the user's own kraken and shark, which the resort's load queues first)
+		Assert.True(m_game.RunUntil(() => TableScene.Field<UILabel>(UnityEngine.Object.FindObjectOfType<GameInformationView>(), "m_messageLabel").text.StartsWith("Get resort bonus"), 900));
 		Assert.Contains("Get resort bonus", Player.Do("look"));
 		Player.Do("tap BtnFriendList");
 		Player.Do("tap BtnFriendResort_1");
