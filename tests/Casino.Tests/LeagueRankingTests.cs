@@ -92,9 +92,10 @@ public class LeagueRankingTests
 		Player.Do("tap Ranking");
 		Player.Do("tap Top30");
 		Player.Do("wait 1");
-		// a row of the list opens that player's status
-		Player.Do("tap ListViewPlayer");
-		Assert.Contains("(UserStatusPopup): \"Rosa\"", Player.Do("look"));
+		// a row of the list opens that player's status (the top three's first, Rosa's; the users the collection's other
+		// tests made stand below)
+		Player.Do("tap m_topPlayersParent/RankingListViewPlayer(Clone)/ListViewPlayer");
+		Assert.Matches("\\(UserStatusPopup\\): .*\"Rosa\"", Player.Do("look"));
 		Player.Do("tap UserStatusPopupView(Clone)/BtnClose");
 		Assert.Contains("GET /ajax/ranking/live30", m_game.server.requests.Skip(sent));
 		string top30 = Player.Do("look");
