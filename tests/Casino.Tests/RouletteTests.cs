@@ -62,7 +62,9 @@ public class RouletteTests
 		sent = m_game.server.requests.Count;
 		Player.Do("tap Message_3");
 		Assert.Contains("WS chat", m_game.server.requests.Skip(sent));
-		// The table's menu: how to play, and the event schedule
+		// The table's menu, once the round's bets are closed and its result plays (their time-up closes the menu): how to
+		// play, and the event schedule
+		m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Result" && TableScene.Field<bool>(table, "m_isPlaying"), 900);
 		Player.Do("tap Menu");
 		Player.Do("tap Help");
 		Assert.Contains("WebViewManager (WebViewManager): \"Game help view title\"", Player.Do("look"));
