@@ -24,8 +24,12 @@ public class CasinoQuestTests
 		Player.Do("tap BtnUserBuildingBuild");
 		Player.Do("tap Building_401");
 		Player.Do("tap BtnUserBuildingOK");
+		// The secretary's talks on the first building built, and a few seconds after it opened
+		Player.TalkThrough();
 		Player.Do("tap UserBuilding_3");
 		Assert.True(m_game.RunUntil(() => ServerDataManager.I.userCasinoQuestCharas.Count == 1, 600));
+		Player.Do("wait 3");
+		Player.TalkThrough();
 		string bubble = "CharaQuest_" + ServerDataManager.I.userCasinoQuestCharas[0].id;
 		Player.IntoCasino();
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
