@@ -35,10 +35,9 @@ public class CasinoSkillTests
 		Avatar avatar = Singleton<ServerDataManager>.I.GetAvatar(Singleton<ServerDataManager>.I.user.avatarId);
 		Assert.Equal("Lucky hand", Singleton<ServerDataManager>.I.GetCasinoSkill(avatar.casinoSkillId).name);
 
-		// At a table, the active skill's menu opens from the user's own seat: Run sends it, Info shows it
-		Player.Do("tap BtnMachineRoulette");
-		Player.Do("tap Cancel");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
+		// At the table of the event that makes it work (baccarat's, all day), the active skill's menu opens from the user's own seat: Run sends it, Info shows it
+		Player.Do("tap BtnMachineBakara");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineBaccaratController && CasinoApp.I.currentController.ready, 1800));
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(CasinoApp.I.currentController, "m_touchEventState").ToString() == "Bet", 1800));
 		Player.Do("tap " + SEAT);
 		string menu = Player.Do("look");
