@@ -242,7 +242,7 @@ namespace CasinoServer
 				long condition = Num(master["condition"]);
 				achievement["value"] = Num(master["goal"]);
 				achievement["prog"] = condition == 1 ? Num(userData["my"]["level"]) : condition == 7 ? UserList(userData, "userAvatars").Count(x => Num(x["acquired"]) == 1)
-					: condition == 8 ? UserList(userData, "follows").Count : condition == 10 ? UserList(userData, "userDecorations").Count
+					: condition == 30 ? UserList(userData, "follows").Count : condition == 10 ? UserList(userData, "userDecorations").Count
 					: condition == 17 ? UserList(userData, "userBuildings").Count : 0;
 				achievement["achieved"] = UserList(userData, "achieved").Any(id => Num(id) == Num(master["id"]));
 				achievements.Add(achievement);
