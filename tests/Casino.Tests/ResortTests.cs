@@ -177,14 +177,14 @@ public class ResortTests
 	public void IncomeIsCollectedByATapOnItsCoin()
 	{
 		IntoResort(true);
-		// The volcano erupts at the fifth tap, with 5 to 10 coins; the next request that spends money reports the
-		// reaction, which the server counts
+		// The volcano erupts at the fifth tap, with 5 to 10 coins; the next request that spends money, or the resort's
+		// frame once 5 seconds have passed since the last report, reports the reaction, which the server counts
+		int rewinds = m_game.server.requests.FindAll(request => request == "POST /ajax/building/rewind").Count;
 		for (int tap = 0; tap < 5; tap++)
 		{
 			Tap("BtnVolcano");
 		}
 		Assert.InRange(Singleton<ServerDataManager>.I.user.money, 3005, 3010);
-		int rewinds = m_game.server.requests.FindAll(request => request == "POST /ajax/building/rewind").Count;
 		Build(CAFE);
 		Assert.True(RunUntil(() => m_game.server.requests.FindAll(request => request == "POST /ajax/building/rewind").Count > rewinds));
 		Dictionary<string, object> user = null;
