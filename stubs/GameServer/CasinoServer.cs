@@ -24,7 +24,7 @@ namespace CasinoServer
 					JsonObject unlocked = new JsonObject
 					{
 						["casinoRewards"] = UserList(userData, "casinoRewards").DeepClone(),
-						["casinoPlaySummary"] = new JsonObject { ["totalBetChip"] = 0, ["totalWinChip"] = 0 },
+						["casinoPlaySummary"] = PlaySummary(userData),
 						// The token exchange's restore: the planes and ferries won as limited rewards may be handed back (RestoreViewListItem.ItemType 8)
 						["restore"] = new JsonObject { ["isUse"] = true, ["types"] = "8" },
 						// The ticker's notices of the server; the device shows each once

@@ -230,7 +230,7 @@ namespace CasinoServer
 
 		/// <summary>
 		/// The achievements of the master, each with the value that reaches it (its goal), the user's progress counted
-		/// from what the user holds (the level, avatars acquired, players followed, decorations placed, buildings built)
+		/// from what the user holds (the level, avatars acquired, players followed, decorations placed, buildings built, roulette rounds played)
 		/// and whether the game has told the server it is reached.
 		/// </summary>
 		private JsonArray Achievements(JsonObject userData)
@@ -243,7 +243,7 @@ namespace CasinoServer
 				achievement["value"] = Num(master["goal"]);
 				achievement["prog"] = condition == 1 ? Num(userData["my"]["level"]) : condition == 7 ? UserList(userData, "userAvatars").Count(x => Num(x["acquired"]) == 1)
 					: condition == 30 ? UserList(userData, "follows").Count : condition == 10 ? UserList(userData, "userDecorations").Count
-					: condition == 17 ? UserList(userData, "userBuildings").Count : 0;
+					: condition == 17 ? UserList(userData, "userBuildings").Count : condition == 135 ? Num(CasinoStatus(userData)["roulette"]["total"]["play"]) : 0;
 				achievement["achieved"] = UserList(userData, "achieved").Any(id => Num(id) == Num(master["id"]));
 				achievements.Add(achievement);
 			}

@@ -692,7 +692,29 @@ namespace CasinoServer
 				{
 					record[count] = Num(record[count]) + 1;
 				}
+				if (game == 3)
+				{
+					record["slot" + gameId] = Num(record["slot" + gameId]) + 1;
+				}
 			}
+		}
+
+		// The floor's play summary (casinoPlaySummary), from the records in total: the chips bet and won in all
+		// games, each game's plays under its name and each slot's under its game id (slot301, slot302)
+		private static JsonObject PlaySummary(JsonObject userData)
+		{
+			JsonObject summary = new JsonObject { ["totalBetChip"] = 0L, ["totalWinChip"] = 0L };
+			foreach (KeyValuePair<string, JsonNode> game in CasinoStatus(userData))
+			{
+				summary["totalBetChip"] = Num(summary["totalBetChip"]) + Num(game.Value["total"]["totalBet"]);
+				summary["totalWinChip"] = Num(summary["totalWinChip"]) + Num(game.Value["total"]["totalWin"]);
+				summary[game.Key] = Num(game.Value["total"]["play"]);
+			}
+			foreach (KeyValuePair<string, JsonNode> slot in userData["casinoStatus"]["slot"]["total"].AsObject().Where(x => x.Key.StartsWith("slot")).ToList())
+			{
+				summary[slot.Key] = Num(slot.Value);
+			}
+			return summary;
 		}
 
 		// Each game's records, kept in the user's data; today's start anew on a new day (UTC)

@@ -72,6 +72,15 @@ public class RouletteTests
 		Player.Do("tap Menu");
 		Player.Do("tap Event");
 		Assert.Contains("(EventScheduleListView)", Player.Do("look"));
+
+		// Back on the floor, the round played reaches the roulette play achievement: told to the server, its reward in the present box
+		int presents = ServerDataManager.I.presentCount;
+		sent = m_game.server.requests.Count;
+		Player.Do("tap OK");
+		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
+		Player.Do("tap Home");
+		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(sent).Contains("POST /ajax/nativeachievement/create"), 1800));
+		Assert.Equal(presents + 1, ServerDataManager.I.presentCount);
 	}
 
 	[Fact]
