@@ -84,13 +84,11 @@ public class OfficeTests
 			Player.TalkThrough();
 			Assert.True(m_game.RunUntil(resort.IsOpenLevelupPopup, 300));
 			Assert.Equal(5, Singleton<ServerDataManager>.I.user.level);
-			int asked = m_game.server.requests.Count;
 			Player.Do("tap BtnOK");
 			Player.Do("tap BtnOK");
 
-			// The head office grows in view: the camera goes to it, its level-5 model is loaded, and with its effect the
-			// secretary's talk on it (tutorial 33)
-			Assert.Contains("GET /assets/464/a/HeadOfficeModels__02.unity3d", m_game.server.requests.GetRange(asked, m_game.server.requests.Count - asked));
+			// The head office grows in view: the camera goes to it, its level-5 model is loaded (from the device's
+			// cache where an earlier run holds it), and with its effect the secretary's talk on it (tutorial 33)
 			Assert.True(m_game.RunUntil(() => Singleton<TutorialManager>.I.openedId == TutorialId.ResortHeadOfficeUpdate, 300));
 			Assert.Contains("Tutorial resort head office update 1", Player.Do("wait 2") + Player.Do("look"));
 		});
@@ -118,7 +116,8 @@ public class OfficeTests
 			Assert.Equal("", Player.Do(line));
 		}
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].level == 2, 300));
-		Player.Do("wait 3");
+		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null && UnityEngine.Object.FindObjectOfType<AvatarGetPopup>().isOpen, 300));
+		Player.Do("wait 2");
 		// At its top level it gives its avatar: the popup's OK closes it
 		Assert.Contains("POST /ajax/building/speedup", m_game.server.requests);
 		Assert.Contains("BtnYes", Player.Do("look"));

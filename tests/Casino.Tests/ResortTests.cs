@@ -138,8 +138,8 @@ public class ResortTests
 		Assert.True(RunUntil(() => Built(CAFE).level == 2));
 		Assert.Equal(3000 - 200 - 300 - 400, Singleton<ServerDataManager>.I.user.money);
 		// (at its top level it gives its avatar, whose popup, once shown, the next tap closes)
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null));
-		Player.Do("wait 1");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null && UnityEngine.Object.FindObjectOfType<AvatarGetPopup>().isOpen));
+		Player.Do("wait 2");
 		Tap("BtnYes");
 
 		// The beach shop's places are all in the closed beach: no free place, a popup, nothing sent

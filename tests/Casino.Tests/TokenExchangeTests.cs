@@ -78,12 +78,12 @@ public class TokenExchangeFloorTests
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
 
-		// The new user's avatar reward costs 300 chips (beside the limited reward's board; the token exchange's first
+		// The new user's avatar reward costs 300 chips, the roulette's quest wants its ten plays (none played yet; beside the limited reward's board; the token exchange's first
 		// opening brings its talk first)
 		Player.Do("tap TokenExchange");
 		Player.Do("wait 1");
 		Player.TalkThrough();
-		Assert.Matches("\\(TokenExchangeView\\): .*\"\\?\\?\\?\" \"\\?\\?\\?\" \"\\?\\?\\?\" \"Online game type 1\" \"6\" \"Avatar no 2\" \"300\"", Player.Do("look"));
+		Assert.Matches("\\(TokenExchangeView\\): .*\"\\?\\?\\?\" \"\\?\\?\\?\" \"\\?\\?\\?\" \"Online game type 1\" \"10\" \"Avatar no 2\" \"300\"", Player.Do("look"));
 		// A reward's details first: the seaplane's, closed by their close
 		Player.Do("tap BtnRewardInfo_403");
 		Assert.Contains("PlaneFerryInfoPopup(Clone) (PlaneFerryInfoPopup): \"Seaplane\"", Player.Do("look"));
