@@ -117,7 +117,11 @@ public class OfficeTests
 		}
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].level == 2, 300));
 		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null && UnityEngine.Object.FindObjectOfType<AvatarGetPopup>().isOpen, 300));
-		Player.Do("wait 2");
+		// (its OK shows once the avatar's model is in and its effect played, 2.6 seconds on)
+		for (int i = 0; i < 10 && !Player.Do("look").Contains("BtnYes"); i++)
+		{
+			Player.Do("wait 1");
+		}
 		// At its top level it gives its avatar: the popup's OK closes it
 		Assert.Contains("POST /ajax/building/speedup", m_game.server.requests);
 		Assert.Contains("BtnYes", Player.Do("look"));

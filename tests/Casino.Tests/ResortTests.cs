@@ -139,7 +139,11 @@ public class ResortTests
 		Assert.Equal(3000 - 200 - 300 - 400, Singleton<ServerDataManager>.I.user.money);
 		// (at its top level it gives its avatar, whose popup, once shown, the next tap closes)
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null && UnityEngine.Object.FindObjectOfType<AvatarGetPopup>().isOpen));
-		Player.Do("wait 2");
+		// (its OK shows once the avatar's model is in and its effect played, 2.6 seconds on)
+		for (int i = 0; i < 10 && !Player.Do("look").Contains("BtnYes"); i++)
+		{
+			Player.Do("wait 1");
+		}
 		Tap("BtnYes");
 
 		// The beach shop's places are all in the closed beach: no free place, a popup, nothing sent
