@@ -806,7 +806,7 @@ public class ResortBgView : MonoBehaviour
 		buildingArrow.transform.parent				= parent;
 		buildingArrow.transform.localPosition		= Vector3.zero;
 		buildingArrow.transform.localScale			= Vector3.one;
-		buildingArrow.layer							= 12;
+		buildingArrow.layer							= GameObjectLayer.ColliderBuilding3D;
 
 		foreach (Renderer renderer in buildingArrow.GetComponentsInChildren<Renderer>(true))
 		{

@@ -122,6 +122,8 @@ public static partial class Player
 		});
 		// A decoration moves by the same arrows
 		Resources.SetUpPrefab("prefabs/View/Resort/UserDecoration", prefab => SceneCursor(prefab.GetComponent<UserDecorationView>()));
+		// The arrow over each free place while a building moves (ResortBgView names its button by the place): the collider its tap hits
+		Resources.SetUpPrefab("Prefabs/Resort/BuildingArrow/BuildingArrowPrefab", prefab => prefab.AddComponent<BoxCollider>());
 
 		// The building list's items, one view class a kind
 		// (the tiles that only lead on: their base class); the buttons they name, tapped

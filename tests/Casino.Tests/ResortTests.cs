@@ -97,7 +97,8 @@ public class ResortTests
 
 		// The cafe, built at once, opens at a tap; the next tap selects it: its info popup closes at
 		// any tap, and the next selects it again; its arrow onto the hotel's place offers the swap, whose
-		// popup's yes trades their places; its arrow moves it on to the free first place
+		// popup's yes trades their places; the map's arrow over the free first place (there is none over
+		// a taken place) moves it there
 		int hotelPos = hotel.pos;
 		int cafePos = cafe.pos;
 		Tap("UserBuilding_" + cafe.pos);
@@ -116,7 +117,8 @@ public class ResortTests
 		Assert.Equal(hotelPos, Util.ParseInt(ServerItem("userBuildings", cafe.id), "pos"));
 		Tap("UserBuilding_" + cafe.pos);
 		Tap("BtnMove");
-		Tap("BtnBuildingCursorLeft");
+		Assert.DoesNotContain("BtnBuildingArrow_" + hotel.pos, Player.Do("look"));
+		Tap("BtnBuildingArrow_1");
 		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => cafe.pos == 1));
 		Assert.Equal(1, Util.ParseInt(ServerItem("userBuildings", cafe.id), "pos"));
