@@ -52,16 +52,24 @@ public static partial class Player
 			SceneButton(SceneField<Component>(prefab.GetComponent<BuildingListView>(), "m_closeBtn").gameObject, "BtnClose"));
 		// The building list's popup for a bought bus (the path as the list loads it)
 		Resources.RegisterPrefab("Prefabs/BuildingList/TrafficShopppingPopup", typeof(TrafficShoppingPopup));
-		// The route editor's 2D camera in its UI root with its close and decide buttons (the route states' "BtnEditMapNext"),
-		// apart from the map whose relay points' taps the 3D camera takes; its map's route line (a material, blank)
+		// The route editor's 2D camera in its UI root with its close, decide and reset buttons (the route states' "BtnEditMapNext"
+		// and "BtnEditMapBack"), and its strip of the buses with routes, the bus before and the next (the strip's icons the grid
+		// lays out are the children it centres on), apart from the map whose relay points' taps the 3D camera takes; its map's
+		// route line (a material, blank)
 		Resources.SetUpPrefab("Prefabs/View/Resort/ResortEditMapView", prefab =>
 		{
 			Transform ui = SceneChild(prefab, "UI");
 			SceneField<Camera>(prefab.GetComponent<ResortEditMapView>(), "m_camera2d").transform.SetParent(ui, false);
-			foreach (string[] button in new[] { new[] { "m_closedButton", "BtnClose" }, new[] { "m_decideButton", "BtnEditMapNext" } })
+			Transform strip = SceneField<GameObject>(prefab.GetComponent<ResortEditMapView>(), "m_selectBusContent").transform;
+			strip.SetParent(ui, false);
+			UICenterOnChild buses = SceneField<UICenterOnChild>(prefab.GetComponent<ResortEditMapView>(), "m_selectBusCenterOnChild");
+			buses.transform.SetParent(strip, false);
+			SetSceneField(prefab.GetComponent<ResortEditMapView>(), "m_selectBusGrid", buses.gameObject.AddComponent<UIGrid>());
+			foreach (string[] button in new[] { new[] { "m_closedButton", "BtnClose" }, new[] { "m_decideButton", "BtnEditMapNext" }, new[] { "m_resetButton", "BtnEditMapBack" },
+				new[] { "m_nextBusButton", "BtnSelectBusNext" }, new[] { "m_beforeBusButton", "BtnSelectBusBack" } })
 			{
 				Button uiButton = SceneField<Button>(prefab.GetComponent<ResortEditMapView>(), button[0]);
-				uiButton.transform.SetParent(ui, false);
+				uiButton.transform.SetParent(button[1].StartsWith("BtnSelectBus") ? strip : ui, false);
 				uiButton.gameObject.layer = 10;
 				uiButton.gameObject.AddComponent<BoxCollider>();
 				uiButton.SetBtnName(button[1]);
@@ -141,10 +149,13 @@ public static partial class Player
 				fieldCamera.camera3d.transform.localEulerAngles = new Vector3(45f, 0f, 0f);
 				// The airport's places the planes park and take off at
 				ScenePoints(prefab.GetComponentInChildren<ResortAirplaneCtrl>(true), "m_AirportLocator", 5);
-				// The route editor's root slides in by its animation
+				// The route editor's root slides in by its animation; the bottom menu's route button opens it on the buses with
+				// routes, its badge the count of areas no route passes
 				if (prefab.GetComponent<ResortController>() != null)
 				{
 					SceneField<GameObject>(prefab.GetComponent<ResortController>(), "m_editMapViewRoot").AddComponent<Animation>();
+					GameObject route = SceneButton(SceneField<GameObject>(prefab.GetComponent<ResortController>(), "m_bottomMenu"), "BtnBusRoute");
+					SceneField<GameObject>(prefab.GetComponent<ResortController>(), "m_objNewBusRouteCount").transform.SetParent(route.transform, false);
 				}
 				if (resort.Contains("Other"))
 				{

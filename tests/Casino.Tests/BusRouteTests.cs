@@ -102,6 +102,39 @@ public class BusRouteTests
 		Player.TalkThrough();
 		Tap("BtnUserBuildingDeco");
 		Assert.Contains("DecorationBuy_1011", Player.Do("look"));
+		Tap("BtnClose");
+
+		// A second bus of the list, bought the same way: its route can't start at a stop of a closed area (2506)
+		Tap("BtnUserBuildingBusstop");
+		Tap("BusList_2");
+		Tap("OK");
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuses.Count == 2, 300));
+		UserBus second = Singleton<ServerDataManager>.I.userBuses[1];
+		ResortEditMapView editor = resort.editMapViewFactory.editMapView;
+		Player.Do("wait 2");
+		Tap("BtnBusstop_2506");
+		Assert.Empty(editor.mapView.currentRoute);
+		Tap("BtnBusstop_2305");
+		Tap("BtnBusstop_2505");
+		Tap("BtnEditMapNext");
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBus(second.id).available, 300));
+		Tap("OK");
+		// The bottom menu's route button opens the editor on the first bus, the strip's next on the second: its route drawn
+		// on, the reset, and the next stop tapped starts it anew, the other way
+		Tap("BtnBusRoute");
+		Assert.Equal(userBus.id, editor.editUserBusId);
+		Tap("BtnSelectBusNext");
+		Assert.Equal(second.id, editor.editUserBusId);
+		Assert.Contains("BtnSelectBusBack", Player.Do("look"));
+		Tap("BtnBusstop_2305");
+		Tap("BtnBusstop_2505");
+		Tap("BtnEditMapBack");
+		Tap("BtnBusstop_2505");
+		Assert.Equal("2505", string.Join(",", editor.mapView.currentRoute));
+		Tap("BtnBusstop_2305");
+		Tap("BtnEditMapNext");
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBus(second.id).routes.StartsWith("2505,2305"), 300));
+		Tap("OK");
 
 		// Started again, the camera follows no bus: the bus is tapped: its info popup, closed by its close button, and the
 		// resort takes taps again
