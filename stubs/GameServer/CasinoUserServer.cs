@@ -228,10 +228,15 @@ namespace CasinoServer
 			return (Follows(userData, Num(otherData["my"]["id"])) ? 1 : 0) + (Follows(otherData, Num(userData["my"]["id"])) ? 2 : 0);
 		}
 
+		// The conditions the floor checks on its play summary (AchievementMaster.Achievement_Media), and the summary's key each reads
+		private static readonly Dictionary<long, string> SUMMARY_CONDITIONS = new Dictionary<long, string> { [108] = "totalBetChip", [157] = "totalWinChip",
+			[135] = "roulette", [120] = "poker", [102] = "baccarat", [131] = "reversi", [125] = "putter", [106] = "blackjack", [156] = "texas",
+			[141] = "fivereel", [113] = "daifugo", [137] = "sicbo", [139] = "slot301", [143] = "slot302" };
+
 		/// <summary>
 		/// The achievements of the master, each with the value that reaches it (its goal), the user's progress counted
-		/// from what the user holds (the level, avatars acquired, players followed, decorations placed, buildings built, roulette rounds played)
-		/// and whether the game has told the server it is reached.
+		/// from what the user holds (the level, avatars acquired, players followed, decorations placed, buildings built, the play
+		/// summary's plays of each game and chips bet and won) and whether the game has told the server it is reached.
 		/// </summary>
 		private JsonArray Achievements(JsonObject userData)
 		{
@@ -243,7 +248,7 @@ namespace CasinoServer
 				achievement["value"] = Num(master["goal"]);
 				achievement["prog"] = condition == 1 ? Num(userData["my"]["level"]) : condition == 7 ? UserList(userData, "userAvatars").Count(x => Num(x["acquired"]) == 1)
 					: condition == 30 ? UserList(userData, "follows").Count : condition == 10 ? UserList(userData, "userDecorations").Count
-					: condition == 17 ? UserList(userData, "userBuildings").Count : condition == 135 ? Num(CasinoStatus(userData)["roulette"]["total"]["play"]) : 0;
+					: condition == 17 ? UserList(userData, "userBuildings").Count : SUMMARY_CONDITIONS.ContainsKey(condition) ? Num(PlaySummary(userData)[SUMMARY_CONDITIONS[condition]]) : 0;
 				achievement["achieved"] = UserList(userData, "achieved").Any(id => Num(id) == Num(master["id"]));
 				achievements.Add(achievement);
 			}

@@ -35,6 +35,14 @@ public class BaccaratTests
 		int banker = TableScene.Field<List<BaccaratTrump>>(table, "m_BankerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
 		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
 		Assert.Equal(chip - 2 + (player > banker ? 2 : player == banker ? 10 : 0), me.Chip);
+
+		// Back on the floor, the round played reaches the baccarat play achievement: told to the server, its reward in the present box
+		int presents = ServerDataManager.I.presentCount;
+		sent = m_game.server.requests.Count;
+		Player.Do("tap Home");
+		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(sent).Contains("POST /ajax/nativeachievement/create"), 1800));
+		Assert.True(ServerDataManager.I.GetAchievementMap(AchievementMaster.Achievement_Media.Baccarat_TotalPlay).Values.Single().isNotified);
+		Assert.Equal(presents + 1, ServerDataManager.I.presentCount);
 	}
 
 	[Fact]
