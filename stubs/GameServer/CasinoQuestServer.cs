@@ -86,7 +86,7 @@ namespace CasinoServer
 		}
 
 		/// <summary>
-		/// A round of a game played: each of the user's quests on that game counts it, a win (a win count quest) or the chips won
+		/// A round of a game played, as Record keeps it (TableServer.cs): each of the user's quests on that game counts it, a win (a win count quest) or the chips won
 		/// (a chip quest), and is completed once the count reaches its target (the master's for a win count, the character's
 		/// for chips).
 		/// </summary>

@@ -221,7 +221,6 @@ namespace CasinoServer
 			long bet = table.bets.Values.Sum();
 			long payout = winPoints.Sum(point => Num(point.Value["1"])) + (result["backChips"] != null ? Num(result["backChips"]["1"]) : 0);
 			my["chip"] = Num(my["chip"]) - bet + payout;
-			CountCasinoQuests(table.user["data"].AsObject(), TableGame(table.gameId), payout);
 			result["msg"] = "result";
 			result["rId"] = table.gameId;
 			result["state"] = 2;
@@ -232,7 +231,7 @@ namespace CasinoServer
 			table.Send(result);
 			if (bet > 0)
 			{
-				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout);
+				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout, won: payout > 0);
 			}
 		}
 
@@ -421,8 +420,7 @@ namespace CasinoServer
 			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
-			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null);
-			CountCasinoQuests(table.user["data"].AsObject(), 7, result == 3 || result == 5 ? win : 0);
+			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null, won: result == 3 || result == 5);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
@@ -623,8 +621,7 @@ namespace CasinoServer
 			table.stack += won;
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
-			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
-			CountCasinoQuests(table.user["data"].AsObject(), TableGame(table.gameId), compare > 0 ? won : 0);
+			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine), won: compare > 0);
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),
@@ -667,10 +664,11 @@ namespace CasinoServer
 
 		// The user's casino records, as the status's casino tab reads them (UserCasinoStatus): each game's
 		// plays, wins, losses and draws (by what a play paid against its bet), chips bet and won, the most
-		// won in a play, the best poker hand (the lowest hand id) and the game's own counts, today's and in total
+		// won in a play, the best poker hand (the lowest hand id) and the game's own counts, today's and in total; a play
+		// its table's rule calls won (won) counts its chips won for the user's quests on that game (CasinoQuestServer.cs)
 		private static readonly string[] STATUS_GAMES = { null, "roulette", "poker", "slot", "baccarat", "reversi", "putter", "blackjack", "texas", "fivereel", "daifugo", "sicbo" };
 
-		private static void Record(JsonObject userData, int gameId, int game, long bet, long win, int hand = 0, string count = null)
+		private void Record(JsonObject userData, int gameId, int game, long bet, long win, int hand = 0, string count = null, bool won = false)
 		{
 			// The user's last play, reported to a game that was left in it (onlinegameapp/gameresult)
 			userData["lastPlay"] = new JsonObject { ["gameId"] = gameId, ["bet"] = bet, ["win"] = win, ["penalty"] = 0 };
@@ -697,6 +695,7 @@ namespace CasinoServer
 					record["slot" + gameId] = Num(record["slot" + gameId]) + 1;
 				}
 			}
+			CountCasinoQuests(userData, game, won ? win : 0);
 		}
 
 		// The floor's play summary (casinoPlaySummary), from the records in total: the chips bet and won in all
