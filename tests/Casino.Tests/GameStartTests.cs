@@ -142,6 +142,20 @@ public class GameStartFixture : IDisposable
 		return false;
 	}
 
+	/// <summary>
+	/// Runs until the avatar popup (a building or office at its top level gives its avatar) is open, then until its OK
+	/// shows, once the avatar's model is in and its effect played (2.6 seconds on); false if it never did.
+	/// </summary>
+	public bool RunUntilAvatarPopupOK()
+	{
+		RunUntil(() => Object.FindObjectOfType<AvatarGetPopup>() != null && Object.FindObjectOfType<AvatarGetPopup>().isOpen, 300);
+		for (int i = 0; i < 10 && !Player.Do("look").Contains("BtnYes"); i++)
+		{
+			Player.Do("wait 1");
+		}
+		return Player.Do("look").Contains("BtnYes");
+	}
+
 	public void Dispose()
 	{
 	}

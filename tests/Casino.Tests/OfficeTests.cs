@@ -116,15 +116,9 @@ public class OfficeTests
 			Assert.Equal("", Player.Do(line));
 		}
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings[0].level == 2, 300));
-		Assert.True(m_game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null && UnityEngine.Object.FindObjectOfType<AvatarGetPopup>().isOpen, 300));
-		// (its OK shows once the avatar's model is in and its effect played, 2.6 seconds on)
-		for (int i = 0; i < 10 && !Player.Do("look").Contains("BtnYes"); i++)
-		{
-			Player.Do("wait 1");
-		}
 		// At its top level it gives its avatar: the popup's OK closes it
+		Assert.True(m_game.RunUntilAvatarPopupOK());
 		Assert.Contains("POST /ajax/building/speedup", m_game.server.requests);
-		Assert.Contains("BtnYes", Player.Do("look"));
 		Player.Do("tap BtnYes");
 		Assert.DoesNotContain("BtnYes", Player.Do("look"));
 

@@ -137,13 +137,8 @@ public class ResortTests
 		Tap("Gold");
 		Assert.True(RunUntil(() => Built(CAFE).level == 2));
 		Assert.Equal(3000 - 200 - 300 - 400, Singleton<ServerDataManager>.I.user.money);
-		// (at its top level it gives its avatar, whose popup, once shown, the next tap closes)
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<AvatarGetPopup>() != null && UnityEngine.Object.FindObjectOfType<AvatarGetPopup>().isOpen));
-		// (its OK shows once the avatar's model is in and its effect played, 2.6 seconds on)
-		for (int i = 0; i < 10 && !Player.Do("look").Contains("BtnYes"); i++)
-		{
-			Player.Do("wait 1");
-		}
+		// (at its top level it gives its avatar, whose popup, once its OK shows, the next tap closes)
+		Assert.True(m_game.RunUntilAvatarPopupOK());
 		Tap("BtnYes");
 
 		// The beach shop's places are all in the closed beach: no free place, a popup, nothing sent
