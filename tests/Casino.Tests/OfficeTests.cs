@@ -64,12 +64,14 @@ public class OfficeTests
 	[Fact]
 	public void HeadOfficeGrowsInViewAtLevelFive()
 	{
-		// A user the server holds at level 4 (past the level-up's talk, met at level 2), a level's worth short of 5:
+		// A user the server holds at level 4 (past the level-up's talk, met at level 2, and the areas', met at the first guest
+		// reward), a level's worth short of 5:
 		// the server on a state where new users start so
 		m_game.OnState(state =>
 		{
 			state["newUser"]["my"]["level"] = 4;
 			state["newUser"]["userTutorials"].AsArray().Add(new JsonObject { ["tId"] = (int)TutorialId.ResortLevelup });
+			state["newUser"]["userTutorials"].AsArray().Add(new JsonObject { ["tId"] = (int)TutorialId.ResortArea });
 		}, () =>
 		{
 			ResortController resort = NewUser.IntoResort(m_game);

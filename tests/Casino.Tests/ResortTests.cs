@@ -279,6 +279,9 @@ public class ResortTests
 	{
 		ResortController resort = IntoResort(true);
 		Assert.Equal(Partition.State.Close, CasinoApp.I.GetPartition(2).state);
+		// The user past the talk on the areas, met at the first guest reward (TotalGuestRewardTests), as its end clears it
+		Singleton<TutorialManager>.I.SendClearTutorial(TutorialId.ResortArea);
+		Assert.True(RunUntil(() => Singleton<ServerDataManager>.I.ExistUserTutorial(31)));
 
 		// The beach's signboard opens the area's popup; its submit starts the work, for 1000
 		Tap("BtnPartition_2");
