@@ -105,6 +105,11 @@ namespace CasinoServer
 						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(MenuGame(table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
 					});
+					// Another user sits beside (OtherPlayerServer.cs), but in a friend room
+					if (message["roomId"] == null && OtherPlayer(table) != null)
+					{
+						table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = table.gameId, ["inPlayer"] = OtherPlayer(table) });
+					}
 					// The schedule's event on now at this table, with the event skills it makes work
 					foreach (JsonNode skillEvent in AnswerCasino("/ajax/schedule/list", new JsonObject(), table.user["data"].AsObject(), my)["now"].AsArray())
 					{

@@ -36,6 +36,15 @@ public static partial class Player
 				SceneButton(prefab, "Player");
 			});
 		}
+		// Another player's seat beside the table (blackjack's, poker's, daifugo's): its button, tapped on its collider, opens
+		// that player's commu (daifugo and poker name it after the seat)
+		Resources.SetUpPrefab("prefabs/casino/OtherPlayer", prefab =>
+		{
+			GameObject button = SceneField<Button>(prefab.GetComponent<NGUIOtherPlayer>(), "m_button").gameObject;
+			button.name = "BtnOtherPlayer";
+			button.layer = 10;
+			button.AddComponent<BoxCollider>();
+		});
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
 		// The tables' chip exchange pop-up: the caution shown on its slider on a plate of its own, and
 		// its exchange and close buttons on their colliders
@@ -43,10 +52,13 @@ public static partial class Player
 		{
 			SimpleExchangePoupView popup = prefab.GetComponent<SimpleExchangePoupView>();
 			SceneField<UILabel>(popup, "m_maskLabel").transform.SetParent(SceneChild(prefab, "MaskPlate"), false);
-			// its slider's thumb, dragged, and the steps up and down beside it
+			// its slider's thumb, dragged along its bar (500 wide) as its camera sees it flat, and the steps down and up at the bar's ends
 			SceneButton(SceneField<Transform>(popup, "m_transExchangeSlider").gameObject, "BtnExchangeSlider");
-			SceneButton(prefab, "ExchangeDown");
-			SceneButton(prefab, "ExchangeUp");
+			SceneField<Camera>(popup, "m_cam").orthographic = true;
+			SceneField<Camera>(popup, "m_cam").orthographicSize = Aspect.contentHeight / 2f;
+			SceneField<UISprite>(popup, "m_barBg").width = 500;
+			SceneButton(prefab, "ExchangeDown").transform.localPosition = new Vector3(-250, 0, 0);
+			SceneButton(prefab, "ExchangeUp").transform.localPosition = new Vector3(250, 0, 0);
 			foreach (string button in new[] { "ExchangeOK", "GoToExchangeClose" })
 			{
 				GameObject collider = SceneField<BoxCollider>(popup, "m_colliderGoTo" + button.Replace("GoTo", "")).gameObject;
