@@ -100,16 +100,17 @@ namespace CasinoServer
 				case "in":
 					JsonArray avatars = table.user["data"]["avatars"].AsArray();
 					long avatarId = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : Num(avatars[0]["id"]);
-					table.Send(new JsonObject
-					{
-						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(MenuGame(table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
-						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
-					});
+					JsonArray seated = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId });
 					// Another user sits beside (OtherPlayerServer.cs), but in a friend room
 					if (message["roomId"] == null && OtherPlayer(table) != null)
 					{
-						table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = table.gameId, ["inPlayer"] = OtherPlayer(table) });
+						seated.Add(OtherPlayer(table));
 					}
+					table.Send(new JsonObject
+					{
+						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(MenuGame(table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
+						["players"] = seated,
+					});
 					// The schedule's event on now at this table, with the event skills it makes work
 					foreach (JsonNode skillEvent in AnswerCasino("/ajax/schedule/list", new JsonObject(), table.user["data"].AsObject(), my)["now"].AsArray())
 					{

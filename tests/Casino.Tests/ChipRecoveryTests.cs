@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 /// <summary>
+/// At roulette, another player's seat opens its commu, and the table's exchange is set by its slider.
 /// A user who loses every chip at a table and goes home is given chips back: the server stand-in
 /// recovers them (only while none are held), and the chip recovery screen's talk shows before the floor.
 /// A game's recovery answer becomes the RecoveryResult that screen spins and pays out.
@@ -27,7 +29,32 @@ public class ChipRecoveryTests
 		var table = (OnlineRouletteController)CasinoApp.I.currentController;
 		Assert.Equal(0, TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer").Chip);
 
+		// While the round takes bets, a bet with no chip asks to exchange: the exchange's slider drawn to its left end
+		// offers none, and its OK sends nothing; each step up a chip more, for its money
+		Player.Do("tap n_17");
+		Player.Do("tap OK");
+		Player.Do("drag BtnExchangeSlider ExchangeDown");
+		Assert.Matches("\\(SimpleExchangePoupView\\): \"0 / [0-9,]+\" \"0\"", Player.Do("look"));
 		int sent = m_game.server.requests.Count;
+		Player.Do("tap ExchangeOK");
+		Player.Do("tap ExchangeUp");
+		Player.Do("tap ExchangeUp");
+		Assert.Matches("\\(SimpleExchangePoupView\\): \"200 / [0-9,]+\" \"2\"", Player.Do("look"));
+		Assert.DoesNotContain("POST /ajax/user/addchip", m_game.server.requests.Skip(sent));
+		Player.Do("tap GoToExchangeClose");
+
+		// Another user, Rosa, sits beside: a tap on her seat opens her commu, whose info shows her status and whose applause
+		// goes to the table
+		Player.Do("tap m_playersGrid/BetGamePlayer(Clone)/Player");
+		Player.Do("tap BtnUserBuildingInfo");
+		Assert.Contains("\"Rosa\" \"Welcome to my resort!\"", Player.Do("look"));
+		Player.Do("tap BtnClose");
+		Player.Do("tap m_playersGrid/BetGamePlayer(Clone)/Player");
+		sent = m_game.server.requests.Count;
+		Player.Do("tap BtnUserBuildingCommuCrap");
+		Assert.Contains("WS commu", m_game.server.requests.Skip(sent));
+
+		sent = m_game.server.requests.Count;
 		string said = Player.Do("tap Home");
 		Assert.Contains("controller ChipRecovery", said);
 		Assert.Contains("POST /ajax/userrecovery/addchip", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
