@@ -105,12 +105,23 @@ namespace CasinoServer
 						["msg"] = "in", ["gameId"] = table.gameId, ["rId"] = table.gameId, ["myNum"] = 1, ["state"] = game == 7 ? 1 : 0, ["ts"] = BET_SECONDS, ["mode"] = Num(MenuGame(table.gameId)["params"]["mode"]), ["history"] = new JsonArray(),
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
 					});
-					// The schedule's event on now at this table, with the event skills it makes work
-					foreach (JsonNode skillEvent in AnswerCasino("/ajax/schedule/list", new JsonObject(), table.user["data"].AsObject(), my)["now"].AsArray())
+					// The schedule's event at this table, with the event skills it makes work: told as the user sits where it
+					// is on, else when it starts while the user is seated (as the table's live ranking starts)
+					JsonObject skillEvents = AnswerCasino("/ajax/schedule/list", new JsonObject(), table.user["data"].AsObject(), my);
+					foreach (JsonNode skillEvent in skillEvents["now"].AsArray().Concat(skillEvents["next"].AsArray()))
 					{
 						if (Num(skillEvent["gameId"]) == table.gameId && skillEvent["skillIds"] != null)
 						{
-							table.Send(new JsonObject { ["msg"] = "event", ["rId"] = table.gameId, ["event"] = new JsonObject { ["skillIds"] = skillEvent["skillIds"].DeepClone() } });
+							JsonObject eventMessage = new JsonObject { ["msg"] = "event", ["rId"] = table.gameId, ["event"] = new JsonObject { ["skillIds"] = skillEvent["skillIds"].DeepClone() } };
+							double toStart = (DateTime.Parse((string)skillEvent["starttime"]) - DateTime.Now).TotalSeconds;
+							if (toStart <= 0)
+							{
+								table.Send(eventMessage);
+							}
+							else
+							{
+								table.After((float)toStart, () => table.Send(eventMessage), false);
+							}
 						}
 					}
 					StartRound(table);

@@ -125,13 +125,17 @@ public class LeagueRankingTests
 			Player.Do("tap Cancel");
 			int sent = m_game.server.requests.Count;
 			Assert.DoesNotMatch("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("look"));
+			OnlineGameControllerAbstruct table = (OnlineGameControllerAbstruct)CasinoApp.I.currentController;
+			Assert.False(table.IsInOnlineGameEvent);
 
-			// Seated, the event starts: the table's ranking starts, its panel ranking the players
+			// Seated, the event starts: the table's ranking starts, its panel ranking the players,
 			for (int waited = 0; waited < 60 && !m_game.server.requests.Skip(sent).Contains("GET /ajax/ranking/live"); waited += 5)
 			{
 				Player.Do("wait 5");
 			}
 			Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("wait 1") + Player.Do("look"));
+			// and the table is told the event, with its skills (the event message)
+			Assert.True(table.IsInOnlineGameEvent);
 		});
 	}
 }
