@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.WebSockets;
@@ -259,7 +260,14 @@ namespace CasinoServer
 			switch (path)
 			{
 				case "/ajax/user/metadata":
-					return Copy(m_state["master"]);
+					// The master; an event room (its menu game's params event 1) is in the menu while its event is on
+					JsonObject metadata = Copy(m_state["master"]);
+					JsonArray eventsOn = AnswerCasino("/ajax/schedule/list", new JsonObject(), new JsonObject(), null)["now"].AsArray();
+					foreach (JsonNode room in metadata["onlineGames"]["menu"].AsArray().Where(game => Num(game["params"]["event"]) == 1 && !eventsOn.Any(on => Num(on["gameId"]) == Num(game["id"]))).ToList())
+					{
+						metadata["onlineGames"]["menu"].AsArray().Remove(room);
+					}
+					return metadata;
 
 				case "/ajax/user/create":
 					user = CreateUser((string)data["name"]);

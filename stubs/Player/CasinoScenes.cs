@@ -275,6 +275,8 @@ public static partial class Player
 		{
 			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), name);
 		}
+		// and its event block's game list, of the event rooms (shown while the menu has one)
+		SceneButton(SceneField<GameObject>(casino, "m_bottomMenuEvent"), "BtnMenuLeft1Event");
 		// The game list and rate wheels: their items, each a button, and their close buttons
 		SceneField<Button>(SceneField<OnlineGameListItemViewV2>(casino, "m_prefabGameListItemView"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		OnlineGameRateListItemView rate = SceneField<OnlineGameRateListItemView>(casino, "m_prefabRateListItemView");

@@ -124,7 +124,7 @@ public class CasinoFloorTests
 
 /// <summary>
 /// The floor's event schedule lists the server's daily events: those on now, with the time left,
-/// and the others at their next time; OK closes it.
+/// and the others at their next time; OK closes it. An event room on now is on the event block's game list.
 /// </summary>
 [Collection("GameStart")]
 public class EventScheduleTests
@@ -157,5 +157,11 @@ public class EventScheduleTests
 		Player.Do("tap Schedule");
 		Assert.Contains("controller OnlineCasino", Player.Do("tap GoToGame_401"));
 		Assert.Contains("\"Game list tips1\"", Player.Do("look"));
+
+		// The event room (baccarat's, its event all day) is on the event block's own list: one room, opened by a tap
+		Player.Do("tap BtnCloseGameList");
+		Player.Do("tap BtnMenuLeft1Event");
+		Assert.Contains("controller OnlineBaccarat", Player.Do("tap BtnGame_0"));
+		Assert.Equal(402, ((OnlineGameControllerAbstruct)CasinoApp.I.currentController).gameId);
 	}
 }
