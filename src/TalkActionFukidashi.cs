@@ -34,8 +34,9 @@ public class TalkActionFukidashi : TalkAction
 
     public void HandleTouchEvent()
     {
-        // A touch before the line is shown (its character still loading) goes to nothing
-        if (m_talkPlayer == null)
+        // A touch before the line is shown (its character still loading) goes to nothing; the screens hand the
+        // talk on each frame, the touch is the finger's release
+        if (m_talkPlayer == null || !UnityEngine.Input.GetMouseButtonUp(0))
         {
             return;
         }

@@ -154,6 +154,7 @@ namespace CasinoServer
 							bundleInfo["liveRanking"] = new JsonObject { ["gameId"] = Num(live["gameId"]), ["sTime"] = new DateTimeOffset(DateTime.Parse((string)live["starttime"])).ToUnixTimeSeconds(), ["eTime"] = new DateTimeOffset(DateTime.Parse((string)live["endtime"])).ToUnixTimeSeconds(), ["level"] = Num(live["level"]) };
 						}
 					}
+					JoinEvent(userData, schedules["now"].AsArray(), (string)data["gameId"]);
 					return bundleInfo;
 
 				case "/ajax/ranking/live":

@@ -108,9 +108,9 @@ namespace CasinoServer
 					return new JsonObject { ["my"] = Copy(my), ["result"] = new JsonObject { [path == "/ajax/friend/follow" ? "follow" : "unfollow"] = new JsonObject { ["uid"] = friendId, ["status"] = friendStatus } } };
 
 				case "/ajax/casinobg/check":
-					// The hall's tables of the season: which of the limited ones stand in the casino or the VIP room
+					// The hall's tables of the season: which of the limited ones stand in the casino or the VIP room (and an event's talk)
 					JsonNode hall = m_state["master"]["casinoBg"][(string)data["locate"]];
-					return hall != null ? Copy(hall) : new JsonObject();
+					return WithEventTalk(hall != null ? Copy(hall) : new JsonObject(), userData, (string)data["locate"]);
 
 				case "/ajax/user/getloginbonus":
 					// One bonus a day, put in the present box; the day a user registers counts as given

@@ -41,13 +41,14 @@ namespace CasinoServer
 
 				case "/ajax/ranking/result":
 					// The last term's result, once, on the first request of a new term (a user first seen starts in the
-					// term of now): the user's place in its division by chips held; the stand-in ranks no one up or down
+					// term of now): the user's place in its division by chips held; the stand-in ranks no one up or down. Within a
+					// term, the live rankings' results of the events the user took part in that have ended (EventServer.cs)
 					long term = now / 86400 / 7;
 					long seen = userData["leagueTerm"] != null ? Num(userData["leagueTerm"]) : term;
 					userData["leagueTerm"] = term;
 					if (seen >= term)
 					{
-						return new JsonObject();
+						return LiveRankingResult(data, userData, my);
 					}
 					JsonObject division = AnswerCasino("/ajax/ranking/mydivision", data, userData, my);
 					JsonObject league = new JsonObject

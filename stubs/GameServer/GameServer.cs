@@ -386,6 +386,7 @@ namespace CasinoServer
 				?? AnswerTables(path, data, userData, my) ?? AnswerGames(path, data, userData, my) ?? AnswerResortTraffic(path, data, userData, my)
 				?? AnswerCasinoUser(path, data, userData, my) ?? AnswerSerial(path, data, userData, my)
 				?? AnswerResortSea(path, data, userData, my)
+				?? AnswerEvents(path, data, userData, my)
 				?? AnswerCasinoQuest(path, data, userData, my);
 			if (partAnswer != null)
 			{

@@ -334,11 +334,12 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// A tap on each line of the open tutorial's talk, until it is ended (the casino's on a new user's first visit).
+	/// A tap on each line of the open tutorial's talk, or of another talk playing, until it is ended (the casino's on a new
+	/// user's first visit, a guard's, a rival's).
 	/// </summary>
 	public static void TalkThrough()
 	{
-		for (int line = 0; line < 10 && Singleton<TutorialManager>.I.IsOpened(); line++)
+		for (int line = 0; line < 10 && (Singleton<TutorialManager>.I.IsOpened() || System.Array.Exists(Object.FindObjectsOfType<TalkPlayer>(), talk => talk.isPlaying)); line++)
 		{
 			Do("tap TalkNext");
 		}

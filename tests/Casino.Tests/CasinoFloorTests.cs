@@ -163,5 +163,18 @@ public class EventScheduleTests
 		Player.Do("tap BtnMenuLeft1Event");
 		Assert.Contains("controller OnlineBaccarat", Player.Do("tap BtnGame_0"));
 		Assert.Equal(402, ((OnlineGameControllerAbstruct)CasinoApp.I.currentController).gameId);
+
+		// Taking part in its event, the user is told its talk back on the floor, and at the token exchange
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
+		Player.Do("tap Home");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 3");
+		Assert.Contains("\"[64321E]Welcome to the event room! Its table is open all day.\"", Player.Do("look"));
+		Player.TalkThrough();
+		Player.Do("tap TokenExchange");
+		Player.Do("wait 2");
+		string exchange = Player.Do("look");
+		Assert.Contains("(TokenExchangeView)", exchange);
+		Assert.Contains("\"[64321E]Welcome to the event room! Its table is open all day.\"", exchange);
 	}
 }

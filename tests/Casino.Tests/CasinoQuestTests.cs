@@ -38,6 +38,8 @@ public class CasinoQuestTests
 		// Its bubble opens the quest's popup: a roulette win, none yet; BtnYes starts it
 		Player.Do("tap " + bubble);
 		Player.Do("wait 2");
+		// (the character's line first, a tap)
+		Player.Do("tap TalkNext");
 		Assert.Contains("(CasinoQuestCharaPopup): \"Casino quest text 1 Online game type 1 1\" \"0/1\" \"300\"", Player.Do("look"));
 		Player.Do("tap BtnYes");
 		Assert.True(m_game.RunUntil(() => ServerDataManager.I.userCasinoQuests.Count == 1, 600));
@@ -62,6 +64,8 @@ public class CasinoQuestTests
 		// The character thanks the user and shows the reward, which a tap closes; it waits in the present box
 		Player.Do("tap " + bubble);
 		Player.Do("wait 2");
+		// (the character's line first, a tap)
+		Player.Do("tap TalkNext");
 		Assert.Contains("(RewardPopup): \"300Unit chip\"", Player.Do("look"));
 		Player.Do("tap BtnMyStatus");
 		Assert.Empty(ServerDataManager.I.userCasinoQuestCharas);

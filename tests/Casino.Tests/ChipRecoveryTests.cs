@@ -31,6 +31,9 @@ public class ChipRecoveryTests
 		string said = Player.Do("tap Home");
 		Assert.Contains("controller ChipRecovery", said);
 		Assert.Contains("POST /ajax/userrecovery/addchip", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
+		// (its talk, a tap a line)
+		Player.Do("wait 2");
+		Player.TalkThrough();
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Assert.Equal(1000, ServerDataManager.I.user.chip);
 	}

@@ -76,7 +76,10 @@ public class FriendResortTests
 
 		// The left menu's old slot (the rival's talk first, the first time): after a spin, Home shows the
 		// result (with no avatar drawn: a new user has none before the casino's first visit) and goes to the casino
-		Assert.Contains("controller OnlineSlot (", Player.Do("tap BtnMenuLeft1"));
+		Player.Do("tap BtnMenuLeft1");
+		Player.Do("wait 2");
+		Player.TalkThrough();
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlotController, 1800));
 		Player.Do("tap Spin");
 		Assert.Contains("POST /ajax/slot/spin", m_game.server.requests);
 		Player.Do("wait 8");
@@ -110,7 +113,11 @@ public class FriendResortTests
 		Player.Do("tap BtnFriendList");
 		Assert.Contains("controller OtherResort", Player.Do("tap BtnFriendResort_1"));
 		Assert.True(m_game.RunUntil(Player.IsUp, 1800));
-		Assert.Contains("controller OnlineSlot (", Player.Do("tap BtnMenuLeft1"));
+		// (the rival's talk first, the first time, a tap a line)
+		Player.Do("tap BtnMenuLeft1");
+		Player.Do("wait 2");
+		Player.TalkThrough();
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlotController, 1800));
 		Player.Do("tap Spin");
 		Player.Do("wait 8");
 		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));

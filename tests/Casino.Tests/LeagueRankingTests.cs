@@ -112,6 +112,28 @@ public class LeagueRankingTests
 	}
 
 	[Fact]
+	public void LiveRankingResultShowsAfterTheEvent()
+	{
+		// Rosa took part in baccarat's event (at its table while it was on), which ended an hour ago
+		m_game.OnState(state => state["users"]["friend-pt"]["data"]["eventEntries"] = new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonObject
+		{
+			["id"] = 1, ["playId"] = 4, ["gameId"] = 401, ["level"] = 1,
+			["starttime"] = DateTime.Now.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss"), ["endtime"] = DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss"),
+		}), () =>
+		{
+			// On the floor its result shows: her place (the first, by chips held) and the chips it pays, put in her present box
+			VipRoomTests.RosaIntoCasino(m_game);
+			Assert.Matches("\\(LiveRankingResultView\\): \"Online game type 4\" .* \"3,000\" \"1000\" \"3,000\"", Player.Do("look"));
+			Player.Do("tap DiaShop");
+			Player.Do("tap BtnClose");
+			Player.Do("wait 1");
+			Assert.DoesNotContain("(LiveRankingResultView)", Player.Do("look"));
+			Player.Do("tap BtnNoticePresent");
+			Assert.Contains("\"3000Unit chip\" \"Live ranking prize\"", Player.Do("wait 2") + Player.Do("look"));
+		});
+	}
+
+	[Fact]
 	public void LiveRankingStartsWhileTheUserIsSeated()
 	{
 		// Baccarat's daily event set to start three quarters of a minute from now

@@ -27,6 +27,8 @@ public class VipRoomTests
 		int sent = m_game.server.requests.Count;
 		Player.Do("tap BtnMachineVip");
 		Player.Do("wait 2");
+		// (the guard's two lines, a tap each)
+		Player.TalkThrough();
 
 		// The guard's model is brought for the talk, and the user is still on the floor
 		Assert.Contains("GET /assets/464/a/CharaPrefabs__1160100.unity3d", m_game.server.requests.GetRange(sent, m_game.server.requests.Count - sent));
