@@ -124,7 +124,7 @@ public class CasinoFloorTests
 
 /// <summary>
 /// The floor's event schedule lists the server's daily events: those on now, with the time left,
-/// and the others at their next time; OK closes it.
+/// and the others at their next time; OK closes it. An event room on now is on the event block's game list.
 /// </summary>
 [Collection("GameStart")]
 public class EventScheduleTests
@@ -157,5 +157,24 @@ public class EventScheduleTests
 		Player.Do("tap Schedule");
 		Assert.Contains("controller OnlineCasino", Player.Do("tap GoToGame_401"));
 		Assert.Contains("\"Game list tips1\"", Player.Do("look"));
+
+		// The event room (baccarat's, its event all day) is on the event block's own list: one room, opened by a tap
+		Player.Do("tap BtnCloseGameList");
+		Player.Do("tap BtnMenuLeft1Event");
+		Assert.Contains("controller OnlineBaccarat", Player.Do("tap BtnGame_0"));
+		Assert.Equal(402, ((OnlineGameControllerAbstruct)CasinoApp.I.currentController).gameId);
+
+		// Taking part in its event, the user is told its talk back on the floor, and at the token exchange
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
+		Player.Do("tap Home");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Do("wait 3");
+		Assert.Contains("\"[64321E]Welcome to the event room! Its table is open all day.\"", Player.Do("look"));
+		Player.TalkThrough();
+		Player.Do("tap TokenExchange");
+		Player.Do("wait 2");
+		string exchange = Player.Do("look");
+		Assert.Contains("(TokenExchangeView)", exchange);
+		Assert.Contains("\"[64321E]Welcome to the event room! Its table is open all day.\"", exchange);
 	}
 }

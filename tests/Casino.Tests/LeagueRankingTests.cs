@@ -112,6 +112,28 @@ public class LeagueRankingTests
 	}
 
 	[Fact]
+	public void LiveRankingResultShowsAfterTheEvent()
+	{
+		// Rosa took part in baccarat's event (at its table while it was on), which ended an hour ago
+		m_game.OnState(state => state["users"]["friend-pt"]["data"]["eventEntries"] = new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonObject
+		{
+			["id"] = 1, ["playId"] = 4, ["gameId"] = 401, ["level"] = 1,
+			["starttime"] = DateTime.Now.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss"), ["endtime"] = DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss"),
+		}), () =>
+		{
+			// On the floor its result shows: her place (the first, by chips held) and the chips it pays, put in her present box
+			VipRoomTests.RosaIntoCasino(m_game);
+			Assert.Matches("\\(LiveRankingResultView\\): \"Online game type 4\" .* \"3,000\" \"1000\" \"3,000\"", Player.Do("look"));
+			Player.Do("tap DiaShop");
+			Player.Do("tap BtnClose");
+			Player.Do("wait 1");
+			Assert.DoesNotContain("(LiveRankingResultView)", Player.Do("look"));
+			Player.Do("tap BtnNoticePresent");
+			Assert.Contains("\"3000Unit chip\" \"Live ranking prize\"", Player.Do("wait 2") + Player.Do("look"));
+		});
+	}
+
+	[Fact]
 	public void LiveRankingStartsWhileTheUserIsSeated()
 	{
 		// Baccarat's daily event set to start three quarters of a minute from now
@@ -125,13 +147,17 @@ public class LeagueRankingTests
 			Player.Do("tap Cancel");
 			int sent = m_game.server.requests.Count;
 			Assert.DoesNotMatch("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("look"));
+			OnlineGameControllerAbstruct table = (OnlineGameControllerAbstruct)CasinoApp.I.currentController;
+			Assert.False(table.IsInOnlineGameEvent);
 
-			// Seated, the event starts: the table's ranking starts, its panel ranking the players
+			// Seated, the event starts: the table's ranking starts, its panel ranking the players,
 			for (int waited = 0; waited < 60 && !m_game.server.requests.Skip(sent).Contains("GET /ajax/ranking/live"); waited += 5)
 			{
 				Player.Do("wait 5");
 			}
 			Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("wait 1") + Player.Do("look"));
+			// and the table is told the event, with its skills (the event message)
+			Assert.True(table.IsInOnlineGameEvent);
 		});
 	}
 }
