@@ -42,6 +42,15 @@ public class BaccaratTests
 		Player.Do("tap Home");
 		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(sent).Contains("POST /ajax/nativeachievement/create"), 1800));
 		Assert.True(ServerDataManager.I.GetAchievementMap(AchievementMaster.Achievement_Media.Baccarat_TotalPlay).Values.Single().isNotified);
+		// The floor's notice shows it once the floor takes taps: here (the table was joined from the resort) after the floor's first
+		// visit's talks, the avatar and the reward shown, and after the ticker's notice
+		Player.TalkThrough();
+		Player.Do("tap BtnEnter");
+		Player.TalkThrough();
+		Player.Do("tap RewardUnlock");
+		UILabel notice = TableScene.Field<UILabel>(((OnlineCasinoController)CasinoApp.I.currentController).gameInformationView, "m_messageLabel");
+		m_game.RunUntil(() => notice.text.Contains("Baccarat regular"), 600);
+		Assert.Contains("(GameInformationView): \"Native achievement title Baccarat regular\"", Player.Do("look"));
 		Assert.Equal(presents + 1, ServerDataManager.I.presentCount);
 	}
 
