@@ -527,6 +527,7 @@ namespace CasinoServer
 			}
 			item["mId"] = Num(levels[level - 1]["mId"]);
 			item["attract"] = Num(levels[level - 1]["attract"]);
+			item["passengers"] = Num(levels[level - 1]["passengers"]);
 			JsonNode next = level < levels.Count ? levels[level] : null;
 			item["nextMId"] = next != null ? Num(next["mId"]) : 0;
 			item["nextCost"] = next != null ? Num(next["c"]) : 0;

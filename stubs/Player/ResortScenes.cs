@@ -353,6 +353,12 @@ public static partial class Player
 		ScenePoints(manager.resortBgView, "m_ferryPoints", 1);
 		SceneField<Transform>(manager.resortBgView, "m_ferryInPoint").localPosition = new Vector3(0f, 0f, -60f);
 		SceneField<Transform>(manager.resortBgView, "m_ferryOutsidePoint").localPosition = new Vector3(0f, 0f, -60f);
+		// The places a bus stops at (named by their ids, as the road map's stops hold them) where the guests
+		// who come out of a building walk to
+		foreach (int stop in new[] { 2305, 2505, 2506 })
+		{
+			SceneChild(SceneField<GameObject>(manager.resortBgView, "m_busstopPosesRoot"), (stop * 10 + 1).ToString()).localPosition = new Vector3(stop % 100 * 10f, 0f, stop / 100 % 10 * -10f);
+		}
 
 		// The bottom menu's buttons, each opening the building list on its tab
 		ResortControllerAbstruct resort = prefab.GetComponent<ResortControllerAbstruct>();

@@ -219,7 +219,7 @@ namespace UnityEngine
 		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
 	}
 
-	// Keeps its destination; it does not move by itself.
+	// Keeps its destination; it does not move by itself. With no path asked for its status is complete, as the engine's.
 	public class NavMeshAgent : Behaviour
 	{
 		Vector3 m_destination;
@@ -233,7 +233,7 @@ namespace UnityEngine
 		public Vector3 velocity { get; set; }
 		public bool hasPath { get { return m_hasPath; } }
 		public bool pathPending { get { return false; } }
-		public NavMeshPathStatus pathStatus { get { return m_hasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid; } }
+		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
 		public float remainingDistance { get { return m_hasPath ? Vector3.Distance(transform.position, m_destination) : 0f; } }
 		public NavMeshPath path
 		{

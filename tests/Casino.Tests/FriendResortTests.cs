@@ -58,20 +58,6 @@ public class FriendResortTests
 		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.user.money == money + 250, 300));
 		Player.Do("tap BtnFriendList");
-		// (the coins the resort's guests brought while the user stayed, as their collects count them)
-		Singleton<ResortSimulator>.I.AddMoney(3000);
-		Player.Do("wait 1");
-		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
-		// Back home from it, the stay's earnings while away (as much a second as the stay brought) are the user's, and told
-		money = Singleton<ServerDataManager>.I.user.money;
-		Player.Do("wait 1");
-		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
-		Assert.Contains("POST /ajax/user/addbonusmoney", m_game.server.requests);
-		Assert.True(Singleton<ServerDataManager>.I.user.money > money);
-		// (told after the alerts of the user's own kraken and shark, which the resort's load queues first)
-		Assert.True(m_game.RunUntil(() => TableScene.Field<UILabel>(UnityEngine.Object.FindObjectOfType<GameInformationView>(), "m_messageLabel").text.StartsWith("Get resort bonus"), 900));
-		Assert.Contains("Get resort bonus", Player.Do("look"));
-		Player.Do("tap BtnFriendList");
 		Player.Do("tap BtnFriendResort_1");
 
 		// The left menu's old slot (the rival's talk first, the first time): after a spin, Home shows the
@@ -98,6 +84,47 @@ public class FriendResortTests
 		Player.Do("tap BtnFriendResort_1");
 		Assert.DoesNotContain("BtnBackResort", Player.Do("look"));
 		Assert.Contains("controller OnlineCasino", Player.Do("tap BtnBackCasino"));
+	}
+
+	[Fact]
+	public void TheGuestsCoinsOfTheStayArePaidOnComingHome()
+	{
+		// A new user's three open buildings, a jet and a ferry (two passengers each) and a bus on its route by the
+		// open area's two stops
+		ResortController resort = NewUser.IntoResort(m_game);
+		foreach (int building in new[] { 401, 401, 101 })
+		{
+			int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
+			resort.SendCreateUserBuilding(building, pos);
+			Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null, 300));
+			resort.SendSpeedupUserBuilding(Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).id);
+			Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).state == UserBuilding.State.Open, 300));
+		}
+		resort.buildingListView.SendCreatePlaneFerry(1);
+		resort.buildingListView.SendCreatePlaneFerry(2);
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userPlaneFerries.Count == 2, 300));
+		Player.Do("wait 2");
+		Player.TalkThrough();
+		foreach (string name in new[] { "BtnUserBuildingBusstop", "BusList_1", "OK", "BtnBusstop_2305", "BtnBusstop_2505", "BtnEditMapNext", "OK" })
+		{
+			Player.Do("tap " + name);
+			Player.TalkThrough();
+		}
+		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuses[0].routesInt.Count >= 2, 300));
+
+		// Loaded again, the resort has a guest in a building by the route, who comes out and brings its coins; the
+		// user stays a while, visits the friend and comes back: the stay's earnings while away are the user's, and told
+		m_game.StartAgain();
+		Player.Do("wait 10");
+		Player.Do("tap BtnFriendList");
+		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
+		long money = Singleton<ServerDataManager>.I.user.money;
+		Player.Do("wait 5");
+		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
+		Assert.Contains("POST /ajax/user/addbonusmoney", m_game.server.requests);
+		Assert.True(Singleton<ServerDataManager>.I.user.money > money);
+		// (told after the alerts of the user's own kraken and shark, which the resort's load queues first)
+		Assert.True(m_game.RunUntil(() => TableScene.Field<UILabel>(UnityEngine.Object.FindObjectOfType<GameInformationView>(), "m_messageLabel").text.StartsWith("Get resort bonus"), 900));
 	}
 
 	[Fact]
