@@ -20,8 +20,10 @@ public class TotalGuestRewardTests
 	public void GoalReachedShowsItsRewardOnce()
 	{
 		NewUser.IntoResort(m_game);
+		// The closed beach's signboard brings only the secretary's line
 		Assert.Equal("", Player.Do("tap BtnPartition_2"));
 		Assert.DoesNotContain("UpgradePopup", Player.Do("look"));
+		Player.TalkThrough();
 		// Three open buildings take 4 guests; the cafe's upgrade 2 more
 		FerryAndPlaneTests.BuildThreeOpen();
 		Assert.Equal(6, Singleton<ServerDataManager>.I.user.nextTotalGuestReward);
