@@ -361,6 +361,12 @@ public static partial class Player
 		{
 			SceneChild(SceneField<GameObject>(manager.resortBgView, "m_busstopPosesRoot"), (stop * 10 + 1).ToString()).localPosition = new Vector3(stop % 100 * 10f, 0f, stop / 100 % 10 * -10f);
 		}
+		// and the ports' bus stops (the ferry port's and the airport's), where the guests a ferry or a plane brings
+		// step ashore
+		foreach (int port in new[] { ResortBgView.FERRY_PORT_BUSSTOP_MODEL_POS_ID, ResortBgView.AIR_PORT_BUSSTOP_MODEL_POS_ID })
+		{
+			SceneChild(SceneField<GameObject>(manager.resortBgView, "m_busstopPosesRoot"), port.ToString());
+		}
 
 		// The bottom menu's buttons, each opening the building list on its tab
 		ResortControllerAbstruct resort = prefab.GetComponent<ResortControllerAbstruct>();

@@ -119,6 +119,8 @@ public class FriendResortTests
 		// user stays a while, visits the friend and comes back: the stay's earnings while away are the user's, and told
 		m_game.StartAgain();
 		Player.Do("wait 10");
+		// (the ferry's guests step ashore and head for the ferry port's bus stop)
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<ResortCharaView>(), guest => guest.towardBusstopModelPosId == ResortBgView.FERRY_PORT_BUSSTOP_MODEL_POS_ID);
 		Player.Do("tap BtnFriendList");
 		Assert.Contains("controller OtherResort (", Player.Do("tap BtnFriendResort_1"));
 		long money = Singleton<ServerDataManager>.I.user.money;
