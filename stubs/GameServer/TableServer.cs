@@ -102,9 +102,10 @@ namespace CasinoServer
 					long avatarId = Num(my["avatarId"]) != 0 ? Num(my["avatarId"]) : Num(avatars[0]["id"]);
 					JsonArray seated = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId });
 					// Another user sits beside (OtherPlayerServer.cs), but in a friend room
-					if (message["roomId"] == null && OtherPlayer(table) != null)
+					JsonObject other = message["roomId"] == null ? OtherPlayer(table) : null;
+					if (other != null)
 					{
-						seated.Add(OtherPlayer(table));
+						seated.Add(other);
 					}
 					table.Send(new JsonObject
 					{
