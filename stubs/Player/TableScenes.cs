@@ -566,13 +566,13 @@ public static partial class Player
 		});
 	}
 
-	// A place to tap on each of the table's spots, named as the spot, where its code maps a touch
 	// A table's Home button, which the table's prefab holds under its 2D camera's root
 	private static Transform HomeOf(Component table)
 	{
 		return table.GetComponentsInChildren<Transform>(true).First(child => child.name == "Home");
 	}
 
+	// A place to tap on each of the table's spots, named as the spot, where its code maps a touch
 	private static void SceneSpots(Component betTable, IEnumerable<BetPoint> points)
 	{
 		foreach (BetPoint point in points)
