@@ -23,20 +23,28 @@ public class BusRouteTests
 	}
 
 	/// <summary>
+	/// The three open buildings a plane asks for (two cafes and a hotel), built and sped up by the resort's own calls.
+	/// </summary>
+	internal static void OpenThree(GameStartFixture game, ResortController resort)
+	{
+		foreach (int building in new[] { 401, 401, 101 })
+		{
+			int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
+			resort.SendCreateUserBuilding(building, pos);
+			Assert.True(game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null, 300));
+			resort.SendSpeedupUserBuilding(Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).id);
+			Assert.True(game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).state == UserBuilding.State.Open, 300));
+		}
+	}
+
+	/// <summary>
 	/// A new user's bus bought from its tab by taps (a bus is sold once a plane or a ferry stands,
 	/// and a plane once three buildings are open); the route editor opens on it.
 	/// </summary>
 	private ResortController BusBought()
 	{
 		ResortController resort = NewUser.IntoResort(m_game);
-		foreach (int building in new[] { 401, 401, 101 })
-		{
-			int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
-			resort.SendCreateUserBuilding(building, pos);
-			Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null, 300));
-			resort.SendSpeedupUserBuilding(Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).id);
-			Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).state == UserBuilding.State.Open, 300));
-		}
+		OpenThree(m_game, resort);
 		resort.buildingListView.SendCreatePlaneFerry(1);
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1) != null, 300));
 		Player.Do("wait 2");

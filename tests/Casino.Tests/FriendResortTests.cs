@@ -95,14 +95,7 @@ public class FriendResortTests
 		// A new user's three open buildings, a jet and a ferry (two passengers each) and a bus on its route by the
 		// open area's two stops
 		ResortController resort = NewUser.IntoResort(m_game);
-		foreach (int building in new[] { 401, 401, 101 })
-		{
-			int pos = CasinoApp.I.GetPartition(1).poses.Find(free => !Singleton<ServerDataManager>.I.ExistsUserBuildingPos(free));
-			resort.SendCreateUserBuilding(building, pos);
-			Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos) != null, 300));
-			resort.SendSpeedupUserBuilding(Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).id);
-			Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserBuildingByPos(pos).state == UserBuilding.State.Open, 300));
-		}
+		BusRouteTests.OpenThree(m_game, resort);
 		resort.buildingListView.SendCreatePlaneFerry(1);
 		resort.buildingListView.SendCreatePlaneFerry(2);
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userPlaneFerries.Count == 2, 300));
