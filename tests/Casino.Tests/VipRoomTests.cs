@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// The VIP room's door in the casino hall: a user not yet let into the VIP room is turned away by
 /// the guard, who comes to talk, and stays on the floor; Rosa, whom the server holds as a VIP, is
-/// let in and plays the VIP roulette.
+/// let in, opens the VIP five reels at its machine and plays the VIP roulette.
 /// </summary>
 [Collection("GameStart")]
 public class VipRoomTests
@@ -106,7 +106,14 @@ public class VipRoomTests
 		Assert.Contains("(NativeAchievementView)", Player.Do("look"));
 		Player.Do("tap BtnClose");
 
-		// The room's list holds its one game, the VIP roulette, whose table seats her
+		// The room's five-reel machine opens the VIP five reels, whose Home goes back to the room
+		Player.Do("tap BtnMachineFiveReels");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineFiveReelsController && CasinoApp.I.currentController.ready, 1800));
+		Assert.Equal(1202, ((OnlineFiveReelsController)CasinoApp.I.currentController).gameId);
+		Player.Do("tap Home");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineVipRoomController && CasinoApp.I.currentController.ready, 1800));
+
+		// The room's list holds the VIP roulette first, whose table seats her
 		Player.Do("tap BtnMenuLeft1");
 		Player.Do("tap BtnGame_0");
 		Player.Do("tap BtnGame_0");
