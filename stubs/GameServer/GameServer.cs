@@ -369,10 +369,11 @@ namespace CasinoServer
 					return new JsonObject { ["error"] = "unknown user" };
 
 				case "/ajax/userrecovery/addchip":
-					// Only a user left without chips is given any
+					// Only a user left without chips is given any; one who holds chips (a game's count may say none, as a
+					// slot's after the table's exchange) is refused as the game reads it, recoveried not 0, and goes to the floor
 					if (Num(my["chip"]) > 0)
 					{
-						return new JsonObject { ["error"] = "chips left" };
+						return new JsonObject { ["recoveried"] = 1, ["my"] = Copy(my) };
 					}
 					long recovered = Num(m_state["master"]["recoveryChip"]);
 					my["chip"] = Num(my["chip"]) + recovered;

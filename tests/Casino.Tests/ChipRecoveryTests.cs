@@ -5,7 +5,8 @@ using Xunit;
 /// <summary>
 /// At roulette, another player's seat opens its commu, and the table's exchange is set by its slider.
 /// A user who loses every chip at a table and goes home is given chips back: the server stand-in
-/// recovers them (only while none are held), and the chip recovery screen's talk shows before the floor.
+/// recovers them (only while none are held), and the chip recovery screen's talk shows before the floor;
+/// a slot's Home whose count says none while chips are held is refused and goes to the floor.
 /// A game's recovery answer becomes the RecoveryResult that screen spins and pays out.
 /// </summary>
 [Collection("GameStart")]
@@ -63,6 +64,33 @@ public class ChipRecoveryTests
 		Player.TalkThrough();
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Assert.Equal(1000, ServerDataManager.I.user.chip);
+
+		// At slot 2, 100 on 3 lines until a spin is refused, then 2 chips exchanged: the slot's count of its chips (the
+		// exchange's answer already holds its bets) says none, so its Home asks for the recovery, which the server refuses
+		// as the game reads a refusal, and the floor shows the chips held, with no pop-up
+		Player.SwitchTo(ControllerName.OnlineSlot2);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineSlot2Controller && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		var slot = CasinoApp.I.currentController;
+		Player.Do("tap BtnChipBet");
+		Player.Do("tap BtnChipBet");
+		for (int spin = 0; spin < 20 && !Player.Do("look").Contains("Short chip Go to exchange"); spin++)
+		{
+			Player.Do("tap Spin");
+			Assert.True(m_game.RunUntil(() => TableScene.Field<SlotResult>(slot, "m_Result") != null && TableScene.Field<object>(slot, "m_SpinState").ToString() == "Stop" && TableScene.Field<UnityEngine.GameObject>(slot, "m_SpinButton").activeInHierarchy, 1800));
+		}
+		foreach (string tap in new[] { "tap OK", "drag BtnExchangeSlider ExchangeDown", "tap ExchangeUp", "tap ExchangeUp", "tap ExchangeOK", "tap OK" })
+		{
+			Player.Do(tap);
+		}
+		long held = ServerDataManager.I.user.chip;
+		sent = m_game.server.requests.Count;
+		Player.Do("tap Home");
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		Assert.Contains("POST /ajax/userrecovery/addchip", m_game.server.requests.Skip(sent));
+		Assert.DoesNotContain("(CommonUIManager)", Player.Do("look"));
+		Assert.Equal(held, ServerDataManager.I.user.chip);
 	}
 
 	// A new user at roulette: whether every chip is lost
