@@ -33,7 +33,8 @@ namespace CasinoServer
 					}
 					return spun;
 
-				// The rush's end, its figure broken by the taps: its bonus and prizes paid
+				// The rush's end, its figure broken by the taps: its bonus and prizes paid, and recorded with the spin it
+				// came on (the slot's records put back as they stood before that spin, which is recorded again with them)
 				case "/ajax/slot302/rush":
 					JsonObject pending = userData["rush"] as JsonObject;
 					if (pending == null)
@@ -42,6 +43,10 @@ namespace CasinoServer
 					}
 					userData.Remove("rush");
 					my["chip"] = Num(my["chip"]) + Num(pending["bonusChip"]) + Num(pending["tapChip"]);
+					JsonNode rushSpin = pending["spin"];
+					pending.Remove("spin");
+					userData["casinoStatus"]["slot"] = rushSpin["records"].DeepClone();
+					Record(userData, (int)Num(rushSpin["gameId"]), 3, Num(rushSpin["bets"]), Num(rushSpin["winChip"]) + Num(pending["bonusChip"]) + Num(pending["tapChip"]), 0, "rush");
 					pending["chips"] = Num(my["chip"]);
 					return pending;
 			}
@@ -93,7 +98,7 @@ namespace CasinoServer
 
 		// Slot 302's rush comes with the user's first spin there and every RUSH_SPINS-th after (the count kept
 		// in the user's data): its figure holds RUSH_PRIZES prizes of the line bet, one a tap, and its bonus
-		// is the spin's whole bet; both are paid at its end (/ajax/slot302/rush)
+		// is the spin's whole bet; both are paid at its end (/ajax/slot302/rush), and recorded there with the spin
 		private const int RUSH_SPINS = 5;
 		private const int RUSH_PRIZES = 5;
 

@@ -17,6 +17,17 @@ public class SlotTests
 		m_game = game;
 	}
 
+	/// <summary>
+	/// The user's records of a game in total, as the status popup's casino tab gets them.
+	/// </summary>
+	public static Dictionary<string, object> Records(GameStartFixture game, string name)
+	{
+		Dictionary<string, object> status = null;
+		Singleton<NetworkManager>.I.Post("/ajax/userstatus/casino/", new[] { "userId", ServerDataManager.I.user.id.ToString() }, null, res => status = res);
+		Assert.True(game.RunUntil(() => status != null, 600));
+		return Util.ParseDictionary(Util.ParseDictionary(Util.ParseDictionary(status, "casinostatus"), name), "total");
+	}
+
 	[Fact]
 	public void SpinTakesTheBetAndPaysWhatTheServerDrew()
 	{
@@ -50,6 +61,7 @@ public class SlotTests
 		OnlineSlot302Controller rushSlot = (OnlineSlot302Controller)CasinoApp.I.currentController;
 		player = TableScene.Field<NGUIGamePlayerBase>(rushSlot, "m_GamePlayer");
 		before = player.Chip;
+		Dictionary<string, object> records = Records(m_game, "slot");
 		Player.Do("tap Spin");
 		Assert.True(m_game.RunUntil(() => TableScene.Field<SlotRegularAbstractView>(rushSlot, "m_SlotRegularView") is SlotRushView rush && TableScene.Field<object>(rush, "m_State").ToString() == "Tap", 1800));
 		long won = TableScene.Field<SlotResult>(rushSlot, "m_Result").winChip;
@@ -60,6 +72,10 @@ public class SlotTests
 		Assert.Contains("POST /ajax/slot302/rush", m_game.server.requests);
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(rushSlot, "m_SpinState").ToString() == "Stop", 1800));
 		Assert.Equal(before - 30 + won + 30 + 50, player.Chip);
+		// The rush's pay is recorded with the spin it came on: won, and the spin counted a win
+		Dictionary<string, object> rushed = Records(m_game, "slot");
+		Assert.Equal(Util.ParseLong(records, "totalWin") + won + 80, Util.ParseLong(rushed, "totalWin"));
+		Assert.Equal(new[] { 1L, 1L, 1L }, new[] { "play", "win", "rush" }.Select(key => Util.ParseLong(rushed, key) - Util.ParseLong(records, key)));
 
 		// A spin there left mid-spin (the game ended on the device): the next start's floor asks for the game left
 		// in play and reports it, named by its game type, with its bet and win
