@@ -113,7 +113,11 @@ namespace CasinoServer
 			long bet = long.Parse((string)data["bet"]);
 			spun["bonus"] = 6; // SlotResult.BonusType.Rush
 			spun["rush"] = new JsonObject { [bet.ToString()] = RUSH_PRIZES };
-			userData["rush"] = new JsonObject { ["bonusChip"] = Num(spun["bets"]), ["tapChip"] = bet * RUSH_PRIZES };
+			userData["rush"] = new JsonObject
+			{
+				["bonusChip"] = Num(spun["bets"]), ["tapChip"] = bet * RUSH_PRIZES,
+				["spin"] = new JsonObject { ["gameId"] = Num(data["gameId"]), ["bets"] = Num(spun["bets"]), ["winChip"] = Num(spun["winChip"]), ["records"] = CasinoStatus(userData)["slot"].DeepClone() },
+			};
 			return true;
 		}
 
@@ -223,8 +227,9 @@ namespace CasinoServer
 			public List<string> field = new List<string>();
 			public int turn;
 			public int lastPlayed;
-			// Daifugo: the server seats' chips at the table
+			// Daifugo: the server seats' chips at the table; the user's daifugo records before the hand in play
 			public Dictionary<int, long> seatChips;
+			public JsonNode records;
 		}
 
 		private bool PlayReversi(Table table, JsonObject message)
@@ -447,6 +452,12 @@ namespace CasinoServer
 
 				case "skip":
 					return true;
+
+				// Leaving mid-hand loses its bet (recorded as it was dealt); the hand ends with the room
+				case "out":
+					table.hands = null;
+					table.Close();
+					return true;
 			}
 			return false;
 		}
@@ -480,6 +491,10 @@ namespace CasinoServer
 			table.turn = table.lastPlayed = 1;
 			my["chip"] = Num(my["chip"]) - DAIFUGO_BET;
 			table.seatChips.Keys.ToList().ForEach(num => table.seatChips[num] -= DAIFUGO_BET);
+			// The hand is recorded lost as its bet is taken, so a hand left (Home, or the app closed) is in the records
+			// and in the next start's report; the user's win at its end is recorded instead, on the records before it
+			table.records = CasinoStatus(table.user["data"].AsObject())["daifugo"].DeepClone();
+			Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, 0);
 			table.Send(new JsonObject
 			{
 				["msg"] = "start", ["rId"] = 1, ["bets"] = DaifugoSeats(num => DAIFUGO_BET), ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET,
@@ -533,7 +548,11 @@ namespace CasinoServer
 				table.seatChips[num] += DAIFUGO_SEATS * DAIFUGO_BET;
 			}
 			table.hands = null;
-			Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, num == 1 ? DAIFUGO_SEATS * DAIFUGO_BET : 0, 0, num == 1 ? "daifugo" : null);
+			if (num == 1)
+			{
+				table.user["data"]["casinoStatus"]["daifugo"] = table.records;
+				Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, DAIFUGO_SEATS * DAIFUGO_BET, 0, "daifugo");
+			}
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = 1, ["state"] = 4, ["results"] = new JsonObject { ["winNumber"] = num, ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET },

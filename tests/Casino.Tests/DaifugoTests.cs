@@ -64,7 +64,8 @@ public class DaifugoTests
 
 /// <summary>
 /// A daifugo room joined from the start: dealt from the server stand-in's shuffled deck, a whole
-/// hand played by taps against the stand-in's seats to the result and the chips it leaves.
+/// hand played by taps against the stand-in's seats to the result and the chips it leaves; a hand
+/// left once dealt is reported on the next start and kept in the records.
 /// </summary>
 [Collection("GameStart")]
 public class DaifugoRoomTests
@@ -84,8 +85,11 @@ public class DaifugoRoomTests
 	[Fact]
 	public void HandIsPlayedByTapsToTheResult()
 	{
-		NewUser.IntoResort(m_game);
+		// (a new user who has seen the casino, whose floor then reports a hand left)
+		CasinoEntryTests.IntoCasino(m_game);
+		Player.Do("tap RewardUnlock");
 		long before = ServerDataManager.I.user.chip;
+		Dictionary<string, object> records = SlotTests.Records(m_game, "daifugo");
 		Player.SwitchTo(ControllerName.OnlineDaifugo);
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineDaifugoController && CasinoApp.I.currentController.ready, 1800));
 		OnlineDaifugoController table = (OnlineDaifugoController)CasinoApp.I.currentController;
@@ -129,5 +133,22 @@ public class DaifugoRoomTests
 		Assert.Equal(before - 100 + (won ? 400 : 0), Field<NGUIGamePlayerBase>(table, "m_myPlayer").Chip);
 		// Each seat's chips, once the result draws them: the three others' 10,000 less their bets, the pot with the winner
 		Assert.True(m_game.RunUntil(() => table.players.Sum(player => player.Chip) == before + 3 * 10000, 600));
+
+		Dictionary<string, object> played = SlotTests.Records(m_game, "daifugo");
+		Assert.Equal(new[] { 1L, 100L, won ? 400L : 0L }, new[] { "play", "totalBet", "totalWin" }.Select(key => Util.ParseLong(played, key) - Util.ParseLong(records, key)));
+
+		// A hand left once dealt (the game ended on the device): its bet lost, the next start's floor reports it,
+		// and the records hold it, lost
+		Player.SwitchTo(ControllerName.OnlineDaifugo);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineDaifugoController left && left != table && Field<List<NGUITrumpView>>(left, "m_myTrumpViews").Count == 13, 1800));
+		m_game.StartAgain();
+		// (the resort's talk on the return from the casino first)
+		Player.Do("tap TalkNext");
+		Player.SwitchTo(ControllerName.OnlineCasino);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		Assert.Contains("\"Interrupted online game title Online game type 10(Online game roomlevel 1) Interrupted online game bet 100 Interrupted online game win 0\"", Player.Do("look"));
+		Dictionary<string, object> lost = SlotTests.Records(m_game, "daifugo");
+		Assert.Equal(new[] { 1L, 1L, 100L, 0L }, new[] { "play", "lose", "totalBet", "totalWin" }.Select(key => Util.ParseLong(lost, key) - Util.ParseLong(played, key)));
 	}
 }
