@@ -28,11 +28,13 @@ namespace CasinoServer
 					// name, and those the user follows, is followed by, or both; each with its follow status
 					string list = path == "/ajax/friend/searchbylevel" ? "level" : path == "/ajax/friend/searchbyname" ? "name" : path == "/ajax/friend/followlist" ? "follow" : path == "/ajax/friend/followerlist" ? "follower" : "mutual";
 					JsonObject friends = new JsonObject();
+					int followers = 0;
 					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
 					{
 						JsonObject otherData = other.Value["data"].AsObject();
 						long uid = Num(otherData["my"]["id"]);
 						int status = FollowStatus(userData, otherData);
+						followers += uid != Num(my["id"]) && (status & 2) != 0 ? 1 : 0;
 						if (uid != Num(my["id"]) && (list == "level" || (list == "name" && ((string)otherData["my"]["name"]).Contains((string)data["name"]))
 							|| (list == "follow" && (status & 1) != 0) || (list == "follower" && (status & 2) != 0) || (list == "mutual" && status == 3)))
 						{
@@ -42,6 +44,8 @@ namespace CasinoServer
 					friends["maxPage"] = 1;
 					friends["followCount"] = UserList(userData, "follows").Count;
 					friends["mFollowCount"] = 100;
+					friends["followerCount"] = followers;
+					friends["mFollowerCount"] = 100;
 					return new JsonObject { ["result"] = new JsonObject { [list] = friends, ["pages"] = 1 } };
 
 				case "/ajax/friend/followstatus":

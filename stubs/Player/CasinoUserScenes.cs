@@ -160,7 +160,7 @@ public static partial class Player
 		});
 
 		// The friend list: its close button, its four tabs (follow, followers, search, messages), each a button over its panel of
-		// rows, the search buttons on the search tab's panel, the name search popup's input (its text shown in the popup's label)
+		// rows (the follow and follower tabs' with their counts), the search buttons on the search tab's panel, the name search popup's input (its text shown in the popup's label)
 		// and buttons, and each row's buttons
 		Resources.SetUpPrefab("prefabs/View/Resort/FriendList2", prefab =>
 		{
@@ -168,10 +168,15 @@ public static partial class Player
 			GameObject wrapper = SceneField<GameObject>(friends, "m_objWrapper");
 			SceneButton(wrapper, "BtnClose");
 			string[] lists = { "m_uiScrollViewFollowList", "m_uiScrollViewFollowerList", "m_uiScrollViewSearchUserList", "m_uiScrollViewMutualList" };
+			string[] counts = { "m_uiTextFollowCount", "m_uiTextFollowerCount" };
 			for (int tab = 0; tab < lists.Length; tab++)
 			{
 				GameObject panel = SceneChild(wrapper, "Panel" + tab).gameObject;
 				SceneField<UIScrollView>(friends, lists[tab]).transform.SetParent(panel.transform, false);
+				if (tab < counts.Length)
+				{
+					SceneField<UILabel>(friends, counts[tab]).transform.SetParent(panel.transform, false);
+				}
 				SceneField<List<GameObject>>(friends, "m_listObjPanel").Add(panel);
 				GameObject button = SceneButton(wrapper, "Tab_" + tab);
 				SceneField<List<UISprite>>(friends, "m_listTabSprite").Add(button.AddComponent<UISprite>());

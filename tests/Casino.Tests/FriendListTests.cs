@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -70,7 +71,10 @@ public class FriendListTests
 		Assert.Contains("(FriendMessageView): \"Rosa : Welcome\"", Player.Do("look"));
 		Player.Do("tap BtnClose");
 
+		// Her followers, counted of the most she may have, one fewer once she removes the newcomer
 		Player.Do("tap Tab_1");
+		int followers = Regex.Matches(Player.Do("look"), "\\(FriendTmpView\\)").Count;
+		Assert.Contains("\"" + followers + " / 100\"", Player.Do("look"));
 		Player.Do("tap BtnUserStatus_" + newcomer);
 		Player.Do("tap BtnRemoveFollower");
 		Assert.Contains("Friend remove follower", Player.Do("look"));
@@ -78,5 +82,6 @@ public class FriendListTests
 		string status = Player.Do("look");
 		Assert.DoesNotContain("BtnRemoveFollower", status);
 		Assert.DoesNotContain("BtnUserStatus_" + newcomer, status);
+		Assert.Contains("\"" + (followers - 1) + " / 100\"", status);
 	}
 }
