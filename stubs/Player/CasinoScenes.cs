@@ -270,13 +270,14 @@ public static partial class Player
 		// The 2D camera draws flat and is the one the screen's size is fitted to (the cashier's slider reads the finger's place through it)
 		SceneField<Camera>(casino, "m_camera2d").orthographic = true;
 		SceneField<FlexibleScreen>(casino, "m_flexibleScreen").SetCamera(SceneField<Camera>(casino, "m_camera2d"));
-		// The bottom menu's buttons: the game list, the gold shop, the chip-extension shop, the token exchange, the grand prix and the event schedule
+		// The bottom menu's buttons: the game list, the gold shop, the chip-extension shop, the token exchange, the grand prix and the event schedule,
+		// each with its press animation (which the casino stops on a press while its reward popup is up)
 		foreach (string name in new[] { "BtnMenuLeft1", "DiaShop", "ChipExtensionShop", "TokenExchange", "WinRanking", "Schedule" })
 		{
-			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), name);
+			SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), name).AddComponent<Animation>();
 		}
 		// and its event block's game list, of the event rooms (shown while the menu has one)
-		SceneButton(SceneField<GameObject>(casino, "m_bottomMenuEvent"), "BtnMenuLeft1Event");
+		SceneButton(SceneField<GameObject>(casino, "m_bottomMenuEvent"), "BtnMenuLeft1Event").AddComponent<Animation>();
 		// The game list and rate wheels: their items, each a button, and their close buttons
 		SceneField<Button>(SceneField<OnlineGameListItemViewV2>(casino, "m_prefabGameListItemView"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		OnlineGameRateListItemView rate = SceneField<OnlineGameRateListItemView>(casino, "m_prefabRateListItemView");
@@ -293,7 +294,7 @@ public static partial class Player
 		ScenePlace(casino, SceneField<Transform>(casino, "m_transRateList").gameObject, "m_transRateListItems");
 		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
 		{
-			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<Animation>().gameObject.layer = 10;
 		}
 	}
 }

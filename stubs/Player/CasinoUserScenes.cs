@@ -7,16 +7,17 @@ public static partial class Player
 {
 	private static void RegisterCasinoUserScenes()
 	{
-		// The casino's own buttons for the user, the VIP room's too: the present box's (shown while presents wait) and the avatar list's
+		// The casino's own buttons for the user, the VIP room's too: the present box's (shown while presents wait) and the avatar list's,
+		// each with its press animation (which the casino stops on a press while its reward popup is up)
 		foreach (string path in new[] { "prefabs/Controllers/OnlineCasino", "prefabs/Controllers/OnlineVipRoom" })
 		{
 			Resources.SetUpPrefab(path, prefab =>
 			{
 				OnlineCasinoControllerAbstract casino = prefab.GetComponent<OnlineCasinoControllerAbstract>();
-				SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent");
-				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList");
-				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat");
-				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary");
+				SceneButton(SceneField<GameObject>(casino, "m_PresentButton"), "BtnNoticePresent").AddComponent<Animation>();
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenAvatarList").AddComponent<Animation>();
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "OpenFreeChat").AddComponent<Animation>();
+				SceneButton(SceneField<GameObject>(casino, "m_bottomMenuNormal"), "BtnSecretary").AddComponent<Animation>();
 			});
 		}
 
@@ -80,12 +81,12 @@ public static partial class Player
 			SceneField<Button>(SceneField<UserPresentTmpView>(presents, "m_prefabUserPresentTmpView"), "m_BtnUserPresent").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 		});
 
-		// The menu's buttons: the user's own status and the friend list
+		// The menu's buttons: the user's own status and the friend list, with their press animations
 		Resources.SetUpPrefab("prefabs/View/Common/Menu", prefab =>
 		{
 			foreach (string name in new[] { "BtnMyStatus", "BtnFriendList" })
 			{
-				SceneButton(prefab, name);
+				SceneButton(prefab, name).AddComponent<Animation>();
 			}
 		});
 

@@ -75,6 +75,10 @@ public class TokenExchangeFloorTests
 	public void RewardTakesItsChipsAndMoreThanHeldIsRefused()
 	{
 		CasinoEntryTests.IntoCasino(m_game);
+		// A press on the token exchange while the reward shown on coming in is up stops its animation (no exception the game would log)
+		int logged = m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count;
+		Player.Do("tap TokenExchange");
+		Assert.Equal(logged, m_game.server.requests.FindAll(request => request == "POST /ajax/applicationlog/log").Count);
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
 
