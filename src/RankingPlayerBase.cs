@@ -99,7 +99,7 @@ public class RankingPlayerBase : MonoBehaviour
 		} else if (!model.isCasinoGp && 1000 <= model.ranking) {
 			m_rankingLabel.text = "#";
 		} else {
-			m_rankingLabel.text = string.Format("{0}?", model.ranking);
+			m_rankingLabel.text = string.Format("{0}位", model.ranking);
 		}
 		m_rankingLabel.color = GetRankingLabelColor(model.ranking);
 	}

@@ -59,16 +59,16 @@ public class LeagueRankingTests
 		Player.Do("tap TopClose");
 		Assert.DoesNotContain("CasinoGrandPrixView", Player.Do("look"));
 
-		// At a table of a game in the grand prix (daifugo, with no live ranking), its panel and top 30 rank the players by their points in it
+		// At a table of a game in the grand prix (daifugo, with no live ranking), its panel and top 30 rank the players by their points in it, each place read "1位"
 		Assert.StartsWith("controller OnlineDaifugo", Player.Do("tap BtnMachineDaifugo"));
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Assert.Contains("GET /ajax/winranking/getpanelstate", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(CasinoGrandPrixPanelView\\): .*\"Rosa\" \"Win ranking point unit 800\" .*\"Newcomer\" \"Win ranking point unit 0\"", Player.Do("look"));
+		Assert.Matches("\\(CasinoGrandPrixPanelView\\): .*\"1位\" \"Rosa\" \"Win ranking point unit 800\" .*\"Newcomer\" \"Win ranking point unit 0\"", Player.Do("look"));
 		Player.Do("tap Ranking");
 		Player.Do("tap Top30");
 		Player.Do("wait 1");
 		Assert.Contains("GET /ajax/winranking/gettop30rankers", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(CasinoGrandPrixRankingListView\\): .*\"Win ranking point unit 800\" \"Rosa\"", Player.Do("look"));
+		Assert.Matches("\\(CasinoGrandPrixRankingListView\\): .*\"1位\" \"Win ranking point unit 800\" \"Rosa\"", Player.Do("look"));
 	}
 
 	[Fact]
