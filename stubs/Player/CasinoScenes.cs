@@ -168,9 +168,12 @@ public static partial class Player
 			SceneField<Component>(item, "m_joinButtonImage").transform.SetParent(SceneButton(item.gameObject, "Game").transform, false);
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "Ranking");
 			SceneButton(SceneField<GameObject>(grandPrix, "m_topViewRoot"), "TopClose");
-			// Its ranking view: the game list's items take taps, and its close button
+			// Its ranking view: the game list's items, each a button itself (a tap centres the item it hits, and the list
+			// shows the ranking of the item centred), and its close button
 			CasinoGrandPrixRankingView ranking = SceneField<CasinoGrandPrixRankingView>(grandPrix, "m_rankingView");
-			SceneField<Button>(SceneField<WinRankingSelectGameItem>(ranking, "m_gameListPrefab"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			WinRankingSelectGameItem game = SceneField<WinRankingSelectGameItem>(ranking, "m_gameListPrefab");
+			SetSceneField(game, "m_button", game.gameObject.AddComponent<Button>());
+			game.gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
 			SceneButton(ranking.gameObject, "RankingClose");
 		});
 

@@ -1,7 +1,7 @@
 // Stand-in for the device's touch screen, keyboard and display: the user's lines become touches and typing, and `look`
 // prints what the screen shows.
 //
-//   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk, or NAME:TEXT, where names repeat), up the next frame
+//   tap NAME          a finger down on the active object NAME (a path such as Popup/BtnOk, or NAME:TEXT or NAME:#PLACE, where names repeat), up the next frame
 //   tap NAME SECONDS  the same, then the game runs on for SECONDS only (a meter stopped by the next tap)
 //   drag NAME NAME... a finger down on the first object, moved over each (a frame or more each), lifted on the last
 //   type NAME TEXT    TEXT typed into the UIInput on the object NAME, then Return
@@ -162,10 +162,11 @@ public static partial class Player
 	/// </summary>
 	private static Transform Find(string name, bool reachable)
 	{
-		// A name that repeats, as a list's rows do, is told apart by a text it shows: ObjectAvatarList:002
-		// (a whole name that holds a colon, as reversi's cells do, Row:2_Column:3, is taken as it is)
+		// A name that repeats, as a list's rows do, is told apart by a text it shows: ObjectAvatarList:002, or where the rows
+		// show none, by its place among them: Game:#2 (a whole name that holds a colon, as reversi's cells do, Row:2_Column:3,
+		// is taken as it is)
 		string[] shown = Active().Any(t => ObjectPath(t) == name || ObjectPath(t).EndsWith("/" + name)) ? new[] { name } : name.Split(':');
-		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == shown[0] || path.EndsWith("/" + shown[0])) && (!reachable || Reachable(t)) && (shown.Length == 1 || Texts(t).Contains(shown[1]))).ToList();
+		List<Transform> found = Active().Where(t => new[] { ObjectPath(t), ObjectPath(t, false) }.Any(path => path == shown[0] || path.EndsWith("/" + shown[0])) && (!reachable || Reachable(t)) && (shown.Length == 1 || Texts(t).Contains(shown[1]) || shown[1] == "#" + PlaceInList(t))).ToList();
 		// Objects with one path (a partition's two signboards, one shown at a time) can't be told apart: a tap takes the first
 		if (found.Count == 1 || found.Count > 1 && found.All(t => ObjectPath(t) == ObjectPath(found[0])))
 		{
@@ -173,6 +174,12 @@ public static partial class Player
 		}
 		Say(found.Count == 0 ? "nothing " + (reachable ? "to tap" : "") + " named " + name : name + " is more than one: " + string.Join(", ", found.Select(ObjectPath)));
 		return null;
+	}
+
+	// Its place (from 1) among the active objects beside it, as a game's in the grand prix's game list, whose games show only an icon
+	private static int PlaceInList(Transform t)
+	{
+		return t.parent == null ? 1 : t.parent.Cast<Transform>().Where(row => row.gameObject.activeSelf).ToList().IndexOf(t) + 1;
 	}
 
 	private static IEnumerable<Transform> Active()

@@ -55,6 +55,10 @@ public class LeagueRankingTests
 		Player.Do("wait 2");
 		Assert.Contains("POST /ajax/winranking/gettop10rankersplus", m_game.server.requests.Skip(sent));
 		Assert.Matches("\\(CasinoGrandPrixRankingView\\): \"1Unit hour\" \"Rosa\" \"1位\" \"Live ranking point unit 1200\" .*\"Newcomer\"", Player.Do("look"));
+		// and a tap on another game of its list, daifugo (the 13th), shows daifugo's: Rosa's 800
+		Player.Do("tap m_gameListItemsParent/Game:#13");
+		Player.Do("wait 2");
+		Assert.Matches("\\(CasinoGrandPrixRankingView\\): \"1Unit hour\" \"Rosa\" \"1位\" \"Live ranking point unit 800\"", Player.Do("look"));
 		Player.Do("tap RankingClose");
 		Player.Do("tap TopClose");
 		Assert.DoesNotContain("CasinoGrandPrixView", Player.Do("look"));
