@@ -26,10 +26,15 @@ public static partial class Player
 		});
 		Resources.SetUpPrefab("Prefabs/View/Casino/DropChipView", prefab => prefab.AddComponent<BoxCollider>().isTrigger = true);
 
-		// The league's term result: its OK and Skip buttons
+		// The league's term result: its OK and Skip buttons, and the chips', the result line's and the place's frames (each
+		// slid in or shown as a whole)
 		Resources.SetUpPrefab("Prefabs/View/Casino/LeagueRankingResultPopup", prefab =>
 		{
 			LeagueRankingResultPopup result = prefab.GetComponent<LeagueRankingResultPopup>();
+			foreach (string framed in new[] { "m_rewardChipLabel", "m_resultBgSprite", "m_rankingLabel" })
+			{
+				SceneField<Component>(result, framed).transform.SetParent(SceneChild(prefab, framed + "Frame"), false);
+			}
 			foreach (string name in new[] { "m_okButton", "m_skipButton" })
 			{
 				GameObject button = SceneField<GameObject>(result, name);
