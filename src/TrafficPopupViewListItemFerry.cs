@@ -9,6 +9,7 @@ public class TrafficPopupViewListItemFerry : MonoBehaviour
 	[SerializeField] UILabel m_infoLabel = null;
 	[SerializeField] GameObject m_lockObj = null;
 	[SerializeField] UI2DSprite m_sprite = null;
+	[SerializeField] Button m_upgradeButton = null;
 
 	PlaneFerry m_planeFerry = null;
 
@@ -18,6 +19,8 @@ public class TrafficPopupViewListItemFerry : MonoBehaviour
 		m_nameLabel.text = m_planeFerry.name;
 		m_infoLabel.text = userPlaneFerry.passengers.ToString();
 		m_lockObj.SetActive(false);
+		m_upgradeButton.SetBtnName((m_planeFerry.category == PlaneFerry.Category.AirPlane ? "UpgradeAirplane_" : "UpgradeFerry_") + m_planeFerry.id);
+		m_upgradeButton.gameObject.SetActive(userPlaneFerry.isUpgradable);
 	}
 
 	public void SetRequiredData(int planeFerryId)
@@ -26,6 +29,7 @@ public class TrafficPopupViewListItemFerry : MonoBehaviour
 		m_nameLabel.text = m_planeFerry.name;
 		m_infoLabel.text = Util.GetString("REQUIRED_USER_LEVEL") + m_planeFerry.requiredUserLevel.ToString();
 		m_lockObj.SetActive(true);
+		m_upgradeButton.gameObject.SetActive(false);
 	}
 
 	public void SetSprite()

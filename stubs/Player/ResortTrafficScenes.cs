@@ -47,6 +47,8 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = 10);
 		}
+		// The ferry port's model of level 2 (the ferry's id, "02" in its bundle) that a bought ferry loads, tapped on its collider
+		Resources.RegisterPrefab("02", typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
 		// The building list's close button
 		Resources.SetUpPrefab("Prefabs/BuildingList/BuildingList", prefab =>
 			SceneButton(SceneField<Component>(prefab.GetComponent<BuildingListView>(), "m_closeBtn").gameObject, "BtnClose"));
@@ -119,13 +121,25 @@ public static partial class Player
 		// The bus's small model running on the route editor's map (the bus's mini model id)
 		Resources.RegisterPrefab("Prefabs/Resort/MiniBus/MiniBus101", typeof(Transform));
 		// The port's view: the list buttons of the airport's and the ferry port's traffic (each port's touch state takes its own),
-		// and the traffic list's close
+		// and the traffic list's close, the animation it opens and closes with (over the whole list) and its rows' upgrade
+		// button, which a held plane's or ferry's row shows
 		Resources.SetUpPrefab("prefabs/View/Resort/PlaneFerryPortView", prefab =>
 		{
 			SceneButton(prefab, "BtnTrafficListPlane");
 			SceneButton(prefab, "BtnTrafficListFerry");
 		});
-		Resources.SetUpPrefab("prefabs/View/Resort/TrafficPopupView", prefab => SceneButton(prefab, "BtnTrafficPopupClose"));
+		Resources.SetUpPrefab("prefabs/View/Resort/TrafficPopupView", prefab =>
+		{
+			SceneButton(prefab, "BtnTrafficPopupClose");
+			SetSceneField(prefab.GetComponent<TrafficPopupView>(), "m_popupAnimation", prefab.AddComponent<Animation>());
+			foreach (string row in new[] { "m_prefabTrafficPopupViewListItemFerry", "m_prefabTrafficPopupViewListItemPlane" })
+			{
+				GameObject upgrade = SceneField<Button>(SceneField<TrafficPopupViewListItemFerry>(prefab.GetComponent<TrafficPopupView>(), row), "m_upgradeButton").gameObject;
+				upgrade.layer = 10;
+				upgrade.AddComponent<BoxCollider>();
+				upgrade.SetActive(false);
+			}
+		});
 		// A category office's popup, a plane's or ferry's and a bus's: their close button in the popup
 		foreach (Type popup in new[] { typeof(CategoryOfficeInfoPopup), typeof(PlaneFerryInfoPopup), typeof(BusInfoPopup) })
 		{

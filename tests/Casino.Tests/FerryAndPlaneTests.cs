@@ -54,9 +54,11 @@ public class FerryAndPlaneTests
 		Player.Do("wait 2");
 		Assert.Contains("AirPlane_1", Player.Do("look"));
 
-		// Its bubble's upgrade: the popup shows the next level's guests and cost, its submit pays it; the top level offers none
-		Tap("AirPlane_1");
-		Tap("BtnUserBuildingUpgrade");
+		// Its row's upgrade in the airport's traffic list: the popup shows the next level's guests and cost, its submit pays
+		// it; the top level offers none
+		Tap("BtnAirport");
+		Tap("BtnTrafficListPlane");
+		Tap("UpgradeAirplane_1");
 		Assert.Contains("\"Update title 1 2\" \"Update message Jet 2\" \"Island visitors\" \"+5%\" \"+10%\" \"600\"", Player.Do("look"));
 		Tap("BtnSubmit");
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(1).level == 2, 300));
@@ -74,7 +76,14 @@ public class FerryAndPlaneTests
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2) != null, 300));
 		Assert.Equal(money - 500 - 600 - 400, Singleton<ServerDataManager>.I.user.money);
 
-		// The ferry's upgrade costs more than is held: the game refuses it and sends nothing
+		// The ferry port, now at its next level, still opens; its traffic list's close takes the list off the screen
+		Tap("BtnFerryPort");
+		Tap("BtnTrafficListFerry");
+		Assert.Contains("(TrafficPopupView): \"Traffic list title ferry\" \"Ferry\"", Player.Do("look"));
+		Tap("BtnTrafficPopupClose");
+		Assert.DoesNotContain("TrafficPopupView", Player.Do("look"));
+
+		// The ferry's bubble's upgrade costs more than is held: the game refuses it and sends nothing
 		string ferry = "Ferry_" + Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).id;
 		Tap(ferry);
 		Tap("BtnUserBuildingUpgrade");
