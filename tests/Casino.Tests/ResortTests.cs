@@ -422,8 +422,14 @@ public class ResortTests
 		Tap("BtnClose");
 		Assert.DoesNotContain("BtnClose", Player.Do("look"));
 
-		// A shopping tab's last tile goes to the casino's token exchange
+		// The ferry's tab closes the same; the build button opens the list again on the tab last shown
+		Tap("BtnUserBuildingFerry");
+		Tap("BtnClose");
+		Assert.False(resort.buildingListView.isOpen);
 		Tap("BtnUserBuildingBuild");
+		Assert.Contains("(BuildingListView): \"Ferry\" \"400\"", Player.Do("look"));
+
+		// A shopping tab's last tile goes to the casino's token exchange
 		Tap("BuildingCategory_5");
 		Assert.Contains("controller OnlineCasino", Player.Do("tap MoveToTokenExchange"));
 	}
