@@ -8,6 +8,9 @@ namespace CasinoServer
 {
 	public partial class GameServer
 	{
+		// The lists of the user's kinds of items on the map, and the key of the id of each kind (the order of listused's itemType)
+		private static readonly string[] USED = { "userBuildings:bId", "userDecorations:dId", "userBuses:bId", "userPlaneFerries:pfId" };
+
 		/// <summary>
 		/// The answer to a resort request, or null where the path is not one of them. Each answer
 		/// carries the user and the resort stats, and what the request changed in the lists the
@@ -22,6 +25,15 @@ namespace CasinoServer
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			JsonObject res = new JsonObject();
 			JsonObject item;
+			// The ids of each kind on the map are kept as used before a request can take one off it
+			foreach (string[] used in USED.Select(kind => kind.Split(':')))
+			{
+				JsonArray kept = UserList(userData, used[0] + "Used");
+				foreach (long id in UserList(userData, used[0]).Select(usedItem => Num(usedItem[used[1]])).Distinct().Where(id => !kept.Any(keptId => Num(keptId) == id)).ToList())
+				{
+					kept.Add(id);
+				}
+			}
 			switch (path)
 			{
 				case "/ajax/user/addbonusmoney":
@@ -378,8 +390,7 @@ namespace CasinoServer
 
 				case "/ajax/userhaving/listused":
 					// The ids of the kind (1 buildings, 2 decorations, 3 buses, 4 planes and ferries) the user has had on the map
-					string[] used = new[] { "userBuildings:bId", "userDecorations:dId", "userBuses:bId", "userPlaneFerries:pfId" }[Num(data["itemType"]) - 1].Split(':');
-					res["usedIds"] = new JsonArray(UserList(userData, used[0]).Select(usedItem => Num(usedItem[used[1]])).Distinct().Select(id => (JsonNode)id).ToArray());
+					res["usedIds"] = UserList(userData, USED[Num(data["itemType"]) - 1].Split(':')[0] + "Used").DeepClone();
 					item = new JsonObject();
 					break;
 

@@ -164,11 +164,15 @@ public static partial class Player
 			SceneButton(prefab, "DiaShop");
 			// Its close button shows once it opens
 			SceneField<Component>(list, "m_closeBtn").gameObject.SetActive(false);
-			SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
-			// and its tabs on its wheel, one a TabInfo (BuildingCategory_7: the hotels)
+			BuildingListTabInfo tabInfo = SceneField<TabSlider>(list, "m_objTabSlider").gameObject.AddComponent<BuildingListTabInfo>();
+			// and its tabs on its wheel, one a TabInfo (BuildingCategory_7: the hotels), each with the count of its new items
+			// on a badge, hidden until the list counts them
 			for (int tab = 0; tab <= (int)BuildingListView.TabInfo.Leisure; tab++)
 			{
-				SceneButton(SceneField<Transform>(SceneField<TabSlider>(list, "m_objTabSlider"), "m_transTabListItems").gameObject, "BuildingCategory_" + tab);
+				GameObject button = SceneButton(SceneField<Transform>(SceneField<TabSlider>(list, "m_objTabSlider"), "m_transTabListItems").gameObject, "BuildingCategory_" + tab);
+				Transform badge = SceneChild(button, "New");
+				tabInfo.newBuildingCountText.Add(SceneChild(badge.gameObject, "Count").gameObject.AddComponent<CasinoUILabel>());
+				badge.gameObject.SetActive(false);
 			}
 			// The filter, sort and order labels sit on their buttons
 			foreach (string name in new[] { "Filter", "Sort", "Order" })

@@ -335,11 +335,22 @@ public class ResortTests
 		Assert.NotNull(ServerItem("userDecorations", CasinoApp.I.userDecorations[1].id));
 	}
 
+	/// <summary>
+	/// The count on a building list tab's badge of new items, or null where the badge is hidden.
+	/// </summary>
+	private static string NewCount(BuildingListView.TabInfo tab)
+	{
+		CasinoUILabel count = UnityEngine.Object.FindObjectOfType<BuildingListTabInfo>().newBuildingCountText[(int)tab];
+		return count.transform.parent.gameObject.activeSelf ? count.text : null;
+	}
+
 	[Fact]
 	public void DecorationIsMovedAndSoldByTaps()
 	{
 		IntoResort(true);
 		Tap("BtnUserBuildingDeco");
+		// The tabs' badges count their new items: the buildings' tab its one to build while the first run lasts
+		Assert.Equal("1", NewCount(BuildingListView.TabInfo.Picup));
 		Tap("DecorationBuy_1011");
 		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
@@ -386,7 +397,14 @@ public class ResortTests
 		Tap("BtnUserBuildingPut");
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
 		Assert.Null(ServerItem("userDecorations", palm.id));
+		// Placed once, it is no new one when the resort loads again
+		Player.Do("tap BtnFriendList");
+		Player.Do("tap BtnFriendResort_1");
+		Assert.Contains("controller Resort (", Player.Do("tap BtnBackResort"));
 		Tap("BtnUserBuildingDeco");
+		Assert.Null(NewCount(BuildingListView.TabInfo.Decoration));
+		// its items come over some frames, with their pictures loaded before
+		Player.Do("wait 1");
 		Tap("Decoration_1011");
 		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 2));
