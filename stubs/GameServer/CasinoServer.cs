@@ -98,7 +98,7 @@ namespace CasinoServer
 					return new JsonObject { ["userInfo"] = new JsonObject { ["border"] = new JsonObject { ["upper"] = 1, ["lower"] = division.Count, ["total"] = division.Count }, ["myData"] = new JsonObject { ["rank"] = (string)my["rank1"] }, ["rankData"] = rankData } };
 
 				case "/ajax/winranking/getstate":
-					// The grand prix: each game of the menu with the user's points in it (none until won)
+					// The grand prix: each game of the menu with the user's points in it (a point a round won there, TableServer.cs's Record)
 					JsonArray gameStates = new JsonArray();
 					foreach (JsonNode game in m_state["master"]["onlineGames"]["menu"].AsArray())
 					{

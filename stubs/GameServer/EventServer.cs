@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the schedule's events a user takes part in (by entering the table of an event on now):
+// Stand-in for the game's server: the schedule's events a user takes part in (by entering the table of an event on now, or
+// sitting at its table as it starts):
 // their talk on the floor and at the token exchange while they are on, and the live ranking's result after their end.
 using System;
 using System.Linq;
@@ -21,7 +22,7 @@ namespace CasinoServer
 		}
 
 		/// <summary>
-		/// The user takes part in the event on now at the game (the schedule's, of the table entered).
+		/// The user takes part in the event on now at the game (the schedule's, of the table entered or sat at as it starts).
 		/// </summary>
 		private void JoinEvent(JsonObject userData, JsonArray eventsOn, string gameId)
 		{

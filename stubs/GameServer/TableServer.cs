@@ -40,6 +40,8 @@ namespace CasinoServer
 			public int phase;
 			// The turns begun and the moves played: a turn's time runs out only where none came since it began
 			public int turns;
+			// The skill the user used in the round (its id), none taken back
+			public long skill;
 		}
 
 		private JsonObject AnswerTables(string path, JsonObject data, JsonObject userData, JsonObject my)
@@ -113,21 +115,29 @@ namespace CasinoServer
 						["players"] = seated,
 					});
 					// The schedule's event at this table, with the event skills it makes work: told as the user sits where it
-					// is on, else when it starts while the user is seated (as the table's live ranking starts)
+					// is on, else when it starts while the user is seated (as the table's live ranking starts); the user,
+					// seated there, takes part in it (EventServer.cs)
 					JsonObject skillEvents = AnswerCasino("/ajax/schedule/list", new JsonObject(), table.user["data"].AsObject(), my);
 					foreach (JsonNode skillEvent in skillEvents["now"].AsArray().Concat(skillEvents["next"].AsArray()))
 					{
-						if (Num(skillEvent["gameId"]) == table.gameId && skillEvent["skillIds"] != null)
+						if (Num(skillEvent["gameId"]) == table.gameId)
 						{
-							JsonObject eventMessage = new JsonObject { ["msg"] = "event", ["rId"] = table.gameId, ["event"] = new JsonObject { ["skillIds"] = skillEvent["skillIds"].DeepClone() } };
+							Action start = () =>
+							{
+								if (skillEvent["skillIds"] != null)
+								{
+									table.Send(new JsonObject { ["msg"] = "event", ["rId"] = table.gameId, ["event"] = new JsonObject { ["skillIds"] = skillEvent["skillIds"].DeepClone() } });
+								}
+								JoinEvent(table.user["data"].AsObject(), new JsonArray(skillEvent.DeepClone()), table.gameId.ToString());
+							};
 							double toStart = (DateTime.Parse((string)skillEvent["starttime"]) - DateTime.Now).TotalSeconds;
 							if (toStart <= 0)
 							{
-								table.Send(eventMessage);
+								start();
 							}
 							else
 							{
-								table.After((float)toStart, () => table.Send(eventMessage), false);
+								table.After((float)toStart, start, false);
 							}
 						}
 					}
@@ -151,6 +161,15 @@ namespace CasinoServer
 					table.Send(game == 7
 						? new JsonObject { ["msg"] = "bet", ["rId"] = table.gameId, ["num"] = 1, ["value"] = table.bets.Values.Sum(), ["isRebet"] = (bool?)message["isRebet"] ?? false }
 						: new JsonObject { ["msg"] = "bets", ["rId"] = table.gameId, ["num"] = 1, ["isRebet"] = (bool?)message["isRebet"] ?? false, ["betPoints"] = betPoints });
+					break;
+				// An active skill used while the round takes bets (the user's own, rested since it last worked), or taken back
+				case "skill":
+				case "skillCancel":
+					JsonObject userSkill = table.user["data"]["userCasinoSkill"].AsObject();
+					if (table.betting)
+					{
+						table.skill = (string)message["send"] == "skill" && Num(message["skillId"]) == Num(userSkill["csId"]) && (userSkill["rAt"] == null || DateTime.Parse((string)userSkill["rAt"]) <= DateTime.Now) ? Num(userSkill["csId"]) : 0;
+					}
 					break;
 				case "cancel":
 					if (table.betting)
@@ -237,7 +256,10 @@ namespace CasinoServer
 			JsonObject my = table.user["data"]["my"].AsObject();
 			JsonObject winPoints = result["winPoints"].AsObject();
 			long bet = table.bets.Values.Sum();
-			long payout = winPoints.Sum(point => Num(point.Value["1"])) + (result["backChips"] != null ? Num(result["backChips"]["1"]) : 0);
+			long back = result["backChips"] != null ? Num(result["backChips"]["1"]) : 0;
+			long won = winPoints.Sum(point => Num(point.Value["1"]));
+			won += SkillBack(table, bet, won + back, result);
+			long payout = won + back;
 			my["chip"] = Num(my["chip"]) - bet + payout;
 			result["msg"] = "result";
 			result["rId"] = table.gameId;
@@ -245,12 +267,29 @@ namespace CasinoServer
 			result["bets"] = new JsonObject { ["1"] = bet };
 			result["mbp"] = new JsonArray(table.bets.Keys.Select(point => (JsonNode)point).ToArray());
 			result["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) };
-			result["winPlayers"] = payout > 0 ? new JsonObject { ["1"] = payout } : new JsonObject();
+			result["winPlayers"] = won > 0 ? new JsonObject { ["1"] = won } : new JsonObject();
 			table.Send(result);
 			if (bet > 0)
 			{
-				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout, won: payout > 0);
+				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout);
 			}
+		}
+
+		// What the user's skill used in the round does (the skills master's Lucky hand: "a lost bet comes back"): the chips
+		// lost come back, up to the skill's limit in chips, and the skill rests until the next day; the result tells the seat
+		// whose skill worked (rcss)
+		private long SkillBack(Table table, long bet, long win, JsonObject result)
+		{
+			JsonObject userData = table.user["data"].AsObject();
+			JsonObject skill = Find(UserList(userData, "casinoSkills"), "id", table.skill);
+			table.skill = 0;
+			if (skill == null || win >= bet)
+			{
+				return 0;
+			}
+			userData["userCasinoSkill"]["rAt"] = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss");
+			result["rcss"] = new JsonObject { ["1"] = 1 };
+			return Math.Min(bet - win, Num(skill["limit"]));
 		}
 
 		// A number of 0, 00 (-1) and 1 to 36; a spot covering n of them pays 36 / n times the bet
@@ -436,15 +475,14 @@ namespace CasinoServer
 			int result = player == 0 ? 6 : player > 21 ? 2 : player == 21 && table.hand.Length == 4 && !(dealer == 21 && table.dealer.Length == 4) ? 5
 				: dealer > 21 || player > dealer ? 3 : player == dealer ? 4 : 1;
 			long win = result == 6 ? bet / 2 : result == 5 ? bet * 5 / 2 : result == 3 ? bet * 2 : result == 4 ? bet : 0;
+			JsonObject answer = new JsonObject { ["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer };
+			win += SkillBack(table, bet, win, answer);
 			JsonObject my = table.user["data"]["my"].AsObject();
 			my["chip"] = Num(my["chip"]) - bet + win;
-			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null, won: result == 3 || result == 5);
-			table.Send(new JsonObject
-			{
-				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 4, ["dealerTrumps"] = table.dealer, ["dealerScore"] = dealer,
-				["results"] = new JsonObject { ["1"] = new JsonObject { ["result"] = result, ["winChip"] = win } },
-				["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) },
-			});
+			Record(table.user["data"].AsObject(), table.gameId, 7, bet, win, 0, result == 5 ? "blackjack" : null);
+			answer["results"] = new JsonObject { ["1"] = new JsonObject { ["result"] = result, ["winChip"] = win } };
+			answer["userChips"] = new JsonObject { [my["id"].ToString()] = Num(my["chip"]) };
+			table.Send(answer);
 			table.bets.Clear();
 			table.After(RESULT_SECONDS, () => StartRound(table));
 		}
@@ -639,7 +677,7 @@ namespace CasinoServer
 			table.stack += won;
 			table.otherStack += pot - won;
 			my["chip"] = Num(my["chip"]) - table.bets["1"] + won;
-			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine), won: compare > 0);
+			Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), table.bets["1"], won, fold ? 0 : PokerHand(mine));
 			table.Send(new JsonObject
 			{
 				["msg"] = "result", ["rId"] = table.gameId, ["state"] = 3, ["wins"] = wins, ["backChips"] = new JsonArray(),
@@ -683,10 +721,11 @@ namespace CasinoServer
 		// The user's casino records, as the status's casino tab reads them (UserCasinoStatus): each game's
 		// plays, wins, losses and draws (by what a play paid against its bet), chips bet and won, the most
 		// won in a play, the best poker hand (the lowest hand id) and the game's own counts, today's and in total; a play
-		// its table's rule calls won (won) counts its chips won for the user's quests on that game (CasinoQuestServer.cs)
+		// won so (paid more than its bet) counts its chips won for the user's quests on that game (CasinoQuestServer.cs),
+		// and a point to the user's grand prix points in its game (each game of the menu is in the grand prix)
 		private static readonly string[] STATUS_GAMES = { null, "roulette", "poker", "slot", "baccarat", "reversi", "putter", "blackjack", "texas", "fivereel", "daifugo", "sicbo" };
 
-		private void Record(JsonObject userData, int gameId, int game, long bet, long win, int hand = 0, string count = null, bool won = false)
+		private void Record(JsonObject userData, int gameId, int game, long bet, long win, int hand = 0, string count = null)
 		{
 			// The user's last play, reported to a game that was left in it (onlinegameapp/gameresult)
 			userData["lastPlay"] = new JsonObject { ["gameId"] = gameId, ["bet"] = bet, ["win"] = win, ["penalty"] = 0 };
@@ -713,7 +752,13 @@ namespace CasinoServer
 					record["slot" + gameId] = Num(record["slot" + gameId]) + 1;
 				}
 			}
-			CountCasinoQuests(userData, game, won ? win : 0);
+			CountCasinoQuests(userData, game, outcome == "win" ? win : 0);
+			if (outcome == "win" && MenuGame(gameId) != null)
+			{
+				JsonObject points = userData["winPoints"] as JsonObject ?? new JsonObject();
+				userData["winPoints"] = points;
+				points[gameId.ToString()] = Num(points[gameId.ToString()]) + 1;
+			}
 		}
 
 		// The floor's play summary (casinoPlaySummary), from the records in total: the chips bet and won in all

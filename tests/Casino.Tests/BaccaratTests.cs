@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using CasinoServer;
 using Xunit;
 
 /// <summary>
@@ -23,6 +26,8 @@ public class BaccaratTests
 		var me = TableScene.Field<NGUIBetGamePlayer>(table, "m_myGamePlayer");
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;
+		// (the round's outcome from the server's seed 6: a draw)
+		DrawsNext(m_game, 6);
 		// A chip of 1 on the player and one on a draw; the banker against the player is refused
 		string said = Player.Do("tap player") + Player.Do("tap draw") + Player.Do("tap banker") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
 		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
@@ -34,7 +39,9 @@ public class BaccaratTests
 		int player = TableScene.Field<List<BaccaratTrump>>(table, "m_PlayerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
 		int banker = TableScene.Field<List<BaccaratTrump>>(table, "m_BankerTrumpViews").Sum(card => card.Trump.BaccaratNumber) % 10;
 		m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900);
-		Assert.Equal(chip - 2 + (player > banker ? 2 : player == banker ? 10 : 0), me.Chip);
+		// (a draw pays the draw's bet 9 times and gives the player's back, each once)
+		Assert.Equal(player, banker);
+		Assert.Equal(chip - 2 + 10, me.Chip);
 
 		// Back on the floor, the round played reaches the baccarat play achievement: told to the server, its reward in the present box
 		int presents = ServerDataManager.I.presentCount;
@@ -52,6 +59,23 @@ public class BaccaratTests
 		m_game.RunUntil(() => notice.text.Contains("Baccarat regular"), 600);
 		Assert.Contains("(GameInformationView): \"Native achievement title Baccarat regular\"", Player.Do("look"));
 		Assert.Equal(presents + 1, ServerDataManager.I.presentCount);
+	}
+
+	/// <summary>
+	/// The server stand-in's next outcomes drawn from a random of the seed (the first deck dealt after it, the first number).
+	/// </summary>
+	internal static void DrawsNext(GameStartFixture game, int seed)
+	{
+		typeof(GameServer).GetField("m_random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.server, new System.Random(seed));
+	}
+
+	/// <summary>
+	/// The server stand-in's data of the user playing.
+	/// </summary>
+	internal static JsonNode UserData(GameStartFixture game)
+	{
+		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.server);
+		return state["users"].AsObject().Single(user => user.Value["data"]["my"]["id"].ToString() == ServerDataManager.I.user.id.ToString()).Value["data"];
 	}
 
 	[Fact]

@@ -3,8 +3,9 @@ using Xunit;
 
 /// <summary>
 /// A casino quest from its character to its reward: the character given when a building opens walks
-/// the floor with its bubble; its popup starts the quest, a round of its game won completes it, and
-/// the character's reward goes to the present box.
+/// the floor with its bubble; its popup starts the quest, a round of its game won (paid more than
+/// its bet) completes it, and the character's reward goes to the present box; the round won is a
+/// grand prix point in its game.
 /// </summary>
 [Collection("GameStart")]
 public class CasinoQuestTests
@@ -44,22 +45,22 @@ public class CasinoQuestTests
 		Player.Do("tap BtnYes");
 		Assert.True(m_game.RunUntil(() => ServerDataManager.I.userCasinoQuests.Count == 1, 600));
 
-		// A round of roulette won (red, black, 0 and 00 cover every number), and home: the floor's list shows it completed
+		// A round of roulette won (the two first dozens, the server's seed 1 draws 8), and home: the floor's list shows it completed
 		Player.Do("tap BtnMachineRoulette");
 		Player.Do("tap Cancel");
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
 		var table = (OnlineRouletteController)CasinoApp.I.currentController;
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
-		foreach (string spot in new[] { "red", "black", "n_0", "n_00" })
-		{
-			Player.Do("tap " + spot + " 0.2");
-		}
+		BaccaratTests.DrawsNext(m_game, 1);
+		Player.Do("tap dozen_1 0.2");
+		Player.Do("tap dozen_2 0.2");
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() != "Bet", 1800));
 		Player.Do("wait 3");
 		Player.Do("tap Home");
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		Assert.Contains("GET /ajax/casinoquest/list", m_game.server.requests);
 		Assert.Equal(UserCasinoQuest.State.Completed, ServerDataManager.I.userCasinoQuests.Single().state);
+		Assert.True(m_game.RunUntil(() => ServerDataManager.I.winRankingState?.gameStateList.Exists(game => game.gameId == 101 && game.totalPoint == 1) == true, 600));
 
 		// The character thanks the user and shows the reward, which a tap closes; it waits in the present box
 		Player.Do("tap " + bubble);

@@ -156,8 +156,9 @@ public class LeagueRankingTests
 				Player.Do("wait 5");
 			}
 			Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("wait 1") + Player.Do("look"));
-			// and the table is told the event, with its skills (the event message)
+			// and the table is told the event, with its skills (the event message); the user, seated there, takes part in it
 			Assert.True(table.IsInOnlineGameEvent);
+			Assert.Contains(BaccaratTests.UserData(m_game)["eventEntries"].AsArray(), entry => entry["id"].ToString() == "1");
 		});
 	}
 }
