@@ -40,7 +40,7 @@ namespace CasinoServer
 			public int phase;
 			// The turns begun and the moves played: a turn's time runs out only where none came since it began
 			public int turns;
-			// The skill the user used in the round (its id), none taken back
+			// The skill the user used in the round (its id; 0 for none, or one taken back)
 			public long skill;
 		}
 
