@@ -235,22 +235,25 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// Frames until a controller switch or a request to the server is SETTLED_FRAMES behind.
+	/// Frames until the screen has taken taps for SETTLED_FRAMES, with no controller switch or request to the server;
+	/// returns how many frames it ran.
 	/// </summary>
-	public static void Settle()
+	public static int Settle()
 	{
 		ControllerAbstruct shown = CasinoApp.I.currentController;
 		int requests = s_server.requests.Count;
 		int quiet = 0;
-		for (int frame = 0; frame < MAX_SETTLE_FRAMES && quiet < SETTLED_FRAMES; frame++)
+		int frame = 0;
+		for (; frame < MAX_SETTLE_FRAMES && quiet < SETTLED_FRAMES; frame++)
 		{
 			Step();
 			ControllerAbstruct now = SayController(shown);
 			int count = s_server.requests.Count;
-			quiet = now != shown || count != requests || (now != null && !now.ready) ? 0 : quiet + 1;
+			quiet = now != shown || count != requests || !TakesTaps() ? 0 : quiet + 1;
 			shown = now;
 			requests = count;
 		}
+		return frame;
 	}
 
 	private static ControllerAbstruct SayController(ControllerAbstruct shown)

@@ -28,7 +28,7 @@ public static partial class Player
 	// Without a frame count a run stops here, two minutes in, if the screen it waits for never shows
 	private const int MAX_FRAMES = 3600;
 
-	// A screen counts as shown once it has been up this long without a switch or a request (3 seconds)
+	// A screen counts as shown once it has taken taps this long without a switch or a request (3 seconds)
 	public const int SETTLED_FRAMES = 90;
 
 	// ControllerNames whose prefab carries a controller class of another name
@@ -284,8 +284,18 @@ public static partial class Player
 	/// </summary>
 	public static bool IsUp()
 	{
-		CasinoApp app = CasinoApp.I;
-		return app.currentControllerName != ControllerName.Setup && app.currentController != null && app.currentController.ready;
+		return CasinoApp.I.currentControllerName != ControllerName.Setup && TakesTaps();
+	}
+
+	/// <summary>
+	/// The screen takes taps: its controller is ready, and neither the fade plane nor the loading view covers it (the
+	/// title fades in once more after it is ready, and only then turns its buttons on).
+	/// </summary>
+	public static bool TakesTaps()
+	{
+		ControllerAbstruct controller = CasinoApp.I.currentController;
+		PostUIView view = Singleton<PostUIView>.I;
+		return controller != null && controller.ready && !SceneField<UISprite>(view, "m_backgroundSprite").gameObject.activeSelf && !view.nowloadingView.IsNowloadingActive();
 	}
 
 	/// <summary>
@@ -340,8 +350,6 @@ public static partial class Player
 			LoadBootScene();
 
 			ControllerAbstruct shown = null;
-			int shownFrame = 0;
-			int requestCount = 0;
 			bool switched = false;
 			bool registered = false;
 			bool typed = false;
@@ -353,15 +361,9 @@ public static partial class Player
 					SendAppStart();
 				}
 				CasinoApp app = CasinoApp.I;
-				if (server.requests.Count != requestCount)
-				{
-					requestCount = server.requests.Count;
-					shownFrame = frame;
-				}
 				if (app.currentController != shown)
 				{
 					shown = app.currentController;
-					shownFrame = frame;
 					Console.WriteLine("[player] frame " + frame + ": controller " + app.currentControllerName + (shown != null ? " (" + shown.GetType().Name + ")" : ""));
 				}
 				if (!IsUp())
@@ -400,8 +402,10 @@ public static partial class Player
 					SwitchTo(target.Value);
 					continue;
 				}
-				if (frames <= 0 && (target == null || switched) && frame - shownFrame >= SETTLED_FRAMES)
+				if (frames <= 0 && (target == null || switched))
 				{
+					// The rule each line waits for: the screen has taken taps for SETTLED_FRAMES
+					frame += Settle();
 					Console.WriteLine("[player] frame " + frame + ": " + app.currentControllerName + " is shown");
 					break;
 				}

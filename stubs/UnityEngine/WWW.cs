@@ -14,7 +14,7 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
-		// Requests sent and not yet answered
+		// Requests sent and not yet answered, and files being read
 		internal static int s_waiting;
 		readonly Task m_task;
 		byte[] m_bytes = new byte[0];
@@ -29,7 +29,9 @@ namespace UnityEngine
 			this.url = url;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
-				m_task = Task.Run(() => ReadFile(new Uri(url).LocalPath));
+				// A read from the disk is under way outside the frames too
+				System.Threading.Interlocked.Increment(ref s_waiting);
+				m_task = Task.Run(() => ReadFile(new Uri(url).LocalPath)).ContinueWith(_ => System.Threading.Interlocked.Decrement(ref s_waiting));
 				return;
 			}
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Redirect(url));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using CasinoServer;
 using UnityEngine;
@@ -205,6 +206,20 @@ public class GameStartTests
 	{
 		m_game.NewDevice();
 
+		// A title that comes late (its answers slow, as under load: loaded twice the settled time on) is counted shown
+		// only once it takes taps, and the first line is taken
+		ControllerAbstruct first = CasinoApp.I.currentController;
+		CasinoApp.I.SwitchController(ControllerName.Title);
+		m_game.RunUntil(() => CasinoApp.I.currentController is TitleController && CasinoApp.I.currentController != first, 300);
+		ControllerAbstruct late = CasinoApp.I.currentController;
+		TableScene.SetField(late, "m_IsLoaded", false);
+		IEnumerator Answer()
+		{
+			yield return new WaitForSeconds(2 * Player.SETTLED_FRAMES * Player.FRAME_TIME);
+			TableScene.SetField(late, "m_IsLoaded", true);
+		}
+		late.StartCoroutine(Answer());
+		Player.Settle();
 		string title = Player.Do("look");
 		Assert.Contains("controller Title", title);
 		foreach (string button in new[] { "TitleStart", "BtnAuthAccount", "BtnClearCache" })
