@@ -374,7 +374,13 @@ public static partial class Player
 					|| target == ControllerName.OnlineCasino || target == ControllerName.Resort))
 				{
 					registered = true;
-					SwitchTo(ControllerName.Register);
+					// A device that holds a user is past the registration: Setup has loaded that user, whose resort the
+					// start takes through what is left of the first run
+					typed = app.IsRegistered();
+					if (!typed)
+					{
+						SwitchTo(ControllerName.Register);
+					}
 					continue;
 				}
 				if (registered && !typed)
