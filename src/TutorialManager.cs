@@ -88,6 +88,7 @@ public class TutorialManager : Singleton<TutorialManager>
 	private Vector4 m_arrow3dParam;
 	private TalkPlayer m_talkPlayer;
 	private bool m_returnResort;
+	private string m_message;
 
 	public bool ready { get { return m_ready; } }
 
@@ -186,8 +187,10 @@ public class TutorialManager : Singleton<TutorialManager>
 		var id = m_openedId;
 		var callback = m_endCallback;
 		var returnResort = m_returnResort;
+		var message = m_message;
 		Close();
-		SendClearTutorial(id);
+		// The screen is told once the server holds the tutorial as cleared, as the resort checks it each frame
+		SendClearTutorial((int)id, message == null ? null : (Action)(() => Singleton<CasinoApp>.I.currentController.gameObject.SendMessage(message)));
 		if (IsFirstRunEnded(id))
 		{
 			SendClearTutorial(GetEndTutorialId());
@@ -224,6 +227,9 @@ public class TutorialManager : Singleton<TutorialManager>
 			break;
 		case TutorialActionId.ReturnResort:
 			m_returnResort = true;
+			break;
+		case TutorialActionId.SendMessage:
+			m_message = action.parameters[0];
 			break;
 		case TutorialActionId.StartTitlePlay:
 			((OnlineCasinoControllerAbstract)Singleton<CasinoApp>.I.currentController).StartTitlePlay();
@@ -284,6 +290,7 @@ public class TutorialManager : Singleton<TutorialManager>
 		m_actions = null;
 		m_endCallback = null;
 		m_returnResort = false;
+		m_message = null;
 		SetArrow(false);
 		SetArrow3d(false);
 	}
@@ -309,9 +316,10 @@ public class TutorialManager : Singleton<TutorialManager>
 	}
 
 	/// <summary>
-	/// The answer is kept whichever screen is up by then: a tutorial often ends as its screen switches.
+	/// The answer is kept whichever screen is up by then: a tutorial often ends as its screen switches; cleared is
+	/// called once it is kept.
 	/// </summary>
-	public void SendClearTutorial(int tutorialId)
+	public void SendClearTutorial(int tutorialId, Action cleared = null)
 	{
 		Singleton<NetworkManager>.I.Post("/ajax/tutorial/clear", new string[] { "tutorialId", tutorialId.ToString() }, null, (Dictionary<string, object> res) =>
 		{
@@ -319,6 +327,10 @@ public class TutorialManager : Singleton<TutorialManager>
 			if (res.TryGetValue("userTutorial", out userTutorial))
 			{
 				Singleton<ServerDataManager>.I.ParseUserTutorial(userTutorial);
+			}
+			if (cleared != null)
+			{
+				cleared();
 			}
 		}, null, NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
 	}

@@ -385,6 +385,10 @@ public static partial class Player
 			// The present box's button (shown while presents wait) and the secretary, who opens the achievements
 			SceneButton(SceneField<GameObject>(resort, "m_objNoticePresentBtn"), "BtnNoticePresent");
 			SceneButton(((ResortController)resort).m_secretary, "BtnSecretary");
+			// The buttons the first run's last tutorial takes while the bottom menu is hidden: the build button, which opens
+			// the whole building list, and the casino's, the way into the casino
+			SceneButton(nguiRoot.gameObject, "BtnBuilding");
+			SceneButton(((ResortController)resort).m_casinoButton, "BtnCasino");
 		}
 		// (the user's own resort's: a friend's has no build menu)
 		foreach (string name in resort is ResortController ? new[] { "BtnUserBuildingBuild", "BtnUserBuildingStorage", "BtnUserBuildingAirplane", "BtnUserBuildingBusstop", "BtnUserBuildingFerry", "BtnUserBuildingDeco" } : new string[0])

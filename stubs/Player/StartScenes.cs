@@ -314,8 +314,10 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// One step of a new user's first run: a tap on the line a talk says (once its bubble has grown), and on the news page's
-	/// close once the resort shows it; true once the resort is up and ready with the first run ended and the news seen.
+	/// One step of a new user's first run: a tap on the line a talk says (once its bubble has grown), on the news page's
+	/// close once the resort shows it, and once it is closed, the palm placed from the whole building list (the decorations'
+	/// tutorial, 18, opens on it and its end gives the resort its bottom menu); true once the resort is up and ready with the
+	/// first run ended, the news seen and 18 cleared.
 	/// </summary>
 	public static bool FirstRunStep()
 	{
@@ -328,9 +330,17 @@ public static partial class Player
 		{
 			Do("tap BtnWebViewClose");
 		}
-		return CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
+		bool resort = CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
 			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial()
 			&& Singleton<LocalDataManager>.I.CheckLocalLastNewsId() != 0 && !WebViewPopup.isOpen;
+		if (resort && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortDeco))
+		{
+			foreach (string line in new[] { "tap BtnBuilding", "tap BuildingCategory_4", "tap DecorationBuy_1011", "tap BtnUserBuildingOK" })
+			{
+				Do(line);
+			}
+		}
+		return resort && Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortDeco);
 	}
 
 	/// <summary>

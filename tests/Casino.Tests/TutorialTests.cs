@@ -22,11 +22,16 @@ public class TutorialTests
 		Assert.Equal(ControllerName.Resort, shown[shown.Count - 1]);
 		List<string> requests = m_game.server.requests;
 		int opening = requests.LastIndexOf("POST /ajax/user/create");
-		Assert.Equal(6, requests.GetRange(opening, requests.Count - opening).FindAll(r => r == "POST /ajax/tutorial/clear").Count);
-		foreach (TutorialId cleared in new[] { TutorialId.Opening, TutorialId.ResortOpening, TutorialId.ResortHeadOffice, TutorialId.ResortGround, TutorialId.ResortCasino, TutorialId.TutorialAfterNone })
+		Assert.Equal(7, requests.GetRange(opening, requests.Count - opening).FindAll(r => r == "POST /ajax/tutorial/clear").Count);
+		foreach (TutorialId cleared in new[] { TutorialId.Opening, TutorialId.ResortOpening, TutorialId.ResortHeadOffice, TutorialId.ResortGround, TutorialId.ResortCasino, TutorialId.TutorialAfterNone, TutorialId.ResortDeco })
 		{
 			Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)cleared), cleared.ToString());
 		}
+
+		// The palm placed from the whole building list ended the decorations' tutorial, after which the bottom menu takes taps
+		Assert.Contains("POST /ajax/decoration/buy", requests.GetRange(opening, requests.Count - opening));
+		Player.Do("tap BtnUserBuildingDeco");
+		Assert.Contains("\"Fountain\"", Player.Do("look"));
 	}
 
 	[Fact]
