@@ -22,6 +22,7 @@ public class CasinoQuestTests
 		// The cafe built and opened: the answer gives the quest character
 		NewUser.IntoResort(m_game);
 		Player.Do("tap BtnUserBuildingBuild");
+		Player.Do("tap BuildingCategory_5");
 		Player.Do("tap Building_401");
 		Player.Do("tap BtnUserBuildingOK");
 		// The secretary's talks on the first building built, and a few seconds after it opened

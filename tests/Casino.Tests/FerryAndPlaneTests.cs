@@ -17,11 +17,12 @@ public class FerryAndPlaneTests
 	}
 
 	/// <summary>
-	/// The three open buildings, built from the list by taps: the cafe opens at once, the hotel and the casino once sped up.
+	/// The three open buildings, built from the list by taps (on its buildings' tab: it opens on the last one open, the first
+	/// run's decorations): the cafe opens at once, the hotel and the casino once sped up.
 	/// </summary>
 	internal static void BuildThreeOpen()
 	{
-		foreach (string name in new[] { "BtnUserBuildingBuild", "Building_401", "BtnUserBuildingOK", "UserBuilding_3",
+		foreach (string name in new[] { "BtnUserBuildingBuild", "BuildingCategory_5", "Building_401", "BtnUserBuildingOK", "UserBuilding_3",
 			"BtnUserBuildingBuild", "Building_101", "BtnUserBuildingOK", "UserBuilding_2", "BtnUserBuildingSpeedup", "Gold", "UserBuilding_2",
 			"BtnUserBuildingBuild", "Building_201", "BtnUserBuildingOK", "UserBuilding_1", "BtnUserBuildingSpeedup", "Gold", "UserBuilding_1" })
 		{

@@ -32,7 +32,11 @@ public class OfficeTests
 		Player.Do("tap BuilderExtensionShop");
 		Assert.Contains("BuilderExtensionShop(Clone) (BuilderExtensionShopView)", Player.Do("look"));
 		Player.Do("tap BtnClose");
-		// The resort's present box and secretary: the presents waiting, the achievements
+		// The resort's present box and secretary: the presents waiting (the box's button shows at the next answer that counts
+		// them, the chest's: the first run's end shows none), the achievements
+		Player.Do("tap Takarabako_" + Singleton<ServerDataManager>.I.user.id);
+		Player.Do("wait 3");
+		Player.Do("tap BtnOK");
 		Player.Do("tap BtnNoticePresent");
 		Assert.Contains("\"Welcome to the resort\"", Player.Do("look"));
 		Player.Do("tap UserPresentList(Clone)/BtnClose");
@@ -103,6 +107,7 @@ public class OfficeTests
 
 		// A cafe built and opened, upgraded and sped up, by taps
 		Assert.Equal("", Player.Do("tap BtnUserBuildingBuild"));
+		Assert.Equal("", Player.Do("tap BuildingCategory_5"));
 		Assert.Equal("", Player.Do("tap Building_401"));
 		Assert.Equal("", Player.Do("tap BtnUserBuildingOK"));
 		Assert.True(m_game.RunUntil(() => Singleton<ServerDataManager>.I.userBuildings.Count == 1, 300));

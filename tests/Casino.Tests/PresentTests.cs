@@ -28,7 +28,8 @@ public class PresentTests
 		Assert.Contains("\"500Unit money\" \"Welcome to the resort\"", box);
 		int told = m_game.server.requests.Count;
 		Player.Do("tap BtnPageAccept");
-		Assert.Contains("\"Accept user present num 2\"", Player.Do("look"));
+		// (and the first run's decoration's achievement)
+		Assert.Contains("\"Accept user present num 3\"", Player.Do("look"));
 		Player.Do("tap OK");
 
 		Assert.Equal(chip + 1000, Singleton<ServerDataManager>.I.user.chip);
@@ -41,13 +42,13 @@ public class PresentTests
 	[Fact]
 	public void MoreThanAPageOfPresentsIsTurnedPageByPage()
 	{
-		// A new user's two presents, the chest's, the achievements of two buildings built and a decoration placed,
+		// A new user's two presents, the chest's, the achievements of two buildings built and a decoration placed (the first run's),
 		// a serial code's and an invite code's: seven, in the resort's box of six a page
 		NewUser.IntoResort(m_game);
 		Player.Do("tap Takarabako_" + Singleton<ServerDataManager>.I.user.id);
 		Player.Do("wait 3");
-		foreach (string line in new[] { "tap BtnOK", "tap BtnUserBuildingBuild", "tap Building_401", "tap BtnUserBuildingOK", "tap TalkNext",
-			"tap BtnUserBuildingBuild", "tap Building_101", "tap BtnUserBuildingOK", "tap BtnUserBuildingDeco", "tap DecorationBuy_1011", "tap BtnUserBuildingOK",
+		foreach (string line in new[] { "tap BtnOK", "tap BtnUserBuildingBuild", "tap BuildingCategory_5", "tap Building_401", "tap BtnUserBuildingOK", "tap TalkNext",
+			"tap BtnUserBuildingBuild", "tap Building_101", "tap BtnUserBuildingOK",
 			"tap BtnMenu", "tap BtnSerialCode", "type BtnSerialSend_1/m_SerialInput SPRING2099", "tap BtnSerialSend_1", "tap OK",
 			"tap BtnSerialCode", "type BtnSerialSend_0/m_SerialInput ROSA01", "tap BtnSerialSend_0", "tap OK", "tap BtnMenu" })
 		{

@@ -54,11 +54,13 @@ public class ResortTests
 	}
 
 	/// <summary>
-	/// The bottom menu's build button, the building in the list, OK where the list puts it.
+	/// The bottom menu's build button, the buildings' tab (the list opens on the last one open, the first run's
+	/// decorations), the building in the list, OK where the list puts it.
 	/// </summary>
 	private void Build(int buildingId)
 	{
 		Tap("BtnUserBuildingBuild");
+		Tap("BuildingCategory_5");
 		Tap("Building_" + buildingId);
 		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => Built(buildingId) != null));
@@ -93,7 +95,8 @@ public class ResortTests
 		Build(HOTEL);
 		UserBuilding cafe = Built(CAFE);
 		UserBuilding hotel = Built(HOTEL);
-		Assert.Equal(3000 - 200 - 300, Singleton<ServerDataManager>.I.user.money);
+		// (less the first run's palm)
+		Assert.Equal(3000 - 100 - 200 - 300, Singleton<ServerDataManager>.I.user.money);
 
 		// The cafe, built at once, opens at a tap; the next tap selects it: its info popup closes at
 		// any tap, and the next selects it again; its arrow onto the hotel's place offers the swap, whose
@@ -138,7 +141,7 @@ public class ResortTests
 		Tap("BtnUserBuildingSpeedup");
 		Tap("Gold");
 		Assert.True(RunUntil(() => Built(CAFE).level == 2));
-		Assert.Equal(3000 - 200 - 300 - 400, Singleton<ServerDataManager>.I.user.money);
+		Assert.Equal(3000 - 100 - 200 - 300 - 400, Singleton<ServerDataManager>.I.user.money);
 		// (at its top level it gives its avatar, whose popup, once its OK shows, the next tap closes)
 		Assert.True(m_game.RunUntilAvatarPopupOK());
 		Tap("BtnYes");
@@ -189,7 +192,7 @@ public class ResortTests
 		{
 			Tap("BtnVolcano");
 		}
-		Assert.InRange(Singleton<ServerDataManager>.I.user.money, 3005, 3010);
+		Assert.InRange(Singleton<ServerDataManager>.I.user.money, 2905, 2910);
 		Build(CAFE);
 		Assert.True(RunUntil(() => m_game.server.requests.FindAll(request => request == "POST /ajax/building/rewind").Count > rewinds));
 		Dictionary<string, object> user = null;
@@ -284,7 +287,7 @@ public class ResortTests
 		Tap("BtnPartition_2");
 		Tap("BtnSubmit");
 		Assert.True(RunUntil(() => CasinoApp.I.GetPartition(2).state == Partition.State.Upgrading));
-		Assert.Equal(3000 - 1000, Singleton<ServerDataManager>.I.user.money);
+		Assert.Equal(3000 - 100 - 1000, Singleton<ServerDataManager>.I.user.money);
 
 		// Ten minutes of work, sped up for 3 gold (one for each four minutes left): the partition's clock, its speed-up button, the gold popup
 		Tap("ClockPartition_2");
@@ -320,9 +323,10 @@ public class ResortTests
 	public void TwoDecorationsAreBoughtByTaps()
 	{
 		IntoResort(true);
-		// The bottom menu's decoration button opens the list on its tab; a decoration none of which is held is
-		// bought from the shop, at the free place the list puts it
-		foreach (int decoration in new[] { 1011, 1021 })
+		// The first run's palm (the decorations' tutorial's, bought from the whole building list), then the bottom menu's
+		// decoration button opens the list on its tab; a decoration none of which is held is bought from the shop, at the
+		// free place the list puts it
+		foreach (int decoration in new[] { 1021 })
 		{
 			Tap("BtnUserBuildingDeco");
 			Tap("DecorationBuy_" + decoration);
@@ -338,10 +342,8 @@ public class ResortTests
 	[Fact]
 	public void DecorationIsMovedAndSoldByTaps()
 	{
+		// The first run's palm
 		IntoResort(true);
-		Tap("BtnUserBuildingDeco");
-		Tap("DecorationBuy_1011");
-		Tap("BtnUserBuildingOK");
 		Assert.True(RunUntil(() => CasinoApp.I.userDecorations.Count == 1));
 		UserDecoration palm = CasinoApp.I.userDecorations[0];
 		Assert.Equal(40002, palm.pos);

@@ -61,15 +61,15 @@ public class ShopTests
 	[Fact]
 	public void CashierExchangesMoneyForChipsAndSendsNothingForNone()
 	{
-		// The slider starts at half the money held: 1,500 for 15 chips at 100 each.
+		// The slider starts at half the money held (the 2,900 the first run's palm leaves), floored: 1,400 for 14 chips at 100 each.
 		OntoTheFloor(true);
-		Assert.Contains("ExchangePopupView(Clone) (ExchangePopupView): \"/3,000\" \"1,500\" \"15\"", Player.Do("look"));
+		Assert.Contains("ExchangePopupView(Clone) (ExchangePopupView): \"/2,900\" \"1,400\" \"14\"", Player.Do("look"));
 		Assert.False(CommonUIManager.I.IsActive());
 		long chip = ServerDataManager.I.user.chip;
 		Player.Do("tap m_btnExchangeSubmit");
 		Player.Do("wait 2");
 		Assert.Contains("UserStatus(Clone) (UserStatusView): \"1,500\"", Player.Do("look"));
-		Assert.Equal(chip + 15, ServerDataManager.I.user.chip);
+		Assert.Equal(chip + 14, ServerDataManager.I.user.chip);
 
 		// The slider is back at none: the submit sends nothing.
 		int sent = m_game.server.requests.Count;
@@ -94,13 +94,13 @@ public class ShopTests
 		OntoTheFloor(true);
 		long chip = ServerDataManager.I.user.chip;
 
-		// Two steps of the plus button over half: 1,600 for 16 chips
+		// Two steps of the plus button over half: 1,500 for 15 chips
 		Player.Do("tap BtnExchangePlus");
 		Player.Do("tap BtnExchangePlus");
-		Assert.Contains("(ExchangePopupView): \"/3,000\" \"1,600\" \"16\"", Player.Do("look"));
+		Assert.Contains("(ExchangePopupView): \"/2,900\" \"1,500\" \"15\"", Player.Do("look"));
 		Player.Do("tap m_btnExchangeSubmit");
 		Player.Do("wait 2");
-		Assert.Equal(chip + 16, ServerDataManager.I.user.chip);
+		Assert.Equal(chip + 15, ServerDataManager.I.user.chip);
 
 		// The thumb drawn to the track's end takes all the money held, a step of the minus button one chip less
 		Player.Do("drag BtnExchangeTsumami BtnExchangePlus");
@@ -109,7 +109,7 @@ public class ShopTests
 		Assert.Contains("(ExchangePopupView): \"/1,400\" \"1,300\" \"13\"", Player.Do("look"));
 		Player.Do("tap m_btnExchangeSubmit");
 		Player.Do("wait 2");
-		Assert.Equal(chip + 29, ServerDataManager.I.user.chip);
+		Assert.Equal(chip + 28, ServerDataManager.I.user.chip);
 		Assert.Contains("UserStatus(Clone) (UserStatusView): \"100\"", Player.Do("look"));
 	}
 }
