@@ -39,7 +39,7 @@ public class AchievementTests
 		Assert.DoesNotContain("(NativeAchievementView)", look);
 
 		// Closed, the achievement found reached is told to the server, once; the floor's notice shows it, and its reward
-		// (10 gold) waits in the present box, where the box's accept takes it
+		// (10 gold) waits in the present box, where the box's accept takes it (with the first run's decoration's, "Gardener", 5)
 		Assert.Equal(toldBefore + 1, told());
 		Assert.Contains("Native achievement title Dressed up", Player.Do("wait 3") + Player.Do("look"));
 		Assert.Equal(presents + 1, Singleton<ServerDataManager>.I.presentCount);
@@ -47,6 +47,6 @@ public class AchievementTests
 		Player.Do("tap BtnNoticePresent");
 		Player.Do("tap BtnPageAccept");
 		Player.Do("tap OK");
-		Assert.Equal(gold + 10, CasinoApp.I.gold);
+		Assert.Equal(gold + 10 + 5, CasinoApp.I.gold);
 	}
 }
