@@ -14,7 +14,7 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
-		// Requests sent and not yet answered, and files being read
+		// Requests sent and not yet answered
 		internal static int s_waiting;
 		readonly Task m_task;
 		byte[] m_bytes = new byte[0];
@@ -29,9 +29,9 @@ namespace UnityEngine
 			this.url = url;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
-				// A read from the disk is under way outside the frames too
-				System.Threading.Interlocked.Increment(ref s_waiting);
-				m_task = Task.Run(() => ReadFile(new Uri(url).LocalPath)).ContinueWith(_ => System.Threading.Interlocked.Decrement(ref s_waiting));
+				// A local file is read at once, within the frame, as a device's disk keeps up with its frames
+				ReadFile(new Uri(url).LocalPath);
+				m_task = Task.CompletedTask;
 				return;
 			}
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Redirect(url));
