@@ -47,8 +47,12 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = 10);
 		}
-		// The ferry port's model of level 2 (the ferry's id, "02" in its bundle) that a bought ferry loads, tapped on its collider
-		Resources.RegisterPrefab("02", typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
+		// The ports' models of the levels a plane or ferry raises them to (its id: "02" the ferry's, "03" the seaplane's, each in
+		// its port's bundle), tapped on their colliders
+		foreach (string level in new[] { "02", "03" })
+		{
+			Resources.RegisterPrefab(level, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider3D);
+		}
 		// The building list's close button
 		Resources.SetUpPrefab("Prefabs/BuildingList/BuildingList", prefab =>
 			SceneButton(SceneField<Component>(prefab.GetComponent<BuildingListView>(), "m_closeBtn").gameObject, "BtnClose"));
