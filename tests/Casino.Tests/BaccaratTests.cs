@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Text.Json.Nodes;
-using CasinoServer;
 using Xunit;
 
 /// <summary>
@@ -27,7 +24,7 @@ public class BaccaratTests
 		long chip = me.Chip;
 		int sent = m_game.server.requests.Count;
 		// (the round's outcome from the server's seed 6: a draw)
-		DrawsNext(m_game, 6);
+		m_game.DrawsNext(6);
 		// A chip of 1 on the player and one on a draw; the banker against the player is refused
 		string said = Player.Do("tap player") + Player.Do("tap draw") + Player.Do("tap banker") + Player.Do("look") + TableScene.Field<UILabel>(CommonUIManager.I, "m_Message").text;
 		Assert.True(m_game.server.requests.Skip(sent).Count(request => request == "WS bets") == 2, said);
@@ -59,23 +56,6 @@ public class BaccaratTests
 		m_game.RunUntil(() => notice.text.Contains("Baccarat regular"), 600);
 		Assert.Contains("(GameInformationView): \"Native achievement title Baccarat regular\"", Player.Do("look"));
 		Assert.Equal(presents + 1, ServerDataManager.I.presentCount);
-	}
-
-	/// <summary>
-	/// The server stand-in's next outcomes drawn from a random of the seed (the first deck dealt after it, the first number).
-	/// </summary>
-	internal static void DrawsNext(GameStartFixture game, int seed)
-	{
-		typeof(GameServer).GetField("m_random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.server, new System.Random(seed));
-	}
-
-	/// <summary>
-	/// The server stand-in's data of the user playing.
-	/// </summary>
-	internal static JsonNode UserData(GameStartFixture game)
-	{
-		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.server);
-		return state["users"].AsObject().Single(user => user.Value["data"]["my"]["id"].ToString() == ServerDataManager.I.user.id.ToString()).Value["data"];
 	}
 
 	[Fact]

@@ -52,7 +52,7 @@ public class CasinoQuestTests
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
 		var table = (OnlineRouletteController)CasinoApp.I.currentController;
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
-		BaccaratTests.DrawsNext(m_game, 1);
+		m_game.DrawsNext(1);
 		Player.Do("tap dozen_1 0.2");
 		Player.Do("tap dozen_2 0.2");
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() != "Bet", 1800));

@@ -43,7 +43,7 @@ public class CasinoSkillTests
 		var history = TableScene.Field<System.Collections.Generic.List<NGUIGameHistoryPiece>>(TableScene.Field<NGUIGameHistory>(table, "m_gameHistory"), "m_pieces");
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
 		// (the round's outcome from the server's seed 1: the banker wins)
-		BaccaratTests.DrawsNext(m_game, 1);
+		m_game.DrawsNext(1);
 		long chip = me.Chip;
 		int played = history.Count;
 		Player.Do("tap " + SEAT);
@@ -61,7 +61,7 @@ public class CasinoSkillTests
 		Assert.True(m_game.RunUntil(() => history.Count > played, 1800));
 		Assert.True(m_game.RunUntil(() => !TableScene.Field<bool>(table, "m_isPlaying"), 900));
 		Assert.Equal(chip, me.Chip);
-		Assert.Equal(System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss"), (string)BaccaratTests.UserData(m_game)["userCasinoSkill"]["rAt"]);
+		Assert.Equal(System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss"), (string)m_game.userData["userCasinoSkill"]["rAt"]);
 		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
 		Player.Do("tap " + SEAT);
 		Player.Do("tap BtnSkillInfo");

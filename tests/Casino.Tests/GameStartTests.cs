@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using CasinoServer;
 using UnityEngine;
 using Xunit;
@@ -37,6 +38,30 @@ public class GameStartFixture : IDisposable
 	public GameServer server
 	{
 		get { return s_server; }
+	}
+
+	/// <summary>
+	/// The server stand-in's state as it stands: its users and master data.
+	/// </summary>
+	public System.Text.Json.Nodes.JsonObject state
+	{
+		get { return (System.Text.Json.Nodes.JsonObject)typeof(GameServer).GetField("m_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(s_server); }
+	}
+
+	/// <summary>
+	/// The server stand-in's data of the user playing.
+	/// </summary>
+	public System.Text.Json.Nodes.JsonNode userData
+	{
+		get { return state["users"].AsObject().Single(user => user.Value["data"]["my"]["id"].ToString() == ServerDataManager.I.user.id.ToString()).Value["data"]; }
+	}
+
+	/// <summary>
+	/// The server stand-in's next outcomes drawn from a random of the seed (the first deck dealt after it, the first number).
+	/// </summary>
+	public void DrawsNext(int seed)
+	{
+		typeof(GameServer).GetField("m_random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s_server, new System.Random(seed));
 	}
 
 	/// <summary>

@@ -162,7 +162,7 @@ public class LeagueRankingTests
 			Assert.Matches("\\(LiveRankingPanelView\\): .*\"Newcomer\"", Player.Do("wait 1") + Player.Do("look"));
 			// and the table is told the event, with its skills (the event message); the user, seated there, takes part in it
 			Assert.True(table.IsInOnlineGameEvent);
-			Assert.Contains(BaccaratTests.UserData(m_game)["eventEntries"].AsArray(), entry => entry["id"].ToString() == "1");
+			Assert.Contains(m_game.userData["eventEntries"].AsArray(), entry => entry["id"].ToString() == "1");
 		});
 	}
 }

@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
-using System.Text.Json.Nodes;
-using CasinoServer;
 using Xunit;
 
 /// <summary>
@@ -27,14 +23,7 @@ public class LoginBonusTests
 		Assert.DoesNotContain("(LoginBonusGetPopup)", Player.Do("look"));
 
 		// A day goes by: the server last gave this user a bonus yesterday
-		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_game.server);
-		foreach (KeyValuePair<string, JsonNode> user in state["users"].AsObject())
-		{
-			if (user.Value["data"]["my"]["id"].ToString() == Singleton<ServerDataManager>.I.user.id.ToString())
-			{
-				user.Value["data"]["loginBonusDay"] = System.DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
-			}
-		}
+		m_game.userData["loginBonusDay"] = System.DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
 
 		Player.Do("tap BtnHeadOffice");
 		Player.Do("tap BtnHeadOfficeCasino");

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using CasinoServer;
 using Xunit;
 
 /// <summary>
@@ -62,8 +60,7 @@ public class VipRoomTests
 	{
 		// A league term has ended since she was last seen: coming onto the floor shows her term's result (her place in the VIP
 		// league, 1 of 1), whose OK closes it; the league's top players stand as statues in the hall
-		var state = (JsonObject)typeof(GameServer).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_game.server);
-		JsonObject rosa = state["users"]["friend-pt"]["data"].AsObject();
+		JsonObject rosa = m_game.state["users"]["friend-pt"]["data"].AsObject();
 		rosa["leagueTerm"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 / 7 - 1;
 		RosaIntoCasino(m_game);
 		Assert.Contains("(LeagueRankingResultPopup): \"0\" \"1/1\"", Player.Do("look"));
