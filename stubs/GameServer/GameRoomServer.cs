@@ -68,7 +68,10 @@ namespace CasinoServer
 				return new JsonObject { ["error"] = "SHORT_CHIP" };
 			}
 
-			List<int> stops = reels.Select(reel => s_random.Next(reel.Count)).ToList();
+			// The first run's tutorial spin (isTutorial) stops every reel at its strip's start, which shows no line of one
+			// symbol: every new user loses its bet there (10 on 3 lines of the first 500 chips, leaving 470)
+			bool tutorial = (string)data["isTutorial"] == bool.TrueString;
+			List<int> stops = reels.Select(reel => tutorial ? 0 : s_random.Next(reel.Count)).ToList();
 			Func<int, int, int> shown = (reel, row) => (int)Num(reels[reel][(stops[reel] + row) % reels[reel].Count]);
 			JsonArray winLines = new JsonArray();
 			long winChip = 0;
