@@ -14,6 +14,8 @@ static class NewUser
 		Player.Do("tap TitleStart");
 		Player.TypeNewUser("Newcomer");
 		game.RunUntil(Player.FirstRunStep, 3600);
+		// The first run's slot spin loses its bet for every new user: 500 chips less 10 on 3 lines
+		Xunit.Assert.Equal(470L, ServerDataManager.I.user.chip);
 		return CasinoApp.I.currentController as ResortController;
 	}
 }
