@@ -173,7 +173,7 @@ public class OnlineSlot2Controller : OnlineSlotControllerAbstruct
 	}
 
 	/// <summary>
-	/// The tutorial's spin, started once the slot is built; the server decides it as any spin.
+	/// The tutorial's spin, started once the slot is built; the server decides its outcome.
 	/// </summary>
 	public void PlaySpinTutorial()
 	{
