@@ -162,6 +162,7 @@ namespace CasinoServer
 					table.After(1f, () =>
 					{
 						my["chip"] = Num(my["chip"]) - PUTTER_GOLF_BET;
+						RecordLost(table, "putter", PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET);
 						table.Send(new JsonObject { ["msg"] = "start", ["rId"] = 1, ["bet"] = PUTTER_GOLF_BET, ["num"] = 1 });
 						table.Send(new JsonObject { ["msg"] = "prepare", ["rId"] = 1, ["num"] = 1, ["rt"] = PUTTER_GOLF_TIME });
 					});
@@ -172,6 +173,11 @@ namespace CasinoServer
 					return true;
 
 				case "sync":
+					return true;
+
+				// Leaving mid-game loses its bet (recorded as it was taken); the game ends with the room
+				case "out":
+					table.Close();
 					return true;
 
 				case "result":
@@ -194,7 +200,11 @@ namespace CasinoServer
 						{
 							my["chip"] = Num(my["chip"]) + reward;
 						}
-						Record(table.user["data"].AsObject(), PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET, isDraw || userWins ? reward : 0);
+						if (isDraw || userWins)
+						{
+							table.user["data"]["casinoStatus"]["putter"] = table.records;
+							Record(table.user["data"].AsObject(), PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET, reward);
+						}
 						JsonObject winPlayers = new JsonObject();
 						if (isDraw || userWins)
 						{
@@ -227,9 +237,17 @@ namespace CasinoServer
 			public List<string> field = new List<string>();
 			public int turn;
 			public int lastPlayed;
-			// Daifugo: the server seats' chips at the table; the user's daifugo records before the hand in play
+			// Daifugo: the server seats' chips at the table; a room's game in play: the user's records of it as they stood before it (RecordLost)
 			public Dictionary<int, long> seatChips;
 			public JsonNode records;
+		}
+
+		// A room's game is recorded lost as its bet is taken, so a game left (Home, or the app closed) is in the records
+		// and in the next start's report; the user's win or draw at its end is recorded instead, on the records before it
+		private void RecordLost(Table table, string status, int gameId, int game, long bet)
+		{
+			table.records = CasinoStatus(table.user["data"].AsObject())[status].DeepClone();
+			Record(table.user["data"].AsObject(), gameId, game, bet, 0);
 		}
 
 		private bool PlayReversi(Table table, JsonObject message)
@@ -256,6 +274,7 @@ namespace CasinoServer
 					table.After(1f, () =>
 					{
 						my["chip"] = Num(my["chip"]) - REVERSI_BET;
+						RecordLost(table, "reversi", REVERSI_GAME_ID, 5, REVERSI_BET);
 						table.Send(new JsonObject { ["msg"] = "start", ["rId"] = 1, ["bet"] = REVERSI_BET, ["num"] = 1, ["rt"] = REVERSI_TIME });
 						ReversiNext(table, 1);
 					});
@@ -274,6 +293,12 @@ namespace CasinoServer
 
 				case "pass":
 					table.After(1f, () => ReversiPlayServer(table, my));
+					return true;
+
+				// Leaving mid-game loses its bet (recorded as it was taken); the game ends with the room
+				case "out":
+					table.board = null;
+					table.Close();
 					return true;
 			}
 			return false;
@@ -322,7 +347,11 @@ namespace CasinoServer
 			{
 				my["chip"] = Num(my["chip"]) + reward;
 			}
-			Record(table.user["data"].AsObject(), REVERSI_GAME_ID, 5, REVERSI_BET, winPlayers["1"] != null ? reward : 0);
+			if (winPlayers["1"] != null)
+			{
+				table.user["data"]["casinoStatus"]["reversi"] = table.records;
+				Record(table.user["data"].AsObject(), REVERSI_GAME_ID, 5, REVERSI_BET, reward);
+			}
 			table.board = null;
 			table.Send(new JsonObject
 			{
@@ -491,10 +520,7 @@ namespace CasinoServer
 			table.turn = table.lastPlayed = 1;
 			my["chip"] = Num(my["chip"]) - DAIFUGO_BET;
 			table.seatChips.Keys.ToList().ForEach(num => table.seatChips[num] -= DAIFUGO_BET);
-			// The hand is recorded lost as its bet is taken, so a hand left (Home, or the app closed) is in the records
-			// and in the next start's report; the user's win at its end is recorded instead, on the records before it
-			table.records = CasinoStatus(table.user["data"].AsObject())["daifugo"].DeepClone();
-			Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, 0);
+			RecordLost(table, "daifugo", DAIFUGO_GAME_ID, 10, DAIFUGO_BET);
 			table.Send(new JsonObject
 			{
 				["msg"] = "start", ["rId"] = 1, ["bets"] = DaifugoSeats(num => DAIFUGO_BET), ["winChip"] = DAIFUGO_SEATS * DAIFUGO_BET,

@@ -65,7 +65,7 @@ public class DaifugoTests
 /// <summary>
 /// A daifugo room joined from the start: dealt from the server stand-in's shuffled deck, a whole
 /// hand played by taps against the stand-in's seats to the result and the chips it leaves; a hand
-/// left once dealt is reported on the next start and kept in the records.
+/// left once dealt, as a reversi or putter golf game once begun, is reported on the next start and kept in the records.
 /// </summary>
 [Collection("GameStart")]
 public class DaifugoRoomTests
@@ -137,18 +137,25 @@ public class DaifugoRoomTests
 		Dictionary<string, object> played = SlotTests.Records(m_game, "daifugo");
 		Assert.Equal(new[] { 1L, 100L, won ? 400L : 0L }, new[] { "play", "totalBet", "totalWin" }.Select(key => Util.ParseLong(played, key) - Util.ParseLong(records, key)));
 
-		// A hand left once dealt (the game ended on the device): its bet lost, the next start's floor reports it,
-		// and the records hold it, lost
-		Player.SwitchTo(ControllerName.OnlineDaifugo);
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineDaifugoController left && left != table && Field<List<NGUITrumpView>>(left, "m_myTrumpViews").Count == 13, 1800));
-		m_game.StartAgain();
-		// (the resort's talk on the return from the casino first)
-		Player.Do("tap TalkNext");
-		Player.SwitchTo(ControllerName.OnlineCasino);
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
-		Player.Settle();
-		Assert.Contains("\"Interrupted online game title Online game type 10(Online game roomlevel 1) Interrupted online game bet 100 Interrupted online game win 0\"", Player.Do("look"));
-		Dictionary<string, object> lost = SlotTests.Records(m_game, "daifugo");
-		Assert.Equal(new[] { 1L, 1L, 100L, 0L }, new[] { "play", "lose", "totalBet", "totalWin" }.Select(key => Util.ParseLong(lost, key) - Util.ParseLong(played, key)));
+		// A game left once its bet is taken (the game ended on the device): its bet lost, the next start's floor reports it,
+		// and the records hold it, lost; a daifugo hand once dealt, as reversi and putter golf once begun
+		foreach ((ControllerName name, int type, string status) left in new[] { (ControllerName.OnlineDaifugo, 10, "daifugo"), (ControllerName.OnlineReversi, 5, "reversi"), (ControllerName.OnlinePutterGolf, 6, "putter") })
+		{
+			played = SlotTests.Records(m_game, left.status);
+			Player.SwitchTo(left.name);
+			// (the game's state saved as it begins; daifugo's kept from the hand before until its result's end, so its deal)
+			Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineGameControllerAbstruct game && game != table && game.ready && LocalDataManager.I.GetOnlineGameState(out _, out _) == game.gameId
+				&& (!(game is OnlineDaifugoController) || Field<List<NGUITrumpView>>(game, "m_myTrumpViews").Count == 13), 1800));
+			m_game.StartAgain();
+			// (the resort's talk on the first return from the casino first)
+			Player.Do("tap TalkNext");
+			Player.SwitchTo(ControllerName.OnlineCasino);
+			Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+			Player.Settle();
+			Assert.Contains("\"Interrupted online game title Online game type " + left.type + "(Online game roomlevel 1) Interrupted online game bet 100 Interrupted online game win 0\"", Player.Do("look"));
+			Dictionary<string, object> lost = SlotTests.Records(m_game, left.status);
+			Assert.Equal(new[] { 1L, 1L, 100L, 0L }, new[] { "play", "lose", "totalBet", "totalWin" }.Select(key => Util.ParseLong(lost, key) - Util.ParseLong(played, key)));
+			Player.Do("tap OK");
+		}
 	}
 }
