@@ -27,6 +27,20 @@ public static partial class Player
 			SetSceneField(follower, "m_rayCamera", camera.rayCamera);
 		});
 
+		// The game list and rate wheels' items, copied into the casino's wheels: each a button
+		// (a rate's event and room level marks each in a frame of its own, which the item shows or hides)
+		Resources.RegisterPrefab("CasinoScenes/GameListItemView", typeof(OnlineGameListItemViewV2), prefab =>
+			SceneField<Button>(prefab.GetComponent<OnlineGameListItemViewV2>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+		Resources.RegisterPrefab("CasinoScenes/RateListItemView", typeof(OnlineGameRateListItemView), prefab =>
+		{
+			OnlineGameRateListItemView rate = prefab.GetComponent<OnlineGameRateListItemView>();
+			SceneField<Button>(rate, "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			foreach (string mark in new[] { "m_eventImage", "m_roomLevelImage" })
+			{
+				SceneField<Component>(rate, mark).transform.SetParent(SceneChild(rate.gameObject, mark + "Frame"), false);
+			}
+		});
+
 		// The league ranking button's tap area
 		Resources.RegisterPrefab("prefabs/Controllers/OnlineCasino", typeof(OnlineCasinoController), SetUpCasino);
 		// (the VIP room's bottom menu has the casino's button too, BtnMenuLeft4, which goes back to the casino)
@@ -281,15 +295,12 @@ public static partial class Player
 		}
 		// and its event block's game list, of the event rooms (shown while the menu has one)
 		SceneButton(SceneField<GameObject>(casino, "m_bottomMenuEvent"), "BtnMenuLeft1Event").AddComponent<Animation>();
-		// The game list and rate wheels: their items, each a button, and their close buttons
-		SceneField<Button>(SceneField<OnlineGameListItemViewV2>(casino, "m_prefabGameListItemView"), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
-		OnlineGameRateListItemView rate = SceneField<OnlineGameRateListItemView>(casino, "m_prefabRateListItemView");
-		SceneField<Button>(rate, "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
-		// (the event and room level marks each in a frame of its own, which the item shows or hides)
-		foreach (string mark in new[] { "m_eventImage", "m_roomLevelImage" })
-		{
-			SceneField<Component>(rate, mark).transform.SetParent(SceneChild(rate.gameObject, mark + "Frame"), false);
-		}
+		// The game list and rate wheels: their items, copies of a row prefab of their own (so the rows in the casino's scene are
+		// the copies alone), and their close buttons
+		Object.DestroyImmediate(SceneField<OnlineGameListItemViewV2>(casino, "m_prefabGameListItemView").gameObject);
+		SetSceneField(casino, "m_prefabGameListItemView", Resources.Load<OnlineGameListItemViewV2>("CasinoScenes/GameListItemView"));
+		Object.DestroyImmediate(SceneField<OnlineGameRateListItemView>(casino, "m_prefabRateListItemView").gameObject);
+		SetSceneField(casino, "m_prefabRateListItemView", Resources.Load<OnlineGameRateListItemView>("CasinoScenes/RateListItemView"));
 		SceneButton(SceneField<Transform>(casino, "m_transGameList").gameObject, "BtnCloseGameList");
 		SceneButton(SceneField<Transform>(casino, "m_transRateList").gameObject, "BtnCloseRateList");
 		// (each wheel's items inside the list they close with)

@@ -19,6 +19,8 @@ public class GameListTests
 	public void WheelAndMachinesOpenTheGames()
 	{
 		CasinoEntryTests.IntoCasino(m_game);
+		// (the wheels' rows are their copies alone: no row they are copied from takes a tap)
+		Assert.DoesNotContain("ListItemView/m_button", Player.Do("look"));
 		Player.Do("tap RewardUnlock");
 		Player.Do("wait 2");
 
