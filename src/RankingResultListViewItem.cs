@@ -254,7 +254,7 @@ public class RankingResultListViewItem : MonoBehaviour
 		}
 		else
 		{
-			this.m_RankingLabel.text = string.Format("{0}?", ranking);
+			this.m_RankingLabel.text = string.Format("{0}位", ranking);
 		}
 	}
 

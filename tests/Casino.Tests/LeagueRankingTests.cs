@@ -125,9 +125,9 @@ public class LeagueRankingTests
 			["starttime"] = DateTime.Now.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss"), ["endtime"] = DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss"),
 		}), () =>
 		{
-			// On the floor its result shows: her place (the first, by chips held) and the chips it pays, put in her present box
+			// On the floor its result shows: her place (the first, by chips held: "1位") and the chips it pays, put in her present box
 			VipRoomTests.RosaIntoCasino(m_game);
-			Assert.Matches("\\(LiveRankingResultView\\): \"Online game type 4\" .* \"3,000\" \"1000\" \"3,000\"", Player.Do("look"));
+			Assert.Matches("\\(LiveRankingResultView\\): \"Online game type 4\" .* \"1位\" \"3,000\" \"1000\" \"3,000\"", Player.Do("look"));
 			Player.Do("tap DiaShop");
 			Player.Do("tap BtnClose");
 			Player.Do("wait 1");
