@@ -99,28 +99,25 @@ namespace CasinoServer
 
 				case "/ajax/winranking/getstate":
 					// The grand prix: each game of the menu with the user's points in it (a point a round won there, TableServer.cs's Record)
+					// and the user's place in its ranking (0, none, without points)
 					JsonArray gameStates = new JsonArray();
 					foreach (JsonNode game in m_state["master"]["onlineGames"]["menu"].AsArray())
 					{
 						long points = Num(userData["winPoints"]?[game["id"].ToString()]);
-						gameStates.Add(new JsonObject { ["gameId"] = Num(game["id"]), ["rank"] = 0, ["lastPoint"] = points, ["totalPoint"] = points });
+						gameStates.Add(new JsonObject { ["gameId"] = Num(game["id"]), ["rank"] = GpRanking(game["id"].ToString()).IndexOf(userData) + 1, ["lastPoint"] = points, ["totalPoint"] = points });
 					}
 					return new JsonObject { ["gameStates"] = gameStates, ["nextReward"] = new JsonObject { ["needPoint"] = 0, ["rewards"] = new JsonArray() }, ["skits"] = new JsonArray() };
 
 				case "/ajax/winranking/gettop10rankersplus":
 				case "/ajax/winranking/getpanelstate":
 				case "/ajax/winranking/gettop30rankers":
-					// A game's grand prix ranking (the floor's top ten, a table's panel and top 30): the users by their points in it
-					List<JsonObject> gpUsers = new List<JsonObject>();
-					foreach (KeyValuePair<string, JsonNode> other in m_state["users"].AsObject())
-					{
-						gpUsers.Add(other.Value["data"].AsObject());
-					}
-					gpUsers.Sort((a, b) => Num(b["winPoints"]?[(string)data["gameId"]]).CompareTo(Num(a["winPoints"]?[(string)data["gameId"]])));
+					// A game's grand prix ranking (the floor's top ten, a table's panel and top 30): the users by their points in it;
+					// the panel shows the user's own row too, placed nowhere (0) while the user has no points
+					List<JsonObject> gpUsers = GpRanking((string)data["gameId"]);
 					JsonArray gpRankers = new JsonArray();
-					foreach (JsonObject other in gpUsers)
+					foreach (JsonObject other in path == "/ajax/winranking/getpanelstate" && !gpUsers.Contains(userData) ? gpUsers.Append(userData) : gpUsers)
 					{
-						gpRankers.Add(new JsonObject { ["userId"] = Num(other["my"]["id"]), ["userRank"] = gpRankers.Count + 1, ["userName"] = (string)other["my"]["name"], ["userPoint"] = Num(other["winPoints"]?[(string)data["gameId"]]), ["rank1"] = (string)other["my"]["rank1"], ["avatarId"] = Num(other["my"]["avatarId"]) });
+						gpRankers.Add(new JsonObject { ["userId"] = Num(other["my"]["id"]), ["userRank"] = gpUsers.IndexOf(other) + 1, ["userName"] = (string)other["my"]["name"], ["userPoint"] = Num(other["winPoints"]?[(string)data["gameId"]]), ["rank1"] = (string)other["my"]["rank1"], ["avatarId"] = Num(other["my"]["avatarId"]) });
 					}
 					return path == "/ajax/winranking/gettop10rankersplus"
 						? new JsonObject { ["userInfo"] = new JsonObject { ["rankData"] = gpRankers, ["interval"] = 3600 } }
@@ -245,6 +242,15 @@ namespace CasinoServer
 				? new JsonObject { ["msg"] = "error", ["text"] = "No friend room has the code " + code }
 				: new JsonObject { ["msg"] = "create", ["gameId"] = Num(room["gameId"]), ["roomId"] = Num(room["roomId"]), ["code"] = code });
 			return true;
+		}
+
+		/// <summary>
+		/// A game's grand prix ranking: the users holding points in it, by their points (a user without points holds no place).
+		/// </summary>
+		private List<JsonObject> GpRanking(string gameId)
+		{
+			return m_state["users"].AsObject().Select(other => other.Value["data"].AsObject()).Where(user => Num(user["winPoints"]?[gameId]) > 0)
+				.OrderByDescending(user => Num(user["winPoints"][gameId])).ToList();
 		}
 
 		/// <summary>

@@ -17,6 +17,25 @@ public class CasinoQuestTests
 		m_game = game;
 	}
 
+	/// <summary>
+	/// From the floor, a round of roulette won (the two first dozens, the server's seed 1 draws 8), and home to the floor.
+	/// </summary>
+	public static void WinRouletteRound(GameStartFixture game)
+	{
+		Player.Do("tap BtnMachineRoulette");
+		Player.Do("tap Cancel");
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
+		var table = (OnlineRouletteController)CasinoApp.I.currentController;
+		Assert.True(game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
+		game.DrawsNext(1);
+		Player.Do("tap dozen_1 0.2");
+		Player.Do("tap dozen_2 0.2");
+		Assert.True(game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() != "Bet", 1800));
+		Player.Do("wait 3");
+		Player.Do("tap Home");
+		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+	}
+
 	[Fact]
 	public void QuestCharacterGivesItsRewardOnceItsGameIsWon()
 	{
@@ -46,19 +65,8 @@ public class CasinoQuestTests
 		Player.Do("tap BtnYes");
 		Assert.True(m_game.RunUntil(() => ServerDataManager.I.userCasinoQuests.Count == 1, 600));
 
-		// A round of roulette won (the two first dozens, the server's seed 1 draws 8), and home: the floor's list shows it completed
-		Player.Do("tap BtnMachineRoulette");
-		Player.Do("tap Cancel");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineRouletteController && CasinoApp.I.currentController.ready, 1800));
-		var table = (OnlineRouletteController)CasinoApp.I.currentController;
-		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() == "Bet", 1800));
-		m_game.DrawsNext(1);
-		Player.Do("tap dozen_1 0.2");
-		Player.Do("tap dozen_2 0.2");
-		Assert.True(m_game.RunUntil(() => TableScene.Field<object>(table, "m_touchEventState").ToString() != "Bet", 1800));
-		Player.Do("wait 3");
-		Player.Do("tap Home");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
+		// A round of roulette won, and home: the floor's list shows it completed
+		WinRouletteRound(m_game);
 		Assert.Contains("GET /ajax/casinoquest/list", m_game.server.requests);
 		Assert.Equal(UserCasinoQuest.State.Completed, ServerDataManager.I.userCasinoQuests.Single().state);
 		Assert.True(m_game.RunUntil(() => ServerDataManager.I.winRankingState?.gameStateList.Exists(game => game.gameId == 101 && game.totalPoint == 1) == true, 600));

@@ -49,12 +49,14 @@ public class LeagueRankingTests
 		Player.Do("wait 2");
 		Assert.Contains("(CasinoGrandPrixView): \"Online game type 1(Online game roomlevel 1)\" \"現在\" \"0\" \"Casino gp out of ranking\"", Player.Do("look"));
 
-		// Its Ranking: the first game's (roulette's) players by their points, Rosa's 1200 first; its close goes back to the list
+		// Its Ranking: the first game's (roulette's) players by their points, Rosa's 1200 first, where a user without points holds
+		// no place; its close goes back to the list
 		int sent = m_game.server.requests.Count;
 		Player.Do("tap Ranking");
 		Player.Do("wait 2");
 		Assert.Contains("POST /ajax/winranking/gettop10rankersplus", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(CasinoGrandPrixRankingView\\): \"1Unit hour\" \"Rosa\" \"1位\" \"Live ranking point unit 1200\" .*\"Newcomer\"", Player.Do("look"));
+		Assert.Matches("\\(CasinoGrandPrixRankingView\\): \"1Unit hour\" \"Rosa\" \"1位\" \"Live ranking point unit 1200\"", Player.Do("look"));
+		Assert.DoesNotContain("\"Live ranking point unit 0\"", Player.Do("look"));
 		// and a tap on another game of its list, daifugo (the 13th), shows daifugo's: Rosa's 800
 		Player.Do("tap m_gameListItemsParent/Game:#13");
 		Player.Do("wait 2");
@@ -63,11 +65,24 @@ public class LeagueRankingTests
 		Player.Do("tap TopClose");
 		Assert.DoesNotContain("CasinoGrandPrixView", Player.Do("look"));
 
+		// A round of roulette won: the list's roulette shows the user's rank, the user's place in roulette's ranking (below Rosa's 1200)
+		CasinoQuestTests.WinRouletteRound(m_game);
+		Assert.True(m_game.RunUntil(() => ServerDataManager.I.winRankingState?.gameStateList.Exists(game => game.gameId == 101 && game.totalPoint == 1) == true, 1800));
+		Player.Do("tap WinRanking");
+		Player.Do("wait 2");
+		string place = Regex.Match(Player.Do("look"), "\"Online game type 1\\(Online game roomlevel 1\\)\" \"現在\" \"1\" \"([0-9]+)\"").Groups[1].Value;
+		Player.Do("tap Ranking");
+		Player.Do("wait 2");
+		Assert.Matches("\\(CasinoGrandPrixRankingView\\): \"1Unit hour\" \"Rosa\" \"1位\" .*\"Newcomer\" \"" + place + "位\" \"Live ranking point unit 1\"", Player.Do("look"));
+		Player.Do("tap RankingClose");
+		Player.Do("tap TopClose");
+
 		// At a table of a game in the grand prix (daifugo, with no live ranking), its panel and top 30 rank the players by their points in it, each place read "1位"
+		// (and the panel shows the user's own row, with no points and so no place: "#")
 		Assert.StartsWith("controller OnlineDaifugo", Player.Do("tap BtnMachineDaifugo"));
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController.ready, 1800));
 		Assert.Contains("GET /ajax/winranking/getpanelstate", m_game.server.requests.Skip(sent));
-		Assert.Matches("\\(CasinoGrandPrixPanelView\\): .*\"1位\" \"Rosa\" \"Win ranking point unit 800\" .*\"Newcomer\" \"Win ranking point unit 0\"", Player.Do("look"));
+		Assert.Matches("\\(CasinoGrandPrixPanelView\\): .*\"1位\" \"Rosa\" \"Win ranking point unit 800\" .*\"#\" \"Newcomer\" \"Win ranking point unit 0\"", Player.Do("look"));
 		Player.Do("tap Ranking");
 		Player.Do("tap Top30");
 		Player.Do("wait 1");
