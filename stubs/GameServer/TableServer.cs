@@ -570,7 +570,7 @@ namespace CasinoServer
 					break;
 				// Draw poker: the cards asked for changed from the deck
 				case "change":
-					if (table.phase != 1 || table.betting || table.gameId / 100 != 2)
+					if (table.phase != 1 || table.betting || TableGame(table.gameId) != 2)
 					{
 						break;
 					}
@@ -607,7 +607,7 @@ namespace CasinoServer
 				return;
 			}
 			table.deck = Deck();
-			int cards = table.gameId / 100 == 2 ? 5 : 2;
+			int cards = TableGame(table.gameId) == 2 ? 5 : 2;
 			table.hand = string.Concat(Enumerable.Range(0, cards).Select(_ => Draw(table)));
 			table.dealer = string.Concat(Enumerable.Range(0, cards).Select(_ => Draw(table)));
 			table.cards = "";
@@ -637,7 +637,7 @@ namespace CasinoServer
 		private void PokerNextPhase(Table table)
 		{
 			table.phase++;
-			bool draw = table.gameId / 100 == 2;
+			bool draw = TableGame(table.gameId) == 2;
 			if (table.phase > (draw ? 1 : 3))
 			{
 				PokerResult(table, false);

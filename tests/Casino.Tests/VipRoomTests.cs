@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// The VIP room's door in the casino hall: a user not yet let into the VIP room is turned away by
 /// the guard, who comes to talk, and stays on the floor; Rosa, whom the server holds as a VIP, is
-/// let in, opens the VIP five reels at its machine and plays the VIP roulette.
+/// let in, opens each machine's VIP game and plays the VIP roulette.
 /// </summary>
 [Collection("GameStart")]
 public class VipRoomTests
@@ -103,12 +103,27 @@ public class VipRoomTests
 		Assert.Contains("(NativeAchievementView)", Player.Do("look"));
 		Player.Do("tap BtnClose");
 
-		// The room's five-reel machine opens the VIP five reels, whose Home goes back to the room
-		Player.Do("tap BtnMachineFiveReels");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineFiveReelsController && CasinoApp.I.currentController.ready, 1800));
-		Assert.Equal(1202, ((OnlineFiveReelsController)CasinoApp.I.currentController).gameId);
-		Player.Do("tap Home");
-		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineVipRoomController && CasinoApp.I.currentController.ready, 1800));
+		// Each of the room's machines opens its VIP game (sic bo's after its warp, in its VIP look; draw poker's hand of
+		// five), whose Home goes back to the room
+		foreach ((string machine, int gameId) in new[] { ("BtnMachinePoker", 1203), ("BtnMachineSlot", 1204), ("BtnMachineBakara", 1205), ("BtnMachineBlackjack", 1206), ("BtnMachineSicBo", 1207), ("BtnMachineFiveReels", 1202) })
+		{
+			Player.Do("tap " + machine);
+			Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineGameControllerAbstruct && CasinoApp.I.currentController.ready, 1800), machine);
+			OnlineGameControllerAbstruct game = (OnlineGameControllerAbstruct)CasinoApp.I.currentController;
+			Assert.Equal(gameId, game.gameId);
+			if (game is OnlineSicBoController)
+			{
+				Assert.Equal(OnlineGameControllerAbstruct.UiType.Vip, TableScene.Field<OnlineGameControllerAbstruct.UiType>(game, "m_uiType"));
+			}
+			if (game is OnlineDrawPokerController)
+			{
+				Player.Do("tap OK");
+				Dictionary<int, List<NGUITrumpView>> hands = TableScene.Field<Dictionary<int, List<NGUITrumpView>>>(game, "m_trumpViewsMap");
+				Assert.True(m_game.RunUntil(() => hands.ContainsKey(1) && hands[1].Count == 5, 300));
+			}
+			Player.Do("tap Home");
+			Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineVipRoomController && CasinoApp.I.currentController.ready, 1800), machine);
+		}
 
 		// The room's list holds the VIP roulette first, whose table seats her
 		Player.Do("tap BtnMenuLeft1");
