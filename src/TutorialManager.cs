@@ -402,9 +402,10 @@ public class TutorialManager : Singleton<TutorialManager>
 		TutorialId id = TutorialId.None;
 		if (controllerName == ControllerName.Resort)
 		{
-			// The first run's resort tutorials that the master data has, in order, then the return from the casino
+			// The first run's tutorials that the master data has, in order (the story too, where the slot's spin was left
+			// before it ended), then the return from the casino
 			id = IsEnded(TutorialId.CasinoOpening) ? TutorialId.ResortReturn : TutorialId.None;
-			for (var next = TutorialId.ResortOpening; next <= TutorialId.ResortCasino; next++)
+			for (var next = TutorialId.Opening; next <= TutorialId.ResortCasino; next++)
 			{
 				if (!IsEnded(next) && Singleton<ServerDataManager>.I.ExistTutorial((int)next))
 				{

@@ -314,13 +314,16 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// One step of a new user's first run: a tap on the line a talk says (once its bubble has grown), on the news page's
-	/// close once the resort shows it, and once it is closed, the palm placed from the whole building list (the decorations'
-	/// tutorial, 18, opens on it and its end gives the resort its bottom menu); true once the resort is up and ready with the
-	/// first run ended, the news seen and 18 cleared.
+	/// One step of a new user's first run: a tap on the title's start where it shows (a first run left in the slot's spin),
+	/// on the line a talk says (once its bubble has grown), on the news page's close once the resort shows it, and once it
+	/// is closed, the palm placed from the whole building list (the decorations' tutorial, 18, opens on it and its end gives
+	/// the resort its bottom menu); true once the resort is up and ready with the first run ended, the news seen and 18
+	/// cleared.
 	/// </summary>
 	public static bool FirstRunStep()
 	{
+		// Such a user never loaded the resort, and Setup shows the title for the resort's first load
+		TapWhereShown("TitleStart");
 		TalkPlayer talk = Object.FindObjectOfType<TalkPlayer>();
 		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened() && Active().Any(t => t.name == "TalkNext" && Reachable(t)))
 		{
@@ -335,6 +338,8 @@ public static partial class Player
 			&& Singleton<LocalDataManager>.I.CheckLocalLastNewsId() != 0 && !WebViewPopup.isOpen;
 		if (resort && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.ResortDeco))
 		{
+			// A kept user's resort is here as soon as it is ready, its first answers still coming: the taps wait, as a line does
+			Settle();
 			foreach (string line in new[] { "tap BtnBuilding", "tap BuildingCategory_4", "tap DecorationBuy_1011", "tap BtnUserBuildingOK" })
 			{
 				Do(line);
@@ -365,9 +370,21 @@ public static partial class Player
 		string tapped = Do("tap BtnHeadOfficeCasino");
 		Do("wait 2");
 		TalkThrough();
-		Do("tap BtnEnter");
+		// The avatar is chosen on the first visit only
+		TapWhereShown("BtnEnter");
 		TalkThrough();
 		return tapped;
+	}
+
+	/// <summary>
+	/// A tap on the button where it is shown and takes a tap.
+	/// </summary>
+	private static void TapWhereShown(string name)
+	{
+		if (Active().Any(t => t.name == name && Reachable(t)))
+		{
+			Do("tap " + name);
+		}
 	}
 
 	/// <summary>
