@@ -32,6 +32,16 @@ public class TutorialTests
 		Assert.Contains("POST /ajax/decoration/buy", requests.GetRange(opening, requests.Count - opening));
 		Player.Do("tap BtnUserBuildingDeco");
 		Assert.Contains("\"Fountain\"", Player.Do("look"));
+
+		// A first run left in the slot's tutorial spin: the next start shows the title, and the story, then the resort's talk, end it
+		m_game.NewDevice();
+		Player.Do("tap TitleStart");
+		Player.TypeNewUser("Leaver");
+		m_game.RunUntil(() => m_game.server.requests.LastIndexOf("POST /ajax/slot2/spin") > m_game.server.requests.LastIndexOf("POST /ajax/user/create"), 600);
+		m_game.StartAgain();
+		Assert.Equal(ControllerName.Title, CasinoApp.I.currentControllerName);
+		Assert.True(m_game.RunUntil(Player.FirstRunStep, 3600));
+		Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.Opening));
 	}
 
 	[Fact]
