@@ -202,11 +202,7 @@ namespace CasinoServer
 						if (isDraw || userWins)
 						{
 							my["chip"] = Num(my["chip"]) + reward;
-						}
-						if (isDraw || userWins)
-						{
-							table.user["data"]["casinoStatus"]["putter"] = table.records;
-							Record(table.user["data"].AsObject(), PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET, reward);
+							RecordWon(table, "putter", PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET, reward);
 						}
 						JsonObject winPlayers = new JsonObject();
 						if (isDraw || userWins)
@@ -251,6 +247,12 @@ namespace CasinoServer
 		{
 			table.records = CasinoStatus(table.user["data"].AsObject())[status].DeepClone();
 			Record(table.user["data"].AsObject(), gameId, game, bet, 0);
+		}
+
+		private void RecordWon(Table table, string status, int gameId, int game, long bet, long win, string count = null)
+		{
+			table.user["data"]["casinoStatus"][status] = table.records;
+			Record(table.user["data"].AsObject(), gameId, game, bet, win, 0, count);
 		}
 
 		private bool PlayReversi(Table table, JsonObject message)
@@ -349,11 +351,7 @@ namespace CasinoServer
 			if (winPlayers["1"] != null)
 			{
 				my["chip"] = Num(my["chip"]) + reward;
-			}
-			if (winPlayers["1"] != null)
-			{
-				table.user["data"]["casinoStatus"]["reversi"] = table.records;
-				Record(table.user["data"].AsObject(), REVERSI_GAME_ID, 5, REVERSI_BET, reward);
+				RecordWon(table, "reversi", REVERSI_GAME_ID, 5, REVERSI_BET, reward);
 			}
 			table.board = null;
 			table.Send(new JsonObject
@@ -579,8 +577,7 @@ namespace CasinoServer
 			table.hands = null;
 			if (num == 1)
 			{
-				table.user["data"]["casinoStatus"]["daifugo"] = table.records;
-				Record(table.user["data"].AsObject(), DAIFUGO_GAME_ID, 10, DAIFUGO_BET, DAIFUGO_SEATS * DAIFUGO_BET, 0, "daifugo");
+				RecordWon(table, "daifugo", DAIFUGO_GAME_ID, 10, DAIFUGO_BET, DAIFUGO_SEATS * DAIFUGO_BET, "daifugo");
 			}
 			table.Send(new JsonObject
 			{

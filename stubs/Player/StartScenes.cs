@@ -323,15 +323,18 @@ public static partial class Player
 	public static bool FirstRunStep()
 	{
 		// Such a user never loaded the resort, and Setup shows the title for the resort's first load
-		TapWhereShown("TitleStart");
-		TalkPlayer talk = Object.FindObjectOfType<TalkPlayer>();
-		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened() && Active().Any(t => t.name == "TalkNext" && Reachable(t)))
+		if (CasinoApp.I.currentController is TitleController)
 		{
-			Do("tap TalkNext");
+			TapWhereShown("TitleStart");
 		}
-		if (WebViewPopup.isOpen && Active().Any(t => t.name == "BtnWebViewClose" && Reachable(t)))
+		TalkPlayer talk = Object.FindObjectOfType<TalkPlayer>();
+		if (talk != null && talk.isPlaying && Singleton<TutorialManager>.I.IsOpened())
 		{
-			Do("tap BtnWebViewClose");
+			TapWhereShown("TalkNext");
+		}
+		if (WebViewPopup.isOpen)
+		{
+			TapWhereShown("BtnWebViewClose");
 		}
 		bool resort = CasinoApp.I.currentController is ResortController && CasinoApp.I.currentController.ready
 			&& !Singleton<TutorialManager>.I.IsOpened() && Singleton<TutorialManager>.I.IsEndTutorial()

@@ -20,7 +20,7 @@ public class CasinoQuestTests
 	/// <summary>
 	/// From the floor, a round of roulette won (the two first dozens, the server's seed 1 draws 8), and home to the floor.
 	/// </summary>
-	public static void WinRouletteRound(GameStartFixture game)
+	internal static void WinRouletteRound(GameStartFixture game)
 	{
 		Player.Do("tap BtnMachineRoulette");
 		Player.Do("tap Cancel");
