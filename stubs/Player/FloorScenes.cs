@@ -93,12 +93,14 @@ public static partial class Player
 		});
 		Resources.SetUpPrefab("Prefabs/View/Casino/Restore/RestoreViewListItem", prefab => SceneButton(prefab, "RestoreItem"));
 
-		// The avatar list's sort and order buttons, among the sort controls it shows after the first choice
+		// The avatar list's sort controls, hidden until it shows them after the first choice: the sort and order buttons, each with its label
 		Resources.SetUpPrefab("prefabs/View/Casino/AvatarSelectView", prefab =>
 		{
-			GameObject sort = SceneField<GameObject>(prefab.GetComponent<AvatarSelectView>(), "m_SortParent");
-			SceneButton(sort, "AvatarListSort");
-			SceneButton(sort, "AvatarListOrder");
+			AvatarSelectView select = prefab.GetComponent<AvatarSelectView>();
+			GameObject sort = SceneField<GameObject>(select, "m_SortParent");
+			sort.SetActive(false);
+			SceneField<CasinoUILabel>(select, "m_SortLabel").transform.SetParent(SceneButton(sort, "AvatarListSort").transform, false);
+			SceneField<CasinoUILabel>(select, "m_OrderLabel").transform.SetParent(SceneButton(sort, "AvatarListOrder").transform, false);
 		});
 
 		// The token exchange's board of limited rewards, with its own reward (a TokenExchangeItemLimited whose button takes taps)
