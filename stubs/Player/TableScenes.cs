@@ -296,11 +296,17 @@ public static partial class Player
 		{
 			SceneChildren(table, "m_cardParent", 5);
 			SceneChildren(table, "m_buttonParent", 5);
-			foreach (Component card in new Component[] { SceneField<OnlinePokerCardView>(table, "m_prefabCard"), SceneField<OnlinePokerButtonView>(table, "m_prefabButton") })
+			// (the cards and hold buttons are copies of a prefab of their own each, a button, so the table holds no template to be tapped)
+			foreach (KeyValuePair<string, Type> card in new Dictionary<string, Type> { { "m_prefabCard", typeof(OnlinePokerCardView) }, { "m_prefabButton", typeof(OnlinePokerButtonView) } })
 			{
-				card.gameObject.layer = 10;
-				card.gameObject.AddComponent<BoxCollider>();
-				card.gameObject.AddComponent<Button>();
+				Resources.RegisterPrefab("TableScenes/" + card.Value.Name, card.Value, prefab =>
+				{
+					prefab.layer = 10;
+					prefab.AddComponent<BoxCollider>();
+					prefab.AddComponent<Button>();
+				});
+				UnityEngine.Object.DestroyImmediate(SceneField<Component>(table, card.Key).gameObject);
+				SetField(table, card.Key, Resources.Load("TableScenes/" + card.Value.Name, card.Value));
 			}
 			SceneButton(SceneField<GameObject>(table, "m_btnBet"), "Bet");
 			SceneButton(SceneField<GameObject>(table, "m_btnDeal"), "Deal");
