@@ -228,13 +228,17 @@ public static partial class Player
 			SceneButton(prefab, "BtnOK");
 		});
 
-		// The avatar list's rows, each a button the list centres on
+		// The avatar list's rows, each a button the list centres on, copies of a row prefab of their own (so the list holds no template to be tapped)
+		Resources.RegisterPrefab("CasinoUserScenes/AvatarSelectItemView", typeof(AvatarSelectItemView), row =>
+		{
+			row.layer = 10;
+			row.AddComponent<BoxCollider>();
+			row.AddComponent<Button>().SetBtnName("ObjectAvatarList");
+		});
 		Resources.SetUpPrefab("prefabs/View/Casino/AvatarSelectView", prefab =>
 		{
-			AvatarSelectItemView row = SceneField<AvatarSelectItemView>(prefab.GetComponent<AvatarSelectView>(), "m_prefabAvatarSelectItemView");
-			row.gameObject.layer = 10;
-			row.gameObject.AddComponent<BoxCollider>();
-			row.gameObject.AddComponent<Button>().SetBtnName("ObjectAvatarList");
+			Object.DestroyImmediate(SceneField<AvatarSelectItemView>(prefab.GetComponent<AvatarSelectView>(), "m_prefabAvatarSelectItemView").gameObject);
+			SetSceneField(prefab.GetComponent<AvatarSelectView>(), "m_prefabAvatarSelectItemView", Resources.Load<AvatarSelectItemView>("CasinoUserScenes/AvatarSelectItemView"));
 		});
 	}
 }
