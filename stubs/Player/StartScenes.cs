@@ -364,11 +364,12 @@ public static partial class Player
 	}
 
 	/// <summary>
-	/// From the resort onto the casino's floor by the head office's casino button; a new user's first
+	/// From the resort onto the casino's floor by the head office's casino button, once the resort takes taps; a new user's first
 	/// visit talks and has the avatar chosen. Returns what the casino button's tap printed.
 	/// </summary>
 	public static string IntoCasino()
 	{
+		Settle();
 		Do("tap BtnHeadOffice");
 		string tapped = Do("tap BtnHeadOfficeCasino");
 		Do("wait 2");

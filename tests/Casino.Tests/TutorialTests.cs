@@ -42,6 +42,16 @@ public class TutorialTests
 		Assert.Equal(ControllerName.Title, CasinoApp.I.currentControllerName);
 		Assert.True(m_game.RunUntil(Player.FirstRunStep, 3600));
 		Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.Opening));
+
+		// A user never in the casino, whose resort is loaded again, taken to a table as the start does, from the first frame the
+		// resort is up: into the casino, whose first visit talks and has the avatar chosen
+		foreach (string line in new[] { "tap BtnMenu", "tap BtnSetting", "tap BtnBackTitle", "tap OK", "tap TitleStart 0.1" })
+		{
+			Player.Do(line);
+		}
+		Assert.True(m_game.RunUntil(() => Player.IsUp() && Player.FirstRunStep(), 1800));
+		Assert.StartsWith("controller OnlineCasino", Player.IntoCasino());
+		Assert.True(Singleton<ServerDataManager>.I.ExistUserTutorial((int)TutorialId.CasinoAvatar));
 	}
 
 	[Fact]
