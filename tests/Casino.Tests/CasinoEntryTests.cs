@@ -22,7 +22,6 @@ public class CasinoEntryTests
 	{
 		game.NewDevice();
 		NewUser.IntoResort(game);
-		Player.Settle();
 		// A new user's first visit: the casino's talk, the avatar chosen and its talk
 		string tapped = Player.IntoCasino();
 		Assert.True(game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
