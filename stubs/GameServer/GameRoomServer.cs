@@ -161,9 +161,14 @@ namespace CasinoServer
 						["msg"] = "in", ["gameId"] = PUTTER_GOLF_GAME_ID, ["rId"] = 1, ["myNum"] = 1, ["map"] = 0, ["reward"] = 2 * PUTTER_GOLF_BET,
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = avatarId }),
 					});
-					table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = 1, ["inPlayer"] = new JsonObject { ["num"] = 2, ["nm"] = "Dealer", ["c"] = 10000, ["uid"] = 0, ["aId"] = 1 } });
 					table.After(1f, () =>
 					{
+						// The other player in and the bet taken only where the user's chips cover it; else the room waits
+						if (Num(my["chip"]) < PUTTER_GOLF_BET)
+						{
+							return;
+						}
+						table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = 1, ["inPlayer"] = new JsonObject { ["num"] = 2, ["nm"] = "Dealer", ["c"] = 10000, ["uid"] = 0, ["aId"] = 1 } });
 						my["chip"] = Num(my["chip"]) - PUTTER_GOLF_BET;
 						RecordLost(table, "putter", PUTTER_GOLF_GAME_ID, 6, PUTTER_GOLF_BET);
 						table.Send(new JsonObject { ["msg"] = "start", ["rId"] = 1, ["bet"] = PUTTER_GOLF_BET, ["num"] = 1 });
@@ -275,9 +280,14 @@ namespace CasinoServer
 						["msg"] = "in", ["gameId"] = REVERSI_GAME_ID, ["rId"] = 1, ["myNum"] = 1, ["board"] = board, ["reward"] = 2 * REVERSI_BET,
 						["players"] = new JsonArray(new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = Num(my["avatarId"]) }),
 					});
-					table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = 1, ["inPlayer"] = new JsonObject { ["num"] = 2, ["nm"] = "Dealer", ["c"] = 10000, ["uid"] = 0, ["aId"] = 1 } });
 					table.After(1f, () =>
 					{
+						// The other player in and the bet taken only where the user's chips cover it; else the room waits
+						if (Num(my["chip"]) < REVERSI_BET)
+						{
+							return;
+						}
+						table.Send(new JsonObject { ["msg"] = "inPlayer", ["rId"] = 1, ["inPlayer"] = new JsonObject { ["num"] = 2, ["nm"] = "Dealer", ["c"] = 10000, ["uid"] = 0, ["aId"] = 1 } });
 						my["chip"] = Num(my["chip"]) - REVERSI_BET;
 						RecordLost(table, "reversi", REVERSI_GAME_ID, 5, REVERSI_BET);
 						table.Send(new JsonObject { ["msg"] = "start", ["rId"] = 1, ["bet"] = REVERSI_BET, ["num"] = 1, ["rt"] = REVERSI_TIME });
@@ -451,9 +461,10 @@ namespace CasinoServer
 							? new JsonObject { ["num"] = 1, ["nm"] = (string)my["name"], ["c"] = Num(my["chip"]), ["uid"] = Num(my["id"]), ["aId"] = Num(my["avatarId"]) }
 							: new JsonObject { ["num"] = num, ["nm"] = "Dealer " + num, ["c"] = table.seatChips[num], ["uid"] = -num, ["aId"] = 1 });
 					}
+					// The room idle until its entry (state 1), which the game then draws with the bet (asking "Short chip" where it is more than the chips)
 					table.Send(new JsonObject
 					{
-						["msg"] = "in", ["gameId"] = DAIFUGO_GAME_ID, ["rId"] = 1, ["myNum"] = 1, ["state"] = 1, ["rules"] = new JsonArray(),
+						["msg"] = "in", ["gameId"] = DAIFUGO_GAME_ID, ["rId"] = 1, ["myNum"] = 1, ["state"] = 0, ["rules"] = new JsonArray(),
 						["orders"] = new JsonObject(), ["trumps"] = new JsonObject(), ["players"] = players,
 					});
 					table.After(1f, () => table.Send(new JsonObject { ["msg"] = "entry", ["rId"] = 1, ["state"] = 1, ["penalty"] = 0, ["nextBets"] = DaifugoSeats(num => DAIFUGO_BET) }));
@@ -513,8 +524,13 @@ namespace CasinoServer
 			return chips;
 		}
 
+		// Dealt only where the user's chips cover the bet; else the room stays at its entry
 		private void DaifugoDeal(Table table, JsonObject my)
 		{
+			if (Num(my["chip"]) < DAIFUGO_BET)
+			{
+				return;
+			}
 			List<string> deck = "shdc".SelectMany(suit => Enumerable.Range(1, 13).Select(number => suit + number.ToString("X"))).OrderBy(card => s_random.Next()).ToList();
 			table.hands = Enumerable.Range(1, DAIFUGO_SEATS).ToDictionary(num => num, num => deck.Skip((num - 1) * 13).Take(13).ToList());
 			table.field.Clear();
