@@ -65,7 +65,8 @@ public class DaifugoTests
 /// <summary>
 /// A daifugo room joined from the start: dealt from the server stand-in's shuffled deck, a whole
 /// hand played by taps against the stand-in's seats to the result and the chips it leaves; a hand
-/// left once dealt, as a reversi or putter golf game once begun, is reported on the next start and kept in the records.
+/// left once dealt, as a reversi or putter golf game once begun, is reported on the next start and kept in the records;
+/// none of the three begins at fewer chips than its bet.
 /// </summary>
 [Collection("GameStart")]
 public class DaifugoRoomTests
@@ -156,6 +157,26 @@ public class DaifugoRoomTests
 			Dictionary<string, object> lost = SlotTests.Records(m_game, left.status);
 			Assert.Equal(new[] { 1L, 1L, 100L, 0L }, new[] { "play", "lose", "totalBet", "totalWin" }.Select(key => Util.ParseLong(lost, key) - Util.ParseLong(played, key)));
 			Player.Do("tap OK");
+		}
+
+		// At fewer chips than the bet (70 of 100), each game's machine: the game doesn't begin and takes nothing (reversi and
+		// putter golf wait, their other player not in; daifugo's entry asks "Short chip"), and Home leaves
+		m_game.userData["my"]["chip"] = 70L;
+		foreach (string machine in new[] { "BtnMachineReversi", "BtnMachineGolf", "BtnMachineDaifugo" })
+		{
+			Player.Settle();
+			int ins = m_game.server.requests.FindAll(request => request == "WS in").Count;
+			Player.Do("tap " + machine);
+			Assert.True(m_game.RunUntil(() => m_game.server.requests.FindAll(request => request == "WS in").Count > ins, 1800));
+			Player.Do("wait 3");
+			Assert.Equal(70L, (long)m_game.userData["my"]["chip"]);
+			if (machine == "BtnMachineDaifugo")
+			{
+				Assert.Contains("CommonUIManager (CommonUIManager): \"Short chip\"", Player.Do("look"));
+				Player.Do("tap OK");
+			}
+			Player.Do("tap Home");
+			Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlineCasinoController && CasinoApp.I.currentController.ready, 1800));
 		}
 	}
 }
