@@ -73,20 +73,23 @@ public static partial class Player
 			SceneField<UILabel>(table, "m_winChipLabel").gameObject.AddComponent<Animation>();
 		});
 
-		// Daifugo's play and pass buttons, shown with the play UI they sit in
+		// Daifugo's play, pass and back buttons, shown with the play UI they sit in
 		Resources.SetUpPrefab("prefabs/Controllers/OnlineDaifugo", prefab =>
 		{
 			OnlineDaifugoController table = prefab.GetComponent<OnlineDaifugoController>();
 			Transform playUI = SceneField<Transform>(table, "m_transPlayUI");
 			GameObject play = SceneField<Collider>(table, "m_btnPlayCollider").gameObject;
 			GameObject pass = SceneField<Transform>(table, "m_transBtnPass").gameObject;
+			GameObject back = SceneField<Transform>(table, "m_transBtnBack").gameObject;
 			pass.AddComponent<BoxCollider>();
-			foreach (GameObject button in new[] { play, pass, SceneField<Transform>(table, "m_transBtnPlayMask").gameObject })
+			back.AddComponent<BoxCollider>();
+			foreach (GameObject button in new[] { play, pass, back, SceneField<Transform>(table, "m_transBtnPlayMask").gameObject })
 			{
 				button.transform.SetParent(playUI, false);
 			}
 			play.name = "Play";
 			pass.name = "Pass";
+			back.name = "Back";
 			// The chips won rise from the winner as a tool tip
 			foreach (object effect in (IList)Field(table, "m_effectPrefabs").GetValue(table))
 			{
@@ -95,7 +98,7 @@ public static partial class Player
 					SetField(effect, "m_prefab", Resources.Load("prefabs/casino/ToolTip", typeof(GameObject)));
 				}
 			}
-			foreach (GameObject button in new[] { play, pass })
+			foreach (GameObject button in new[] { play, pass, back })
 			{
 				button.layer = 10;
 				button.AddComponent<Button>();

@@ -477,9 +477,8 @@ public static partial class Player
 					SetField(((GameObject)Field(effect, "m_prefab").GetValue(effect)).AddComponent<GameObjectBundleHelper>(), "m_names", new string[0]);
 				}
 			}
-			// Its rules beside its Home, and the play UI's Back (the picked cards back to the hand)
+			// Its rules, beside its Home
 			SceneButton(HomeOf(table).parent.gameObject, "Rule");
-			SceneButton(SceneField<Transform>(table, "m_transPlayUI").gameObject, "Back");
 		});
 		// The switch of the chips shown on a table: everyone's and the user's own
 		Resources.SetUpPrefab("Prefabs/Casino/ChipViewSwitch", prefab =>
