@@ -63,6 +63,10 @@ namespace CasinoServer
 				// Video poker: five cards for the bet, then the cards asked for changed and the hand paid
 				case "/ajax/poker/deal":
 					long bet = long.Parse((string)data["bet"]);
+					if (bet > Num(my["chip"]))
+					{
+						return new JsonObject { ["error"] = "SHORT_CHIP" };
+					}
 					my["chip"] = Num(my["chip"]) - bet;
 					List<string> deck = Deck();
 					userData["poker"] = new JsonObject { ["bet"] = bet, ["trumps"] = string.Concat(deck.Take(5)), ["deck"] = string.Concat(deck.Skip(5)) };

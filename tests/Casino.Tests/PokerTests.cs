@@ -6,7 +6,8 @@ using Xunit;
 /// <summary>
 /// Video poker played by taps: five cards dealt for the bet, two held and the rest changed, the
 /// hand paid by the server stand-in. The screen cuts the dealt "trumps" into two-character codes
-/// and reads each with OnlinePokerCardInfo: the suit, then the rank as one hex digit.
+/// and reads each with OnlinePokerCardInfo: the suit, then the rank as one hex digit. A bet over
+/// the chips held is refused.
 /// </summary>
 [Collection("GameStart")]
 public class PokerTests
@@ -60,6 +61,24 @@ public class PokerTests
 		Assert.Contains("controller OnlineCasino", Player.Do("tap Home"));
 		Assert.Contains("GET /ajax/user/my", m_game.server.requests.Skip(asked));
 		Assert.Contains("m_userChipView (UserChipView): \"" + Util.FormatNumber(chip - 2 + win) + "\"", Player.Do("look"));
+
+		// The floor's first talk tapped through; then at fewer chips than the bet (4 of 5) the deal
+		// takes nothing, and the game shows the server's refusal
+		while (Player.Do("look").Contains("TalkNext"))
+		{
+			Player.Do("tap TalkNext");
+		}
+		m_game.userData["my"]["chip"] = 4L;
+		Player.SwitchTo(ControllerName.OnlinePoker);
+		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlinePokerController && CasinoApp.I.currentController.ready, 1800));
+		Player.Settle();
+		for (int i = 0; i < 4; i++)
+		{
+			Player.Do("tap Bet");
+		}
+		Player.Do("tap Deal");
+		Assert.Equal(4L, (long)m_game.userData["my"]["chip"]);
+		Assert.Contains("CommonUIManager (CommonUIManager): \"SHORT_CHIP\"", Player.Do("look"));
 	}
 	[Fact]
 	public void DealtTrumpsAreReadAsSuitAndRank()
