@@ -377,6 +377,12 @@ public static partial class Player
 		// The avatar is chosen on the first visit only
 		TapWhereShown("BtnEnter");
 		TalkThrough();
+		// A game left in play is reported on the floor, which takes no tap until its OK
+		if (Singleton<CommonUIManager>.I.IsActive())
+		{
+			Do("look");
+			Do("tap OK");
+		}
 		return tapped;
 	}
 
