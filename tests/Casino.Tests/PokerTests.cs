@@ -64,10 +64,7 @@ public class PokerTests
 
 		// The floor's first talk tapped through; then at fewer chips than the bet (4 of 5) the deal
 		// takes nothing, and the game shows the server's refusal
-		while (Player.Do("look").Contains("TalkNext"))
-		{
-			Player.Do("tap TalkNext");
-		}
+		Player.TalkThrough();
 		m_game.userData["my"]["chip"] = 4L;
 		Player.SwitchTo(ControllerName.OnlinePoker);
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is OnlinePokerController && CasinoApp.I.currentController.ready, 1800));
