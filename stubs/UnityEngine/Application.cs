@@ -27,7 +27,7 @@ namespace UnityEngine
 				if (s_dataPath == null)
 				{
 					string env = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-					s_dataPath = string.IsNullOrEmpty(env) ? Path.Combine(Path.GetTempPath(), "casino-unity-data") : env;
+					s_dataPath = string.IsNullOrEmpty(env) ? Path.Combine(Path.GetTempPath(), "casino-unity-data") : Path.GetFullPath(env);
 					Directory.CreateDirectory(s_dataPath);
 				}
 				return s_dataPath;
