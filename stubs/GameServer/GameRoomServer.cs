@@ -65,7 +65,7 @@ namespace CasinoServer
 			long bets = bet * lineCount;
 			if (bets > Num(my["chip"]))
 			{
-				return new JsonObject { ["error"] = "SHORT_CHIP" };
+				return new JsonObject { ["error"] = "Short chip" };
 			}
 
 			// The first run's tutorial spin (isTutorial) stops every reel at its strip's start, which shows no line of one

@@ -44,6 +44,7 @@ namespace CasinoServer
 		private readonly Dictionary<string, string> m_errors = new Dictionary<string, string>();
 		private readonly string m_url;
 		private int m_timed;
+		private int m_sockets;
 
 		/// <summary>
 		/// Serves on 127.0.0.1 at the port, working on the state file the setting CASINO_SERVER_STATE
@@ -127,6 +128,8 @@ namespace CasinoServer
 		public void Dispose()
 		{
 			m_listener.Close();
+			// The open sockets end with it, each settled as it ends
+			SpinWait.SpinUntil(() => m_sockets == 0, TimeSpan.FromSeconds(5));
 			if (m_tempFolder != null)
 			{
 				Directory.Delete(m_tempFolder, true);
@@ -500,60 +503,78 @@ namespace CasinoServer
 				table.user = FindUser(context.Request.Url.AbsolutePath.Substring("/ws/".Length));
 			}
 			byte[] buffer = new byte[65536];
-			while (socket.State == WebSocketState.Open)
+			Interlocked.Increment(ref m_sockets);
+			try
 			{
-				MemoryStream received = new MemoryStream();
-				WebSocketReceiveResult result;
-				do
+				while (socket.State == WebSocketState.Open)
 				{
-					result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
-					received.Write(buffer, 0, result.Count);
-				}
-				while (!result.EndOfMessage);
-
-				if (result.MessageType == WebSocketMessageType.Close)
-				{
-					await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
-					break;
-				}
-				JsonObject message = JsonNode.Parse(received.ToArray()) as JsonObject;
-				if (message == null || message["send"] == null)
-				{
-					continue;
-				}
-				Console.WriteLine("[server] websocket " + message.ToJsonString());
-				lock (m_lock)
-				{
-					m_requests.Add("WS " + (string)message["send"]);
-					if ((string)message["send"] == "in")
+					MemoryStream received = new MemoryStream();
+					WebSocketReceiveResult result;
+					do
 					{
-						table.gameId = (int)Num(message["gameId"]);
+						result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+						received.Write(buffer, 0, result.Count);
 					}
-					if (!PlayCasinoTable(table, message) && !PlayGameRoom(table, message) && !PlayFriendRoom(table, message))
+					while (!result.EndOfMessage);
+
+					if (result.MessageType == WebSocketMessageType.Close)
 					{
-						JsonObject answer = Copy(message);
-						answer.Remove("send");
-						answer["msg"] = (string)message["send"];
+						await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+						break;
+					}
+					JsonObject message = JsonNode.Parse(received.ToArray()) as JsonObject;
+					if (message == null || message["send"] == null)
+					{
+						continue;
+					}
+					Console.WriteLine("[server] websocket " + message.ToJsonString());
+					lock (m_lock)
+					{
+						m_requests.Add("WS " + (string)message["send"]);
 						if ((string)message["send"] == "in")
 						{
-							// The room as it stands when one joins: no seat has an order or cards yet (daifugo)
-							answer["orders"] = new JsonObject();
-							answer["trumps"] = new JsonObject();
+							table.gameId = (int)Num(message["gameId"]);
 						}
-						if ((string)message["send"] == "chatFree" && table.user != null)
+						if (!PlayCasinoTable(table, message) && !PlayGameRoom(table, message) && !PlayFriendRoom(table, message))
 						{
-							// A free chat line goes to the floor with its id, its sender's name and its time (AddFreeChat)
-							answer["id"] = Num(m_state["nextId"]);
-							m_state["nextId"] = Num(m_state["nextId"]) + 1;
-							answer["nm"] = (string)table.user["data"]["my"]["name"];
-							answer["ts"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+							JsonObject answer = Copy(message);
+							answer.Remove("send");
+							answer["msg"] = (string)message["send"];
+							if ((string)message["send"] == "in")
+							{
+								// The room as it stands when one joins: no seat has an order or cards yet (daifugo)
+								answer["orders"] = new JsonObject();
+								answer["trumps"] = new JsonObject();
+							}
+							if ((string)message["send"] == "chatFree" && table.user != null)
+							{
+								// A free chat line goes to the floor with its id, its sender's name and its time (AddFreeChat)
+								answer["id"] = Num(m_state["nextId"]);
+								m_state["nextId"] = Num(m_state["nextId"]) + 1;
+								answer["nm"] = (string)table.user["data"]["my"]["name"];
+								answer["ts"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+							}
+							table.Send(answer);
 						}
-						table.Send(answer);
+						File.WriteAllText(m_statePath, m_state.ToJsonString());
 					}
+				}
+			}
+			catch (WebSocketException)
+			{
+				// The device went without closing the socket (the app ended)
+			}
+			lock (m_lock)
+			{
+				// A socket that ends on a dealt blackjack hand leaves it as `out` does: the bet lost
+				if (table.user != null && TableGame(table.gameId) == 7)
+				{
+					PlayCasinoTable(table, new JsonObject { ["send"] = "out" });
 					File.WriteAllText(m_statePath, m_state.ToJsonString());
 				}
 			}
 			table.Close();
+			Interlocked.Decrement(ref m_sockets);
 		}
 
 		// Roulette, blackjack, baccarat, sic bo and the pokers (TableServer.cs); false where the

@@ -65,7 +65,7 @@ namespace CasinoServer
 					long bet = long.Parse((string)data["bet"]);
 					if (bet > Num(my["chip"]))
 					{
-						return new JsonObject { ["error"] = "SHORT_CHIP" };
+						return new JsonObject { ["error"] = "Short chip" };
 					}
 					my["chip"] = Num(my["chip"]) - bet;
 					List<string> deck = Deck();
@@ -276,6 +276,11 @@ namespace CasinoServer
 			if (bet > 0)
 			{
 				Record(table.user["data"].AsObject(), table.gameId, TableGame(table.gameId), bet, payout);
+			}
+			else
+			{
+				// A round with no bet is the user's last play too (the client marks each round's result in play), counted in no record
+				table.user["data"]["lastPlay"] = new JsonObject { ["gameId"] = table.gameId, ["bet"] = 0, ["win"] = 0, ["penalty"] = 0 };
 			}
 		}
 

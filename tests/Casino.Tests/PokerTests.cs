@@ -75,7 +75,7 @@ public class PokerTests
 		}
 		Player.Do("tap Deal");
 		Assert.Equal(4L, (long)m_game.userData["my"]["chip"]);
-		Assert.Contains("CommonUIManager (CommonUIManager): \"SHORT_CHIP\"", Player.Do("look"));
+		Assert.Contains("CommonUIManager (CommonUIManager): \"Short chip\"", Player.Do("look"));
 	}
 	[Fact]
 	public void DealtTrumpsAreReadAsSuitAndRank()
