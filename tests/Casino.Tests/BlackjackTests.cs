@@ -91,12 +91,14 @@ public class BlackjackTests
 				Assert.Equal(chip - 2, TableScene.Rejoin(m_game, "tap OK", ControllerName.OnlineBlackjack).players.First(player => player.number == 1).Chip);
 				break;
 			}
+			bool surrendered = false;
 			if (myTurn())
 			{
-				Player.Do(turns == 1 ? "tap BtnStand" : "tap BtnSurrender");
+				surrendered = turns == 2;
+				Player.Do(surrendered ? "tap BtnSurrender" : "tap BtnStand");
 			}
 			Assert.True(m_game.RunUntil(() => state() == "Result" && !playing(), 2400));
-			if (turns == 2)
+			if (surrendered)
 			{
 				Assert.Equal(chip - 2 + 1, TableScene.Field<long>(table, "m_myChip"));
 			}
