@@ -300,8 +300,8 @@ public class AchievementNotification {
 						ServerDataManager.I.GetAchievementMap(achievement.condition)[achievement.id].isNotified = true;
 						
 						// ポップアップ表示
-						if (popupQueue != null) {
-							// When a popup queue is given, the popup text goes to the callback
+						if (popupQueue != null && callback != null) {
+							// When a popup queue and a callback are given, the popup text goes to the callback
 							// instead of being shown directly. The queue itself is not touched
 							// here.
 							callback(
