@@ -5,6 +5,7 @@ public class AirPortView : InteractableView {
 
   GameObject m_model;
   [SerializeField] int m_level;
+  int m_loadSerial;
 
   GameObject m_effect;
   /// <summary>
@@ -32,11 +33,18 @@ public class AirPortView : InteractableView {
     // Level is written with two digits, e.g. 3 gives "03", which forms both the bundle path and
     // the prefab name.
     string levelText = level.ToString( "D2" );
+    int loadSerial = ++m_loadSerial;
 
     Singleton< ResourceManager >.I.InstantiateGameObjectAsync( PartialAssetBundleLabel.ResortModels__AirPort__.ToString() + levelText
                                                               , levelText
                                                               , ( GameObject instantiatedObject ) =>
     {
+      if( loadSerial != m_loadSerial )
+      {
+        Destroy( instantiatedObject );
+        return;
+      }
+
       m_model = instantiatedObject;
 
       Button buttonView = m_model.AddComponent<Button>( );
