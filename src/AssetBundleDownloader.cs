@@ -233,7 +233,7 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
 
             // Lists are scanned in index order, so lower positions get free download slots first;
             // once the slot limit is hit the rest of this list stays queued for a later frame.
-            foreach (RequestInfo requestInfo in infos)
+            foreach (RequestInfo requestInfo in infos.ToArray())
             {
                 if (m_downloadCount >= m_downloadMax)
                 {
@@ -438,9 +438,16 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
 
             using (WWW www = new WWW(requestUrl))
             {
+                bool timedOut = false;
                 // Stops polling as soon as an error is reported, even if isDone is still false.
                 while (!www.isDone && string.IsNullOrEmpty(www.error))
                 {
+                    requestInfo.time = Time.time - requestInfo.startTime;
+                    if (requestInfo.timeout > 0f && requestInfo.time >= requestInfo.timeout)
+                    {
+                        timedOut = true;
+                        break;
+                    }
                     if (www.progress != progress)
                     {
                         progress = www.progress;
@@ -452,7 +459,7 @@ public class AssetBundleDownloader : Singleton<AssetBundleDownloader>
 
                 requestInfo.ProgressCallback(isDownload ? AssetBundleProgressKind.Download : AssetBundleProgressKind.LoadFromStorage, www.progress);
 
-                bool timeout = WWWHelper.IsTimeout(www);
+                bool timeout = timedOut || WWWHelper.IsTimeout(www);
                 // Only the last attempt's error code reaches the failure callback.
                 if (!string.IsNullOrEmpty(www.error))
                 {
