@@ -287,6 +287,10 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
             {
                 comp.transform.localPosition = localPosition.Value;
             }
+            if (successCallback != null)
+            {
+                successCallback(comp);
+            }
         }, failedCallback, null, unloadAsset, posType);
     }
 
@@ -501,7 +505,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
         if (string.IsNullOrEmpty(assetName))
         {
             // Whole-package requests take a reference up front; if the package is already fully
-            // loaded nothing else runs and the success callback is never called.
+            // loaded nothing else runs and success is signalled with null at once.
             var objKey = ResourceRef.GenerateKey(path, version);
             ResourceRef cache;
             if (m_dictResourceRefs.TryGetValue(objKey, out cache))
@@ -510,6 +514,10 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 
                 if (cache.isLoaded)
                 {
+                    if (successCallback != null)
+                    {
+                        successCallback(null);
+                    }
                     return;
                 }
             }
