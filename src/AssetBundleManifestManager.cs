@@ -190,8 +190,8 @@ public class AssetBundleManifestManager : Singleton<AssetBundleManifestManager>
             loadInfoList,
             new AssetBundleSuccessCallback(() =>
             {
-                // Other languages parse nothing here, yet successAction still fires and the
-                // existing manifest contents stay as they were.
+                // Other languages parse only the common manifest; the language manifests stay as
+                // they were.
                 switch (m_language)
                 {
                     case Language.Japanese:
@@ -203,6 +203,7 @@ public class AssetBundleManifestManager : Singleton<AssetBundleManifestManager>
                         LoadManifest(m_manifests[2], manifestAssetNameMap[AssetBundleManifest.Kind.English], version);
                         break;
                     default:
+                        LoadManifest(m_manifests[0], manifestAssetNameMap[AssetBundleManifest.Kind.Common], version);
                         break;
                 }
                 successAction(version);
