@@ -166,7 +166,9 @@ public class AvatarSelectView : MonoBehaviour
         m_decideButton.SetInteractable(false);
         m_myCasinoSkillInfoView.gameObject.SetActive(false);
         // The index arguments are ignored; both labels read the current m_SortIndex and
-        // m_OrderIndex, which are not reset here.
+        // m_OrderIndex, which are reset here first.
+        m_SortIndex = 0;
+        m_OrderIndex = 0;
         _ChangeSortStr(0);
         _ChangeOrderStr(0);
 
