@@ -539,6 +539,11 @@ public class BaccaratTrumpEventController : MonoBehaviour
     /// </summary>
     private IEnumerator OnFinish()
     {
+        if (!m_isPlaying)
+        {
+            yield break;
+        }
+
         m_isPlaying = false;
         m_controller.timeGauge.Stop();
         if (IsMyPlayer)
