@@ -2544,10 +2544,10 @@ public class BuildingListView : MonoBehaviour
 				return;
 			}
 
-			// In DESCEND order the list is reversed here on every filter change.
+			// In DESCEND order the list is sorted again and reversed here on every filter change.
 			if(m_OrderIndex == 1)
 			{
-				m_objShoppingListItemList.Reverse();
+				_SetSort(m_SortIndex);
 			}
 
 			bool bFoundBlank = false;
