@@ -505,6 +505,10 @@ public class CarView : PathAgentView
 	{
 		if (m_showHotel != showHotel || showCasino != m_showCasino || showShop != m_showShop || showFood != m_showFood || showLeisure != m_showLeisure)
 		{
+			if (m_playIconAnime)
+			{
+				m_showIcons[m_currentShowIconIndex].SetActive(false);
+			}
 			m_playIconAnime = false;
 			iTween.Stop(base.gameObject);
 			m_currentShowIconIndex = 0;
@@ -687,11 +691,11 @@ public class CarView : PathAgentView
 				float num = Mathf.Atan2(m_direction.z, m_direction.x);
 				Vector3 vector = Vector3.Normalize(other.pos - pos);
 				float num2 = Mathf.Atan2(vector.z, vector.x);
-				float num3 = Mathf.Abs(num - num2);
+				float num3 = Mathf.Abs(Mathf.DeltaAngle(num * Mathf.Rad2Deg, num2 * Mathf.Rad2Deg)) * Mathf.Deg2Rad;
 				if (num3 <= Mathf.PI / 4f)
 				{
 					float num4 = Mathf.Atan2(other.m_direction.z, other.m_direction.x);
-					if (Mathf.Abs(num - num4) <= Mathf.PI / 36f)
+					if (Mathf.Abs(Mathf.DeltaAngle(num * Mathf.Rad2Deg, num4 * Mathf.Rad2Deg)) * Mathf.Deg2Rad <= Mathf.PI / 36f)
 					{
 						state = State.Wait;
 						Stop();
