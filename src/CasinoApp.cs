@@ -313,9 +313,9 @@ public class CasinoApp : Singleton<CasinoApp>
     {
       List<Decoration> ds = hasDecorations;
       List<UserDecoration> _userDecorations = userDecorations;
-      // Keeps owned decorations (count > 0) that do have a UserDecoration with the same
+      // Keeps owned decorations (count > 0) that do not have a UserDecoration with the same
       // decorationId.
-      return ds.FindAll(d => _userDecorations.Any(ud => d.id == ud.decorationId));
+      return ds.FindAll(d => !_userDecorations.Any(ud => d.id == ud.decorationId));
     }
   }
 
@@ -403,8 +403,8 @@ public class CasinoApp : Singleton<CasinoApp>
   }
 
   /// <summary>
-  /// The cached sum is rebuilt only after ParseUserDecoration or RemoveUserDecoration marks it
-  /// dirty. ParseUserDecorations and LoadInit do not set the flag. Each userDecoration must have a
+  /// The cached sum is rebuilt only after ParseUserDecoration, ParseUserDecorations or
+  /// RemoveUserDecoration marks it dirty. LoadInit does not set the flag. Each userDecoration must have a
   /// matching Decoration, or GetDecoration returns null.
   /// </summary>
   public float totalDecorationAttract
@@ -802,6 +802,7 @@ public class CasinoApp : Singleton<CasinoApp>
 
       m_userDecorationManager.AddUserElement(dic);
     }
+    m_totalDecorationAttractRefresh = true;
   }
 
   /// <summary>
