@@ -829,8 +829,8 @@ public class CasinoCharaView : NavMeshCharaView
 
 	
 	/// <summary>
-	/// Loops forever by starting a fresh copy of itself. The stored coroutine only points to the
-	/// first run, so stopping it later may not stop the loop.
+	/// Loops forever by starting a fresh copy of itself. The stored coroutine is updated to each
+	/// new run, so stopping it stops the loop.
 	/// </summary>
 	private IEnumerator plaingGolf(){
 		( (PutterGolfCharaAnimator) m_model.GetAnimator<PutterGolfCharaAnimator>()).SetBool("Wait");
@@ -853,7 +853,8 @@ public class CasinoCharaView : NavMeshCharaView
 		//	ウェイトがちゃんとしてないのでずれたら調整する
 		yield return new WaitForSeconds(3.0f);
 		
-		StartCoroutine(plaingGolf());
+		m_playGolfCoroutine = plaingGolf();
+		StartCoroutine(m_playGolfCoroutine);
 	}
 	
 	private IEnumerator plaingGolfWait(){
@@ -872,7 +873,8 @@ public class CasinoCharaView : NavMeshCharaView
 		//	ウェイトがちゃんとしてないのでずれたら調整する
 		yield return new WaitForSeconds(3.0f);
 		
-		StartCoroutine(plaingGolfWait());
+		m_playGolfCoroutine = plaingGolfWait();
+		StartCoroutine(m_playGolfCoroutine);
 	}
 	
 	private IEnumerator m_playGolfCoroutine;
