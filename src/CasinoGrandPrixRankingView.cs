@@ -103,6 +103,7 @@ public class CasinoGrandPrixRankingView : CasinoScrollViewBase<WinRankingViewIte
 			// and do not restart the update countdown.
 			if (!this.m_responseModels.TryGetValue(this.m_gameId, out list))
 			{
+				int requestedGameId = this.m_gameId;
 				Singleton<HttpAuth>.I.Post("/ajax/winranking/gettop10rankersplus", new string[]
 				{
 					"gameId",
@@ -130,11 +131,14 @@ public class CasinoGrandPrixRankingView : CasinoScrollViewBase<WinRankingViewIte
 								list.Add(WinRankingViewItemModel.ParseWinRankingViewItemModel(current));
 							}
 						}
-						// Uses the current m_gameId, not the id that was requested. If the user
-						// switches games before the reply arrives, the list is filed under the
-						// newer game.
-						this.m_responseModels[this.m_gameId] = list;
+						// Uses the id that was requested. If the user switches games before the
+						// reply arrives, the list is only cached and not shown.
+						this.m_responseModels[requestedGameId] = list;
 						remainTime = Util.ParseInt(dictionary, "interval", 0);
+					}
+					if (this.m_gameId != requestedGameId)
+					{
+						return;
 					}
 					this.SetTimer(remainTime);
 					this.ShowListView(list);
