@@ -154,10 +154,9 @@ public class CasinoMonitorView : MonoBehaviour {
 
     IEnumerator textureChange() {
         if (m_textureList.Count > 0) {
-            Texture texture;
-            // m_idx is zero-based, but the dictionary keys start at 1. When a key is missing,
-            // texture ends up null.
-            m_textureList.TryGetValue(m_idx + 1, out texture);
+            // m_idx is a zero-based position among the keys in ascending order; the keys start at 1
+            // and may have gaps.
+            Texture texture = m_textureList.OrderBy(kv => kv.Key).ElementAt(m_idx).Value;
             foreach (Renderer r in m_monitor.GetComponentsInChildren<Renderer>(true)) {
                 // Only materials whose current texture name contains "moni_" are screen faces; the
                 // base material is left alone.
