@@ -171,9 +171,9 @@ public class CasinoScrollViewBase<T, U> : MonoBehaviour where T : CasinoScrollVi
             float margin = (m_itemsParent.cellWidth / 2) * scale;
             if (value.x < pos.x)
             {
-                // Both branches measure from pos2, the right or bottom edge, and then add or
-                // subtract half a cell as margin.
-                value2.x = pos2.x - value.x;
+                // Each branch measures from the edge that was crossed, and then adds or
+                // subtracts half a cell as margin.
+                value2.x = pos.x - value.x;
                 value2.x += margin;
             }
             else if (pos2.x < value.x)
@@ -193,7 +193,7 @@ public class CasinoScrollViewBase<T, U> : MonoBehaviour where T : CasinoScrollVi
             }
             else if (pos.y < value.y)
             {
-                value2.y = pos2.y - value.y;
+                value2.y = pos.y - value.y;
                 value2.y -= margin;
             }
         }
