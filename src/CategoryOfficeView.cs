@@ -43,6 +43,11 @@ public class CategoryOfficeView : MonoBehaviour
 	private int m_level = -1;
 
 	/// <summary>
+	/// オフィスモデル読み込み要求の通し番号
+	/// </summary>
+	private int m_loadRequestId = 0;
+
+	/// <summary>
 	/// ビス出現エフェクトのプレハブ
 	/// </summary>
 	[SerializeField]
@@ -118,6 +123,7 @@ public class CategoryOfficeView : MonoBehaviour
 		
 		m_buildingCategory = category;
 		m_level = level;
+		m_loadRequestId++;
 		
 		if (m_categoryOfficeObj != null)
 		{
@@ -155,10 +161,16 @@ public class CategoryOfficeView : MonoBehaviour
 		// category 2 at level 5 gives "2005".
 		string fileName = ((int)category).ToString() + level.ToString("D3");
 		string filePath = PartialAssetBundleLabel.CategoryOfficeModels__.ToString() + fileName;
+		int requestId = m_loadRequestId;
 		
 		Singleton<ResourceManager>.I.InstantiateGameObjectAsync(filePath, "CategoryOffice" + fileName,
 		                                           (instantiatedObject) =>
 		                                           {
+			if (requestId != m_loadRequestId)
+			{
+				Destroy(instantiatedObject);
+				return;
+			}
 			m_categoryOfficeObj = instantiatedObject;
 			m_categoryOfficeObj.transform.localScale = Vector3.one;
 			
