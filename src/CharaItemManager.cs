@@ -297,9 +297,9 @@ public class CharaItemManager : Singleton<CharaItemManager>
             ResourceManager.I.InstantiateGameObjectAsync(bundleName, prefabName + addAction,
                 (instantiatedObject) =>
                 {
-                    // Dictionary.Add throws if the key is already present, so the earlier clear in
-                    // CreateCharaItem is what keeps repeated calls valid.
-                    charaModelView.m_charaItems.Add(key, instantiatedObject);
+                    // A slot still filled by an earlier, overlapping round is replaced and that
+                    // round's object destroyed.
+                    setCharaItem(charaModelView, key, instantiatedObject);
                     // Kept hidden until animation and texture are applied; the texture step
                     // decides the final visibility.
                     instantiatedObject.SetActive(false);
@@ -358,6 +358,16 @@ public class CharaItemManager : Singleton<CharaItemManager>
         }
     }
 
+    private static void setCharaItem(CharaModelView charaModelView, int key, GameObject instantiatedObject)
+    {
+        GameObject previous;
+        if (charaModelView.m_charaItems.TryGetValue(key, out previous) && previous != null && previous != instantiatedObject)
+        {
+            UnityEngine.Object.Destroy(previous);
+        }
+        charaModelView.m_charaItems[key] = instantiatedObject;
+    }
+
     private void charaItemNormalLoadToSpecialLoadError(
         int charaResourceId, string bundleName, string prefabName, 
         CharaModelView charaModelView, CharaItem item, string textureId, Transform targetChild, Action actionFunc, bool setActive, int key)
@@ -365,7 +375,7 @@ public class CharaItemManager : Singleton<CharaItemManager>
         ResourceManager.I.InstantiateGameObjectAsync(bundleName, prefabName,
             (instantiatedObject) =>
             {
-                charaModelView.m_charaItems.Add(key, instantiatedObject);
+                setCharaItem(charaModelView, key, instantiatedObject);
                 instantiatedObject.SetActive(false);
 
                 charaItemAnimationLoad(instantiatedObject, charaResourceId, item, textureId, string.Empty, actionFunc, setActive);
@@ -390,7 +400,7 @@ public class CharaItemManager : Singleton<CharaItemManager>
         ResourceManager.I.LoadAsync<RuntimeAnimatorController>(animBundleName, animAssetName,
             (animObj) =>
             {
-                var animator = instantiatedObject.GetComponent<Animator>();
+                var animator = instantiatedObject != null ? instantiatedObject.GetComponent<Animator>() : null;
                 if (animator != null)
                 {
                     animator.runtimeAnimatorController = animObj;
