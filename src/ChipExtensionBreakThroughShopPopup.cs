@@ -399,6 +399,8 @@ public class ChipExtensionBreakThroughShopPopup : PopupAbstract
     {
         if (!base.Close()) return false;
 
+        if (m_closeCallBack != null) m_closeCallBack();
+
         return true;
     }
     #endregion
