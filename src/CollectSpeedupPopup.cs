@@ -64,9 +64,9 @@ public class CollectSpeedupPopup : MonoBehaviour
 	public void Open(ResortController resort)
 	{
 		m_resort = resort;
-		// The root stays hidden unless every check below passes, so an error popup never shows
+		// A closed root stays hidden unless every check below passes, so an error popup never shows
 		// over a half-built popup.
-		gameObject.SetActive(false);
+		gameObject.SetActive(isOpen);
 
 		// With no open building there is nothing to speed up. The speedup tutorial step is cleared
 		// here, so a player stuck on it is not left pointing at a dead button.
