@@ -453,6 +453,10 @@ class CreatingRoutePointTouchEventStateAbstract<T> : RouteTouchEventStateAbstrac
                     // expression.
                     if (nextRelayPointInfo.CheckAttribute(RelayPointObjectInfo.Attribute.Invalid))
                     {
+                        if (nextRelayPointInfo.node.GetNode(dir) == null)
+                        {
+                            break;
+                        }
                         continue;
                     }
 
