@@ -9,7 +9,7 @@ public static class CurveUtils {
         var prev = curve.Evaluate(0f);
         float p = 0f;
         while (p < 1f) {
-            p += deltaPosition;
+            p = Mathf.Min(p + deltaPosition, 1f);
             var next = curve.Evaluate(p);
             dist += (next - prev).magnitude;
             prev = next;
