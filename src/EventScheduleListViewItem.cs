@@ -67,6 +67,8 @@ public class EventScheduleListViewItem : CasinoScrollViewItemBase<EventScheduleD
 
     private bool m_isReserved;
 
+    private Coroutine m_timerCoroutine;
+
     public event System.Action<EventScheduleListViewItem> OnTimeUp;
 
     public bool isReserved { get { return m_isReserved; } }
@@ -254,7 +256,11 @@ public class EventScheduleListViewItem : CasinoScrollViewItemBase<EventScheduleD
         }
             
         // タイマ開始
-        StartCoroutine(StartTimer(model));
+        if (m_timerCoroutine != null)
+        {
+            StopCoroutine(m_timerCoroutine);
+        }
+        m_timerCoroutine = StartCoroutine(StartTimer(model));
         
         m_model = model;
     }
@@ -382,7 +388,7 @@ public class EventScheduleListViewItem : CasinoScrollViewItemBase<EventScheduleD
             
             // The clamp keeps the value from going below zero, so the loop always ends and
             // OnTimeUp fires exactly once per coroutine.
-            remainSeconds = Mathf.Clamp(remainSeconds - sleepTime, 0, remainTime);
+            remainSeconds = Mathf.Clamp(Mathf.CeilToInt(endTime - Util.launchElapsedTime), 0, remainTime);
 
             SetTimer(remainSeconds);
         }
@@ -434,9 +440,10 @@ public class EventScheduleListViewItem : CasinoScrollViewItemBase<EventScheduleD
                         tinyurl = splitedMessage[1];
                     }
 
-                    // The notification fires limit seconds from now, matching the countdown
-                    // length.
-                    Native.MakeLocalNotification(scheduleType, model.limit, message, 
+                    // The notification fires when the countdown ends, matching the countdown
+                    // deadline.
+                    Native.MakeLocalNotification(scheduleType,
+                        Mathf.Max(0, Mathf.CeilToInt(model.cachedTime + (float)model.limit - Util.launchElapsedTime)), message, 
                         tinyurl, "http://casino.example/");
 
                     m_reserveOnButton.SetActive(true);
