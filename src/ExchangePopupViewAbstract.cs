@@ -602,7 +602,7 @@ public abstract class ExchangePopupViewAbstract : MonoBehaviour
     /// restart only makes what is left.
     /// </summary>
     IEnumerator CreateExchangeItem() { // チップを作る
-        for(int i = 0 ; i < m_makingItemCount ; i++){
+        while(m_makingItemCount > 0){
             CalcCreateItemPos();
             m_makingItemPosY = m_exchangeCount % 10 * 0.3f + 0.3f;
             m_exchangeCount++;
@@ -781,13 +781,20 @@ public abstract class ExchangePopupViewAbstract : MonoBehaviour
         if(ServerDataManager.I.user.chip >= ServerDataManager.I.user.exchangeChip){
             m_canMoveTsumamiFlag = false;
             m_ObjMaxExchangeChipInfo.gameObject.SetActive(true);
+        }else if(CalcObjUseCountText(m_maxLength) == 0){
+            m_canMoveTsumamiFlag = false;
+            m_ObjMaxExchangeChipInfo.gameObject.SetActive(true);
         }else{
             m_canMoveTsumamiFlag = true;
             m_ObjMaxExchangeChipInfo.gameObject.SetActive(false);
         }
 
         m_MaxExchangeChipInfoText.renderCamera = m_camera2d;
-        if (m_chipExtensionLimited)
+        if (!m_canMoveTsumamiFlag && ServerDataManager.I.user.chip < ServerDataManager.I.user.exchangeChip)
+        {
+            m_MaxExchangeChipInfoText.text = string.Format(Util.GetString("SHORT_CHIP_CAUTION"), firstViewExchangeRate);
+        }
+        else if (m_chipExtensionLimited)
         {
             m_MaxExchangeChipInfoText.text = Util.GetString("EXCHANGE_CHIP_LIMIT_INFO_LIMITED");
         }
