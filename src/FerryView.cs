@@ -207,7 +207,7 @@ public class FerryView : PathAgentView
 					if (Singleton<LocalDataManager>.I.ferryAutoCameraEnable) {
 						// Following is skipped once the tutorial's end step is already recorded
 						// for the user.
-						if (!Singleton<ServerDataManager>.I.ExistUserTutorial((int)Singleton<TutorialManager>.I.GetEndTutorialId())) {
+						if (fieldCamera != null && !Singleton<ServerDataManager>.I.ExistUserTutorial((int)Singleton<TutorialManager>.I.GetEndTutorialId())) {
 							m_fieldCamera = fieldCamera;
 							m_cameraPos = fieldCamera.transform.position;
 						}
