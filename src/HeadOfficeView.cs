@@ -141,6 +141,9 @@ public class HeadOfficeView : MonoBehaviour
 			},
         	(NetworkErrorCode errorCode) => {
 
+				if (m_level == level) {
+					m_level = -1;
+				}
 			},
 			this.transform, Vector3.zero, true, PosType.TAIL
 		);
