@@ -219,6 +219,7 @@ public class IndexScroller : MonoBehaviour {
     	int nextIndex = -1;	
 		if(Input.GetMouseButtonDown(0))
 		{
+			m_touch = false;
 			Ray ray = cam.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit;
 			// Only hits on the Scroller layer, and only on this scroller's collider, start a drag.
@@ -230,7 +231,6 @@ public class IndexScroller : MonoBehaviour {
 					nextIndex = m_nextIndex;
 				}
 			}
-			m_touch = false;
 		}
 		if(Input.GetMouseButton(0) && m_moving)
 		{
