@@ -56,7 +56,7 @@ public class InputText : MonoBehaviour
 
         m_rect = new Rect(
             screenPos.x - width / 2.0F,
-            screenPos.y - height / 2.0F,
+            Screen.height - screenPos.y - height / 2.0F,
             width,
             height);
 
