@@ -252,11 +252,19 @@ public class JumpFlagManager : Singleton<JumpFlagManager>
 				btnName += "_1";
 			}
 
-			Button jumpFlagbutton = coll.gameObject.AddComponent<Button>();
+			Button jumpFlagbutton = coll.gameObject.GetComponent<Button>();
+			if (jumpFlagbutton == null)
+			{
+				jumpFlagbutton = coll.gameObject.AddComponent<Button>();
+			}
 			jumpFlagbutton.SetBtnName(btnName);
             jumpFlagbutton.useHighlight = false;
 
-			Animation anim = coll.gameObject.AddComponent<Animation>();
+			Animation anim = coll.gameObject.GetComponent<Animation>();
+			if (anim == null)
+			{
+				anim = coll.gameObject.AddComponent<Animation>();
+			}
 			for (int j = 0; j < m_ButtonAnimClip.Length; j++)
 			{
 				anim.AddClip(m_ButtonAnimClip[j], m_ButtonAnimClip[j].name);
@@ -265,7 +273,11 @@ public class JumpFlagManager : Singleton<JumpFlagManager>
 
 			jumpFlagbutton.transform.localPosition = new Vector3(jumpFlag.xOffset, jumpFlagbutton.transform.localPosition.y, jumpFlagbutton.transform.localPosition.z);
 
-			CasinoMesh jumpFlagMeshComponent = mesh_renderer.gameObject.AddComponent<CasinoMesh>();
+			CasinoMesh jumpFlagMeshComponent = mesh_renderer.gameObject.GetComponent<CasinoMesh>();
+			if (jumpFlagMeshComponent == null)
+			{
+				jumpFlagMeshComponent = mesh_renderer.gameObject.AddComponent<CasinoMesh>();
+			}
 			jumpFlagMeshComponent.SetLabelName(jumpFlag.abLabel, jumpFlag.abName, () => 
 			{
 				flagObject.SetActive(true);
