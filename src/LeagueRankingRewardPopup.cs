@@ -155,13 +155,21 @@ public class LeagueRankingRewardPopup : MonoBehaviour
 		{
 			// エフェクトの生成
 			// instanteateObjectだとshaderが変わってしまうので直接生成
+			if (m_effectGo != null)
+			{
+				Destroy(m_effectGo);
+			}
 			m_effectGo = Instantiate(refObj) as GameObject;
 			m_effectGo.transform.parent = m_effectParent;
 			Util.RefreshShader(m_effectGo);
 		}
 
-		// If the effect asset is missing, m_effectGo is still null here on a first open, so this
-		// line needs the asset to have loaded.
+		// If the effect asset is missing, m_effectGo is still null here on a first open, so the
+		// effect is skipped and the popup body is shown without it.
+		if (m_effectGo == null)
+		{
+			yield break;
+		}
 		m_effectGo.transform.Initialize(null);
 
 		// エンブレム表示
