@@ -12,6 +12,7 @@ public class LiveRankingListView : GameRankingListViewBase
 	{
 		base.Reset();
 
+		m_showTotalPayChips = 0;
 		m_totalRewardLabel.text = Util.GetString("LIVE_RANKING_BLANK");
 	}
 
@@ -23,12 +24,13 @@ public class LiveRankingListView : GameRankingListViewBase
 		long payChips = Util.ParseInt(response, "totalPayChips", 0);
 		if (payChips <= 0)
 		{
+			m_showTotalPayChips = 0;
 			m_totalRewardLabel.text = Util.GetString("LIVE_RANKING_BLANK");
 		}
 		else
 		{
 			// The count starts from the last value shown and is skipped when the total has not
-			// changed; the stored value changes only when the count finishes.
+			// changed; the stored value follows the count and is cleared when the label is blanked.
 			if (m_showTotalPayChips != payChips)
 			{
 				Util.CountUpNumber(m_totalRewardLabel.gameObject,
