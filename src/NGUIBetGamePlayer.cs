@@ -93,7 +93,7 @@ public class NGUIBetGamePlayer : NGUIGamePlayerBase
 
 	public bool IsAnyBet()
 	{
-		return 0 < m_betMapping.Count;
+		return m_betMapping.Values.Any(x => 0 < x.chipCount);
 	}
 
 	public bool IsAnyBet(string point)
