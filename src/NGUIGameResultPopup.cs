@@ -197,6 +197,7 @@ public class NGUIGameResultPopup : MonoBehaviour
 
 		// 新規獲得のアバターIDを取得して、また金額を取得する
 		m_getAvatarIds = null;
+		m_getAvatarChip = 0;
 		// The keys of getAvatars are chip amounts and the values are avatar ids. The ids are
 		// copied in the dictionary's value order, and only the largest key is kept. For example,
 		// {500: 12, 2000: 7} shows 12 then 7 and uses 2000 in the first message.
@@ -360,7 +361,7 @@ public class NGUIGameResultPopup : MonoBehaviour
 		{
 			// ポップアップとキャラを隠してメッセージを表示する
 			m_popup.SetActive( false );
-			m_charaView.gameObject.SetActive( false );
+			if (m_charaView != null) m_charaView.gameObject.SetActive( false );
 			m_messageIndex = 0;
 			// Only the first message gets an argument, the largest chip key from getAvatars. Later
 			// messages are formatted with no arguments.
@@ -389,9 +390,12 @@ public class NGUIGameResultPopup : MonoBehaviour
 	{
 		// This shrinks the whole root object, not just m_popup, before deactivating it after 0.3
 		// s.
+		Vector3 scale = transform.localScale;
 		iTween.ScaleTo( gameObject, iTween.Hash( "scale", m_scaleMinVector, "time", 0.3f, "easetype", iTween.EaseType.easeInBack ) );
 		yield return new WaitForSeconds( 0.3f );
+		iTween.Stop( gameObject );
 		gameObject.SetActive( false );
+		transform.localScale = scale;
 	}
 	
 	/// <summary>
@@ -412,10 +416,9 @@ public class NGUIGameResultPopup : MonoBehaviour
 	// メッセージのポップアップアニメーション
 	private IEnumerator FadeInMessageView()
 	{
-		// This is started without waiting. createSecretaryChara only assigns m_secretaryCharaView
-		// once the animation bundle is loaded, so the next lines use whatever view is already
-		// assigned.
-		StartCoroutine( createSecretaryChara() );
+		// createSecretaryChara only assigns m_secretaryCharaView once the animation bundle is
+		// loaded, so this waits for it before the next lines use the view.
+		yield return StartCoroutine( createSecretaryChara() );
 		m_secretaryCharaView.gameObject.transform.localScale = Vector3.zero;
 		m_secretaryCharaView.gameObject.SetActive( true );
 		m_content.SetActive( true );
