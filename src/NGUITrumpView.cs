@@ -108,11 +108,12 @@ public class NGUITrumpView : TrumpViewBase
 	void SetFrontImage()
 	{
 		// The front is rebuilt from scratch each time, so the old child sprites go first. Their
-		// entries stay in m_ui2dSprites.
+		// entries are removed from m_ui2dSprites.
 		foreach (Transform child in m_transFront)
 		{
 			Destroy(child.gameObject);
 		}
+		m_ui2dSprites.Clear();
 
 		switch(m_design)
 		{
