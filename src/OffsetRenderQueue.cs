@@ -9,8 +9,11 @@ public class OffsetRenderQueue : MonoBehaviour {
 
 	private int		m_defaultRenderQueue;
 
+	private bool	m_started;
+
 	void Start()
 	{
+		m_started = true;
 		if( renderer != null && renderer.material ){
 			renderer.material.renderQueue += m_offset;
 		}		
@@ -22,6 +25,7 @@ public class OffsetRenderQueue : MonoBehaviour {
 	
 	public void SetOffset(int offset)
 	{
+		if( !m_started ){ m_offset = offset; return; }
 		if( m_offset != offset && renderer != null && renderer.material ){
 			// Remove the old offset before adding the new one so the queue always stays base +
 			// current offset. For example, 3000+5000 changed to 200 gives 3200, not 8200.
