@@ -3288,8 +3288,14 @@ public class OnlineCasinoControllerAbstract :
 										// タップってもらえる //
 										Singleton<SoundManager>.I.PlaySound(SoundId.ClickGame, false, false, 1f);
 
+										ctrl.ClearGameListItems();
 										ctrl.DrawGameList();
 
+										casinoGameIndex = ctrl.m_objGameListItemViews.FindIndex( x => x.Type == type );
+										if (casinoGameIndex < 0)
+										{
+											return null;
+										}
 										ctrl.m_currentGameListIndex = casinoGameIndex;
 
 										ctrl.SetGameListItemAngles(casinoGameIndex);
@@ -4096,8 +4102,8 @@ public class OnlineCasinoControllerAbstract :
 		
 		public virtual TouchEventState HandleTouchEvent(OnlineCasinoControllerAbstract ctrl)
 		{
-			// Blocks input while the chosen avatar is being sent. The flag is cleared in the
-			// success branch.
+			// Blocks input while the chosen avatar is being sent. The flag is cleared when the
+			// send reports back.
 			if (m_sendWait)
 			{
 				return null;
@@ -4130,6 +4136,7 @@ public class OnlineCasinoControllerAbstract :
 						// On success, a triggered tutorial opens after its delay; without one, the
 						// title plays.
 						avatarSelectView.SendAvataraId((result) => {
+							m_sendWait = false;
 							if (result) {
 								float waitTime;
 								TutorialId id = Singleton<TutorialManager>.I.IsTriggerAvaterSelectAfter(out waitTime);
@@ -4140,7 +4147,6 @@ public class OnlineCasinoControllerAbstract :
 								} else {
 									ctrl.StartTitlePlay();
 								}
-								m_sendWait = false;
 								ctrl.avatarSelectView.Close();
 								ctrl.RefreshNewAvatarCount();
 								Destroy(avatarSelectView.gameObject, 0.5f);
