@@ -176,6 +176,12 @@ public class OnlineCasinoMenu : MonoBehaviour
 			}
 
 			EnableButtons(true);
+
+			// チュートリアル未攻略であればマスクの表示
+			if( !Singleton<TutorialManager>.I.IsEndTutorial() )
+			{
+				EnableButtonWithMask( false, OnlineCasinoMenu.GameMenuButtonType.Event, OnlineCasinoMenu.GameMenuButtonType.Exchange );
+			}
 		}
 
 		yield return new WaitForSeconds(0.3f);
