@@ -1271,11 +1271,13 @@ public abstract class OnlineGameControllerAbstruct : ControllerAbstruct, WebSock
 		Singleton<WebSocketManager>.I.AddListener(this);
 		string[] args = null;
 		// The VIP flag is needed both when inside the VIP room and when returning to it.
-		// getBackControllerName uses up any forced target, so calling it here changes what later
-		// callers get.
+		// getBackControllerName uses up any forced target, so the forced target is kept and put
+		// back afterwards for later callers.
+		ControllerName forcedBackControllerName = s_forceBackControllerName;
 		if(Singleton<CasinoApp>.I.currentControllerName == ControllerName.OnlineVipRoom || getBackControllerName() == ControllerName.OnlineVipRoom) {
 			args = new string[] { "vip", "1" };
 		}
+		s_forceBackControllerName = forcedBackControllerName;
 		Singleton<WebSocketManager>.I.Open(args, () => {
 			Dictionary<string, object> sendParams = dicInitParam;
 			Dictionary<string, object> json = new Dictionary<string, object>();
@@ -1723,9 +1725,8 @@ public abstract class OnlineGameControllerAbstruct : ControllerAbstruct, WebSock
 		if(Input.GetMouseButtonUp(0)) {
 			// 左クリック（UP）を検知すれば必ず実行
 			Button hitButton = Singleton<ButtonManager>.I.hitButton;
-			// Any click outside Home closes the open menu, and Menu then reopens it in the same
-			// frame.
-			if(hitButton == null || hitButton.btnName != "Home") {
+			// Any click outside Home and Menu closes the open menu; Menu toggles it below.
+			if(hitButton == null || (hitButton.btnName != "Home" && hitButton.btnName != "Menu")) {
 				if(m_onlineCasinoMenu != null && onlineCasinoMenu.isOpen) {
 					onlineCasinoMenu.MenuClose();
 				}
@@ -2003,12 +2004,9 @@ public abstract class OnlineGameControllerAbstruct : ControllerAbstruct, WebSock
 	/// </summary>
 	protected override void OnUpdate() {
 		base.OnUpdate();
-		if(m_liveRankingInfo != null) {
-			// Live ranking is not run in friend rooms or when ranking is turned off, and this also
-			// returns before the effect queue is checked.
-			if(!m_isUseRankingView || isFriendRoom) {
-				return;
-			}
+		if(m_liveRankingInfo != null && m_isUseRankingView && !isFriendRoom) {
+			// Live ranking is not run in friend rooms or when ranking is turned off; the effect
+			// queue below is still checked.
 			if(!m_liveRankingStarted && m_liveRankingInfo.IsStarted()) {
 				// ライブランキング開始
 				this.OnStartLiveRanking();
