@@ -470,7 +470,10 @@ public class OnlinePokerController : OnlineGameControllerAbstruct
                     m_cardViewMap[keyCount].ChangeHold();
                     m_buttonMap[keyCount].ChangeButton();
                 }
-                m_gameState = GameState.Deal;
+                if (m_gameState == GameState.PayTable)
+                    m_beforeGameState = GameState.Deal;
+                else
+                    m_gameState = GameState.Deal;
                 //カードが配られたので、交換するボタンを表示する
                 m_btnChangeEnter.SetActive (true);
             }
