@@ -1451,6 +1451,7 @@ public partial class OnlineSicBoController : OnlineGameControllerAbstruct
 					m_effectMapping.Show(EffectType.CutinWinAllIn, m_effectMapping.GetDefaultParent(EffectType.CutinWinAllIn));
 					alterBundlePrefab.PlaySound();
 					yield return StartCoroutine(alterBundlePrefab.Wait());
+					m_effectMapping.Destroy(EffectType.CutinWinAllIn);
 					OnPlayCutinComplete();
 				}
 				else
