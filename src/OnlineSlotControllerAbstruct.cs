@@ -753,7 +753,8 @@ public abstract class OnlineSlotControllerAbstruct : OnlineGameControllerAbstruc
 		DisableExchange();
 		OnPreSpin( delegate {
 			// Must be null before the request, because StartReelSpin waits for it to become
-			// non-null. After an error response it stays null, and that coroutine keeps waiting.
+			// non-null. After an error response it stays null, and that coroutine waits until the
+			// next spin stops it.
 			m_Result = null;
 
 			// プレイ状態を保存、異常終了時等に用いる
@@ -776,9 +777,14 @@ public abstract class OnlineSlotControllerAbstruct : OnlineGameControllerAbstruc
 			);
 			// Reels start spinning at once, without waiting for the response. StartReelSpin polls
 			// m_Result until ParseSpin sets it.
-			StartCoroutine( StartReelSpin() );
+			if ( m_reelSpinCoroutine != null ) {
+				StopCoroutine( m_reelSpinCoroutine );
+			}
+			m_reelSpinCoroutine = StartCoroutine( StartReelSpin() );
 		} );
 	}
+
+	private Coroutine m_reelSpinCoroutine = null;
 
 	protected virtual IEnumerator StartReelSpin()
 	{
