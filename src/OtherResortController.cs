@@ -120,7 +120,9 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 		// callback sets m_hasOtherUserData, even when othersData is missing.
 		this.GetOtherUserData(delegate() {
 			m_hasOtherUserData = true;
-			this.GetUserStatusCasino(m_otherUser.id);
+			if (m_otherUser != null) {
+				this.GetUserStatusCasino(m_otherUser.id);
+			}
 		}, param);
 		// The visitor screen hides the local player's status, level and menu, since it shows
 		// someone else's resort.
@@ -397,7 +399,7 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 			"id", toUserId.ToString(),
 		}, null, new HttpAuthSuccessCallback(delegate(Dictionary<string, System.Object> res) {
 			// Missing or null othersData still runs the callback, so OnInit marks the data as
-			// loaded and GetUserStatusCasino reads m_otherUser, which may still be null here.
+			// loaded; with no m_otherUser parsed, it skips GetUserStatusCasino.
 			if ((res == null) || !res.ContainsKey("othersData") || (res["othersData"] == null)) {
 				if (callback != null) {
 					callback();
@@ -725,8 +727,8 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 
 	
 	/// <summary>
-	/// While the map is open, touches do nothing; the cached state is stored but not restored by
-	/// anything here.
+	/// While the map is open, touches do nothing except the map button, which returns to the
+	/// cached state.
 	/// </summary>
 	private class MapTouchEventState : SimpleSingleton<MapTouchEventState>, OtherResortController.TouchEventState {
 		private OtherResortController.TouchEventState m_cachedTouchEventState;
@@ -738,6 +740,12 @@ public class OtherResortController : ResortControllerAbstruct, MenuViewListener	
 		}
 		
 		public OtherResortController.TouchEventState HandleTouchEvent(OtherResortController resort) {
+			if (Input.GetMouseButtonDown(0) && Singleton<ButtonManager>.I.Raycast(Input.mousePosition, resort.cam2d) != null) {
+				Button button = Singleton<ButtonManager>.I.hitButton;
+				if (button != null && button.btnName.Split('_')[0] == "BtnResortMap") {
+					return m_cachedTouchEventState;
+				}
+			}
 			return null;
 		}
 		public OtherResortController.TouchEventState SetCachedTouchEventState(OtherResortController.TouchEventState state) {
