@@ -21,6 +21,11 @@ public class ParticleScaleHelper : MonoBehaviour
     // 現在のスケール値
 	private float m_currentScaleRate = 1f;
 
+    // Reflesh時点のパーティクルの値と、その時のスケール値
+    private float[] m_baseSizes;
+    private float[] m_baseSpeeds;
+    private float m_baseScaleRate = 1f;
+
 	void Start()
 	{
         Reflesh();
@@ -37,6 +42,14 @@ public class ParticleScaleHelper : MonoBehaviour
         // Inactive children are included. Systems added later are scaled only after Reflesh is
         // called again.
         m_particleSystems = GetComponentsInChildren<ParticleSystem>(true);
+        m_baseScaleRate = m_currentScaleRate;
+        m_baseSizes = new float[m_particleSystems.Length];
+        m_baseSpeeds = new float[m_particleSystems.Length];
+        for (int i = 0; i < m_particleSystems.Length; i++)
+        {
+            m_baseSizes[i] = m_particleSystems[i].startSize;
+            m_baseSpeeds[i] = m_particleSystems[i].startSpeed;
+        }
 		// Authored particle sizes are taken to be at scale 1. A lossy scale of 2 at start doubles
 		// them.
 		SetScale(m_cachedTrans.lossyScale);
@@ -83,13 +96,14 @@ public class ParticleScaleHelper : MonoBehaviour
         if (m_particleSystems == null) return;
         if (newScaleRate != m_currentScaleRate)
         {
-            // The change is applied as a ratio to the current values. Going from 1 to 2 turns
-            // startSize 0.5 into 1.0, and going back to 1 applies 0.5.
-            float sizeDelta = Mathf.Clamp(newScaleRate / m_currentScaleRate, 0f, float.MaxValue);
-            foreach (var part in m_particleSystems)
+            // The change is applied as a ratio to the values stored at Reflesh. Going from 1 to 2
+            // turns startSize 0.5 into 1.0, and going back to 1 restores 0.5.
+            float sizeDelta = Mathf.Clamp(newScaleRate / m_baseScaleRate, 0f, float.MaxValue);
+            for (int i = 0; i < m_particleSystems.Length; i++)
             {
-                part.startSize = Mathf.Clamp(part.startSize * sizeDelta, 0f, float.MaxValue);
-                part.startSpeed = Mathf.Clamp(part.startSpeed * sizeDelta, 0f, float.MaxValue);
+                var part = m_particleSystems[i];
+                part.startSize = Mathf.Clamp(m_baseSizes[i] * sizeDelta, 0f, float.MaxValue);
+                part.startSpeed = Mathf.Clamp(m_baseSpeeds[i] * sizeDelta, 0f, float.MaxValue);
             }
             m_currentScaleRate = newScaleRate;
         }
