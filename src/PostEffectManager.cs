@@ -383,8 +383,8 @@ public class PostEffectManager : Singleton<PostEffectManager>
         Singleton<PostUIView>.I.ShowFadePlane();
         this.m_requestFadeOutInfo.loadingKind = loadingKind;
         this.m_requestFadeOutInfo.finishFadeOutAction = finishFadeOutAction;
-        // The immediate path sets alpha to 1 without calling UpdateFadeOutHandler, so the plane
-        // colour is not updated here.
+        // The immediate path sets alpha to 1 without calling UpdateFadeOutHandler; the plane
+        // colour is set in CompleteFadeOutHandler.
         if (fadeSpeed == 10000f)
         {
             this.CompleteFadeOutHandler();
@@ -421,6 +421,7 @@ public class PostEffectManager : Singleton<PostEffectManager>
     private void CompleteFadeOutHandler()
     {
         this.m_postUIAlpha = 1f;
+        Singleton<PostUIView>.I.SetColor(new Color(this.m_postUIColor, this.m_postUIColor, this.m_postUIColor, this.m_postUIAlpha));
         this.m_fadeKind = PostEffectManager.FadeKind.None;
         if (this.m_requestFadeOutInfo.finishFadeOutAction != null)
         {
