@@ -49,7 +49,7 @@ public class PutterGolfPlayCamera : MonoBehaviour {
 		// method writes it, so adjustments made there never accumulate across calls.
 		m_cameraPos = new Vector3(nx, ny, nz);
 		transform.localPosition = m_cameraPos;
-		transform.localEulerAngles = new Vector3 (m_rotX, m_rotY, 0f);
+		transform.localEulerAngles = new Vector3 (m_defaultRotX, m_defaultRotY, 0f);
 	}
 	/// <summary>
 	/// TargetとCameraをセット.
