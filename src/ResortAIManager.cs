@@ -1442,7 +1442,11 @@ public class ResortAIManager : MonoBehaviour
 			if (lcd != null && lcd.GetPhase() == ResortCharaLifeCycleData.PHASE.FERRY_BUSSTOP)
 			{
 				// カウントに入るが船には乗られていないステータス
-				m_resortCharaLCDList.Remove(lcd);
+				RemoveLcd(lcd);
+				if (lcd.GetVisitor() != null)
+				{
+					m_visitorList.Insert(0, lcd.GetVisitor());
+				}
 			}
 			return;
 		}
@@ -1453,7 +1457,11 @@ public class ResortAIManager : MonoBehaviour
 			if (lcd != null && lcd.GetPhase() == ResortCharaLifeCycleData.PHASE.FERRY_BUSSTOP)
 			{
 				// カウントに入るが船には乗られていないステータス
-				m_resortCharaLCDList.Remove(lcd);
+				RemoveLcd(lcd);
+				if (lcd.GetVisitor() != null)
+				{
+					m_visitorList.Insert(0, lcd.GetVisitor());
+				}
 			}
 			return;
 		}
@@ -2158,7 +2166,7 @@ public class ResortAIManager : MonoBehaviour
 		{
 			// Only the first passenger is flagged as the first character, which matters for the
 			// tutorial setup.
-			AddCharacterGotoBusstop(m_resortManager.resortBgView.airPortPos, ResortBgView.AIR_PORT_BUSSTOP_MODEL_POS_ID, newCharacterModelIdList[i], (i==0 ? true : false), true );
+			AddCharacterGotoBusstop(m_resortManager.resortBgView.airPortPos, ResortBgView.AIR_PORT_BUSSTOP_MODEL_POS_ID, newCharacterModelIdList[i % newCharacterModelIdList.Count], (i==0 ? true : false), true );
 
 			// 2秒乗らせる
 			yield return new WaitForSeconds( UnityEngine.Random.Range(1.75f * GameTime.timeScale, 2.0f * GameTime.timeScale) );
