@@ -115,8 +115,8 @@ public class ResortAirplaneCtrl : MonoBehaviour
                 view = _create(upf);
             }
         }
-        // The id-based refresh launches this plane first. If no view matched, GetAirplaneView
-        // returns null and the refresh still relies on it.
+        // The id-based refresh launches this plane first. If no view matched, the refresh
+        // launches a plane picked at random.
         _refresh(id);
         return view;
     }
@@ -244,6 +244,10 @@ public class ResortAirplaneCtrl : MonoBehaviour
             // A freshly added plane starts 60 units further right than the usual left start, so it
             // appears on screen sooner.
             addPos = new Vector3(60.0f, 0, 0);
+            if (targetAirplane == null) {
+                targetAirplane = m_airplaneViews[Random.Range(0, count)];
+                addPos = Vector3.zero;
+            }
         }
 
         // This is set before TakeOff because _AnimEnd decrements it when the flight finishes.
