@@ -319,6 +319,8 @@ public class ResortCarManager : MonoBehaviour {
 
 	public void SetBusRoute(int carId, int carModelId, float speed, ReadOnlyCollection<int> busRoute, ResortFieldCamera fieldCamera)
 	{
+		if (busRoute.Count == 0) return;
+
 		// UターンのRoute格納
 		setUturnRoute(busRoute);
 		
