@@ -1101,6 +1101,10 @@ public class ResortCharaView : NavMeshAgentView {
 							float time = Util.GetBusWaitTime(m_charaModelId) * GameTime.waitTimeScale;
 							SetCharaBarViewTime(time);
 
+							if (m_busstopWaitEnumrator != null)
+							{
+								StopCoroutine(m_busstopWaitEnumrator);
+							}
 							m_busstopWaitEnumrator = BusstopWait();
 							StartCoroutine(m_busstopWaitEnumrator);
 						}
