@@ -772,7 +772,9 @@ public partial class ResortController : ResortControllerAbstruct,
 
 			// Runs at parameter time, before Init, so the bus is moved to the 3D UI layer even if
 			// the state is never entered; Terminate undoes it only when m_obj is set.
-			ChangeLayer3DUI(resort);
+			if (m_obj != null) {
+				ChangeLayer3DUI(resort);
+			}
 
 			return this;
 		}
