@@ -209,8 +209,8 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
             m_planeFerryId = planeFerryId;
             m_showButton = showButton;
             // The argument is a vehicle record id, and the user-side id is read from the record it
-            // resolves to. When no record is found, m_userPlaneFerryId keeps whatever value it
-            // already had.
+            // resolves to. When no record is found, m_userPlaneFerryId is reset to the invalid
+            // id.
             var plane = Singleton<ServerDataManager>.I.GetUserPlaneFerryById(m_planeFerryId);
             if (plane != null)
             {
@@ -218,7 +218,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
             }
             else
             {
-                m_planeFerryId = INVALID_FERRY_ID;
+                m_userPlaneFerryId = INVALID_FERRY_ID;
             }
 
             // Only owned vehicles are lifted onto the 3D UI layer so they render above the dimming
@@ -477,7 +477,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
                         resort.DeactiveDoF();
                         ChangeLayerBuilding(resort);
                         resort.Mask.FadeOut();
-                        resort.cam2dUI.depth = 0;
+                        resort.cam2dUI.depth = 4;
 
                         return SimpleSingleton<DefaultTouchEventState>.I;
                     }
