@@ -330,7 +330,7 @@ public partial class ResortController : ResortControllerAbstruct,
 			UserBuildingView userBuildingView =  (pos != 0)? resort.GetUserBuildingViewByPos(pos) : resort.HeadOfficeBuilding;
 
 			// 本社ではない場合
-			if ( userBuildingView != resort.HeadOfficeBuilding) {
+			if ( userBuildingView != null && userBuildingView != resort.HeadOfficeBuilding) {
 				// ユーザ建物編集画面中に本社へビルを設置するため、HeadOfficeではなくResortControllerでユーザ建物を持つように変更
 				resort.selectUserBuilding = userBuildingView.userBuilding;
 			}
