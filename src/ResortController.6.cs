@@ -205,9 +205,11 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 				StartCoroutine(fadeIn(partitionId));
 			});
 		} , delegate(string errorMessage, Dictionary<string, object> obj) {
-			// On error only the touch state is reset; m_bEffectNow stays set and the id stays in
+			// On error the touch state is reset, m_bEffectNow is cleared and the id is removed from
 			// m_sendingPartitionIds.
 			m_touchEventState = SimpleSingleton<DefaultTouchEventState>.I;	
+			m_bEffectNow = false;
+			m_sendingPartitionIds.Remove( partitionId );
 		},NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);		
 
 		return true;
@@ -265,7 +267,10 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 			Singleton<PostEffectManager>.I.FadeOut(PostEffectManager.LoadingKind.None, delegate () {
 				StartCoroutine(fadeIn(partitionId));
 			});
-		}, null, NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
+		}, delegate(string errorMessage, Dictionary<string, object> obj) {
+			m_bEffectNow = false;
+			m_sendingPartitionIds.Remove( partitionId );
+		}, NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
 		return true;
 	}
 
