@@ -870,7 +870,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
                             // The drag did not reach a new position, so sound, callbacks and alpha
                             // refresh are skipped until it does.
-                            if (m_afterPos == pos)
+                            if (pos == 0 || m_afterPos == pos)
                             {
                                 return null;
                             }
