@@ -753,14 +753,17 @@ public class ResortControllerAbstruct : ControllerAbstruct
 
         this.m_resortManager.OnUpdate();
         
-        // Once tutorial step 3 exists, only the reference to the temporary head office building is
-        // dropped. The object created in OnLoaded is left as it is.
+        // Once tutorial step 3 exists, the temporary head office building created in OnLoaded is
+        // destroyed and the real head office view is shown.
         if (ServerDataManager.I.ExistUserTutorial(3))
         {
             //  仮生成した本部はもう使わないから消す
             if (m_headOfficeBuilding != null)
             {
+                Destroy(m_headOfficeBuildingObj);
+                m_headOfficeBuildingObj = null;
                 m_headOfficeBuilding = null;
+                m_headOfficeView.gameObject.SetActive(true);
             }
         }
     }
