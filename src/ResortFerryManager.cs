@@ -107,6 +107,7 @@ public class ResortFerryManager : MonoBehaviour
 
 	public void ClearFerry()
 	{
+		StopAllCoroutines();
 		foreach (FerryView ferryView in m_ferryViews)
 		{
 			UnityEngine.Object.Destroy(ferryView.gameObject);
