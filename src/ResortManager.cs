@@ -1118,6 +1118,7 @@ public class ResortManager : MonoBehaviour
 			Destroy(pair.Value.gameObject);
 		}
 		m_userBuildingViewIdMap.Clear();
+		m_userBuildingViewPosMap.Clear();
 
 		foreach (var item in sortedUserBuildings)
 		{
@@ -1138,6 +1139,7 @@ public class ResortManager : MonoBehaviour
 			Destroy(pair.Value.gameObject);
 		}
 		m_userDecorationViewIdMap.Clear();
+		m_userDecorationViewPosMap.Clear();
 
 		foreach (var item in userDecorations)
 		{
