@@ -130,7 +130,7 @@ public class ShoppingListItemPlaneFerry : BuildingListItemAbstract
             Vector3 pos = m_textCost.transform.localPosition;
             m_textCost.transform.localPosition = new Vector3(0, pos.y, pos.z);;
 		}   
-        else if ( planeFerry.isCasinoReward )
+        else if ( planeFerry.isCasinoReward || !string.IsNullOrEmpty(textCostBtn) )
         {
 			m_textCost.text = Util.GetString("BUILDING_DECO_BTN");
 			m_coinIconGo.SetActive(false);
