@@ -174,9 +174,8 @@ public class SlotResult
 		{
 			List<object> roulette = response["roulette"] as List<object>;
 			for (int i = 0; i < roulette.Count; ++i) {
-				// Each value goes through a 32-bit int before it is widened to long, so a value
-				// above int range throws instead of being kept.
-				m_RouletteResults.Add((long)Convert.ToInt32(roulette[i]));
+				// Each value is read as a 64-bit long.
+				m_RouletteResults.Add(Convert.ToInt64(roulette[i]));
 			}
 		}
 		
