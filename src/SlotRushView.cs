@@ -77,6 +77,8 @@ public class SlotRushView : SlotRegularAbstractView
 	private int			m_TapEffectIndex;
 	private float		m_TapLabelZ;
 	private int 		m_TapValuesIndex;
+	private bool		m_HasDoguBaseScale;
+	private Vector3		m_DoguBaseScale;
 
 	/// <summary>
 	/// Sum tap Count
@@ -154,6 +156,16 @@ public class SlotRushView : SlotRegularAbstractView
 		m_TapEffectIndex= 0;
 		m_PressSec		= 0.0f;
 		m_SumTapCount 	= 0;
+		m_TapLabelZ		= 0.0f;
+
+		if( !m_HasDoguBaseScale )
+		{
+			m_DoguBaseScale		= m_DoguTransform.localScale;
+			m_HasDoguBaseScale	= true;
+		}
+		m_DoguTransform.localScale = m_DoguBaseScale;
+		m_TapEnd		.SetActive( false );
+		m_DoguObj		.SetActive( true );
 
 		ChangeHibi( 0 );
 
