@@ -167,7 +167,8 @@ public class SoundHelper : MonoBehaviour {
 
         if( m_bgmAudioSources[ m_currentBgmAudioSourceNo ] != null ) {
             // Asking for the clip that is already playing does not restart it.
-            if( m_bgmAudioSources[ m_currentBgmAudioSourceNo ].audioSource.clip == bgm ) {
+            if( m_bgmAudioSources[ m_currentBgmAudioSourceNo ].audioSource.clip == bgm &&
+                m_bgmAudioSources[ m_currentBgmAudioSourceNo ].audioSource.isPlaying ) {
                 return;
             }
         }
