@@ -52,6 +52,7 @@ public class SpriteRendererHelper : MonoBehaviour {
     /// <param name="sprite">表示するスプライト</param>
     public void SetSprite( Sprite sprite )
     {
+        if ( m_spriteRenderer == null ) m_spriteRenderer = GetComponent<SpriteRenderer>();
         m_spriteRenderer.sprite = sprite;
         // Setting a sprite directly marks it as applied, so a later bundle lookup in Update will
         // not overwrite it.
