@@ -128,7 +128,7 @@ public class SwipeReceiver : MonoBehaviour
 	{
 		RaycastHit hit;
 		Ray ray = this.camera.ScreenPointToRay (Input.mousePosition);
-		if (Physics.Raycast (ray, out hit, (float)(1 << this.camera.gameObject.layer))) {
+		if (Physics.Raycast (ray, out hit, Mathf.Infinity, 1 << this.camera.gameObject.layer)) {
 			return hit.collider.gameObject;
 		}
 		return null;
