@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -47,9 +48,8 @@ public class TakarabakoView : MonoBehaviour
             {
                 m_effect[i].SetActive(true);
             }
-            // The object is destroyed right after the open animation and effects are started.
-            // Destroy takes effect at the end of the frame, so the open state is barely visible.
-            DestroyTakarabako();
+            // The object is destroyed once the open animation has finished playing.
+            StartCoroutine(DestroyAfterOpen());
         }
     }
     /// <summary>
@@ -58,5 +58,15 @@ public class TakarabakoView : MonoBehaviour
     private void DestroyTakarabako()
     {
         Destroy(gameObject);
+    }
+
+    private IEnumerator DestroyAfterOpen()
+    {
+        yield return null;
+        while (m_animator.IsInTransition(0) || m_animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
+        {
+            yield return null;
+        }
+        DestroyTakarabako();
     }
 }

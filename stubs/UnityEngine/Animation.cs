@@ -123,6 +123,8 @@ namespace UnityEngine
 			m_layerStart[l] = Time.time - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
 		public void CrossFade(string stateName, float duration) { Play(stateName); }
+		// States change at once here, so no layer is ever between two states
+		public bool IsInTransition(int layer) { return false; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			if (!m_layerState.TryGetValue(layer, out KeyValuePair<int, int> state))
