@@ -411,6 +411,9 @@ public class TalkPlayer : MonoBehaviour {
     this.gameObject.SetActive(true);
     this.m_casinoQuestCharaPopup.gameObject.SetActive(false);
 
+    // Coroutines left from an earlier talk must not touch this one.
+    this.StopAllCoroutines();
+    this.m_isTween = false;
     this.m_state = State.Playing;
     this.m_2dEffect.SetActive(b2DEffect);
     this.m_talkActions = actions;
