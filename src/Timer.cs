@@ -44,7 +44,10 @@ public class Timer : MonoBehaviour
 		
 		Util.TweenValueToWithParam( this.gameObject, 0, startTime, duration, (value) => {
 			this.m_currentTime = value;
+			Action savedOnFinish = this.OnFinish;
+			this.OnFinish = null;
 			OnUpdate();
+			this.OnFinish = savedOnFinish;
 		}, null, null );
 		Stop();
 	}
