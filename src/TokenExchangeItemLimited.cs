@@ -146,7 +146,7 @@ public class TokenExchangeItemLimited : TokenExchangeItem
 			this.m_btnRewardInfo.gameObject.SetActive(InfoButtonUtil.IsCasinoRewardInfoButtonActive(casinoReward));
 			if (Singleton<LocalDataManager>.I.IsNewTokenExchange(this.m_casinoRewardId))
 			{
-				base.gameObject.AddComponent<SpriteRenderer>();
+				this.m_objNewIcon.SetActive(true);
 			}
 		}
 	}
