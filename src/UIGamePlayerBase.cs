@@ -135,8 +135,8 @@ public class UIGamePlayerBase : MonoBehaviour, ISkillGamePlayer
 		var from = Chip;
 		var to = Chip + amount;
 
-		// The logical total is updated at once; only the displayed text animates. SetChip inside
-		// the animation also writes m_Chip, but the final callback restores the target value.
+		// The logical total is updated at once; only the displayed text animates, and the final
+		// callback shows the current total.
 		m_Chip = to;
 
 		if (duration <= 0)
@@ -152,11 +152,11 @@ public class UIGamePlayerBase : MonoBehaviour, ISkillGamePlayer
 			duration,
 			value =>
 			{
-				SetChip(value);
+				m_ChipText.text = Util.FormatNumber(value);
 			},
 			() =>
 			{
-				SetChip(to);
+				SetChip(m_Chip);
 			});
 	}
 
@@ -192,11 +192,11 @@ public class UIGamePlayerBase : MonoBehaviour, ISkillGamePlayer
 			duration,
 			value =>
 			{
-				SetChip(value);
+				m_ChipText.text = Util.FormatNumber(value);
 			},
 			() =>
 			{
-				SetChip(to);
+				SetChip(m_Chip);
 			});
 
 		return true;
