@@ -36,7 +36,7 @@ public class UIInputValidation : MonoBehaviour {
 			// both are replaced by one '*'.
 			if ( Char.IsSurrogate( source, i ) == true ) {
 				//絵文字用
-				source = source.Remove( i, 2 );
+				source = source.Remove( i, Math.Min( 2, source.Length - i ) );
 				source = source.Insert( i, "*" );
 				
 				// Recursion restarts the scan from the start after each replacement, so the
