@@ -12,6 +12,7 @@ public class UIWidget_ColorWrapper : MonoBehaviour
 	{
 		m_Widget = GetComponent<UIWidget>();
 		m_CurrentColor = m_Widget.color;
+		m_Color = m_CurrentColor;
 	}
 	
 	void Update () 
