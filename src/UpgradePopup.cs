@@ -470,7 +470,8 @@ public class UpgradePopup : PopupAbstract {
 							resort.SendUpgradePlaneFerry(this.m_targetId);
 							this.Close();
 						}else{
-							// Clearing the action here makes the playFerry call below do nothing.
+							// The vehicle is resumed before the action is cleared, so the playFerry call below does nothing.
+							playFerry(resort);
 							m_submitAction = SubmitAction.None;
 						}
 						// Runs after a successful send too, resuming the paused ferry or plane.
