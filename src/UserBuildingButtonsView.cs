@@ -330,6 +330,7 @@ public class UserBuildingButtonsView : MonoBehaviour
 		m_objBtnCoin.gameObject.SetActive(false);
 		m_objBtnWide.gameObject.SetActive(false);
 		m_objBtnChange.gameObject.SetActive(false);
+		m_activeBtnChange = false;
 		m_objBtnSell.gameObject.SetActive(false);
 		m_objBtnPut.gameObject.SetActive(false);
 		m_objBtnRotate.gameObject.SetActive(false);
@@ -643,6 +644,7 @@ public class UserBuildingButtonsView : MonoBehaviour
 	{
 		m_objBtnOk.gameObject.SetActive(false);
 		m_objBtnChange.gameObject.SetActive(true);
+		m_activeBtnChange = true;
 		// Change takes the OK button's world position, so it appears in the same slot.
 		m_objBtnChange.position = m_objBtnOk.position;
 	}
@@ -652,6 +654,7 @@ public class UserBuildingButtonsView : MonoBehaviour
 	public void DeactiveBtnChange()
 	{
 		m_objBtnChange.gameObject.SetActive(false);
+		m_activeBtnChange = false;
 		m_objBtnOk.gameObject.SetActive(true);
 	}
 
