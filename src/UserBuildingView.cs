@@ -1749,7 +1749,9 @@ public class UserBuildingView : BuildingViewAbstract
 			foreach (var view in m_guestMaxCharaList) {
 				view.MoveStop2 ();
 			}
-			m_guestMaxCharaList.RemoveAt (0);
+			if (m_guestMaxCharaList.Count > 0) {
+				m_guestMaxCharaList.RemoveAt (0);
+			}
 		}
 	}
 
