@@ -79,6 +79,8 @@ public class UserStatusTabCasino : UserStatusTabBase
                 }
             }
         }
+
+        m_reposition = true;
     }
     
     /// <summary>
