@@ -104,6 +104,8 @@ public class UserStatusTabIncome : UserStatusTabBase
 
             UpdateIncome(incomeList.type);
         }
+
+        m_reposition = true;
     }
 
     #endregion
