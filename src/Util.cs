@@ -28,8 +28,7 @@ public class Util : MonoBehaviour
     private static Util m_Instance;
 
     /// <summary>
-    /// The epoch is taken as midnight on 1970-01-01 with an unspecified kind, so ToLocalTime treats
-    /// it as UTC and shifts it into the device's time zone.
+    /// The epoch is midnight on 1970-01-01 UTC, held with an unspecified kind.
     /// </summary>
     private static readonly DateTime UnixTimeStampDate = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
@@ -89,10 +88,10 @@ public class Util : MonoBehaviour
 
     static Util()
     {
-        // The origin is stored as local-time ticks so that DateTime.Now.Ticks minus it gives UTC
+        // The origin is stored as UTC ticks so that DateTime.UtcNow.Ticks minus it gives UTC
         // seconds since the epoch without converting every frame. The static constructor runs this
         // before RefreshTimeStamp, which needs the origin.
-        UnixTimestampOrigin = UnixTimeStampDate.ToLocalTime().Ticks;
+        UnixTimestampOrigin = UnixTimeStampDate.Ticks;
         RefreshTimeStamp();
     }
 
@@ -182,14 +181,14 @@ public class Util : MonoBehaviour
     {
         // Integer division truncates toward zero, so partial seconds are dropped. For example, 2.9
         // s past a whole second still reads as that whole second.
-        s_unixTimeStamp = (DateTime.Now.Ticks - UnixTimestampOrigin) / TimeSpan.TicksPerSecond;
+        s_unixTimeStamp = (DateTime.UtcNow.Ticks - UnixTimestampOrigin) / TimeSpan.TicksPerSecond;
     }
 
     public static int ConvertDateTimeToTimeStamp(DateTime datetime)
     {
-        // The argument is measured against the local-time epoch, so a DateTime of Local or
-        // Unspecified kind gives UTC seconds. The double-to-int cast truncates fractions.
-        return (int)(datetime - UnixTimeStampDate.ToLocalTime()).TotalSeconds;
+        // A DateTime of Local or Unspecified kind is read as device time and turned into UTC
+        // seconds. The double-to-int cast truncates fractions.
+        return (int)(datetime.ToUniversalTime() - UnixTimeStampDate).TotalSeconds;
     }
 
 
@@ -973,7 +972,10 @@ public class Util : MonoBehaviour
         // start+1.
         Action<float> _onUpdate = (float value) =>
         {
-            onUpdate(CeilToLong(Lerp(start, end, value)));
+            if (onUpdate != null)
+            {
+                onUpdate(CeilToLong(Lerp(start, end, value)));
+            }
         };
 
         Util.TweenValueTo(
@@ -1054,10 +1056,10 @@ public class Util : MonoBehaviour
     public static string FormatTextNumber(string hasNumText)
     {
         // Each run of digits is reformatted on its own. For example, "Win 12000 chips" becomes
-        // "Win 12,000 chips". Runs are parsed as int.
+        // "Win 12,000 chips". Runs are parsed as long.
         return Regex.Replace(hasNumText, @"\d+", (m) =>
         {
-            return FormatNumber(Util.ConvertInt(m.Value));
+            return FormatNumber(Util.ConvertLong(m.Value));
         });
     }
 
