@@ -1211,6 +1211,7 @@ public partial class OnlineRouletteController : OnlineGameControllerAbstruct {
           this.m_effectMapping.Show(EffectType.CutinWinAllIn, m_effectMapping.GetDefaultParent(EffectType.CutinWinAllIn));
           alterBundlePrefab.PlaySound();
           yield return StartCoroutine(alterBundlePrefab.Wait());
+          this.m_effectMapping.Destroy(EffectType.CutinWinAllIn);
           this.OnPlayCutinComplete();
 
         } else {
