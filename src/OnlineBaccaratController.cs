@@ -1659,6 +1659,7 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 					this.m_effectMapping.Show(EffectType.CutinWinAllIn, this.m_effectMapping.GetDefaultParent(EffectType.CutinWinAllIn), offsetPos: Vector3.back * 200f);
 					alterBundlePrefab.PlaySound();
 					yield return StartCoroutine(alterBundlePrefab.Wait());
+					this.m_effectMapping.Destroy(EffectType.CutinWinAllIn);
 					
 					OnPlayCutinComplete();
 				}
