@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -81,6 +82,19 @@ public class RouletteTests
 		Player.Do("tap Home");
 		Assert.True(m_game.RunUntil(() => m_game.server.requests.Skip(sent).Contains("POST /ajax/nativeachievement/create"), 1800));
 		Assert.Equal(presents + 1, ServerDataManager.I.presentCount);
+	}
+
+	[Fact]
+	public void ResultPopupIsFullSizeWhenShownAgainAfterItsHide()
+	{
+		var popup = NGUIGameResultPopup.CreateNGUIGameResultPopup(new GameObject("Result").transform);
+		// A round's result, closed by its callback as the tables close it, then the next round's
+		popup.Show(6, 8, 0.5f, true, true, popup.Hide);
+		TableScene.Run(4f);
+		Assert.False(popup.IsOpen);
+		popup.Show(6, 0, 0.5f, true, true, popup.Hide);
+		TableScene.Run(0.5f);
+		Assert.Equal(Vector3.one, popup.transform.localScale);
 	}
 
 	[Fact]
