@@ -120,6 +120,27 @@ public class CasinoFloorTests
 			Drop(managers);
 		}
 	}
+
+	[Fact]
+	public void AGolferOnTheFloorPlaysOnAfterBeingHiddenAndShownAgain()
+	{
+		var golfer = TableScene.Create<CasinoCharaView>();
+		// The model InitAsync would load, as a golfer's.
+		var model = new GameObject("Model").AddComponent<CharaModelView>();
+		model.transform.parent = golfer.transform;
+		TableScene.SetField(golfer, "m_model", model);
+		var animator = model.SetAnimator<PutterGolfCharaAnimator>();
+		golfer.PlayGolf();
+		// Into the second putt (a putt takes 9.3 s), then hidden and shown again.
+		TableScene.Run(10f);
+		Assert.Equal("Wait", TableScene.Field<string>(animator, "m_currentState"));
+		golfer.gameObject.SetActive(false);
+		TableScene.Run(0.1f);
+		golfer.gameObject.SetActive(true);
+		TableScene.Run(0.5f);
+		Assert.Equal("Swing", TableScene.Field<string>(animator, "m_currentState"));
+		Object.Destroy(golfer.gameObject);
+	}
 }
 
 /// <summary>
