@@ -451,6 +451,7 @@ public class ChipExtensionShopView : PopupAbstract
     public override bool Close()
     {
         if (!base.Close()) return false;
+        if (m_closeCallBack != null) m_closeCallBack();
         return true;
     }
 
