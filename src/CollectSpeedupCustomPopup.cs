@@ -39,7 +39,7 @@ public class CollectSpeedupCustomPopup : MonoBehaviour
 	public void Open(ResortController resort)
 	{
 		m_resort = resort;
-		gameObject.SetActive(false);
+		gameObject.SetActive(isOpen);
 
 		// Nothing to speed up without an open building, or where every open one is full
 		m_seconds = STEP_SECONDS;
