@@ -112,4 +112,18 @@ public class ShopTests
 		Assert.Equal(chip + 28, ServerDataManager.I.user.chip);
 		Assert.Contains("UserStatus(Clone) (UserStatusView): \"100\"", Player.Do("look"));
 	}
+
+	[Fact]
+	public void CashierKeepsTheSliderLockedWhenTheMoneyLeftBuysNoChip()
+	{
+		// All the money held exchanged: what is left buys no chip, so the slider stays locked under the short-of-money notice
+		OntoTheFloor(true);
+		Player.Do("drag BtnExchangeTsumami BtnExchangePlus");
+		Player.Do("tap m_btnExchangeSubmit");
+		Player.Do("wait 2");
+		ExchangePopupView view = UnityEngine.Object.FindObjectOfType<ExchangePopupView>();
+		Assert.False(view.m_canMoveTsumamiFlag);
+		Assert.True(TableScene.Field<UnityEngine.GameObject>(view, "m_ObjMaxExchangeChipInfo").activeSelf);
+		Assert.StartsWith("Short chip caution", TableScene.Field<exSpriteFont>(view, "m_MaxExchangeChipInfoText").text);
+	}
 }
