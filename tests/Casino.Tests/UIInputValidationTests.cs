@@ -14,4 +14,13 @@ public class UIInputValidationTests
 		Assert.Equal("", validation.Validation(""));
 		Object.Destroy(validation.gameObject);
 	}
+
+	[Fact]
+	public void EmojiCutInHalfByTheLengthLimitBecomesAStar()
+	{
+		var validation = new GameObject("NameInput").AddComponent<UIInputValidation>();
+
+		Assert.Equal("Taro*", validation.Validation("Taro\uD83D"));
+		Object.Destroy(validation.gameObject);
+	}
 }
