@@ -219,7 +219,7 @@ public class ResortFerryManager : MonoBehaviour
 			List<int> modelIds = ResortAIManager.GetResortCharacterModelIdsNotRepeat(addCharacterCount);
 			for (int i = 0; i < addCharacterCount; i++)
 			{
-				m_aiManager.AddCharacterGotoBusstop(m_bgView.getOffFerryAppearancePoint.position, ResortBgView.FERRY_PORT_BUSSTOP_MODEL_POS_ID, modelIds[i], i == 0, false);
+				m_aiManager.AddCharacterGotoBusstop(m_bgView.getOffFerryAppearancePoint.position, ResortBgView.FERRY_PORT_BUSSTOP_MODEL_POS_ID, modelIds[i % modelIds.Count], i == 0, false);
 				yield return new WaitForSeconds(UnityEngine.Random.Range(1.75f * GameTime.timeScale, 2f * GameTime.timeScale));
 			}
 			yield return new WaitForSeconds(5f * GameTime.timeScale);
