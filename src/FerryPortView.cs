@@ -11,6 +11,7 @@ public class FerryPortView : InteractableView
     int m_level;  
     
     GameObject m_effect;
+    int m_loadSerial;
     
     public void SetLevel(int level, bool load = true, bool force = false)
     {
@@ -32,10 +33,15 @@ public class FerryPortView : InteractableView
         // The level is zero-padded to two digits, so 3 becomes "03", which is part of the asset
         // label and the object name.
         string levelStr = level.ToString("D2");
+        int loadSerial = ++m_loadSerial;
         
         Singleton<ResourceManager>.I.InstantiateGameObjectAsync(
             PartialAssetBundleLabel.ResortModels__FerryPort__ + levelStr,
             levelStr, delegate (GameObject instantiatedObject){
+                if (loadSerial != m_loadSerial) {
+                    GameObject.Destroy(instantiatedObject);
+                    return;
+                }
                 m_model = instantiatedObject;
                 
                 Button button = m_model.AddComponent<Button>();
