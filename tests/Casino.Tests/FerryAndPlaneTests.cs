@@ -94,8 +94,8 @@ public class FerryAndPlaneTests
 		Assert.Equal(1, Singleton<ServerDataManager>.I.GetUserPlaneFerryById(2).level);
 		Assert.Single(m_game.server.requests, request => request == "POST /ajax/planeferry/upgrade");
 
-		// The ferry sailing in to its pier: a tap on it shows its info button, its popup closes as the plane's
-		InfoPopupIsClosedByItsCloseButton(ferry, "PlaneFerryInfoPopup", "Ferry");
+		// The ferry, paused while its bubble and popup were up, sails on as after the popup's close
+		Assert.True(m_game.RunUntil(() => !Player.Do("look").Contains(ferry), 300));
 	}
 
 	/// <summary>
