@@ -79,6 +79,11 @@ public class HeadOfficeView : MonoBehaviour
 			PartialAssetBundleLabel.HeadOfficeModels__.ToString () + levelStr,
 			"HeadOffice" + levelStr,
 			(GameObject instantiatedObject) => {
+				// A model of a band that a later SetLevel has replaced is dropped.
+				if (m_level != level) {
+					Destroy (instantiatedObject);
+					return;
+				}
 				// The collider and button go on the model itself, so taps hit the building.
 				m_headOfficeObj = instantiatedObject;
 
