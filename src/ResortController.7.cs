@@ -182,7 +182,8 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
     }
 
     /// <summary>
-    /// All handlers are empty or return null. The state just keeps the cached state it is given.
+    /// While the map is open, touches do nothing except the map button, which returns to the
+    /// cached state.
     /// </summary>
     private class MapTouchEventState : SimpleSingleton<MapTouchEventState>, TouchEventState
     {
@@ -208,6 +209,15 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
 
         public TouchEventState HandleTouchEvent(ResortController resort)
         {
+            // A second press on the map button returns to the cached state.
+            if (Input.GetMouseButtonDown(0) && ButtonManager.I.Raycast(Input.mousePosition, resort.cam2d, 1 << 10) != null)
+            {
+                Button button = ButtonManager.I.hitButton;
+                if (button != null && button.btnName.Split('_')[0] == "BtnResortMap")
+                {
+                    return m_cachedTouchEventState;
+                }
+            }
             return null;
         }
 
