@@ -82,7 +82,7 @@ public static partial class Player
 			}
 			SetSceneField(SceneField<ResortMap3DView>(prefab.GetComponent<ResortEditMapView>(), "m_mapView"), "m_routeLineMaterial", new Material(Shader.Find("Standard")));
 		});
-		// The road map's links as the game's tutorial route runs them (ResortController.8.cs: 1506, 2506, 1505,
+		// The road map's links as the game's tutorial route runs them (ResortController.MovingStates.cs: 1506, 2506, 1505,
 		// 2505, 2305, 1305; the map's arrow 1506, 2506, 1505): column 5 down from 1105 through 1205, 1305 and
 		// its stops 2305 and 2505 to 1505, then right through 2506 to 1506; each stop beside its intersection
 		Resources.SetUpPrefab("BootScene/ResortRelayPointManager", prefab =>
