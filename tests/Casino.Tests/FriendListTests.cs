@@ -56,7 +56,7 @@ public class FriendListTests
 		Player.Do("tap AuthAccount");
 		Assert.True(m_game.RunUntil(() => CasinoApp.I.currentController is ResortController, 900));
 		Player.Settle();
-		// The news, shown once on her new device (issue 40), closed first
+		// The news, shown once on her new device, closed first
 		Player.Do("tap BtnWebViewClose");
 		Player.Do("tap BtnFriendList");
 		Player.Do("tap BtnFollowUser_" + newcomer);
