@@ -405,7 +405,7 @@ public class HttpAuth : Singleton<HttpAuth>
     /// <returns></returns>
     public static string GzUncompress(byte[] gzEncrypted)
     {
-        byte[] res = BestHTTP.Decompression.Zlib.BrarovikZlibStream.UncompressBuffer(gzEncrypted);
+        byte[] res = BestHTTP.Decompression.Zlib.ZlibStream.UncompressBuffer(gzEncrypted);
         string result = Encoding.UTF8.GetString(res);
         return result;
     }

@@ -4,7 +4,7 @@ using System.IO.Compression;
 
 namespace BestHTTP.Decompression.Zlib
 {
-	public static class BrarovikZlibStream
+	public static class ZlibStream
 	{
 		public static byte[] UncompressBuffer(byte[] compressed)
 		{
