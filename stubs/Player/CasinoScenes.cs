@@ -12,7 +12,7 @@ public static partial class Player
 			AvatarSelectView select = prefab.GetComponent<AvatarSelectView>();
 			GameObject decide = SceneField<Button>(select, "m_decideButton").gameObject;
 			decide.name = "BtnEnter";
-			decide.layer = 10;
+			decide.layer = GameObjectLayer.Collider;
 			decide.AddComponent<BoxCollider>();
 			SceneButton(SceneField<GameObject>(select, "m_closeButton"), "PopupClose");
 		});
@@ -30,11 +30,11 @@ public static partial class Player
 		// The game list and rate wheels' items, copied into the casino's wheels: each a button
 		// (a rate's event and room level marks each in a frame of its own, which the item shows or hides)
 		Resources.RegisterPrefab("CasinoScenes/GameListItemView", typeof(OnlineGameListItemViewV2), prefab =>
-			SceneField<Button>(prefab.GetComponent<OnlineGameListItemViewV2>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+			SceneField<Button>(prefab.GetComponent<OnlineGameListItemViewV2>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider);
 		Resources.RegisterPrefab("CasinoScenes/RateListItemView", typeof(OnlineGameRateListItemView), prefab =>
 		{
 			OnlineGameRateListItemView rate = prefab.GetComponent<OnlineGameRateListItemView>();
-			SceneField<Button>(rate, "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(rate, "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			foreach (string mark in new[] { "m_eventImage", "m_roomLevelImage" })
 			{
 				SceneField<Component>(rate, mark).transform.SetParent(SceneChild(rate.gameObject, mark + "Frame"), false);
@@ -55,7 +55,7 @@ public static partial class Player
 		for (int band = 1; band <= 20; band++)
 		{
 			// (its Root is where the view puts the casino's item, once the user has a casino status)
-			Resources.RegisterPrefab("HeadOffice" + band.ToString("D2"), typeof(BoxCollider), prefab => { prefab.layer = 10; SceneChild(prefab, "Root"); });
+			Resources.RegisterPrefab("HeadOffice" + band.ToString("D2"), typeof(BoxCollider), prefab => { prefab.layer = GameObjectLayer.Collider; SceneChild(prefab, "Root"); });
 		}
 		Resources.SetUpPrefab("prefabs/View/Resort/HeadOfficeButtons", prefab =>
 		{
@@ -78,7 +78,7 @@ public static partial class Player
 			RewardUnlockPopup popup = prefab.GetComponent<RewardUnlockPopup>();
 			Button button = SceneField<Button>(popup, "m_button");
 			button.SetBtnName("RewardUnlock");
-			button.gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			button.gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			SetSceneField(popup, "m_child", prefab);
 			prefab.AddComponent<Animation>();
 			foreach (string table in new[] { "m_categorySpriteTable", "m_plateTable" })
@@ -90,12 +90,12 @@ public static partial class Player
 		// The gold shop: its packs' purchase buttons and the sparkle each pack's icon shows, as the chip-extension shop's; each shop's close
 		Resources.SetUpPrefab("prefabs/View/Common/DiaShop", prefab =>
 		{
-			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(SceneField<DiaPriceList>(prefab.GetComponent<DiaShopView>(), "m_prefabDiaPrice"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			SceneButton(prefab, "BtnClose");
 		});
 		Resources.SetUpPrefab("prefabs/View/Common/ChipExtensionShop", prefab =>
 		{
-			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(SceneField<ChipExtensionCostList>(prefab.GetComponent<ChipExtensionShopView>(), "m_prefabChipExtensionCost"), "m_BtnPurchase").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			SceneButton(prefab, "BtnClose");
 		});
 		for (int pack = 1; pack <= 6; pack++)
@@ -114,8 +114,8 @@ public static partial class Player
 			prefab.AddComponent<Animation>();
 			// The floor it opens on is handed to it (Init); the saved popup holds none
 			Object.DestroyImmediate(exchange.m_ctrl.gameObject);
-			((GameObject)typeof(ExchangePopupViewAbstract).GetField("m_breakThroughButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange)).AddComponent<BoxCollider>().gameObject.layer = 10;
-			SceneField<Button>(exchange, "m_btnExchangeSubmit").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			((GameObject)typeof(ExchangePopupViewAbstract).GetField("m_breakThroughButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange)).AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
+			SceneField<Button>(exchange, "m_btnExchangeSubmit").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			SceneButton(prefab, "CloseExchangePopup");
 			GameObject plus = (GameObject)typeof(ExchangePopupViewAbstract).GetField("m_btnPlus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(exchange);
 			Transform blink = SceneChild(plus, "Blink");
@@ -143,7 +143,7 @@ public static partial class Player
 		{
 			foreach (string button in new[] { "m_button", "m_btnRewardInfo" })
 			{
-				SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), button).gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+				SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), button).gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			}
 		});
 		Resources.SetUpPrefab("prefabs/View/Casino/TokenExchangeView", prefab =>
@@ -187,7 +187,7 @@ public static partial class Player
 			CasinoGrandPrixRankingView ranking = SceneField<CasinoGrandPrixRankingView>(grandPrix, "m_rankingView");
 			WinRankingSelectGameItem game = SceneField<WinRankingSelectGameItem>(ranking, "m_gameListPrefab");
 			SetSceneField(game, "m_button", game.gameObject.AddComponent<Button>());
-			game.gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			game.gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			SceneButton(ranking.gameObject, "RankingClose");
 		});
 
@@ -206,7 +206,7 @@ public static partial class Player
 			SceneButton(prefab, "OK");
 			// each event's right button: to its game while it is on, else to book a notice of the next
 			EventScheduleListViewItem item = SceneField<EventScheduleListViewItem>(prefab.GetComponent<EventScheduleListView>(), "m_itemPrefab");
-			SceneField<Button>(item, "m_scheduleRightButton").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(item, "m_scheduleRightButton").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 		});
 
 		// A guest on the floor, a button that names the player it shows
@@ -221,7 +221,7 @@ public static partial class Player
 		{
 			Resources.RegisterPrefab("Prefabs/Effect/Fukidashi/" + bubble, typeof(Button), prefab =>
 			{
-				prefab.layer = 10;
+				prefab.layer = GameObjectLayer.Collider;
 				prefab.AddComponent<BoxCollider>();
 			});
 		}
@@ -232,7 +232,7 @@ public static partial class Player
 			CasinoQuestCharaPopup popup = SceneField<CasinoQuestCharaPopup>(prefab.GetComponent<TalkPlayer>(), "m_casinoQuestCharaPopup");
 			GameObject yes = SceneField<Transform>(popup, "m_btnYes").gameObject;
 			yes.name = "BtnYes";
-			yes.layer = 10;
+			yes.layer = GameObjectLayer.Collider;
 			yes.AddComponent<BoxCollider>();
 			yes.AddComponent<Button>();
 			SceneButton(popup.gameObject, "BtnClose");
@@ -308,7 +308,7 @@ public static partial class Player
 		ScenePlace(casino, SceneField<Transform>(casino, "m_transRateList").gameObject, "m_transRateListItems");
 		foreach (UserDivisionStatusView status in prefab.GetComponentsInChildren<UserDivisionStatusView>(true))
 		{
-			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<Animation>().gameObject.layer = 10;
+			SceneField<Button>(status, "m_buttonRanking").gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<Animation>().gameObject.layer = GameObjectLayer.Collider;
 		}
 	}
 }

@@ -24,7 +24,7 @@ public static partial class Player
 		// The bet picker's chips, on the layer the tables' taps are cast to (a chip is picked to lose all in a few rounds)
 		Resources.SetUpPrefab("prefabs/casino/BetUI", prefab =>
 		{
-			SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject.layer = 10;
+			SceneField<NGUIBetUISelectBet>(prefab.GetComponent<NGUIBetUI>(), "m_prefabSelectBet").gameObject.layer = GameObjectLayer.Collider;
 		});
 		// A guest's name on the floor, whose collider is sized to it and whose button names the player (the dealers' are
 		// named as the hall is loaded again, from a table or the chip recovery)
@@ -78,7 +78,7 @@ public static partial class Player
 			SceneButton(SceneField<GameObject>(presents, "m_btnPageAccept"), "BtnPageAccept");
 			SceneButton(SceneField<GameObject>(presents, "m_btnLeft"), "BtnLeft");
 			SceneButton(SceneField<GameObject>(presents, "m_btnRight"), "BtnRight");
-			SceneField<Button>(SceneField<UserPresentTmpView>(presents, "m_prefabUserPresentTmpView"), "m_BtnUserPresent").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<Button>(SceneField<UserPresentTmpView>(presents, "m_prefabUserPresentTmpView"), "m_BtnUserPresent").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 		});
 
 		// The menu's buttons: the user's own status and the friend list, with their press animations
@@ -97,10 +97,10 @@ public static partial class Player
 			prefab.AddComponent<Animation>();
 			SceneButton(prefab, "BtnClose");
 			UserStatusPopup popup = SceneField<UserStatusPopup>(prefab.GetComponent<UserStatusPopupView>(), "m_UserStatusPopup");
-			SceneField<GameObject>(popup, "m_resortButton").AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<GameObject>(popup, "m_resortButton").AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			SceneField<GameObject>(popup, "m_resortButton").AddComponent<Button>().SetBtnName("BtnResort");
 			SceneButton(SceneField<GameObject>(popup, "m_objChangeNameButton"), "BtnChangeName");
-			SceneField<GameObject>(popup, "m_followButton").AddComponent<BoxCollider>().gameObject.layer = 10;
+			SceneField<GameObject>(popup, "m_followButton").AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			IList tabs = SceneField<IList>(popup, "m_tabDataList");
 			foreach (UserStatusPopup.Tab type in new[] { UserStatusPopup.Tab.Resort, UserStatusPopup.Tab.Status, UserStatusPopup.Tab.Income })
 			{
@@ -196,7 +196,7 @@ public static partial class Player
 			FriendTmpView row = SceneField<FriendTmpView>(friends, "m_prefabFriendView");
 			foreach (string button in new[] { "m_btnUserStatus", "m_btnResort", "m_btnFollow", "m_btnUnfollow", "m_btnMessage" })
 			{
-				SceneField<Button>(row, button).gameObject.AddComponent<BoxCollider>().gameObject.layer = 10;
+				SceneField<Button>(row, button).gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider;
 			}
 		});
 
@@ -231,7 +231,7 @@ public static partial class Player
 		// The avatar list's rows, each a button the list centres on, copies of a row prefab of their own (so the list holds no template to be tapped)
 		Resources.RegisterPrefab("CasinoUserScenes/AvatarSelectItemView", typeof(AvatarSelectItemView), row =>
 		{
-			row.layer = 10;
+			row.layer = GameObjectLayer.Collider;
 			row.AddComponent<BoxCollider>();
 			row.AddComponent<Button>().SetBtnName("ObjectAvatarList");
 		});

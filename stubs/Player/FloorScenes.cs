@@ -39,7 +39,7 @@ public static partial class Player
 			{
 				GameObject button = SceneField<GameObject>(result, name);
 				button.name = name == "m_okButton" ? "OK" : "Skip";
-				button.layer = 10;
+				button.layer = GameObjectLayer.Collider;
 				button.AddComponent<BoxCollider>();
 				button.AddComponent<Button>();
 			}
@@ -78,7 +78,7 @@ public static partial class Player
 			GameObject restore = SceneField<GameObject>(casino, "m_objRestoreButton");
 			restore.transform.SetParent(SceneField<Transform>(casino, "m_trans2dNGUI"), false);
 			restore.name = "Restore";
-			restore.layer = 10;
+			restore.layer = GameObjectLayer.Collider;
 			restore.AddComponent<BoxCollider>();
 			restore.AddComponent<Button>();
 		});
@@ -86,7 +86,7 @@ public static partial class Player
 		{
 			GameObject restore = SceneField<GameObject>(prefab.GetComponent<RestoreView>(), "m_restoreButton");
 			restore.name = "BtnRestore";
-			restore.layer = 10;
+			restore.layer = GameObjectLayer.Collider;
 			restore.AddComponent<BoxCollider>();
 			restore.AddComponent<Button>();
 			SceneButton(prefab, "BtnClose");
@@ -105,7 +105,7 @@ public static partial class Player
 
 		// The token exchange's board of limited rewards, with its own reward (a TokenExchangeItemLimited whose button takes taps)
 		Resources.RegisterPrefab("CasinoScenes/TokenExchangeItemLimited", typeof(TokenExchangeItemLimited), prefab =>
-			SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = 10);
+			SceneField<Button>(prefab.GetComponent<TokenExchangeItem>(), "m_button").gameObject.AddComponent<BoxCollider>().gameObject.layer = GameObjectLayer.Collider);
 		Resources.SetUpPrefab("prefabs/View/Casino/TokenExchangeView", prefab =>
 			SetSceneField(SceneField<TokenExchangeBgLimited>(prefab.GetComponent<TokenExchangeView>(), "m_prefabTokenExchangeBgLimited"), "m_prefabTokenExchangeItem", Resources.Load("CasinoScenes/TokenExchangeItemLimited", typeof(GameObject))));
 	}

@@ -66,7 +66,7 @@ public static partial class Player
 	{
 		object value = SceneField<object>(owner, field);
 		GameObject button = value is GameObject ? (GameObject)value : ((Component)value).gameObject;
-		button.layer = 10;
+		button.layer = GameObjectLayer.Collider;
 		if (button.GetComponent<BoxCollider>() == null)
 		{
 			button.AddComponent<BoxCollider>();

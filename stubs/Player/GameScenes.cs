@@ -18,7 +18,7 @@ public static partial class Player
 			{
 				GameObject buttonObject = SceneField<GameObject>(table, button[0]);
 				buttonObject.name = button[1];
-				buttonObject.layer = 10;
+				buttonObject.layer = GameObjectLayer.Collider;
 				buttonObject.AddComponent<Button>();
 			}
 			SetField(table, "m_isAutoStop", true);
@@ -100,7 +100,7 @@ public static partial class Player
 			}
 			foreach (GameObject button in new[] { play, pass, back })
 			{
-				button.layer = 10;
+				button.layer = GameObjectLayer.Collider;
 				button.AddComponent<Button>();
 			}
 		});
@@ -121,7 +121,7 @@ public static partial class Player
 			NGUITrumpView card = prefab.GetComponent<NGUITrumpView>();
 			Object.DestroyImmediate(SceneField<BoxCollider>(card, "m_collider").gameObject);
 			GameObject button = SceneField<Button>(card, "m_button").gameObject;
-			button.layer = 10;
+			button.layer = GameObjectLayer.Collider;
 			SetField(card, "m_collider", button.AddComponent<BoxCollider>());
 		});
 
@@ -188,7 +188,7 @@ public static partial class Player
 			{
 				GameObject buttonObject = SceneField<GameObject>(table, button[0]);
 				buttonObject.name = button[1];
-				buttonObject.layer = 10;
+				buttonObject.layer = GameObjectLayer.Collider;
 				buttonObject.AddComponent<Button>();
 				buttonObject.AddComponent<BoxCollider>();
 			}

@@ -221,7 +221,7 @@ public static partial class Player
 	/// a BoxCollider on the layer the handler's raycast asks (ButtonManager.Raycast's layer 10 by
 	/// default).
 	/// </summary>
-	public static GameObject SceneButton(GameObject parent, string name, int layer = 10)
+	public static GameObject SceneButton(GameObject parent, string name, int layer = GameObjectLayer.Collider)
 	{
 		GameObject button = new GameObject(name);
 		button.transform.SetParent(parent.transform, false);

@@ -59,7 +59,7 @@ public static partial class Player
 		Resources.RegisterPrefab("FlagUICommon", typeof(Transform), prefab =>
 		{
 			GameObject flag = SceneChild(prefab, "Flag").gameObject;
-			flag.layer = 10;
+			flag.layer = GameObjectLayer.Collider;
 			flag.AddComponent<BoxCollider>();
 			SceneChild(flag, "Cloth").gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		});
@@ -73,7 +73,7 @@ public static partial class Player
 			{
 				GameObject button = SceneField<GameObject>(popup, "m_hour" + hour);
 				button.name = "BtnHour_" + hour;
-				button.layer = 10;
+				button.layer = GameObjectLayer.Collider;
 				button.AddComponent<Button>();
 				colliders.Add(button.AddComponent<BoxCollider>());
 				button.transform.SetParent(popup.m_selectPopup.transform, false);
@@ -81,7 +81,7 @@ public static partial class Player
 			SetSceneField(popup, "m_colliderButtons", colliders);
 			GameObject close = SceneField<GameObject>(popup, "m_close");
 			close.name = "BtnClose";
-			close.layer = 10;
+			close.layer = GameObjectLayer.Collider;
 			close.AddComponent<Button>();
 			colliders.Add(close.AddComponent<BoxCollider>());
 			close.transform.SetParent(popup.m_selectPopup.transform, false);

@@ -46,7 +46,7 @@ public static partial class Player
 				GameObject hit = name == "Upgrade" ? SceneField<BoxCollider>(buttons, "m_objBtnUpgradeCollider").gameObject : button.gameObject;
 				hit.transform.SetParent(button, false);
 				hit.name = name.StartsWith("/") ? name.Substring(1, name.IndexOf(':') - 1) : "BtnUserBuilding" + name.Split(':')[0];
-				hit.layer = 10;
+				hit.layer = GameObjectLayer.Collider;
 				hit.AddComponent<Button>();
 				if (hit.GetComponent<BoxCollider>() == null)
 				{
@@ -82,7 +82,7 @@ public static partial class Player
 		// The coin over a building with income to collect: a button on the map's layer, on the collider it resizes
 		Resources.SetUpPrefab("Prefabs/Resort/ResortCoinView", prefab =>
 		{
-			prefab.layer = 10;
+			prefab.layer = GameObjectLayer.Collider;
 			prefab.AddComponent<BoxCollider>();
 			SetSceneField(prefab.GetComponent<CoinView>(), "m_buttonCoinView", prefab.AddComponent<Button>());
 		});
@@ -139,7 +139,7 @@ public static partial class Player
 				}
 				foreach (Button button in prefab.GetComponentsInChildren<Button>(true))
 				{
-					button.gameObject.layer = 10;
+					button.gameObject.layer = GameObjectLayer.Collider;
 					button.gameObject.AddComponent<BoxCollider>();
 				}
 			});
@@ -195,7 +195,7 @@ public static partial class Player
 		Resources.SetUpPrefab("prefabs/View/Resort/UserBuildingMovePopup", prefab =>
 		{
 			GameObject yes = SceneField<Button>(prefab.GetComponent<UserBuildingMovePopup>(), "m_button").gameObject;
-			yes.layer = 10;
+			yes.layer = GameObjectLayer.Collider;
 			yes.AddComponent<BoxCollider>();
 		});
 
@@ -203,7 +203,7 @@ public static partial class Player
 		Resources.SetUpPrefab("prefabs/View/Resort/LevelupPopup", prefab =>
 		{
 			LevelupPopup popup = prefab.GetComponent<LevelupPopup>();
-			SceneButton(SceneField<GameObject>(popup, "m_popup"), "BtnOK", 24);
+			SceneButton(SceneField<GameObject>(popup, "m_popup"), "BtnOK", GameObjectLayer.Levelup);
 			SceneField<Transform>(SceneField<BlueStarSpecular>(popup, "m_buleStarSpecular"), "m_objIcon").gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		});
 
@@ -446,7 +446,7 @@ public static partial class Player
 		{
 			GameObject arrow = SceneField<Transform>(cursor, "m_obj" + side).gameObject;
 			arrow.name = "BtnBuildingCursor" + side;
-			arrow.layer = 28;
+			arrow.layer = GameObjectLayer.ColliderBuilding3D;
 			arrow.AddComponent<BoxCollider>();
 			arrow.AddComponent<Button>();
 		}

@@ -12,7 +12,7 @@ public static partial class Player
 		{
 			for (int level = 0; level <= 10; level++)
 			{
-				Resources.RegisterPrefab("CategoryOffice" + category + level.ToString("D3"), typeof(BoxCollider), prefab => prefab.layer = 10);
+				Resources.RegisterPrefab("CategoryOffice" + category + level.ToString("D3"), typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider);
 			}
 		}
 		// The screw an opened building's office effect throws, its sprite coloured by the category
@@ -45,7 +45,7 @@ public static partial class Player
 		}
 		foreach (string model in new[] { "10Prefab", "20Prefab" })
 		{
-			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = 10);
+			Resources.RegisterPrefab(model, typeof(BoxCollider), prefab => prefab.layer = GameObjectLayer.Collider);
 		}
 		// The ports' models of the levels a plane or ferry raises them to (its id: "02" the ferry's, "03" the seaplane's, each in
 		// its port's bundle), tapped on their colliders
@@ -76,7 +76,7 @@ public static partial class Player
 			{
 				Button uiButton = SceneField<Button>(prefab.GetComponent<ResortEditMapView>(), button[0]);
 				uiButton.transform.SetParent(button[1].StartsWith("BtnSelectBus") ? strip : ui, false);
-				uiButton.gameObject.layer = 10;
+				uiButton.gameObject.layer = GameObjectLayer.Collider;
 				uiButton.gameObject.AddComponent<BoxCollider>();
 				uiButton.SetBtnName(button[1]);
 			}
@@ -118,7 +118,7 @@ public static partial class Player
 		Resources.RegisterPrefab("1010Prefab", typeof(Animator), prefab =>
 		{
 			prefab.AddComponent<BoxCollider>();
-			prefab.layer = 10;
+			prefab.layer = GameObjectLayer.Collider;
 		});
 		// The marker a relay point added to the route plays (blank art)
 		Resources.RegisterPrefab("Prefabs/Effect/Marker2", typeof(Animation));
@@ -139,7 +139,7 @@ public static partial class Player
 			foreach (string row in new[] { "m_prefabTrafficPopupViewListItemFerry", "m_prefabTrafficPopupViewListItemPlane" })
 			{
 				GameObject upgrade = SceneField<Button>(SceneField<TrafficPopupViewListItemFerry>(prefab.GetComponent<TrafficPopupView>(), row), "m_upgradeButton").gameObject;
-				upgrade.layer = 10;
+				upgrade.layer = GameObjectLayer.Collider;
 				upgrade.AddComponent<BoxCollider>();
 				upgrade.SetActive(false);
 			}

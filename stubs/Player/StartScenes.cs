@@ -19,7 +19,7 @@ public static partial class Player
 			{
 				GameObject field = SceneField<GameObject>(common, "m_Btn" + (button == "OK" ? "Ok" : button));
 				field.name = button;
-				field.layer = 10;
+				field.layer = GameObjectLayer.Collider;
 				field.AddComponent<BoxCollider>();
 				field.AddComponent<Button>();
 				ScenePlace(common, button == "Close" ? root : SceneField<CasinoUIGrid>(common, "m_Buttons").gameObject, "m_Btn" + (button == "OK" ? "Ok" : button));
@@ -74,7 +74,7 @@ public static partial class Player
 			MenuView menu = prefab.GetComponent<MenuView>();
 			GameObject button = SceneField<GameObject>(menu, "m_buttonMenuImage");
 			button.name = "BtnMenu";
-			button.layer = 10;
+			button.layer = GameObjectLayer.Collider;
 			button.AddComponent<BoxCollider>();
 			button.AddComponent<Button>();
 			// Its press animation, which the casino stops on a press while its reward popup is up
@@ -96,7 +96,7 @@ public static partial class Player
 			{
 				GameObject button = SceneField<BoxCollider>(popup, "m_colliderButton" + name).gameObject;
 				button.name = "Btn" + name;
-				button.layer = 10;
+				button.layer = GameObjectLayer.Collider;
 				button.AddComponent<Button>();
 				button.transform.SetParent(SceneField<GameObject>(popup, "m_popupObject").transform, false);
 			}
@@ -155,7 +155,7 @@ public static partial class Player
 			{
 				GameObject field = SceneField<Transform>(account, button[0]).gameObject;
 				field.name = button[1];
-				field.layer = 10;
+				field.layer = GameObjectLayer.Collider;
 				field.AddComponent<BoxCollider>();
 				field.AddComponent<Button>();
 			}
@@ -174,7 +174,7 @@ public static partial class Player
 			GameObject close = SceneField<GameObject>(web, "webViewCloseBtn");
 			ScenePlace(web, SceneField<GameObject>(web, "webViewFrame"), "m_title", "webViewCloseBtn");
 			close.name = "BtnWebViewClose";
-			close.layer = 10;
+			close.layer = GameObjectLayer.Collider;
 			close.AddComponent<BoxCollider>();
 			close.AddComponent<Button>();
 			SceneField<GameObject>(web, "webViewFrame").SetActive(false);
@@ -262,7 +262,7 @@ public static partial class Player
 			{
 				GameObject field = SceneField<GameObject>(view, "m_" + button.ToLower() + "Button");
 				field.name = "start" + button;
-				field.layer = 10;
+				field.layer = GameObjectLayer.Collider;
 				field.AddComponent<BoxCollider>();
 				field.AddComponent<Button>();
 				field.transform.SetParent(startScene.transform, false);

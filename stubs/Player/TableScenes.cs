@@ -42,7 +42,7 @@ public static partial class Player
 		{
 			GameObject button = SceneField<Button>(prefab.GetComponent<NGUIOtherPlayer>(), "m_button").gameObject;
 			button.name = "BtnOtherPlayer";
-			button.layer = 10;
+			button.layer = GameObjectLayer.Collider;
 			button.AddComponent<BoxCollider>();
 		});
 		Resources.RegisterPrefab("prefabs/casino/TimeGauge", typeof(NGUITimeGauge), prefab => prefab.AddComponent<UIPanel>());
@@ -63,7 +63,7 @@ public static partial class Player
 			{
 				GameObject collider = SceneField<BoxCollider>(popup, "m_colliderGoTo" + button.Replace("GoTo", "")).gameObject;
 				collider.name = button;
-				collider.layer = 10;
+				collider.layer = GameObjectLayer.Collider;
 				collider.AddComponent<Button>();
 			}
 		});
@@ -110,7 +110,7 @@ public static partial class Player
 		// (made from a phrase prefab of its own: the view holds no phrase it does not show)
 		Resources.RegisterPrefab("TableScenes/OnlineChatListViewItem", typeof(OnlineChatListViewItem), phrase =>
 		{
-			phrase.layer = 10;
+			phrase.layer = GameObjectLayer.Collider;
 			phrase.AddComponent<BoxCollider>();
 			phrase.AddComponent<Button>();
 		});
@@ -126,7 +126,7 @@ public static partial class Player
 				SceneField<List<CasinoUI2DSprite>>(chat, "m_tabButtons").Add(SceneButton(prefab, "CategoryChat_" + category).AddComponent<CasinoUI2DSprite>());
 			}
 			GameObject own = SceneField<Button>(chat, "m_bttonSonota").gameObject;
-			own.layer = 10;
+			own.layer = GameObjectLayer.Collider;
 			own.AddComponent<BoxCollider>();
 			SceneField<List<CasinoUI2DSprite>>(chat, "m_tabButtons").Add(own.AddComponent<CasinoUI2DSprite>());
 		});
@@ -176,7 +176,7 @@ public static partial class Player
 			{
 				SceneButton(SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_button"), "Ranking");
 				GameObject top30 = SceneField<GameObject>(SceneField<Component>(prefab.GetComponent<GameRankingView>(), panel), "m_top30Button");
-				top30.layer = 10;
+				top30.layer = GameObjectLayer.Collider;
 				top30.AddComponent<BoxCollider>();
 				top30.AddComponent<Button>().SetBtnName("Top30");
 			}
@@ -212,7 +212,7 @@ public static partial class Player
 			foreach (string button in new[] { "left", "right", "Reset", "Rebet" })
 			{
 				GameObject collider = SceneField<Collider>(prefab.GetComponent<NGUIBetUI>(), "m_" + char.ToLower(button[0]) + button.Substring(1) + "BtnCollider").gameObject;
-				collider.layer = 10;
+				collider.layer = GameObjectLayer.Collider;
 				collider.AddComponent<Button>().SetBtnName(button);
 			}
 			UIScrollView scrollView = SceneField<UIScrollView>(prefab.GetComponent<NGUIBetUI>(), "m_selectBetsScrollView");
@@ -225,7 +225,7 @@ public static partial class Player
 		Resources.SetUpPrefab("prefabs/casino/BetLeftUI", prefab =>
 		{
 			GameObject shout = SceneField<GameObject>(prefab.GetComponent<NGUIBetLeftUI>(), "m_shoutRootObj");
-			shout.layer = 10;
+			shout.layer = GameObjectLayer.Collider;
 			shout.AddComponent<BoxCollider>();
 			shout.AddComponent<Button>().SetBtnName("Shout");
 		});
@@ -301,7 +301,7 @@ public static partial class Player
 			{
 				Resources.RegisterPrefab("TableScenes/" + card.Value.Name, card.Value, prefab =>
 				{
-					prefab.layer = 10;
+					prefab.layer = GameObjectLayer.Collider;
 					prefab.AddComponent<BoxCollider>();
 					prefab.AddComponent<Button>();
 				});
@@ -359,7 +359,7 @@ public static partial class Player
 			SlotRushView rush = prefab.GetComponent<SlotRushView>();
 			GameObject figure = SceneField<Button>(rush, "m_RushBtn").gameObject;
 			figure.name = "Rush";
-			figure.layer = 10;
+			figure.layer = GameObjectLayer.Collider;
 			figure.AddComponent<BoxCollider>();
 			SetField(rush, "m_HibiSprs", Enumerable.Range(0, 5).Select(_ => new Sprite()).ToArray());
 			object total = Field(rush, "m_TotalChipResult").GetValue(rush);
