@@ -35,11 +35,8 @@ public static class GameObjectLayer
   /// </summary>
   public const int BuildingMask             = 1 << Building;
   public const int ColliderMask             = 1 << Collider;
-  /// <summary>
-  /// The int cast is a no-op, because the layer constants are already int.
-  /// </summary>
-  public const int Collider3DMask           = 1 << (int)Collider3D;
+  public const int Collider3DMask           = 1 << Collider3D;
   public const int CharaMask                = 1 << Chara;
-  public const int ColliderBuilding3DMask   = 1 << (int)ColliderBuilding3D;
+  public const int ColliderBuilding3DMask   = 1 << ColliderBuilding3D;
   public const int BuildingGroundColliderMask = 1 << BuildingGroundCollider;
 }
