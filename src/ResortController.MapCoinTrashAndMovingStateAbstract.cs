@@ -210,7 +210,7 @@ public partial class ResortController : ResortControllerAbstruct, MenuViewListen
         public TouchEventState HandleTouchEvent(ResortController resort)
         {
             // A second press on the map button returns to the cached state.
-            if (Input.GetMouseButtonDown(0) && ButtonManager.I.Raycast(Input.mousePosition, resort.cam2d, 1 << 10) != null)
+            if (Input.GetMouseButtonDown(0) && ButtonManager.I.Raycast(Input.mousePosition, resort.cam2d, GameObjectLayer.ColliderMask) != null)
             {
                 Button button = ButtonManager.I.hitButton;
                 if (button != null && button.btnName.Split('_')[0] == "BtnResortMap")
