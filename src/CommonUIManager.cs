@@ -278,6 +278,7 @@ public class CommonUIManager : Singleton<CommonUIManager>
         }
         else if (Input.GetKeyDown(KeyCode.Escape))
         {
+            Hide();
             if (OnCancelButton != null)
             {
                 OnCancelButton();
@@ -293,7 +294,6 @@ public class CommonUIManager : Singleton<CommonUIManager>
                     OnOkButton();
                 }
             }
-            Hide();
         }
     }
 

@@ -224,6 +224,19 @@ public class GameStartTests
 			Input.SetKey(KeyCode.Escape, CommonUIManager.I.IsActive() && !Input.GetKey(KeyCode.Escape));
 			return Player.IsUp();
 		}, 1800));
+
+		// A popup answered with the back key whose answer opens another at once (as the win review's close opens its
+		// thanks): the other stays open for its own answer
+		Input.SetKey(KeyCode.Escape, false);
+		bool thanked = false;
+		CommonUIManager.I.ShowPopupYesNo("Review?", false, null, () => CommonUIManager.I.ShowPopup("Thanks", () => thanked = true));
+		Input.SetKey(KeyCode.Escape, true);
+		Player.Step();
+		Input.SetKey(KeyCode.Escape, false);
+		Player.Do("wait 1");
+		Assert.Contains("(CommonUIManager): \"Thanks\"", Player.Do("look"));
+		Player.Do("tap OK");
+		Assert.True(thanked);
 	}
 
 	[Fact]
