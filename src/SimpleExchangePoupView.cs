@@ -313,8 +313,12 @@ public class SimpleExchangePoupView : MonoBehaviour
 		}));
 		this.m_mask.FadeOut();
 		yield return new WaitForSeconds(0.5f);
-		// The object is deactivated only after the scale-out and fade finish.
-		base.gameObject.SetActive(false);
+		// The object is deactivated only after the scale-out and fade finish, and only if it was
+		// not opened again meanwhile.
+		if (!this.m_isOpen)
+		{
+			base.gameObject.SetActive(false);
+		}
 		yield break;
 	}
 

@@ -79,7 +79,14 @@ public class ChipRecoveryTests
 			Player.Do("tap Spin");
 			Assert.True(m_game.RunUntil(() => TableScene.Field<SlotResult>(slot, "m_Result") != null && TableScene.Field<object>(slot, "m_SpinState").ToString() == "Stop" && TableScene.Field<UnityEngine.GameObject>(slot, "m_SpinButton").activeInHierarchy, 1800));
 		}
-		foreach (string tap in new[] { "tap OK", "drag BtnExchangeSlider ExchangeDown", "tap ExchangeUp", "tap ExchangeUp", "tap ExchangeOK", "tap OK" })
+		// (its exchange closed and opened again at once, by the refused spin's ask, within the half second the close takes,
+		// stays open)
+		foreach (string tap in new[] { "tap OK", "tap GoToExchangeClose 0.1", "tap Spin 0.1", "tap OK" })
+		{
+			Player.Do(tap);
+		}
+		Assert.Contains("(SimpleExchangePoupView)", Player.Do("look"));
+		foreach (string tap in new[] { "drag BtnExchangeSlider ExchangeDown", "tap ExchangeUp", "tap ExchangeUp", "tap ExchangeOK", "tap OK" })
 		{
 			Player.Do(tap);
 		}
