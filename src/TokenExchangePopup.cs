@@ -215,8 +215,7 @@ public class TokenExchangePopup : MonoBehaviour
 		this.m_isOpen = true;
 		this.m_casinoReward = casinoReward;
 		this.m_buttonDisable = false;
-		// This stays true until the getinfo response arrives. Close only refuses when the popup is
-		// also not open.
+		// This stays true until the getinfo response arrives, and Close is refused until then.
 		this.m_isSending = true;
 		Singleton<NetworkManager>.I.Post("/ajax/casinoreward/getinfo", new string[]
 		{
@@ -369,7 +368,7 @@ public class TokenExchangePopup : MonoBehaviour
 	/// </summary>
 	public void Close()
 	{
-		if (!this.m_isOpen && this.m_isSending)
+		if (!this.m_isOpen || this.m_isSending)
 		{
 			return;
 		}
