@@ -27,7 +27,7 @@ public class FlexibleScreen : MonoBehaviour
 
 	/// <summary>
 	/// Sets the camera, then recomputes the screen size and re-places every FlexibleOrigin below
-	/// this object, inactive ones included; needs m_camera to be set.
+	/// this object, inactive ones included, and sizes the borders below it; needs m_camera to be set.
 	/// </summary>
 	public void Refresh()
 	{
@@ -51,6 +51,10 @@ public class FlexibleScreen : MonoBehaviour
 		FlexibleOrigin[] childlen = GetComponentsInChildren<FlexibleOrigin>(true);
 		foreach (FlexibleOrigin child in childlen) {
 			child.Refresh(this);
+		}
+		// Borders sized before this screen's Start read a zero size; they are sized again here.
+		foreach (FlexibleSpriteBoarder boarder in GetComponentsInChildren<FlexibleSpriteBoarder>(true)) {
+			boarder.Refresh();
 		}
 	}
 }
