@@ -492,6 +492,13 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 			return;
 		}
 
+		// While the reveal scene is open it takes the input the common UI leaves; the table's buttons wait.
+		if (this.IsBaccaratEvent)
+		{
+			this.m_BaccaratEventController.HandleTouchEvent();
+			return;
+		}
+
 		// ボタン判定
 		if (Input.GetMouseButtonDown(0) && ButtonManager.I.Raycast(Input.mousePosition, this.m_cam2dNGUI))
 		{
@@ -506,13 +513,6 @@ public partial class OnlineBaccaratController : OnlineGameControllerAbstruct
 		if (Input.GetMouseButtonUp(0))
 		{
 			this.MouseUp();
-		}
-
-		// The reveal-scene input runs after the table input in the same frame.
-		if (this.IsBaccaratEvent)
-		{
-			this.m_BaccaratEventController.HandleTouchEvent();
-			return;
 		}
 	}
 
