@@ -1118,6 +1118,7 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 		BlackjackPlayer blackjackPlayer = new BlackjackPlayer();
 		m_blackjackPlayerMap.Add(player.number, blackjackPlayer);
 		m_blackjackPlayers.Add(blackjackPlayer);
+		m_retiredNumbers.Remove(player.number);
 
 		if (player.number != myNumber)
 		{
@@ -2037,8 +2038,8 @@ public class OnlineBlackjackController : OnlineGameControllerAbstruct {
 	}
 
 	/// <summary>
-	/// Players who leave mid-round are remembered, so the result scene skips their results and chip
-	/// animations.
+	/// Players who leave mid-round are remembered until another player takes the seat, so the result
+	/// scene skips their results and chip animations.
 	/// </summary>
 	public override void OnOutPlayer(OnlinePlayer player)
 	{
