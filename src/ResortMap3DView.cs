@@ -1235,9 +1235,8 @@ public class ResortMap3DView : MonoBehaviour
 		if(m_busstopRelayPointFromBusstopIdMap.TryGetValue( ResortBgView.FERRY_PORT_BUSSTOP_MODEL_POS_ID, out ferryPortRelayPoint))
 		{
 			ferryPortRelayPoint.SetAttribute(RelayPointObjectInfo.Attribute.ValidStartingPoint);
+			ferryPortRelayPoint.AddAttribute(RelayPointObjectInfo.Attribute.FixedStartingPoint);
 		}
-		ferryPortRelayPoint.SetAttribute(RelayPointObjectInfo.Attribute.ValidStartingPoint);
-		ferryPortRelayPoint.AddAttribute(RelayPointObjectInfo.Attribute.FixedStartingPoint);
 	}
 	/// <summary>
 	/// All stops are reset first. Stops in open partitions become Normal and then
