@@ -120,6 +120,7 @@ public class UserBus : ModelInterface<UserBus>, ModelInterface<UserBus, int>
 	public void SetRoutesInt(List<int> routesInt)
 	{
 		m_routesInt = routesInt;
+		m_busStopIds = null;
 		m_routes = string.Empty;
 		foreach(int routeInt in routesInt)
 		{
@@ -200,7 +201,7 @@ public class UserBus : ModelInterface<UserBus>, ModelInterface<UserBus, int>
 			}
 
 			// Keeps only Busstop nodes, in route order and with duplicates kept; the list is
-			// cached and is not rebuilt by SetRoutesInt.
+			// cached until Parse or SetRoutesInt clears it.
 			m_busStopIds = new List<int>();
 			foreach (int id in routesInt)
 			{
