@@ -2389,7 +2389,7 @@ public class ResortBgView : MonoBehaviour
 			if (partitionView.closedObj)
 			{
 				// エフェクト
-				if (partitionView.signbordLockObj.GetComponent<UserPartitionView>() != null)
+				if (partitionView.signbordLockObj != null && partitionView.signbordLockObj.GetComponent<UserPartitionView>() != null)
 				{
 					partitionView.signbordLockObj.GetComponent<UserPartitionView>().StopLoopEffectBefor();
 				}
