@@ -2871,7 +2871,7 @@ public class ResortBgView : MonoBehaviour
 
 		foreach (GameObject plane in m_userBuildingEffectObjects)
 		{
-			plane.renderer.material.SetFloat("_Alpha", m_selectBuildingAlpha);
+			plane.GetComponent<Renderer>().material.SetFloat("_Alpha", m_selectBuildingAlpha);
 		}
 	}
 
