@@ -1633,14 +1633,8 @@ public class OnlineCasinoController
 					});
 				}
 
-				if (rankingResult.ContainsKey("live"))
+				if (rankingResult.ContainsKey("live") && rankingResult["live"] is List<object> liveResponse && liveResponse.Count > 0)
 				{
-					var liveResponse = rankingResult["live"] as List<object>;
-					// Returning here also skips the gameCounts block further down, because it is
-					// in the same callback.
-					if (liveResponse == null || liveResponse.Count == 0)
-						return;
-
 					m_popupQueue.Enqueue(() =>
 					{
 						m_liveRankingResultView = LiveRankingResultView.CreateLiveRankingResultView(this.transform);
