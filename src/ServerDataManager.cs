@@ -224,7 +224,9 @@ public class ServerDataManager : Singleton<ServerDataManager>
         // Clearing drops queued refreshes and unsynced gains without sending them.
         m_refreshActions.Clear();
         m_refreshingUrls.Clear();
+        m_userBuildingUpdates.Clear();
         m_userBuildingUpdateIds.Clear();
+        ResetSyncTimer();
         m_addUserMoney = 0;
         m_addUserExperience = 0;
         m_addLittleMoney = 0;
