@@ -353,7 +353,7 @@ public class ServerDataManager : Singleton<ServerDataManager>
     public void MessageCountRefresh(){
         
         // Setting int.MaxValue makes CheckMessageCountTime false while the poll is in flight.
-        // Success schedules the next poll MESSAGE_COUNT_REFRESH_INTERVAL (300) seconds later.
+        // Success or failure schedules the next poll MESSAGE_COUNT_REFRESH_INTERVAL (300) seconds later.
         m_messageCountRefreshAt = int.MaxValue;
         Singleton<NetworkManager>.I.Get("/ajax/userpolling/list", null, null, r => {
             ParseUnreadMessages(r);
@@ -364,7 +364,9 @@ public class ServerDataManager : Singleton<ServerDataManager>
             // Clamped so the int cast cannot overflow.
             if(time > int.MaxValue){ time = int.MaxValue; }
             m_messageCountRefreshAt = (int)time;
-        }, null, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND);
+        }, (errorMessage, obj) => {
+            m_messageCountRefreshAt = (int)Math.Min(Util.UnixTimestamp + MESSAGE_COUNT_REFRESH_INTERVAL, int.MaxValue);
+        }, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND);
 
     }
 

@@ -79,6 +79,18 @@ public class VipRoomTests
 		Player.Do("wait 2");
 		Assert.Equal(dropped + 10, ServerDataManager.I.user.chip);
 		Assert.DoesNotContain("DropChipView", Player.Do("look"));
+		// A poll that fails (the server busy) is asked again five minutes on (the server's clock moved on), and the next
+		// poll drops her another chip
+		m_game.server.AnswerError("/ajax/userpolling/list", "The server is busy.");
+		System.Func<int> polls = () => m_game.server.requests.FindAll(request => request == "GET /ajax/userpolling/list").Count;
+		int polled = polls();
+		ServerDataManager.I.ParseServerNow(new Dictionary<string, object> { ["serverNow"] = Util.UnixTimestamp + 301 });
+		Assert.True(m_game.RunUntil(() => polls() > polled, 300));
+		Player.Do("wait 1");
+		m_game.server.AnswerError("/ajax/userpolling/list", null);
+		ServerDataManager.I.ParseServerNow(new Dictionary<string, object> { ["serverNow"] = Util.UnixTimestamp + 301 });
+		Assert.True(m_game.RunUntil(() => ServerDataManager.I.dropInfos.Count == 1, 300));
+		ServerDataManager.I.ParseServerNow(new Dictionary<string, object> { ["serverNow"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
 
 		// The token exchange's restore lists her seaplane put away, a limited reward: handed back, its 100 chips come back
 		long chip = ServerDataManager.I.user.chip;
