@@ -353,7 +353,8 @@ public class ServerDataManager : Singleton<ServerDataManager>
     public void MessageCountRefresh(){
         
         // Setting int.MaxValue makes CheckMessageCountTime false while the poll is in flight.
-        // Success or failure schedules the next poll MESSAGE_COUNT_REFRESH_INTERVAL (300) seconds later.
+        // Success or failure schedules the next poll MESSAGE_COUNT_REFRESH_INTERVAL (300) seconds later,
+        // also when a screen switch has disabled the other requests' callbacks meanwhile.
         m_messageCountRefreshAt = int.MaxValue;
         Singleton<NetworkManager>.I.Get("/ajax/userpolling/list", null, null, r => {
             ParseUnreadMessages(r);
@@ -366,7 +367,7 @@ public class ServerDataManager : Singleton<ServerDataManager>
             m_messageCountRefreshAt = (int)time;
         }, (errorMessage, obj) => {
             m_messageCountRefreshAt = (int)Math.Min(Util.UnixTimestamp + MESSAGE_COUNT_REFRESH_INTERVAL, int.MaxValue);
-        }, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND);
+        }, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND | NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
 
     }
 
