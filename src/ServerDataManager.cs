@@ -356,18 +356,18 @@ public class ServerDataManager : Singleton<ServerDataManager>
         // Success or failure schedules the next poll MESSAGE_COUNT_REFRESH_INTERVAL (300) seconds later,
         // also when a screen switch has disabled the other requests' callbacks meanwhile.
         m_messageCountRefreshAt = int.MaxValue;
-        Singleton<NetworkManager>.I.Get("/ajax/userpolling/list", null, null, r => {
-            ParseUnreadMessages(r);
-            ParseDropInfos(r);
-            ParseChipExchangeRate(r);
-
+        Action scheduleNext = () => {
             long time = Util.UnixTimestamp + MESSAGE_COUNT_REFRESH_INTERVAL;
             // Clamped so the int cast cannot overflow.
             if(time > int.MaxValue){ time = int.MaxValue; }
             m_messageCountRefreshAt = (int)time;
-        }, (errorMessage, obj) => {
-            m_messageCountRefreshAt = (int)Math.Min(Util.UnixTimestamp + MESSAGE_COUNT_REFRESH_INTERVAL, int.MaxValue);
-        }, NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND | NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
+        };
+        Singleton<NetworkManager>.I.Get("/ajax/userpolling/list", null, null, r => {
+            ParseUnreadMessages(r);
+            ParseDropInfos(r);
+            ParseChipExchangeRate(r);
+            scheduleNext();
+        }, (errorMessage, obj) => scheduleNext(), NetworkManager.RequestOptions.NO_ERROR_POPUP | NetworkManager.RequestOptions.BACKGROUND | NetworkManager.RequestOptions.RESPONSE_CALLBACK_FORCE);
 
     }
 
